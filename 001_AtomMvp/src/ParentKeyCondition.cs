@@ -1,0 +1,11 @@
+namespace Atom.Mvp
+{
+    /// <summary>
+    /// How several parent keys are combined.
+    /// </summary>
+    public enum ParentKeyCondition
+    {
+        And,
+        Or
+    }
+}

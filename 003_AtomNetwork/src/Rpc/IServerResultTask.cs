@@ -1,0 +1,10 @@
+namespace Atom.Network.Rpc
+{
+    
+    
+    public interface IServerResultTask
+    {
+        void ExecuteTask();
+        void FinalizeTask();
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+
+namespace Atom.LibRecord.Time
+{
+  public class TestingTimeProvider : ITimeProvider
+  {
+    /// <summary>
+    /// Starts at construction time and only changes through SetUtcNow, so tests get a fixed,
+    /// repeatable clock.
+    /// </summary>
+    private DateTime tx = DateTime.UtcNow;
+
+    public TestingTimeProvider()
+    {
+    }
+
+    public DateTime GetUtcNow()
+    {
+      return tx;
+    }
+
+    public void SetUtcNow(DateTime value)
+    {
+      tx = value;
+    }
+  }
+}

@@ -1,0 +1,76 @@
+using System;
+
+using DevExpress.Xpf.Bars;
+using DevExpress.Xpf.Editors;
+
+namespace Atom.Mvp.Wpf.Controls;
+
+public class BaseBarEditItem : BarEditItem
+{
+    /// <summary>
+    /// Returns false when both bounds have values and min exceeds max; a null bound, or no mouse
+    /// capture inside this item's editor, counts as valid. Auto-correct copies the other bound's
+    /// value onto this item.
+    /// </summary>
+    public bool CheckIsBetweenMinMaxValues(BaseBarEditItem minItem, BaseBarEditItem maxItem, bool autoCorrect = false)
+    {
+        // Expects at least one link. The check runs only while the user is working this editor
+        // with the mouse.
+        if (((BarEditItemLink) Links[0]).Editor is BaseEdit editor && editor.IsMouseCaptureWithin)
+        {
+            var min = GetValueAsDouble(minItem);
+            var max = GetValueAsDouble(maxItem);
+
+            if (min.HasValue && max.HasValue && min.Value > max.Value)
+            {
+                if (autoCorrect)
+                {
+                    if (ReferenceEquals(this, minItem))
+                    {
+                        base.EditValue = maxItem.EditValue;
+                    }
+                    else if (ReferenceEquals(this, maxItem))
+                    {
+                        base.EditValue = minItem.EditValue;
+                    }
+                }
+
+                return false;
+            }
+        }
+
+        return true;
+    }
+
+    private double? GetValueAsDouble(BarEditItem ctrl)
+    {
+        // An EditValue of any other type counts as 0, not null. TimeSpans compare in seconds.
+        double? val = 0;
+
+        if (ctrl.EditValue != null)
+        {
+            if (ctrl.EditValue is int i)
+            {
+                val = i;
+            }
+            else if (ctrl.EditValue is double d)
+            {
+                val = d;
+            }
+            else if (ctrl.EditValue is decimal m)
+            {
+                val = (double)m;
+            }
+            else if (ctrl.EditValue is TimeSpan ts)
+            {
+                val = ts.TotalSeconds;
+            }
+        }
+        else
+        {
+            val = null;
+        }
+
+        return val;
+    }
+}

@@ -1,0 +1,18 @@
+using Microsoft.Office.Interop.Excel;
+using CoreExcel = Microsoft.Office.Core;
+
+namespace Atom.Office.AddIn.MvpMsgArgs
+{
+    /// <summary>
+    /// Carries only the workbook id string.
+    /// </summary>
+    public class WorkbookOpenArg
+    {
+        public WorkbookOpenArg(string workbookId)
+        {
+            WorkbookId = workbookId;
+        }
+
+        public string WorkbookId { get;}
+    }
+}

@@ -1,0 +1,9 @@
+namespace LorroRix.StrategyEngine.Zenvetor;
+
+/// <summary>
+/// Generic class that declares no members.
+/// </summary>
+public class lEnumerable<T>
+{
+
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace LorroRix.StaticData
+{
+    /// <summary>
+    /// Explicit numbers keep stored value kinds stable.
+    /// </summary>
+    public enum CustomFieldValueType
+    {
+        String = 0,
+        Number = 1,
+        Timespan = 2,
+        Enumeration = 3
+    }
+}

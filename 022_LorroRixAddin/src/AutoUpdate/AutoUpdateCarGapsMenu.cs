@@ -1,0 +1,74 @@
+using System;
+using Atom.Office.AddIn;
+using Atom.Office.AddIn.AutoUpdate;
+using Atom.Office.AddIn.DataManager;
+using Atom.Office.AddIn.Utils.ExcelHelpers;
+using Atom.LorroRix.Monitoring.AddIn.Data;
+using NLog;
+using LorroRix.Addin.DataManager;
+using LorroRix.Addin.MenuGui;
+using LorroRix.Addin.Services;
+
+namespace LorroRix.Addin.AutoUpdate
+{
+    /// <summary>
+    /// Refreshes a car gaps worksheet when new data arrives for the current session.
+    /// </summary>
+    public class AutoUpdateCarGapsMenu : AutoUpdateObject<CarGapsMenuParameters>
+    {
+        readonly ILogger _logger;
+
+        private readonly SessionDataManager _sessionDataManager;
+        private readonly ServiceLaps _serviceLaps;
+                
+        public AutoUpdateCarGapsMenu(ILogger logger,
+            ServiceLaps serviceLaps,
+            SessionDataManager sessionDataManager,
+            AddInService addInService)
+        {
+            _logger = logger;
+            _serviceLaps = serviceLaps;
+            _sessionDataManager = sessionDataManager;
+            _addInService = addInService;
+        }
+        
+        /// <summary>
+        /// The sheet is skipped when the item has no id, is not a LorroRixCallItem, or belongs to a
+        /// session other than the current one. This keeps sheets from older sessions from being
+        /// overwritten.
+        /// </summary>
+        protected override void UpdateData(CallItem callItem, CarGapsMenuParameters parameters)
+        {
+            try
+            {
+                if (string.IsNullOrEmpty(callItem?.ItemId) || parameters == null)
+                {
+                    return;
+                }
+                LorroRixCallItem ccallItem = callItem as LorroRixCallItem;
+                if (ccallItem == null)
+                {
+                    return;
+                }
+
+                var eventId = this._sessionDataManager.SessionId;
+                if (ccallItem.SessionId != _sessionDataManager.SessionId) return;
+                
+                // The context is disposed after the write, whether or not the write succeeds.
+                using (var excelContext = OfficeInteropHelper.FindContext(_addInService.App, callItem.WorkbookId, callItem.WorksheetId))
+                {
+                    this._serviceLaps.SetCarGapsInExcel(excelContext, ccallItem.ItemId, ccallItem.SessionId, parameters.SelectedFields, true, true);
+                }
+           
+            }
+            catch (Exception e)
+            {
+                // Failures are logged as warnings and not rethrown, so one broken sheet does not
+                // stop the other refreshes.
+                _logger.Warn(this.GetType().Name + ".UpdateData err: " + e.Message);
+            }
+
+        }
+
+    }
+}

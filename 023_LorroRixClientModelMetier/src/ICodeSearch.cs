@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+internal interface ICodeSearch
+{
+    /// <summary>
+    /// The result is a sequence, so callers must handle no match or several matches.
+    /// </summary>
+    IEnumerable<KeyValueList> FindByCode(string msg);
+}

@@ -1,0 +1,9 @@
+using LorroRix.ObjectData;
+
+internal interface IRefreshable
+{
+    /// <summary>
+    /// Refresh returns nothing, so callers cannot tell from it whether anything changed.
+    /// </summary>
+    void Refresh();
+}

@@ -1,0 +1,13 @@
+using Atom.Core;
+
+/// <summary>
+/// A value type, so assigning it copies every field and changes to a copy never reach the original.
+/// </summary>
+internal struct Sample
+{
+    private double pi;
+
+    private long pj;
+
+    private double pk;
+}

@@ -1,0 +1,75 @@
+using Atom.Core.Persistence;
+
+namespace LorroRix.Client.ObjectData.PersistenceData;
+
+/// <summary>
+/// Persisted class editor layout. The grid layout is stored as an opaque byte blob.
+/// </summary>
+public class ViewEditClassPersistenceData : AtomPersistenceData
+{
+
+    #region private members
+
+    byte[] _dataGridLayout;
+    double _gridControlColWidth;
+    double _propGridColWidth;
+    #endregion
+
+    #region constructors
+
+    public ViewEditClassPersistenceData()
+        : base()
+    {
+    }
+
+    #endregion
+
+    #region Properties
+
+    public byte[] DataGridLayout
+    {
+        get { return _dataGridLayout; }
+        set { _dataGridLayout = value; }
+    }
+
+    public double GridControlColWidth
+    {
+        get { return _gridControlColWidth; }
+        set { _gridControlColWidth = value; }
+    }
+
+    public double PropGridColWidth
+    {
+        get { return _propGridColWidth; }
+        set { _propGridColWidth = value; }
+    }
+
+    #endregion
+
+    #region Public methods
+
+    #region AtomPersistenceData Members
+
+    public override object Clone()
+    {
+        ViewEditClassPersistenceData d = new ViewEditClassPersistenceData();
+
+        // The column widths are copied only when a layout exists. Otherwise the clone keeps the
+        // defaults of 0.
+        if (_dataGridLayout != null)
+        {
+            d._gridControlColWidth = this._gridControlColWidth;
+            d._propGridColWidth = this._propGridColWidth;
+            // A new array is used so the two instances never share the layout bytes.
+            d._dataGridLayout = new byte[this._dataGridLayout.Length];
+            Array.Copy(this._dataGridLayout, d._dataGridLayout, this._dataGridLayout.Length);
+        }
+        else { d._dataGridLayout = null; }
+
+        return d;
+    }
+    #endregion
+
+    #endregion
+
+}

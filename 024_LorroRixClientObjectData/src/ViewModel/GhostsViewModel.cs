@@ -1,0 +1,19 @@
+namespace LorroRix.Client.ObjectData.ViewModel
+{
+    using DevExpress.Mvvm;
+    using LorroRix.ObjectData;
+    using System.Collections.ObjectModel;
+    
+    /// <summary>
+    /// Observable so WPF bindings see ghosts added or removed.
+    /// </summary>
+    public class GhostsViewModel: ObservableCollection<Ghost>
+    {
+        public GhostsViewModel():base() { }
+
+        public override string ToString()
+        {
+            return "Ghosts list";
+        }
+    }
+}

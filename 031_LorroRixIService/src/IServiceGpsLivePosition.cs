@@ -1,0 +1,13 @@
+using Atom.Mvp;
+using LorroRix.ObjectData;
+
+namespace LorroRix.IService
+{
+    /// <summary>
+    /// Stores one live latitude and longitude fix.
+    /// </summary>
+    public interface IServiceGpsLivePosition : IService
+    {
+        void SaveGpsPosition(double latitude, double longitude);
+    }
+}

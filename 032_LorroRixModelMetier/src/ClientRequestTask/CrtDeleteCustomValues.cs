@@ -1,0 +1,38 @@
+using Atom.Network.Rpc;
+using LorroRix.ObjectData.WcfMessages;
+
+namespace LorroRix.ModelMetier.ClientRequestTask;
+
+/// <summary>
+/// Deletes the given custom values and replies with their ids on success, or null ids with an error
+/// on failure.
+/// </summary>
+public class CrtDeleteCustomValues : MvpClientRequestTask<LorroRixModel, WcfMsgDeleteCustomValues>
+{
+    public CrtDeleteCustomValues(WcfMsgDeleteCustomValues msg) : base(msg) { }
+
+    protected override void ExecuteTask()
+    {
+        try
+        {
+            var success = false;
+            string? error = null;
+
+            // An empty or null id list skips the service call, so the reply has null ids and no
+            // error.
+            if (!Msg.Arg.CustomValueIds.IsNullOrEmpty())
+            {
+                success = Mdl.SrvCustomFieldValue.DeleteAllCustomValues(Msg.Arg.CustomValueIds, out error);
+
+                // Adds a default message when the service fails without explaining why.
+                if (!success && string.IsNullOrEmpty(error)) error = $"Unable to delete the custom value(s)";
+            }
+
+            Msg.Result = new(success ? Msg.Arg.CustomValueIds : null, Msg.Arg.InstanceId, error);
+        }
+        catch (Exception ex)
+        {
+            Mdl.Logger.Warn($"{GetType().Name}: {ex.Message}");
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Atom.Network.Rpc;
+using LorroRix.ObjectData.WcfMessages;
+
+namespace LorroRix.ModelMetier.ClientRequestTask;
+
+/// <summary>
+/// Deletes the given pit in/out times and replies with them on success, or null with an error on
+/// failure.
+/// </summary>
+public class CrtDeleteInOutTimes : MvpClientRequestTask<LorroRixModel, WcfMsgDeleteInOutTimes>
+{
+    public CrtDeleteInOutTimes(WcfMsgDeleteInOutTimes msg) : base(msg) { }
+
+    protected override void ExecuteTask()
+    {
+        try
+        {
+            var success = false;
+            string? error = null;
+
+            // With an empty or null list, nothing is deleted and the reply has null times and no
+            // error.
+            if (!Msg.Arg.InOutTimes.IsNullOrEmpty())
+            {
+                success = Mdl.SrvTimes.DeleteInOutTimes(Msg.Arg.InOutTimes, out error);
+
+                // Adds a default message when the service fails without explaining why.
+                if (!success && string.IsNullOrEmpty(error)) error = $"Unable to delete the in out time(s)";
+            }
+
+            Msg.Result = new(success ? Msg.Arg.InOutTimes : null, Msg.Arg.InstanceId, error);
+        }
+        catch (Exception ex)
+        {
+            Mdl.Logger.Warn($"{GetType().Name}: {ex.Message}");
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace LorroRix.ModelMetier.ClientRequestTask;
+
+/// <summary>
+/// Returns lap times for one id, whose meaning is chosen by IsSessionId.
+/// </summary>
+public class CrtGetAllLapTimes : MvpClientRequestTask<LorroRixModel, WcfMsgGetAllLapTimes>
+{
+    public CrtGetAllLapTimes(WcfMsgGetAllLapTimes msg) : base(msg)
+    {
+    }
+
+    protected override void ExecuteTask()
+    {
+        try
+        {
+            Msg.Result = Mdl.SrvTimes.GetAllLapTimes(Msg.Arg.Id, Msg.Arg.IsSessionId);
+        }
+        catch (Exception ex)
+        {
+            // A failure leaves Result unassigned and is only logged as a warning.
+            Mdl.Logger.Warn($"{GetType().Name}: {ex.Message}");
+        }
+    }
+}

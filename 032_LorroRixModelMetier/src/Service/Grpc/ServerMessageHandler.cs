@@ -1,0 +1,74 @@
+using Atom.Network;
+using Atom.Network.Grpc.Server.Broadcast;
+using Atom.Network.Rpc;
+using System;
+using System.Threading.Tasks;
+
+namespace LorroRix.ModelMetier.Service.Grpc
+{
+    public class ServerMessageHandler : ServerMessageHandlerBase
+    {
+        private readonly IBroadcasterService<IMessage> _broadCastService;
+
+        public ServerMessageHandler(IBroadcasterService<IMessage> broadCastService) : base(true)
+        {
+            _broadCastService = broadCastService;
+        }
+
+        protected override ClientInfo GetInfoClient(ClientCredentials client)
+        {
+            if (client is null) return null;
+            BroadcastClientInfo<IMessage> clientSubscribe = _broadCastService.GetInfoClient(client.IdClient);
+            return clientSubscribe?.ClientInfo;
+        }
+
+        protected override IClientRequestTask CreateTask(IMessage msg)
+        {
+            IClientRequestTask task = RmMessageHelper.GetTask(msg);
+            return task;
+        }
+
+        protected override void ReceiveMessageSyncCompleted(IMessage msg, ClientInfo clientInfo)
+        {
+            if (msg.Propagation == PropagationType.SenderClient)
+            {
+                _ = Task.Run(async () =>
+                {
+                    await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg, new BroadcastOptions { OnlyThisClient = clientInfo.IdClient }));
+                });
+                return;
+            }
+            _ = Task.Run(async () =>
+            {
+                await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg));
+            });
+        }
+
+        protected override void ReceiveMessageASyncCompleted(IMessage msg, ClientInfo clientInfo)
+        {
+            switch (msg.Propagation)
+            {
+                case PropagationType.SenderClient:
+                    if (clientInfo != null)
+                    {
+                        _ = Task.Run(async () =>
+                        {
+                            await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg, new BroadcastOptions { OnlyThisClient = clientInfo.IdClient }));
+                        });
+                    }
+                    break;
+                case PropagationType.AllClients:
+                    _ = Task.Run(async () =>
+                    {
+                        await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg));
+                    });
+                    break;
+                case PropagationType.JustTarget:
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(msg), "Propagation Type invalid.");
+            }
+        }
+    }
+
+}

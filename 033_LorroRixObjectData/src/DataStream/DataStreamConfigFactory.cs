@@ -1,0 +1,102 @@
+using LorroRix.StaticData;
+using System.IO;
+using System.Runtime.Serialization.Json;
+using System.Text;
+
+namespace LorroRix.ObjectData.DataStream
+{
+	public static class DataStreamConfigFactory
+	{
+		/// <summary>
+		/// Returns null when sessionId is zero or negative, or when the stream kind has no settings
+		/// type here.
+		/// </summary>
+		public static IDataStreamConfig? CreateDataStreamConfig(long sessionId, EDataStream eDataStream)
+		{
+			if (sessionId <= 0)
+				return null;
+
+			switch (eDataStream)
+			{
+				case EDataStream.none: return null;
+
+				case EDataStream.tsltiming:
+				{
+					string path = ".\\DataStreamLogs";
+					// 30 * 60 gives 1800 for TimingRetryGetSession.
+					return new TslTimingDataStreamConfig() { SessionId = sessionId, LogPath = path, TimingRetryGetSession = 30 * 60 };
+				}
+
+				case EDataStream.tsltiming_official:
+				{
+					string path = ".\\DataStreamLogs";
+					int portNumber = 5100;
+					return new TslTimingOfficialConfig() { SessionId = sessionId, LogPath = path, ServerPortNumber = portNumber };
+				}
+
+				case EDataStream.alkamelv2:
+				{
+					string path = ".\\DataStreamLogs";
+					int portNumber = 11001;
+					return new AlKamelV2Config() { SessionId = sessionId, LogPath = path, ServerPortNumber = portNumber };
+				}
+
+				case EDataStream.swisstiming:
+				{
+					string path = ".\\DataStreamLogs";
+					int portNumber = 22;
+					bool useSFTP = true;
+					return new SwissTimingConfig() { SessionId = sessionId, LogPath = path, FtpServerPortNumber = portNumber, UseSFTPProtocol = useSFTP };
+				}
+			}
+
+			return null;
+		}
+
+		public static string? SerializeConfig(object obj)
+		{
+			if (obj == null)
+				return null;
+
+			using (MemoryStream stream2 = new MemoryStream())
+			{
+				// Uses the runtime type rather than object, so every member of the concrete config
+				// is written.
+				DataContractJsonSerializer ser2 = new DataContractJsonSerializer(obj.GetType(), KnownTypeList.KnownTypes);
+				ser2.WriteObject(stream2, obj);
+				byte[] json = stream2.ToArray();
+				return Encoding.UTF8.GetString(json, 0, json.Length);
+			}
+		}
+
+		public static object? DeserializeConfig(string json, EDataStream eDataStream)
+		{
+			if (string.IsNullOrEmpty(json))
+				return null;
+
+			Type? typeObject = null;
+
+			// This mapping must cover the same stream kinds as CreateDataStreamConfig, or saved
+			// text cannot be read back.
+			switch (eDataStream)
+			{
+				case EDataStream.none: return null;
+				case EDataStream.tsltiming: typeObject = typeof(TslTimingDataStreamConfig); break;
+				case EDataStream.tsltiming_official: typeObject = typeof(TslTimingOfficialConfig); break;
+				case EDataStream.alkamelv2: typeObject = typeof(AlKamelV2Config); break;
+				case EDataStream.swisstiming: typeObject = typeof(SwissTimingConfig); break;
+			}
+
+			if (typeObject == null)
+				return null;
+
+			using (MemoryStream stream1 = new MemoryStream(Encoding.UTF8.GetBytes(json)))
+			{
+				DataContractJsonSerializer ser = new DataContractJsonSerializer(typeObject, KnownTypeList.KnownTypes);
+				// Malformed JSON makes ReadObject throw instead of returning null.
+				return ser.ReadObject(stream1);
+			}
+		}
+	}
+
+}

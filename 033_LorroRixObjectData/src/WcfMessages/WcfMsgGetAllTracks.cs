@@ -1,0 +1,28 @@
+using Atom.Network;
+using LorroRix.ObjectData.ObjectChangeRequest;
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace LorroRix.ObjectData.WcfMessages;
+
+/// <summary>
+/// Takes no input, so -1 is a placeholder. The reply is an array, not a sequence.
+/// </summary>
+[DataContract]
+public class WcfMsgGetAllTracks
+    : WcfMessageLorroRix<int, Track[]>
+{
+    #region constructor ==================================================
+    public WcfMsgGetAllTracks()
+        : base(-1)
+    {
+        Propagation = PropagationType.ToSender;
+        AutorizationLevel = 0;
+    }
+    #endregion
+
+    #region overrides
+
+
+    #endregion
+}
