@@ -165,7 +165,7 @@ namespace Atom.Office.AddIn
                         // itself is released.
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
-                        Marshal.ReleaseComObject(_app);
+                        if (Marshal.IsComObject(_app)) Marshal.ReleaseComObject(_app);
                     }
                     // Cleared even when it was already null, so a later call never touches the
                     // released object.

@@ -205,7 +205,7 @@ namespace Atom.Office.AddIn
                         // Excel objects before the application reference itself is released.
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(_app);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(_app)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_app);
                         // After release the field is null, so any later use of App or a handler
                         // touching _app fails and is caught by the surrounding handler.
                         _app = null!;
@@ -222,7 +222,7 @@ namespace Atom.Office.AddIn
                         {
                             // An address of every row in the sheet means the whole sheet was
                             // changed, so every call on that sheet is dropped.
-                            if (e.Range[Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing] == ("$1:$1048576"))
+                            if (e.Range.get_Address(Type.Missing, Type.Missing, Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing) == ("$1:$1048576"))
                             {
                                 _callItemManager.DeleteByWorksheetId(e.WorkbookId, e.WorksheetId);
                                 save = true;

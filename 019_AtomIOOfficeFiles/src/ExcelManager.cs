@@ -1134,7 +1134,7 @@ namespace Atom.IO.OfficeFiles
                 }
                 else
                 {
-                    rng.Value[Missing.Value] = values;
+                    rng.set_Value(Missing.Value, values);
                 }
             }
             else

@@ -896,7 +896,7 @@ namespace Atom.IO.OfficeFiles
             CellFormat cellFormat1 = new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U };
             cellStyleFormats1.Append(cellFormat1);
 
-            CellFormats cellFormats1 = new CellFormats() { Count = (UInt32Value)(_colorTab.Count + 2) };
+            CellFormats cellFormats1 = new CellFormats() { Count = (UInt32Value)(uint)(_colorTab.Count + 2) };
             CellFormat cellFormatNormal = new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U };
             CellFormat cellFormatDate = new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)0U, FillId = (UInt32Value)2U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U, ApplyFill = true };//DateCellFormat
             // Built-in number format 14 is a short date. This is the format CellDateFormatIndex
@@ -910,7 +910,7 @@ namespace Atom.IO.OfficeFiles
             {
                 // Palette color i uses font i+1 because font 0 is the default font appended before
                 // the loop.
-                CellFormat toAdd = new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)(i + 1), FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U };
+                CellFormat toAdd = new CellFormat() { NumberFormatId = (UInt32Value)0U, FontId = (UInt32Value)(uint)(i + 1), FillId = (UInt32Value)0U, BorderId = (UInt32Value)0U, FormatId = (UInt32Value)0U };
                 cellFormats1.Append(toAdd);
             }
 

@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Excel;
 using System;
 using CoreExcel = Microsoft.Office.Core;
+using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Atom.Office.AddIn.MvpMsgArgs
 {

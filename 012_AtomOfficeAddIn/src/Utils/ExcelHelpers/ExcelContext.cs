@@ -107,12 +107,12 @@ public class ExcelContext : IDisposable
             {
                 // Release order is range, worksheet, then workbook, the reverse of containment.
                 // Each COM wrapper is released once, so later use of these properties after
-                // Dispose fails.
-                if (this.Range != null)
+                // Dispose fails; objects that are not COM wrappers have nothing to release.
+                if (this.Range != null && System.Runtime.InteropServices.Marshal.IsComObject(this.Range))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Range);
-                if (this.Worksheet != null)
+                if (this.Worksheet != null && System.Runtime.InteropServices.Marshal.IsComObject(this.Worksheet))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Worksheet);
-                if (this.Workbook != null)
+                if (this.Workbook != null && System.Runtime.InteropServices.Marshal.IsComObject(this.Workbook))
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(this.Workbook);
             }
 

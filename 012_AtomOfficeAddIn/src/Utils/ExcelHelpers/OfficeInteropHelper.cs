@@ -447,7 +447,7 @@ public static class OfficeInteropHelper
         // The active sheet may be a chart sheet, which gives a null worksheet in the context.
         return new ExcelContext(app.ActiveWorkbook, app.ActiveSheet as Excel.Worksheet, app.ActiveCell);
     }
-    public static ExcelContext FindContext(this Excel.Application app, string workbookId, string worksheetId, string rangeAddress)
+    public static ExcelContext FindContext(this Excel.Application app, string workbookId, string worksheetId, string rangeAddress = null)
     {
         // Both ids are needed; without either the context holds no workbook, sheet or range.
         if (string.IsNullOrEmpty(workbookId) || string.IsNullOrEmpty(worksheetId))

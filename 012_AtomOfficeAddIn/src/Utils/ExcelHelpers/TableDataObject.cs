@@ -10,7 +10,7 @@ namespace Atom.Office.AddIn.Utils.ExcelHelpers
     /// </summary>
     public class TableDataObject<T>
     {
-        public TableDataObject(string itemId, IEnumerable<T> data, Dictionary<string, (bool display, Func<T, object> value)> columns, IEnumerable<string> selectedColumns = null)
+        public TableDataObject(string itemId, IEnumerable<T> data, Dictionary<string, (bool display, Func<T, object> valFunc)> columns, IEnumerable<string> selectedColumns = null)
         {
             ItemId = itemId;
             Data = data;
@@ -25,7 +25,7 @@ namespace Atom.Office.AddIn.Utils.ExcelHelpers
         /// </summary>
         public int RowCount => Data?.Count() ?? 0;
         public int ColCount => Columns?.Count ?? 0;
-        public Dictionary<string, (bool display, Func<T, object> value)> Columns { get; }
+        public Dictionary<string, (bool display, Func<T, object> valFunc)> Columns { get; }
         public IEnumerable<string> SelectedColumns { get; }
     }
 }

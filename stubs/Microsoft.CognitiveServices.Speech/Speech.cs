@@ -1,0 +1,73 @@
+// Stand-in for the Microsoft.CognitiveServices.Speech SDK (cloud speech recognition). No service
+// is reached: recognition plays and hears nothing and reports no result (continuous recognition
+// just stops its session; a single recognition answers NoMatch with no text).
+using Microsoft.CognitiveServices.Speech.Audio;
+
+namespace Microsoft.CognitiveServices.Speech
+{
+    public enum OutputFormat { Simple, Detailed }
+    public enum ResultReason { NoMatch, Canceled, RecognizedSpeech }
+    public enum CancellationReason { Error, EndOfStream }
+
+    public class SpeechConfig
+    {
+        public static SpeechConfig FromSubscription(string subscriptionKey, string region) => new SpeechConfig();
+        public OutputFormat OutputFormat { get; set; }
+        public string SpeechRecognitionLanguage { get; set; }
+    }
+
+    public class SpeechRecognitionResult
+    {
+        public ResultReason Reason { get; init; }
+        public string Text { get; init; }
+    }
+
+    public class CancellationDetails
+    {
+        public static CancellationDetails FromResult(SpeechRecognitionResult result) => new CancellationDetails();
+    }
+
+    public class SessionEventArgs : EventArgs { }
+
+    public class SpeechRecognitionEventArgs : SessionEventArgs
+    {
+        public SpeechRecognitionResult Result { get; init; }
+    }
+
+    public class SpeechRecognitionCanceledEventArgs : SpeechRecognitionEventArgs
+    {
+        public CancellationReason Reason { get; init; }
+        public string ErrorDetails { get; init; }
+    }
+
+    public class SpeechRecognizer : IDisposable
+    {
+        public SpeechRecognizer(SpeechConfig speechConfig, AudioConfig audioConfig) { }
+
+        public event EventHandler<SpeechRecognitionEventArgs> Recognized;
+        public event EventHandler<SpeechRecognitionCanceledEventArgs> Canceled;
+        public event EventHandler<SessionEventArgs> SessionStopped;
+
+        public Task StartContinuousRecognitionAsync()
+        {
+            SessionStopped?.Invoke(this, new SessionEventArgs());
+            return Task.CompletedTask;
+        }
+
+        public Task StopContinuousRecognitionAsync() => Task.CompletedTask;
+
+        public Task<SpeechRecognitionResult> RecognizeOnceAsync() =>
+            Task.FromResult(new SpeechRecognitionResult { Reason = ResultReason.NoMatch, Text = string.Empty });
+
+        public void Dispose() { }
+    }
+}
+
+namespace Microsoft.CognitiveServices.Speech.Audio
+{
+    public class AudioConfig : IDisposable
+    {
+        public static AudioConfig FromWavFileInput(string fileName) => new AudioConfig();
+        public void Dispose() { }
+    }
+}
