@@ -48,7 +48,7 @@ internal sealed partial class PcrRecordSplitter
 
     private async Task<Stream> OpenWriteAsync(bool overwrite)
     {
-        int recordId = await session.CreateRecordAsync(segmentStart, overwrite).ConfigureAwait(false);
+        int recordId = await session.AppendRecordPackageAsync(segmentStart, overwrite).ConfigureAwait(false);
         logger.LogTrace(string.Format(ResourceStrings.Get(2145563262), recordId));
         return recordStore.OpenRecordFileWrite(recordId);
     }
@@ -61,7 +61,7 @@ internal sealed partial class PcrRecordSplitter
             try
             {
                 await FindFirstPcrAsync(reader, token).ConfigureAwait(false);
-                await session.StartAsync(segmentStart).ConfigureAwait(false);
+                await session.CutSequenceAsync(segmentStart).ConfigureAwait(false);
                 stream = await OpenWriteAsync(false).ConfigureAwait(false);
                 // A negative value marks "no PCR seen yet" and disables the gap warning below. The
                 // first PCR packet is re-read here and gives a zero distance from segmentStart, so

@@ -464,7 +464,7 @@ internal sealed partial class RecordStreamSession : IDisposable
             // The matching locks are copied under the lock, so the list is not enumerated while
             // disposing changes it through UnlockHandler.
             lock (_readLocks)
-                locks = _readLocks.Where(x => x.OwnerId == requestId).ToList();
+                locks = _readLocks.Where(x => x.SequenceId == requestId).ToList();
             foreach (var readLock in locks)
                 readLock.Dispose();
 

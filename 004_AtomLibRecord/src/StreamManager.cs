@@ -27,7 +27,7 @@ namespace Atom.LibRecord
 
         // internal attributes
         private StreamEntity _stream = null!;
-        private readonly SequenceCatalog _storeManager;
+        private readonly RecordStreamSession _storeManager;
         private readonly ILoggerFactory _loggerFactory;
         private readonly IRecordStore _recordStore;
         private int _retryCount;
@@ -57,7 +57,7 @@ namespace Atom.LibRecord
             _logger = _loggerFactory.CreateLogger<StreamManager>();
 
             _recordStore = recordStore;
-            _storeManager = new SequenceCatalog(this, _recordStore, timeProvider, loggerFactory.CreateLogger<SequenceCatalog>());
+            _storeManager = new RecordStreamSession(this, _recordStore, timeProvider, loggerFactory.CreateLogger<RecordStreamSession>());
             // Created disarmed; it is armed only while an attempt is recording.
             _recordingTimeoutTimer = new Timer(OnRecordingTimeoutReached, null, Timeout.Infinite, Timeout.Infinite);
         }
@@ -93,7 +93,7 @@ namespace Atom.LibRecord
 
             try
             {
-                await _storeManager.RefreshSequencesAsync().ConfigureAwait(false);
+                await _storeManager.InitializeAsync().ConfigureAwait(false);
                 var sequences = GetRecordSequences();
                 if (sequences.Length != 0)
                 {
@@ -112,7 +112,7 @@ namespace Atom.LibRecord
                     .WaitAndRetryForeverAsync(ComputeRetryTime, RetryCallback)
                     .ExecuteAsync(ExecuteRecordLoopAsync, _cancellationTokenSource.Token);
 
-                await _storeManager.SetRunningAsync().ConfigureAwait(false);
+                await _storeManager.SaveConfigurationAsync().ConfigureAwait(false);
                 SetIsRunning(true);
             }
             catch (Exception e)
@@ -152,7 +152,7 @@ namespace Atom.LibRecord
             }
 
             // Persists the last media timestamp captured when an attempt failed or was cancelled.
-            await _storeManager.SetNotRunningAsync(_lastRecordedMediaTimestamp).ConfigureAwait(false);
+            await _storeManager.CloseSequenceAsync(_lastRecordedMediaTimestamp).ConfigureAwait(false);
             _cancellationTokenSource?.Dispose();
             _cancellationTokenSource = null;
 
@@ -181,7 +181,7 @@ namespace Atom.LibRecord
                 await StopAsync().ConfigureAwait(false);
             }
 
-            await _storeManager.RemoveSequenceAsync(sequenceId).ConfigureAwait(false);
+            await _storeManager.RemoveAsync(sequenceId).ConfigureAwait(false);
         }
 
         // storeManager
@@ -192,7 +192,7 @@ namespace Atom.LibRecord
 
         public async Task AddOrUpdateMetadataListAsync(Guid sequenceId, MetadataEntity[] metadataModels)
         {
-            await _storeManager.UpsertMetadataListAsync(sequenceId, metadataModels).ConfigureAwait(false);
+            await _storeManager.AddMetadataSelectorsAsync(sequenceId, metadataModels).ConfigureAwait(false);
         }
 
         public MetadataEntity[] GetAllMetadata(Guid sequenceId)
@@ -207,7 +207,7 @@ namespace Atom.LibRecord
 
         public async Task DeleteMetadataListAsync(Guid sequenceId, Guid[] metadataIds)
         {
-            await _storeManager.RemoveMetadataListAsync(sequenceId, metadataIds).ConfigureAwait(false);
+            await _storeManager.RemoveMetadataSelectorsAsync(sequenceId, metadataIds).ConfigureAwait(false);
         }
 
         public async Task ClearMetadataAsync(Guid sequenceId)
@@ -216,12 +216,12 @@ namespace Atom.LibRecord
         }
         public Task SetTagAsync(string tag)
         {
-            return _storeManager.SetTagAsync(tag);
+            return _storeManager.AddTagAsync(tag);
         }
         
         public Task UnsetTagAsync(string tag)
         {
-            return _storeManager.UnsetTagAsync(tag);
+            return _storeManager.RemoveTagAsync(tag);
         }
 
         public void Dispose()
@@ -282,7 +282,7 @@ namespace Atom.LibRecord
             {
                 // Not awaited, so the persisted not-running state may be written after the retry
                 // wait has already begun.
-                _storeManager.SetNotRunningAsync(_lastRecordedMediaTimestamp).ConfigureAwait(false);
+                _storeManager.CloseSequenceAsync(_lastRecordedMediaTimestamp).ConfigureAwait(false);
                 _logger.LogWarning(string.Format("Stream failure, retrying in {0} seconds", delay.TotalSeconds), exception);
             }
 
@@ -310,12 +310,12 @@ namespace Atom.LibRecord
         public async Task<GetFileResult> GetFileAsync(Guid sequenceId, string filename, CancellationToken cancellationToken)
         { 
             var fileNumber = filename.FileNameToFileNumber();
-            return await _storeManager.GetFile(sequenceId, fileNumber, cancellationToken).ConfigureAwait(false);
+            return await _storeManager.OpenReadRecordFileAsync(sequenceId, fileNumber, cancellationToken).ConfigureAwait(false);
         }
 
-        public Task<SequenceSliceResult> SliceRecordSequenceAsync(Guid sequenceId, DateTime? beginTime, DateTime? endTime, CancellationToken cancellationToken)
+        public Task<SequenceSliceResult> SliceRecordSequenceAsync(Guid sequenceId, DateTime? beginTime, DateTime? endTime, CancellationToken cancellationToken = default)
         {
-            return _storeManager.GetSequenceSliceFiles(sequenceId, beginTime, endTime, cancellationToken);
+            return _storeManager.ReadSequenceSliceAsync(sequenceId, beginTime, endTime, cancellationToken);
         }
 
         /// <summary>
@@ -365,7 +365,7 @@ namespace Atom.LibRecord
 
             // Default segment per file is the whole file: start 0, length and full length equal to
             // FileSize.
-            var perFileTrimOffsets = sequenceSlice.RecordFiles.Select(x => new RecordSegment(0, x.FileSize, x.FileSize)).ToList();
+            var perFileTrimOffsets = sequenceSlice.RecordFiles.Select(x => sequenceSlice.GetFileInfo(x).Length).Select(size => new RecordSegment(0, size, size)).ToList();
             var useFullFirstFile = beginTime == null || beginTime <= firstFile.Begin;
             var useFullLastFile = endTime == null || endTime >= lastFile.End;
 
@@ -378,7 +378,7 @@ namespace Atom.LibRecord
                 // 10 = 2,500,000 µs to BeginPcrMicroSec.
                 var firstFileOffset = firstFile.BeginPcrMicroSec + (beginTime!.Value - firstFile.Begin).Ticks / 10;
                 var beginFileOffset = await MpegHelper.FindOffsetOfPcrMicrosecondAsync(beginInputStream, firstFileOffset, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
-                // Only the start moves; Length stays the full file size here and is cut by the end
+                // Only the start moves; the end stays at the full file size here and is cut by the end
                 // step when this is also the last file.
                 perFileTrimOffsets[0] = new RecordSegment(beginFileOffset, perFileTrimOffsets[0].FullLength, perFileTrimOffsets[0].FullLength);
             }
@@ -498,7 +498,7 @@ namespace Atom.LibRecord
                     // Published so the timeout timer can cancel only this attempt without touching
                     // the outer stop token.
                     _internalCancellationTokenSource = linkedTokenSource;
-                    RecordWriter? recordManager = null;
+                    PcrRecordSplitter? recordManager = null;
                     // Reset each attempt; updated from the writer only when the attempt fails.
                     _lastRecordedMediaTimestamp = 0;
 
@@ -509,11 +509,11 @@ namespace Atom.LibRecord
                             
                         var inputRecordReader = _recordReaderFactory.Create(_stream);
                             
-                        recordManager = new RecordWriter(
+                        recordManager = new PcrRecordSplitter(
                             _recordOptions.MaxFileDuration, 
                             _recordStore, 
                             _storeManager, 
-                            _loggerFactory.CreateLogger<RecordWriter>());
+                            _loggerFactory.CreateLogger<PcrRecordSplitter>());
 
                         var pipe = new Pipe();
                             
@@ -532,14 +532,14 @@ namespace Atom.LibRecord
                         // cancels the linked source so the other side stops too.
                         await Task.WhenAll(
                             inputRecordReader.ExecuteAsync(pipe.Writer, _internalCancellationTokenSource.Token),
-                            recordManager.ReceiveAsync(pipe.Reader, _internalCancellationTokenSource.Token)
+                            recordManager.CopyPacketsAsync(pipe.Reader, _internalCancellationTokenSource.Token)
                         ).ConfigureAwait(false);
                     }
                     catch (Exception e)
                     {
                         if (recordManager != null)
                         {
-                            _lastRecordedMediaTimestamp = recordManager.GetLastProcessedTimeStamp();
+                            _lastRecordedMediaTimestamp = recordManager.LastPcr;
                         }
                      
                         StopRecordingTimeoutTimer();

@@ -38,7 +38,7 @@ namespace Atom.Media
 
                 int read;
 
-                while ((read = reader.Read(buffer, 0, samplePerPacket)) > 0)
+                while ((read = reader.Read(buffer.AsSpan(0, samplePerPacket))) > 0)
                 {
                     double sumSquares = 0;
                     for (int i = 0; i < read; i++)
@@ -158,11 +158,11 @@ namespace Atom.Media
                         if (nBytesToSkip > 0)
                         {
                             var bufferToSkip = new byte[nBytesToSkip];
-                            reader3.Read(bufferToSkip, 0, nBytesToSkip);
+                            reader3.Read(bufferToSkip.AsSpan(0, nBytesToSkip));
                         }
                     }
                     int read;
-                    while ((read = reader3.Read(buffer, 0, buffer.Length)) > 0)
+                    while ((read = reader3.Read(buffer)) > 0)
                     {
                         writer.Write(buffer, 0, read);
                         // Length is counted in whole milliseconds, so writing stops on the first

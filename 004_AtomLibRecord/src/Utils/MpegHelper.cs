@@ -9,7 +9,7 @@ using System.Threading.Tasks;
 
 namespace Atom.LibRecord.Utils
 {
-  public static class MpegHelper
+  public static partial class MpegHelper
   {
     public const int PacketSize = 188;
     /// <summary>

@@ -86,13 +86,13 @@ namespace Atom.LibRecord.Utils
       return (begin, end);
     }
 
-    public static string FileNumberToFileName(int fileId)
+    public static string FileNumberToFileName(this int fileId)
     {
       // Pads to 11 digits, so 42 becomes "00000000042.ts" and names sort in numeric order.
       return fileId.ToString().PadLeft(11, '0') + ".ts";
     }
 
-    public static int FileNameToFileNumber(string fileName)
+    public static int FileNameToFileNumber(this string fileName)
     {
       // Any name that is not a number with a .ts suffix is reported as not found, not as a format
       // error.
