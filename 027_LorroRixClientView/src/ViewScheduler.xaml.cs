@@ -1,5 +1,4 @@
 using Atom.Core.Persistence;
-using DevExpress.Data.Linq.Helpers;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Editors.Helpers;
 using LorroRix.Client.IView.Presenter;

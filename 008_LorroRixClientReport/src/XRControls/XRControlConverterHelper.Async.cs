@@ -24,7 +24,6 @@ using LorroRix.Client.ObjectData.Interfaces;
 using LorroRix.Client.ObjectData.ViewModel;
 using DevExpress.Utils;
 using DevExpress.XtraReports;
-using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.Serialization;
 
 namespace LorroRix.Client.Report.XRControls
