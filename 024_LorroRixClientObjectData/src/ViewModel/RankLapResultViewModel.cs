@@ -1,6 +1,5 @@
 using System;
 using Atom.Mvp.Wpf;
-using DevExpress.Mvvm.ModuleInjection;
 using LorroRix.Client.ObjectData.Calculation;
 
 namespace LorroRix.Client.ObjectData.ViewModel;

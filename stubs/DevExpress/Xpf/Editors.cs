@@ -1,0 +1,151 @@
+// Stand-in for the third-party WPF editor controls: plain controls holding the edited value and
+// raising the value events; no templates, no masks applied.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
+using DevExpress.Xpf.Editors.Settings;
+
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors", "DevExpress.Xpf.Editors")]
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/editors", "DevExpress.Xpf.Editors.Settings")]
+
+namespace DevExpress.Xpf.Editors
+{
+    public class EditValueChangedEventArgs : RoutedEventArgs
+    {
+        public EditValueChangedEventArgs(object newValue) { NewValue = newValue; }
+        public object NewValue { get; }
+    }
+
+    public class EditValueChangingEventArgs : EditValueChangedEventArgs
+    {
+        public EditValueChangingEventArgs(object newValue) : base(newValue) { }
+    }
+
+    public delegate void EditValueChangedEventHandler(object sender, EditValueChangedEventArgs e);
+    public delegate void EditValueChangingEventHandler(object sender, EditValueChangingEventArgs e);
+
+    /// <summary>Base of the editors: EditValue raises EditValueChanging then EditValueChanged.</summary>
+    public class BaseEdit : Control
+    {
+        public static readonly DependencyProperty EditValueProperty = DependencyProperty.Register(nameof(EditValue), typeof(object), typeof(BaseEdit),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BaseEdit)d).OnEditValueChanged(e.NewValue)));
+
+        public object EditValue { get => GetValue(EditValueProperty); set => SetValue(EditValueProperty, value); }
+        public bool IsReadOnly { get; set; }
+        public bool HasValidationError { get; protected set; }
+        public FrameworkElement EditCore => null;
+        public event EditValueChangedEventHandler EditValueChanged;
+        public event EditValueChangingEventHandler EditValueChanging;
+        public bool DoValidate() => !HasValidationError;
+
+        void OnEditValueChanged(object newValue)
+        {
+            EditValueChanging?.Invoke(this, new EditValueChangingEventArgs(newValue));
+            EditValueChanged?.Invoke(this, new EditValueChangedEventArgs(newValue));
+        }
+    }
+
+    public enum MaskType { None, Simple, Regular, RegEx, Numeric, DateTime, DateTimeAdvancingCaret, TimeSpan, TimeSpanAdvancingCaret }
+
+    public class TextEdit : BaseEdit
+    {
+        public string Text { get => EditValue?.ToString(); set => EditValue = value; }
+        public string Mask { get; set; }
+        public MaskType MaskType { get; set; }
+        public bool MaskUseAsDisplayFormat { get; set; }
+        public int CaretIndex { get; set; }
+    }
+
+    public class ButtonEdit : TextEdit
+    {
+        public event RoutedEventHandler DefaultButtonClick;
+    }
+
+    public class SpinEdit : ButtonEdit { }
+
+    public class ProcessNewValueEventArgs : RoutedEventArgs
+    {
+        public string DisplayText { get; set; }
+    }
+
+    public delegate void ProcessNewValueEventHandler(DependencyObject sender, ProcessNewValueEventArgs e);
+
+    public class ComboBoxEdit : ButtonEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEdit));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public bool IsTextEditable { get; set; } = true;
+        public bool IsPopupOpen { get; set; }
+        public ICommand OpenPopupCommand { get; }
+        public event ProcessNewValueEventHandler ProcessNewValue;
+
+        public ComboBoxEdit() { OpenPopupCommand = new PopupCommand(this); }
+
+        sealed class PopupCommand(ComboBoxEdit edit) : ICommand
+        {
+            public event EventHandler CanExecuteChanged { add { } remove { } }
+            public bool CanExecute(object parameter) => true;
+            public void Execute(object parameter) => edit.IsPopupOpen = true;
+        }
+    }
+
+    public class ListBoxEdit : BaseEdit { }
+
+    public class CheckEdit : BaseEdit
+    {
+        public bool? IsChecked { get => EditValue as bool?; set => EditValue = value; }
+        public object Content { get; set; }
+    }
+
+    public class ToggleSwitchEdit : CheckEdit { }
+
+    public class TrackBarEdit : BaseEdit { }
+
+    public class HyperlinkEditRequestNavigationEventArgs : RoutedEventArgs { }
+    public delegate void HyperlinkEditRequestNavigationEventHandler(object sender, HyperlinkEditRequestNavigationEventArgs e);
+
+    public class HyperlinkEdit : BaseEdit
+    {
+        public string NavigationUrl { get; set; }
+        public event HyperlinkEditRequestNavigationEventHandler RequestNavigation;
+    }
+
+    /// <summary>The pop-up content; uses the plain WPF pop-up.</summary>
+    public class FlyoutControl : Popup { }
+
+    public class SearchControl : Control { }
+}
+
+namespace DevExpress.Xpf.Editors.Settings
+{
+    public class BaseEditSettings : DependencyObject { }
+    public class ButtonEditSettings : BaseEditSettings { }
+
+    public class ComboBoxEditSettings : ButtonEditSettings
+    {
+        public object ItemsSource { get; set; }
+        public bool IsTextEditable { get; set; } = true;
+    }
+
+    public class SpinEditSettings : ButtonEditSettings
+    {
+        public string Mask { get; set; }
+        public bool IsFloatValue { get; set; }
+        public decimal Increment { get; set; } = 1;
+        public decimal? MinValue { get; set; }
+        public decimal? MaxValue { get; set; }
+    }
+}
+
+namespace DevExpress.Xpf.Editors.Helpers
+{
+    public static class BrushHelper
+    {
+        /// <summary>The brush itself when solid; otherwise a solid brush of its first gradient colour.</summary>
+        public static SolidColorBrush ToSolidColorBrush(this Brush brush) => brush as SolidColorBrush
+            ?? new SolidColorBrush((brush as GradientBrush)?.GradientStops.FirstOrDefault()?.Color ?? Colors.Transparent);
+    }
+}

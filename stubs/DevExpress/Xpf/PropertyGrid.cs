@@ -1,0 +1,71 @@
+// Stand-in for the third-party WPF property grid: holds the selected object and the property
+// definitions; rows are neither built nor drawn.
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
+using DevExpress.Xpf.Editors.Settings;
+
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/propertygrid", "DevExpress.Xpf.PropertyGrid")]
+
+namespace DevExpress.Xpf.PropertyGrid
+{
+    public enum TypeMatchMode { Direct, Extended }
+
+    public class RowData
+    {
+        public Type ValueType { get; set; }
+    }
+
+    public class PropertyDefinition : DependencyObject
+    {
+        public Type Type { get; set; }
+        public TypeMatchMode TypeMatchMode { get; set; }
+        public DataTemplate ContentTemplate { get; set; }
+        public BaseEditSettings EditSettings { get; set; }
+        protected virtual void MergeDefaultProperties(RowData data) { }
+    }
+
+    public class RowInfo
+    {
+        public string FullName { get; set; }
+    }
+
+    public class CategoryRowInfo : RowInfo { }
+
+    public class PropertyGridSortingEventArgs : EventArgs
+    {
+        public IEnumerable<RowInfo> SourceCollection { get; set; }
+        public IEnumerable<RowInfo> ResultCollection { get; set; }
+        public bool Handled { get; set; }
+    }
+
+    public class CustomExpandEventArgs : EventArgs
+    {
+        public bool IsInitializing { get; set; }
+        public bool IsExpanded { get; set; }
+    }
+
+    public class CellValueChangedEventArgs : EventArgs
+    {
+        public object NewValue { get; set; }
+    }
+
+    public delegate void PropertyGridSortingEventHandler(object sender, PropertyGridSortingEventArgs e);
+    public delegate void CustomExpandEventHandler(object sender, CustomExpandEventArgs e);
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+
+    [ContentProperty(nameof(PropertyDefinitions))]
+    public class PropertyGridControl : Control
+    {
+        public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGridControl));
+
+        public object SelectedObject { get => GetValue(SelectedObjectProperty); set => SetValue(SelectedObjectProperty, value); }
+        public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new();
+        public event PropertyGridSortingEventHandler Sort;
+        public event CustomExpandEventHandler CustomExpand;
+        public event CellValueChangedEventHandler CellValueChanged;
+        public void ShowEditor(bool selectAll) { }
+        public void CloseEditor() { }
+    }
+}
