@@ -1,9 +1,4 @@
-using LorroRix.StrategyEngine.ISe.Helpers;
 using LorroRix.StrategyEngine.ISe.Model;
-using LorroRix.StrategyEngine.ISe.Model.DataGrid;
-using LorroRix.StrategyEngine.ISe.Sim;
-using LorroRix.StrategyEngine.ISe.Sim.Core;
-using LorroRix.StrategyEngine.ISe.Sim.Processing;
 
 namespace LorroRix.StrategyEngine.Endurance
 {

@@ -1,7 +1,4 @@
 using LorroRix.StrategyEngine.ISe.Model;
-using LorroRix.StrategyEngine.ISe.Model.DataGrid;
-using LorroRix.StrategyEngine.ISe.Sim.DataMap;
-using LorroRix.StrategyEngine.ISe.Sim.Processing;
 
 namespace LorroRix.StrategyEngine.Endurance
 {

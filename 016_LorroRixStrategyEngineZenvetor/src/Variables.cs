@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Runtime.CompilerServices;
 using LorroRix.StrategyEngine.Core;
-using LorroRix.StrategyEngine.Core.Common;
 using LorroRix.StrategyEngine.ISe.Model;
 
 namespace LorroRix.StrategyEngine.Zenvetor

@@ -191,6 +191,15 @@ public abstract class StrategyEngineBase : IDisposable
         return value;
     }
 
+    /// <summary>
+    /// Short form: a double goes to the timespan or the number value as the field's value type says.
+    /// </summary>
+    protected ISeCustomValue CreateCustomValue(long cusId, long eveId, long? carId = null, long? sesId = null, double? value = null, double? valueInt = null, string? valueString = null)
+    {
+        bool isTimespan = MngCustomFields.GetValue((ulong)cusId)?.ValueType == ISeCustomFieldValueTypeEnum.Timespan;
+        return CreateCustomValue(cusId, eveId, carId, sesId, null, valueString, isTimespan ? null : value ?? valueInt, isTimespan ? value : null);
+    }
+
     protected void SetCustomValues(IEnumerable<ISeCustomValue> values)
     {
         if (values != null)

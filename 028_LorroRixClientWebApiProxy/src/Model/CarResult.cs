@@ -6,8 +6,6 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Text;
 using System.ComponentModel.DataAnnotations;
-using FileParameter = LorroRix.Client.WebApiProxy.Client.FileParameter;
-using OpenAPIDateConverter = LorroRix.Client.WebApiProxy.Client.OpenAPIDateConverter;
 
 namespace LorroRix.Client.WebApiProxy.Model
 {

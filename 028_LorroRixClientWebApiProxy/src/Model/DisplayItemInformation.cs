@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using JsonSubTypes;
+using static JsonSubTypes.JsonSubtypes;
 using LorroRix.StrategyEngine.ISe;
 using LorroRix.StrategyEngine.ISe.Model;
 using System.Drawing;

@@ -8,8 +8,6 @@ using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System.ComponentModel.DataAnnotations;
-using FileParameter = LorroRix.Client.WebApiProxy.Client.FileParameter;
-using OpenAPIDateConverter = LorroRix.Client.WebApiProxy.Client.OpenAPIDateConverter;
 
 namespace LorroRix.Client.WebApiProxy.Model
 {
