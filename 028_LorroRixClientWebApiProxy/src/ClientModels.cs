@@ -52,7 +52,7 @@ namespace LorroRix.Client.WebApiProxy
 
     public class Session : ISeSession
     {
-        public long Id { get; set; }
+        public long? Id { get; set; }
         public string Name { get; set; }
         public DateTime? DateSession { get; set; }
         public string Description { get; set; }
@@ -67,6 +67,7 @@ namespace LorroRix.Client.WebApiProxy
         public double? RefPointLongitudeLive { get; set; }
         public long? EventId { get; set; }
 
+        long ISeSession.Id => Id ?? 0;
         ISeSessionTypeEnum ISeSession.SessionType => SessionType.ConvertEnum<ISeSessionTypeEnum>();
         ISeDurationTypeEnum ISeSession.DurationType => DurationType.ConvertEnum<ISeDurationTypeEnum>();
         int ISeSession.SessionDistance => SessionDistance ?? 0;

@@ -37,6 +37,10 @@ namespace LorroRix.Client.WebApiProxy.Client
     public class Configuration(ApiClient apiClient)
     {
         public ApiClient ApiClient { get; set; } = apiClient;
+
+        /// <summary>An error status (400 and up) gives an ApiException carrying the reply.</summary>
+        public static readonly ExceptionFactory DefaultExceptionFactory = (methodName, response) =>
+            response.StatusCode >= 400 ? new ApiException(response.StatusCode, $"Error calling {methodName}: {response.Content}") : null;
     }
 
     /// <summary>The service's base path (e.g. http://localhost:port) and the call timeout in ms.</summary>
@@ -44,5 +48,16 @@ namespace LorroRix.Client.WebApiProxy.Client
     {
         public string BasePath { get; } = basePath;
         public int Timeout { get; set; } = 100000;
+
+        private static readonly HttpClient Http = new() { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+
+        /// <summary>Sends a GET to BasePath + path within Timeout and returns the status, headers and body.</summary>
+        public ApiResponse<string> CallApi(string path)
+        {
+            using var cts = new CancellationTokenSource(Timeout);
+            using var response = Http.Send(new HttpRequestMessage(HttpMethod.Get, BasePath.TrimEnd('/') + path), cts.Token);
+            var content = new StreamReader(response.Content.ReadAsStream(cts.Token)).ReadToEnd();
+            return new ApiResponse<string>((int)response.StatusCode, response.Headers.ToDictionary(h => h.Key, h => string.Join(",", h.Value)), content);
+        }
     }
 }

@@ -7,7 +7,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.ComponentModel.DataAnnotations;
 
-namespace LorroRix.Client.WebApiProxy.Model
+namespace LorroRix.Client.WebApiProxy
 {
     /// <summary>
     /// CarResult
@@ -56,7 +56,7 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// <param name="lastLaptime">lastLaptime (required).</param>
         /// <param name="lastPassingTime">lastPassingTime (required).</param>
         /// <param name="lastRaceTime">lastRaceTime (required).</param>
-        public CarResult(int? lapNumber = default(int?), long? carId = default(long?), string carNumber = default(string), double? laptime = default(double?), long? passingTime = default(long?), double? raceTime = default(double?), long? driverId = default(long?), string driverName = default(string), bool? isCurrentRunningLap = default(bool?), List<SectorTime> sectors = default(List<SectorTime>), List<Speed> speeds = default(List<Speed>), PitInfo inOuts = default(PitInfo), bool? isUsed = default(bool?), string teamName = default(string), string category = default(string), int? rank = default(int?), double? bestLaptime = default(double?), double? bestOverallLaptime = default(double?), List<float?> bestCarSpeedArray = default(List<float?>), List<float?> bestOverallSpeedArray = default(List<float?>), List<double?> bestCarSectorArray = default(List<double?>), List<double?> bestOverallSectorArray = default(List<double?>), double? diff = default(double?), double? gap = default(double?), TrackStatus trackStatus = default(TrackStatus), bool? isRetired = default(bool?), double? movingAverageLaptime = default(double?), double? idealLaptime = default(double?), double? vMax = default(double?), long? sessionId = default(long?), double? lastLaptime = default(double?), long? lastPassingTime = default(long?), double? lastRaceTime = default(double?))
+        public CarResult(int? lapNumber = default(int?), long? carId = default(long?), string carNumber = default(string), double? laptime = default(double?), long? passingTime = default(long?), double? raceTime = default(double?), long? driverId = default(long?), string driverName = default(string), bool? isCurrentRunningLap = default(bool?), List<Model.SectorTime> sectors = default(List<Model.SectorTime>), List<Speed> speeds = default(List<Speed>), Model.PitInfo inOuts = default(Model.PitInfo), bool? isUsed = default(bool?), string teamName = default(string), string category = default(string), int? rank = default(int?), double? bestLaptime = default(double?), double? bestOverallLaptime = default(double?), List<float?> bestCarSpeedArray = default(List<float?>), List<float?> bestOverallSpeedArray = default(List<float?>), List<double?> bestCarSectorArray = default(List<double?>), List<double?> bestOverallSectorArray = default(List<double?>), double? diff = default(double?), double? gap = default(double?), TrackStatus trackStatus = default(TrackStatus), bool? isRetired = default(bool?), double? movingAverageLaptime = default(double?), double? idealLaptime = default(double?), double? vMax = default(double?), long? sessionId = default(long?), double? lastLaptime = default(double?), long? lastPassingTime = default(long?), double? lastRaceTime = default(double?))
         {
             // to ensure "lapNumber" is required (not null)
             if (lapNumber == null)
@@ -227,7 +227,10 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// Gets or Sets Sectors
         /// </summary>
         [DataMember(Name = "Sectors", EmitDefaultValue = false)]
-        public List<SectorTime> Sectors { get; set; }
+        public List<Model.SectorTime> Sectors { get; set; }
+
+        [DataMember(Name = "SectionTimes", EmitDefaultValue = false)]
+        public List<Model.SectorTime> SectionTimes { get; set; }
 
         /// <summary>
         /// Gets or Sets Speeds
@@ -239,7 +242,7 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// Gets or Sets InOuts
         /// </summary>
         [DataMember(Name = "InOuts", EmitDefaultValue = false)]
-        public PitInfo InOuts { get; set; }
+        public Model.PitInfo InOuts { get; set; }
 
         /// <summary>
         /// Gets or Sets IsUsed
@@ -300,6 +303,12 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// </summary>
         [DataMember(Name = "BestOverallSectorArray", EmitDefaultValue = false)]
         public List<double?> BestOverallSectorArray { get; set; }
+
+        [DataMember(Name = "BestCarSectionTimeArray", EmitDefaultValue = false)]
+        public List<double?> BestCarSectionTimeArray { get; set; }
+
+        [DataMember(Name = "BestOverallSectionTimeArray", EmitDefaultValue = false)]
+        public List<double?> BestOverallSectionTimeArray { get; set; }
 
         /// <summary>
         /// Gets or Sets Diff

@@ -12,7 +12,7 @@ using LorroRix.StrategyEngine.ISe.Model;
 using System.Linq.Expressions;
 using JsonSubTypes;
 
-namespace LorroRix.Client.WebApiProxy.Model
+namespace LorroRix.Client.WebApiProxy
 {
     /// <summary>
     /// Lap
@@ -53,7 +53,7 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// <param name="comment">comment.</param>
         /// <param name="trackTime">trackTime.</param>
         /// <param name="pitlaneTime">pitlaneTime.</param>
-        public Lap(int? lapNumber = default(int?), long? carId = default(long?), string carNumber = default(string), double? laptime = default(double?), long? passingTime = default(long?), double? raceTime = default(double?), long? driverId = default(long?), string driverName = default(string), int? nbPitstop = default(int?), bool? isCurrentRunningLap = default(bool?), List<SectorTime> sectors = default(List<SectorTime>), List<Speed> speeds = default(List<Speed>), PitInfo inOuts = default(PitInfo), bool? isUsed = default(bool?), TrackStatus trackStatus = default(TrackStatus), bool? isRetired = default(bool?), int? isRetiredLapNumber = default(int?), int? tyreLapCount = default(int?), long? lapId = default(long?), long? sessionId = default(long?), int? stint = default(int?), int? relativeLapNumber = default(int?), string comment = default(string), double? trackTime = default(double?), double? pitlaneTime = default(double?))
+        public Lap(int? lapNumber = default(int?), long? carId = default(long?), string carNumber = default(string), double? laptime = default(double?), long? passingTime = default(long?), double? raceTime = default(double?), long? driverId = default(long?), string driverName = default(string), int? nbPitstop = default(int?), bool? isCurrentRunningLap = default(bool?), List<Model.SectorTime> sectors = default(List<Model.SectorTime>), List<Speed> speeds = default(List<Speed>), Model.PitInfo inOuts = default(Model.PitInfo), bool? isUsed = default(bool?), TrackStatus trackStatus = default(TrackStatus), bool? isRetired = default(bool?), int? isRetiredLapNumber = default(int?), int? tyreLapCount = default(int?), long? lapId = default(long?), long? sessionId = default(long?), int? stint = default(int?), int? relativeLapNumber = default(int?), string comment = default(string), double? trackTime = default(double?), double? pitlaneTime = default(double?))
         {
             // to ensure "lapNumber" is required (not null)
             if (lapNumber == null)
@@ -198,7 +198,10 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// Gets or Sets Sectors
         /// </summary>
         [DataMember(Name="sectors", EmitDefaultValue=false)]
-        public List<SectorTime> Sectors { get; set; }
+        public List<Model.SectorTime> Sectors { get; set; }
+
+        [DataMember(Name="Sections", EmitDefaultValue=false)]
+        public List<Model.SectorTime> Sections { get; set; }
 
         /// <summary>
         /// Gets or Sets Speeds
@@ -210,7 +213,7 @@ namespace LorroRix.Client.WebApiProxy.Model
         /// Gets or Sets InOuts
         /// </summary>
         [DataMember(Name="inOuts", EmitDefaultValue=false)]
-        public PitInfo InOuts { get; set; }
+        public Model.PitInfo InOuts { get; set; }
 
         /// <summary>
         /// Gets or Sets IsUsed
