@@ -43,7 +43,7 @@ namespace LorroRix.Addin
             _serviceSession = serviceSession;
 
             // subscribe to events
-            this.EventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.High);
+            this.EventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.Major);
         }
 
         public override void OnMvpMsgreceived(string message, Object args)

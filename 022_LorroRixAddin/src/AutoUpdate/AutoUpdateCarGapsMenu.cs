@@ -3,7 +3,6 @@ using Atom.Office.AddIn;
 using Atom.Office.AddIn.AutoUpdate;
 using Atom.Office.AddIn.DataManager;
 using Atom.Office.AddIn.Utils.ExcelHelpers;
-using Atom.LorroRix.Monitoring.AddIn.Data;
 using NLog;
 using LorroRix.Addin.DataManager;
 using LorroRix.Addin.MenuGui;
@@ -17,6 +16,7 @@ namespace LorroRix.Addin.AutoUpdate
     public class AutoUpdateCarGapsMenu : AutoUpdateObject<CarGapsMenuParameters>
     {
         readonly ILogger _logger;
+        private readonly AddInService _addInService;
 
         private readonly SessionDataManager _sessionDataManager;
         private readonly ServiceLaps _serviceLaps;

@@ -1,5 +1,6 @@
 using Atom.Office.AddIn;
 using Atom.Office.AddIn.AutoUpdate;
+using Atom.Office.AddIn.DataManager;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using NLog;
@@ -17,6 +18,7 @@ namespace LorroRix.Addin.AutoUpdate
     public class AutoUpdateCarsMenu : AutoUpdateObject<CarsMenuParameters>
     {
         private readonly ILogger _logger;
+        private readonly AddInService _addInService;
         private readonly ServiceCars _serviceCars;
         private readonly SessionDataManager _sessionDataManager;
 

@@ -1,5 +1,6 @@
 using Atom.Office.AddIn;
 using Atom.Office.AddIn.AutoUpdate;
+using Atom.Office.AddIn.DataManager;
 using LorroRix.Addin.DataManager;
 using LorroRix.Addin.MenuGui;
 using LorroRix.Addin.Services;
@@ -14,6 +15,7 @@ namespace LorroRix.Addin.AutoUpdate
     public class AutoUpdateLapsMenu : AutoUpdateObject<LapsMenuParameters>
     {
         private readonly NLog.ILogger _logger;
+        private readonly AddInService _addInService;
         private readonly ServiceCars _serviceCars;
         private readonly SessionDataManager _sessionDataManager;
         private readonly ServiceLaps _serviceLaps;

@@ -9,7 +9,7 @@ namespace LorroRix.Addin.DataManager
     /// </summary>
     public class CarResultDataManager : SimpleDataManager<long, CarResult>
     {
-        public CarResultDataManager() : base((l) => l.CarId)
+        public CarResultDataManager() : base((l) => l.CarId.Value)
         {
         }
 

@@ -37,7 +37,7 @@ public partial class ConfigMenu : CustomRibbonMenuBase
         MenuHandlers["ConfigMenu#getVisible"] = args => GetVisible(args);
 
         // The subscription keeps the textbox and checkbox in step with settings changed elsewhere.
-        EventManager.Subscribe("RefreshMenuConfigArgs", this);
+        EventManager.Subscribe("RefreshMenuConfigArgs", this, MsgPriority.Normal);
     }
 
     public override void OnMvpMsgreceived(string message, object args)

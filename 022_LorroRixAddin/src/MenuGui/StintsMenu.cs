@@ -11,7 +11,6 @@ using Atom.Office.AddIn.MvpMessage;
 using LorroRix.Addin.Services;
 using LorroRix.Addin.Utils;
 using LorroRix.Addin.Properties;
-using LorroRix.Addin.Common;
 using Microsoft.Office.Interop.Excel;
 using Atom.Office.AddIn.Utils.ExcelHelpers;
 using Atom.Office.AddIn.DataManager;
@@ -19,7 +18,6 @@ using Newtonsoft.Json;
 using Microsoft.Extensions.DependencyInjection;
 using LorroRix.Client.WebApiProxy;
 using LorroRix.Addin.ModelWrapper;
-using LorroRix.Addin.HttpClientWrapper;
 using System.Drawing;
 
 namespace LorroRix.Addin.MenuGui

@@ -30,7 +30,7 @@ namespace LorroRix.Addin.Services
             _eventManager = mvpMsgManager;
             // ServiceConfig subscribes to the same message to persist the port, and this instance
             // rebuilds the clients with it.
-            _eventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.High);
+            _eventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.Major);
         }
 
         public Guid InstanceId { get; }

@@ -19,8 +19,8 @@ namespace LorroRix.Addin.Services
             _config = new LorroRixAddinConfig();
             _logger = logger;
             _eventManager = eventManager;
-            _eventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.High);
-            _eventManager.Subscribe("SaveConfig", this, MsgPriority.High);
+            _eventManager.Subscribe("ProxyConfigChanged", this, MsgPriority.Major);
+            _eventManager.Subscribe("SaveConfig", this, MsgPriority.Major);
             try
             {
                 _config.LoadConfig();
