@@ -1,4 +1,5 @@
 using Asp.Versioning;
+using Atom.Mvp.WebApi.RateLimits;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Mvc.Formatters;
 using Microsoft.Extensions.DependencyInjection;
@@ -34,6 +35,8 @@ namespace Atom.Mvp.WebApi
 
         public virtual void ConfigureServices(IServiceCollection services)
         {
+            // Store of the RateLimitsFixedWindow counters.
+            services.AddDistributedMemoryCache();
             services.Configure<Microsoft.AspNetCore.Mvc.MvcNewtonsoftJsonOptions>(o =>
             {
                 o.SerializerSettings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
@@ -83,6 +86,7 @@ namespace Atom.Mvp.WebApi
                 app.UseDeveloperExceptionPage();
             }
             app.UseRouting();
+            app.UseRateLimitsFixedWindow();
 
             app.UseEndpoints(endpoints =>
             {

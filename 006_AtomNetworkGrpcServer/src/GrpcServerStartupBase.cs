@@ -42,8 +42,8 @@ namespace Atom.Network.Grpc.Server
         }
 
         /// <summary>
-        /// Must be set by the derived class before ConfigureServices runs, since the message size
-        /// limits read it.
+        /// Set by the derived class, or else taken from the configuration the host builder
+        /// registered, when ConfigureServices runs, since the message size limits read it.
         /// </summary>
         public IRpcServerConfiguration RpcServerConfig { get; protected set; }
 
@@ -57,6 +57,8 @@ namespace Atom.Network.Grpc.Server
 
         public virtual void ConfigureServices(IServiceCollection services)
         {
+            RpcServerConfig ??= services.FirstOrDefault(d => d.ServiceType == typeof(IRpcServerConfiguration))?.ImplementationInstance as IRpcServerConfiguration;
+
             // Add gRPC services
             services.AddCodeFirstGrpc(options =>
             {

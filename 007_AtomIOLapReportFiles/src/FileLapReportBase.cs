@@ -978,7 +978,7 @@ namespace Atom.IO.LapReportFiles
                     CheckLap(ref lineData, currentLine, currentLap, nextLap, ref toRemoveData, i, lapIndex);
 
                 // memorize last line's lap number
-                currentLap = currentLine;
+                currentLap = (double)lineData[lapIndex];
             }
 
             // remove lines pointed as wrong
@@ -1019,9 +1019,6 @@ namespace Atom.IO.LapReportFiles
             // calculate diff between next line and previous line (not usable if this is the last one)
             var diffNextLap = nextLap - previousLap;
             var nextLapAvail = !double.IsNaN(nextLap);
-            // The repaired value is not seen by the caller, which already took the original as the
-            // next "previous" lap. For example, 3,7,5 becomes 3,4,5, but the next comparison uses
-            // 7.
             if (diff != 1) // detect an error on current line check of line before is needed
             {
                 if (nextLapAvail) // next line has a valid lap number

@@ -73,9 +73,8 @@ namespace Atom.IO.LapReportFiles
 			{
 				rep = base.ReadLineFromStream(sr);
 
-				// At end of stream the last line is returned as read, without the four leading run
-				// columns.
-				if (sr.EndOfStream)
+				// At end of stream there is no line left to prefix.
+				if (rep == null)
 				{
 					return rep;
 				}

@@ -16,7 +16,7 @@ namespace Atom.Network.Grpc.Client
         /// override this methdod to manage authentification process with your server
         /// </summary>
         /// <returns></returns>
-        protected abstract Task<AuthenticationResult> AuthenticateClient();
+        protected abstract Task<AuthenticationResult> AuthenticateClient(bool isLocalMode);
 
         private readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -63,7 +63,7 @@ namespace Atom.Network.Grpc.Client
         /// </summary>
         /// <param name="clientCredentials"></param>
         /// <returns></returns>
-        public async Task<Result> AuthenticateClient(ClientCredentials clientCredentials)
+        public async Task<Result> AuthenticateClient(ClientCredentials clientCredentials, bool isLocalMode = false)
         {
             // A null argument clears any earlier session, so IsAuthentificated turns false rather
             // than keeping a stale token.
@@ -80,7 +80,7 @@ namespace Atom.Network.Grpc.Client
             ClientCredentials.HostName = ClientHostName;
             ClientCredentials.UserName = ClientUserName;
 
-            var authenticateClient = await AuthenticateClient();
+            var authenticateClient = await AuthenticateClient(isLocalMode);
 
             // Success needs both a non-blank token and returned credentials; the server's
             // credentials then replace the ones passed in.

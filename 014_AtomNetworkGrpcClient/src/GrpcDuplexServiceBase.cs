@@ -1,5 +1,6 @@
 using Atom.Core;
 using Atom.Core.Proxy;
+using Atom.Mvp;
 using Atom.Mvp.Lib.ServerConnectionView;
 using Atom.Network.Communication.Rpc;
 using Atom.Network.Rpc;
@@ -103,7 +104,7 @@ namespace Atom.Network.Grpc.Client
                 //connexion du client
                 try
                 {
-                    var result = await ClientAuthentificationService.AuthenticateClient(credentials);
+                    var result = await ClientAuthentificationService.AuthenticateClient(credentials, IsLocalMode);
                     if (result.IsSuccess)
                     {
                         // The token is read when each call runs, not when the options are built,
