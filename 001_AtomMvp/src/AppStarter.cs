@@ -100,15 +100,15 @@ namespace Atom.Mvp
 					if (app.Infos.DisplayViews)
 					{
 						//App security
-						IViewWithCallback appSecurity = (IViewWithCallback)app.Infos.ViewManager.GetView("AppSecurity");
+						IViewWithCallback appSecurity = (IViewWithCallback)app.Infos.ViewManager.GetView("Security");
 						// Both delegates are resolved separately by name, so they come from the
 						// same instance only if the container returns a singleton.
-						appSecurity.CheckSecurityDelegate = app.Infos.Kernel.Resolve<IPresenterAppSecurity>("PresenterAppSecurity").CheckSecurity;
-						appSecurity.CloseFormDelegate = app.Infos.Kernel.Resolve<IPresenterAppSecurity>("PresenterAppSecurity").CloseView;
+						appSecurity.CheckSecurityDelegate = app.Infos.Kernel.Resolve<IPresenterAppSecurity>("SecurityPresenter").CheckSecurity;
+						appSecurity.CloseFormDelegate = app.Infos.Kernel.Resolve<IPresenterAppSecurity>("SecurityPresenter").CloseView;
 						// The splash is closed first so it does not cover the modal security
 						// dialog.
 						app.CloseSplashDevExpress();
-						app.Infos.ViewManager.ShowDialog("AppSecurity", null);
+						app.Infos.ViewManager.ShowDialog("Security", null);
 					}
 					else
 					{

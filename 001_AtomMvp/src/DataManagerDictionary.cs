@@ -67,8 +67,10 @@ public abstract class DataManagerDictionary<T> : DataManager<SerializableDiction
     {
         lock (Lock)
         {
-            base.SetValue(value);
-            foreach (var itemMap in Value.Values) SetItem(itemMap);
+            // Starts from an empty dictionary and index so that SetItem indexes every item by parent.
+            base.SetValue(new SerializableDictionary<Guid, T>());
+            _parentIdDictionary.Clear();
+            foreach (var itemMap in value.Values) SetItem(itemMap);
         }
     }
 

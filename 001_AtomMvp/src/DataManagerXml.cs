@@ -115,6 +115,8 @@ namespace Atom.Mvp
         /// </summary>
         public FileXml<T>.FailureReason LastFailureReason => _fileXml.LastFailureReason;
 
+        public bool IsLastFailure => _fileXml.IsLastFailure;
+
         #endregion
 
         #region Methods

@@ -1,5 +1,4 @@
 using Atom.Core;
-using Atom.Core.Setting;
 using Castle.MicroKernel;
 using System;
 using System.Threading;

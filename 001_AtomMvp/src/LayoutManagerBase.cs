@@ -13,8 +13,6 @@ using Atom.Core.Data;
 using Atom.Core.EventArguments;
 using Atom.Core.Persistence;
 using Atom.Mvp.Factory;
-using AtomOne.Manager;
-using AtomOne.Util;
 
 using NLog;
 using Convert = System.Convert;
@@ -712,7 +710,7 @@ public abstract class LayoutManagerBase
       CreateNewLayout(true);
     }
 
-    MvpMsgManager.Instance.Send(MvpMessageType.LoadAllLayout, null);
+    MvpMsgManager.Instance.Send(MvpLabelMsg.AllLayoutLoaded, null);
   }
 
   // Gets all layout names used.
@@ -1052,7 +1050,7 @@ public abstract class LayoutManagerBase
       SaveLayoutData(layoutId);
 
       if (_sendLayoutInformation != null)
-        _sendLayoutInformation(hidden ? LayoutAction.LayoutHidden : LayoutAction.LayoutShowned);
+        _sendLayoutInformation(hidden ? LayoutAction.LayoutHidden : LayoutAction.LayoutShown);
     }
   }
 

@@ -110,7 +110,7 @@ namespace Atom.Mvp
         /// </summary>
         /// <param name="message"></param>
         /// <param name="args"></param>
-        public virtual void SendMvpMsg(string message, object args)
+        public virtual void SendMvpMsg(string message, object args = null)
         {
             if (EventMgr != null)
             {

@@ -18,6 +18,14 @@ namespace Atom.Mvp
         ///<summary>
         /// Administrateur.
         ///</summary>
-        Admin = 2
+        Admin = 2,
+
+        // Other names of the administrator level used by the services.
+        Administrator = Admin,
+        ADVANCED = Admin,
+        Expert = Admin,
+        Pro = Admin,
+        TimingControler = Admin,
+        WebApi = Admin
     }
 }

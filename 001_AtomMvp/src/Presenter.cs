@@ -331,7 +331,7 @@ namespace Atom.Mvp
         {
             if (ViewManager != null)
             {
-                MainPresenter mainPres = ViewManager.MainPresenter;
+                IPresenter mainPres = ViewManager.MainPresenter;
             }
         }
 
@@ -339,7 +339,7 @@ namespace Atom.Mvp
         {
             if (ViewManager != null)
             {
-                MainPresenter mainPres = ViewManager.MainPresenter;
+                IPresenter mainPres = ViewManager.MainPresenter;
             }
         }
 

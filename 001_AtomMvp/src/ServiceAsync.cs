@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Timers;
+using Timer = System.Timers.Timer;
 
 namespace Atom.Mvp
 {

@@ -16,6 +16,18 @@ namespace Atom.Mvp
         DockLeft = 8,
         DockBottom = 9,
         DockRight = 10,
-        Hidden = 11
+        Hidden = 11,
+        DockedLeftChildRow1 = 12,
+        DockedRightChildRow1 = 13,
+        DockedBottomChildRow1 = 14,
+        DockedTopChildRow1 = 15,
+
+        // Names the WPF views use for the same states.
+        Unknow = Unknown,
+        Left = DockLeft,
+        Right = DockRight,
+        Bottom = DockBottom,
+        Top = DockTop,
+        DocumentMDITabbed = Document
     }
 }

@@ -10,6 +10,9 @@ namespace Atom.Mvp
         /// </summary>
         Info = 0,
         Warning = 1,
-        Error = 2
+        Error = 2,
+        Message = Info,
+        Information = Info,
+        Debug = Info
     }
 }

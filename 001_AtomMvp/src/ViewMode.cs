@@ -15,6 +15,17 @@ namespace Atom.Mvp
         /// <summary>
         /// Value kept under its existing name.
         /// </summary>
-        AllwaysOnTop = 4
+        AllwaysOnTop = 4,
+        DockableContent = 5,
+        /// <summary>
+        /// Shown in its own form; its options are not kept in the global persistence data.
+        /// </summary>
+        InSeparatedForm = 6,
+        // Names the WPF views use for the same modes.
+        Window = Normal,
+        MODELESS = Normal,
+        WindowModal = Dialog,
+        WindowSingleTopMost = Modal,
+        WindowTopMost = AllwaysOnTop
     }
 }

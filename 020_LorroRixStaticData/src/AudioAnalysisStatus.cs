@@ -14,6 +14,14 @@ namespace LorroRix.StaticData
         GetAudioLevelEdges = 3,
         GetTextFromSpeech = 4,
         SetTextMessage = 5,
-        Error = 6
+        Error = 6,
+
+        // Steps of the audio analysis under the names the video service uses.
+        ToDo = None,
+        ExtractAudio = GetAudioLevel,
+        AnalysisInProgress = GetAudioLevelEdges,
+        Analysed = GetAudioLevelEdges,
+        Transcription = GetTextFromSpeech,
+        Transcribed = SetTextMessage
     }
 }

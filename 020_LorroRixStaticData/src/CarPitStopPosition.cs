@@ -16,6 +16,15 @@ namespace LorroRix.StaticData
         [Display(Name = "IN_PIT_FL_OUT")]
         IN_PIT_FL_OUT = 1,
         [Display(Name = "FL_IN_PIT_OUT")]
-        FL_IN_PIT_OUT = 3
+        FL_IN_PIT_OUT = 3,
+
+        /// <summary>
+        /// No known position.
+        /// </summary>
+        None = -1,
+        /// <summary>
+        /// Finish line between the pit stop and the pit exit.
+        /// </summary>
+        Middle = IN_PIT_FL_OUT
     }
 }

@@ -8,7 +8,16 @@ namespace LorroRix.StaticData
         Stopped = 0,
         Starting = 1,
         Started = 2,
-        Stopping = 3        
+        Stopping = 3,
+
+        // Names the data streams use for the same states.
+        Connected = Started,
+        CONNECTED = Started,
+        Connecting = Starting,
+        CONNECTING = Starting,
+        Disconnected = Stopped,
+        DISCONNECTED = Stopped,
+        Idle = Stopped
     }
     /// <summary>
     /// Members have no explicit numbers, so inserting or reordering one shifts the number of every

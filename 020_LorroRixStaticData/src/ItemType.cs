@@ -30,6 +30,20 @@ namespace LorroRix.StaticData
         [Display(Name = "Brightness")]
         Brightness = 18,
         VirtualSafetyCar = 19,
-        Code60 = 20
+        Code60 = 20,
+        BlueFlag = 21,
+        SlowDown = 22,
+        Stop = 23,
+        VirtualSafetyCarFinish = 24,
+        Clear = 25,
+        OvertakeIsAllowed = 26,
+
+        // Names the database uses for the same items.
+        Unknow = Not_Defined,
+        RaceFinish = RaceFinished,
+        CheckerBlack = CheckeredFlag,
+        Slow = SlowZone,
+        Stopped = RacePaused,
+        VirtualSafetyCarStart = VirtualSafetyCar
     }
 }

@@ -10,6 +10,18 @@ namespace LorroRix.StaticData
         In = 2,
         Out = 3,
         Out_In = 4,
-        In_Out = 5
+        In_Out = 5,
+
+        // Names the database uses for the same lap types.
+        Unkwon = Not_Defined,
+        Pit = Out,
+        PitIn = In_Out,
+        InOut = Out_In,
+
+        // Names the data streams use for the same lap types.
+        InLap = In,
+        OutLap = Out,
+        OUTLAP_INLAP = Out_In,
+        OnTrack = Normal
     }
 }

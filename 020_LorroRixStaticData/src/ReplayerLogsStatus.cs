@@ -8,6 +8,12 @@ namespace LorroRix.StaticData
         Started = 0,
         Paused = 1,
         Stopped = 2,
-        Play = 3
+        Play = 3,
+
+        // Names the replayers use for the same states.
+        RUNNING = Started,
+        RUNNING_PAUSED = Paused,
+        STOPPED = Stopped,
+        Stoped = Stopped
     }
 }

@@ -8,6 +8,16 @@ namespace LorroRix.StaticData
         Not_Defined = 0,
         Practice = 1,
         Qualification = 2,        
-        Race = 3
+        Race = 3,
+        None = Not_Defined,
+
+        // Names the data streams use for the same sessions.
+        NO_SESSION = Not_Defined,
+        UNKNOWN = Not_Defined,
+        Unknown = Not_Defined,
+        PRACTICE = Practice,
+        QUALIF = Qualification,
+        Qualifying = Qualification,
+        RACE = Race
     }
 }

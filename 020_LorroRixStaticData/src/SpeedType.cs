@@ -50,6 +50,12 @@ namespace LorroRix.StaticData
         A17 = 117,
         A18 = 118,
         A19 = 119,
-        A20 = 120
+        A20 = 120,
+
+        // Names the data streams use for the same speeds.
+        None = Not_Defined,
+        NO_SPEED = Not_Defined,
+        Speed1 = V1,
+        BestTripSpeed = VMax
     }
 }

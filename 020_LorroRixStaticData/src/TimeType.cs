@@ -83,6 +83,18 @@ namespace LorroRix.StaticData
         IN = 200,
         OUT = 201,
         SpecialLap = 202,
+        Pace = 203,
+        Cordon = 204,
+        // Names the track model uses for the pit times.
+        PitIn = IN,
+        PitOut = OUT,
+        None = Not_Defined,
+        RegularLap = FL,
+        PitLap = FLBox,
+        // Passings of a timing decoder line (several per lap are possible).
+        TIMINGPASSING = 600,
+        TIMINGPASSING_INIT = 601,
+        TIMINGPASSING_UNKNOWN = 602,
         CarOnTrack = 300,
         PowerModeStandard = 301,
         PowerModeFanboost = 302,

@@ -18,6 +18,20 @@ namespace LorroRix.StaticData
         IN,
         OUT,
         Section,
-        Marker
+        Marker,
+        PacelapSection,
+        CordonSection,
+        /// <summary>
+        /// Section of former tracks, removed by the database migration.
+        /// </summary>
+        OPTIONAL,
+
+        // Names the track model uses for the same sections.
+        IntermediateSection = Intermediary,
+        SpeedSection = Speed,
+        DecelerationSection = Acceleration,
+        PitinSection = IN,
+        PitoutSection = OUT,
+        FL = FinishLine
     }
 }

@@ -14,6 +14,11 @@ namespace LorroRix.StaticData
         Starting = 3,
         Recording = 4,
         Retrying = 5,
-        Error = 6
+        Error = 6,
+
+        // Names the video service uses for the same states.
+        Idle = Stopped,
+        RecordingKO = Error,
+        WaitingRetry = Retrying
     }
 }

@@ -17,7 +17,7 @@ namespace LorroRix.StaticData.TypeConverters
             if (context.Instance is IValuesProviderForTypeConverter<CarPitStopPosition>)
                 return true;
 
-            return base.GetStandardValuesSupported();
+            return base.GetStandardValuesSupported(context);
         }
 
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)

@@ -19,7 +19,7 @@ namespace LorroRix.StaticData.TypeConverters
             if (context.Instance is IValuesProviderForTypeConverter<DurationType>)
                 return true;
 
-            return base.GetStandardValuesSupported();
+            return base.GetStandardValuesSupported(context);
         }
 
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)

@@ -15,7 +15,7 @@ namespace LorroRix.StaticData.TypeConverters
             if (context.Instance is IValuesProviderForTypeConverter<TrackSectionType>)
                 return true;
 
-            return base.GetStandardValuesSupported();
+            return base.GetStandardValuesSupported(context);
         }
 
         public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)

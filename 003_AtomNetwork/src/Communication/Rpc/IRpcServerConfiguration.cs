@@ -12,7 +12,9 @@ namespace Atom.Network.Communication.Rpc
         [Description("HTTP")]
         http,
         [Description("HTTPS")]
-        Https
+        Https,
+        [Description("gRPC")]
+        Grpc
     }
     
     /// <summary>
@@ -37,5 +39,9 @@ namespace Atom.Network.Communication.Rpc
         bool EnableWebAPI { get; }
         bool EnableWebAPP { get; }
         string WebAPIUrlPrefix { get; }
+        /// <summary>
+        /// Largest message the server sends or receives, in megabytes.
+        /// </summary>
+        int RpcMessageMaxSizeInMo { get; }
     }
 }
