@@ -54,6 +54,7 @@ public class DbManagerSqlite : IDbManager
         _migrationTable.Add(3, (db) => Scripts.MigrateToVersion3.MigrateDatabase(db));
         _migrationTable.Add(4, (db) => Scripts.MigrateToVersion4.MigrateDatabase(db));
         _migrationTable.Add(5, (db) => Scripts.MigrateToVersion5.MigrateDatabase(db));
+        _migrationTable.Add(6, (db) => Scripts.MigrateToVersion6.MigrateDatabase(db, _logger));
     }
 
     public Action<string> UpdateStatus { get; set; }

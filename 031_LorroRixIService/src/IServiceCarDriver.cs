@@ -9,7 +9,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Both Set methods return the stored cars or drivers and report failure through errMsg.
     /// </summary>
-    public interface IServiceCarDriver : IService
+    public interface IServiceCarDriver : Atom.Mvp.IService
     {
         //Car
         IEnumerable<Car> GetAllCars(long eventId);

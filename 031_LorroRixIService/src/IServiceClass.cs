@@ -8,7 +8,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Classes are read per event and written or deleted in batches.
     /// </summary>
-    public interface IServiceClass : IService
+    public interface IServiceClass : Atom.Mvp.IService
     {
         IEnumerable<Class> GetAllClass(long eventId);
         IEnumerable<Class> SetClass(IEnumerable<Class> classList, out string errMsg);

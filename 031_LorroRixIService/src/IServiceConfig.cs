@@ -6,7 +6,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Holds the config in memory; SaveConfig and LoadConfig move it to and from storage.
     /// </summary>
-    public interface IServiceConfig : IService
+    public interface IServiceConfig : Atom.Mvp.IService
     {
         LorroRixConfig Config { get; set; }
         void SaveConfig();

@@ -7,7 +7,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Custom fields are defined per event. Their values can be read per event or per session.
     /// </summary>
-    public interface IServiceCustomFieldValue : IService
+    public interface IServiceCustomFieldValue : Atom.Mvp.IService
     {
         IEnumerable<CustomField> GetAllCustomFields(long eventId);
         IEnumerable<CustomField> SetCustomFields(IEnumerable<CustomField> cfs, out string errMsg);

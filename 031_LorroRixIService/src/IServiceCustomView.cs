@@ -8,7 +8,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Custom views are read per event and written or deleted in batches by id.
     /// </summary>
-    public interface IServiceCustomView : IService
+    public interface IServiceCustomView : Atom.Mvp.IService
     {
         IEnumerable<CustomView> GetAllCustomViews(long eventId);
         IEnumerable<CustomView> SetCustomViews(IEnumerable<CustomView> views, out string errMsg);

@@ -4,7 +4,6 @@ using Atom.Core;
 using Atom.Mvp;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.DataStream;
-using LorroRix.ObjectData.Extensions;
 using LorroRix.StaticData;
 
 namespace LorroRix.IService
@@ -13,7 +12,7 @@ namespace LorroRix.IService
     /// Controls the live timing stream for a session. Start and Stop report failure through the out
     /// error string.
     /// </summary>
-    public interface IServiceDataStream : IService, IServiceAutoSession, IServiceDataStreamBase
+    public interface IServiceDataStream : Atom.Mvp.IService, IServiceAutoSession, IServiceDataStreamBase
     {
         public DataStreamStatus Status { get; }
         /// <summary>

@@ -10,7 +10,7 @@ namespace LorroRix.IService
     /// Manages events and sessions together, because changes to an event can ripple into its
     /// sessions.
     /// </summary>
-    public interface IServiceEventSession : IService
+    public interface IServiceEventSession : Atom.Mvp.IService
     {
         // event
         Event GetEvent(long eventId);

@@ -7,7 +7,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Reads GPS info for several laps in one call.
     /// </summary>
-    public interface IServiceGps : IService
+    public interface IServiceGps : Atom.Mvp.IService
     {
         IEnumerable<GpsInfo> GetAllGpsInfos(List<long> lapIds);
     }

@@ -6,7 +6,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Stores one live latitude and longitude fix.
     /// </summary>
-    public interface IServiceGpsLivePosition : IService
+    public interface IServiceGpsLivePosition : Atom.Mvp.IService
     {
         void SaveGpsPosition(double latitude, double longitude);
     }

@@ -6,7 +6,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Starts and stops the hosted RPC server using the configuration it is given.
     /// </summary>
-    public interface IServiceHostRpcServer : IService
+    public interface IServiceHostRpcServer : Atom.Mvp.IService
     {
         public void StartRpcServer(IRpcServerConfiguration rpcServerConfig);
         public void StopRpcServer();

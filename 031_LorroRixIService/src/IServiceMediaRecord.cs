@@ -8,7 +8,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Media records are read per session; Delete takes an array of record ids.
     /// </summary>
-    public interface IServiceMediaRecord : IService
+    public interface IServiceMediaRecord : Atom.Mvp.IService
     {
         IEnumerable<MediaRecordInfo> GetAllMediaRecordInfos(long sessionId);
         IEnumerable<MediaRecordInfo> SetMediaRecordInfos(IEnumerable<MediaRecordInfo> mediaRecordInfos, out string errMsg);

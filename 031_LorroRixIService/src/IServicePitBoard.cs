@@ -8,7 +8,7 @@ namespace LorroRix.IService
     /// Pit board presets are global; unlike the other services here, none of these calls takes an
     /// event id.
     /// </summary>
-    public interface IServicePitBoard : IService
+    public interface IServicePitBoard : Atom.Mvp.IService
     {
         IEnumerable<PitBoardPreset> GetAllPresets();
 

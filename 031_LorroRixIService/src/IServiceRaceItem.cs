@@ -7,7 +7,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Race items belong to a session and are deleted by id.
     /// </summary>
-    public interface IServiceRaceItem : IService
+    public interface IServiceRaceItem : Atom.Mvp.IService
     {
         IEnumerable<RaceItem> GetAllRaceItems(long sessionId);
         IEnumerable<RaceItem> SetRaceItems(IEnumerable<RaceItem> raceItems, out string errMsg);

@@ -7,7 +7,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Race messages belong to a session and are written or deleted in batches.
     /// </summary>
-    public interface IServiceRaceMessage : IService
+    public interface IServiceRaceMessage : Atom.Mvp.IService
     {
         IEnumerable<RaceMessage> GetAllRaceMessages(long sessionId);
         IEnumerable<RaceMessage> SetRaceMessages(IEnumerable<RaceMessage> raceMessages, out string errMsg);

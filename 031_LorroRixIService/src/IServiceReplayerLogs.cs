@@ -9,7 +9,7 @@ namespace LorroRix.IService
     /// Replays a recorded log as if it were a live stream. Each call returns the resulting replayer
     /// status.
     /// </summary>
-    public interface IServiceReplayerLogs : IService, IServiceAutoSession, IServiceDataStreamBase
+    public interface IServiceReplayerLogs : Atom.Mvp.IService, IServiceAutoSession, IServiceDataStreamBase
     {
         public long ReplayerCurrentSessionId { get; }
         public ReplayerLogsStatus ReplayerCurrentStatus { get; }

@@ -9,7 +9,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Replays logs through a simulated timing server and also acts as that server's client.
     /// </summary>
-    public interface IServiceReplayerLogsWithTimingServer : IService, ITimingClient
+    public interface IServiceReplayerLogsWithTimingServer : Atom.Mvp.IService, ITimingClient
     {
         public long ReplayerCurrentSessionId { get; }
         public ReplayerLogsStatus ReplayerCurrentStatus { get; }

@@ -9,7 +9,7 @@ namespace LorroRix.IService
     /// GetAllReportWithoutContent lists reports without their content; GetReport loads a single
     /// report in full.
     /// </summary>
-    public interface IServiceReport : IService
+    public interface IServiceReport : Atom.Mvp.IService
     {
         IEnumerable<Report> GetAllReportWithoutContent();
         Report GetReport(long reportId);

@@ -8,7 +8,7 @@ namespace LorroRix.IService
     /// Pit in/out, intermediate, lap and speed times. In each GetAll method, isSessionId says
     /// whether id is a session id or another kind of id.
     /// </summary>
-    public interface IServiceTimes : IService
+    public interface IServiceTimes : Atom.Mvp.IService
     {
         IEnumerable<InOutTime> GetAllInOutTimes(long id, bool isSessionId);
         

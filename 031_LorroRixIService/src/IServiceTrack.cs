@@ -9,7 +9,7 @@ namespace LorroRix.IService
     /// <summary>
     /// Default tracks are kept apart from tracks attached to events.
     /// </summary>
-    public interface IServiceTrack : IService
+    public interface IServiceTrack : Atom.Mvp.IService
     {
         IEnumerable<Track> GetAllDefaultTracks();
         Track GetEventTrack(long eventId);

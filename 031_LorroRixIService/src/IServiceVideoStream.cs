@@ -11,7 +11,7 @@ namespace LorroRix.IService
     /// Hosts video streams and serves their playlists and files. Most calls report problems through
     /// the out error string rather than throwing.
     /// </summary>
-    public interface IServiceVideoStream : IService
+    public interface IServiceVideoStream : Atom.Mvp.IService
     {
         bool IsServerStarted { get; }
         void StartServer();

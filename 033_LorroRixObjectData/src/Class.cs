@@ -894,7 +894,7 @@ namespace LorroRix.ObjectData
         /// Creates a new entity.
         /// </summary>
         /// <returns>Class.</returns>
-        public static Class CreateNewClass(long eventId, bool isDefault)
+        public static Class CreateNewClass(long eventId, bool isDefault = false)
         {
             // The default class is named "Default", which IsDefaultClass recognises, and has an
             // empty short name. Other classes start as "New Class"/"NEW". The driving-time

@@ -3,9 +3,7 @@ using System.ComponentModel;
 using System.Runtime.Serialization;
 using Atom.Core.Editors;
 using Atom.Mvp;
-using LorroRix.ObjectData.Props;
 using LorroRix.ObjectData.Types;
-using Atom.Reflection;
 
 namespace LorroRix.ObjectData
 {

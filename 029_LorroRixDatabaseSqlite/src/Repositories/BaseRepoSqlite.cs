@@ -120,7 +120,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             {
                 try
                 {
-                    System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                    System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                     SyncLock.EnterWriteLock();
                     Db.BeginTransaction();
 
@@ -194,7 +194,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             TDB driverDB = new TDB();
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 if (useTransaction)
                     Db.BeginTransaction();
@@ -301,7 +301,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             bool result = false;
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 Db.BeginTransaction();
 
@@ -354,7 +354,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             bool result = true;
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 Db.BeginTransaction();
 
@@ -417,7 +417,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             bool result = false;
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 Db.BeginTransaction();
                 result = action.Invoke();

@@ -89,7 +89,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             {
                 try
                 {
-                    System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                    System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                     SyncLock.EnterWriteLock();
                     Db.BeginTransaction();
 
@@ -161,7 +161,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             List<Car> resultCarsList = new List<Car>();
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 Db.BeginTransaction();
 
@@ -330,7 +330,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             bool result = true;
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
                 Db.BeginTransaction();
 
@@ -386,7 +386,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             bool result = true;
             try
             {
-                System.Diagnostics.Debug.Assert(SyncLock.RecursionCount == 0, "Sync de write lock");
+                System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
                 SyncLock.EnterWriteLock();
 
                 if (useNewTransaction)

@@ -207,7 +207,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             cv.LastUpdateDateUtc = DateTime.UtcNow;
         }
 
-        var res = SetEntities<CustomValue, CustomValueDB>(cvs, _customValueCacheManager);
+        var res = SetEntities<CustomValue, CustomValueDB>(cvs, cacheManager: _customValueCacheManager);
 
         return res;
     }

@@ -1,4 +1,4 @@
-using Castle.Core.Internal;
+using Atom.Core;
 using LorroRix.IDatabase.Repositories;
 using LorroRix.ObjectData;
 using LorroRix.DatabaseSqlite.Model;

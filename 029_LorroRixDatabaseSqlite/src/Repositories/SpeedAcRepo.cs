@@ -49,7 +49,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public IEnumerable<LorroRix.ObjectData.SpeedAc> SetSpeedAcs(IEnumerable<LorroRix.ObjectData.SpeedAc> sp,bool fromDataStream = false)
     {
       if (sp.IsNullOrEmpty()) return null;
-      return base.SetEntities<LorroRix.ObjectData.SpeedAc, SpeedAcDB>(sp, overwrite:true,fromDataStream: fromDataStream);
+      return base.SetEntities<LorroRix.ObjectData.SpeedAc, SpeedAcDB>(sp,fromDataStream: fromDataStream);
     }
     #endregion Set
 
@@ -125,7 +125,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public IEnumerable<LorroRix.ObjectData.TextMessage> SetTextMessages(IEnumerable<LorroRix.ObjectData.TextMessage> rms)
     {
       if (rms.IsNullOrEmpty()) return null;
-      return base.SetEntities<LorroRix.ObjectData.TextMessage, TextMessageDB>(rms, overwrite: true);
+      return base.SetEntities<LorroRix.ObjectData.TextMessage, TextMessageDB>(rms);
     }
     #endregion
     #region Delete
@@ -240,7 +240,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public IEnumerable<LorroRix.ObjectData.InOutTime> SetInouts(IEnumerable<LorroRix.ObjectData.InOutTime> inouts, bool fromDataStream = false)
     {
       if (inouts.IsNullOrEmpty()) return null;
-      return base.SetEntities<LorroRix.ObjectData.InOutTime, LorroRix.DatabaseSqlite.Model.InOutTimeDB>(inouts, overwrite: true, fromDataStream: fromDataStream);
+      return base.SetEntities<LorroRix.ObjectData.InOutTime, LorroRix.DatabaseSqlite.Model.InOutTimeDB>(inouts, fromDataStream: fromDataStream);
     }
     #endregion Set
 
@@ -304,7 +304,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public IEnumerable<LorroRix.ObjectData.InterTime> SetIntermediaries(IEnumerable<LorroRix.ObjectData.InterTime> inters,bool fromDataStream = false)
     {
       if (inters.IsNullOrEmpty()) return null;
-      return base.SetEntities<LorroRix.ObjectData.InterTime, LorroRix.DatabaseSqlite.Model.InterTimeDB>(inters, overwrite: true, fromDataStream: fromDataStream);
+      return base.SetEntities<LorroRix.ObjectData.InterTime, LorroRix.DatabaseSqlite.Model.InterTimeDB>(inters, fromDataStream: fromDataStream);
     }
     #endregion Set
 
@@ -469,7 +469,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
 
         }
       }
-       return base.SetEntities<LorroRix.ObjectData.LapTime, LapTimeDB>(laptimes, overwrite: true, fromDataStream: fromDataStream);
+       return base.SetEntities<LorroRix.ObjectData.LapTime, LapTimeDB>(laptimes, fromDataStream: fromDataStream);
     }
     #endregion Set
 
@@ -718,7 +718,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
         track.TrackName = newName;
       }
 
-      return base.SetEntities<LorroRix.ObjectData.Track, LorroRix.DatabaseSqlite.Model.TrackDB>(tracks, overwrite: true);
+      return base.SetEntities<LorroRix.ObjectData.Track, LorroRix.DatabaseSqlite.Model.TrackDB>(tracks);
     }
     #endregion Set
 

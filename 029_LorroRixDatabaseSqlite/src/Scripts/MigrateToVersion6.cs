@@ -6,7 +6,7 @@ internal static class MigrateToVersion6
 {
     public static void MigrateDatabase(SQLiteConnection db, NLog.Logger logger)
     {
-        // Not registered in the migration table; the version 6 step changes no data.
+        // The version 6 step changes no data; running it only stamps the database as version 6.
         return;
     }
 }

@@ -9,7 +9,7 @@ namespace LorroRix.IService.DataStream
     /// </summary>
     public class DataStreamStatusEventArgs : EventArgs
     {
-        public DataStreamStatusEventArgs(DataStreamStatus status, string err, bool stopStreaming)
+        public DataStreamStatusEventArgs(DataStreamStatus status, string err = null, bool stopStreaming = false)
         {
             Status = status;
             ErrMsg = err;

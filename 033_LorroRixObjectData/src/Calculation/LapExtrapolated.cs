@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 
 using Atom.Mvp;
 
-using LorroRix.ObjectData.Entity;
 using LorroRix.ObjectData.Types;
 using LorroRix.StaticData;
 

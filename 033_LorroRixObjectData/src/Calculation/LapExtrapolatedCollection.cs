@@ -4,7 +4,6 @@ using System.ComponentModel;
 
 using Atom.Mvp;
 
-using LorroRix.ObjectData.Entity;
 
 namespace LorroRix.ObjectData.Calculation
 {

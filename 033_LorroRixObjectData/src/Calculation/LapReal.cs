@@ -2,7 +2,6 @@ using System.Runtime.Serialization;
 
 using Atom.Mvp;
 
-using LorroRix.ObjectData.Entity;
 using LorroRix.StaticData;
 
 namespace LorroRix.ObjectData.Calculation

@@ -49,10 +49,10 @@ namespace LorroRix.ObjectData.ObjectValueWrapper
             interfaceType.AddSubType(1, typeof(ObjectValueWrapper));
 
             // Automatically find properties, set IDs, et cetera.
-            Serializer.PrepareSerializer<IProtobufObjectValueWrapper>();
+            ProtoBuf.Serializer.PrepareSerializer<IProtobufObjectValueWrapper>();
             // Serializers are prepared up front so the first Serialize or Deserialize call does
             // not pay the setup cost.
-            Serializer.PrepareSerializer<ObjectValueWrapper>();
+            ProtoBuf.Serializer.PrepareSerializer<ObjectValueWrapper>();
         }
 
         /// <summary>

@@ -282,13 +282,13 @@ namespace LorroRix.ObjectData.WcfMessages
             // These arguments and results are plain framework types or shared records, not nested
             // Arguments and Results types. The closed generic is still unique in this list, so
             // adding it to the model happens only once.
-            var rpcMetaType24 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<global::System.Guid[], global::ClientInfoList>), true);
+            var rpcMetaType24 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<global::System.Guid[], global::LorroRix.ObjectData.ClientInfoList>), true);
             rpcMetaType24.UseConstructor = false;
-            var wcfMessageLorroRixbase24 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<global::System.Guid[], global::ClientInfoList>), true);
+            var wcfMessageLorroRixbase24 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<global::System.Guid[], global::LorroRix.ObjectData.ClientInfoList>), true);
             wcfMessageLorroRixbase24.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgDisconnectClients), true).UseConstructor = false;
-            baseMetaType.AddSubType(10069, typeof(global::Atom.Network.Rpc.Message<global::System.Guid[], global::ClientInfoList>));
-            rpcMetaType24.AddSubType(10070, typeof(WcfMessageLorroRix<global::System.Guid[], global::ClientInfoList>));
+            baseMetaType.AddSubType(10069, typeof(global::Atom.Network.Rpc.Message<global::System.Guid[], global::LorroRix.ObjectData.ClientInfoList>));
+            rpcMetaType24.AddSubType(10070, typeof(WcfMessageLorroRix<global::System.Guid[], global::LorroRix.ObjectData.ClientInfoList>));
             wcfMessageLorroRixbase24.AddSubType(10071, typeof(WcfMsgDisconnectClients));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgDisconnectClients>();
 
@@ -305,86 +305,86 @@ namespace LorroRix.ObjectData.WcfMessages
             // The results are declared as IEnumerable. protobuf-net has to pick a concrete
             // collection when it reads the data, so a receiver should expect some list-like type,
             // not necessarily the one the sender used.
-            var rpcMetaType26 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Car>>), true);
+            var rpcMetaType26 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Car>>), true);
             rpcMetaType26.UseConstructor = false;
-            var wcfMessageLorroRixbase26 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Car>>), true);
+            var wcfMessageLorroRixbase26 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Car>>), true);
             wcfMessageLorroRixbase26.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllCars), true).UseConstructor = false;
-            baseMetaType.AddSubType(10075, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Car>>));
-            rpcMetaType26.AddSubType(10076, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Car>>));
+            baseMetaType.AddSubType(10075, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Car>>));
+            rpcMetaType26.AddSubType(10076, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Car>>));
             wcfMessageLorroRixbase26.AddSubType(10077, typeof(WcfMsgGetAllCars));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllCars>();
 
-            var rpcMetaType27 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Class>>), true);
+            var rpcMetaType27 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Class>>), true);
             rpcMetaType27.UseConstructor = false;
-            var wcfMessageLorroRixbase27 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Class>>), true);
+            var wcfMessageLorroRixbase27 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Class>>), true);
             wcfMessageLorroRixbase27.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllClass), true).UseConstructor = false;
-            baseMetaType.AddSubType(10078, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Class>>));
-            rpcMetaType27.AddSubType(10079, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Class>>));
+            baseMetaType.AddSubType(10078, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Class>>));
+            rpcMetaType27.AddSubType(10079, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Class>>));
             wcfMessageLorroRixbase27.AddSubType(10080, typeof(WcfMsgGetAllClass));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllClass>();
 
             // Message<int, ClientInfoList> differs from the Guid[] pairing used for disconnecting
             // clients, so it needs its own chain. If two requests ever declared the same closed
             // generic pair, the second Add and AddSubType would collide with the first.
-            var rpcMetaType28 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::ClientInfoList>), true);
+            var rpcMetaType28 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.ClientInfoList>), true);
             rpcMetaType28.UseConstructor = false;
-            var wcfMessageLorroRixbase28 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::ClientInfoList>), true);
+            var wcfMessageLorroRixbase28 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.ClientInfoList>), true);
             wcfMessageLorroRixbase28.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllConnectedClient), true).UseConstructor = false;
-            baseMetaType.AddSubType(10081, typeof(global::Atom.Network.Rpc.Message<int, global::ClientInfoList>));
-            rpcMetaType28.AddSubType(10082, typeof(WcfMessageLorroRix<int, global::ClientInfoList>));
+            baseMetaType.AddSubType(10081, typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.ClientInfoList>));
+            rpcMetaType28.AddSubType(10082, typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.ClientInfoList>));
             wcfMessageLorroRixbase28.AddSubType(10083, typeof(WcfMsgGetAllConnectedClient));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllConnectedClient>();
 
-            var rpcMetaType29 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::CustomField>>), true);
+            var rpcMetaType29 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomField>>), true);
             rpcMetaType29.UseConstructor = false;
-            var wcfMessageLorroRixbase29 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::CustomField>>), true);
+            var wcfMessageLorroRixbase29 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomField>>), true);
             wcfMessageLorroRixbase29.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllCustomFields), true).UseConstructor = false;
-            baseMetaType.AddSubType(10084, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::CustomField>>));
-            rpcMetaType29.AddSubType(10085, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::CustomField>>));
+            baseMetaType.AddSubType(10084, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomField>>));
+            rpcMetaType29.AddSubType(10085, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomField>>));
             wcfMessageLorroRixbase29.AddSubType(10086, typeof(WcfMsgGetAllCustomFields));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllCustomFields>();
 
-            var rpcMetaType30 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::CustomValue>>), true);
+            var rpcMetaType30 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomValue>>), true);
             rpcMetaType30.UseConstructor = false;
-            var wcfMessageLorroRixbase30 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::CustomValue>>), true);
+            var wcfMessageLorroRixbase30 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomValue>>), true);
             wcfMessageLorroRixbase30.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllCustomValues), true).UseConstructor = false;
-            baseMetaType.AddSubType(10087, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::CustomValue>>));
-            rpcMetaType30.AddSubType(10088, typeof(WcfMessageLorroRix<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::CustomValue>>));
+            baseMetaType.AddSubType(10087, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomValue>>));
+            rpcMetaType30.AddSubType(10088, typeof(WcfMessageLorroRix<WcfMsgGetAllCustomValues.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomValue>>));
             wcfMessageLorroRixbase30.AddSubType(10089, typeof(WcfMsgGetAllCustomValues));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllCustomValues>();
 
-            var rpcMetaType31 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::CustomView>>), true);
+            var rpcMetaType31 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomView>>), true);
             rpcMetaType31.UseConstructor = false;
-            var wcfMessageLorroRixbase31 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::CustomView>>), true);
+            var wcfMessageLorroRixbase31 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomView>>), true);
             wcfMessageLorroRixbase31.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllCustomViews), true).UseConstructor = false;
-            baseMetaType.AddSubType(10090, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::CustomView>>));
-            rpcMetaType31.AddSubType(10091, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::CustomView>>));
+            baseMetaType.AddSubType(10090, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomView>>));
+            rpcMetaType31.AddSubType(10091, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.CustomView>>));
             wcfMessageLorroRixbase31.AddSubType(10092, typeof(WcfMsgGetAllCustomViews));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllCustomViews>();
 
-            var rpcMetaType32 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Driver>>), true);
+            var rpcMetaType32 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Driver>>), true);
             rpcMetaType32.UseConstructor = false;
-            var wcfMessageLorroRixbase32 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Driver>>), true);
+            var wcfMessageLorroRixbase32 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Driver>>), true);
             wcfMessageLorroRixbase32.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllDrivers), true).UseConstructor = false;
-            baseMetaType.AddSubType(10093, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Driver>>));
-            rpcMetaType32.AddSubType(10094, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Driver>>));
+            baseMetaType.AddSubType(10093, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Driver>>));
+            rpcMetaType32.AddSubType(10094, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Driver>>));
             wcfMessageLorroRixbase32.AddSubType(10095, typeof(WcfMsgGetAllDrivers));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllDrivers>();
 
-            var rpcMetaType33 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::Event>>), true);
+            var rpcMetaType33 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Event>>), true);
             rpcMetaType33.UseConstructor = false;
-            var wcfMessageLorroRixbase33 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::Event>>), true);
+            var wcfMessageLorroRixbase33 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Event>>), true);
             wcfMessageLorroRixbase33.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllEvents), true).UseConstructor = false;
-            baseMetaType.AddSubType(10096, typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::Event>>));
-            rpcMetaType33.AddSubType(10097, typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::Event>>));
+            baseMetaType.AddSubType(10096, typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Event>>));
+            rpcMetaType33.AddSubType(10097, typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Event>>));
             wcfMessageLorroRixbase33.AddSubType(10098, typeof(WcfMsgGetAllEvents));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllEvents>();
 
@@ -398,33 +398,33 @@ namespace LorroRix.ObjectData.WcfMessages
             wcfMessageLorroRixbase34.AddSubType(10101, typeof(WcfMsgGetAllGpsInfos));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllGpsInfos>();
 
-            var rpcMetaType35 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InOutTime>>), true);
+            var rpcMetaType35 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InOutTime>>), true);
             rpcMetaType35.UseConstructor = false;
-            var wcfMessageLorroRixbase35 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InOutTime>>), true);
+            var wcfMessageLorroRixbase35 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InOutTime>>), true);
             wcfMessageLorroRixbase35.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllInOutTimes), true).UseConstructor = false;
-            baseMetaType.AddSubType(10102, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InOutTime>>));
-            rpcMetaType35.AddSubType(10103, typeof(WcfMessageLorroRix<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InOutTime>>));
+            baseMetaType.AddSubType(10102, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InOutTime>>));
+            rpcMetaType35.AddSubType(10103, typeof(WcfMessageLorroRix<WcfMsgGetAllInOutTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InOutTime>>));
             wcfMessageLorroRixbase35.AddSubType(10104, typeof(WcfMsgGetAllInOutTimes));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllInOutTimes>();
 
-            var rpcMetaType36 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InterTime>>), true);
+            var rpcMetaType36 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InterTime>>), true);
             rpcMetaType36.UseConstructor = false;
-            var wcfMessageLorroRixbase36 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InterTime>>), true);
+            var wcfMessageLorroRixbase36 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InterTime>>), true);
             wcfMessageLorroRixbase36.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllInterTimes), true).UseConstructor = false;
-            baseMetaType.AddSubType(10105, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InterTime>>));
-            rpcMetaType36.AddSubType(10106, typeof(WcfMessageLorroRix<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::InterTime>>));
+            baseMetaType.AddSubType(10105, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InterTime>>));
+            rpcMetaType36.AddSubType(10106, typeof(WcfMessageLorroRix<WcfMsgGetAllInterTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.InterTime>>));
             wcfMessageLorroRixbase36.AddSubType(10107, typeof(WcfMsgGetAllInterTimes));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllInterTimes>();
 
-            var rpcMetaType37 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LapTime>>), true);
+            var rpcMetaType37 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.LapTime>>), true);
             rpcMetaType37.UseConstructor = false;
-            var wcfMessageLorroRixbase37 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LapTime>>), true);
+            var wcfMessageLorroRixbase37 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.LapTime>>), true);
             wcfMessageLorroRixbase37.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllLapTimes), true).UseConstructor = false;
-            baseMetaType.AddSubType(10108, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LapTime>>));
-            rpcMetaType37.AddSubType(10109, typeof(WcfMessageLorroRix<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LapTime>>));
+            baseMetaType.AddSubType(10108, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.LapTime>>));
+            rpcMetaType37.AddSubType(10109, typeof(WcfMessageLorroRix<WcfMsgGetAllLapTimes.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.LapTime>>));
             wcfMessageLorroRixbase37.AddSubType(10110, typeof(WcfMsgGetAllLapTimes));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllLapTimes>();
 
@@ -438,103 +438,103 @@ namespace LorroRix.ObjectData.WcfMessages
             wcfMessageLorroRixbase38.AddSubType(10113, typeof(WcfMsgGetAllLapTimesByCarAndSession));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllLapTimesByCarAndSession>();
 
-            var rpcMetaType39 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::MediaRecordInfo>>), true);
+            var rpcMetaType39 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.MediaRecordInfo>>), true);
             rpcMetaType39.UseConstructor = false;
-            var wcfMessageLorroRixbase39 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::MediaRecordInfo>>), true);
+            var wcfMessageLorroRixbase39 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.MediaRecordInfo>>), true);
             wcfMessageLorroRixbase39.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllMediaRecordInfos), true).UseConstructor = false;
-            baseMetaType.AddSubType(10114, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::MediaRecordInfo>>));
-            rpcMetaType39.AddSubType(10115, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::MediaRecordInfo>>));
+            baseMetaType.AddSubType(10114, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.MediaRecordInfo>>));
+            rpcMetaType39.AddSubType(10115, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.MediaRecordInfo>>));
             wcfMessageLorroRixbase39.AddSubType(10116, typeof(WcfMsgGetAllMediaRecordInfos));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllMediaRecordInfos>();
 
-            var rpcMetaType40 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::PitBoardPreset>>), true);
+            var rpcMetaType40 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.PitBoardPreset>>), true);
             rpcMetaType40.UseConstructor = false;
-            var wcfMessageLorroRixbase40 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::PitBoardPreset>>), true);
+            var wcfMessageLorroRixbase40 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.PitBoardPreset>>), true);
             wcfMessageLorroRixbase40.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllPitBoardPresets), true).UseConstructor = false;
-            baseMetaType.AddSubType(10117, typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::PitBoardPreset>>));
-            rpcMetaType40.AddSubType(10118, typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::PitBoardPreset>>));
+            baseMetaType.AddSubType(10117, typeof(global::Atom.Network.Rpc.Message<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.PitBoardPreset>>));
+            rpcMetaType40.AddSubType(10118, typeof(WcfMessageLorroRix<int, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.PitBoardPreset>>));
             wcfMessageLorroRixbase40.AddSubType(10119, typeof(WcfMsgGetAllPitBoardPresets));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllPitBoardPresets>();
 
-            var rpcMetaType41 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::RaceItem>>), true);
+            var rpcMetaType41 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceItem>>), true);
             rpcMetaType41.UseConstructor = false;
-            var wcfMessageLorroRixbase41 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::RaceItem>>), true);
+            var wcfMessageLorroRixbase41 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceItem>>), true);
             wcfMessageLorroRixbase41.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllRaceItems), true).UseConstructor = false;
-            baseMetaType.AddSubType(10120, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::RaceItem>>));
-            rpcMetaType41.AddSubType(10121, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::RaceItem>>));
+            baseMetaType.AddSubType(10120, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceItem>>));
+            rpcMetaType41.AddSubType(10121, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceItem>>));
             wcfMessageLorroRixbase41.AddSubType(10122, typeof(WcfMsgGetAllRaceItems));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllRaceItems>();
 
-            var rpcMetaType42 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::RaceMessage>>), true);
+            var rpcMetaType42 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceMessage>>), true);
             rpcMetaType42.UseConstructor = false;
-            var wcfMessageLorroRixbase42 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::RaceMessage>>), true);
+            var wcfMessageLorroRixbase42 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceMessage>>), true);
             wcfMessageLorroRixbase42.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllRaceMessages), true).UseConstructor = false;
-            baseMetaType.AddSubType(10123, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::RaceMessage>>));
-            rpcMetaType42.AddSubType(10124, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::RaceMessage>>));
+            baseMetaType.AddSubType(10123, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceMessage>>));
+            rpcMetaType42.AddSubType(10124, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.RaceMessage>>));
             wcfMessageLorroRixbase42.AddSubType(10125, typeof(WcfMsgGetAllRaceMessages));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllRaceMessages>();
 
-            var rpcMetaType43 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Report>>), true);
+            var rpcMetaType43 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Report>>), true);
             rpcMetaType43.UseConstructor = false;
-            var wcfMessageLorroRixbase43 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Report>>), true);
+            var wcfMessageLorroRixbase43 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Report>>), true);
             wcfMessageLorroRixbase43.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllReport), true).UseConstructor = false;
-            baseMetaType.AddSubType(10126, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Report>>));
-            rpcMetaType43.AddSubType(10127, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Report>>));
+            baseMetaType.AddSubType(10126, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Report>>));
+            rpcMetaType43.AddSubType(10127, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Report>>));
             wcfMessageLorroRixbase43.AddSubType(10128, typeof(WcfMsgGetAllReport));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllReport>();
 
-            var rpcMetaType44 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Session>>), true);
+            var rpcMetaType44 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Session>>), true);
             rpcMetaType44.UseConstructor = false;
-            var wcfMessageLorroRixbase44 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Session>>), true);
+            var wcfMessageLorroRixbase44 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Session>>), true);
             wcfMessageLorroRixbase44.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllSessions), true).UseConstructor = false;
-            baseMetaType.AddSubType(10129, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::Session>>));
-            rpcMetaType44.AddSubType(10130, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::Session>>));
+            baseMetaType.AddSubType(10129, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Session>>));
+            rpcMetaType44.AddSubType(10130, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.Session>>));
             wcfMessageLorroRixbase44.AddSubType(10131, typeof(WcfMsgGetAllSessions));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllSessions>();
 
-            var rpcMetaType45 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::SpeedAc>>), true);
+            var rpcMetaType45 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.SpeedAc>>), true);
             rpcMetaType45.UseConstructor = false;
-            var wcfMessageLorroRixbase45 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::SpeedAc>>), true);
+            var wcfMessageLorroRixbase45 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.SpeedAc>>), true);
             wcfMessageLorroRixbase45.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllSpeedAcs), true).UseConstructor = false;
-            baseMetaType.AddSubType(10132, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::SpeedAc>>));
-            rpcMetaType45.AddSubType(10133, typeof(WcfMessageLorroRix<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::SpeedAc>>));
+            baseMetaType.AddSubType(10132, typeof(global::Atom.Network.Rpc.Message<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.SpeedAc>>));
+            rpcMetaType45.AddSubType(10133, typeof(WcfMessageLorroRix<WcfMsgGetAllSpeedAcs.Arguments, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.SpeedAc>>));
             wcfMessageLorroRixbase45.AddSubType(10134, typeof(WcfMsgGetAllSpeedAcs));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllSpeedAcs>();
 
-            var rpcMetaType46 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::TextMessage>>), true);
+            var rpcMetaType46 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.TextMessage>>), true);
             rpcMetaType46.UseConstructor = false;
-            var wcfMessageLorroRixbase46 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::TextMessage>>), true);
+            var wcfMessageLorroRixbase46 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.TextMessage>>), true);
             wcfMessageLorroRixbase46.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllTextMessages), true).UseConstructor = false;
-            baseMetaType.AddSubType(10135, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::TextMessage>>));
-            rpcMetaType46.AddSubType(10136, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::TextMessage>>));
+            baseMetaType.AddSubType(10135, typeof(global::Atom.Network.Rpc.Message<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.TextMessage>>));
+            rpcMetaType46.AddSubType(10136, typeof(WcfMessageLorroRix<long, global::System.Collections.Generic.IEnumerable<global::LorroRix.ObjectData.TextMessage>>));
             wcfMessageLorroRixbase46.AddSubType(10137, typeof(WcfMsgGetAllTextMessages));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllTextMessages>();
 
-            var rpcMetaType47 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::Track[]>), true);
+            var rpcMetaType47 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.Track[]>), true);
             rpcMetaType47.UseConstructor = false;
-            var wcfMessageLorroRixbase47 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::Track[]>), true);
+            var wcfMessageLorroRixbase47 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.Track[]>), true);
             wcfMessageLorroRixbase47.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllTracks), true).UseConstructor = false;
-            baseMetaType.AddSubType(10138, typeof(global::Atom.Network.Rpc.Message<int, global::Track[]>));
-            rpcMetaType47.AddSubType(10139, typeof(WcfMessageLorroRix<int, global::Track[]>));
+            baseMetaType.AddSubType(10138, typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.Track[]>));
+            rpcMetaType47.AddSubType(10139, typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.Track[]>));
             wcfMessageLorroRixbase47.AddSubType(10140, typeof(WcfMsgGetAllTracks));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetAllTracks>();
 
-            var rpcMetaType48 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::DataStreamConfig>), true);
+            var rpcMetaType48 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.DataStreamConfig>), true);
             rpcMetaType48.UseConstructor = false;
-            var wcfMessageLorroRixbase48 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::DataStreamConfig>), true);
+            var wcfMessageLorroRixbase48 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.DataStreamConfig>), true);
             wcfMessageLorroRixbase48.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetDataStreamConfig), true).UseConstructor = false;
-            baseMetaType.AddSubType(10141, typeof(global::Atom.Network.Rpc.Message<long, global::DataStreamConfig>));
-            rpcMetaType48.AddSubType(10142, typeof(WcfMessageLorroRix<long, global::DataStreamConfig>));
+            baseMetaType.AddSubType(10141, typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.DataStreamConfig>));
+            rpcMetaType48.AddSubType(10142, typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.DataStreamConfig>));
             wcfMessageLorroRixbase48.AddSubType(10143, typeof(WcfMsgGetDataStreamConfig));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetDataStreamConfig>();
 
@@ -550,13 +550,13 @@ namespace LorroRix.ObjectData.WcfMessages
             wcfMessageLorroRixbase49.AddSubType(10146, typeof(WcfMsgGetDataStreamStatus));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetDataStreamStatus>();
 
-            var rpcMetaType50 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::Track>), true);
+            var rpcMetaType50 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.Track>), true);
             rpcMetaType50.UseConstructor = false;
-            var wcfMessageLorroRixbase50 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::Track>), true);
+            var wcfMessageLorroRixbase50 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.Track>), true);
             wcfMessageLorroRixbase50.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetEventTrack), true).UseConstructor = false;
-            baseMetaType.AddSubType(10147, typeof(global::Atom.Network.Rpc.Message<long, global::Track>));
-            rpcMetaType50.AddSubType(10148, typeof(WcfMessageLorroRix<long, global::Track>));
+            baseMetaType.AddSubType(10147, typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.Track>));
+            rpcMetaType50.AddSubType(10148, typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.Track>));
             wcfMessageLorroRixbase50.AddSubType(10149, typeof(WcfMsgGetEventTrack));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetEventTrack>();
 
@@ -570,23 +570,23 @@ namespace LorroRix.ObjectData.WcfMessages
             wcfMessageLorroRixbase51.AddSubType(10152, typeof(WcfMsgGetExtrapolatedLaps));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetExtrapolatedLaps>();
 
-            var rpcMetaType52 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::LorroRixConfig>), true);
+            var rpcMetaType52 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.LorroRixConfig>), true);
             rpcMetaType52.UseConstructor = false;
-            var wcfMessageLorroRixbase52 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::LorroRixConfig>), true);
+            var wcfMessageLorroRixbase52 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.LorroRixConfig>), true);
             wcfMessageLorroRixbase52.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetLorroRixConfig), true).UseConstructor = false;
-            baseMetaType.AddSubType(10153, typeof(global::Atom.Network.Rpc.Message<int, global::LorroRixConfig>));
-            rpcMetaType52.AddSubType(10154, typeof(WcfMessageLorroRix<int, global::LorroRixConfig>));
+            baseMetaType.AddSubType(10153, typeof(global::Atom.Network.Rpc.Message<int, global::LorroRix.ObjectData.LorroRixConfig>));
+            rpcMetaType52.AddSubType(10154, typeof(WcfMessageLorroRix<int, global::LorroRix.ObjectData.LorroRixConfig>));
             wcfMessageLorroRixbase52.AddSubType(10155, typeof(WcfMsgGetLorroRixConfig));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetLorroRixConfig>();
 
-            var rpcMetaType53 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::Report>), true);
+            var rpcMetaType53 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.Report>), true);
             rpcMetaType53.UseConstructor = false;
-            var wcfMessageLorroRixbase53 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::Report>), true);
+            var wcfMessageLorroRixbase53 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.Report>), true);
             wcfMessageLorroRixbase53.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgGetReport), true).UseConstructor = false;
-            baseMetaType.AddSubType(10156, typeof(global::Atom.Network.Rpc.Message<long, global::Report>));
-            rpcMetaType53.AddSubType(10157, typeof(WcfMessageLorroRix<long, global::Report>));
+            baseMetaType.AddSubType(10156, typeof(global::Atom.Network.Rpc.Message<long, global::LorroRix.ObjectData.Report>));
+            rpcMetaType53.AddSubType(10157, typeof(WcfMessageLorroRix<long, global::LorroRix.ObjectData.Report>));
             wcfMessageLorroRixbase53.AddSubType(10158, typeof(WcfMsgGetReport));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgGetReport>();
 
@@ -862,13 +862,13 @@ namespace LorroRix.ObjectData.WcfMessages
 
             // The same record is used as argument and result here. It is still registered only
             // once, as one closed generic.
-            var rpcMetaType81 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<global::LorroRixConfig, global::LorroRixConfig>), true);
+            var rpcMetaType81 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(global::Atom.Network.Rpc.Message<global::LorroRix.ObjectData.LorroRixConfig, global::LorroRix.ObjectData.LorroRixConfig>), true);
             rpcMetaType81.UseConstructor = false;
-            var wcfMessageLorroRixbase81 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<global::LorroRixConfig, global::LorroRixConfig>), true);
+            var wcfMessageLorroRixbase81 = ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<global::LorroRix.ObjectData.LorroRixConfig, global::LorroRix.ObjectData.LorroRixConfig>), true);
             wcfMessageLorroRixbase81.UseConstructor = false;
             ProtoBuf.Meta.RuntimeTypeModel.Default.Add(typeof(WcfMsgSetLorroRixConfig), true).UseConstructor = false;
-            baseMetaType.AddSubType(10240, typeof(global::Atom.Network.Rpc.Message<global::LorroRixConfig, global::LorroRixConfig>));
-            rpcMetaType81.AddSubType(10241, typeof(WcfMessageLorroRix<global::LorroRixConfig, global::LorroRixConfig>));
+            baseMetaType.AddSubType(10240, typeof(global::Atom.Network.Rpc.Message<global::LorroRix.ObjectData.LorroRixConfig, global::LorroRix.ObjectData.LorroRixConfig>));
+            rpcMetaType81.AddSubType(10241, typeof(WcfMessageLorroRix<global::LorroRix.ObjectData.LorroRixConfig, global::LorroRix.ObjectData.LorroRixConfig>));
             wcfMessageLorroRixbase81.AddSubType(10242, typeof(WcfMsgSetLorroRixConfig));
             ProtoBuf.Serializer.PrepareSerializer<WcfMsgSetLorroRixConfig>();
 
@@ -985,45 +985,45 @@ namespace LorroRix.ObjectData.WcfMessages
             // These records travel inside the message payloads, not as sub-types of IMessage.
             // Preparing them here builds their serializers during startup as well. A record type
             // added to a message later should be added to this list too.
-            ProtoBuf.Serializer.PrepareSerializer<global::Car>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Class>();
-            ProtoBuf.Serializer.PrepareSerializer<global::ClientInfoList>();
-            ProtoBuf.Serializer.PrepareSerializer<global::CustomField>();
-            ProtoBuf.Serializer.PrepareSerializer<global::CustomValue>();
-            ProtoBuf.Serializer.PrepareSerializer<global::CustomView>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DataStreamConfig>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DisplayFieldInformation>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DisplayFixedFieldInformation>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DisplayImageInformation>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DisplayItemInformation>();
-            ProtoBuf.Serializer.PrepareSerializer<global::DisplayLabelInformation>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Driver>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Event>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Gps>();
-            ProtoBuf.Serializer.PrepareSerializer<global::GpsInfo>();
-            ProtoBuf.Serializer.PrepareSerializer<global::GpsLight>();
-            ProtoBuf.Serializer.PrepareSerializer<global::InOutTime>();
-            ProtoBuf.Serializer.PrepareSerializer<global::InterTime>();
-            ProtoBuf.Serializer.PrepareSerializer<global::LapTime>();
-            ProtoBuf.Serializer.PrepareSerializer<global::LoopTimeInfo>();
-            ProtoBuf.Serializer.PrepareSerializer<global::MediaRecordFile>();
-            ProtoBuf.Serializer.PrepareSerializer<global::MediaRecordInfo>();
-            ProtoBuf.Serializer.PrepareSerializer<global::MediaRecordLog>();
-            ProtoBuf.Serializer.PrepareSerializer<global::PitBoardPreset>();
-            ProtoBuf.Serializer.PrepareSerializer<global::LorroRixClientInfo>();
-            ProtoBuf.Serializer.PrepareSerializer<global::LorroRixConfig>();
-            ProtoBuf.Serializer.PrepareSerializer<global::RaceItem>();
-            ProtoBuf.Serializer.PrepareSerializer<global::RaceMessage>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Report>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Session>();
-            ProtoBuf.Serializer.PrepareSerializer<global::SpeedAc>();
-            ProtoBuf.Serializer.PrepareSerializer<global::TextMessage>();
-            ProtoBuf.Serializer.PrepareSerializer<global::Track>();
-            ProtoBuf.Serializer.PrepareSerializer<global::TrackSection>();
-            ProtoBuf.Serializer.PrepareSerializer<global::VideoStream>();
-            ProtoBuf.Serializer.PrepareSerializer<global::VideoStreamSequence>();
-            ProtoBuf.Serializer.PrepareSerializer<global::VideoStreamServiceInfo>();
-            ProtoBuf.Serializer.PrepareSerializer<global::VideoStreamStatusInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Car>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Class>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.ClientInfoList>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.CustomField>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.CustomValue>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.CustomView>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DataStreamConfig>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DisplayFieldInformation>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DisplayFixedFieldInformation>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DisplayImageInformation>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DisplayItemInformation>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.DisplayLabelInformation>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Driver>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Event>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Gps>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.GpsInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.GpsLight>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.InOutTime>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.InterTime>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.LapTime>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.LoopTimeInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.MediaRecordFile>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.MediaRecordInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.MediaRecordLog>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.PitBoardPreset>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.LorroRixClientInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.LorroRixConfig>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.RaceItem>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.RaceMessage>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Report>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Session>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.SpeedAc>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.TextMessage>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Track>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.TrackSection>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.VideoStream>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.VideoStreamSequence>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.VideoStreamServiceInfo>();
+            ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.VideoStreamStatusInfo>();
             ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Calculation.Lap>();
             ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Calculation.LapCompleted>();
             ProtoBuf.Serializer.PrepareSerializer<global::LorroRix.ObjectData.Calculation.LapExtrapolated>();

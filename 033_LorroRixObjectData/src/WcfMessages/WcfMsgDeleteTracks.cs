@@ -1,5 +1,4 @@
 using Atom.Network;
-using LorroRix.ObjectData.ObjectChangeRequest;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;

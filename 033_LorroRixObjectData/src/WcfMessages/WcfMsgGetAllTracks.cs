@@ -1,5 +1,4 @@
 using Atom.Network;
-using LorroRix.ObjectData.ObjectChangeRequest;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 

@@ -75,5 +75,9 @@ namespace LorroRix.ObjectData.WcfMessages
             base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
             base.AutorizationLevel=0;
         }
+        /// <summary>
+        /// For the switch the server makes by itself, which carries only a Result.
+        /// </summary>
+        public WcfMsgSetAutoSession () : this(null) { }
     }
 }

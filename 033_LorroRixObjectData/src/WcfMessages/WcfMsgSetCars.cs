@@ -40,7 +40,7 @@ namespace LorroRix.ObjectData.WcfMessages
             /// <summary>
             /// Results carry the cars as stored, so receivers pick up any values assigned on save.
             /// </summary>
-            public Results (Car[] cars, Guid instanceId, string errorMsg)
+            public Results (Car[] cars, Guid instanceId, string errorMsg = null)
             {
                 Cars=cars;
                 InstanceId=instanceId;

@@ -40,7 +40,7 @@ namespace LorroRix.ObjectData.WcfMessages
             /// <summary>
             /// Results carry the drivers as stored, or ErrorMsg on failure.
             /// </summary>
-            public Results (Driver[] drivers, Guid instanceId, string errorMsg)
+            public Results (Driver[] drivers, Guid instanceId, string errorMsg = null)
             {
                 Drivers=drivers;
                 InstanceId=instanceId;

@@ -40,7 +40,7 @@ namespace LorroRix.ObjectData.WcfMessages
             /// <summary>
             /// Results carry the stored times, or ErrorMsg on failure.
             /// </summary>
-            public Results (InOutTime[] inoutTimes, Guid instanceId, string errorMsg)
+            public Results (InOutTime[] inoutTimes, Guid instanceId, string errorMsg = null)
             {
                 InOutTimes=inoutTimes;
                 InstanceId=instanceId;

@@ -16,7 +16,7 @@ public class WcfMsgSetInterTimes : WcfMessageLorroRix<WcfMsgSetInterTimes.Argume
         // ToServerAndAll also brings the message back to the sender, so receivers compare
         // InstanceId with their own to skip their own update.
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]
@@ -80,7 +80,7 @@ public class WcfMsgSetInterTimes : WcfMessageLorroRix<WcfMsgSetInterTimes.Argume
         /// </summary>
         [IgnoreDataMember] [ProtoIgnore] public readonly bool IsSpeedAccLoopData;
 
-        public Results(InterTime[] inoutTimes, Guid instanceId, string errorMsg)
+        public Results(InterTime[] inoutTimes, Guid instanceId, string errorMsg = null)
         {
             InterTimes = inoutTimes;
             InstanceId = instanceId;

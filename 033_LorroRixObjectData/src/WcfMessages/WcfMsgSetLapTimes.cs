@@ -12,7 +12,7 @@ public class WcfMsgSetLapTimes : WcfMessageLorroRix<WcfMsgSetLapTimes.Arguments,
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]
@@ -94,7 +94,7 @@ public class WcfMsgSetLapTimes : WcfMessageLorroRix<WcfMsgSetLapTimes.Arguments,
         /// </summary>
         [DataMember(Order = 4)] public readonly bool IsRetiredUpdate;
 
-        public Results(LapTime[] lapTimes, Guid instanceId, bool isRetiredUpdate, string errorMsg)
+        public Results(LapTime[] lapTimes, Guid instanceId, bool isRetiredUpdate = false, string errorMsg = null)
         {
             LapTimes = lapTimes;
             InstanceId = instanceId;

@@ -13,6 +13,6 @@ public class WcfMsgSetLorroRixConfig : WcfMessageLorroRix<LorroRixConfig, LorroR
         : base(args)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.LeaderOrClient;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 }

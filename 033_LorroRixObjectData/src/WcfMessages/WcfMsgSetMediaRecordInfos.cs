@@ -14,7 +14,7 @@ public class WcfMsgSetMediaRecordInfos : WcfMessageLorroRix<WcfMsgSetMediaRecord
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
         // LeaderOrClient is a wider authorization than the Leader level used by most set messages.
-        AutorizationLevel = AutorizationLevel.LeaderOrClient;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 
     [DataContract]

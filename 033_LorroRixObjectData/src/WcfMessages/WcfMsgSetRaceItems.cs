@@ -12,7 +12,7 @@ public class WcfMsgSetRaceItems : WcfMessageLorroRix<WcfMsgSetRaceItems.Argument
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     /// <summary>

@@ -13,7 +13,7 @@ public class WcfMsgSetRaceMessages : WcfMessageLorroRix<WcfMsgSetRaceMessages.Ar
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     /// <summary>
@@ -65,7 +65,7 @@ public class WcfMsgSetRaceMessages : WcfMessageLorroRix<WcfMsgSetRaceMessages.Ar
         /// </summary>
         [DataMember(Order = 3)] public readonly string ErrorMsg;
 
-        public Results(RaceMessage[] raceMessages, Guid instanceId, string errorMsg)
+        public Results(RaceMessage[] raceMessages, Guid instanceId, string errorMsg = null)
         {
             RaceMessages = raceMessages;
             InstanceId = instanceId;

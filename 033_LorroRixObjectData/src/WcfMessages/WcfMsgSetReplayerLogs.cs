@@ -14,7 +14,7 @@ public class WcfMsgSetReplayerLogs : WcfMessageLorroRix<WcfMsgSetReplayerLogs.Ar
         : base(args)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.LeaderOrClient;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 
     /// <summary>

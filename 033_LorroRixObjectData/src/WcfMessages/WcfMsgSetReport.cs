@@ -15,7 +15,7 @@ public class WcfMsgSetReport : WcfMessageLorroRix<WcfMsgSetReport.Arguments, Wcf
         : base(arg, true)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ public class WcfMsgSetSession : WcfMessageLorroRix<WcfMsgSetSession.Arguments, W
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]
@@ -68,7 +68,7 @@ public class WcfMsgSetSession : WcfMessageLorroRix<WcfMsgSetSession.Arguments, W
         /// </summary>
         [DataMember(Order = 5)] public readonly string ErrorMsg;
 
-        public Results(Session session, Guid instanceId, Track trackSession, long deletedTrackId, string errorMsg)
+        public Results(Session session, Guid instanceId, Track trackSession = null, long deletedTrackId = 0, string errorMsg = null)
         {
             Session = session;
             InstanceId = instanceId;

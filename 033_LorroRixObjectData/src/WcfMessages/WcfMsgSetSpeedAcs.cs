@@ -15,7 +15,7 @@ public class WcfMsgSetSpeedAcs : WcfMessageLorroRix<WcfMsgSetSpeedAcs.Arguments,
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]
@@ -65,7 +65,7 @@ public class WcfMsgSetSpeedAcs : WcfMessageLorroRix<WcfMsgSetSpeedAcs.Arguments,
         /// </summary>
         [DataMember(Order = 3)] public readonly string ErrorMsg;
 
-        public Results(SpeedAc[] speedAcs, Guid instanceId, string errorMsg)
+        public Results(SpeedAc[] speedAcs, Guid instanceId, string errorMsg = null)
         {
             SpeedAcs = speedAcs;
             InstanceId = instanceId;

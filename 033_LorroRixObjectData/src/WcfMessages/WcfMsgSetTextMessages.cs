@@ -13,7 +13,7 @@ public class WcfMsgSetTextMessages : WcfMessageLorroRix<WcfMsgSetTextMessages.Ar
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]

@@ -12,7 +12,7 @@ public class WcfMsgSetTracks : WcfMessageLorroRix<WcfMsgSetTracks.Arguments, Wcf
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]

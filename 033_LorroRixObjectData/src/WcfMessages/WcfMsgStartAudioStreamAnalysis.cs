@@ -17,7 +17,7 @@ public class WcfMsgStartAudioStreamAnalysis : WcfMessageLorroRix<WcfMsgStartAudi
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.Leader;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 
     [DataContract]

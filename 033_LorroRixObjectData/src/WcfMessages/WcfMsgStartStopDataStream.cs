@@ -17,8 +17,13 @@ public class WcfMsgStartStopDataStream : WcfMessageLorroRix<WcfMsgStartStopDataS
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.LeaderOrClient;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
+
+    /// <summary>
+    /// For the status the server sends back, which carries only a Result.
+    /// </summary>
+    public WcfMsgStartStopDataStream() : this(null) { }
 
     [DataContract]
     public class Arguments

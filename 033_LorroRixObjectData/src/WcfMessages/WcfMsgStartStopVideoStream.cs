@@ -14,7 +14,7 @@ public class WcfMsgStartStopVideoStream : WcfMessageLorroRix<WcfMsgStartStopVide
         : base(arg)
     {
         Propagation = Atom.Network.PropagationType.ToServerAndAll;
-        AutorizationLevel = AutorizationLevel.LeaderOrClient;
+        AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 
     /// <summary>
