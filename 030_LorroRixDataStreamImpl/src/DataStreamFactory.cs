@@ -75,6 +75,6 @@ public class DataStreamFactory : IDataStreamFactory
 	/// </summary>
 	private bool IsFensatixLicense()
 	{
-		return LicenseInformation.Instance.IsFensatixLicense;
+		return LicenseInformation.Instance.IsWrxLicense;
 	}
 }

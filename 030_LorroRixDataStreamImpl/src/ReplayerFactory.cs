@@ -203,6 +203,6 @@ public class ReplayerFactory : IReplayerFactory
 	}
 	private bool IsFensatixLicense()
 	{
-		return LicenseInformation.Instance.IsFensatixLicense;
+		return LicenseInformation.Instance.IsWrxLicense;
 	}
 }

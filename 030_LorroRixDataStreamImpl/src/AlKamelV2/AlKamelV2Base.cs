@@ -261,7 +261,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
     /// Builds a "command:id:channel:json" line ending in CRLF, with null id, channel or data
     /// written as empty. For example, ("PING", null, null, null) gives "PING:::\r\n".
     /// </summary>
-    protected byte[] CreateCmdMessage(string command, string id, string channel, object data)
+    protected byte[] CreateCmdMessage(string command, string id = null, string channel = null, object data = null)
     {
         try
         {

@@ -2,8 +2,6 @@ using Atom.Core;
 using Newtonsoft.Json;
 using LorroRix.DataStream.Impl.SwissTiming.DataModel;
 using LorroRix.IService.DataStream;
-using LorroRix.ObjectData.CompetitionStructure;
-using LorroRix.ObjectData.Competitor;
 using LorroRix.ObjectData.Serializer;
 using System;
 using System.Collections.Generic;

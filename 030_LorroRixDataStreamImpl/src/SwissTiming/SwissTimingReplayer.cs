@@ -1,13 +1,10 @@
 using Atom.Core;
 using Atom.Mvp;
-using LorroRix.DataStream.Impl.SwissTiming.Builders;
 using LorroRix.DataStream.Impl.SwissTiming.DataModel;
 using LorroRix.IService;
 using LorroRix.IService.DataStream;
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.Accumulator;
 using LorroRix.ObjectData.DataStream;
-using LorroRix.ObjectData.F1TV;
 using LorroRix.ObjectData.Serializer;
 using LorroRix.ObjectData.Types;
 using LorroRix.StaticData;

@@ -18,7 +18,6 @@ using LorroRix.IService.DataStream;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Types;
 using LorroRix.StaticData;
-using LorroRix.StaticData.Util;
 
 using Session = LorroRix.DataStream.Impl.TslTiming.DataModel.Session;
 using Driver = LorroRix.ObjectData.Driver;

@@ -693,7 +693,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 
         private void HandleResult(DateTime receivedTimeUtc, object obj)
         {
-            var result = obj as Result;
+            var result = obj as DataModel.Result;
             // A result is used only when it belongs to the current session and has positive laps
             // and racing time. This also assumes _sessionInfo is not null.
             if (result == null || !result.CompetitorID.HasValue || result.CompetitorID.Value <= 0 || (result.Deleted.HasValue && result.Deleted.Value) || !result.SessionID.HasValue || result.SessionID.Value != _sessionInfo.ID || !result.Laps.HasValue || result.Laps.Value <= 0 || !result.RacingTime.HasValue || result.RacingTime.Value <= 0)
@@ -824,7 +824,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     CarId = car.Id,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.CarInPit,
+                    TimeType = TimeType.CarOutOfPit,
                     InOut_Time = inOutTime,
                     PassingTime = passingTime,
                     RaceTime = raceTime,
@@ -890,7 +890,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     CarId = car.Id,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.CarOutOfPit,
+                    TimeType = TimeType.CarInPit,
                     InOut_Time = 0,
                     PassingTime = passingTime,
                     RaceTime = raceTime,

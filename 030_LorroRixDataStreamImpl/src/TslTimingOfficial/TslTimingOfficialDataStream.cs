@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using LorroRix.DataStream.Impl.Loggers;
+using Session = LorroRix.ObjectData.Session;
 
 namespace LorroRix.DataStream.Impl.TslTimingOfficial
 {
