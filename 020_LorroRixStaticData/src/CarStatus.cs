@@ -7,6 +7,11 @@ namespace LorroRix.StaticData
     {
         Running = 0,
         InPits = 1,
-        Retired = 2
+        Retired = 2,
+
+        // Names the times and views use for the same states.
+        Out = Running, Run = Running, InRace = Running, NORMAL = Running, Stop = Running,
+        IN = InPits, OUT = InPits, Track = InPits,
+        OutAtEnd = Retired, MANUAL_FINISH_WAITING = Retired
     }
 }

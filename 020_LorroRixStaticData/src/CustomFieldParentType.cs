@@ -9,6 +9,10 @@ namespace LorroRix.StaticData
         Car = 1,
         Session = 2,
         CarSession = 3,
-        Lap = 4
+        Lap = 4,
+
+        // Names the custom field service uses for the same parents.
+        EventCar = Car,
+        LapTime = Lap
     }
 }

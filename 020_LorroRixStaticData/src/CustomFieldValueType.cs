@@ -10,6 +10,15 @@ namespace LorroRix.StaticData
         String = 0,
         Number = 1,
         Timespan = 2,
-        Enumeration = 3
+        Enumeration = 3,
+        // Whole numbers, shown in an integer column, and colours kept as text.
+        INTEGER = 4,
+        RGB = 5,
+        // Names the custom fields and views use for the same kinds.
+        Text = String, Memo = String,
+        DECIMAL = Number, Double = Number, Boolean = Number,
+        Time = Timespan, TimeSpan = Timespan,
+        EnumeratedString = Enumeration,
+        Int = INTEGER
     }
 }

@@ -17,7 +17,10 @@ namespace LorroRix.StaticData
         CONNECTING = Starting,
         Disconnected = Stopped,
         DISCONNECTED = Stopped,
-        Idle = Stopped
+        Idle = Stopped,
+        NotStarted = Stopped,
+        OffLine = Stopped,
+        OnLine = Started
     }
     /// <summary>
     /// Members have no explicit numbers, so inserting or reordering one shifts the number of every
@@ -29,6 +32,18 @@ namespace LorroRix.StaticData
         [System.ComponentModel.Description("Time of the day")] TimeOfTheDay,
         [System.ComponentModel.Description("Lap number")] LapNumber,
         [System.ComponentModel.Description("Sorted")] Sorted,
-        [System.ComponentModel.Description("Raising average")] RaisingAverage
+        [System.ComponentModel.Description("Raising average")] RaisingAverage,
+        // Axes the graphs add: laps in percent or relative to the car's first lap, sectors, pit stop times.
+        [System.ComponentModel.Description("Percent")] Percent,
+        [System.ComponentModel.Description("Lap number relative")] LapNumberRelative,
+        Sector,
+        PitStopTime,
+        StopTime,
+        // Names the graphs use for the same axes.
+        Time = RaceTime, TimeSerie = RaceTime, LAPTIME = RaceTime,
+        TimeOfDay = TimeOfTheDay, Date = TimeOfTheDay, TIMESTAMP = TimeOfTheDay, LapTime = TimeOfTheDay, CircularArea = TimeOfTheDay,
+        Lap = LapNumber, DistanceMeters = LapNumber, TRACK_DISTANCE = LapNumber,
+        TimeHack = Sorted,
+        TRACK_POSITION = RaisingAverage
     }
 }

@@ -18,6 +18,12 @@ namespace LorroRix.StaticData
         [Display(Name = "Duration (mn)")]
         Duration = 2,
         [Display(Name = "Duration (mn) and Distance (laps)")]
-        DurationAndDistance = 4
+        DurationAndDistance = 4,
+
+        // Names the sessions and views use for the same types.
+        Unknown = Not_Defined,
+        ByDistance = Distance,
+        ByTime = Duration, TimeBased = Duration, Time = Duration,
+        ByDistanceThenTime = DurationAndDistance, LapAndTime = DurationAndDistance
     }
 }

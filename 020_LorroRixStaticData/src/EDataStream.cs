@@ -32,6 +32,12 @@ namespace LorroRix.StaticData
         TSL_TIMING = Tsl_Timing,
         TSL_TIMING_OFFICIAL = Tsl_Timing_Official,
         AL_KAMEL_V2 = AlKamelV2,
-        SWISS_TIMING = SwissTiming
+        SWISS_TIMING = SwissTiming,
+
+        // Names the replayer and stream views use: no stream, the Swiss Timing files (full version
+        // log plus entry list, or a folder of them) and the stream with no timing-server replayer.
+        None = Not_Defined, Base = Not_Defined, Demo = Not_Defined,
+        FullVersion = SwissTiming, LogAndEntry = SwissTiming, Directory = SwissTiming,
+        LorroRixProtocol = Tsl_Timing
     }
 }

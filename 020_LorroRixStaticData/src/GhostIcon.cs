@@ -30,6 +30,10 @@ namespace LorroRix.StaticData
         /// each value.
         /// </summary>
         [Description(""), Value("Ghost_C.svg")]        
-        IconC
+        IconC,
+        /// <summary>
+        /// No icon chosen.
+        /// </summary>
+        None = -1
     }
 }

@@ -9,6 +9,9 @@ namespace LorroRix.StaticData
         Dash,
         Dot,
         DashDot,
-        DashDotDot
+        DashDotDot,
+        // Names the graphs use for the same styles.
+        SolidLine = Solid,
+        DashLine = Dash
     }
 }

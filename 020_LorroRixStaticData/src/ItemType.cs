@@ -44,6 +44,69 @@ namespace LorroRix.StaticData
         CheckerBlack = CheckeredFlag,
         Slow = SlowZone,
         Stopped = RacePaused,
-        VirtualSafetyCarStart = VirtualSafetyCar
+        VirtualSafetyCarStart = VirtualSafetyCar,
+
+        // Race control states the feeds send that have no item of their own.
+        RaceRestart = 27,
+        White = 28,
+        SafetyCarDeployed = 29,
+        SafetyCarInThisLap = 30,
+        SafetyCarEnding = 31,
+        Finalclassification = 32,
+        // Session status items: they tell the session runs, but carry no flag.
+        LiveTimingSop = 33,
+        Warmup = 34,
+        VisualWarmup = 35,
+        LeaderInactiv = 36,
+        StatusOther = 37,
+        SessionEndingOther = 38,
+        ClassificationOther = 39,
+        RecordingStatus = 40,
+        DynamicRaceTiming = 41,
+        Other = 42,
+        // Items of one car, which do not touch the session time.
+        CarEvent = 43,
+        CarEnterPits = 44,
+        CarLeavePits = 45,
+        TrackInaccuracy = 46,
+        // Items the user writes by hand (the view model names them Speed and PitIn), and the
+        // threshold, pit stop and stint marks.
+        RelativeTime = 47,
+        Gap = 48,
+        Threshold = 49,
+        PitStop = 50,
+        Stint = 51,
+        Speed = RelativeTime,
+        PitIn = Gap,
+        // Flags shown by their own icon.
+        FLAG_GENERAL_BLACK = 52,
+        FLAG_GENERAL_MEATBALL = 53,
+        CAR_INFO_SIC = 54,
+        FLAG_TRACK_PENALTY = 55,
+        FLAG_TRACK_RAIN = 56,
+        FLAG_CAR_BLUE_FILLED = 57,
+
+        // Names the feeds and views use for the same items. StatusC1..C8 are the session states of
+        // the TSL feed (Yellow, Green, FCY, Red, Active, Pending, Finished, Complete).
+        None = Not_Defined, Undefined = Not_Defined, NotSpecified = Not_Defined, NO_FLAG = Not_Defined,
+        Start = RaceStart, SESSION_START = RaceStart, SessionName = RaceStart, StartRace = RaceStart, Session = RaceStart,
+        End = RaceFinished, EndOfSession = RaceFinished, SessionEnd = RaceFinished, EndingRace = RaceFinished,
+        FINISHED = RaceFinished, Track = RaceFinished, StatusC8 = RaceFinished,
+        SessionStopped = RacePaused,
+        Yellow = YellowFlag, FlagYellow = YellowFlag, FLAG_TRACK_YELLOW = YellowFlag, StatusC1 = YellowFlag,
+        Sc = SafetyCar, SafetyCarEnd = SafetyCar, FlagSafetyCar = SafetyCar, SC_EXPECTED_START = SafetyCar, Formation = SafetyCar,
+        LocalYellow = SlowZone, FlagDoubleYellow = SlowZone,
+        Fcy = FullCourseYellow, FullYellow = FullCourseYellow, FCYEnd = FullCourseYellow, FlagFullCourseYellow = FullCourseYellow,
+        FLAG_TRACK_FCY = FullCourseYellow, StatusC3 = FullCourseYellow,
+        Red = RedFlag, Rf = RedFlag, RED_FLAG = RedFlag, FlagRed = RedFlag, StatusC4 = RedFlag,
+        Green = GreenFlag, GREEN_FLAG = GreenFlag, Neutralized = GreenFlag, FlagGreen = GreenFlag, FLAG_GENERAL_GREEN = GreenFlag,
+        StatusC2 = GreenFlag, USE_SessionStart = GreenFlag,
+        Chequered = CheckeredFlag, Checkered = CheckeredFlag, CHECKERED = CheckeredFlag, Finished = CheckeredFlag, StatusC7 = CheckeredFlag,
+        StatusC6 = PendingSession,
+        SessionStart = ActiveSession, StatusC5 = ActiveSession,
+        FlagVirtualSafetyCar = VirtualSafetyCar, VSC_EXPECTED_START = VirtualSafetyCar,
+        FlagCode60 = Code60, FLAG_TRACK_CODE60 = Code60, FCYLongEnd = Code60,
+        FLAG_CAR_BLUE = BlueFlag,
+        FLAG_GENERAL_WHITE = White
     }
 }

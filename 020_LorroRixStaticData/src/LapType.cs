@@ -22,6 +22,20 @@ namespace LorroRix.StaticData
         InLap = In,
         OutLap = Out,
         OUTLAP_INLAP = Out_In,
-        OnTrack = Normal
+        OnTrack = Normal,
+
+        // Lap kinds the statistics and exports name: first lap out, last lap, formation lap, grid
+        // walk and the lap in progress.
+        FirstOut = 6,
+        Last = 7,
+        FormationLap = 8,
+        GridWalk = 9,
+        InProgress = 10,
+        // Names the stints and graphs use for the same lap types.
+        NORMAL = Normal, Real = Normal, Full = Normal,
+        IN = In, InPit = In, PitInLap = In,
+        OUT = Out, PitOutLap = Out,
+        INOUT = In_Out, PitInOutLap = In_Out,
+        OUTIN = Out_In, InPitLaneOut = Out_In
     }
 }

@@ -6,6 +6,8 @@ namespace LorroRix.StaticData
     public enum MediaStreamType
     {
         Video = 0,
-        Audio = 1
+        Audio = 1,
+        // Name the video player uses for video streams.
+        Stream = Video
     }
 }

@@ -7,6 +7,9 @@ namespace LorroRix.StaticData
     {
         None,
         SodaRacingEquipement,
-        Caseliner
+        Caseliner,
+        // Names the pit board service uses.
+        Unknown = None,
+        Soda = SodaRacingEquipement
     }
 }

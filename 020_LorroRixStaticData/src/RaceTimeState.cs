@@ -6,6 +6,9 @@ namespace LorroRix.StaticData
     public enum RaceTimeState
     {
         Paused = 0,
-        Started = 1
+        Started = 1,
+        // Names the clock and views use for the same states.
+        Stopped = Paused, Stop = Paused, Undefined = Paused, WaitingForLight = Paused,
+        Running = Started, Play = Started, Race = Started, Live = Started, LOAD = Started
     }
 }

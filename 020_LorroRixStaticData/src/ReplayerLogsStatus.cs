@@ -14,6 +14,11 @@ namespace LorroRix.StaticData
         RUNNING = Started,
         RUNNING_PAUSED = Paused,
         STOPPED = Stopped,
-        Stoped = Stopped
+        Stoped = Stopped,
+        // Names the client uses for the same states and commands.
+        Idle = Started, Loaded = Started, Started_ConvertPassingToCurrentTimeOfTheDay = Started,
+        Pause = Paused, Closing = Paused, Stoped_PauseItAtAnyTime = Paused,
+        Stop = Stopped, None = Stopped, NotLoaded = Stopped,
+        Restarted = Play, Running = Play
     }
 }

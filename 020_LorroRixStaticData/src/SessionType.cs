@@ -18,6 +18,8 @@ namespace LorroRix.StaticData
         PRACTICE = Practice,
         QUALIF = Qualification,
         Qualifying = Qualification,
-        RACE = Race
+        RACE = Race,
+        QUALIFICATION = Qualification,
+        Undefined = Not_Defined
     }
 }

@@ -13,6 +13,10 @@ namespace LorroRix.StaticData
         [Description("Max laptime")]
         MaxLapTime,
         [Description("Std deviation")]
-        StandardDeviation
+        StandardDeviation,
+        // Names the stint graph uses for the same values.
+        LapMin = MinLapTime,
+        LapMax = MaxLapTime,
+        StdDev = StandardDeviation
     }
 }

@@ -6,6 +6,9 @@ namespace LorroRix.StaticData
     public enum TimingReportFileType
     {
         None = 0,
-        AlkamelAnalysisCSV = 1
+        AlkamelAnalysisCSV = 1,
+        // Names the import uses.
+        Non_Pris_En_Compte = None,
+        RCR = AlkamelAnalysisCSV
     }
 }

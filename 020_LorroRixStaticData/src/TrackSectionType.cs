@@ -25,6 +25,9 @@ namespace LorroRix.StaticData
         /// Section of former tracks, removed by the database migration.
         /// </summary>
         OPTIONAL,
+        // The pit lane drawn on the map, and the reference kind the views show.
+        PitLane,
+        KotRefComplete,
 
         // Names the track model uses for the same sections.
         IntermediateSection = Intermediary,
@@ -32,6 +35,15 @@ namespace LorroRix.StaticData
         DecelerationSection = Acceleration,
         PitinSection = IN,
         PitoutSection = OUT,
-        FL = FinishLine
+        FL = FinishLine,
+        // Names the track editor and position service use for the same sections.
+        StartFinish = FinishLine,
+        BoxInput = IN,
+        BoxOutput = OUT,
+        DetectionLoop = Marker,
+        TrackStart = Intermediary,
+        TrackSectionInOut = OUT,
+        TrackSectionTransistion = IN,
+        TrackSectionZone = CordonSection
     }
 }

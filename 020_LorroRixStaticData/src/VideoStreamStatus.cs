@@ -19,6 +19,8 @@ namespace LorroRix.StaticData
         // Names the video service uses for the same states.
         Idle = Stopped,
         RecordingKO = Error,
-        WaitingRetry = Retrying
+        WaitingRetry = Retrying,
+        Ready = Stopped,
+        Started = Recording
     }
 }

@@ -11,6 +11,14 @@ namespace LorroRix.StaticData
         Numeric = 4,
         LinearModel = 5,
         CircularModel = 6,
-        Combobox = 7
+        Combobox = 7,
+        // A check box item.
+        CHECKBOX = 8,
+        // Names the custom views use for the same items.
+        TextBox = StringSingle, LABEL = StringSingle,
+        Button = StringMulti,
+        TEXTBOX = Numeric,
+        LinearModelChart = LinearModel, BUTTON_BOOLEAN = LinearModel,
+        CircularModelChart = CircularModel, BUTTON_INT = CircularModel
     }
 }

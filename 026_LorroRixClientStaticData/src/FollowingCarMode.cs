@@ -13,6 +13,11 @@ namespace LorroRix.Client.StaticData
 		WatchedCar = 1,
 		EnemyCar = 2,
 		MyCar = 4,
-		FollowedCar = 8
+		FollowedCar = 8,
+		// Names the live track uses for the same flags.
+		Watched = WatchedCar,
+		Enemy = EnemyCar,
+		Myteam = MyCar,
+		Manual = FollowedCar
 	}
 }

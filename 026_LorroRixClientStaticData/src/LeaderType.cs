@@ -13,6 +13,10 @@ namespace LorroRix.Client.StaticData
 		/// </summary>
 		None = 0,
 		RaceLeader = 1,
-		ClassLeader = 2
+		ClassLeader = 2,
+		// Names the map and gaps use.
+		LastLaps = None,
+		Overall = RaceLeader,
+		Class = ClassLeader
 	}
 }

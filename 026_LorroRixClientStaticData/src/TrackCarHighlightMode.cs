@@ -9,6 +9,9 @@ namespace LorroRix.Client.StaticData
 		None,
 		PowerModeAttack,
 		PowerModeFanBoost,
-		SafetyCar
+		SafetyCar,
+		// Names the live track and gaps use.
+		Attack = PowerModeAttack, AttackOn = PowerModeAttack,
+		Fanboost = PowerModeFanBoost, FanboostOn = PowerModeFanBoost, PowerModeFanboost = PowerModeFanBoost
 	}
 }
