@@ -20,5 +20,10 @@ namespace LorroRix.Client.ObjectData
             }
         }
         public bool IsWrxLicense { get { return _isWRXLicense; } }
+
+        /// <summary>
+        /// The permission as the license read by LorroRix.ObjectData grants it.
+        /// </summary>
+        public bool GetPermission(LorroRix.StaticData.LorroRixPermissions permission) => LorroRix.ObjectData.Helpers.LicenseInformation.Instance.GetPermission(permission);
     }
 }

@@ -5,7 +5,7 @@ namespace Atom.Core
         /// <summary>
         /// True when both arrays are null, or have the same items in the same order.
         /// </summary>
-        public static bool ArraysEqual<T>(T[] a, T[] b)
+        public static bool ArraysEqual<T>(this T[] a, T[] b)
         {
             if (ReferenceEquals(a, b))
                 return true;

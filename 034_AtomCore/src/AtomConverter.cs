@@ -28,6 +28,8 @@ namespace Atom.Core
             return toLocalTime ? utc.ToLocalTime() : utc;
         }
 
+        public static DateTime UnixTimeStampToDateTime(this long unixTimeStamp) => UnixTimeStampToDateTime((double)unixTimeStamp);
+
         /// <summary>
         /// A duration in ms; values beyond the TimeSpan range (such as double.MaxValue for "none")
         /// give TimeSpan.MaxValue / MinValue, NaN gives zero.
@@ -47,7 +49,7 @@ namespace Atom.Core
         /// Formats a duration given in ms (or seconds) as text; see TimeSpanToString. Empty when the
         /// value is not a number.
         /// </summary>
-        public static string DoubleToFormatedTimespan(object value, bool isValueInSeconds = false, bool hideFrontZero = false,
+        public static string DoubleToFormatedTimespan(this object value, bool isValueInSeconds = false, bool hideFrontZero = false,
             string zeroDisplayFormat = null, bool hideMilliseconds = false)
         {
             double? d = ToDoubleNullable(value);

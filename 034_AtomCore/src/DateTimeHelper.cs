@@ -18,7 +18,7 @@ namespace Atom.Core
                 : DateTime.SpecifyKind(utc, DateTimeKind.Utc).ToLocalTime();
         }
 
-        public static DateTime LocalToUtc(DateTime local)
+        public static DateTime LocalToUtc(this DateTime local)
         {
             return LocalTimeOffset.HasValue
                 ? DateTime.SpecifyKind(local - LocalTimeOffset.Value, DateTimeKind.Utc)

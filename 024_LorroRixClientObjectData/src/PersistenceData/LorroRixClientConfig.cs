@@ -451,10 +451,10 @@ public class LorroRixClientConfig : ICloneable
 
           switch (_pitBoardType)
           {
-            case PitBoardType.SODA:
+            case PitBoardType.SodaRacingEquipement:
               _pitBoardConfig = new PitBoardSodaConfig();
               break;
-            case PitBoardType.CASELINER:
+            case PitBoardType.Caseliner:
               _pitBoardConfig = new PitBoardCaselinerConfig();
               break;
             // Types without a dedicated config class leave no pit board config.

@@ -1,10 +1,8 @@
 using Atom.Core;
 using Atom.Mvp.Wpf;
 using Atom.Mvp.Wpf.Controls.DataGrid;
-using Atom.Mvp.Wpf.Windows;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.Helpers;
-using LorroRix.Client.ObjectData.PredefinedViewConfigurations.Laptimes;
 
 using LorroRix.ObjectData.Types;
 using LorroRix.StaticData;

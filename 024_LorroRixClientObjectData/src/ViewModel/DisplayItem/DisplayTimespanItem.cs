@@ -3,6 +3,9 @@ using System.Windows;
 
 using LorroRix.ObjectData;
 using LorroRix.StaticData;
+using FontStretch = System.Windows.FontStretch;
+using FontStyle = System.Windows.FontStyle;
+using FontWeight = System.Windows.FontWeight;
 
 namespace LorroRix.Client.ObjectData.ViewModel.DisplayItem
 {

@@ -429,7 +429,7 @@ namespace LorroRix.Client.ObjectData.ViewModel.Scheduler
         /// <summary>
         /// Applique le jeu de couleurs qui définit le paramétrage des couleurs des items.
         /// </summary>
-        public void ApplyColors((string BlankColor, string StuntTimeColor, string RaceTimeColor, string PitEntryTimeColor, string PitStopTimeColor, string PitExitTimeColor, string PitWindowTimeColor, ValueTuple<string> carItemColor) colors)
+        public void ApplyColors((string BlankColor, string StuntTimeColor, string RaceTimeColor, string PitEntryTimeColor, string PitStopTimeColor, string PitExitTimeColor, string PitWindowTimeColor, string carItemColor) colors)
         {
             // The first two tuple entries set the row's background and foreground; the CarColor
             // setter also derives a foreground, which the explicit value then replaces.

@@ -560,22 +560,22 @@ public sealed class CurrentStintItem : SchedulerItemBase
         }
     }
 
-    public override void ApplyColors((string Color, string ForegroundColor, string FirstStintColor, string FirstStintForegroundColor, string? ExtrapolatedColor, string? ExtrapolatedForegroundColor, string? CompletedColor, string? CompletedForegroundColor) colors)
+    public override void ApplyColors((string Lap, string LapFg, string PitLap, string PitLapFg, string Cell1, string Cell2, string PitCell1, string PitCell2) colors)
     {
         if (_completedStint is not null)
         {
-            _completedStint.Color = colors.Color;
-            _completedStint.ForegroundColor = colors.ForegroundColor;
+            _completedStint.Color = colors.Lap;
+            _completedStint.ForegroundColor = colors.LapFg;
 
             _completedStint.ApplyColors(colors);
         }
 
         if (_extrapolatedStint is not null)
         {
-            _extrapolatedStint.Color = colors.Color;
+            _extrapolatedStint.Color = colors.Lap;
             // The projected part uses FirstStintForegroundColor on the shared Color. The
             // children's own ApplyColors runs afterwards and may override both values.
-            _extrapolatedStint.ForegroundColor = colors.FirstStintForegroundColor;
+            _extrapolatedStint.ForegroundColor = colors.PitLapFg;
 
             _extrapolatedStint.ApplyColors(colors);
         }

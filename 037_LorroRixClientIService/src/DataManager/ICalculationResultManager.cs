@@ -1,0 +1,9 @@
+namespace LorroRix.Client.IService.DataManager;
+
+public interface ICalculationResultManager : IReadOnlyDataManager<long, CalculationResult>
+{
+    IEnumerable<CalculationResult> GetAllCalculationResultNotNull();
+    (IEnumerable<long> carsIdsMainClass, long carIdLeaderIdAllCars) GetAllLeaderByClass();
+    CalculationResult GetCalculationResult(long carId);
+    IEnumerable<long> GetCarIds();
+}

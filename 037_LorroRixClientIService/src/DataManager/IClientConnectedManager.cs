@@ -1,0 +1,5 @@
+namespace LorroRix.Client.IService.DataManager;
+
+public interface IClientConnectedManager : IDataManager<ClientInfoList>
+{
+}

@@ -1,0 +1,7 @@
+namespace LorroRix.Client.IService.DataManager;
+
+public interface IConfigServerManager : IDataManager<LorroRixConfig>
+{
+    LorroRixConfig GetConfig();
+    void SetConfig(LorroRixConfig config, bool isAdmin);
+}

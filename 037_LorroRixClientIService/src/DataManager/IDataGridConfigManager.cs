@@ -1,0 +1,7 @@
+namespace LorroRix.Client.IService.DataManager;
+
+public interface IDataGridConfigManager
+{
+    DataGridLayouts GetDataGridLayouts(string dataGridName);
+    void SetDataGridLayouts(string dataGridName, DataGridLayouts dataGridLayouts);
+}

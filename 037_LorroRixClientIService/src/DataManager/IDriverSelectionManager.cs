@@ -1,0 +1,6 @@
+namespace LorroRix.Client.IService.DataManager;
+
+public interface IDriverSelectionManager : IDataManagerXml<ListCloneable<DriverSelection>>
+{
+    string FilePath { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace LorroRix.Client.IService.Service;
+
+public interface IServiceClientConfig
+{
+    IConfigClientManager ConfigMng { get; }
+    IDataGridConfigManager DataGridConfigMng { get; }
+    void SetUseShortNameDisplayOption(bool useDriverShortName);
+}

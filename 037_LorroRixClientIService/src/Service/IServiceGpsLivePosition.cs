@@ -1,0 +1,6 @@
+namespace LorroRix.Client.IService.Service;
+
+public interface IServiceGpsLivePosition
+{
+    void EnableReceiver();
+}

@@ -1,0 +1,5 @@
+namespace LorroRix.Client.IService.Service;
+
+public interface IServiceMediaRecord
+{
+}

@@ -1,0 +1,10 @@
+namespace LorroRix.Client.IService.Service;
+
+public interface IServiceReport
+{
+    void AskDeleteReport(long reportId);
+    IEnumerable<Report> AskGetAllReportWithoutContent();
+    void AskRenameReport(long reportId, string reportName);
+    void AskReportDatas(long reportId);
+    Result<ReportViewModel> AskSaveReport(long rpId, string reportName, byte[] reportContent);
+}
