@@ -123,7 +123,7 @@ namespace Atom.Mvp
         /// </summary>
         /// <param name="message"></param>
         /// <param name="level"></param>
-        public virtual void SubscribeMvpMsg(string message, MsgPriority level)
+        public virtual void SubscribeMvpMsg(string message, MsgPriority level = MsgPriority.Normal)
         {
             if (EventMgr != null)
             {

@@ -4,7 +4,6 @@ using Atom.Network.Rpc;
 using LorroRix.IService;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
-using LorroRix.Server.ModelMetier;
 using LorroRix.StaticData;
 using System;
 

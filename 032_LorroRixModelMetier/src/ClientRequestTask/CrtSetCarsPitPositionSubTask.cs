@@ -37,14 +37,14 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                             // Cars are changed in place before saving: OffStreet becomes Default
                             // when the flag is off, and any other position becomes OffStreet when
                             // the flag is on.
-                            if (car.PitPosition == StaticData.CarPitStopPosition.OffStreet && !track.IsFLoutsideINOUT)
+                            if (car.PitPosition == StaticData.CarPitStopPosition.FL_IN_PIT_OUT && !track.IsFLoutsideINOUT)
                             {
-                                car.PitPosition = StaticData.CarPitStopPosition.Default;
+                                car.PitPosition = StaticData.CarPitStopPosition.IN_FL_PIT_OUT;
                                 cars.Add(car);
                             }
-                            else if (car.PitPosition != StaticData.CarPitStopPosition.OffStreet && track.IsFLoutsideINOUT)
+                            else if (car.PitPosition != StaticData.CarPitStopPosition.FL_IN_PIT_OUT && track.IsFLoutsideINOUT)
                             {
-                                car.PitPosition = StaticData.CarPitStopPosition.OffStreet;
+                                car.PitPosition = StaticData.CarPitStopPosition.FL_IN_PIT_OUT;
                                 cars.Add(car);
                             }
                         }

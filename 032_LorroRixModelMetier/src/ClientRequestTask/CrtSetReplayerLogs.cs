@@ -37,7 +37,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                 {
                     switch (this.Msg.Arg.Status)
                     {
-                        case StaticData.ReplayerLogsStatus.STARTED:
+                        case StaticData.ReplayerLogsStatus.Started:
                             status = this.Mdl.SrvReplayerLogsWithTimingServer.StartServer(
                                         this.Msg.Arg.RawData,
                                         this.Msg.Arg.TypeDataStream,
@@ -48,12 +48,12 @@ namespace LorroRix.ModelMetier.ClientRequestTask
 
                         // Play and pause both receive the race time, so the replayer resumes or
                         // halts at the client's position rather than its own.
-                        case StaticData.ReplayerLogsStatus.PLAYING:
+                        case StaticData.ReplayerLogsStatus.Play:
                             status = this.Mdl.SrvReplayerLogsWithTimingServer
                                         .PlayReplayer(this.Msg.Arg.ReplayWithTimingServerRacetime, out errorMessage);
                             break;
 
-                        case StaticData.ReplayerLogsStatus.PAUSED:
+                        case StaticData.ReplayerLogsStatus.Paused:
                             status = this.Mdl.SrvReplayerLogsWithTimingServer
                                         .PauseReplayer(this.Msg.Arg.ReplayWithTimingServerRacetime, out errorMessage);
                             break;
@@ -74,7 +74,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                     // default and is answered as STOPPED.
                     switch (this.Msg.Arg.Status)
                     {
-                        case StaticData.ReplayerLogsStatus.STARTED:
+                        case StaticData.ReplayerLogsStatus.Started:
                             // Only this path passes ConvertPassingToCurrentTimeOfTheDay; the
                             // timing-server start takes no such flag.
                             status = this.Mdl.SrvReplayerLogs.StartReplayer(
@@ -86,7 +86,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                                         out errorMessage);
                             break;
 
-                        case StaticData.ReplayerLogsStatus.PAUSED:
+                        case StaticData.ReplayerLogsStatus.Paused:
                             status = this.Mdl.SrvReplayerLogs.PauseReplayer(out errorMessage);
                             break;
 

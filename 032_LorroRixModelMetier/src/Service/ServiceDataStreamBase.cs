@@ -6,7 +6,6 @@ using Atom.Mvp;
 using Atom.Network.Rpc;
 using LorroRix.IDatabase;
 using LorroRix.IService;
-using LorroRix.IService.TransponderProvider;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Types;
 using LorroRix.ObjectData.WcfMessages;
@@ -16,7 +15,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Atom.Media;
-using LibRecord.Packets.SimpleTiming;
 using NLog;
 using System.Threading;
 
@@ -25,7 +23,7 @@ namespace LorroRix.ModelMetier.Service;
 public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, IServiceDataStreamBase
 {
     #region ALL DATA IN WORKING TABLES
-    protected int[] _canUpdateRaceTimeStream = { (int)ProtocolEnum.Timing };
+    protected int[] _canUpdateRaceTimeStream = { (int)EDataStream.Tsl_Timing };
     /*
      Dictionnary<CarId, List<Gps>>   List of all Gps location (in order of receive) received during the current Lap
      */
@@ -84,13 +82,13 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                             // OnTrack.
                             if (car.Id == 0)
                             {
-                                if (car.PitPosition == CarPitStopPosition.Inside && !track.IsFLoutsideINOUT)
+                                if (car.PitPosition == CarPitStopPosition.FL_IN_PIT_OUT && !track.IsFLoutsideINOUT)
                                 {
-                                    car.PitPosition = CarPitStopPosition.OnTrack;
+                                    car.PitPosition = CarPitStopPosition.IN_FL_PIT_OUT;
                                 }
-                                else if (car.PitPosition != CarPitStopPosition.Inside && track.IsFLoutsideINOUT)
+                                else if (car.PitPosition != CarPitStopPosition.FL_IN_PIT_OUT && track.IsFLoutsideINOUT)
                                 {
-                                    car.PitPosition = CarPitStopPosition.Inside;
+                                    car.PitPosition = CarPitStopPosition.FL_IN_PIT_OUT;
                                 }
                             }
                         }
@@ -331,13 +329,13 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                         {
                             if (car.Id == 0)
                             {
-                                if (car.PitPosition == CarPitStopPosition.Inside && !track.IsFLoutsideINOUT)
+                                if (car.PitPosition == CarPitStopPosition.FL_IN_PIT_OUT && !track.IsFLoutsideINOUT)
                                 {
-                                    car.PitPosition = CarPitStopPosition.OnTrack;
+                                    car.PitPosition = CarPitStopPosition.IN_FL_PIT_OUT;
                                 }
-                                else if (car.PitPosition != CarPitStopPosition.Inside && track.IsFLoutsideINOUT)
+                                else if (car.PitPosition != CarPitStopPosition.FL_IN_PIT_OUT && track.IsFLoutsideINOUT)
                                 {
-                                    car.PitPosition = CarPitStopPosition.Inside;
+                                    car.PitPosition = CarPitStopPosition.FL_IN_PIT_OUT;
                                 }
                             }
                         }
@@ -406,7 +404,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     {
                         // Only InIn and InOut changes mark the matching lap as unused, so clients
                         // get it as removed and a new time can be computed.
-                        if (it.TimeType == TransponderTimeType.InIn || it.TimeType == TransponderTimeType.InOut)
+                        if (it.TimeType == TimeType.IN || it.TimeType == TimeType.OUT)
                         {
                             // On récupère le temps de tour associé au temps
                             var updatedLapTime = _db.TimeRepo.GetLapTimeByCarAndSessionAndLapNumber(it.CarId, it.SessionId, it.LapNumber);

@@ -77,7 +77,7 @@ namespace LorroRix.ModelMetier.Service
                     // ajout classe "non définie" si besoin
                     if (_db.ClassRepo.GetAllClassByEvent(evUpdated.Id).IsNullOrEmpty())
                     {
-                        Class newCl = Class.CreateNewClass(evUpdated.Id, addClassNonDefinie: true);
+                        Class newCl = Class.CreateNewClass(evUpdated.Id, isDefault: true);
                         newClass = _db.ClassRepo.SetClass(newCl);
                     }
 

@@ -7,10 +7,6 @@ using LorroRix.IDatabase;
 using Atom.Core;
 using LorroRix.StaticData;
 
-#if !WEB_MVP
-using LibRecord.Structure;
-using LorroRix.ObjectData.Config;
-#endif
 
 
 namespace LorroRix.ModelMetier.Service

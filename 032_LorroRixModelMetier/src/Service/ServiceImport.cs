@@ -1,6 +1,5 @@
 using Atom.Core;
 using Atom.Mvp;
-using LibRecord.GPS;
 using LorroRix.DatabaseSqlite;
 using LorroRix.IDatabase;
 using LorroRix.IService;

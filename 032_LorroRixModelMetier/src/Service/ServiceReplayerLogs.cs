@@ -240,7 +240,7 @@ namespace LorroRix.ModelMetier.Service
                     }
 
                     // Fill raw messages needed from file/datatable
-                    if (!_replayerSource.PrepareDataToReplay(rawData, ref err))
+                    if (!_replayerSource.PrepareDataToReplay(rawData, out err))
                     {
                         return ReplayerLogsStatus.STOPPED;
                     }

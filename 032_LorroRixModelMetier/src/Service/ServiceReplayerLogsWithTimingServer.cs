@@ -144,7 +144,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 					err = "Unable to initialize the replayer.";
 					return ReplayerLogsStatus.Stoped;
 				}
-				if (!_replayerSource.PrepareDataToReplay(rawData, ref err))
+				if (!_replayerSource.PrepareDataToReplay(rawData, out err))
 				{
 					return ReplayerLogsStatus.Stoped;
 				}
@@ -185,7 +185,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 					StopReplayer(out string _);
 					if (_replayerSource != null)
 					{
-						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stoped, -1, _replayerSource.LorroRixSession.Id, enableReplayer: false, saveRawDataStream: false, 0.0));
+						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stoped, -1, _replayerSource.LorroRixSession.Id, false, false, 0.0));
 						((global::Atom.Network.Rpc.Message<WcfMsgSetReplayerLogs.Arguments, WcfMsgSetReplayerLogs.Results>)(object)wcfMsgSetReplayerLogs).Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stoped, _replayerSource.LorroRixSession.Id, true);
 						_replayerSource = null;
 						base.Mdl.WcfServer.SendToAllClient(wcfMsgSetReplayerLogs);

@@ -10,7 +10,7 @@ public class ServiceRpcServerLocal : global::Atom.Mvp.Service<LorroRixModel>, gl
 {
 	public ServiceRpcServerLocal()
 	{
-		SubscribeMvpMsg("ApplicationClosing");
+		SubscribeMvpMsg("ApplicationClosing", MsgPriority.Normal);
 	}
 
 	public void StartRpcServer(IRpcServerConfiguration rpcServerConfig)

@@ -1,6 +1,5 @@
 using Atom.Network.Grpc.Server.Authentification;
 using Atom.Network.Rpc;
-using LorroRix.Server.ModelMetier;
 using LorroRix.StaticData;
 
 namespace LorroRix.ModelMetier.Service.Grpc

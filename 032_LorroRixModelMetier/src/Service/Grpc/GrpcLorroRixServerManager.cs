@@ -10,7 +10,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
     {
         public GrpcLorroRixServerManager(IBroadcasterService<IMessage> broadcasterService, IAuthentService authentService, ServerMessageHandlerBase serverMessageHandler) : base(broadcasterService, authentService, serverMessageHandler)
         {
-            SubscribeMvpMsg("ApplicationClosing");
+            SubscribeMvpMsg("ApplicationClosing", Atom.Mvp.MsgPriority.Normal);
         }
 
         public override void OnMvpMsgreceived(string message, object args)

@@ -40,7 +40,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
             }
             _ = Task.Run(async () =>
             {
-                await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg));
+                await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg, default));
             });
         }
 
@@ -60,7 +60,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
                 case PropagationType.AllClients:
                     _ = Task.Run(async () =>
                     {
-                        await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg));
+                        await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg, default));
                     });
                     break;
                 case PropagationType.JustTarget:

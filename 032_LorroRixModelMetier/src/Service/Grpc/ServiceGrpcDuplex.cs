@@ -63,7 +63,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
         {
             if (msg.Propagation == PropagationType.AllClients)
             {
-                _messageHandler.WorkCommandFinished(msg);
+                _messageHandler.WorkCommandFinished(msg, null);
             }
             else
             {

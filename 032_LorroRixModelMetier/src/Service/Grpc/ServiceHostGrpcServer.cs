@@ -5,7 +5,6 @@ using Atom.Mvp;
 using Castle.Windsor;
 using Microsoft.Extensions.Logging.Abstractions;
 using LorroRix.IService;
-using LorroRix.Server.ModelMetier;
 using System;
 
 namespace LorroRix.ModelMetier.Service.Grpc
@@ -18,7 +17,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
 
         public ServiceHostGrpcServer()
         {
-            SubscribeMvpMsg("ApplicationClosing");
+            SubscribeMvpMsg("ApplicationClosing", MsgPriority.Normal);
         }
 
         public void StartRpcServer(IRpcServerConfiguration rpcServerConfig)
