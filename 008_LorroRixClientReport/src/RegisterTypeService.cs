@@ -53,9 +53,9 @@ public static class RegisterTypeService
     public static IEnumerable<Type> GetKnownTypes()
     {
         List<Type> enums = new List<Type>() { 
-            typeof(StaticData.AxisType),
-            typeof(StaticData.LapType),
-            typeof(StaticData.SpeedType)
+            typeof(LorroRix.StaticData.AxisType),
+            typeof(LorroRix.StaticData.LapType),
+            typeof(LorroRix.StaticData.SpeedType)
         };
 
         List<Type> persistentdata = new List<Type>()

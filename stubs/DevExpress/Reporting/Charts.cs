@@ -93,6 +93,7 @@ namespace DevExpress.XtraCharts
         public DefaultBoolean CrosshairLabelVisibility { get; set; }
         public DefaultBoolean LabelsVisibility { get; set; }
         public string ArgumentDataMember { get; set; }
+        public object DataSource { get; set; }
         public List<string> ValueDataMembers { get; } = new();
         public SeriesViewBase View { get; set; }
     }

@@ -17,15 +17,12 @@ namespace DevExpress.Xpf.Charts
     public enum VerticalPosition { TopOutside, Top, Center, Bottom, BottomOutside }
     public enum SurfaceVisualizationMode { Solid, Grid, Wireframe }
 
-    public interface IAxisLabelFormatter
-    {
-        string GetAxisLabelText(object axisValue);
-    }
+    public interface IAxisLabelFormatter : DevExpress.Charts.Native.IAxisLabelFormatterCore { }
 
     public class ChartElement : Control { }
 
     /// <summary>A value range; the actual values are the set ones, SetAuto clears them.</summary>
-    public class Range : DependencyObject
+    public class Range : DependencyObject, DevExpress.Charts.Native.IAxisRange
     {
         public static readonly DependencyProperty MinValueProperty = DependencyProperty.Register(nameof(MinValue), typeof(object), typeof(Range));
         public static readonly DependencyProperty MaxValueProperty = DependencyProperty.Register(nameof(MaxValue), typeof(object), typeof(Range));
@@ -40,10 +37,20 @@ namespace DevExpress.Xpf.Charts
         public void SetMinMaxValues(object min, object max) { MinValue = min; MaxValue = max; }
     }
 
-    public class AxisLabel : ChartElement
+    public class AxisLabel : ChartElement, DevExpress.Charts.Native.IAxisLabel
     {
         public DataTemplate ElementTemplate { get; set; }
         public string TextPattern { get; set; }
+        public IAxisLabelFormatter Formatter { get; set; }
+        DevExpress.Charts.Native.IAxisLabelFormatterCore DevExpress.Charts.Native.IAxisLabel.Formatter => Formatter;
+    }
+
+    /// <summary>Numeric or date-time scale settings of an axis.</summary>
+    public class ScaleOptions : DevExpress.Charts.Native.INumericScaleOptions, DevExpress.Charts.Native.IDateTimeScaleOptions
+    {
+        public DevExpress.XtraCharts.ScaleMode ScaleMode { get; set; }
+        public DevExpress.XtraCharts.DateTimeMeasureUnit MeasureUnit { get; set; } = DevExpress.XtraCharts.DateTimeMeasureUnit.Day;
+        public DevExpress.XtraCharts.DateTimeGridAlignment GridAlignment { get; set; } = DevExpress.XtraCharts.DateTimeGridAlignment.Day;
     }
 
     public class AxisTitle : ContentControl { }
@@ -53,7 +60,7 @@ namespace DevExpress.Xpf.Charts
         public object Value { get; set; }
     }
 
-    public class Axis : ChartElement
+    public class Axis : ChartElement, DevExpress.Charts.Native.IAxisData
     {
         public Range WholeRange { get; set; }
         public Range VisualRange { get; set; }
@@ -66,6 +73,13 @@ namespace DevExpress.Xpf.Charts
         public bool GridLinesVisible { get; set; }
         public bool GridLinesMinorVisible { get; set; }
         public bool Interlaced { get; set; }
+        public ScaleOptions NumericScaleOptions { get; } = new();
+        public ScaleOptions DateTimeScaleOptions { get; } = new();
+        DevExpress.Charts.Native.IAxisLabel DevExpress.Charts.Native.IAxisData.Label => ActualLabel;
+        DevExpress.Charts.Native.INumericScaleOptions DevExpress.Charts.Native.IAxisData.NumericScaleOptions => NumericScaleOptions;
+        DevExpress.Charts.Native.IDateTimeScaleOptions DevExpress.Charts.Native.IAxisData.DateTimeScaleOptions => DateTimeScaleOptions;
+        DevExpress.Charts.Native.IAxisRange DevExpress.Charts.Native.IAxisData.WholeRange => ActualWholeRange;
+        DevExpress.Charts.Native.IAxisRange DevExpress.Charts.Native.IAxisData.VisualRange => ActualVisualRange;
     }
 
     public class Axis2D : Axis { }
@@ -171,7 +185,8 @@ namespace DevExpress.Xpf.Charts
     public delegate void XYDiagram2DZoomEventHandler(object sender, XYDiagram2DZoomEventArgs e);
     public delegate void XYDiagram2DScrollEventHandler(object sender, XYDiagram2DScrollEventArgs e);
 
-    public class XYDiagram2D : Diagram
+    /// <summary>Its axes are also read through the chart core interface, as the print export does.</summary>
+    public class XYDiagram2D : Diagram, DevExpress.Charts.Native.IXYDiagram
     {
         public static readonly DependencyProperty SeriesAxisYProperty = DependencyProperty.RegisterAttached("SeriesAxisY", typeof(SecondaryAxisY2D), typeof(XYDiagram2D));
         public static void SetSeriesAxisY(XYSeries series, SecondaryAxisY2D axis) => series.SetValue(SeriesAxisYProperty, axis);
@@ -182,6 +197,8 @@ namespace DevExpress.Xpf.Charts
         public AxisX2D ActualAxisX => AxisX ??= new AxisX2D();
         public AxisY2D ActualAxisY => AxisY ??= new AxisY2D();
         public ObservableCollection<SecondaryAxisY2D> SecondaryAxesY { get; } = new();
+        DevExpress.Charts.Native.IAxisData DevExpress.Charts.Native.IXYDiagram.AxisX => ActualAxisX;
+        DevExpress.Charts.Native.IAxisData DevExpress.Charts.Native.IXYDiagram.AxisY => ActualAxisY;
         public Pane DefaultPane { get; } = new();
         public bool EnableAxisXNavigation { get; set; }
         public bool EnableAxisYNavigation { get; set; }
