@@ -153,7 +153,7 @@ namespace Atom.Mvp.Wpf
         /// </summary>
         private void OnSendLayoutInformation(LayoutAction action)
         {
-            if (action == LayoutAction.Restored && IsLayoutLoadIncomplete)
+            if (action == LayoutAction.LayoutLoaded && IsLayoutLoadIncomplete)
             {
                 var dock = DockManager as Controls.AtomDockDx;
                 if (dock == null)

@@ -5,7 +5,6 @@ namespace Atom.Mvp.Wpf
     using System.Diagnostics;
     using System.Runtime.CompilerServices;
     using System.Windows.Input;
-    using Core.Audit;
 
     /// <summary>
     /// Represents a base class for a presenter class that interacts with IViewBaseWpf.

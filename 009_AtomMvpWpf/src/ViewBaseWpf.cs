@@ -5,7 +5,6 @@ using DevExpress.Xpf.Layout.Core;
 using Atom.Core;
 using Atom.Mvp.Wpf.Controls;
 using Atom.Mvp.Wpf.Views;
-using Atom.Threading;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

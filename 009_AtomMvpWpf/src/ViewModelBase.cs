@@ -1,5 +1,4 @@
 using Atom.Core;
-using Atom.Threading;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;

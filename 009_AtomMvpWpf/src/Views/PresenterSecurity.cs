@@ -8,7 +8,7 @@ using Atom.Mvp.Wpf.Views.Interfaces;
 
 namespace Atom.Mvp.Wpf.Views
 {
-    public class PresenterSecurity : PresenterBaseWpf<IViewSecurity>
+    public class PresenterSecurity : PresenterBaseWpf<IViewSecurity>, IPresenterAppSecurity
     {
         /// <summary>
         /// Passes true as the second base argument, unlike the other presenters here.
@@ -18,6 +18,13 @@ namespace Atom.Mvp.Wpf.Views
         {
             Refresh();
         }
+
+        /// <summary>
+        /// Runs the licence check again (AppStarter hands it to the view).
+        /// </summary>
+        public bool CheckSecurity() => AtomSecurity.CheckSecurity((Application.Current as IApp)?.Infos.SecurityString);
+
+        public void CloseView(bool isSecuritySuccess) => CloseView();
 
         public RelayCommand OpenFileCmd
         {
