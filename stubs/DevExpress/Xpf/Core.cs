@@ -106,7 +106,23 @@ namespace DevExpress.Xpf.Core.Native
 
 namespace DevExpress.Xpf.Core.Serialization
 {
-    public class LayoutUpgradeEventArgs : EventArgs { }
+    public class LayoutUpgradeEventArgs : EventArgs
+    {
+        public string PreviousVersion { get; set; }
+    }
+
+    public delegate void LayoutUpgradeEventHandler(object sender, LayoutUpgradeEventArgs e);
+
+    /// <summary>Layout versions and upgrade handlers of controls; the stand-in restores no layout, so handlers are only kept.</summary>
+    public static class DXSerializer
+    {
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, List<LayoutUpgradeEventHandler>> Handlers = new();
+        public static readonly DependencyProperty LayoutVersionProperty = DependencyProperty.RegisterAttached("LayoutVersion", typeof(string), typeof(DXSerializer));
+
+        public static void AddLayoutUpgradeHandler(DependencyObject d, LayoutUpgradeEventHandler handler) => Handlers.GetOrCreateValue(d).Add(handler);
+        public static void RemoveLayoutUpgradeHandler(DependencyObject d, LayoutUpgradeEventHandler handler) => Handlers.GetOrCreateValue(d).Remove(handler);
+        public static void SetLayoutVersion(DependencyObject d, string version) => d.SetValue(LayoutVersionProperty, version);
+    }
 }
 
 namespace DevExpress.Xpf.Gauges
