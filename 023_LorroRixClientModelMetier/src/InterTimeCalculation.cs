@@ -250,10 +250,10 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
             }
             
             // The ideal lap is only set once a best lap exists, and is the sum of each best
-            // sector's TheoLaptimePart.
+            // sector's IntermediaryTime.
             if (context.Result.LaptimeResult.BestLaptime > 0)
             {
-                context.Result.LaptimeResult.IdealLaptime = this.bestIntertimes?.Sum(e => e.Value.TheoLaptimePart) ?? 0;
+                context.Result.LaptimeResult.IdealLaptime = this.bestIntertimes?.Sum(e => e.Value.IntermediaryTime) ?? 0;
             }
         }
         catch (Exception e)

@@ -3,7 +3,7 @@ using Atom.Core;
 /// <summary>
 /// A value type; a default instance holds null strings and zero numbers.
 /// </summary>
-internal struct LapRecord
+internal partial struct LapRecord
 {
     private long pn;
   

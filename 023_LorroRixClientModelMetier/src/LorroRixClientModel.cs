@@ -15,37 +15,13 @@ using Atom.Mvp.Lib.ServerConnectionView;
 using Atom.Mvp.WebApi;
 
 using LorroRix.Initialization;
-using LorroRix.IService;
 using LorroRix.StaticData;
 using LorroRix.StrategyEngine.Core;
-using LorroRix.StrategyEngine.Endurance.Model;
 using LorroRix.StrategyEngine.Zenvetor.Model;
 
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.Car;
-using LorroRix.ObjectData.Data;
-using LorroRix.ObjectData.Driver;
-using LorroRix.ObjectData.Event;
-using LorroRix.ObjectData.File;
 using LorroRix.ObjectData.Helpers;
-using LorroRix.ObjectData.InOutReport;
-using LorroRix.ObjectData.InterTime;
-using LorroRix.ObjectData.Local;
-using LorroRix.ObjectData.PitBoard;
-using LorroRix.ObjectData.RaceItem;
-using LorroRix.ObjectData.RaceMsg;
-using LorroRix.ObjectData.RaceParameters;
-using LorroRix.ObjectData.RaceStatistics;
-using LorroRix.ObjectData.Report;
-using LorroRix.ObjectData.Report.Base;
-using LorroRix.ObjectData.Report.Class;
-using LorroRix.ObjectData.Report.Overall;
-using LorroRix.ObjectData.Report.Race;
-using LorroRix.ObjectData.Config;
 using LorroRix.ObjectData.Serializer;
-using LorroRix.ObjectData.Session;
-using LorroRix.ObjectData.TextMessages;
-using LorroRix.ObjectData.Track;
 using LorroRix.ObjectData.Types;
 using LorroRix.ObjectData.WcfMessages;
 
@@ -55,13 +31,7 @@ using LorroRix.Client.ModelMetier.DataManager;
 using LorroRix.Client.StaticData;
 using LorroRix.Client.ObjectData;
 using LorroRix.Client.ObjectData.Calculation;
-using LorroRix.Client.ObjectData.CustomFieldsValue;
-using LorroRix.Client.ObjectData.CustomField;
-using LorroRix.Client.ObjectData.Data;
-using LorroRix.Client.ObjectData.LastGps;
 using LorroRix.Client.ObjectData.PersistenceData;
-using LorroRix.Client.ObjectData.StintReport;
-using LorroRix.Client.ObjectData.TimingReport;
 
 namespace LorroRix.Client.ModelMetier
 {
@@ -712,16 +682,16 @@ namespace LorroRix.Client.ModelMetier
 				// Must precede the Read calls below so the config files can be found in the seeded
 				// folder on first run.
 				InitDataFolder();
-				// Each manager reads its file with ignoreIfNotExist, so a missing file leaves
-				// defaults instead of failing startup.
+				// Read leaves the defaults when a file is missing, instead of failing
+				// startup.
 				ConfigMng.FilePath = PathTools.GetApplicationLocalAppDataPath(_pathFolderConfig, false);
-				ConfigMng.Read(ignoreIfNotExist: true);
+				ConfigMng.Read();
 				DataGridConfigMng.FilePath = PathTools.GetApplicationLocalAppDataPath(_pathFolderDataGridConfig, false);
-				DataGridConfigMng.Read(ignoreIfNotExist: true);
+				DataGridConfigMng.Read();
 				CarSelectionManager.FilePath = PathTools.GetApplicationLocalAppDataPath(_pathFolderCarSelectionConfig, false);
-				CarSelectionManager.Read(ignoreIfNotExist: true);
+				CarSelectionManager.Read();
 				DriverSelectionManager.FilePath = PathTools.GetApplicationLocalAppDataPath(_pathFolderDriverSelectionConfig, false);
-				DriverSelectionManager.Read(ignoreIfNotExist: true);
+				DriverSelectionManager.Read();
 
 				_srvWcfClient = Kernel.Resolve<IServiceRpcClient>();
 				_srvContextSelector = Kernel.Resolve<IServiceContextSelector>();
@@ -803,7 +773,7 @@ namespace LorroRix.Client.ModelMetier
 				_srvContextSelector.LoadContextFromConfig();
 
 				SendMvpMsg("UpdateProgressStatus", "Loading stream config...");
-				_srvWcfClient.SendWcfMsgSynchrone(new WcfMsgGetVideoStreamServiceInfo());
+				_srvWcfClient.SendWcfMsgSynchrone(new WcfMsgGetVideoStreamServiceInfo(null));
 
 				_srvContextSelector.LoadCurrentEventData();
 				_srvContextSelector.LoadCurrentSessionData();
@@ -819,7 +789,7 @@ namespace LorroRix.Client.ModelMetier
 			/// </summary>
 			public void StartWebApiServer()
 			{
-				if (!LicenseInformation.Instance.GetPermission(LorroRixPermissions.LorroRix_WebApi))
+				if (!LorroRix.ObjectData.Helpers.LicenseInformation.Instance.GetPermission(LorroRixPermissions.LorroRix_WebApi))
 				{
 					return;
 				}

@@ -50,7 +50,7 @@ internal sealed partial class RankingBlock : CalculationBlocBase
                 string carClassStr = Model.CarManager.GetCarClass(carResult.CarId);
                 if (string.IsNullOrEmpty(carClassStr))
                 {
-                    carClassStr = LorroRixConstants.RCT_DEFAULT_CAR_CLASS;
+                    carClassStr = LorroRix.ObjectData.Class.DEFAULTCLASSNAME;
                 }
                 if (context.Session.SessionType != SessionType.Practice)
                 {

@@ -3,7 +3,7 @@ using Atom.Core;
 /// <summary>
 /// A value type, so assigning it copies every field and changes to a copy never reach the original.
 /// </summary>
-internal struct Sample
+internal partial struct Sample
 {
     private double pi;
 

@@ -198,13 +198,13 @@ internal sealed class StintCalculation : CalculationBlocBase
                         }
 
                         StintAccumulator stintResult = _strintResultsWorkingList[_currentStint.GetStintNumber()];
-                        stintResult.AddDuration(lap.PitInfos.PitOutRacetime - (_currentStint.GetStintStartTime() ?? 0));
+                        stintResult.AddDuration(lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime());
 
                         _currentStint.SetStintNumber(_strintResultsWorkingList.Keys.Last() + 1);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitOutRacetime);
                         // This runs after the start time has been set to the pit-out time, so the
                         // added difference is always zero.
-                        _currentStint.SetStintStartPassingTime((Int64)(_currentStint.GetStintStartPassingtime() + (lap.PitInfos.PitOutRacetime - (_currentStint.GetStintStartTime() ?? 0))));
+                        _currentStint.SetStintStartPassingTime((Int64)(_currentStint.GetStintStartPassingtime() + (lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime())));
                     }
                 };
 

@@ -3,7 +3,6 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
     using Atom.Core;
     using LorroRix.Client.ModelMetier.CalculationEngine.CalculationBlocs;
     using LorroRix.Client.ObjectData.Calculation;
-    using LorroRix.Client.ObjectData.Event;
     using LorroRix.ObjectData.Calculation;
     using System;
     using System.Collections.Generic;

@@ -3,7 +3,6 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
     using Atom.Mvp;
     using LorroRix.ObjectData;
     using LorroRix.ObjectData.Calculation;
-    using LorroRix.ObjectData.Event;
     using LorroRix.ObjectData.Helpers;
     using LorroRix.StaticData;
     using LorroRix.Client.ModelMetier.CalculationEngine.CalculationBlocs;
@@ -48,9 +47,9 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
         public static ICalculationEngine CreateCalculationEngineOverAll(LorroRixClientModel model, bool useRaceTimeFilter, bool sendNotification)
         {
             return new CalculationEngineOverAll(model)                
-                .AddProcessCalculationBloc(new BestTimesBlock(model))
-                .AddProcessCalculationBloc(new RankingBlock(model))
-                .AddProcessCalculationBloc(new GapRankingBlock(model))
+                .AddBlock(new BestTimesBlock(model))
+                .AddBlock(new RankingBlock(model))
+                .AddBlock(new GapRankingBlock(model))
                 .SetUseRaceTimeFilter(useRaceTimeFilter)
                 .SetSendNotification(sendNotification)
                 ;

@@ -1,6 +1,5 @@
 using Atom.Core;
 using Atom.Mvp;
-using LorroRix.Client.Events;
 using LorroRix.Client.ModelMetier.CalculationEngine.CalculationBlocs;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.ObjectData;
@@ -35,7 +34,7 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
         {
             _carId = carId;
             // Results go into the per-car manager, keyed by the result's car.
-            _setResult = (mdl, res) => mdl.CalculByCarResultManager.AddOrUpdateCalculationResult(res);
+            _setResult = (mdl, res) => mdl.CalculByCarResultManager.SetCalculationResult(res);
         }
         #endregion
 
@@ -250,8 +249,8 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                 IList<LapExtrapolated> lapsExtrapolated = _mdl.LapExtrapolatedManager.GetExtrapolatedLaps(_carId);
                 if (!lapsExtrapolated.IsNullOrEmpty())
                 {
-                    // Extrapolated laps are processed in FromLapId order.
-                    _ctx.LapsExtrapolated = [.. lapsExtrapolated.OrderBy(e => e.FromLapId)];
+                    // Extrapolated laps are processed in lap order.
+                    _ctx.LapsExtrapolated = [.. lapsExtrapolated.OrderBy(e => e.LapNumber)];
                 }
 
                 // Must run before the pre-process pass so the running lap is part of LapsReal when
@@ -273,7 +272,7 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                     {
                         // Publishes the value read back from the manager, not _ctx.Result
                         // directly.
-                        _mdl.SendMvpMsg(CalculationResultArgs.CalculationResultArgsNotification,
+                        _mdl.SendMvpMsg(Service.ServiceMsg.MsgCalculationResults,
                             new CalculationResultArgs(_mdl.CalculByCarResultManager.GetCalculationResult(_carId))
                         );
                     }
@@ -345,8 +344,8 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
             // With no real laps, the running lap is lap 1.
             int currentLap = prevLapReal != null ? prevLapReal.LapNumber + 1 : 1;
 
-            InOutTime inTime = null;
-            InOutTime outTime = null;
+            InterTime inTime = null;
+            InterTime outTime = null;
 
             IEnumerable<InOutTime> inOuts = _mdl.SrvTimes.GetAllInOutTimesByCarAndSession(carId, session.Id, _useRaceTimeFilter);
             int nbPits = 0;

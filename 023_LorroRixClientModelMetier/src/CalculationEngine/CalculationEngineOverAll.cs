@@ -1,6 +1,5 @@
 using Atom.Core;
 using Atom.Mvp;
-using LorroRix.Client.Events;
 using LorroRix.Client.ModelMetier.CalculationEngine.CalculationBlocs;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.ObjectData;
@@ -70,7 +69,7 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                     _mdl.CalculationOverallResultManager.SetOverallCalculationResult(_ctx.Result);
                     if (_sendNotification)
                     {
-                        _mdl.SendMvpMsg(CalculationResultArgs.CalculationResultArgsNotification,
+                        _mdl.SendMvpMsg(Service.ServiceMsg.MsgCalculationResults,
                             new CalculationResultArgs(_mdl.CalculationOverallResultManager.GetOverallCalculationResult() ?? new CalculationResult() { CarId = long.MinValue }, false)
                             {
                                 IsOverallResult = true

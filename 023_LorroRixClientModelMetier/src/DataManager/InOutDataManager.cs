@@ -21,7 +21,7 @@ public class InOutDataManager : DataManagerHierarchicalConcurrentDictionnaryRead
     /// </summary>
     /// <param name="carId">Id de la voiture</param>
     /// <param name="sessionId">Id de la session</param>
-    public IEnumerable<InOutTime> GetAllInOutTimesByCarAndSessionFilteredByRaceTime(long carId, long sessionId, double raceTimeFilter) => this.GetValueByParent(carId, io => io.SessionId == sessionId && io.StartTime > raceTimeFilter);
+    public IEnumerable<InOutTime> GetAllInOutTimesByCarAndSessionFilteredByRaceTime(long carId, long sessionId, double raceTimeFilter) => this.GetValueByParent(carId, io => io.SessionId == sessionId && io.RaceTime < raceTimeFilter);
 
     /// <summary>
     /// Récupère tous les InOutTime liés à un SessionId précis

@@ -33,7 +33,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         return ret;
       }
 
-      foreach (var interTime in ItemDictionnary.Values)
+      foreach (var interTime in Values)
       {
         if (interTime.SessionId == sessionId && interTime.TimeType < TimeType.S7ExtraSectionSTart)
         {
@@ -98,7 +98,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         return ret;
       }
 
-      foreach (var interTime in ItemDictionnary.Values)
+      foreach (var interTime in Values)
       {
         if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.LoopSTart &&
             interTime.TimeType <= TimeType.LoopSTartingTime)
@@ -282,7 +282,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         return ret;
       }
 
-      foreach (var interTime in ItemDictionnary.Values)
+      foreach (var interTime in Values)
       {
         if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.S7ExtraSectionSTart &&
             interTime.TimeType <= TimeType.S7ExtraSectionSTartingTime)
@@ -343,7 +343,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         return ret;
       }
 
-      foreach (var interTime in ItemDictionnary.Values)
+      foreach (var interTime in Values)
       {
         if (interTime.SessionId == sessionId && interTime.TimeType >= start && interTime.TimeType <= end)
         {
@@ -392,7 +392,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
       }
 
       // Each match is deleted while the store's values are being enumerated.
-      foreach (var interTime in ItemDictionnary.Values)
+      foreach (var interTime in Values)
       {
         if (interTime.SessionId == sessionId)
         {

@@ -38,7 +38,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         {
             // Picks items flagged as the race start; if a session holds several, the first the
             // base lookup returns is taken and the others are ignored.
-            IList<RaceItem> raceItems = GetValueByParent(sessionId, ri => ri.RaceStartItem);
+            IList<RaceItem> raceItems = GetValueByParent(sessionId, ri => ri.ItemType == LorroRix.StaticData.ItemType.RaceStart);
             if (raceItems != null && raceItems.Count > 0)
             {
                 return raceItems[0];

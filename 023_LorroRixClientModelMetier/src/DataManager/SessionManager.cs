@@ -29,7 +29,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
         {
             // Sorted by date and copied to an array, so callers get a fixed snapshot in time order
             // that later changes do not alter.
-            return Values?.Where(s => s.EventId == eventId).OrderBy(s => s.Date).ToArray() ?? Enumerable.Empty<Session>();
+            return Values?.Where(s => s.EventId == eventId).OrderBy(s => s.DateSession).ToArray() ?? Enumerable.Empty<Session>();
         }
 
         public void SetSession(Session item)

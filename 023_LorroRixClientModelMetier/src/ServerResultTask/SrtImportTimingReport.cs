@@ -34,7 +34,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
 					if (!string.IsNullOrEmpty(Msg.Result.ErrorMsg) && Mdl.InstanceID == Msg.Result.InstanceId)
 					{
 						Mdl.Logger.Error(Msg.Result.ErrorMsg);
-						NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.LOG_ERROR, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Import Timing Report" };
+						NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.Error, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Import Timing Report" };
 						Mdl.SendMvpMsg(LorroRixClientModel.SetAlertNotification, mni);
 						return;
 					}

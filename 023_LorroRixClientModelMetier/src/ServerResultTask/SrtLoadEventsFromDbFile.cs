@@ -31,7 +31,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
 				if (Msg != null && Msg.Result != null && !string.IsNullOrEmpty(Msg.Result.ErrorMsg) && Mdl.InstanceID == Msg.Result.InstanceId)
 				{
 					Mdl.Logger.Error(Msg.Result.ErrorMsg);
-					NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.LOG_ERROR, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Import Event" };
+					NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.Error, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Import Event" };
 					Mdl.SendMvpMsg(LorroRixClientModel.SetAlertNotification, mni);
 				}
 			}

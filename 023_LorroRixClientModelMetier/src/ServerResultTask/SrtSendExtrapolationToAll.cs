@@ -41,7 +41,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
 					// The laps returned by the calculation service replace the received ones in
 					// Msg.Result, so listeners get the processed list while car, instance and
 					// clear flag are kept.
-					IEnumerable<Calculation.LapExtrapolated> extrapolatedLaps = Mdl.SrvCalcul.SetExtrapolatedLaps(Msg.Result.CarId, Msg.Result.ExtrapolatedLaps);
+					IEnumerable<LorroRix.ObjectData.Calculation.LapExtrapolated> extrapolatedLaps = Mdl.SrvCalcul.SetExtrapolatedLaps(Msg.Result.CarId, Msg.Result.ExtrapolatedLaps);
 					Msg.Result = new WcfMsgSendExtrapolationToAll.Results(Msg.Result.CarId, extrapolatedLaps, Msg.Result.InstanceId, Msg.Result.ClearAllBeforeSet);
 					Mdl.SendMvpMsg(LorroRixClientModel.SendExtrapolationToAllResult, Msg.Result);
 				}

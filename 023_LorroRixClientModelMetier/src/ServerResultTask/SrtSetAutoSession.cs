@@ -1,7 +1,6 @@
 using Atom.Mvp;
 using Atom.Network.Rpc;
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.Exceptions;
 using LorroRix.ObjectData.WcfMessages;
 using System;
 
@@ -57,7 +56,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
 						if (!string.IsNullOrEmpty(Msg.Result.ErrorMsg))
 						{
 							Mdl.Logger.Error(Msg.Result.ErrorMsg);
-							NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.LOG_ERROR, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Set AutoSession" };
+							NotificationItem mni = new NotificationItem() { Date = DateTime.Now, Level = NotificationItem.NotificationLevel.Error, Message = Msg.Result.ErrorMsg, NotificationSource = "Import Event", Title = "Set AutoSession" };
 							Mdl.SendMvpMsg(LorroRixClientModel.SetAlertNotification, mni);
 						}
 						// An id of zero or below means no usable session, so the current selection

@@ -63,7 +63,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
 								}
 								if (allCars != null)
 								{
-									var cars = allCars.Where(car => car.ClassId == oClass.Id).ToArray();
+									var cars = allCars.Where(car => string.Equals(car.Category, oClass.Name, StringComparison.InvariantCultureIgnoreCase)).ToArray();
 									if (!cars.IsNullOrEmpty())
 									{
 										// A class not yet known locally counts as changed, so all

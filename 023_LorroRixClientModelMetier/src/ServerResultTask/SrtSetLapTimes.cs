@@ -35,7 +35,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
                         NotificationItem ni = new NotificationItem
                         {
                             Date = DateTime.Now,
-                            Level = NotificationItem.NotificationLevel.error,
+                            Level = NotificationItem.NotificationLevel.Error,
                             Message = Msg.Result.ErrorMsg,
                             NotificationSource = StaticNotifType.Server,
                             Title = StaticServerResultTask.ResultTitleLapTimes

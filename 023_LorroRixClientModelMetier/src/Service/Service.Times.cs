@@ -1,3 +1,4 @@
+using Atom.Core;
 using LorroRix.Client.IService.DataManager;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.ViewModel;
@@ -10,8 +11,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LorroRix.Client.IService.Service.Events;
-using LorroRix.Client.ObjectData.ViewModel.MapGPS;
 using LorroRix.StrategyEngine.Core;
 
 namespace LorroRix.Client.ModelMetier.Service
@@ -64,7 +63,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // TimeType name.
             LoopTimeInfo[] loops = null;
             var currentTrack = Mdl.SrvTrack.GetEventTrack(Mdl.SrvContextSelector.CurrentEventId);
-            if (currentTrack?.LoopsMapping is not null) loops = JsonNetSerialier.DeserializeObject<LoopTimeInfo[]>(currentTrack.LoopsMapping);
+            if (currentTrack?.LoopsMapping is not null) loops = AtomConverter.JsonToObject<LoopTimeInfo[]>(currentTrack.LoopsMapping);
 
             // Headers cover the 49 time types starting at value 151, so header position h matches
             // TimeType 151 + h.
@@ -139,7 +138,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             XtraSectionInfo[] xtraSections = null;
             var currentTrack = Mdl.SrvTrack.GetEventTrack(Mdl.SrvContextSelector.CurrentEventId);
-            if (currentTrack?.ExtraSectionsMapping is not null) xtraSections = JsonNetSerialier.DeserializeObject<XtraSectionInfo[]>(currentTrack.ExtraSectionsMapping);
+            if (currentTrack?.ExtraSectionsMapping is not null) xtraSections = AtomConverter.JsonToObject<XtraSectionInfo[]>(currentTrack.ExtraSectionsMapping);
 
             // Ten default headers are always returned, named XtraSection_1 to XtraSection_10.
             var headers = new List<string>();
@@ -176,7 +175,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             XtraSectionInfo[] xtraSections = null;
             var currentTrack = Mdl.SrvTrack.GetEventTrack(Mdl.SrvContextSelector.CurrentEventId);
-            if (currentTrack?.ExtraSectionsMapping is not null) xtraSections = JsonNetSerialier.DeserializeObject<XtraSectionInfo[]>(currentTrack.ExtraSectionsMapping);
+            if (currentTrack?.ExtraSectionsMapping is not null) xtraSections = AtomConverter.JsonToObject<XtraSectionInfo[]>(currentTrack.ExtraSectionsMapping);
 
             var headers = new List<string>();
             for (var x = 1; x <= 10; x++)
@@ -206,11 +205,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             try
             {
-                var msg = new WcfMsgGetAllSpeedAcs(new()
-                {
-                    Id = id,
-                    IsSessionId = isSessionId
-                });
+                var msg = new WcfMsgGetAllSpeedAcs(new(id, isSessionId));
 
                 Mdl.SrvWcfClient.SendWcfMsg(msg);
             }
@@ -227,11 +222,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
             try
             {
-                var msg = new WcfMsgSetSpeedAcs(new()
-                {
-                    SpeedAcs = speedAcs.ToArray(),
-                    InstanceId = Mdl.InstanceID
-                });
+                var msg = new WcfMsgSetSpeedAcs(new(speedAcs.ToArray(), Mdl.InstanceID));
 
                 Mdl.SrvWcfClient.SendWcfMsg(msg);
             }
@@ -248,11 +239,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
             try
             {
-                var msg = new WcfMsgDeleteSpeedAcs(new()
-                {
-                    Ids = ids.ToArray(),
-                    InstanceId = Mdl.InstanceID
-                });
+                var msg = new WcfMsgDeleteSpeedAcs(new(ids.ToArray(), Mdl.InstanceID));
 
                 Mdl.SrvWcfClient.SendWcfMsg(msg);
             }
@@ -405,7 +392,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // flag, so several laps can carry the improved-overall mark.
                     var laptimes = GetAllLapTimesBySession(sessionId);
                     if (laptimes is not null)
-                        foreach (var lt in laptimes.OrderBy(l => l.Start).ToList())
+                        foreach (var lt in laptimes.OrderBy(l => l.RaceTime).ToList())
                         {
                             // Unused laps and non-positive laptimes are skipped so they can
                             // neither be flagged nor become the running best.
@@ -442,7 +429,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // flagged sector.
                     var tempListLT = new List<LaptimeViewModel>();
                     if (intertimes is not null)
-                        foreach (var it in intertimes.OrderBy(i => i.Start).ToList())
+                        foreach (var it in intertimes.OrderBy(i => i.RaceTime).ToList())
                         {
                             // Time types outside the ten slots after Intermediary_001 give an
                             // index outside 0..9 and are ignored, which keeps the array access in
@@ -484,7 +471,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     var xtraSectionTimes = GetAllXtraSectionTimesBySession(sessionId);
                     // A null result from the session query becomes an empty sequence, so the pass
                     // is skipped instead of failing.
-                    foreach (var xst in xtraSectionTimes?.OrderBy(x => x.Start).ToList() ?? Enumerable.Empty<InterTime>())
+                    foreach (var xst in xtraSectionTimes?.OrderBy(x => x.RaceTime).ToList() ?? Enumerable.Empty<InterTime>())
                     {
                         // Same ten-slot rule as the intermediaries, offset from XtraSection_001.
                         index = xst.TimeType - TimeType.XtraSection_001;

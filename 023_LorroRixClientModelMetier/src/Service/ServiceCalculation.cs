@@ -1,4 +1,5 @@
 using System;
+using static LorroRix.Client.ModelMetier.Service.ServiceMsg;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -396,7 +397,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // Calcul voiture par voiture.
                     foreach (var car in Mdl.CarManager.GetAllCarsByEvent(Mdl.SrvContextSelector.CurrentEventId, false))
                     {
-                        CalculationEngineFactory.CreateCalculationEngineLap(Mdl, car.Id, isContinuous: true, isInContinuousOverAllTyrePressCalculation: false).StartCalculation();
+                        CalculationEngineFactory.CreateCalculationEngineLap(Mdl, car.Id, true, false).StartCalculation();
 
                         // The parameter does not control the clearing above, which always happens.
                         // It only decides whether the completed-laps-for-extrapolation engine also
@@ -406,12 +407,12 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
 
                     // Calcul global
-                    CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, isContinuous: true, isInContinuousOverAllTyrePressCalculation: false).StartCalculation();
+                    CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, true, false).StartCalculation();
 
                     // When no overall result exists yet, a result with CarId long.MinValue is sent
                     // so that receivers still get an overall message.
                     SendMvpMsg(MsgServiceCalculCalculationResultsOverAllChanged, new CalculationResultArgs(Mdl.CalculationOverallResultManager.GetOverallCalculationResult() ??
-                                                                                                           new CalculationResult { CarId = long.MinValue }, isOverallResult: true) { IsOverallResult = true });
+                                                                                                           new CalculationResult { CarId = long.MinValue }, isRestartAllResult: true) { IsOverallResult = true });
 
                     // A fresh queue and background task are needed because the previous queue was
                     // completed and can no longer accept cars.
@@ -495,14 +496,14 @@ namespace LorroRix.Client.ModelMetier.Service
                         // between Count and TryTake, nothing is calculated on this pass.
                         if (_lapComputedIdsQueue.TryTake(out carId, maxAskByLoop))
                         {
-                            CalculationEngineFactory.CreateCalculationEngineLap(Mdl, carId, isContinuous: true, isInContinuousOverAllTyrePressCalculation: true).StartCalculation();
+                            CalculationEngineFactory.CreateCalculationEngineLap(Mdl, carId, true, true).StartCalculation();
                             CalculationEngineFactory.CreateCompletedLapsForExtrapolationCalculationEngine(Mdl, carId).StartCalculation();
                             needOverall = true;
 
                             if (Math.Abs((DateTime.UtcNow.TimeOfDay - refTimeOfDay).TotalMilliseconds) >= waitMsEveryCar)
                             {
                                 // Calcul global
-                                CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, isContinuous: true, isInContinuousOverAllTyrePressCalculation: true).StartCalculation();
+                                CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, true, true).StartCalculation();
 
                                 refTimeOfDay = DateTime.UtcNow.TimeOfDay;
                                 needOverall = false;
@@ -519,7 +520,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             if (Math.Abs((DateTime.UtcNow.TimeOfDay - refTimeOfDay).TotalMilliseconds) >= waitMsEveryCar)
                             {
                                 // Calcul global
-                                CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, isContinuous: true, isInContinuousOverAllTyrePressCalculation: true).StartCalculation();
+                                CalculationEngineFactory.CreateCalculationEngineOverAll(Mdl, true, true).StartCalculation();
 
                                 refTimeOfDay = DateTime.UtcNow.TimeOfDay;
                                 needOverall = false;

@@ -32,6 +32,8 @@ namespace LorroRix.Client.ModelMetier.Service
         /// </summary>
         private readonly List<double> _listDistances;
 
+        private const string CstPathAppDataForKml = @"\TmpKmlFile.kml";
+        private const string CstPathAppDataForDis = @"\TmpDisFile.dis";
         private DataManagerKml _dataManagerKml;
         public ILastITimeObjectManager LastITimeObjectManager => Mdl.LastITimeObjectManager;
         public DataManagerKml DataManagerKml => _dataManagerKml;
@@ -361,7 +363,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // instant is chosen.
                     double lapTimeDelay = lt.RaceTime - raceTime;
                     double timeDelay = (lt.ReceivedTime > 0 ? lt.ReceivedTime : lt.PassingTime) - lapTimeDelay;
-                    GpsLight gps = gpsInfo.Positions.LastOrDefault(p => p.PassingTime <= timeDelay);
+                    GpsLight gps = gpsInfo.Positions.LastOrDefault(p => p.ReceiveTime <= timeDelay);
 
                     if (gps != null)
                     {

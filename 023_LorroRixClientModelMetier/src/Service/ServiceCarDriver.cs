@@ -6,10 +6,10 @@ using Atom.Mvp;
 using LorroRix.IService.DataManager;
 using LorroRix.ModelMetier;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ObjectData.ObjectData;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.IService.DataManager;
 using LorroRix.ObjectData;
+using LorroRix.StaticData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.Client.ObjectData.Helpers;
 
@@ -18,7 +18,7 @@ namespace LorroRix.Client.ModelMetier.Service
     /// <summary>
     /// ServiceCarDriver
     /// </summary>
-    public class ServiceCarDriver : Service<LorroRixClientModel>, IServiceCarDriver, IService
+    public class ServiceCarDriver : Service<LorroRixClientModel>, IServiceCarDriver, Atom.Mvp.IService
     {
         private AlphanumComparator amy = new AlphanumComparator();
 
@@ -222,7 +222,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // An empty class falls back to the default class name, so the IsNullOrEmpty checks
                 // on carClass further down are always false.
-                carClass = Class.DefaultName;
+                carClass = Class.DEFAULTCLASSNAME;
             }
 
             // A negative car id marks a ghost car, and its colour is always passed through the
@@ -323,7 +323,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // The default class name, in any case, is sent as a null category.
                 // GetDisplayCarColor and the ghost lookups then map an empty category back to the
                 // default class.
-                if (!string.IsNullOrEmpty(car.Category) && car.Category.Equals(Class.DefaultName, StringComparison.InvariantCultureIgnoreCase))
+                if (!string.IsNullOrEmpty(car.Category) && car.Category.Equals(Class.DEFAULTCLASSNAME, StringComparison.InvariantCultureIgnoreCase))
                 {
                     car.Category = null;
                 }
@@ -484,8 +484,8 @@ namespace LorroRix.Client.ModelMetier.Service
             }
 
             // A car only counts as marked when it is watched and the strategy engine instance type
-            // is not Inactif.
-            bool isCarMaked = car.Watch && (this.Mdl.SrvClientConfig.ConfigMng.StrategyEngineInstanceType !=ObjectData.API.StrategyEngineInstanceType.Inactif);
+            // is not Not_Defined.
+            bool isCarMaked = car.Watch && (this.Mdl.SrvClientConfig.ConfigMng.StrategyEngineInstanceType !=StrategyEngineInstanceType.Not_Defined);
  
             string carColor = this.Mdl.SrvCarDriver.GetCarLocalColor(car.CarNumber);
 
@@ -628,7 +628,7 @@ namespace LorroRix.Client.ModelMetier.Service
             Car car = this.CarMng.GetValue(carId);
             if (car != null)
             {
-                String category = String.IsNullOrEmpty(car.Category) ? Class.DefaultName : car.Category;
+                String category = String.IsNullOrEmpty(car.Category) ? Class.DEFAULTCLASSNAME : car.Category;
                 Class cat = base.Mdl.SrvClass.GetClassByEventAndName(this.Mdl.SrvContextSelector.CurrentEventId, category);
                 if (cat != null && !cat.Ghosts.IsNullOrEmpty())
                 {
@@ -641,10 +641,10 @@ namespace LorroRix.Client.ModelMetier.Service
                     {
                         foreach (Ghost cghost in car.Ghosts)
                         {
-                            // Ghosts are matched on Name with ordinal equality; a car ghost whose
+                            // Ghosts are matched on ShortName with ordinal equality; a car ghost whose
                             // name matches no class ghost is ignored, and when names repeat only
                             // the first class ghost gets the offset.
-                            Ghost ghCible = ghosts.FirstOrDefault(g => g.Name == cghost.Name);
+                            Ghost ghCible = ghosts.FirstOrDefault(g => g.ShortName == cghost.ShortName);
                             if (ghCible != null)
                             {
                                 // The car's offset is copied even when it has no value, so a car
@@ -678,11 +678,11 @@ namespace LorroRix.Client.ModelMetier.Service
             Ghost ghost = null;
             if (car != null)
             {
-                String category = String.IsNullOrEmpty(car.Category) ? Class.DefaultName : car.Category;
+                String category = String.IsNullOrEmpty(car.Category) ? Class.DEFAULTCLASSNAME : car.Category;
                 Class cat = base.Mdl.SrvClass.GetClassByEventAndName(this.Mdl.SrvContextSelector.CurrentEventId, category);
                 if (cat != null && !cat.Ghosts.IsNullOrEmpty())
                 {
-                    ghost = cat.Ghosts.FirstOrDefault(g => g.Name == ghostName);
+                    ghost = cat.Ghosts.FirstOrDefault(g => g.ShortName == ghostName);
                     if (ghost != null)
                     {
                         // The class offset is the base value, and a class ghost without an offset
@@ -693,7 +693,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // The car's ghost only overrides when it has an offset value; a car
                             // ghost without an offset keeps the class value, unlike the behaviour
                             // in GetAllGhosts.
-                            ghost = car.Ghosts.FirstOrDefault(g => g.Name == ghostName);
+                            ghost = car.Ghosts.FirstOrDefault(g => g.ShortName == ghostName);
                             if (ghost != null)
                             {
                                 if (ghost.OffsetTime.HasValue)

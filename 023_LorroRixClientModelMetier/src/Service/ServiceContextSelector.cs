@@ -1,11 +1,9 @@
 using Atom.Mvp;
 using LorroRix.Client.IService.DataManager;
-using LorroRix.Client.IService.DataManager.ObjectData;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.StaticData;
-using LorroRix.Client.StaticData.Message;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Calculation;
 using LorroRix.ObjectData.WcfMessages;

@@ -9,6 +9,7 @@ using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
 using System;
+using static LorroRix.Client.ModelMetier.Service.ServiceMsg;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using Atom.Mvp;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.PersistenceData.Reports;
@@ -94,7 +95,7 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                             // from the snapshot, so whatever was selected before is lost once this
                             // report is rebuilt.
                             Mdl.SrvInstantSpeed.SelectedInstantSpeedCars.Clear();
-                            Record? baseLapTime;
+                            LorroRix.ObjectData.LapTime? baseLapTime;
                             foreach (var itemToCompare in instantSpeedsDataContext.InstantSpeedCarsToComapre)
                             {
                                 baseLapTime = Mdl.SrvTimes.GetLapTimeByCarSessionAndLapNumber(
@@ -122,7 +123,7 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                         // 2) Project the persisted reference car (if any) into a SelectedInstantSpeedCarViewModel.
                         var persistedRefCar = instantSpeedsDataContext.IsRefCarEnabled
                             ? instantSpeedsDataContext.InstantSpeedCarsToComapre!.FirstOrDefault(
-                                carToCompare => carToCompare.StartTime == Record.DefaultReferenceStartTime)
+                                carToCompare => carToCompare.Name == instantSpeedsDataContext.RefCarName)
                             : null;
 
                         // The reference car is looked up in the persisted list, not in the
@@ -143,22 +144,22 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                         // 3) Drive the calculation; ComputeAllInstantSpeed populates
                         //    Mdl.SrvInstantSpeed.InstantSpeeds as a side-effect.
                         Mdl.SrvInstantSpeed.ComputeAllInstantSpeed(
-                            selectedCars: Mdl.SrvInstantSpeed.SelectedInstantSpeedCars,
-                            filterLevel: instantSpeedsDataContext.FilterLevel,
-                            algo: InstantSpeedAlgorithm.Modulo,
-                            speedAgregation: instantSpeedsDataContext.IsSpeedAverageByCarsEnabled
+                            Mdl.SrvInstantSpeed.SelectedInstantSpeedCars,
+                            instantSpeedsDataContext.FilterLevel,
+                            InstantSpeedAlgorithm.Modulo,
+                            instantSpeedsDataContext.IsSpeedAverageByCarsEnabled
                                 ? InstantSpeedAggregation.Average
                                 : InstantSpeedAggregation.Independant,
-                            selectedRefCar: selectedRefCarViewModel,
-                            moveRefCarStartTime: true,
-                            throwWarning: out _,
-                            computeRacingLineOnly: false);
+                            selectedRefCarViewModel,
+                            true,
+                            out _,
+                            false);
 
-                        // Keys combine car id and start time, so the same car can appear once per
-                        // compared lap; two items with the same car and start time make
-                        // ToDictionary throw, and the catch then returns null.
+                        // Keys combine data type and lap time id, so the same car can appear once per
+                        // compared lap; two items with the same key make ToDictionary throw, and
+                        // the catch then returns null.
                         data = Mdl.SrvInstantSpeed.InstantSpeeds.ToDictionary(
-                                    speedItem => Record.GenerateUniqueKey(speedItem.SrvRecord!.Driver!.CarId, speedItem.StartTime),
+                                    speedItem => speedItem.Key,
                                     speedItem => (object)speedItem);
                     }
                     break;
@@ -170,11 +171,11 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                     {
                         var dataSource = new LaptimeGraphDataSource();
                         dataSource.InitServices(
-                            serviceContextSelector: Mdl.SrvContextSelector,
-                            serviceTimes: Mdl.SrvTimes,
-                            serviceCarDriver: Mdl.SrvCarDriver,
-                            serviceEventSession: Mdl.SrvEventSession,
-                            serviceCarSelection: Mdl.SrvCarSelection);
+                            Mdl.SrvContextSelector,
+                            Mdl.SrvTimes,
+                            Mdl.SrvCarDriver,
+                            Mdl.SrvEventSession,
+                            Mdl.SrvCarSelection);
 
                         // Puts the graph data source in report mode before arguments are set and
                         // data is refreshed.
@@ -245,14 +246,14 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                     {
                         var dataSource = new GapGraphDataSource();
                         dataSource.InitServices(
-                            serviceContextSelector: Mdl.SrvContextSelector,
-                            serviceTimes: Mdl.SrvTimes,
-                            serviceCarDriver: Mdl.SrvCarDriver,
-                            serviceEventSession: Mdl.SrvEventSession,
-                            serviceCarSelection: Mdl.SrvCarSelection,
-                            serviceCalcul: Mdl.SrvCalcul,
-                            serviceClientConfig: Mdl.SrvClientConfig,
-                            serviceRaceParameters: Mdl.SrvRaceParameters);
+                            Mdl.SrvContextSelector,
+                            Mdl.SrvTimes,
+                            Mdl.SrvCarDriver,
+                            Mdl.SrvEventSession,
+                            Mdl.SrvCarSelection,
+                            Mdl.SrvCalcul,
+                            Mdl.SrvClientConfig,
+                            Mdl.SrvRaceParameters);
 
                         dataSource.SetDataSourceArgs(new GapGraphDataSourceArgs(
                             gapGraphDataContext.ShowGlobalCarSelection,
@@ -277,12 +278,12 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                     {
                         var dataSource = new StintGraphDataSource();
                         dataSource.InitServices(
-                            serviceContextSelector: Mdl.SrvContextSelector,
-                            serviceTimes: Mdl.SrvTimes,
-                            serviceCarDriver: Mdl.SrvCarDriver,
-                            serviceEventSession: Mdl.SrvEventSession,
-                            serviceCarSelection: Mdl.SrvCarSelection,
-                            serviceCalcul: Mdl.SrvCalcul);
+                            Mdl.SrvContextSelector,
+                            Mdl.SrvTimes,
+                            Mdl.SrvCarDriver,
+                            Mdl.SrvEventSession,
+                            Mdl.SrvCarSelection,
+                            Mdl.SrvCalcul);
 
                         dataSource.SetDataSourceArgs(new StintGraphDataSourceArgs(
                             stintGraphDataContext.ShowGlobalCarSelection,

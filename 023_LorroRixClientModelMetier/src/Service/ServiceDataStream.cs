@@ -1,4 +1,5 @@
 using LorroRix.Client.IService.DataManager;
+using Atom.Mvp;
 using LorroRix.Client.IService.Service;
 using LorroRix.StaticData;
 using System.Diagnostics.CodeAnalysis;
@@ -154,5 +155,17 @@ public class ServiceDataStream : Service<LorroRixClientModel>, IServiceDataStrea
         {
             Mdl.Logger.Warn(ex);
         }
+    }
+
+    /// <summary>
+    /// Asks the server for the GPS positions of the current session's laps not loaded yet, for
+    /// drawing the cars' lines on the track.
+    /// </summary>
+    public void AskCarGpsCoordinates(long trackId)
+    {
+        var lapIds = Mdl.SrvTimes.GetAllLapTimesBySession(Mdl.SrvContextSelector.CurrentSessionId, false)?
+            .Where(l => !Mdl.GpsInfoManager.HasValue(l.Id)).Select(l => l.Id).ToList();
+        if (!lapIds.IsNullOrEmpty())
+            Mdl.SrvGps.AskAllGpsInfos(lapIds);
     }
 }

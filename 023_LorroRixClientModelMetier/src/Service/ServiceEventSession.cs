@@ -116,7 +116,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         {
                             // Events are returned in ascending EventDate order, e.g. dates 3, 1, 2
                             // come back as 1, 2, 3.
-                            foreach (var ev in retMsg.Result.Events.OrderBy(e => e.EventDate))
+                            foreach (var ev in retMsg.Result.Events.OrderBy(e => e.DateEvent))
                                 events.Add(ev);
                         }
 

@@ -63,7 +63,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     if (exportConfig.Enabled)
                     {
-                        Car car = cars.FirstOrDefault(c => c.Id == exportConfig.CarId);
+                        Car car = cars.FirstOrDefault(c => c.CarNumber == exportConfig.CarNumber);
                         // A config entry whose car is not in the current event is skipped.
                         if (car != null && results.LapTimes.Any(l => l.CarId == car.Id))
                         {
@@ -155,13 +155,13 @@ namespace LorroRix.Client.ModelMetier.Service
                 // The data row has 31 fixed cells, the same count as the titles, but its order
                 // differs from the title row. A value cell added or moved here shifts every custom
                 // field value under the wrong title.
-                object[] row = new object[] { stintNumber, lap.LapNumber, stintLap, lap.Laptime.DoubleMsToTimeSpan()?.ToString("hh\\:mm\\:ss\\.fff"), lapKind,
+                object[] row = new object[] { stintNumber, lap.LapNumber, stintLap, lap.Laptime.DoubleMsToTimeSpan().ToString("hh\\:mm\\:ss\\.fff"), lapKind,
                     (Atom.Core.AtomConverter.UnixTimeStampToDateTime(lap.PassingTime / 1000)).TimeOfDay, drivers.FirstOrDefault(d => (d.Id == lap.DriverId))?.Name, car.TeamName,
-                    car.Category, pitStops, lap.Laptime.DoubleMsToTimeSpan()?.ToString("hh\\:mm\\:ss\\.fff"), interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime1 && t.LapNumber == lap.LapNumber))?.Laptime,
-                    interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime2 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime3 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime4 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime5 && t.LapNumber == lap.LapNumber))?.Laptime,
-                    interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime6 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime7 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime8 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime9 && t.LapNumber == lap.LapNumber))?.Laptime, interTimes.FirstOrDefault(t => (t.FieldType == LorroRix.StaticData.TimeType.SplitTime10 && t.LapNumber == lap.LapNumber))?.Laptime,
-                    speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector1 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector2 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector3 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector4 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector5 && s.LapNumber == lap.LapNumber))?.Speed,
-                    speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector6 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector7 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector8 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector9 && s.LapNumber == lap.LapNumber))?.Speed, speedAcs.FirstOrDefault(s => (s.FieldType == LorroRix.StaticData.SpeedType.Sector10 && s.LapNumber == lap.LapNumber))?.Speed,
+                    car.Category, pitStops, lap.Laptime.DoubleMsToTimeSpan().ToString("hh\\:mm\\:ss\\.fff"), interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime1 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime2 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime3 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime4 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime5 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime6 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime7 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime8 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime9 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime10 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector1 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector2 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector3 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector4 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector5 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
+                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector6 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector7 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector8 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector9 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector10 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
                 };
                 // This guard also covers lapValues and the other value lists, which are only
                 // filled when customFields is not null. A call above that returns null would make
@@ -178,19 +178,19 @@ namespace LorroRix.Client.ModelMetier.Service
                         switch (field.ParentType)
                         {
                             case LorroRix.StaticData.CustomFieldParentType.Event:
-                                customValue = eventValues.FirstOrDefault(v => v.FieldId == field.Id);
+                                customValue = eventValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                             case LorroRix.StaticData.CustomFieldParentType.Session:
-                                customValue = sessionValues.FirstOrDefault(v => v.FieldId == field.Id);
+                                customValue = sessionValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                             case LorroRix.StaticData.CustomFieldParentType.Car:
-                                customValue = carValues.FirstOrDefault(v => v.FieldId == field.Id);
+                                customValue = carValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                             case LorroRix.StaticData.CustomFieldParentType.CarSession:
-                                customValue = carSessionValues.FirstOrDefault(v => v.FieldId == field.Id);
+                                customValue = carSessionValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                             case LorroRix.StaticData.CustomFieldParentType.LapTime:
-                                customValue = currentLapValues.FirstOrDefault(v => v.FieldId == field.Id);
+                                customValue = currentLapValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                         }
                         object value = new CustomValueViewModel(customValue).Value;

@@ -32,7 +32,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         InitializationIoc.InitLocalIocComponent(Kernel);
                         InitializationIoc.InitLocalIocSevices(Kernel);
-                        InitializationIoc.InitIocSevices(Kernel, useGrpcClient: false);
+                        InitializationIoc.InitIocSevices(Kernel, false);
 
                         this.Mdl.SrvWcfClient.ActiveLocalMode(true);
                         modelMetier currentModel;
@@ -55,7 +55,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         modelMetier modelRCT;
                         InitializationIoc.InitIocComponent(Kernel, ServerLabel.GetInstance().Model);
-                        InitializationIoc.InitIocSevices(Kernel, useGrpcClient: false);
+                        InitializationIoc.InitIocSevices(Kernel, false);
 
                         (modelRCT = Atom.Mvp.MvpKernel.GetInstance().Kernel.Resolve<modelMetier>(ServerLabel.GetInstance().Model)).Init();
                         LorroRixConfig cfg = modelRCT.ConfigMng.GetValue();

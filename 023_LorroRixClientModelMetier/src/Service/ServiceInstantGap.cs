@@ -198,7 +198,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // The pass-around filter takes precedence over watched-car-only. With neither set,
             // every row is kept.
             if (enablePassAroundFilter)
-                filterCar = g => g.GapWithRefCar > 0;
+                filterCar = g => g.CummulatedGap > 0;
             else if (watchedCarOnly)
                 filterCar = kvp => kvp.Driver == refCarName;
             else

@@ -4,7 +4,7 @@ using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.WcfMessages.WcfMsgGetAllLapTimesByCarAndSession;
+using static LorroRix.ObjectData.WcfMessages.WcfMsgGetAllLapTimesByCarAndSession;
 using LorroRix.StaticData;
 using System;
 using System.Collections.Generic;

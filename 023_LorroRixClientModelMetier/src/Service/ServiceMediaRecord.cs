@@ -4,8 +4,8 @@ namespace LorroRix.Client.ModelMetier.Service
     using Atom.Core;
     using Atom.Mvp;
     using Client.IService.Service;
-    using ObjectData;
-    using ObjectData.WcfMessages;
+    using LorroRix.ObjectData;
+    using LorroRix.ObjectData.WcfMessages;
     using System;
     using System.Collections.Generic;
     using System.Linq;

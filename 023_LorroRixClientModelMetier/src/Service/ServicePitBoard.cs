@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Atom.Core;
 using Atom.IO.PitBoard;
 using Atom.Mvp;
-using Atom.Mvp.WebApi.Presenter;
 using LorroRix.Client.IService;
 using LorroRix.Client.IService.DataManager;
 using LorroRix.Client.IService.Service;
@@ -660,7 +659,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
         {
             // Draws in place into the driver's own image buffer, under the lock so a concurrent
             // clear or reconstruct cannot interleave.
-            SetPresetElementIntoImageRenderer(preset.Items, _pitBoard!.Image);
+            SetPresetElementIntoImageRenderer(preset.Items, _pitBoard!.Image, false);
             return _pitBoard.Draw();
         });
 

@@ -46,8 +46,8 @@ namespace LorroRix.Client.ModelMetier.Service
             SubscribeMvpMsg(MvpMsgs.CurrentSessionChanged, MsgPriority.Max);
             SubscribeMvpMsg(MvpMsgs.SessionResultChanged, MsgPriority.Max);
 
-            SubscribeMvpMsg(WcfMsgSetRaceMessages.MessageName, MsgPriority.Low);
-            SubscribeMvpMsg(WcfMsgDeleteRaceMessages.MessageName, MsgPriority.Low);
+            SubscribeMvpMsg(MvpMsgs.SetRaceMessages, MsgPriority.Low);
+            SubscribeMvpMsg(MvpMsgs.DeleteRaceMessages, MsgPriority.Low);
 
             SubscribeMvpMsg(MvpMsgs.ConfigEpcObliation, MsgPriority.Low);
             SubscribeMvpMsg(MvpMsgs.ApplicationReady, MsgPriority.Low);
@@ -163,7 +163,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             break;
                         }
 
-                    case WcfMsgSetRaceMessages.MessageName:
+                    case MvpMsgs.SetRaceMessages:
                         {
                             WcfMsgSetRaceMessages.Results responce = args as WcfMsgSetRaceMessages.Results;
                             if (responce == null || responce.RaceMessages.IsNullOrEmpty())
@@ -214,7 +214,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             break;
                         }
 
-                    case WcfMsgDeleteRaceMessages.MessageName:
+                    case MvpMsgs.DeleteRaceMessages:
                         {
                             WcfMsgDeleteRaceMessages.Results responce = args as WcfMsgDeleteRaceMessages.Results;
                             if(responce == null || responce.RaceMessages.IsNullOrEmpty())

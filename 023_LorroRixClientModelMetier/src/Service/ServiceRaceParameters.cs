@@ -113,7 +113,7 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
                         var selectedCarIds = ComputeCarIdFromCarSelection();
                         var carIds = gpsInfos.Select(ComputeLastLapTime)
                             .Where(x => x != null)
-                            .Select(x => x.DriverCarId)
+                            .Select(x => x.CarId)
                             .Distinct()
                             .Where(carId => selectedCarIds.Contains(carId))
                             .ToList();
@@ -129,7 +129,7 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
                     {
                         var selectedCarIds = ComputeCarIdFromCarSelection();
                         var carIds = results.LapTimes.Where(lt => lt != null)
-                            .Select(lt => lt.DriverCarId)
+                            .Select(lt => lt.CarId)
                             .Distinct()
                             .Intersect(selectedCarIds);
                         foreach (var carId in carIds)
@@ -644,7 +644,7 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
     private List<long> ComputeCarIdFromCarSelection()
     {
         return Mdl.CarSelectionManager.GetAllCarSelectionByEvent(Mdl.SrvContextSelector.CurrentEventId)
-            .Where(cs => cs.Selected)
+            .Where(cs => cs.ShowInGraph)
             .Select(cs => cs.CarId).ToList();
     }
 

@@ -59,7 +59,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 Car car = ((IReadOnlyDataManager<long, Car>)Mdl.CarManager).GetValue(carId);
                 if (car == null) { return null; }
 
-                isWatchedCar = car.Watch && Mdl.ConfigMng.StrategyEngineInstanceType != StrategyEngineInstanceTypeValues.None;
+                isWatchedCar = car.Watch && Mdl.ConfigMng.StrategyEngineInstanceType != StrategyEngineInstanceType.Not_Defined;
 
                 // ToDictionary throws on a repeated lap number, and the catch below then turns
                 // that into a null result.
@@ -624,7 +624,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // The end-of-race rank from the overall results takes priority over the car's own
                 // rank result.
                 int rank = calculResults?.RankResult?.Rank ?? 0;
-                OverallCalculationResult overallcalculResults = Mdl.SrvCalcul.CalculResultOverallManager.GetOverallCalculationResult();
+                CalculationResult overallcalculResults = Mdl.SrvCalcul.CalculResultOverallManager.GetOverallCalculationResult();
                 if (overallcalculResults?.EndRaceRank != null)
                 {
                     foreach (KeyValuePair<int, long> rankByCarId in overallcalculResults.EndRaceRank)
@@ -637,12 +637,12 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
                 }
 
-                // With no positive driver id in the rank result, the driver lowest in LocalOrder
+                // With no positive driver id in the rank result, the driver lowest in Order
                 // is shown.
                 long firstDriverId = calculResults?.RankResult?.DrvId ?? 0;
                 if (firstDriverId <= 0)
                 {
-                    Driver firstDriver = drivers?.OrderBy(e => e.LocalOrder).FirstOrDefault();
+                    Driver firstDriver = drivers?.OrderBy(e => e.Order).FirstOrDefault();
                     if (firstDriver != null)
                     {
                         carItem.DriverShortName = firstDriver.ShortName;

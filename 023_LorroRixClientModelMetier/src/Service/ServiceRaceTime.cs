@@ -67,7 +67,7 @@ namespace LorroRix.Client.ModelMetier.Service
         
         public long ConvertRaceTimeToPassingTime(long sessionId, double racetime)
         {
-            var firstRaceItem = Mdl.SrvRaceItem.GetAllRaceItems(sessionId)?.OrderBy(x => x.PassingTime).FirstOrDefault(x => x.ItemType == ItemType.Session && x.Action == ItemAction.Starting);
+            var firstRaceItem = Mdl.SrvRaceItem.GetAllRaceItems(sessionId)?.OrderBy(x => x.PassingTime).FirstOrDefault(x => x.ItemType == ItemType.Session);
             if (firstRaceItem is null)
             {
                 return 0;
@@ -201,7 +201,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         var lapTimes = lapTimesResult.LapTimes;
                         // The filter runs only when a formation lap is present, but it then drops
                         // every lap of a safety car, not only formation laps.
-                        if (lapTimes.Any(x => x.IsFormationLap))
+                        if (lapTimes.Any(x => x.LapType == LapType.FormationLap))
                         {
                              lapTimes = lapTimes.Where(FilterFormationLap).ToArray();
                         }
@@ -406,7 +406,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // before calling this method. Formation laps do not count.
             if (!lapTimes.IsNullOrEmpty())
             {
-                var lastLapTime = lapTimes.OrderByDescending(x => x.RaceTime).Where(x => !x.IsFormationLap).FirstOrDefault();
+                var lastLapTime = lapTimes.OrderByDescending(x => x.RaceTime).Where(x => x.LapType != LapType.FormationLap).FirstOrDefault();
                 if (lastLapTime != null && raceTimeViewModel.RaceTime < lastLapTime.RaceTime)
                 {
                     raceTimeViewModel.RaceTime = lastLapTime.RaceTime;
@@ -867,7 +867,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     foreach (var raceItem in raceItems.OrderBy(x => x.RaceTime))
                     {
-                        var arg = new WcfMsgSetRaceItems.Results([raceItem], Mdl.InstanceID);
+                        var arg = new WcfMsgSetRaceItems.Results([raceItem], Mdl.InstanceID, null, false);
                         results.Add(new(raceItem.RaceTime, arg));
                     }
                 }

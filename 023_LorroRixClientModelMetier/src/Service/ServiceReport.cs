@@ -167,6 +167,21 @@ namespace LorroRix.Client.ModelMetier.Service
             }
         }
 
+        /// <summary>
+        /// Asks for the report with its content; the reply arrives as a message.
+        /// </summary>
+        public void AskReportDatas(long reportId)
+        {
+            try
+            {
+                Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgGetReport(reportId));
+            }
+            catch (Exception e)
+            {
+                Mdl.Logger.Warn(e);
+            }
+        }
+
         #endregion
     }
 }

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Atom.Core;
+using Atom.Mvp;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.Entities;
-using LorroRix.Client.ObjectData.Entities.Junctions;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;

@@ -163,7 +163,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // duplicate tags are removed.
             if (allMsg == null) return null;
 
-            return allMsg.Where(e => e.Tags != null).SelectMany(e => e.Tags).Distinct();
+            return allMsg.Where(e => e.Tags != null).SelectMany(e => e.Tags.Split(' ', StringSplitOptions.RemoveEmptyEntries)).Distinct();
         }
 
         #endregion Methods -> Public -> Get
@@ -256,7 +256,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         // set yet, so it never overwrites a start found by a reload.
                         if (raceStartTime == DateTime.MinValue && args is WcfMsgSetRaceItems.Results setRaceItems)
                         {
-                            var race = setRaceItems.RaceItems.FirstOrDefault(e => e.IsRaceStart());
+                            var race = setRaceItems.RaceItems.FirstOrDefault(e => e.ItemType == ItemType.RaceStart);
                             if (race != null)
                             {
                                 ProcessRaceItemSelected(race);
@@ -433,7 +433,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             if (currentSession != null)
             {
-                var raceItem = (Mdl.SrvRaceItem.GetAllRaceItems(currentSession.Id, false)?.FirstOrDefault(e => e.IsRaceStart()));
+                var raceItem = (Mdl.SrvRaceItem.GetAllRaceItems(currentSession.Id, false)?.FirstOrDefault(e => e.ItemType == ItemType.RaceStart));
                 ProcessRaceItemSelected(raceItem);
             }
             else
@@ -448,7 +448,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // PassingTime is divided by 1000 before it is turned into a DateTime through the
                 // Unix-timestamp conversion.
-                raceStartTime = (e.PassingTime / 1000).UnixTimeStampToDateTime();
+                raceStartTime = AtomConverter.UnixTimeStampToDateTime(e.PassingTime / 1000);
                 UpdateCurrentMessageIndexCore(true);
             }
             else if (currentSession != null)
@@ -522,7 +522,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             if (!Mdl.SrvRaceTime.RaceTimeViewModel.UserIsMoving)
             {
-                var raceTimeChange = e.PropertyName == PropertyName.RaceTime;
+                var raceTimeChange = e.PropertyName == nameof(RaceTimeViewModel.RaceTime);
                 if (raceTimeChange || IsVideoMode())
                 {
                     UpdateCurrentMessageIndexCore(false);

@@ -6,14 +6,9 @@ using System.Windows.Threading;
 using Atom.Core;
 using Atom.Mvp;
 using NLog;
-using LorroRix.Client.IService.Calcul;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.CalculationResults;
-using LorroRix.Client.ModelMetier.TimesCalculations;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.ViewModel;
-using LorroRix.Client.StaticData.IService;
-using LorroRix.IService.Configuration;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
@@ -107,7 +102,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 // one lap of the car carries IsRetired.
                                 if (lap.IsRetired)
                                 {
-                                    LapTime temp = lap.CreateWritableCopy();
+                                    LapTime temp = lap.CreateWritableCopy<LapTime>();
                                     temp.IsRetired = false;
                                     temp.IsRetiredLapNumber = 0;
                                     lstLapTimesToSave.Add(temp);
@@ -125,7 +120,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             {
                                 if (lap.IsRetired)
                                 {
-                                    LapTime temp = lap.CreateWritableCopy();
+                                    LapTime temp = lap.CreateWritableCopy<LapTime>();
                                     temp.IsRetired = false;
                                     temp.IsRetiredLapNumber = 0;
                                     lstLapTimesToSave.Add(temp);
@@ -155,7 +150,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         }
                         else
                         {
-                            var laptime2 = lapTimeDummy.CreateWritableCopy();
+                            var laptime2 = lapTimeDummy.CreateWritableCopy<LapTime>();
                             laptime2.IsRetired = value;
                             laptime2.IsRetiredLapNumber = (value ? (int)lastLapNumber + 1 : 0); ;
                             lstLapTimesToSave.Add(laptime2);

@@ -382,10 +382,10 @@ namespace LorroRix.Client.ModelMetier.Service
                             // was used as a fallback.
                             if (useSectionDriver && sectionDriverId > 0 && sectionDriverId != laptimeViewModel.DriverId)
                             {
-                                UpdateLaptimeDriver(laptimeViewModel, sectionDriverId);
+                                SetDriver(laptimeViewModel, sectionDriverId);
                             }
 
-                            FinalizeLaptimeViewModel(laptimeViewModel);
+                            UpdateTrackStatus(laptimeViewModel);
                             laptimeViewModel.EndUpdate();
                         return laptimeViewModel;
                         }

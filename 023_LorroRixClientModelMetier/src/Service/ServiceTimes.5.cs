@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using Atom.Core;
 using LorroRix.Client.IService;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.SpecialLap;
-using LorroRix.Client.ModelMetier.Tools;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
@@ -24,17 +22,17 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
         List<LaptimeViewModel> result = new List<LaptimeViewModel>();
 
         int currentLapNumber = 0;
-        IEnumerable<LapTime>? lapTimes = this.GetAllLapTimesByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
+        IEnumerable<LapTime>? lapTimes = this.GetAllLapTimesByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
         // Predicted laps are sorted by lap number, so the last one gives the highest lap number. A
         // null result becomes an empty list.
         List<LapExtrapolated> extrapolatedLaps = this.Mdl.LapExtrapolatedManager
             .GetExtrapolatedLaps(car.Id)?.OrderBy(m => m.LapNumber).ToList() ?? [];
-        IEnumerable<InterTime>? interTimes = this.GetAllInterTimesByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
-        IEnumerable<InterTime>? loopTimes = this.GetAllLoopTimesByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
-        IEnumerable<InterTime>? xtraSectionTimes = this.GetAllXtraSectionTimesByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
-        IEnumerable<InterTime>? speedAccLoopTimes = this.GetAllSpeedAccLoopTimesByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
-        IEnumerable<SpeedAc>? speedAcs = this.GetAllSpeedAcsByCarAndSession(car.Id, sessionId, onlyValidatedLap: true);
-        Dictionary<int, InOutInfo>? inOutInfosByLap = this.GetInOutInfosLapByLap(car.Id, sessionId, sectionId: -1, onlyValidatedLap: true);
+        IEnumerable<InterTime>? interTimes = this.GetAllInterTimesByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
+        IEnumerable<InterTime>? loopTimes = this.GetAllLoopTimesByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
+        IEnumerable<InterTime>? xtraSectionTimes = this.GetAllXtraSectionTimesByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
+        IEnumerable<InterTime>? speedAccLoopTimes = this.GetAllSpeedAccLoopTimesByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
+        IEnumerable<SpeedAc>? speedAcs = this.GetAllSpeedAcsByCarAndSession(car.Id, sessionId, useRaceTimeFilter: true);
+        Dictionary<int, InOutInfo>? inOutInfosByLap = this.GetInOutInfosLapByLap(car.Id, sessionId, lapNum: -1, useRaceTimeFilter: true);
 
         if (lapTimes.IsNullOrEmpty() && interTimes.IsNullOrEmpty() && speedAcs.IsNullOrEmpty()
             && inOutInfosByLap.IsNullOrEmpty())
@@ -47,16 +45,16 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 
         // Each grouping dictionary is null when its source is null. Each lookup below guards for
         // this before calling TryGetValue.
-        Dictionary<int, IGrouping<int, InterTime>>? interTimesByLap = interTimes?.OrderBy(n => n.LapNb)
-            .GroupBy(n => n.LapNb).ToDictionary(n => n.Key, n => n);
-        Dictionary<int, IGrouping<int, InterTime>>? loopTimesByLap = loopTimes?.OrderBy(n => n.LapNb)
-            .GroupBy(n => n.LapNb).ToDictionary(n => n.Key, n => n);
-        Dictionary<int, IGrouping<int, InterTime>>? xtraSectionTimesByLap = xtraSectionTimes?.OrderBy(n => n.LapNb)
-            .GroupBy(n => n.LapNb).ToDictionary(n => n.Key, n => n);
-        Dictionary<int, IGrouping<int, SpeedAc>>? speedAcsByLap = speedAcs?.OrderBy(n => n.LapNb)
-            .GroupBy(n => n.LapNb).ToDictionary(n => n.Key, n => n);
-        Dictionary<int, IGrouping<int, InterTime>>? speedAccLoopTimesByLap = speedAccLoopTimes?.OrderBy(n => n.LapNb)
-            .GroupBy(n => n.LapNb).ToDictionary(n => n.Key, n => n);
+        Dictionary<int, IGrouping<int, InterTime>>? interTimesByLap = interTimes?.OrderBy(n => n.LapNumber)
+            .GroupBy(n => n.LapNumber).ToDictionary(n => n.Key, n => n);
+        Dictionary<int, IGrouping<int, InterTime>>? loopTimesByLap = loopTimes?.OrderBy(n => n.LapNumber)
+            .GroupBy(n => n.LapNumber).ToDictionary(n => n.Key, n => n);
+        Dictionary<int, IGrouping<int, InterTime>>? xtraSectionTimesByLap = xtraSectionTimes?.OrderBy(n => n.LapNumber)
+            .GroupBy(n => n.LapNumber).ToDictionary(n => n.Key, n => n);
+        Dictionary<int, IGrouping<int, SpeedAc>>? speedAcsByLap = speedAcs?.OrderBy(n => n.LapNumber)
+            .GroupBy(n => n.LapNumber).ToDictionary(n => n.Key, n => n);
+        Dictionary<int, IGrouping<int, InterTime>>? speedAccLoopTimesByLap = speedAccLoopTimes?.OrderBy(n => n.LapNumber)
+            .GroupBy(n => n.LapNumber).ToDictionary(n => n.Key, n => n);
 
         IOrderedEnumerable<LapTime>? orderedLapTimes = lapTimes?.OrderBy(n => n.LapNumber);
 
@@ -283,15 +281,15 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
                     // the row.
                     if (noLapDriver && timingDriverId > 0 && lapViewModel.DriverId != timingDriverId)
                     {
-                        this.ApplyDriver(lapViewModel, timingDriverId);
+                        this.SetDriver(lapViewModel, timingDriverId);
                     }
 
                     this.AddCustomValuesToViewModel(customValues, lapViewModel);
                     // The best lap, intermediate, loop and extra-section times accumulate across
                     // rows in lap order. The in-progress lap takes part as well, but predicted
                     // laps do not.
-                    this.UpdateBestTimes(lapViewModel, ref bestLapTime, bestInterTimes, bestLoopTimes, bestXtraSectionTimes);
-                    this.CompleteLapViewModel(lapViewModel);
+                    this.UpdateImprovedFlags(lapViewModel, ref bestLapTime, bestInterTimes, bestLoopTimes, bestXtraSectionTimes);
+                    this.UpdateTrackStatus(lapViewModel);
                 }
                 finally
                 {
@@ -456,12 +454,12 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
             // The driver is switched only when the timing data names a different driver.
             if (timingDriverId > 0 && currentLapViewModel.DriverId != timingDriverId)
             {
-                this.ApplyDriver(currentLapViewModel, timingDriverId);
+                this.SetDriver(currentLapViewModel, timingDriverId);
             }
 
             this.AddCustomValuesToViewModel(customValues, currentLapViewModel);
-            this.UpdateBestTimes(currentLapViewModel, ref bestLapTime, bestInterTimes, bestLoopTimes, bestXtraSectionTimes);
-            this.CompleteLapViewModel(currentLapViewModel);
+            this.UpdateImprovedFlags(currentLapViewModel, ref bestLapTime, bestInterTimes, bestLoopTimes, bestXtraSectionTimes);
+            this.UpdateTrackStatus(currentLapViewModel);
         }
         finally
         {
@@ -552,9 +550,9 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
                     extrapolatedViewModel.LapDataSource = extrapolatedViewModel.InterTime != null && extrapolatedViewModel.InterTime.HasIntertimeValue
                         ? LapDataSource.ByIntermediateTimeAndExtrapolatedLapTime
                         : LapDataSource.ByExtrapolatedLapTime;
-                    this.ApplyExtrapolatedTimes(extrapolatedLap, extrapolatedViewModel);
+                    this.ApplyExtrapolatedLap(extrapolatedLap, extrapolatedViewModel);
                     this.AddCustomValuesToViewModel(customValues, extrapolatedViewModel);
-                    this.CompleteLapViewModel(extrapolatedViewModel);
+                    this.UpdateTrackStatus(extrapolatedViewModel);
                 }
                 finally
                 {

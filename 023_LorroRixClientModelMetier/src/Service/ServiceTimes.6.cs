@@ -1,20 +1,11 @@
 using Atom.Core;
 using Atom.Mvp;
-using LorroRix.Client.IService.Event;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.Managers.StaticData.Common;
-using LorroRix.Client.ModelMetier.Model;
-using LorroRix.Client.ModelMetier.Tools;
 using LorroRix.Client.ObjectData.Calculation;
-using LorroRix.Client.ObjectData.Comparison;
 using LorroRix.Client.ObjectData.Entities;
-using LorroRix.Client.ObjectData.Extensions;
 using LorroRix.Client.ObjectData.ViewModel;
-using LorroRix.Client.StaticData.Extension;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Calculation;
-using LorroRix.ObjectData.Enum;
-using LorroRix.ObjectData.WcfMessageData.Calculation;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
 using System;
@@ -88,7 +79,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 long sessionId = Mdl.SrvContextSelector.CurrentSessionId;
                 long eventId = Mdl.SrvContextSelector.CurrentEventId;
-                List<CustomField> customFields = Mdl.SrvCustomFieldValue.FieldMng.GetAllCustomFields(eventId);
+                IList<CustomField> customFields = Mdl.SrvCustomFieldValue.FieldMng.GetAllCustomFields(eventId);
 
                 var dicOfLaps = new Dictionary<long, SortedList<int, LapExtrapolated>>();
 
@@ -123,7 +114,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
                     else
                     {
-                        SetLapDatas(lap, vmLap);
+                        ApplyExtrapolatedLap(lap, vmLap);
                         extrapolationByLapUpdatedList.Add(vmLap);
                     }
                 }
@@ -155,7 +146,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
 
                     string teamName = car.TeamName;
-                    int carNumber = car.CarNumber;
+                    string carNumber = car.CarNumber;
                     string carCategory = car.Category;
 
                     // The display colour is computed once per car and reused for each of its laps
@@ -231,7 +222,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         }
                         int nbPitStop = lapExtra.NbPitstop;
 
-                        LaptimeViewModel laptimeViewModel = new LaptimeViewModel(sessionId, car.Id, car.CarNumber, car.PitPosition, lapExtra.IsUsed, lapExtra.IsRetired, car.TeamName, lapExtra.LapNumber, carCategory, tyreManufacturer, driverId, drvName, driverShortName, laptime, nbPitStop, null, TimeType.MS, 0, null, null, null, carColor, racetime, passingtime, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null);
+                        LaptimeViewModel laptimeViewModel = new LaptimeViewModel(sessionId, car.Id, car.CarNumber, car.PitPosition, lapExtra.IsUsed, lapExtra.IsRetired, car.TeamName, lapExtra.LapNumber, carCategory, tyreManufacturer, driverId, drvName, driverShortName, laptime, nbPitStop, null, TimeType.MS, 0, null, null, null, carColor, racetime, passingtime, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, null);
 
                         // EndUpdate and adding to the list happen in finally, so the lap is added
                         // even if one of the setters throws.
@@ -250,9 +241,9 @@ namespace LorroRix.Client.ModelMetier.Service
                             laptimeViewModel.IsExtrapolatedLap = true;
                             laptimeViewModel.LapDataSource = laptimeViewModel.InterTime is not null && laptimeViewModel.InterTime.HasIntertimeValue ? LapDataSource.EXTRAPOLATIONADVNC : LapDataSource.EXTRAPOLATION;
 
-                            SetInOutTime(lapExtra, laptimeViewModel);
+                            ApplyExtrapolatedPitInfo(lapExtra, laptimeViewModel);
                             AddCustomValuesToViewModel(customFieldDicForThisCarId, laptimeViewModel);
-                            SetLaptimeViewModelOfInterest(laptimeViewModel);
+                            UpdateTrackStatus(laptimeViewModel);
                         }
                         finally
                         {
@@ -390,7 +381,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             lapData.lap.InterTime.SetInterTime(iTime);
                         }
 
-                        SetDriverData(lapData.lap, iTime.DriverId);
+                        SetDriver(lapData.lap, iTime.DriverId);
 
                         // Only normal sector times, not extra section times, switch an
                         // extrapolated lap to the EXTRAPOLATIONADVNC source. The switch happens
@@ -429,7 +420,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             bool added = false;
             bool updated = false;
-            (LaptimeViewModel lap, LaptimeViewModel previousLap) = FindLapAndPreviousLap(new LaptimeViewModel(sessionId, carId, lapNumber));
+            (LaptimeViewModel lap, LaptimeViewModel previousLap) = FindLapAndPreviousLap(new LaptimeViewModel(sessionId, carId, lapNumber, true, false));
             if (lap is not null)
             {
                 updated = true;

@@ -3,9 +3,7 @@ using Atom.Mvp;
 using Castle.Windsor;
 using DevExpress.Data.Filtering;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.Service.Context;
 using LorroRix.Client.ModelMetier.Service.Helpers;
-using LorroRix.Client.ModelMetier.Service.Sessions;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
@@ -14,8 +12,6 @@ using LorroRix.Initialization;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
-using LorroRix.StaticData.Enums;
-using LorroRix.StrategyEngine.Core.Domain.Session;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -627,7 +623,7 @@ namespace LorroRix.Client.ModelMetier.Service
               // lap created before driver data arrived is filled in later.
               if (lt.DriverId != item.DriverId || string.IsNullOrEmpty(lt.DriverName))
               {
-                var driver = GetDriver(lt, item.DriverId ?? 0);
+                var driver = SetDriver(lt, item.DriverId ?? 0);
                 if (driver != null)
                 {
                   updatdedDrivers.Add((lt.CarId, driver));

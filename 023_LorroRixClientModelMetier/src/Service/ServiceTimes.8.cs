@@ -7,10 +7,8 @@ using Atom.Mvp.Wpf;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData;
 using LorroRix.Client.ObjectData.Calculation;
-using LorroRix.Client.ObjectData.DataManager;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
-using LorroRix.Client.ObjectData.WcfMessages;
 using LorroRix.Client.StaticData;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Calculation;
@@ -24,7 +22,7 @@ using System.IO;
 using System.Linq;
 namespace LorroRix.Client.ModelMetier.Service
 {
-    public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel>, IServiceTimes, IService
+    public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel>, IServiceTimes, Atom.Mvp.IService
     {
         private void OnRaceItemsDeleted(List<object> e)
         {
@@ -34,7 +32,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 if (results != null && !results.RaceitemIds.IsNullOrEmpty<long>())
                 {
                     bool flag;
-                    lock (beh)
+                    lock (lockObject)
                     {
                         // Track statuses are refreshed only when a deleted item is one of the
                         // displayed laps.
@@ -54,7 +52,7 @@ namespace LorroRix.Client.ModelMetier.Service
         private void OnReadyStartManualChanged(List<object> e)
         {
             // Only raises the notification; no lap data changes.
-            lock (beh)
+            lock (lockObject)
             {
                 foreach (LaptimeViewModel current in _dataByCar.SafeDataCopy)
                 {
@@ -255,7 +253,7 @@ namespace LorroRix.Client.ModelMetier.Service
         private void RefreshTrackStatuses()
         {
             // Runs under beh so the lap set cannot change while statuses are applied.
-            lock (beh)
+            lock (lockObject)
             {
                 foreach (LaptimeViewModel current in _dataByCar.SafeDataCopy)
                 {

@@ -1,4 +1,5 @@
 using System;
+using static LorroRix.Client.ModelMetier.Service.ServiceMsg;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,9 +46,9 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		ProcessActions.Add(MsgCalculationResults, ProcessCalculationResults);
 		ProcessActions.Add(MsgCalculationRefresh, RefreshLapsFromCalculation);
 		ProcessActions.Add(MsgRaceItems, HandleRaceItems);
-		ProcessActions.Add(MsgSessionChanged, OnReceivedSessionChanged);
-		ProcessActions.Add(MsgTmSimulation, OnReceivedTmSimulation);
-		ProcessActions.Add(MsgDataCmpCars, OnReceivedDataCmpCars);
+		ProcessActions.Add(MsgSessionChanged, OnRebuildLaptimes);
+		ProcessActions.Add(MsgTmSimulation, OnReadyStartManualChanged);
+		ProcessActions.Add(MsgDataCmpCars, OnRaceItemsDeleted);
 
 		SubscribeMvpMsg(MsgStopWorkingMode, MsgPriority.Immediate);
 		SubscribeMvpMsg(MsgReStartWorkingMode, MsgPriority.Urgent);

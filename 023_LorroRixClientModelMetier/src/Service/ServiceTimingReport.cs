@@ -4,7 +4,6 @@ using Atom.Core;
 using Atom.Mvp;
 using LorroRix.Client.IService.Service;
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.Constants;
 using LorroRix.ObjectData.Types;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;

@@ -1,8 +1,6 @@
 using Atom.Core;
 using Atom.Mvp;
-using Atom.Network.Tools;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.Video;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
@@ -26,8 +24,8 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // These subscriptions are routed through OnMvpMsgreceived. The server-connected
             // handler runs at low priority, after normal-priority handlers.
-            this.SubscribeMvpMsg(StaticData.EMvpConstant.ON_SERVER_CONNECTED, MsgPriority.LOW);
-            this.SubscribeMvpMsg(StaticData.EMvpConstant.APP_OBJECT_INITIALIZED, MsgPriority.NORMAL);
+            this.SubscribeMvpMsg(MvpLabelMsg.ClientConnected, MsgPriority.LOW);
+            this.SubscribeMvpMsg(MvpLabelMsg.AllLayoutLoaded, MsgPriority.NORMAL);
         }
 
         /// <summary>
@@ -41,7 +39,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     // A failed lookup counts as unavailable. It is logged, and false is returned.
                     Event e = this.Mdl.EventManager.GetValue(this.Mdl.SrvContextSelector.CurrentEventId);
-                    if (e != null && e.VideoStreams.Any(vs => vs.RecordStream))
+                    if (e != null && e.VideoStreams.Any(vs => vs.AutoRecord))
                         return true;
                 }
                 catch (Exception ex)
@@ -60,11 +58,11 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 switch (message)
                 {
-                    case StaticData.EMvpConstant.APP_OBJECT_INITIALIZED:
+                    case MvpLabelMsg.AllLayoutLoaded:
                         this.AskGetVideoStreamServiceInfo();
                         break;
 
-                    case EMvpConstant.ON_SERVER_CONNECTED:
+                    case MvpLabelMsg.ClientConnected:
                         // When CamBox is enabled and a server model is registered in the same
                         // Windsor kernel, that in-process video stream server is stopped each time
                         // the client connects.
@@ -98,13 +96,13 @@ namespace LorroRix.Client.ModelMetier.Service
                 Event e = this.Mdl.EventManager.GetValue(this.Mdl.SrvContextSelector.CurrentEventId);
                 if (e == null) return;
 
-                // Only streams flagged RecordStream are sent. The list is null if the event has no
+                // Only streams flagged AutoRecord are sent. The list is null if the event has no
                 // stream collection.
-                List<VideoStream> videoStreams = e.VideoStreams?.Where(vs => vs.RecordStream)?.ToList();
+                List<VideoStream> videoStreams = e.VideoStreams?.Where(vs => vs.AutoRecord)?.ToList();
 
                 if (doStart)
                 {
-                    this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(videoStreams, doStart: true, doStop: false)));
+                    this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(videoStreams, doStart: true, doStopAll: false)));
                 }
                 else
                 {
@@ -112,9 +110,9 @@ namespace LorroRix.Client.ModelMetier.Service
                     // Otherwise it carries null, which the server side receives as a stop with no
                     // stream list.
                     if (stopOnlyNotCurrent)
-                        this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(videoStreams, doStart: false, doStop: true)));
+                        this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(videoStreams, doStart: false, doStopAll: true)));
                     else
-                        this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(null, doStart: false, doStop: true)));
+                        this.Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgStartStopVideoStream(new WcfMsgStartStopVideoStream.Arguments(null, doStart: false, doStopAll: true)));
                 }
             }
             catch (Exception e)
@@ -223,6 +221,32 @@ namespace LorroRix.Client.ModelMetier.Service
         /// </summary>
         /// <param name="sequences"></param>
         /// <param name="synchrone"></param>
+        private string _lastAnalysisError;
+
+        /// <summary>
+        /// Starts the audio analysis of the sequences known for the stream: NotAvailable when none
+        /// is known, Error when the server refuses (AnalyzeCheckStatus then tells why).
+        /// </summary>
+        public VideoStreamErrors AskStartAudioStreamAnalysis(Guid videoStreamId)
+        {
+            var sequences = this.Mdl.VideoStreamSequenceManager.GetAllVideoStreamSequences().Where(s => s.VideoStreamId == videoStreamId).ToList();
+            if (sequences.Count == 0)
+                return VideoStreamErrors.NotAvailable;
+            try
+            {
+                var res = this.Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgStartAudioStreamAnalysis(new WcfMsgStartAudioStreamAnalysis.Arguments(sequences)));
+                _lastAnalysisError = !res.SendMsgSuccess ? "The server did not answer." : (res.ResultMessage as WcfMsgStartAudioStreamAnalysis)?.Result?.ErrorMsg;
+            }
+            catch (Exception e)
+            {
+                _lastAnalysisError = e.Message;
+            }
+            return string.IsNullOrEmpty(_lastAnalysisError) ? VideoStreamErrors.None : VideoStreamErrors.Error;
+        }
+
+        /// <summary>Why the last analysis could not start.</summary>
+        public string AnalyzeCheckStatus() => _lastAnalysisError;
+
         public void AskStartAudioStreamAnalysis(List<VideoStreamSequence> sequences, bool synchrone = false)
         {
             try

@@ -31,7 +31,7 @@ namespace LorroRix.Client.ModelMetier.Service.Grpc
         {
             // Local mode resolves the local authentication service; otherwise the unsecured one is
             // used, each looked up by name in the container.
-            string securedServive = isLocalMode ? MvpServicesIds.AuthentificationLocalService : MvpServicesIds.AuthentificationUnsecuredService;
+            string securedServive = isLocalMode ? LorroRix.StaticData.LabelComponant.IGrpcClientFactoryLocal : LorroRix.StaticData.LabelComponant.IGrpcClientFactoryRemote;
 
             // Resolving by name makes the factory choice follow the mode; an unregistered name
             // makes Resolve throw.

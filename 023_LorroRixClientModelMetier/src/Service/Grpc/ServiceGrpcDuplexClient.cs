@@ -100,7 +100,7 @@ public class ServiceGrpcDuplexClient
 
             // A message is sent only when the current user level priority is at least its
             // authorization level; otherwise false is returned and nothing is sent.
-            if (msg != null && Mdl.CurrentUserLevelPriority >= msg.AutorizationLevel)
+            if (msg != null && (int)Mdl.CurrentUserLevelPriority >= msg.AutorizationLevel)
             {
                 // Blocks the calling thread until the server answers.
                 var msgResult = SendToServer(msg).GetAwaiter().GetResult();
@@ -127,17 +127,17 @@ public class ServiceGrpcDuplexClient
             msg!.Client = ClientInfo;
 
             sendMessageWaitingPopup.SendMessage(msg);
-            if (msg != null && Mdl.CurrentUserLevelPriority >= msg.AutorizationLevel)
+            if (msg != null && (int)Mdl.CurrentUserLevelPriority >= msg.AutorizationLevel)
             {
                 return SendToServerSynchrone(msg).GetAwaiter().GetResult();
             }
             // A refused or failed send returns a ClientSendServerResult instead of throwing.
-            return new ClientSendServerResult(false, true);
+            return new ClientSendServerResult(false, true, null);
         }
         catch (Exception ex)
         {
             this.Logger.Warn(ex);
-            return new ClientSendServerResult(false, true);
+            return new ClientSendServerResult(false, true, null);
         }
     }
     public string GetServerHostName()
@@ -219,7 +219,7 @@ public class ServiceGrpcDuplexClient
 
         //Attention la configuration du port du client grpc se fait par une configuration dans une classe qui hérite de ClientGrpcClientFactory
         //Cela permet de spécifier le port en memmoire (en local) ou appel a un port atom
-        string clientFactoryKey = IsLocalMode ? LorroRixClientGrpcClientFactory.InProcessClientKey : LorroRixClientGrpcClientFactory.HostClientKey;
+        string clientFactoryKey = IsLocalMode ? LorroRix.StaticData.LabelComponant.IGrpcClientFactoryLocal : LorroRix.StaticData.LabelComponant.IGrpcClientFactoryRemote;
 
         IGrpcClientFactory grpcClientFactory = Atom.Mvp.MvpKernel.GetInstance().Kernel.Resolve<IGrpcClientFactory>(clientFactoryKey);
 
@@ -251,7 +251,7 @@ public class ServiceGrpcDuplexClient
         //on peut notifier l'utilisateur mais il faut faire attention car lors du replay de la base en locale cela spam fortement 
         if (!LorroRix.Client.ObjectData.Helpers.DatabaseSwappingScope.IsSwappingDatabase)
         {
-            this.SendMvpMsg(Atom.Mvp.Msg.ClientDeconnected, null);  //Notification de la déconnexion
+            this.SendMvpMsg(Atom.Mvp.MvpLabelMsg.ClientDisconnected, null);  //Notification de la déconnexion
         }
     }
 

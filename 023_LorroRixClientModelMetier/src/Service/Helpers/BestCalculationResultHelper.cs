@@ -7,7 +7,6 @@ using LorroRix.Client.IService.DataManager;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.ObjectData;
-using LorroRix.StaticData.Helper;
 
 using System;
 using System.Collections.Generic;

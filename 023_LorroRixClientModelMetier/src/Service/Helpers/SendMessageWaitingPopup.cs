@@ -1,5 +1,6 @@
 using System;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Atom.Mvp;
 using Atom.Network.Rpc;
 using LorroRix.ObjectData.WcfMessages;

@@ -55,6 +55,8 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
 
         private int _extrapolatedStartZone = DefaultExtrapolatedStartZone;
 
+        private int? _selectedRankResults;
+
         #endregion
 
         #region Constructor
@@ -287,7 +289,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                         {
                             if (!this.RangeManualEnabled && _selectedRankResults != null && _showExtrapolated && _rankResultsPreviousRefresh.ContainsKey(rankDriverviewmodel.Id))
                             {
-                                UpdateExtrapolatedRowsValues(rankDriverviewmodel.Id, _selectedRankResults);
+                                UpdateExtrapolatedRowsValues(rankDriverviewmodel.Id, _selectedRankResults.Value);
                             }
 
                             // A null filter clears any earlier range and shows all rows.

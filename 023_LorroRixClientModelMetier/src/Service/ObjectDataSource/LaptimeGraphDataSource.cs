@@ -509,7 +509,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                     else    // speed
                     {
                         SpeedAc speed = _srvTimes.GetAllSpeedAcsByCarAndSession(vm.CarId, _currentSessionId, true).
-                            FirstOrDefault(x => x.SpeedType == speedType && x.LapNumber == vm.LapNumber);
+                            FirstOrDefault(x => x.SpeedAcType == speedType && x.LapNumber == vm.LapNumber);
                         if (speed != null)
                         {
                             timeValueRace = speed.RaceTime;

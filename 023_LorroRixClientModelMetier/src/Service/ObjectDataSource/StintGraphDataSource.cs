@@ -5,7 +5,6 @@ using System.Data;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using Atom.Chrono;
 using Atom.Core;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ModelMetier.Service.ObjectDataSource;
@@ -13,10 +12,8 @@ using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.StaticData;
-using LorroRix.Configuration;
 using LorroRix.ObjectData;
 using LorroRix.StaticData;
-using LorroRix.StrategyEngine.ObjectData;
 
 namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
 {
