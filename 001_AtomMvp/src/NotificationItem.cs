@@ -17,6 +17,11 @@ namespace Atom.Mvp
         private string _msgDetail;
 
         /// <summary>
+        /// Source of the notifications raised by the client model.
+        /// </summary>
+        public const string Src_ClientModel = "LorroRixClientModel";
+
+        /// <summary>
         /// All fields keep their defaults; Date is DateTime.MinValue until it is set.
         /// </summary>
         public NotificationItem()
