@@ -47,6 +47,7 @@ namespace LorroRix.Client.View
         {
             this.Designer.OpenDocument(doc =>
             {
+                doc.Loaded += this.OnDesignerDocumentLoaded;
             });
         }
 

@@ -5,7 +5,7 @@ using DevExpress.Xpf.Charts;
 using LibVLCSharp.Shared;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
-using LorroRix.Client.ObjectData.Analysis;
+using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.PersistenceData;
 using LorroRix.Client.View.Base;
 using LorroRix.StaticData;
@@ -137,7 +137,8 @@ namespace LorroRix.Client.View
 						ViewDispatcher.Invoke(() =>
 						{
 							MediaPlayer player = _MediaPlayers[index];
-							player.Media = new Media(new Uri(uri));
+							player.Media = VideoTools.GetVlcMedia(uri, FromType.FromLocation);
+							player.EndReached -= EndReached; player.EndReached += EndReached;
 							// A new stream takes the "Mute all" state, so a swapped source does
 							// not start audible while everything is muted.
 							player.Mute = (bool)mute.IsChecked;
@@ -334,6 +335,18 @@ namespace LorroRix.Client.View
 					player.Dispose();
 				}
 				theChart.Visibility = _MediaPlayers.Count > 0 ? Visibility.Visible : Visibility.Hidden;
+			}
+			catch (Exception) { }
+		}
+
+		private void DoRefreshMarkers()
+		{
+			try
+			{
+				// A stream that is heard is drawn thick, a muted one thin and dashed.
+				foreach (LineSeries2D series in diagram.Series.OfType<LineSeries2D>())
+					if (series.DataContext is AudioGraphItem item)
+						series.LineStyle = item.IsMute ? _InactiveLineStyle : _ActiveLineStyle;
 			}
 			catch (Exception) { }
 		}

@@ -3,7 +3,6 @@ using Atom.Mvp.Wpf.Controls;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.View.Base;
-using LorroRix.Client.ObjectData.Parameter;
 using System;
 using System.Runtime.CompilerServices;
 using System.Windows;

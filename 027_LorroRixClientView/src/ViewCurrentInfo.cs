@@ -69,7 +69,7 @@ namespace LorroRix.Client.View
 						// The current database is put first only when it still exists and its full
 						// path is not already among the folder's files, so it stays selectable
 						// after switching folders without being listed twice.
-						if (currentFileInfo != null && currentFileInfo.Exists && !availableDatabases.Any(x => string.Compare(x.FullFilename, currentFile) == 0))
+						if (currentFileInfo != null && currentFileInfo.Exists && !availableDatabases.Any(x => string.Compare(x.FullName, currentFile) == 0))
 						{
 							availableDatabases.Insert(0, new DbFileInfo(currentFileInfo.Name, currentFileInfo.FullName));
 						}

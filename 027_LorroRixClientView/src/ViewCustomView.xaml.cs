@@ -3,7 +3,6 @@ using Atom.Core.Persistence;
 using Atom.Mvp.Wpf;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
-using LorroRix.Client.ObjectData.Parameter;
 using System;
 using System.Runtime.CompilerServices;
 

@@ -12,7 +12,6 @@ using Atom.Mvp.Wpf.Controls;
 using Atom.Mvp.Wpf.Controls.DataGrid;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
-using LorroRix.Client.ObjectData.Parameter;
 using Microsoft.Win32;
 using System;
 using System.Collections;
@@ -27,7 +26,6 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using LorroRix.Client.View.Base;
 using LorroRix.Client.Report;
-using LorroRix.Client.Report.Components;
 using LorroRix.Client.ObjectData.PersistenceData;
 using LorroRix.Client.ObjectData.PersistenceData.Reports;
 
@@ -65,9 +63,8 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
         Result<XRControl>[] array = null;
         base.Dispatcher.Invoke(delegate
         {
-            // The grid builds its report parts on the UI thread; the cast assumes an array comes
-            // back.
-            array = (Result<XRControl>[])((IAtomGridControl)this.DrivingTimesGrid).CreateReportControls();
+            // The grid builds its report part on the UI thread.
+            array = [new(this.ExportToXRControl(this.DrivingTimesGrid), this.DrivingTimesGrid.Name)];
         });
         return array;
     }

@@ -91,6 +91,13 @@ namespace LorroRix.Client.View {
             }
             return null;
         }
+
+        /// <summary>
+        /// Opens Explorer on the folder with the saved report selected.
+        /// </summary>
+        public void OpenFolderAndSelectFile(string folderPath, string fileName) {
+            System.Diagnostics.Process.Start("explorer.exe", "/select, \"" + Path.Combine(folderPath, fileName) + "\"");
+        }
         #endregion
 
         protected override ContentItem DockContentFactory() {

@@ -70,7 +70,7 @@ namespace LorroRix.Client.View
 		public IReadOnlyCollection<ICustomColumn> CustomColumns => Dispatcher.Invoke(() =>
 		{
 			List<ICustomColumn> customColumns = [];
-			ICustomColumn[] array = columnCustomText.Where(kvp => kvp.Value.Column != null).Select(kvp => kvp.Value).ToArray();
+			ICustomColumn[] array = dataGridGridLaps.Columns.Select(c => c.Tag).OfType<ICustomColumn>().ToArray();
 
 			customColumns.AddRange(array);
 			return customColumns;
@@ -100,7 +100,7 @@ namespace LorroRix.Client.View
 		{
 			Result<XRControl>[] result = [];
 
-			Dispatcher.Invoke(() => result = [new(viewGridLaps)]);
+			Dispatcher.Invoke(() => result = [new(this.ExportToXRControl(dataGridGridLaps), dataGridGridLaps.Name)]);
 			return result;
 		}
 
@@ -197,11 +197,10 @@ namespace LorroRix.Client.View
 
 					GridColumn gridColumn = Dispatcher.Invoke(() => new GridColumn()
 					{
-						AllowColumnFiltering = kvp.Value.IsEnabledFilter,
-						AllowSorting = kvp.Value.IsEnabledSort,
-						Width = kvp.Value.Width,
-						FieldName = $"{kvp.Value.Name}",
-						Header = $"{kvp.Value.Header}"
+						Name = $"CustomColumn{kvp.Value.ColumnId}",
+						FieldName = $"CustomValues[{kvp.Value.ColumnId}].Value",
+						Header = $"{kvp.Value.ColumnName}",
+						Tag = kvp.Value
 					});
 
 					dataGridGridLaps.Columns.Add(gridColumn);
@@ -217,11 +216,11 @@ namespace LorroRix.Client.View
 			Dispatcher.Invoke(() =>
 			{
 				// Works on a snapshot because removing from the live Columns collection while
-				// enumerating it would throw. Columns are matched by Name against
-				// ICustomColumn.Name.
+				// enumerating it would throw. Columns are matched by Name against the name
+				// SetCustomColumns gives them from ICustomColumn.ColumnId.
 				foreach (GridColumn column in dataGridGridLaps.Columns.ToList())
 				{
-					if (!columns.Any(cc => cc.Name == column.Name))
+					if (!columns.Any(cc => $"CustomColumn{cc.ColumnId}" == column.Name))
 					{
 						continue;
 					}
@@ -559,17 +558,17 @@ namespace LorroRix.Client.View
 				tableViewGridLaps.FormatConditions.Remove(formatCondition);
 			}
 
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.Laptime), POWER_MODE_ATTACK_EXPRESSION, this.powerModeAttackColor);
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.Laptime), POWER_MODE_ATTACK_EXPRESSION, this.powerModeAttackColor);
+			AddPowerModeMarkingFormat("Laptime", POWER_MODE_ATTACK_EXPRESSION, this.powerModeAttackColor);
+			AddPowerModeMarkingFormat("Laptime", POWER_MODE_FANBOOST_EXPRESSION, this.powerModeFanboostColor);
 
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.LaptimeOrdered), POWER_MODE_FANBOOST_EXPRESSION, this.powerModeFanboostColor);
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.LaptimeOrdered), POWER_MODE_FANBOOST_EXPRESSION, this.powerModeFanboostColor);
+			AddPowerModeMarkingFormat("LaptimeOrdered", POWER_MODE_ATTACK_EXPRESSION_ORDERED, this.powerModeAttackColor);
+			AddPowerModeMarkingFormat("LaptimeOrdered", POWER_MODE_FANBOOST_EXPRESSION_ORDERED, this.powerModeFanboostColor);
 
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.RaceClassTimeOrdered), POWER_MODE_ATTACK_EXPRESSION_ORDERED, this.powerModeAttackColor);
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.RaceClassTimeOrdered), POWER_MODE_FANBOOST_EXPRESSION_ORDERED, this.powerModeFanboostColor);
+			AddPowerModeMarkingFormat("RaceClassTimeOrdered", POWER_MODE_ATTACK_EXPRESSION_ORDERED, this.powerModeAttackColor);
+			AddPowerModeMarkingFormat("RaceClassTimeOrdered", POWER_MODE_FANBOOST_EXPRESSION_ORDERED, this.powerModeFanboostColor);
 
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.RaceClassSpeedOrdered), POWER_MODE_ATTACK_EXPRESSION_ORDERED, this.powerModeAttackColor);
-			AddPowerModeMarkingFormat(nameof(LaptimeViewModel.RaceClassSpeedOrdered), POWER_MODE_FANBOOST_EXPRESSION_ORDERED, this.powerModeFanboostColor);
+			AddPowerModeMarkingFormat("RaceClassSpeedOrdered", POWER_MODE_ATTACK_EXPRESSION_ORDERED, this.powerModeAttackColor);
+			AddPowerModeMarkingFormat("RaceClassSpeedOrdered", POWER_MODE_FANBOOST_EXPRESSION_ORDERED, this.powerModeFanboostColor);
 		}
 
 		private void AddPowerModeMarkingFormat(string fieldName, string expression, SolidColorBrush brush)

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Atom.Core;
+using Atom.Core.Persistence;
 using Atom.Mvp.Wpf.Controls.DataGrid;
 using DevExpress.Utils.Extensions;
 using DevExpress.Xpf.Bars;
@@ -73,7 +74,7 @@ namespace LorroRix.Client.View
             this.Dispatcher.Invoke(() =>
             {
                 result = [
-                    new Result<DevExpress.XtraReports.UI.XRControl?>(this.DataGridStints, DataGridStints.Name),
+                    new Result<DevExpress.XtraReports.UI.XRControl?>(this.ExportToXRControl(this.DataGridStints), DataGridStints.Name),
                 ];
             });
             return result;

@@ -14,11 +14,8 @@ using LorroRix.Client.ObjectData.PersistenceData.Reports;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.View.Base;
 using LorroRix.Client.View.Converter;
-using LorroRix.Client.View.Extension;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.Report;
-using LorroRix.Client.View.Report;
-using LorroRix.Client.View.Services;
 using LorroRix.StaticData;
 using BarEditItem = DevExpress.Xpf.Bars.BarEditItem;
 using Range = DevExpress.Xpf.Charts.Range;
@@ -277,7 +274,7 @@ namespace LorroRix.Client.View
                     SelectedTimeType = timeType,
                     SelectedXAxisType = presenter.SelectedXAxisType,
                     XLastScale = AtomConverter.ToDoubleNullable(NumericEditXAxisMaxLaps.EditValue),
-                    XLastScaleTime = AtomConverter.ToTimeSpanNullable(NumericEditXAxisMaxTime.EditValue)?.TotalSeconds / 60,
+                    XLastScaleTime = AtomConverter.ToTimeSpanNullable(NumericEditXAxisMaxTime.EditValue)?.TotalSeconds,
                     XLastScaleSorted = AtomConverter.ToDoubleNullable(NumericEditXAxisMaxSorted.EditValue),
                     XLastScaleRaisingAverage = AtomConverter.ToDoubleNullable(NumericEditXAxisMaxRaisingAverage.EditValue),
                     MinYScale = AtomConverter.ToDoubleNullable(NumericEditYAxisMinSpeed.EditValue),
@@ -343,6 +340,12 @@ namespace LorroRix.Client.View
             if (_updateGui.IsUpdating || IsLoadingOptions)
             {
                 return;
+            }
+
+            if (_resetZoomOnDataRefresh)
+            {
+                _resetZoomOnDataRefresh = false;
+                ResetZoom();
             }
 
             if (Presenter is IPresenterLaptimeGraph presenter)

@@ -61,7 +61,7 @@ namespace LorroRix.Client.View
             this.Dispatcher.Invoke(() =>
             {
                 XRControl resultControl = this.ExportToXRControl(this.LeaderBoardDataGridControl);
-                retVal = [new(resultControl)];
+                retVal = [new(resultControl, this.LeaderBoardDataGridControl.Name)];
             });
             return retVal;
         }
@@ -230,6 +230,7 @@ namespace LorroRix.Client.View
         {
             if (this.Dispatcher.CheckAccess())
             {
+                this.Title = title;
             }
             else
             {

@@ -16,7 +16,6 @@ namespace LorroRix.Client.View
 	using LorroRix.Client.ObjectData.PersistenceData.Reports;
 	using LorroRix.Client.ObjectData.ViewModel;
 	using LorroRix.Client.View.Base;
-	using LorroRix.StaticData.Extension;
 	using DevExpress.Data;
 	using DevExpress.Xpf.Bars;
 	using DevExpress.Xpf.Core;
@@ -111,7 +110,7 @@ namespace LorroRix.Client.View
 						this.ApplyGridLayout(persistenceData.DataGridLayout);
 					}
 
-					if (this.Presenter is IPresenterGridStints presenter)
+					if (this.Presenter is IGridLayouts presenter)
 					{
 						presenter.SelectedGridConfig = persistenceData.SelectedGridLayout;
 					}
@@ -126,7 +125,7 @@ namespace LorroRix.Client.View
 		{
 			try
 			{
-				if (this.Presenter is not IPresenterGridStints presenter)
+				if (this.Presenter is not IGridLayouts presenter)
 				{
 					return null;
 				}

@@ -9,7 +9,6 @@ namespace LorroRix.Client.View
 	using LorroRix.Client.IView.View;
 	using LorroRix.Client.View.Base;
 	using LorroRix.StaticData;
-	using LorroRix.StaticData.Extension;
 	using DevExpress.Xpf.Dialogs;
 	using DevExpress.Xpf.Editors;
 	using DevExpress.Xpf.Docking;

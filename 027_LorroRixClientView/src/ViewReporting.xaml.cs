@@ -220,6 +220,15 @@ namespace LorroRix.Client.View
             });
         }
 
+        /// <summary>
+        /// A report not open yet is to be opened (its content is asked for, then OpenReport shows
+        /// it); an open one is not opened twice.
+        /// </summary>
+        public bool OpenDocumentReport(ReportViewModel report)
+        {
+            return report != null && !this.IsReportOpened(report.ReportId);
+        }
+
         public bool IsReportOpened(long reportId)
         {
             bool result = false;
@@ -399,7 +408,7 @@ namespace LorroRix.Client.View
                             // warned instead of shown the dialog.
                             if (xrChart.DataContextLorroRix?.DataContextId == LookupIds.DataContextId_New)
                             {
-                                this.DisplayMessage(Strings.LblDisplayPreviewNoCarsWarningTitle, Strings.LblDisplayPreviewNoCarsWarning);
+                                this.DisplayMessage(Strings.LblDisplayPreviewNoCarsWarningTitle, Strings.LblDisplayPreviewNoCarsWarning, ViewMessageType.Warning);
                                 return;
                             }
                             if (chartDiagramItem.XRObject?.Series != null)

@@ -19,6 +19,7 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Range = DevExpress.Xpf.Charts.Range;
 
 namespace LorroRix.Client.View;
 
@@ -182,7 +183,7 @@ public partial class ViewStintGraph : ViewBaseCarGraph, IViewStintGraph, IExport
                 // Set under the update guard so that barEditItemXLastScale_EditValueChanged
                 // ignores it and does not notify the presenter during restore. A null value keeps
                 // the window unset.
-                _updateGui.DoWorkIfNotUpdating(() => barEditItemXLastScale.EditValue = persistence.XLastScale == null ? null : AtomConverter.ToTimeSpan(persistence.XLastScale));
+                _updateGui.DoWorkIfNotUpdating(() => barEditItemXLastScale.EditValue = persistence.XLastScaleTime == null ? null : AtomConverter.ToTimeSpan(persistence.XLastScaleTime));
 
                 legend.Visible = persistence.ShowLegend;
                 presenter.ShowGlobalSelection = persistence.ShowGlobalCarSelection;
@@ -216,7 +217,7 @@ public partial class ViewStintGraph : ViewBaseCarGraph, IViewStintGraph, IExport
             {
                 SelectedCars = _selectedCars?.ToArray(),
                 SelectedValueType = persistence.SelectedValueType.ToString(),
-                XLastScaleTime = AtomConverter.ToTimeSpanNullable(barEditItemXLastScale.EditValue)?.TotalSeconds / 60,
+                XLastScaleTime = AtomConverter.ToTimeSpanNullable(barEditItemXLastScale.EditValue)?.TotalSeconds,
                 MinYScale = AtomConverter.ToDoubleNullable(barEditItemYMin.EditValue),
                 MaxYScale = AtomConverter.ToDoubleNullable(barEditItemYMax.EditValue),
                 MinYScaleTime = AtomConverter.ToTimeSpanNullable(timespanBarItemYMin.EditValue)?.TotalSeconds,

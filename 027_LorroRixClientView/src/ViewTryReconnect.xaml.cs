@@ -1,5 +1,4 @@
 using LorroRix.Client.IView.View;
-using LorroRix.Client.StaticData.Constant;
 using LorroRix.Client.View.Base;
 
 namespace LorroRix.Client.View;

@@ -1,5 +1,4 @@
 using DevExpress.Xpf.Map;
-using LorroRix.StaticData.Data;
 
 namespace LorroRix.Client.View.Controls
 {

@@ -96,7 +96,7 @@ namespace LorroRix.Client.View.Controls
                 List<MapItem> textItems = [];
 
                 // Fusionner les deux listes et itérer sur les éléments résultants
-                foreach (MapSectorViewModel item in new List<MapSectorViewModel>(sectors.Where(e => e.ParentId == 0)).Union(sectors.Where(e => e.ParentId != 0)))
+                foreach (MapSectorViewModel item in sectors)
                 {
 
                     // Si le secteur est visible, que les coordonnées GPS ne sont pas nulles et que la liste des secteurs n'est pas nulle ou vide
@@ -301,14 +301,12 @@ namespace LorroRix.Client.View.Controls
                 _cars.Clear();
 
 
+                // Each car gets a pushpin at its position, kept by id for UpdateCarInfos.
                 foreach (var car in cars)
                 {
-                    // Reference cars and motorcycles are inserted at the front of the collection,
-                    // and all other cars are appended in input order.
-                    if (car.CarCategory == StaticData.Static.ECarCategory.Reference || car.CarCategory == StaticData.Static.ECarCategory.Motorcycle)
-                        _cars.Insert(0, car);
-                    else
-                        _cars.Add(car);
+                    var pin = new MapPushpin { Location = new GeoPoint(car.GeoPosition.Latitude, car.GeoPosition.Longitude), Tag = car };
+                    carPushpins[car.Id] = pin;
+                    _cars.Add(pin);
                 }                
                 CarsAdapter.DataSource = _cars;
                 CarsAdapter.LoadData();
@@ -326,8 +324,7 @@ namespace LorroRix.Client.View.Controls
                 {
                     Dispatcher.InvokeAsync(() =>
                     {
-                        car.Location = new GeoPoint { Latitude = item.Latitude, Longitude = item.Longitude };
-                        car.Heading = item.Heading;
+                        car.Location = new GeoPoint { Latitude = item.GeoPosition.Latitude, Longitude = item.GeoPosition.Longitude };
                     });
                 }
             }
@@ -354,12 +351,11 @@ namespace LorroRix.Client.View.Controls
                 {
                     trajectory = [];
 
-                    // Only trajectories with IsEdgeVisible are turned into lines.
-                    foreach (var v in trajectories.Where(l => l.IsEdgeVisible))
+                    foreach (var v in trajectories)
                     {
                         CoordPointCollection sectorPoints = [];
                         foreach (var value in v.Values)
-                            sectorPoints.Add(new GeoPoint(value.Latitude, value.Longitude));
+                            sectorPoints.Add(new GeoPoint(value.CoordGps.Latitude, value.CoordGps.Longitude));
                         Sectors(Brushes.Blue, sectorPoints, v);
                     }
                     // The line layer and the text layer share the same list of items.
@@ -392,9 +388,8 @@ namespace LorroRix.Client.View.Controls
                         }
                         else
                         {
-                            // Unselected trajectories return to a thickness of 2 or 3, depending
-                            // on IsEdgeVisible.
-                            shape.StrokeStyle = v.IsEdgeVisible ? style1 : style2;
+                            // Unselected trajectories return to the thin stroke.
+                            shape.StrokeStyle = style1;
                             c.ZIndex = 0;
                         }
                     }

@@ -43,12 +43,10 @@ namespace LorroRix.Client.View.Helpers
                     return PowerSeriesTemplate;
                 case InstantSpeedDataType.RawSpeed:
                     return RawSpeedSeriesTemplate;
-                case InstantSpeedDataType.DistanceSpeed:
+                case InstantSpeedDataType.DisSpeed:
                     return DisSpeedSeriesTemplate;
-                case InstantSpeedDataType.InstantSpeed:
-                case InstantSpeedDataType.UNKNONW:
-                // Instant speed, unknown and any unlisted type all fall back to the speed
-                // template.
+                case InstantSpeedDataType.Speed:
+                // Speed and any unlisted type fall back to the speed template.
                 default:
                     return SpeedSeriesTemplate;
             }

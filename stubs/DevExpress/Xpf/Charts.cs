@@ -82,7 +82,21 @@ namespace DevExpress.Xpf.Charts
         DevExpress.Charts.Native.IAxisRange DevExpress.Charts.Native.IAxisData.VisualRange => ActualVisualRange;
     }
 
-    public class Axis2D : Axis { }
+    public class Axis2D : Axis
+    {
+        public ObservableCollection<ConstantLine> ConstantLinesInFront { get; } = new();
+    }
+
+    public class ConstantLineTitle : ContentControl { }
+
+    /// <summary>Marker line across the diagram at a value of its axis.</summary>
+    public class ConstantLine : ChartElement
+    {
+        public ConstantLine() { }
+        public ConstantLine(object value, string title) { Value = value; Title = new ConstantLineTitle { Content = title }; }
+        public object Value { get; set; }
+        public ConstantLineTitle Title { get; set; }
+    }
     public class AxisX2D : Axis2D { }
 
     public class AxisY2D : Axis2D

@@ -126,6 +126,16 @@ namespace DevExpress.Xpf.Reports.UserDesigner
 
         /// <summary>The stand-in has no open-file user interface: nothing is opened.</summary>
         public void OpenDocument(Action<ReportDesignerDocument> opened) { }
+
+        /// <summary>Adds the report as the active document and raises DocumentOpened.</summary>
+        public ReportDesignerDocument OpenDocument(XtraReport report)
+        {
+            var document = new ReportDesignerDocument { Report = report };
+            Documents.Add(document);
+            ActiveDocument = document;
+            DocumentOpened?.Invoke(this, new ReportDesignerDocumentEventArgs(document));
+            return document;
+        }
     }
 }
 

@@ -1,5 +1,4 @@
 using Atom.Mvp.Wpf;
-using LorroRix.Client.ObjectData.Extensions;
 using LorroRix.Client.ObjectData.ViewModel.Scheduler;
 using LorroRix.Client.StaticData;
 using System;
@@ -13,6 +12,7 @@ using DevExpress.Xpf.Editors;
 using Atom.Mvp.Wpf.Controls;
 using System.Windows.Controls.Primitives;
 using Atom.Core;
+using n = Obfuscar;
 
 namespace LorroRix.Client.View.Controls.Scheduler
 {
@@ -185,7 +185,7 @@ namespace LorroRix.Client.View.Controls.Scheduler
             {
                 // The viewer stays null if the template has no ScrollViewer, and later handlers
                 // check for that.
-                carScrollViewer = lbeCarRaceNumber.FindVisualChild<ScrollViewer>();
+                carScrollViewer = VisualHelper.FindVisualChild<ScrollViewer>(lbeCarRaceNumber);
                 if (carScrollViewer != null)
                 {
                     carScrollViewer.ScrollChanged += OnMasterScrollChanged;
@@ -199,7 +199,7 @@ namespace LorroRix.Client.View.Controls.Scheduler
         {
             if (lapScrollViewer == null)
             {
-                lapScrollViewer = lbeLap.FindVisualChild<ScrollViewer>();
+                lapScrollViewer = VisualHelper.FindVisualChild<ScrollViewer>(lbeLap);
                 if (lapScrollViewer != null)
                     lapScrollViewer.ScrollChanged += OnLapScrollChanged;
             }
@@ -209,7 +209,7 @@ namespace LorroRix.Client.View.Controls.Scheduler
         {
             if (tyreScrollViewer == null)
             {
-                tyreScrollViewer = lbeTyre.FindVisualChild<ScrollViewer>();
+                tyreScrollViewer = VisualHelper.FindVisualChild<ScrollViewer>(lbeTyre);
                 if (tyreScrollViewer != null)
                     tyreScrollViewer.ScrollChanged += OnTyreScrollChanged;
             }
