@@ -121,7 +121,7 @@ namespace LorroRix.Client.WebApi.Controllers
       // null.
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesByEvent(eventId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesByEvent(eventId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByEvent(eventId);
       }
 
@@ -164,7 +164,7 @@ namespace LorroRix.Client.WebApi.Controllers
       IList<CustomValue> modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByCar(carId);
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesByEvent(eventId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesByEvent(eventId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByCar(carId);
       }
       return modelValues?.Select(x => ConvertToWebApiModel(x))?.ToArray() ?? Array.Empty<LorroRix.Client.WebApi.Model.CustomValue>();
@@ -200,7 +200,7 @@ namespace LorroRix.Client.WebApi.Controllers
       IList<CustomValue> modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesBySession(sessionId);
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesBySession(sessionId);
       }
       return modelValues?.Select(x => ConvertToWebApiModel(x))?.ToArray() ?? Array.Empty<LorroRix.Client.WebApi.Model.CustomValue>();
@@ -241,7 +241,7 @@ namespace LorroRix.Client.WebApi.Controllers
       IList<CustomValue> modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByCarSession(sessionId, carId);
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByCarSession(sessionId, carId);
       }
       return modelValues?.Select(x => ConvertToWebApiModel(x))?.ToArray() ?? Array.Empty<LorroRix.Client.WebApi.Model.CustomValue>();
@@ -291,7 +291,7 @@ namespace LorroRix.Client.WebApi.Controllers
       IList<CustomValue> modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByLap(sessionId, carId, lapNumber);
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByLap(sessionId, carId, lapNumber);
       }
       return modelValues?.Select(x => ConvertToWebApiModel(x))?.ToArray() ?? Array.Empty<LorroRix.Client.WebApi.Model.CustomValue>();
@@ -334,7 +334,7 @@ namespace LorroRix.Client.WebApi.Controllers
       Dictionary<int, List<CustomValue>> modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByLap(sessionId, carId);
       if (modelValues.IsNullOrEmpty())
       {
-        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId);
+        this.Mdl.SrvCustomFieldValue.AskAllCustomValuesBySession(eventId, sessionId, sendSynchrone: true);
         modelValues = this.Mdl.CustomValueManager.GetAllCustomValuesByLap(sessionId, carId);
       }
 
@@ -395,7 +395,7 @@ namespace LorroRix.Client.WebApi.Controllers
 
       // Create and update share one server call. A non-empty error string is returned as 400 with
       // that text, and success is only the empty or null string.
-      string error = this.Mdl.SrvCustomFieldValue.AskSetCustomValues(converted);
+      string error = this.Mdl.SrvCustomFieldValue.AskSetCustomValues(converted, sendSynchrone: true);
       if (!String.IsNullOrEmpty(error))
       {
         throw this.CreateHttpResponseException(HttpStatusCode.BadRequest, error);
@@ -436,7 +436,7 @@ namespace LorroRix.Client.WebApi.Controllers
         converted.Add(this.ConvertToObjectModel(customValue));
       }
 
-      string error = this.Mdl.SrvCustomFieldValue.AskSetCustomValues(converted);
+      string error = this.Mdl.SrvCustomFieldValue.AskSetCustomValues(converted, sendSynchrone: true);
       if (!String.IsNullOrEmpty(error))
       {
         throw this.CreateHttpResponseException(HttpStatusCode.BadRequest, error);
@@ -469,7 +469,7 @@ namespace LorroRix.Client.WebApi.Controllers
       // The result is not taken from the server call. The cache is checked afterwards: true only
       // when CustomValueManager.AreMissing reports the ids as missing, otherwise false, without an
       // error status.
-      this.Mdl.SrvCustomFieldValue.AskDeleteAllCustomValues(cutomValueIds);
+      this.Mdl.SrvCustomFieldValue.AskDeleteAllCustomValues(cutomValueIds, sendSynchrone: true);
       if (!this.Mdl.CustomValueManager.AreMissing(cutomValueIds))
       {
         return false;

@@ -1,7 +1,6 @@
 using Asp.Versioning;
 using Atom.Core;
 using Atom.Mvp.WebApi;
-using Atom.Mvp.WebApi.AttributeFilters;
 using Atom.Mvp.WebApi.CustomAttributes;
 using Microsoft.AspNetCore.Mvc;
 using LorroRix.Client.IService.Service;

@@ -1,6 +1,5 @@
 using Asp.Versioning;
 using Atom.Mvp.WebApi;
-using Atom.Mvp.WebApi.AttributeFilters;
 using Atom.Mvp.WebApi.CustomAttributes;
 using Microsoft.AspNetCore.Mvc;
 using LorroRix.Client.IService.Service;

@@ -1,16 +1,15 @@
 using Asp.Versioning;
 using Atom.Core;
 using Atom.Mvp.WebApi;
-using Atom.Mvp.WebApi.AttributeFilters;
 using Atom.Mvp.WebApi.CustomAttributes;
 using Microsoft.AspNetCore.Mvc;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.WebApi.Model;
 using LorroRix.ObjectData;
-using LorroRix.StaticData.Dating;
 using Swashbuckle.AspNetCore.Annotations;
 using System.ComponentModel.DataAnnotations;
 using System.Net;
+using Gps = LorroRix.Client.WebApi.Model.Gps;
 
 namespace LorroRix.Client.WebApi.Controllers
 {

@@ -1,7 +1,6 @@
 using Asp.Versioning;
 using Atom.Core;
 using Atom.Mvp.WebApi;
-using Atom.Mvp.WebApi.AttributeFilters;
 using Atom.Mvp.WebApi.CustomAttributes;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
@@ -9,9 +8,7 @@ using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.WebApi.Model;
-using LorroRix.Client.WebApi.WebSocket;
 using LorroRix.ObjectData;
-using LorroRix.StaticData.Dating;
 using Swashbuckle.AspNetCore.Annotations;
 using System.ComponentModel.DataAnnotations;
 using System.Net;

@@ -7,7 +7,6 @@ using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.ObjectData.Calculation;
 using Atom.Core;
 using Atom.Mvp.WebApi.CustomAttributes;
-using LorroRix.Client.IService.DataAccessObjects.DataAcess;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Swashbuckle.AspNetCore.Annotations;
@@ -171,7 +170,7 @@ namespace LorroRix.Client.WebApi.Controllers
             List<LorroRix.ObjectData.SpeedAc> speedAcs = new List<LorroRix.ObjectData.SpeedAc>();
 
             var lapType = LorroRix.StaticData.LapType.Normal;
-			var timeType = LorroRix.StaticData.TimeType.Unknown;
+			var timeType = LorroRix.StaticData.TimeType.Not_Defined;
 			var receivedTime = Atom.Core.AtomConverter.ConvertDateTimeToLongUnixEpochMilliseconde(DateTime.UtcNow);
 			var sessionTime = Atom.Core.AtomConverter.ConvertDateTimeToLongUnixEpochMilliseconde(session.DateSession);
 			
@@ -185,19 +184,19 @@ namespace LorroRix.Client.WebApi.Controllers
 			// came back in on this lap, otherwise it came in and went out again.
 			if (newLap.InOuts != null && newLap.InOuts.PitInRacetime.HasValue && newLap.InOuts.PitInRacetime.Value >= 0 && newLap.InOuts.PitOutRacetime.HasValue && newLap.InOuts.PitOutRacetime.Value >= 0)
 			{
-				lapType = newLap.InOuts.PitInRacetime.Value < newLap.InOuts.PitOutRacetime.Value ? LorroRix.StaticData.LapType.PitOutInPit : LorroRix.StaticData.LapType.PitInOut;
+				lapType = newLap.InOuts.PitInRacetime.Value < newLap.InOuts.PitOutRacetime.Value ? LorroRix.StaticData.LapType.Out_In : LorroRix.StaticData.LapType.In_Out;
 				// A lap with both pit-in and pit-out keeps an unknown time type, so no single pit
 				// event is recorded for it below.
-				timeType = lapType == LorroRix.StaticData.LapType.PitOutInPit ? LorroRix.StaticData.TimeType.Unknown : LorroRix.StaticData.TimeType.PitInOut;
+				timeType = lapType == LorroRix.StaticData.LapType.Out_In ? LorroRix.StaticData.TimeType.Not_Defined : LorroRix.StaticData.TimeType.PitLap;
             }
 			else if (newLap.InOuts != null && newLap.InOuts.PitInRacetime.HasValue && newLap.InOuts.PitInRacetime.Value >= 0 && (!newLap.InOuts.PitOutRacetime.HasValue || newLap.InOuts.PitOutRacetime.Value < 0)) 
 			{
-                lapType = LorroRix.StaticData.LapType.PitIn;
+                lapType = LorroRix.StaticData.LapType.In;
                 timeType = LorroRix.StaticData.TimeType.PitIn;
             }
 			else if (newLap.InOuts != null && (!newLap.InOuts.PitInRacetime.HasValue || newLap.InOuts.PitInRacetime.Value < 0) && newLap.InOuts.PitOutRacetime.HasValue && newLap.InOuts.PitOutRacetime.Value >= 0)
 			{
-                lapType = LorroRix.StaticData.LapType.PitOut;
+                lapType = LorroRix.StaticData.LapType.Out;
                 timeType = LorroRix.StaticData.TimeType.PitOut;
             }
 
@@ -229,9 +228,8 @@ namespace LorroRix.Client.WebApi.Controllers
 
                     var newLapTimes = this.Mdl.SrvTimes.AskSetLapTimes(
 						[lapTime],
-						noDbUpdate: false,
-						verifyLaptimeWithAverage: true,
-						checkForUpdate: true);
+						isAddedByApi: true,
+						synchrone: true);
 
 					// The store returns the saved laps; an empty result means nothing was written
 					// and the nested records are not sent.
@@ -265,7 +263,7 @@ namespace LorroRix.Client.WebApi.Controllers
 
 							if (inOutTime != null)
 							{
-								var newInOutTimes = this.Mdl.SrvTimes.AskSetInOutTimes([inOutTime]);
+								this.Mdl.SrvTimes.AskSetInOutTimes([inOutTime]);
 							}
 						}
 					}
@@ -279,7 +277,7 @@ namespace LorroRix.Client.WebApi.Controllers
 								CarId = car.Id,
 								SessionId = session.Id,
 								IntermediaryTime = c.Time,
-								TimeType = c.TimeType,
+								TimeType = LorroRix.StaticData.TimeType.I1 + (c.TimeType - 1),
 								PassingTime = this.Mdl.SrvRaceTime.ConvertRaceTimeToPassingTime(session.Id, c.RaceTime),
 								RaceTime = c.RaceTime,
 								LapNumber = lapNumber,
@@ -300,7 +298,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                 CarId = car.Id,
                                 SessionId = session.Id,
                                 IntermediaryTime = c.Time,
-                                TimeType = c.TimeType,
+                                TimeType = LorroRix.StaticData.TimeType.XTRAFEED_I1 + (c.TimeType - 1),
                                 PassingTime = this.Mdl.SrvRaceTime.ConvertRaceTimeToPassingTime(session.Id, c.RaceTime),
                                 RaceTime = c.RaceTime,
                                 LapNumber = lapNumber,
@@ -384,7 +382,7 @@ namespace LorroRix.Client.WebApi.Controllers
 					this.Mdl.SrvCalcul.LapExtrapolatedManager.DeleteExtrapolatedLaps(carId);
 					if (extrapolatedLaps.IsNullOrEmpty())
 					{
-                        this.Mdl.SendMvpMsg(nameof(LorroRix.Client.IService.Service.ILorroRixClientService.SetExtrapolatedLaps), new LorroRix.ObjectData.WcfMessages.WcfMsgSendExtrapolationToAll.Results(carId, null, this.Mdl.InstanceID, clearAllExistingLaps));
+                        this.Mdl.SendMvpMsg(nameof(LorroRix.StrategyEngine.ISe.Proxy.ISeLapsProxy.SetExtrapolatedLaps), new LorroRix.ObjectData.WcfMessages.WcfMsgSendExtrapolationToAll.Results(carId, null, this.Mdl.InstanceID, clearAllExistingLaps));
                         return;
                     }
                 }
@@ -472,7 +470,7 @@ namespace LorroRix.Client.WebApi.Controllers
 			else
 			{
 				var extrapolated = this.Mdl.SrvCalcul.SetExtrapolatedLaps(carId, laps);
-				this.Mdl.SendMvpMsg(nameof(LorroRix.Client.IService.Service.ILorroRixClientService.SetExtrapolatedLaps), new LorroRix.ObjectData.WcfMessages.WcfMsgSendExtrapolationToAll.Results(carId, extrapolated, this.Mdl.InstanceID, clearAllExistingLaps));
+				this.Mdl.SendMvpMsg(nameof(LorroRix.StrategyEngine.ISe.Proxy.ISeLapsProxy.SetExtrapolatedLaps), new LorroRix.ObjectData.WcfMessages.WcfMsgSendExtrapolationToAll.Results(carId, extrapolated, this.Mdl.InstanceID, clearAllExistingLaps));
             }
         }
 
@@ -566,7 +564,7 @@ namespace LorroRix.Client.WebApi.Controllers
                         carId: carId,
                         sessionId: sessionId,
                         lapNumber: last.LapNumber,
-                        noExtrapolation: true);
+                        useRaceTimeFilter: true);
                 if (interTimes != null)
                 {
                     // The array is sized before nulls are filtered out, so any null entry leaves a
@@ -583,7 +581,7 @@ namespace LorroRix.Client.WebApi.Controllers
                             PassingTime = c.PassingTime,
                             RaceTime = c.RaceTime,
                             Time = c.IntermediaryTime,
-                            TimeType = c.TimeType - LorroRix.StaticData.TimeType.IntermediaryFirst + LorroRix.StaticData.TimeType.SectorFirst
+                            TimeType = c.TimeType - LorroRix.StaticData.TimeType.I1 + 1
                         };
                     }
                 }
@@ -595,7 +593,7 @@ namespace LorroRix.Client.WebApi.Controllers
                         carId: carId,
                         sessionId: sessionId,
                         lapNumber: last.LapNumber,
-                        noExtrapolation: true);
+                        useRaceTimeFilter: true);
                 if (sectionTimes != null)
                 {
                     carResult.SectionTimes = new Model.SectorTime[sectionTimes.Count()];
@@ -610,7 +608,7 @@ namespace LorroRix.Client.WebApi.Controllers
                             PassingTime = c.PassingTime,
                             RaceTime = c.RaceTime,
                             Time = c.IntermediaryTime,
-                            TimeType = c.TimeType - LorroRix.StaticData.TimeType.XtraSectionFirst + LorroRix.StaticData.TimeType.SectionFirst
+                            TimeType = c.TimeType - LorroRix.StaticData.TimeType.XTRAFEED_I1 + 1
                         };
                     }
                 }
@@ -622,7 +620,7 @@ namespace LorroRix.Client.WebApi.Controllers
                         carId: carId,
                         sessionId: sessionId,
                         lapNumber: last.LapNumber,
-                        noExtrapolation: true);
+                        useRaceTimeFilter: true);
                 if (speedAcs != null)
                 {
                     carResult.Speeds = new Model.Speed[speedAcs.Count()];
@@ -657,7 +655,7 @@ namespace LorroRix.Client.WebApi.Controllers
                 var passingTime = last.PassingTime ?? this.Mdl.SrvRaceTime.ConvertRaceTimeToPassingTime(sessionId, this.Mdl.SrvRaceTime.CurrentRaceTimeFilter);
 
                 var previousPassingTime = secondToLast?.PassingTime ?? 0d;
-                var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime, noDbLoad: false);
+                var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime);
                 if (trackStatus != null)
                 {
                     carResult.TrackStatus = new Model.TrackStatus
@@ -773,7 +771,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                                     carId: car.Id,
                                                     sessionId: sessionId,
                                                     lapNumber: last.LapNumber,
-                                                    noExtrapolation: true);
+                                                    useRaceTimeFilter: true);
                             if (interTimes != null)
                             {
                                 carResult.Sectors = new Model.SectorTime[interTimes.Count()];
@@ -788,7 +786,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                         PassingTime = c.PassingTime,
                                         RaceTime = c.RaceTime,
                                         Time = c.IntermediaryTime,
-                                        TimeType = c.TimeType - LorroRix.StaticData.TimeType.IntermediaryFirst + LorroRix.StaticData.TimeType.SectorFirst
+                                        TimeType = c.TimeType - LorroRix.StaticData.TimeType.I1 + 1
                                     };
                                 }
                             }
@@ -800,7 +798,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                                     carId: car.Id,
                                                     sessionId: sessionId,
                                                     lapNumber: last.LapNumber,
-                                                    noExtrapolation: true);
+                                                    useRaceTimeFilter: true);
                             if (sectionTimes != null)
                             {
                                 carResult.SectionTimes = new Model.SectorTime[sectionTimes.Count()];
@@ -815,7 +813,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                         PassingTime = c.PassingTime,
                                         RaceTime = c.RaceTime,
                                         Time = c.IntermediaryTime,
-                                        TimeType = c.TimeType - LorroRix.StaticData.TimeType.XtraSectionFirst + LorroRix.StaticData.TimeType.SectionFirst
+                                        TimeType = c.TimeType - LorroRix.StaticData.TimeType.XTRAFEED_I1 + 1
                                     };
                                 }
                             }
@@ -827,7 +825,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                                     carId: car.Id,
                                                     sessionId: sessionId,
                                                     lapNumber: last.LapNumber,
-                                                    noExtrapolation: true);
+                                                    useRaceTimeFilter: true);
                             if (speedAcs != null)
                             {
                                 carResult.Speeds = new Model.Speed[speedAcs.Count()];
@@ -858,7 +856,7 @@ namespace LorroRix.Client.WebApi.Controllers
                             var passingTime = last.PassingTime ?? this.Mdl.SrvRaceTime.ConvertRaceTimeToPassingTime(sessionId, this.Mdl.SrvRaceTime.CurrentRaceTimeFilter);
 
                             var previousPassingTime = secondToLast?.PassingTime ?? 0d;
-                            var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime, noDbLoad: false);
+                            var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime);
                             if (trackStatus != null)
                             {
                                 carResult.TrackStatus = new Model.TrackStatus
@@ -1080,7 +1078,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                 PassingTime = i.PassingTime,
                                 RaceTime = i.RaceTime,
                                 Time = i.IntermediaryTime,
-                                TimeType = i.TimeType - LorroRix.StaticData.TimeType.IntermediaryFirst + LorroRix.StaticData.TimeType.SectorFirst
+                                TimeType = i.TimeType - LorroRix.StaticData.TimeType.I1 + 1
                             });
                         }
                     }
@@ -1126,7 +1124,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                 PassingTime = i.PassingTime,
                                 RaceTime = i.RaceTime,
                                 Time = i.IntermediaryTime,
-                                TimeType = i.TimeType - LorroRix.StaticData.TimeType.XtraSectionFirst + LorroRix.StaticData.TimeType.SectionFirst
+                                TimeType = i.TimeType - LorroRix.StaticData.TimeType.XTRAFEED_I1 + 1
                             });
                         }
                     }
@@ -1189,7 +1187,7 @@ namespace LorroRix.Client.WebApi.Controllers
                 // so the status covers everything recorded since the window start.
                 var passingTime = lap.PassingTime > 0 ? lap.PassingTime : double.MaxValue;
 
-                var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime, noDbLoad: false);
+                var trackStatus = this.Mdl.SrvRaceItem.GetTrackStatus(sessionId, previousPassingTime, passingTime);
                 if (trackStatus != null)
                 {
                     lap.TrackStatus = new Model.TrackStatus

@@ -46,6 +46,18 @@ namespace LorroRix.Client.WebApi.Controllers
                     return 0;
             }
         }
+
+        /// <summary>
+        /// Returns the version of the Excel add-in shipped with the client, empty when it is absent.
+        /// </summary>
+        [HttpGet]
+        [Route("ExcelAddinVersion")]
+        [LicenseLevel("STARTER")]
+        [SwaggerResponse(200, null, typeof(string))]
+        public string GetExcelAddinVersion()
+        {
+            return Atom.Mvp.MvpKernel.GetInstance().Kernel.Resolve<IServiceExcelAddin>().GetExcelAddinVersion();
+        }
 #endregion
     }
 }

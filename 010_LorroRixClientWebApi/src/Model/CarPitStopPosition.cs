@@ -10,11 +10,11 @@ namespace LorroRix.Client.WebApi.Model
     [JsonConverter(typeof(StringEnumConverter))]
     public enum CarPitStopPosition
     {
-        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.IN_CH_PIT_OUT)]
+        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.IN_FL_PIT_OUT)]
         IN_CH_PIT_OUT = 0,
-        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.IN_PIT_CH_OUT)]
+        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.IN_PIT_FL_OUT)]
         IN_PIT_CH_OUT = 1,
-        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.CH_IN_PIT_OUT)]
+        [ConvertToEnum(LorroRix.StaticData.CarPitStopPosition.FL_IN_PIT_OUT)]
         CH_IN_PIT_OUT = 2,
     }
 }

@@ -33,10 +33,9 @@ namespace LorroRix.Client.WebApi.Model
         #region ISeDisplayFieldInformation Members
 
         /// <summary>
-        /// No conversion is written, so ViewItemType and ISeViewItemTypeEnum must be the same type
-        /// or convert implicitly.
+        /// Cast between ViewItemType and ISeViewItemTypeEnum, whose values are the same numbers.
         /// </summary>
-        ISeViewItemTypeEnum ISeDisplayFieldInformation.ViewItemType { get => this.ViewItemType; set => this.ViewItemType = value; }
+        ISeViewItemTypeEnum ISeDisplayFieldInformation.ViewItemType { get => (ISeViewItemTypeEnum)this.ViewItemType; set => this.ViewItemType = (ViewItemType)value; }
 
         #endregion
     }

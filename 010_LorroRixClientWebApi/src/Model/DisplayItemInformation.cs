@@ -87,12 +87,11 @@ namespace LorroRix.Client.WebApi.Model
         public int TabOrder { get; set; }
 
         /// <summary>
-        /// The font properties assign directly between the interface and model types, so each pair
-        /// must be the same type or convert implicitly.
+        /// The font properties cast between the interface and model types, whose values are the same numbers.
         /// </summary>
-        ISeFontStyleEnum ISeDisplayItemInformation.FontStyle { get => this.FontStyle; set => this.FontStyle = value; }
-        ISeFontStretchEnum ISeDisplayItemInformation.FontStretch { get => this.FontStretch; set => this.FontStretch = value; }
-        ISeFontWeightEnum ISeDisplayItemInformation.FontWeight { get => this.FontWeight; set => this.FontWeight = value; }
+        ISeFontStyleEnum ISeDisplayItemInformation.FontStyle { get => (ISeFontStyleEnum)this.FontStyle; set => this.FontStyle = (FontStyle)value; }
+        ISeFontStretchEnum ISeDisplayItemInformation.FontStretch { get => (ISeFontStretchEnum)this.FontStretch; set => this.FontStretch = (FontStretch)value; }
+        ISeFontWeightEnum ISeDisplayItemInformation.FontWeight { get => (ISeFontWeightEnum)this.FontWeight; set => this.FontWeight = (FontWeight)value; }
 
         #endregion
     }

@@ -10,7 +10,7 @@ namespace LorroRix.Client.WebApi.Model;
 public class RaceItem
 {
     [DataMember(Order = 1), Required]
-    public StaticData.ItemType ItemType { get; set; }
+    public LorroRix.StaticData.ItemType ItemType { get; set; }
     [DataMember(Order = 2), Required]
     public Double RaceTime { get; set; }
     [DataMember(Order = 3)]

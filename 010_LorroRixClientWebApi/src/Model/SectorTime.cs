@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace LorroRix.Client.WebApi.Model;
 
 /// <summary>
-/// One sector or section time of a car's lap, tagged with a TimeType.
+/// One sector or section time of a car's lap, TimeType being its number (1 for the first sector or section).
 /// </summary>
 [DataContract]
 public class SectorTime
@@ -14,7 +14,7 @@ public class SectorTime
     [DataMember(Order = 2), Required]
     public Int64 CarId { get; set; }
     [DataMember(Order = 3), Required]
-    public StaticData.TimeType TimeType { get; set; }
+    public Int32 TimeType { get; set; }
     [DataMember(Order = 4)]
     public Int32 LapNumber { get; set; }
     [DataMember(Order = 5), Required]

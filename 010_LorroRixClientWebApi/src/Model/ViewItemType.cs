@@ -19,7 +19,7 @@ public enum ViewItemType
     StringSingle = 1,
 
     /// <summary>Multi-line text box. Value is in StringValue; NumericValue is ignored.</summary>
-    [ConvertToEnum(LorroRix.StaticData.ViewItemType.StringSingle)]
+    [ConvertToEnum(LorroRix.StaticData.ViewItemType.StringMulti)]
     StringMulti = 2,
 
     /// <summary>
