@@ -27,7 +27,7 @@ public partial class LorroRixClientModel
 	public const string EndOfDisconnectClients = nameof(EndOfDisconnectClients);
 	public const string MsgDataNotification = Atom.Mvp.MvpLabelMsg.NotificationMessage;
 	public const string RestartMediaRecordServerResult = nameof(RestartMediaRecordServerResult);
-	public const string SendExtrapolationToAllResult = nameof(SendExtrapolationToAllResult);
+	public const string SendExtrapolationToAllResult = LorroRix.Client.StaticData.LabelMvpMsg.SetExtrapolatedLaps;
 	public const string SetAlertNotification = Atom.Mvp.MvpLabelMsg.NotificationMessage;
 	public const string SetAutoSessionResult = nameof(SetAutoSessionResult);
 	public const string SetDataStreamConfig = rPresenter.Msg_M2VRefreshDataStreamConfig;

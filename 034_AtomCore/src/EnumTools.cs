@@ -47,7 +47,7 @@ namespace Atom.Core
         /// <summary>
         /// Converts a member to the member of <typeparamref name="T"/> its [ConvertToEnum] names.
         /// </summary>
-        public static T ConvertTo<T>(Enum value) where T : Enum
+        public static T ConvertTo<T>(this Enum value) where T : Enum
         {
             object target = GetAttribute<ConvertToEnumAttribute>(value)?.Target;
             if (target is T t)
@@ -58,7 +58,7 @@ namespace Atom.Core
         /// <summary>
         /// Finds the member of <typeparamref name="T"/> whose [ConvertToEnum] names the given value.
         /// </summary>
-        public static T ConvertBackTo<T>(Enum value) where T : Enum
+        public static T ConvertBackTo<T>(this Enum value) where T : Enum
         {
             foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static))
             {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
@@ -129,11 +130,8 @@ namespace LorroRix.Client.View.Base
             Dispatcher.Invoke(() =>
             {
                 _selection = carsOrDrivers?.ToList() ?? new List<string>();
-                _updateGui.DoWorkIfNotUpdating(() =>
-                {
-                    foreach (XYSeries2D series in GetCarSeries())
-                        series.CheckedInLegend = _selection.Contains(((GraphCarDriverViewModel)series.Tag).KeyName);
-                });
+                foreach (XYSeries2D series in GetCarSeries())
+                    series.CheckedInLegend = _selection.Contains(((GraphCarDriverViewModel)series.Tag).KeyName);
             });
         }
 
@@ -190,7 +188,8 @@ namespace LorroRix.Client.View.Base
                 _selectedDrivers = _selection.ToList();
             else
                 _selectedCars = _selection.ToList();
-            //TMP (Presenter as IPresenterBaseCarGraph)?.ViewSelectionChanged();
+            // The presenter is to be told here once IPresenterBaseCarGraph declares the method
+            // PresenterBaseCarGraph has: (Presenter as IPresenterBaseCarGraph)?.ViewSelectionChanged();
         }
 
         private List<string> GetSeriesSelection()
@@ -214,49 +213,47 @@ namespace LorroRix.Client.View.Base
             XYDiagram2D diagram = GetDiagram();
             if (diagram == null)
                 return;
-            _updateGui.DoWorkIfNotUpdating(() =>
+            diagram.Series.Clear();
+            foreach (GraphCarDriverViewModel carOrDriver in _carsOrDrivers)
             {
-                diagram.Series.Clear();
-                foreach (GraphCarDriverViewModel carOrDriver in _carsOrDrivers)
+                if (!_dataTables.TryGetValue(carOrDriver.Id, out DataTable table))
+                    continue;
+                SolidColorBrush brush = new SolidColorBrush(carOrDriver.Color);
+                LineSeries2D line = new LineSeries2D
                 {
-                    if (!_dataTables.TryGetValue(carOrDriver.Id, out DataTable table))
-                        continue;
-                    SolidColorBrush brush = new SolidColorBrush(carOrDriver.Color);
-                    LineSeries2D line = new LineSeries2D
+                    Tag = carOrDriver,
+                    DisplayName = carOrDriver.DisplayName,
+                    DataSource = table,
+                    ArgumentDataMember = ColumnNameArgument,
+                    ValueDataMember = ColumnNameValue,
+                    Brush = brush,
+                    LineStyle = new LineStyle(carOrDriver.IsGhost ? 1 : 2) { DashStyle = GetDashStyle(carOrDriver.LineStyle) },
+                    CheckedInLegend = _selection.Contains(carOrDriver.KeyName),
+                };
+                SetSeriesProperties(line);
+                diagram.Series.Add(line);
+
+                if (_dataTablesSinglePoint != null && _dataTablesSinglePoint.TryGetValue(carOrDriver.Id, out DataTable points))
+                {
+                    // Its own key ("S...") tells the report which table the points come from.
+                    GraphCarDriverViewModel pointsTag = carOrDriver.Clone();
+                    pointsTag.HasSinglePointDataSource = true;
+                    PointSeries2D point = new PointSeries2D
                     {
-                        Tag = carOrDriver,
+                        Tag = pointsTag,
                         DisplayName = carOrDriver.DisplayName,
-                        DataSource = table,
+                        DataSource = points,
                         ArgumentDataMember = ColumnNameArgument,
                         ValueDataMember = ColumnNameValue,
                         Brush = brush,
-                        LineStyle = new LineStyle(carOrDriver.IsGhost ? 1 : 2) { DashStyle = GetDashStyle(carOrDriver.LineStyle) },
-                        CheckedInLegend = _selection.Contains(carOrDriver.KeyName),
+                        ShowInLegend = false,
                     };
-                    SetSeriesProperties(line);
-                    diagram.Series.Add(line);
-
-                    if (_dataTablesSinglePoint != null && _dataTablesSinglePoint.TryGetValue(carOrDriver.Id, out DataTable points))
-                    {
-                        // Its own key ("S...") tells the report which table the points come from.
-                        GraphCarDriverViewModel pointsTag = carOrDriver.Clone();
-                        pointsTag.HasSinglePointDataSource = true;
-                        PointSeries2D point = new PointSeries2D
-                        {
-                            Tag = pointsTag,
-                            DisplayName = carOrDriver.DisplayName,
-                            DataSource = points,
-                            ArgumentDataMember = ColumnNameArgument,
-                            ValueDataMember = ColumnNameValue,
-                            Brush = brush,
-                            ShowInLegend = false,
-                            CheckedInLegend = line.CheckedInLegend,
-                        };
-                        SetSeriesProperties(point);
-                        diagram.Series.Add(point);
-                    }
+                    // The points follow their car's check in the legend.
+                    BindingOperations.SetBinding(point, Series.CheckedInLegendProperty, new Binding(nameof(Series.CheckedInLegend)) { Source = line });
+                    SetSeriesProperties(point);
+                    diagram.Series.Add(point);
                 }
-            });
+            }
         }
 
         private static DashStyle GetDashStyle(GraphLineStyle style)

@@ -18,7 +18,7 @@ namespace LorroRix.Client.View.Base
         }
 
         /// <summary>
-        /// Start of a block update of the bound data; views with a grid override it.
+        /// Start of a block update of the bound data; views with a grid have their own.
         /// </summary>
         public virtual void BeginDataUpdate() { }
 

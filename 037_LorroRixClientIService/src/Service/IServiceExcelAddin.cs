@@ -2,4 +2,5 @@ namespace LorroRix.Client.IService.Service;
 
 public interface IServiceExcelAddin
 {
+    string GetExcelAddinVersion();
 }
