@@ -57,6 +57,8 @@ namespace LorroRix.ObjectData
         private Color _driverColor;
         [DataMember(Order = 14)]
         private GraphLineStyle _driverLineStyle;
+        [DataMember(Order = 15)]
+        private bool _noPitApi;
         #endregion
 
         #region properties
@@ -367,6 +369,21 @@ namespace LorroRix.ObjectData
             }
         }
 
+        /// <summary>
+        /// Drivers flagged here are left out of the graphs in driver mode.
+        /// </summary>
+        [Browsable(false)]
+        public bool NoPitApi
+        {
+            get { return _noPitApi; }
+            set
+            {
+                if (IsReadOnly) { throw GetNoEditableException(); }
+                _noPitApi = value;
+                OnPropertyChanged("NoPitApi");
+            }
+        }
+
         #endregion
 
         [Browsable(false)]
@@ -438,7 +455,8 @@ namespace LorroRix.ObjectData
 		        _drivingTimeWindowSize = this._drivingTimeWindowSize,
                 _color = this._color,
                 _driverColor = this._driverColor,
-                _driverLineStyle = this._driverLineStyle
+                _driverLineStyle = this._driverLineStyle,
+                _noPitApi = this._noPitApi
             };
         }
 

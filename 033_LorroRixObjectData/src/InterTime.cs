@@ -72,6 +72,22 @@ public class InterTime : ReadOnlyViewModelBase, IEntity, ITimeObject, IObjectWit
     public long ItemId => Id;
 
     /// <summary>
+    /// Kind of intermediate by TimeType: sector I1..I20 (101-120), loop L1..L49 (151-199), speed
+    /// acquisition loop of the 400 to 422 block, extra section XTRAFEED_I1..I10 (501-510).
+    /// </summary>
+    [Browsable(false), IgnoreDataMember]
+    public bool IsSector => TimeType >= TimeType.I1 && TimeType <= TimeType.I20;
+
+    [Browsable(false), IgnoreDataMember]
+    public bool IsLoop => TimeType >= TimeType.L1 && TimeType <= TimeType.L49;
+
+    [Browsable(false), IgnoreDataMember]
+    public bool IsSpeedAcceleration => TimeType >= TimeType.A18_2 && TimeType <= TimeType.A18_1;
+
+    [Browsable(false), IgnoreDataMember]
+    public bool IsXtraSectionTime => TimeType >= TimeType.XTRAFEED_I1 && TimeType <= TimeType.XTRAFEED_I10;
+
+    /// <summary>
     /// Copies every field; the clone starts writable.
     /// </summary>
     public override object Clone()

@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
+using Atom.Core;
 using Atom.Mvp;
 using LorroRix.ObjectData.Types;
 using LorroRix.StaticData;
@@ -46,7 +47,7 @@ public class LapTime : ReadOnlyViewModelBase, IEntity, ITimeObject, IObjectWithC
     public long? DriverId { get => _driverId; set => Set(ref _driverId, value); }
     public int LapNumber { get => _lapNumber; set => Set(ref _lapNumber, value); }
     /// <summary>
-    /// Lap duration in seconds.
+    /// Lap duration in milliseconds.
     /// </summary>
     public double Laptime { get => _laptime; set => Set(ref _laptime, value); }
     public long PassingTime { get => _passingTime; set => Set(ref _passingTime, value); }
@@ -67,6 +68,15 @@ public class LapTime : ReadOnlyViewModelBase, IEntity, ITimeObject, IObjectWithC
     /// </summary>
     [Browsable(false), IgnoreDataMember]
     public bool IsInProgress => _laptime <= 0;
+
+    /// <summary>
+    /// The lap time as text ("1:23.456"), and the lap number before it ("12 - 1:23.456").
+    /// </summary>
+    [Browsable(false), IgnoreDataMember]
+    public string StrLaptime => _laptime.DoubleToFormatedTimespan(hideFrontZero: true);
+
+    [Browsable(false), IgnoreDataMember]
+    public string LapNumAndLapTime => $"{LapNumber} - {StrLaptime}";
 
     [Browsable(false), IgnoreDataMember]
     public object Key

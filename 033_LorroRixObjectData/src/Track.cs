@@ -23,6 +23,12 @@ namespace LorroRix.ObjectData
 	[DataContract]
 	public class Track : ReadOnlyViewModelBase, IEntity
 	{
+		/// <summary>
+		/// Ending the server gives the name of an event's copy of a track; an exported or imported
+		/// track loses it.
+		/// </summary>
+		public const string EXPORTED_TRACK_POSTFIX = " (Event)";
+
 		#region Fields
 		//Persisted Fields
 		[DataMember(Order = 1)]

@@ -117,6 +117,13 @@ public class VideoStreamSequence : ReadOnlyViewModelBase
 	}
 
 	/// <summary>
+	/// A sequence still being recorded has no end yet: the server sends it with EndTime
+	/// DateTime.MaxValue.
+	/// </summary>
+	[IgnoreDataMember]
+	public bool IsInfiniteDuration => _endTime == DateTime.MaxValue;
+
+	/// <summary>
 	/// The read-only check only guards replacing the list. Editing its contents bypasses both the
 	/// check and the change notification.
 	/// </summary>

@@ -14,6 +14,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
     public class GraphCarDriverViewModel : ViewModelBase, IKeyItem
     {
         private long _id;
+        private long _carId;
+        private string _category;
         private bool _isDriver; 
         private string _carNumber;
         private string _driverName;
@@ -93,6 +95,12 @@ namespace LorroRix.Client.ObjectData.ViewModel
         }
 
         #region CarData
+
+        /// <summary>
+        /// The car's id and class, for a driver entry too (its Id is then the driver's).
+        /// </summary>
+        public long CarId => _carId;
+        public string Category => _category;
 
         public string CarNumber
         {
@@ -208,6 +216,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
         {
             if (car != null)
             {
+                _carId = car.Id;
+                _category = car.Category;
                 _carNumber = car.CarNumber;
                 // The watch flag is on when the car is watched, in the own team, or followed as an
                 // enemy.
@@ -263,6 +273,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
             return new GraphCarDriverViewModel()
             {
                 _isDriver = _isDriver,
+                _carId = _carId,
+                _category = _category,
                 _driverName = _driverName,
                 _driverOrder = _driverOrder,
                 _driverColor = _driverColor,

@@ -10,6 +10,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 [DataContract]
 public class WcfMsgDeleteRaceItems : WcfMessageLorroRix<WcfMsgDeleteRaceItems.Arguments, WcfMsgDeleteRaceItems.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting race items on the server";
+
     public WcfMsgDeleteRaceItems( Arguments arg )
         : base( arg )
     {

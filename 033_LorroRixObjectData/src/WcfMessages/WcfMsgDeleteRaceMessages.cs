@@ -10,6 +10,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 [DataContract]
 public class WcfMsgDeleteRaceMessages : WcfMessageLorroRix<WcfMsgDeleteRaceMessages.Arguments, WcfMsgDeleteRaceMessages.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting race messages on the server";
+
     public WcfMsgDeleteRaceMessages( Arguments arg )
         : base( arg )
     {

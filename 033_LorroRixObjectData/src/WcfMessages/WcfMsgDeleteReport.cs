@@ -11,6 +11,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 [DataContract]
 public class WcfMsgDeleteReport : WcfMessageLorroRix<WcfMsgDeleteReport.Arguments, WcfMsgDeleteReport.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting the report on the server";
+
     public WcfMsgDeleteReport( Arguments arg )
         : base( arg, true )
     {

@@ -10,6 +10,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 [DataContract]
 public class WcfMsgDeleteSession : WcfMessageLorroRix<WcfMsgDeleteSession.Arguments, WcfMsgDeleteSession.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting the session on the server";
+
     public WcfMsgDeleteSession( Arguments arg )
         : base( arg )
     {

@@ -10,6 +10,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 [DataContract]
 public class WcfMsgDeleteSpeedAcs : WcfMessageLorroRix<WcfMsgDeleteSpeedAcs.Arguments, WcfMsgDeleteSpeedAcs.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting speed acquisitions on the server";
+
     public WcfMsgDeleteSpeedAcs( Arguments arg )
         : base( arg )
     {

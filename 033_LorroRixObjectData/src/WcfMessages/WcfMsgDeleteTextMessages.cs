@@ -13,6 +13,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 public class WcfMsgDeleteTextMessages
     : WcfMessageLorroRix<WcfMsgDeleteTextMessages.Arguments, WcfMsgDeleteTextMessages.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting text messages on the server";
+
     #region constructor ==================================================
     public WcfMsgDeleteTextMessages(WcfMsgDeleteTextMessages.Arguments arg)
         : base(arg)

@@ -14,6 +14,9 @@ namespace LorroRix.ObjectData.WcfMessages;
 public class WcfMsgDeleteTracks
     : WcfMessageLorroRix<WcfMsgDeleteTracks.Arguments, WcfMsgDeleteTracks.Results>
 {
+    /// <summary>Title of the notification shown when the server fails the delete.</summary>
+    public const string Title = "Error deleting tracks on the server";
+
     #region constructor ==================================================
     public WcfMsgDeleteTracks(WcfMsgDeleteTracks.Arguments arg)
         : base(arg)

@@ -6,4 +6,7 @@ public interface ICalculationResultManager : IReadOnlyDataManager<long, Calculat
     (IEnumerable<long> carsIdsMainClass, long carIdLeaderIdAllCars) GetAllLeaderByClass();
     CalculationResult GetCalculationResult(long carId);
     IEnumerable<long> GetCarIds();
+    void SetCalculationResult(CalculationResult item);
+    void UpdateRankResultProperty(long carId, RankResult rkResToUpdate);
+    void UpdateRankCategoryResultProperty(long carId, RankResult rkCategoryResToUpdate);
 }

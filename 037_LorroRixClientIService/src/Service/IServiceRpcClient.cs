@@ -15,5 +15,6 @@ public interface IServiceRpcClient
     bool SendWcfMsg(IMessagesLorroRix? msg);
     ClientSendServerResult SendWcfMsgSynchrone(IMessagesLorroRix msg);
     bool TryReconnect();
+    string GetServerHostName();
     MvpUserLevel UserLevel { get; }
 }

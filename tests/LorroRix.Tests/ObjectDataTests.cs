@@ -1,0 +1,20 @@
+using LorroRix.ObjectData;
+using LorroRix.StaticData;
+using Xunit;
+
+namespace LorroRix.Tests;
+
+public class ObjectDataTests
+{
+    // The kind of an intermediate (sector, loop, speed acquisition loop, extra section) follows
+    // its TimeType range, both ends included; the client model sorts incoming times by it.
+    [Fact]
+    public void InterTimeKindFollowsTimeTypeRange()
+    {
+        static InterTime T(TimeType t) => new() { TimeType = t };
+        Assert.True(T(TimeType.I1).IsSector && T(TimeType.I20).IsSector && T(TimeType.L1).IsLoop && T(TimeType.L49).IsLoop);
+        Assert.True(T(TimeType.A18_2).IsSpeedAcceleration && T(TimeType.A18_1).IsSpeedAcceleration && T(TimeType.XTRAFEED_I10).IsXtraSectionTime);
+        Assert.False(T((TimeType)121).IsSector || T(TimeType.IN).IsLoop || T(TimeType.FL).IsSector || T((TimeType)511).IsXtraSectionTime);
+        Assert.False(T(TimeType.L1).IsSector || T(TimeType.I1).IsLoop || T(TimeType.XTRAFEED_I1).IsSpeedAcceleration);
+    }
+}
