@@ -85,6 +85,8 @@ namespace LorroRix.StaticData
         FLAG_TRACK_PENALTY = 55,
         FLAG_TRACK_RAIN = 56,
         FLAG_CAR_BLUE_FILLED = 57,
+        // A car's retirement.
+        Retired = 58,
 
         // Names the feeds and views use for the same items. StatusC1..C8 are the session states of
         // the TSL feed (Yellow, Green, FCY, Red, Active, Pending, Finished, Complete).

@@ -80,8 +80,8 @@ namespace LorroRix.Client.WebApi.Controllers
             // The algorithm and aggregation are fixed. Only the filter level can be set by the
             // caller.
             var instantSpeedItems = Mdl.SrvInstantSpeed.ComputeInstantSpeed(carsSelection, filterLevel.GetValueOrDefault(3),
-                                                                            InstantSpeedAlgorithm.Tynkkynen,
-                                                                            InstantSpeedAggregation.Mean,
+                                                                            InstantSpeedAlgorithm.Auto,
+                                                                            InstantSpeedAggregation.Car,
                                                                             null, false, false, true);
 
             var res = new List<LorroRix.Client.WebApi.Model.InstantSpeed>();

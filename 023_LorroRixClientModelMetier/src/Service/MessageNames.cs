@@ -20,7 +20,7 @@ public static class MvpMsg
 	public const string BeginGlobalContextChange = nameof(BeginGlobalContextChange);
 	public const string CAR_DATA_DELETED = nameof(CAR_DATA_DELETED);
 	public const string CAR_DATA_UPDATED = nameof(CAR_DATA_UPDATED);
-	public const string CURRENT_EVENT_CHANGED = nameof(CURRENT_EVENT_CHANGED);
+	public const string CURRENT_EVENT_CHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.EVENT_SELECTION_CHANGED;
 	public const string CURRENT_SESSION_CHANGED = nameof(CURRENT_SESSION_CHANGED);
 	public const string CURRENT_TIMEZONE_CHANGED = nameof(CURRENT_TIMEZONE_CHANGED);
 	public const string CurrentTextMessageChanged = nameof(CurrentTextMessageChanged);
@@ -49,7 +49,7 @@ public static class MsgDefine
 	public const string MSG_CarDriver_Changed = nameof(MSG_CarDriver_Changed);
 	public const string MSG_CarForm_Changed = nameof(MSG_CarForm_Changed);
 	public const string MSG_CarLive_Changed = nameof(MSG_CarLive_Changed);
-	public const string MSG_ClientConfig_Changed = nameof(MSG_ClientConfig_Changed);
+	public const string MSG_ClientConfig_Changed = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration;
 	public const string MSG_Event_Changed = nameof(MSG_Event_Changed);
 	public const string MSG_ModelMetier_Duration_Tick = nameof(MSG_ModelMetier_Duration_Tick);
 	public const string MSG_ModelMetier_PitBoard_CurrentPresetId_Changed = nameof(MSG_ModelMetier_PitBoard_CurrentPresetId_Changed);
@@ -262,7 +262,7 @@ public static class Messages
 {
 	public const string LTS_SessionChanged = MvpMsg.CURRENT_SESSION_CHANGED;
 	public const string STC_LoadSessionCompleted = nameof(STC_LoadSessionCompleted);
-	public const string LTC_ConfigChanged = nameof(LTC_ConfigChanged);
+	public const string LTC_ConfigChanged = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration;
 	public const string LTC_ExitApplication = RctMsg.CLOSE_REQUEST;
 	public const string ServerErrorOccured = "ErrorNotificationReceived";
 	public static class General

@@ -410,7 +410,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 // laps are compared against it.
                                 if (_dataByCar.TryGetValue(lt.CarId, out var items))
                                 {
-                                    var ltViewModel = items.FirstOrDefault(ltvm => ltvm.Id == lt.Id);
+                                    var ltViewModel = items.FirstOrDefault(ltvm => ltvm.LapNumber == lt.LapNumber && ltvm.SessionId == lt.SessionId);
 
                                     if (ltViewModel is not null) ltViewModel.IsImprovedOverallLapTime = true;
                                 }
@@ -445,7 +445,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 {
                                     if (_dataByCar.TryGetValue(it.CarId, out var items))
                                     {
-                                        var ltViewModel = items.FirstOrDefault(ltvm => ltvm.InterTime.Id == it.Id);
+                                        var ltViewModel = items.FirstOrDefault(ltvm => ltvm.LapNumber == it.LapNumber && ltvm.SessionId == it.SessionId);
 
                                         if (ltViewModel is not null)
                                         {
@@ -485,7 +485,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             {
                                 if (_dataByCar.TryGetValue(xst.CarId, out var items))
                                 {
-                                    var ltViewModel = items.FirstOrDefault(ltvm => ltvm.XtraSectionTime.Id == xst.Id);
+                                    var ltViewModel = items.FirstOrDefault(ltvm => ltvm.LapNumber == xst.LapNumber && ltvm.SessionId == xst.SessionId);
 
                                     if (ltViewModel is not null)
                                     {

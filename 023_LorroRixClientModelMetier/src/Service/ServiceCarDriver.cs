@@ -235,7 +235,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 // Colour priority for a ghost: its own colour, then the local class colour, then
                 // the class colour of the current event, then the default class colour.
-                string Classcolor = Class.DefaultColor;
+                string Classcolor = LorroRixConstantes.DefaultCarColor;
                 string ColorClassLocal = this.Mdl.SrvClass.GetClassLocalColor(carClass);
                 if(!String.IsNullOrEmpty(ColorClassLocal))
                 {
@@ -259,7 +259,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 // Same priority as for ghosts, without the conversion: car colour, local class
                 // colour, event class colour, then the default class colour.
-                String Classcolor = Class.DefaultColor;
+                String Classcolor = LorroRixConstantes.DefaultCarColor;
                 String ColorClassLocal = this.Mdl.SrvClass.GetClassLocalColor(carClass);
                 if (!String.IsNullOrEmpty(ColorClassLocal))
                 {

@@ -146,10 +146,10 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                         Mdl.SrvInstantSpeed.ComputeAllInstantSpeed(
                             Mdl.SrvInstantSpeed.SelectedInstantSpeedCars,
                             instantSpeedsDataContext.FilterLevel,
-                            InstantSpeedAlgorithm.Modulo,
+                            InstantSpeedAlgorithm.Auto,
                             instantSpeedsDataContext.IsSpeedAverageByCarsEnabled
-                                ? InstantSpeedAggregation.Average
-                                : InstantSpeedAggregation.Independant,
+                                ? InstantSpeedAggregation.Car
+                                : InstantSpeedAggregation.None,
                             selectedRefCarViewModel,
                             true,
                             out _,

@@ -229,7 +229,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 
                 var drivers = Mdl.SrvCarDriver.GetAllDrivers(car.Id);
-                var driver = drivers?.FirstOrDefault(drv => drv.IsCurrentDriver);
+                var driver = drivers?.FirstOrDefault(drv => drv.Id == carCalculResult.LaptimeResult?.CurrentDriverId);
                 // When no driver is flagged current, a lone driver is used. With several, the name
                 // stays empty.
                 if (driver == null && drivers != null && drivers.Count() == 1)

@@ -187,7 +187,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                         continue;
                     }
 
-                    if (item.DataType == InstantSpeedDataType.SpeedCanonical)
+                    if (item.DataType == InstantSpeedDataType.AvgSpeedByCar)
                     {
                         carIdToRemove.Add(item.CarId);
                         continue;
@@ -256,7 +256,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                     for (int i = InstantSpeeds.Count - 1; i >= 0; i--)
                     {
                         var item = InstantSpeeds[i];
-                        if (item.DataType == InstantSpeedDataType.SpeedCanonical)
+                        if (item.DataType == InstantSpeedDataType.AvgSpeedByCar)
                         {
                             if (carIdToRemove.Contains(item.CarId))
                             {
@@ -310,7 +310,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
 
         CreateOrUpdateInstantSpeedDiff(selectedRefCar, ref result);
 
-        if (avgGrpCriteria == InstantSpeedAggregation.Global)
+        if (avgGrpCriteria == InstantSpeedAggregation.Car)
         {
             CreateOrUpdateInstantSpeedGroup(ref result);
         }
@@ -423,7 +423,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                     Name = key,
                     CarSessionLap = carSessionLap.Name,
                     LaptimeId = carSessionLap.LapTimeId,
-                    DataType = InstantSpeedDataType.SpeedRaw,
+                    DataType = InstantSpeedDataType.RawSpeed,
                     CarColor = Mdl.SrvCarDriver.GetDisplayCarColor(car.Id, carColor, car.Category),
                     CarId = carSessionLap.CarId
                 });
@@ -473,7 +473,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                     Name = key,
                     CarSessionLap = carSessionLap.Name,
                     LaptimeId = carSessionLap.LapTimeId,
-                    DataType = InstantSpeedDataType.SpeedRawDis,
+                    DataType = InstantSpeedDataType.DisSpeed,
                     CarColor = Mdl.SrvCarDriver.GetDisplayCarColor(car.Id, carColor, car.Category),
                     CarId = carSessionLap.CarId
                 });
@@ -506,7 +506,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                         Name = key,
                         CarSessionLap = carSessionLap.Name,
                         LaptimeId = carSessionLap.LapTimeId,
-                        DataType = InstantSpeedDataType.PowerCurveSpeed,
+                        DataType = InstantSpeedDataType.Power,
                         CarColor = car.Color,
                     });
             }
@@ -545,7 +545,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                                 Name = key,
                                 CarSessionLap = instantSpeed.CarSessionLap,
                                 LaptimeId = instantSpeed.LaptimeId,
-                                DataType = InstantSpeedDataType.SpeedDiff,
+                                DataType = InstantSpeedDataType.Gap,
                                 CarColor = instantSpeed.CarColor,
                                 CarId = instantSpeed.CarId
                             });
@@ -573,7 +573,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
         try
         {
             var driverSpeeds = gpsData.Values
-                .Where(x => x.DataType == InstantSpeedDataType.Speed || x.DataType == InstantSpeedDataType.SpeedFiltered).GroupBy(q => q.CarId);
+                .Where(x => x.DataType == InstantSpeedDataType.Speed).GroupBy(q => q.CarId);
 
             foreach (var drivers in driverSpeeds)
             {
@@ -653,7 +653,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                                 Name = key,
                                 CarSessionLap = $"{firstitem.CarId}{MessageSubtitle.InstantSpeed.CANONICAL}",
                                 LaptimeId = firstitem.CarId,
-                                DataType = InstantSpeedDataType.SpeedCanonical,
+                                DataType = InstantSpeedDataType.AvgSpeedByCar,
                                 CarColor = firstitem.CarColor,
                                 CarId = firstitem.CarId
                             });
@@ -1278,7 +1278,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
 
         double[] speed;
 
-        if (algo == InstantSpeedAlgorithm.GpsBasedNormalize)
+        if (algo == InstantSpeedAlgorithm.DisFile)
         {
             speed = this.ApplyErrorCorrection(rawSpeeds, disSpeeds);
         }

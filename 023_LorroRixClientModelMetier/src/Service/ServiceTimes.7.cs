@@ -736,7 +736,7 @@ namespace LorroRix.Client.ModelMetier.Service
           {
             // Any retired item triggers one full refresh of all retired cars and laps, and the
             // rest of the batch is not examined.
-            if (result.RaceItems.Any(r => r.Type == RaceItemType.Retired))
+            if (result.RaceItems.Any(r => r.ItemType == ItemType.Retired))
             {
               UpdateAllRetiredCarsAndLaps();
               return;

@@ -34,9 +34,9 @@ namespace LorroRix.Client.ModelMetier.Service
                     bool flag;
                     lock (lockObject)
                     {
-                        // Track statuses are refreshed only when a deleted item is one of the
-                        // displayed laps.
-                        flag = _dataByCar.SafeDataCopy.Any((LaptimeViewModel ltvm) => results.RaceitemIds.Contains(ltvm.ItemId));
+                        // Laps carry no race item id: any deletion may change the track statuses,
+                        // so they are refreshed whenever laps are displayed.
+                        flag = _dataByCar.SafeDataCopy.Any();
                     }
                     if (flag)
                     {

@@ -52,12 +52,12 @@ namespace LorroRix.Client.ModelMetier.Service
         public Track GetEventTrack(long eventId)
         {
             System.Collections.Generic.IEnumerable<Track> allTracks = this.Mdl.TrackManager.GetAllTracks();
-            // Only default tracks are matched to an event. If more than one links the event, the
-            // first one in manager order wins.
+            // An event's track is the copy whose ParentId is the event id. If more than one
+            // matches, the first one in manager order wins.
             if (allTracks.IsNullOrEmpty())
                 return null;
             else
-                return allTracks.FirstOrDefault(t => t.IsDefault && t.LinkedEventIds.Contains(eventId));
+                return allTracks.FirstOrDefault(t => t.ParentId == eventId);
         }
 
         /// <summary>
