@@ -1,6 +1,3 @@
-// Off until 010 compiles (the names its report asks of 024, 033, 034 and 037); then drop this #if and add
-// <ProjectReference Include="../../010_LorroRixClientWebApi/LorroRix.Client.WebApi.csproj" /> to LorroRix.Tests.csproj.
-#if WEBAPI_TESTS
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -112,4 +109,3 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
         protected override object Invoke(MethodInfo method, object[] args) => Answer(method.Name, args);
     }
 }
-#endif
