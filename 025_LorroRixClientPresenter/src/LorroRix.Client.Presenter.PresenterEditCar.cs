@@ -391,7 +391,7 @@ namespace LorroRix.Client.Presenter
                     View.ViewDispatcher.InvokeAsync(delegate
                     {
                         _data = new ObservableCollection<CarViewModel> ( from ca in cars
-                                                                      select new CarViewModel(ca, _srvCar.CarMng, _srvCar.DriverMng,_srvClient.UserLevel) {
+                                                                      select new CarViewModel(ca, _srvCar.GetDisplayCarColor(ca.Id, ca.Color, ca.Category), _srvCar.GetCarLocalColor(ca.CarNumber), _srvCar.GetAllDrivers(ca.Id)) {
                                                                           BestClassColor = (_srvClass.GetClassByEventAndName(_srvContext.CurrentEventId, ca.Category) ?? _srvClass.GetDefaultClass(_srvContext.CurrentEventId))?.Color,
                                                                           IsFLoutsideINOUT = _srvTrack.GetEventTrack(_srvContext.CurrentEventId)?.IsFLoutsideINOUT ?? false
                                                                       });
@@ -424,7 +424,7 @@ namespace LorroRix.Client.Presenter
 
                         foreach (Car car in args)
                         {
-                            var carViewModel = new CarViewModel(car, _srvCar.CarMng, _srvCar.DriverMng, _srvClient.UserLevel) {
+                            var carViewModel = new CarViewModel(car, _srvCar.GetDisplayCarColor(car.Id, car.Color, car.Category), _srvCar.GetCarLocalColor(car.CarNumber), _srvCar.GetAllDrivers(car.Id)) {
                                 BestClassColor = (_srvClass.GetClassByEventAndName(evId, car.Category) ?? _srvClass.GetDefaultClass(evId))?.Color,
                                 IsFLoutsideINOUT = _srvTrack.GetEventTrack(evId)?.IsFLoutsideINOUT ?? false
                             };
@@ -904,15 +904,14 @@ namespace LorroRix.Client.Presenter
                         // _carColorChanged is not reset here. ExecuteCancel has already cleared
                         // HasChanges.
                         _hasChanges = false;
-                        CurrentCar = new CarViewModel(originalCar, _srvCar.CarMng, _srvCar.DriverMng, _srvClient.UserLevel) {
+                        CurrentCar = new CarViewModel(originalCar, _srvCar.GetDisplayCarColor(originalCar.Id, originalCar.Color, originalCar.Category), _srvCar.GetCarLocalColor(originalCar.CarNumber), _srvCar.GetAllDrivers(originalCar.Id)) {
                             BestClassColor = (_srvClass.GetClassByEventAndName(_srvContext.CurrentEventId, originalCar.Category) ?? _srvClass.GetDefaultClass(_srvContext.CurrentEventId))?.Color,
                             IsFLoutsideINOUT = _srvTrack.GetEventTrack(_srvContext.CurrentEventId)?.IsFLoutsideINOUT ?? false,
                             PitPosition = originalCar.PitPosition,
-                            Drivers = drivers == null ? new ObservableCollection<Driver>() : new ObservableCollection<Driver>(from driver in drivers
+                            Drivers = drivers == null ? new DriversViewModel() : new DriversViewModel(from driver in drivers
                                                                                                                               where driver.CarId == originalCar.Id
                                                                                                                               select driver),
-                            Ghosts = ghosts != null ? new ObservableCollection<Ghost>(from ghost in ghosts
-                                                                                      where ghost.CarId == originalCar.Id
+                            Ghosts = ghosts != null ? new GhostsViewModel(from ghost in ghosts
                                                                                       select ghost) : null,
                             RaceParameters = raceParams,
                             EditCarColor = null
@@ -936,7 +935,7 @@ namespace LorroRix.Client.Presenter
         {
             // The default pit position depends on the license. A track with IsFLoutsideINOUT
             // always overrides it to Lane.
-            CarPitStopPosition carPitStopPosition = LicenseInformation.Instance.IsFensatixLicense ? CarPitStopPosition.Lane : CarPitStopPosition.Box;
+            CarPitStopPosition carPitStopPosition = LicenseInformation.Instance.IsWrxLicense ? CarPitStopPosition.Lane : CarPitStopPosition.Box;
             var track = _srvTrack.GetEventTrack(_srvContext.CurrentEventId);
             if (track != null && track.IsFLoutsideINOUT)
             {

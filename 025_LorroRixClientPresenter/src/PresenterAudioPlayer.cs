@@ -8,7 +8,6 @@ using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.PersistenceData;
-using LorroRix.Client.Presenter.Helpers;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Helpers;
 using LorroRix.ObjectData.WcfMessages;

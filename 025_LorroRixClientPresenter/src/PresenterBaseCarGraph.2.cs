@@ -1,4 +1,5 @@
 using Atom.Core;
+using Atom.Mvp;
 using Atom.Mvp.Wpf;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.IView.Presenter;

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter
 {

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Input;
 using Atom.Core;
 using Atom.Core.Data;

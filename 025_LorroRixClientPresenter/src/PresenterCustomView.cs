@@ -881,7 +881,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                 customValue1.EndUpdate();
                 // A non-empty return string is an error text from the server and is shown to the
                 // user.
-                string str = _srvCustomFieldValue.AskSetCustomValues(new List<CustomValue> { customValue1 });
+                string str = _srvCustomFieldValue.AskSetCustomValues(new List<CustomValue> { customValue1 }, false);
                 if (!string.IsNullOrEmpty(str))
                     base.View.DisplayMessage("SetSelectedCustomView", str, ViewMessageType.Error);
             }

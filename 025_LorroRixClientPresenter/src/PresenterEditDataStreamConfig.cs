@@ -183,7 +183,7 @@ namespace LorroRix.Client.Presenter
 				View.ShowConfirmationMessage(ConstantMessagesLabelResources.CHANGES_NOT_SAVED_CONF_CLOSE, (_) =>
 				{
 					if (!_) canNotClose = true;
-				}, ViewMessageType.Warning);
+				}, (int)System.Windows.MessageBoxImage.Warning);
 			}
 
 			if (canNotClose) return;
@@ -472,6 +472,18 @@ namespace LorroRix.Client.Presenter
 			}
 
 			return true;
+		}
+
+		/// <summary>
+		/// Shows the type of the edited data stream and the status of the running one; called off
+		/// the UI thread, so the message goes through the view dispatcher.
+		/// </summary>
+		public void GetMoreInformation()
+		{
+			if (currentConfig is not IDataStreamConfig conf) return;
+
+			var info = $"{conf.DataStreamType} (session {conf.SessionId}): {srvCtxSelector.CurrentDataStreamStatus}";
+			View.ViewDispatcher.BeginInvoke(new Action(() => View.DisplayMessage(nameof(EDataStream), info, ViewMessageType.Information)));
 		}
 
 		private void PerformBrowseFtp()

@@ -16,6 +16,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter
 {
@@ -248,7 +249,7 @@ namespace LorroRix.Client.Presenter
 
 					HideContextEvent();
 					base.CloseView();
-				}, MessageBoxImage.Question, "Confirmation");
+				}, (int)MessageBoxImage.Question, "Confirmation");
 			}
 			else
 			{
@@ -409,7 +410,7 @@ namespace LorroRix.Client.Presenter
 
 						if(storedEvent!= null&& storedEvent.DateEvent!= currentEvent.DateEvent)
 						{
-							IList<Session> sessions= eventSessionService.GetAllSessionsByEvent(currentEvent.Id);
+							IList<Session> sessions= eventSessionService.GetAllSessionsByEvent(currentEvent.Id).ToList();
 
 							if(!sessions.IsNullOrEmpty())
 							{
@@ -419,7 +420,7 @@ namespace LorroRix.Client.Presenter
 								View.ShowConfirmationMessage($"If you change the date of your event, all your sessions will be truncated.{Environment.NewLine}Your sessions will keep the session hour, but the date of the sessions will be update according the new event date.{Environment.NewLine}All your events data as video streams, laps or participants will be lost!{Environment.NewLine}Would you like save the change?", (result)=>
 								{
 									updateSessionsDate= result;
-								}, MessageBoxImage.Question, "Confirmation");
+								}, (int)MessageBoxImage.Question, "Confirmation");
 							}
 						}
 

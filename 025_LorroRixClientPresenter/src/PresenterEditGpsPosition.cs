@@ -8,6 +8,7 @@ using LorroRix.ObjectData;
 using System;
 using System.Linq;
 using System.Windows.Input;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter
 {

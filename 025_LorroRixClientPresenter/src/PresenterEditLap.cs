@@ -457,7 +457,7 @@ namespace LorroRix.Client.Presenter
 
                 // Stored laps are edited through writable copies only, so the cache is not changed
                 // before the server confirms.
-                lap = lap.CreateWritableCopy();
+                lap = lap.CreateWritableCopy<LapTime>();
 
                 var hasChange = false;
                 var lapTimes = new List<LapTime>();
@@ -532,7 +532,7 @@ namespace LorroRix.Client.Presenter
                             var lt = this._srvTimes.LapTimeMng.GetAllLapTimeByCarSessionLapNumber(this._currentLap.CarId, this._currentLap.SessionId, oldLaps.Item2);
                             if (lt != null)
                             {
-                                lt = lt.CreateWritableCopy();
+                                lt = lt.CreateWritableCopy<LapTime>();
                                 lt.DriverId = driverId;
                                 lapTimes.Add(lt);
                             }
@@ -544,7 +544,7 @@ namespace LorroRix.Client.Presenter
                 {
                     var lastLap = oldLaps.Item8.Item2 ? lapNumber : lapNumber + 1;
 
-                    var curMaxLap = inOutTimes != null ? inOutTimes.FirstOrDefault(c => c.LapTime != null && c.TimeType == TimeType.CurrentMaxLapNumber) : null;
+                    var curMaxLap = inOutTimes != null ? inOutTimes.FirstOrDefault(c => c.LapNumber > 0 && c.TimeType == TimeType.CurrentMaxLapNumber) : null;
                     // Later laps start at the lap in the current-max-lap-number record; with none,
                     // int.MaxValue makes the set empty.
                     lastLap = curMaxLap == null ? int.MaxValue : curMaxLap.LapNumber;
@@ -574,7 +574,7 @@ namespace LorroRix.Client.Presenter
                             {
                                 if (lt == null) continue;
 
-                                var lapClone = lt.CreateWritableCopy();
+                                var lapClone = lt.CreateWritableCopy<LapTime>();
                                 lapClone.DriverId = driverId;
 
                                 lapTimes.Add(lapClone);
@@ -617,7 +617,7 @@ namespace LorroRix.Client.Presenter
                             }
                             else
                             {
-                                inout = inout.CreateWritableCopy();
+                                inout = inout.CreateWritableCopy<InOutTime>();
                             }
 
                             inout.RaceTime = oldLaps.Item3;
@@ -649,7 +649,7 @@ namespace LorroRix.Client.Presenter
                             }
                             else
                             {
-                                inout = inout.CreateWritableCopy();
+                                inout = inout.CreateWritableCopy<InOutTime>();
                             }
 
                             // When the out-lap is lap 1 the out race time is the pit duration
@@ -703,7 +703,7 @@ namespace LorroRix.Client.Presenter
 
                         if (tLap.IsManualTyreChange || tLap.IsTyreChanged != IsTyreChanged || tLap.IsUsed != io)
                         {
-                            tLap = tLap.CreateWritableCopy();
+                            tLap = tLap.CreateWritableCopy<LapTime>();
                             tLap.IsManualTyreChange = false;
                             tLap.IsTyreChanged = false;
                             tLap.IsUsed = io;
@@ -736,7 +736,7 @@ namespace LorroRix.Client.Presenter
                         var io = IsPit == this._initialIsPit ? tLap.IsUsed : !IsPit;
                         if (tLap.IsManualTyreChange != tyreChanged || tLap.IsTyreChanged != IsTyreChanged || tLap.IsUsed != io)
                         {
-                            tLap = tLap.CreateWritableCopy();
+                            tLap = tLap.CreateWritableCopy<LapTime>();
                             tLap.IsManualTyreChange = tyreChanged;
                             tLap.IsTyreChanged = IsTyreChanged;
                             tLap.IsUsed = io;

@@ -222,7 +222,7 @@ public class PresenterEditPitBoard
                     PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.ImageOriginalWidth), !inScreen);
                     PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.ImageOriginalHeight), !inScreen);
                     PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.FixedField), !inScreen);
-                    PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.TextAlignment), inScreen);
+                    PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.TextAlign), inScreen);
                     // Text is shown only for fixed-field elements; other elements are edited on
                     // the preview.
                     PropertyTools.SetBrowsableAttributeProperty(typeof(PitBoardPresetElementViewModel), nameof(PitBoardPresetElementViewModel.Text), fixedField);
@@ -515,7 +515,7 @@ public class PresenterEditPitBoard
                     }
                     else
                     {
-                        currentPresetUpdated.BringValueFrom(addPreset);
+                        currentPresetUpdated.CopyValueFrom(addPreset);
                     }
                 }
 

@@ -57,7 +57,7 @@ namespace LorroRix.Client.Presenter
                                                      ignoreChanges = true;
                                                  }
                                              },
-                                             System.Windows.MessageBoxImage.Question, "Confirmation");
+                                             (int)System.Windows.MessageBoxImage.Question, "Confirmation");
             }
 
             if (ignoreChanges == true)

@@ -111,7 +111,7 @@ namespace LorroRix.Client.Presenter
                                                  delegate (Boolean yes)
                                                  {
                                                  },
-                                                 System.Windows.MessageBoxImage.Question, "Confirmation");
+                                                 (int)System.Windows.MessageBoxImage.Question, "Confirmation");
             }
             else if (!Config.Equals(mOriginalConfig))
             {
@@ -145,7 +145,7 @@ namespace LorroRix.Client.Presenter
                 View.ShowConfirmationMessage("Pour activer le changement de de l'arborescence des fichi où sont sauvegardée La video record, redémarrez LorroRix.", delegate (Boolean yes)
                 {
                 },
-                            System.Windows.MessageBoxImage.Question, "Confirmation");
+                            (int)System.Windows.MessageBoxImage.Question, "Confirmation");
             }
 
 
@@ -163,6 +163,16 @@ namespace LorroRix.Client.Presenter
                 CloseView();
             }
 
+        }
+
+        /// <summary>
+        /// Starts a new instance of the application, then closes this one (reason logged).
+        /// </summary>
+        private void CloseAppProcess(string reason, bool restart)
+        {
+            Logger.Info($"Application closed: {reason}");
+            if (restart) System.Diagnostics.Process.Start(Environment.ProcessPath!);
+            View.ViewDispatcher.Invoke(() => System.Windows.Application.Current.Shutdown());
         }
 
         /// <summary>

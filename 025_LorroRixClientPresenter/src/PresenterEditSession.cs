@@ -14,6 +14,7 @@ namespace LorroRix.Client.Presenter
     using LorroRix.Client.IView.View;
     using LorroRix.Client.IService.Service;
     using System.Linq;
+    using static LorroRix.Client.Presenter.PresenterMsg;
 
     /// <summary>
     /// Edits a new or existing session and saves it through the event session service. Results
@@ -161,7 +162,7 @@ namespace LorroRix.Client.Presenter
                                                      ignoreChanges = true;
                                                  }
                                              },
-                                             System.Windows.MessageBoxImage.Question, "Confirmation");
+                                             (int)System.Windows.MessageBoxImage.Question, "Confirmation");
             }
 
             // The dialog callback has to run before this line for a "no" answer to stop the close.

@@ -13,6 +13,7 @@ namespace LorroRix.Client.Presenter
     using LorroRix.Client.IView.View;
     using LorroRix.Client.IService.Service;
     using LorroRix.Client.ObjectData.ViewModel;
+    using static LorroRix.Client.Presenter.PresenterMsg;
 
     /// <summary>
     /// Edits a text message's text, flags and space-separated tags. It can also ask for playback.
@@ -115,7 +116,7 @@ namespace LorroRix.Client.Presenter
                                                      ignoreChanges = true;
                                                  }
                                              },
-                                             System.Windows.MessageBoxImage.Question, "Confirmation");
+                                             (int)System.Windows.MessageBoxImage.Question, "Confirmation");
             }
 
             if (ignoreChanges == true)

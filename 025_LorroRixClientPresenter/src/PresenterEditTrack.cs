@@ -392,7 +392,7 @@ namespace LorroRix.Client.Presenter
                             track.Lock();
                             // New tracks are inserted at a position found from TrackName, which
                             // keeps Data ordered by name as long as it was ordered before.
-                            int index = m_tracks.FindInsertIndex(track.TrackName, arg => arg.TrackName);
+                            int index = m_tracks.TakeWhile(arg => string.CompareOrdinal(arg.TrackName, track.TrackName) <= 0).Count();
                             m_tracks.Insert(index, track);
                         }
                     }

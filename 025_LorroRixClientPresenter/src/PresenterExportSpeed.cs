@@ -188,6 +188,11 @@ namespace LorroRix.Client.Presenter
             DoSave();
         }
 
+        private void OpenInformation(string message)
+        {
+            View.DisplayMessage("Information", message, ViewMessageType.Information);
+        }
+
         private bool CanSave(object obj)
         {
             return !IsWorking && !string.IsNullOrEmpty(Options.ExportPath);

@@ -162,7 +162,7 @@ namespace LorroRix.Client.Presenter
                 _dataSourceBuilder.SelectedRefCar = savedData.SelectedRefCar;
                 // The saved reference lap time is stored in seconds; null stays null, so no
                 // reference lap time is selected.
-                _dataSourceBuilder.SelectedRefLaptime = savedData.SelectedRefLaptime is null ? null : TimeSpan.FromSeconds(savedData.SelectedRefLaptime.Value);
+                _dataSourceBuilder.SelectedRefLaptime = savedData.SelectedRefLaptime is null ? null : TimeSpan.FromSeconds((double)savedData.SelectedRefLaptime.Value);
                 _dataSourceBuilder.ShowGhosts = savedData.ShowGhosts;
             }
         }
@@ -237,7 +237,7 @@ namespace LorroRix.Client.Presenter
                 var carsOrDrivers = _dataSourceBuilder.CarsOrDrivers;
                 if (ShowWatchedOnly)
                 {
-                    carsOrDrivers = carsOrDrivers.Where(e => e.IsFollowed).ToList();
+                    carsOrDrivers = carsOrDrivers.Where(e => e.Watch).ToList();
                 }
 
                 // The data tables are read under the data source's lock so they are not changed
@@ -263,11 +263,10 @@ namespace LorroRix.Client.Presenter
                                 List<GraphCarDriverViewModel> carGhosts = new();
                                 foreach (var ghost in ghosts)
                                 {
-                                    var title = "Fantôme";
                                     var ghostId = _srvRaceParams.GetGhostIdFromRealCarId(refCar.Id, ghost.ShortName);
                                     // The offset is computed but not passed to the view model.
                                     var timeOffset = TimeSpan.FromSeconds(_srvRaceParams.GetGhostTimeOffset(ghostId));
-                                    var gCarDriver = new GraphCarDriverViewModel(refCar, title)
+                                    var gCarDriver = new GraphCarDriverViewModel(refCar, refCar.Color, null)
                                     {
                                         Id = ghostId,
                                         GhostName = ghost.ShortName,
@@ -399,7 +398,7 @@ namespace LorroRix.Client.Presenter
             for (int i = 0; i < param1.Count; i++)
             {
                 // One class message with the reference car's class is enough for a single reload.
-                if (param1[i] is WcfMsgSetClass msgClass && msgClass.Result.ClassList.Any(c => c.Id == car.ClassId))
+                if (param1[i] is WcfMsgSetClass msgClass && msgClass.Result.ClassList.Any(c => c.Name == car.Category))
                 {
                     LoadData();
                     return;

@@ -32,7 +32,7 @@ namespace LorroRix.Client.Presenter
     /// ends in a full redraw, while overall calculation results schedule a delayed chart refresh
     /// through a one-shot timer.
     /// </summary>
-    public class PresenterGapGraphV2 : PresenterBaseCarGraphV2<IViewGapGraph, PresenterGapGraphDataSource>, IPresenterGapGraph
+    public class PresenterGapGraphV2 : PresenterBaseCarGraph<IViewGapGraph, PresenterGapGraphDataSource>, IPresenterGapGraph
     {
         #region Fields
 
@@ -96,7 +96,7 @@ namespace LorroRix.Client.Presenter
             }
         }
 
-        public decimal? SelectedRefLaptime
+        public TimeSpan? SelectedRefLaptime
         {
             get => this._dataSourceBuilder.SelectedRefLaptime;
             set
@@ -149,7 +149,7 @@ namespace LorroRix.Client.Presenter
             if (persistenceData is ViewGapGraphPersistenceData viewGapGraphPersistenceData)
             {
                 this._dataSourceBuilder.SelectedRefCar = viewGapGraphPersistenceData.SelectedRefCar;
-                this._dataSourceBuilder.SelectedRefLaptime = viewGapGraphPersistenceData.SelectedRefLaptime;
+                this._dataSourceBuilder.SelectedRefLaptime = viewGapGraphPersistenceData.SelectedRefLaptime is decimal refLaptime ? TimeSpan.FromSeconds((double)refLaptime) : null;
             }
         }
 
@@ -213,7 +213,7 @@ namespace LorroRix.Client.Presenter
                 {
                     // The watched-only filter builds a new list, so the builder's own collection
                     // is left unchanged.
-                    TabCarOrDriver = TabCarOrDriver.Where(_ => _.IsWatched).ToList();
+                    TabCarOrDriver = TabCarOrDriver.Where(_ => _.Watch).ToList();
                 }
 
                 // The lock is held while the view receives the data tables, so the builder cannot
@@ -286,6 +286,15 @@ namespace LorroRix.Client.Presenter
             {
                 presenter.RefreshData(askRefresh);
             });
+        }
+
+        /// <summary>
+        /// Reloads all the data when asked, else redraws the chart from the data held.
+        /// </summary>
+        private void RefreshData(bool askRefresh)
+        {
+            if (askRefresh) this.RefreshAllData();
+            else this.RefreshChart();
         }
 
         private void OnUpdateTimerElapse()

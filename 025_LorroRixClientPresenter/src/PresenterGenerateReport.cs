@@ -196,7 +196,7 @@ public class PresenterGenerateReport
                         {
                             this.ExportableViews.Add(new()
                             {
-                                Content = (IViewBaseWpf)oPresenter.ViewInterface
+                                ViewInstance = (IViewBaseWpf)oPresenter.ViewInterface
                             });
                         });
                     }

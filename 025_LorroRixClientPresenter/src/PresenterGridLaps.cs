@@ -19,6 +19,7 @@ using LorroRix.Client.StaticData;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.DataStream;
 using LorroRix.Client.ObjectData.PersistenceData;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter
 {
@@ -638,7 +639,7 @@ namespace LorroRix.Client.Presenter
                     {
                         Operation();
                     }
-                }, System.Windows.MessageBoxImage.Warning, "Confirmation", null);
+                }, (int)System.Windows.MessageBoxImage.Warning, "Confirmation", null);
             }
             else
             {
@@ -658,7 +659,7 @@ namespace LorroRix.Client.Presenter
             {
                 // Only laps whose state would change are counted. Enabling counts cancelled laps,
                 // and disabling counts laps that are not cancelled.
-                int laps = this._selectedLaps.Count(lap => lap.IsCancelled == bActive);
+                int laps = this._selectedLaps.Count(lap => !lap.IsUsed == bActive);
                 string strWord = bActive ? "enable" : "disable";
                 string strQuestion = $"Do you want to {strWord} '{laps}' laps?";
                 this.View.ShowConfirmationMessage(strQuestion, result =>
@@ -667,7 +668,7 @@ namespace LorroRix.Client.Presenter
                     {
                         Operation();
                     }
-                }, System.Windows.MessageBoxImage.Warning, "Confirmation", null);
+                }, (int)System.Windows.MessageBoxImage.Warning, "Confirmation", null);
             }
             else
             {
@@ -803,7 +804,7 @@ namespace LorroRix.Client.Presenter
                         this.SelectedGridConfig = Guid.Empty;
                         this.SetDataGridConfig(true);
                     }
-                }, System.Windows.MessageBoxImage.Question, "Confirmation", null);
+                }, (int)System.Windows.MessageBoxImage.Question, "Confirmation", null);
             }
         }
 
@@ -990,7 +991,7 @@ namespace LorroRix.Client.Presenter
 
         private bool CanProcessEnableLap(object? vm)
         {
-            return this._selectedLaps.IsNullOrEmpty() == false && this._selectedLaps.Any(lap => lap.IsCancelled);
+            return this._selectedLaps.IsNullOrEmpty() == false && this._selectedLaps.Any(lap => !lap.IsUsed);
         }
 
         private void ProcessDisableLap(object? vm)
@@ -1000,7 +1001,7 @@ namespace LorroRix.Client.Presenter
 
         private bool CanProcessDisableLap(object? vm)
         {
-            return this._selectedLaps.IsNullOrEmpty() == false && this._selectedLaps.Any(lap => !lap.IsCancelled);
+            return this._selectedLaps.IsNullOrEmpty() == false && this._selectedLaps.Any(lap => lap.IsUsed);
         }
 
         private void ProcessCarRetired(object? vm)

@@ -4,19 +4,15 @@ using Atom.Media;
 using Atom.Mvp;
 using Atom.Mvp.Wpf;
 using Atom.Mvp.Wpf.Controls.DataGrid;
-using Atom.Network.Tcp.Client;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ModelMetier;
 using LorroRix.Client.ObjectData.PersistenceData;
-using LorroRix.Client.ObjectData.Tools;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.StaticData;
 using LorroRix.ObjectData;
-using LorroRix.ObjectData.Comparators;
 using LorroRix.ObjectData.Helpers;
-using LorroRix.ObjectData.Tools;
 using LorroRix.StaticData;
 using LorroRix.Client.ObjectData.Calculation;
 using TrackStatus = LorroRix.Client.ObjectData.Entities.TrackStatus;
@@ -90,7 +86,7 @@ namespace LorroRix.Client.Presenter
             // Context changes and logins are handled at once in OnMvpMsgreceived, while data
             // notifications go through the message queue and their ProcessActions.
             SubscribeMvpMsg(WcfMsgNotifyContextUpdate.Id, MsgPriority.Logging);
-            SubscribeMvpMsg(Atom.Network.Tcp.Client.Messages.MsgLoginSuccess.Id, MsgPriority.Logging);
+            SubscribeMvpMsg(MvpLabelMsg.ConnectionRemotingValidated, MsgPriority.Logging);
             SubscribeMvpMsg(WcfMsgNotifyStintUpdate.Id, MsgPriority.ProcessMessage);
             SubscribeMvpMsg(WcfMsgNotifyCarsUpdate.Id, MsgPriority.ProcessData);
             SubscribeMvpMsg(WcfMsgNotifyRaceItemCreate.Id, MsgPriority.ProcessData);
@@ -213,7 +209,7 @@ namespace LorroRix.Client.Presenter
                         ClearData();
                         View.EndDataUpdate();
                         break;
-                    case Atom.Network.Tcp.Client.Messages.MsgLoginSuccess.Id:
+                    case MvpLabelMsg.ConnectionRemotingValidated:
                         Refresh();
                         break;
                     case WcfMsgNotifyStintUpdate.Id:
@@ -621,7 +617,7 @@ namespace LorroRix.Client.Presenter
             {
                 foreach (StintViewModel stint in stints)
                 {
-                    m_Data.Update(stint.CarId, stint, (o, n) => o.Hashtag == n.Hashtag);
+                    m_Data.Update(stint.CarId, stint, (o, n) => o.StintNumber == n.StintNumber);
                 }
             }
             catch (Exception ex)

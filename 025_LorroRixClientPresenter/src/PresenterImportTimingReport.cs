@@ -7,14 +7,11 @@ using Atom.Core;
 using Atom.Core.Persistence;
 using Atom.Mvp;
 using Atom.Mvp.Wpf;
-using Atom.Network.Tcp.Client;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.PersistenceData;
-using LorroRix.Client.ObjectData.Tools;
 using LorroRix.Client.StaticData;
-using LorroRix.ObjectData.Tools;
 using LorroRix.StaticData;
 
 namespace LorroRix.Client.Presenter

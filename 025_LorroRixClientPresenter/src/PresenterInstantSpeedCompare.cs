@@ -499,7 +499,7 @@ namespace LorroRix.Client.Presenter
                         if (args is not WcfMsgDeleteSession.Results result)
                             return;
 
-                        if (this.SelectedInstantSpeedCars.Any(hasSession => hasSession.SessionId == result.Id))
+                        if (this.SelectedInstantSpeedCars.Any(hasSession => hasSession.SessionId == result.SessionId))
                         {
                             Refresh();
                         }
@@ -663,7 +663,7 @@ namespace LorroRix.Client.Presenter
                         {
                             if (SelectedInstantSpeedCars != null)
                             {
-                                var speedToRemove = SelectedInstantSpeedCars.FirstOrDefault(x => x.SessionId == tempItem.CarSessionLap.SessionId && x.CarId == tempItem.CarSessionLap.CarId && x.LapNumber == tempItem.CarSessionLap.LapNumber);
+                                var speedToRemove = SelectedInstantSpeedCars.FirstOrDefault(x => x.Name == tempItem.CarSessionLap);
                                 if(speedToRemove != null)
                                 {
                                     SelectedInstantSpeedCars.Remove(speedToRemove);
@@ -745,7 +745,7 @@ namespace LorroRix.Client.Presenter
                             // This match uses car and lap number but not session, while the match
                             // below also checks the session, so two laps with the same car and
                             // number from different sessions count as one here.
-                            bool speedExist = speedsToKeep.Any(x => x.CarId == speed.CarId && x.LapNumber == speed.CarSessionLap.LapNumber);
+                            bool speedExist = speedsToKeep.Any(x => x.Name == speed.CarSessionLap);
                             if (!speedExist)
                             {
                                 InstantSpeeds.RemoveAt(i);
@@ -761,7 +761,7 @@ namespace LorroRix.Client.Presenter
                             var speedsToAdd = new ObservableCollection<SelectedInstantSpeedCarViewModel>();
                             foreach (var toAdd in this.SelectedInstantSpeedCars)
                             {
-                                bool mustAdd = !this.InstantSpeeds.Any(item => item.CarSessionLap.SessionId == toAdd.SessionId && item.CarSessionLap.CarId == toAdd.CarId && item.CarSessionLap.LapNumber == toAdd.LapNumber);
+                                bool mustAdd = !this.InstantSpeeds.Any(item => item.CarSessionLap == toAdd.Name);
                                 if (mustAdd)
                                 {
                                     speedsToAdd.Add(toAdd);
@@ -786,7 +786,7 @@ namespace LorroRix.Client.Presenter
                     if (tmpLapTimesToCompare != null)
                     {
                         InstantSpeedAlgorithm algo = GetInstantSpeedAlgorithm();
-                        InstantSpeedAggregation aggregation = speedAverageByCarsEnabled ? InstantSpeedAggregation.AverageByCar : InstantSpeedAggregation.All;
+                        InstantSpeedAggregation aggregation = speedAverageByCarsEnabled ? InstantSpeedAggregation.Car : InstantSpeedAggregation.None;
                         // 1. On extraie la référence pour la recherche des trous
                         SelectedInstantSpeedCarViewModel? selectedInstantSpeedCar = null;
                         if (RefCarEnabled)
@@ -824,9 +824,9 @@ namespace LorroRix.Client.Presenter
 
         private InstantSpeedAlgorithm GetInstantSpeedAlgorithm()
         {
-            InstantSpeedAlgorithm algo = InstantSpeedAlgorithm.LeastSquare;
+            InstantSpeedAlgorithm algo = InstantSpeedAlgorithm.Auto;
             if (DisAlgorithmEnabled)
-                algo = InstantSpeedAlgorithm.MotionEstimation;
+                algo = InstantSpeedAlgorithm.DisFile;
 
             return algo;
         }

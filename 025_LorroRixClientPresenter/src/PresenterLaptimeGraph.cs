@@ -11,7 +11,6 @@ using Atom.Mvp;
 using Atom.Mvp.Wpf;
 using Newtonsoft.Json;
 using LorroRix.Client.IView.View;
-using LorroRix.Client.ModelMetier.Enums;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IService.DataManager;
 using LorroRix.Client.IService.Service;
@@ -21,8 +20,8 @@ using LorroRix.ObjectData;
 using WcfMsgSetInterTimes = LorroRix.ObjectData.WcfMessages.WcfMsgSetInterTimes;
 using WcfMsgSetLapTimes = LorroRix.ObjectData.WcfMessages.WcfMsgSetLapTimes;
 using WcfMsgSetSpeedAcs = LorroRix.ObjectData.WcfMessages.WcfMsgSetSpeedAcs;
-using LorroRix.Client.ObjectData.Station;
 using LorroRix.StaticData;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter;
 
@@ -162,8 +161,8 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
         IEnumerable<Class> classes = _srvClass.GetAllclass(_srvCtxSelector.CurrentEventId);
         // The minimum and maximum are taken over every class of the current event. If the class
         // list is null, both stay null and the track laptime is used instead.
-        double? min = classes?.Min(c => c.TrackLaptime);
-        double? max = classes?.Max(c => c.TrackLaptime);
+        double? min = classes?.Min(c => c.LapTimeRef);
+        double? max = classes?.Max(c => c.LapTimeRef);
 
         Track track = _srvTrack.GetEventTrack(_srvCtxSelector.CurrentEventId);
 
@@ -228,11 +227,10 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
             {
                 View.ViewDispatcher.Invoke(() =>
                 {
-                    // Limits are sorted on the raw value, so a 0 sorts first. It is then drawn as
-                    // double.MaxValue, an open upper limit.
-                    foreach (LoopTimeInfo loopLimits in loops.OrderBy(l => l.Value))
+                    // Loops are drawn in time-type order, one line per loop at its rank.
+                    foreach (var (loopLimits, index) in loops.OrderBy(l => l.TimeType).Select((l, i) => (l, i)))
                     {
-                        View.AddLap(loopLimits.Name, loopLimits.Value == 0 ? double.MaxValue : loopLimits.Value);
+                        View.AddLap(loopLimits.LoopName, index + 1);
                     }
                 });
             }
@@ -246,9 +244,9 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
         {
             View.ViewDispatcher.Invoke(() =>
             {
-                foreach (XtraSectionInfo sectionLimits in extraSectionLimits.OrderBy(l => l.Value))
+                foreach (var (sectionLimits, index) in extraSectionLimits.OrderBy(l => l.TimeType).Select((l, i) => (l, i)))
                 {
-                    View.AddSection($"SEC{sectionLimits.Value}", sectionLimits.Value == 0 ? double.MaxValue : sectionLimits.Value);
+                    View.AddSection(sectionLimits.XtraSectionName ?? $"SEC{index + 1}", index + 1);
                 }
             });
         }
@@ -564,7 +562,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
                         }
                         else
                         {
-                            DataRow dr = _dataSourceBuilder.FindRow<int>(dt, DataSourceTableCol.LapNumberCol, lap.LapNumber);
+                            DataRow dr = _dataSourceBuilder.FindRow<int>(dt, LorroRix.Client.ModelMetier.Service.ObjectDataSource.LaptimeGraphDataSource.ColumnNameLapNumber, lap.LapNumber);
 
                             if (dr != null)
                             {
@@ -661,7 +659,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
 
                     DataTable dt = null;
                     _dataSourceBuilder.DataTables.TryGetValue(id, out dt);
-                    DataRow dr = _dataSourceBuilder.FindRow<int>(dt, DataSourceTableCol.LapNumberCol, item.LapNumber);
+                    DataRow dr = _dataSourceBuilder.FindRow<int>(dt, LorroRix.Client.ModelMetier.Service.ObjectDataSource.LaptimeGraphDataSource.ColumnNameLapNumber, item.LapNumber);
 
                     // An unused lap removes any existing row for that lap number rather than
                     // adding one.
@@ -694,7 +692,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
                     if (CarViewModel.UseShortNameDisplayOption && item.DriverId != null)
                     {
                         Driver driver = _srvCar.DriverMng.GetDriver((long)item.DriverId);
-                        GraphCarDriverViewModel carDriver = _dataSourceBuilder.CarsOrDrivers.FirstOrDefault(c => c.DriverId == id);
+                        GraphCarDriverViewModel carDriver = _dataSourceBuilder.CarsOrDrivers.FirstOrDefault(c => c.Id == id);
 
                         if (!string.IsNullOrWhiteSpace(driver?.ShortName) && carDriver != null && carDriver.DriverShortName != driver.ShortName)
                         {

@@ -18,11 +18,12 @@ using System.Linq;
 using System.Threading;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.Client.ObjectData.ViewModel;
+using static LorroRix.Client.Presenter.PresenterMsg;
 using static System.FormattableString;
 
 namespace LorroRix.Client.Presenter
 {
-    public class PresenterLaptimeGraphV2 : PresenterBaseCarGraphV2<IViewLaptimeGraph, PresenterLaptimeGraphDataSource>
+    public class PresenterLaptimeGraphV2 : PresenterBaseCarGraph<IViewLaptimeGraph, PresenterLaptimeGraphDataSource>
         , IPresenterLaptimeGraph
     {
         private readonly IServiceTrack bdt;
@@ -138,8 +139,8 @@ namespace LorroRix.Client.Presenter
         public void SetDefaultScale()
         {
             var lstClasses = bdu.GetAllclass(_srvCtxSelector.CurrentEventId);
-            var limitsBest = lstClasses?.Min(x => x.BestLaptime);
-            var limitsWorst = lstClasses?.Max(x => x.WorstLaptime);
+            var limitsBest = lstClasses?.Min(x => x.LapTimeRef);
+            var limitsWorst = lstClasses?.Max(x => x.LapTimeRef);
 
             var eventTrack = bdt.GetEventTrack(_srvCtxSelector.CurrentEventId);
 
@@ -475,7 +476,7 @@ namespace LorroRix.Client.Presenter
                                 }
                                 else
                                 {
-                                    DataRow row = _dataSourceBuilder.FindRow(dataTable, Phrases.Lap.Value, model.LapNumber);
+                                    DataRow row = _dataSourceBuilder.FindRow(dataTable, LaptimeGraphDataSource.ColumnNameLapNumber, model.LapNumber);
                                     if (row == null) break;
 
                                     // Suppression du point
@@ -566,7 +567,7 @@ namespace LorroRix.Client.Presenter
                     // The row lookup happens before the add, so for an unused lap it finds the
                     // point to delete.
                     _dataSourceBuilder.DataTables.TryGetValue(carIdOrDriver, out DataTable dataTable);
-                    DataRow row = _dataSourceBuilder.FindRow(dataTable, Phrases.Lap.Value, item.LapNumber);
+                    DataRow row = _dataSourceBuilder.FindRow(dataTable, LaptimeGraphDataSource.ColumnNameLapNumber, item.LapNumber);
 
                     if (item.IsUsed)
                     {
@@ -603,7 +604,7 @@ namespace LorroRix.Client.Presenter
                         if (item.DriverId != null)
                         {
                             Driver driver = _srvCar.DriverMng.GetDriver((long)item.DriverId);
-                            GraphCarDriverViewModel model = _dataSourceBuilder.CarsOrDrivers.FirstOrDefault(x => x.CarId == carIdOrDriver);
+                            GraphCarDriverViewModel model = _dataSourceBuilder.CarsOrDrivers.FirstOrDefault(x => x.Id == carIdOrDriver);
                             if (!string.IsNullOrWhiteSpace(driver?.ShortName) && model != null)
                             {
                                 if (model.DriverShortName != driver.ShortName)

@@ -15,6 +15,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ModelMetier.Service.ObjectDataSource;
+using static LorroRix.Client.Presenter.PresenterMsg;
+using IView = LorroRix.Client.IView;
+using IService = LorroRix.Client.IService;
 
 /// <summary>
 /// Presenter for the leaderboard grid. It turns queued car, driver, time, in/out, race-item and
@@ -213,7 +216,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
 
     public string GetViewTitle()
     {
-        return GetMultiViewTitle(ObjectData.InfosConstants.WINDOWTITLE_LEADERBOARD);
+        return this.GetMultiViewTitle(ObjectData.InfosConstants.WINDOWTITLE_LEADERBOARD);
     }
     
     public override void Refresh()

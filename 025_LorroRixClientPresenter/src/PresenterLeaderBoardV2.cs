@@ -4,13 +4,11 @@ using Atom.Mvp.Wpf;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
-using LorroRix.Client.ModelMetier.Enumeration;
 using LorroRix.Client.ModelMetier.Service.ObjectDataSource;
 using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.Client.ObjectData.Entities;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.StaticData;
-using LorroRix.Client.StaticData.Enumeration;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.DataStream;
 using LorroRix.ObjectData.Types;
@@ -225,10 +223,10 @@ namespace LorroRix.Client.Presenter
 
         public string GetViewTitle()
         {
-            // The title is the name of GridMode.Get. A numeric suffix is added only when the tab
+            // The title is the leaderboard window title. A numeric suffix is added only when the tab
             // text splits into exactly two parts on an underscore and the second part parses as an
-            // integer. The suffix is that number plus one, so a tab text of "x_1" gives "Get_2".
-            string result = nameof(GridMode.Get);
+            // integer. The suffix is that number plus one, so a tab text of "x_1" gives "<title>_2".
+            string result = LorroRix.Client.ObjectData.InfosConstants.WINDOWTITLE_LEADERBOARD;
             try
             {
                 string[]? currentViewtag;
@@ -237,7 +235,7 @@ namespace LorroRix.Client.Presenter
                 {
                     // The loop only looks for this instance among the registered leader-board
                     // presenters. Other presenters leave the title without a suffix.
-                    foreach (var present in lstPresent.OrderBy(x => x.Id))
+                    foreach (var present in lstPresent)
                     {
                         if (present is PresenterLeaderBoardV2 && present == this)
                         {

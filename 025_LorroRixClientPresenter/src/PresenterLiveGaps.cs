@@ -239,7 +239,7 @@ namespace LorroRix.Client.Presenter
         /// </summary>
         public ICommand CmdRefresh => _commandRefresh ?? (_commandRefresh = new RelayCommand(ExecuteRefresh));
 
-        public string GetViewTitle() => GetMultiViewTitle("All positions");     
+        public string GetViewTitle() => this.GetMultiViewTitle("All positions");     
 
         public override void Refresh()
         {
@@ -293,10 +293,9 @@ namespace LorroRix.Client.Presenter
                   var viewModelsArray = Data.ToArray();
                   foreach (var viewModel in viewModelsArray)
                   {
-                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.CurrentDriverName));
-                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.CurrentNatCountryFlag));
-                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.CurrentDriverIndexLabel));
-                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.CurrentDriverLetterLabel));
+                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.Driver));
+                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.CarNameDisplay));
+                    viewModel?.OnPropertyChanged(nameof(LiveGapViewModel.DriverShortName));
                   }
                 }
                 break;
@@ -399,6 +398,15 @@ namespace LorroRix.Client.Presenter
           }
         }
 
+        /// <summary>
+        /// Refills the reference car list from the current cars (UI thread).
+        /// </summary>
+        private void LoadRelatedCars(IEnumerable<CarViewModel> cars)
+        {
+          _refCars.Clear();
+          foreach (var car in cars) _refCars.Add(car);
+        }
+
         private void LoadDataDriverPackPre()
         {
           try
@@ -451,6 +459,15 @@ namespace LorroRix.Client.Presenter
           // list.
           View.ViewDispatcher.InvokeAsync(() => LoadData(refreshes.ToList()));
       }
+
+        /// <summary>
+        /// Shows the computed gaps (UI thread) and redraws the chart.
+        /// </summary>
+        private void LoadData(List<LiveGapViewModel> gaps)
+        {
+            Data = gaps;
+            RefreshChartInt();
+        }
 
         private void SelectedCars_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {

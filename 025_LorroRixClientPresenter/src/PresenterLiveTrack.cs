@@ -578,8 +578,8 @@ namespace LorroRix.Client.Presenter
                         else
                         {
                             // With no driver known from lap times, the car's driver with the
-                            // lowest Order is used, a missing Order counting as 0.
-                            mapCar.DriverShortName = _srvCar.GetAllDrivers(car.Id)?.OrderBy(d => d.Order ?? 0).FirstOrDefault()?.ShortName;
+                            // lowest Order is used.
+                            mapCar.DriverShortName = _srvCar.GetAllDrivers(car.Id)?.OrderBy(d => d.Order).FirstOrDefault()?.ShortName;
                         }
 
                         carList.DriverShortName = mapCar.DriverShortName;
@@ -646,12 +646,12 @@ namespace LorroRix.Client.Presenter
                     {
                         View.SetImageFond(bgTrack.Image);
                         AddSectors();
-                        MoveCars(ConstantITotalTime.TrackTime, isRawGpsFrame);
+                        MoveCars(_srvRaceTime.CurrentRaceTimeFilter, isRawGpsFrame);
                     });
                     return;
                 }
 
-                View.ViewDispatcher.Invoke(() => MoveCars(ConstantITotalTime.TrackTime, isRawGpsFrame));
+                View.ViewDispatcher.Invoke(() => MoveCars(_srvRaceTime.CurrentRaceTimeFilter, isRawGpsFrame));
             }
             catch (Exception e)
             {
@@ -717,8 +717,8 @@ namespace LorroRix.Client.Presenter
 
                         if (raceLeaderInfo.IsSuccess)
                         {
-                            mapCarModel.IsRaceLeader = raceLeaderInfo.Value.RaceLeaderCarId == carModel.Id;
-                            mapCarModel.IsClassLeader = raceLeaderInfo.Value.ClassLeaderByCarId is not null && raceLeaderInfo.Value.ClassLeaderByCarId.TryGetValue(mapCarModel.Category, out long leaderId) && leaderId == carModel.Id;
+                            mapCarModel.IsRaceLeader = raceLeaderInfo.Value.Item2 == carModel.Id;
+                            mapCarModel.IsClassLeader = raceLeaderInfo.Value.Item1 is not null && raceLeaderInfo.Value.Item1.TryGetValue(mapCarModel.Category, out long leaderId) && leaderId == carModel.Id;
                         }
 
                         // Voiture principale
@@ -826,7 +826,7 @@ namespace LorroRix.Client.Presenter
                 }
             }
 
-            if (e.PropertyName == nameof(RaceTimeViewModel.CurrentRaceTimeFilter))
+            if (e.PropertyName == nameof(IServiceRaceTime.CurrentRaceTimeFilter))
             {
                 lock (_raceTimeLock)
                 {
@@ -943,9 +943,9 @@ namespace LorroRix.Client.Presenter
 
                     if (raceLeaderInfo.IsSuccess)
                     {
-                        item.Value.IsRaceLeader = raceLeaderInfo.Value.RaceLeaderCarId == realCarId;
-                        item.Value.IsClassLeader = raceLeaderInfo.Value.ClassLeaderByCarId is not null
-                            && raceLeaderInfo.Value.ClassLeaderByCarId.TryGetValue(category, out long leaderId)
+                        item.Value.IsRaceLeader = raceLeaderInfo.Value.Item2 == realCarId;
+                        item.Value.IsClassLeader = raceLeaderInfo.Value.Item1 is not null
+                            && raceLeaderInfo.Value.Item1.TryGetValue(category, out long leaderId)
                             && leaderId == realCarId;
                     }
 
@@ -955,24 +955,24 @@ namespace LorroRix.Client.Presenter
                     var retiredLap = _srvTimes.IsCarRetired(realCarId, sessionId);
                     // A car is hidden from the lap it retired on onward. A retired lap of zero or
                     // less means not retired.
-                    if (retiredLap > 0 && currentLap.Lapnumber >= retiredLap)
+                    if (retiredLap > 0 && currentLap.lapNumber >= retiredLap)
                     {
                         item.Value.Hide = true;
                         continue;
                     }
 
-                    if (currentLap.Laptime is not null)
+                    if (currentLap.laptime is not null)
                     {
-                        if (currentLap.Laptime.IsRetired)
+                        if (currentLap.laptime.IsRetired)
                         {
                             item.Value.Hide = true;
                             continue;
                         }
 
-                        item.Value.Hide = currentLap.Laptime.CarStatus != CarStatus.Run;
-                        if (!string.IsNullOrEmpty(currentLap.Laptime.DriverShortName))
+                        item.Value.Hide = currentLap.laptime.CarStatus != CarStatus.Run;
+                        if (!string.IsNullOrEmpty(currentLap.laptime.DriverShortName))
                         {
-                            item.Value.DriverShortName = currentLap.Laptime.DriverShortName;
+                            item.Value.DriverShortName = currentLap.laptime.DriverShortName;
                         }
                     }
 
@@ -998,7 +998,7 @@ namespace LorroRix.Client.Presenter
                         }
                     }
 
-                    var lapnum = currentLap.Lapnumber > 0 ? currentLap.Lapnumber : 1;
+                    var lapnum = currentLap.lapNumber > 0 ? currentLap.lapNumber : 1;
 
                     var inOutInfoLapByLap = _srvTimes.GetInOutInfosLapByLap(realCarId, sessionId, lapnum, true, true, false)?.FirstOrDefault().Value;
 
@@ -1014,7 +1014,7 @@ namespace LorroRix.Client.Presenter
                         // stays hidden. Without a lap time and with GPS on, it stays hidden only
                         // if it has in/out positions (live only) or intermediate times. A car with
                         // neither is still placed.
-                        if (currentLap.Laptime is not null || !_trackViewModel.UseGps)
+                        if (currentLap.laptime is not null || !_trackViewModel.UseGps)
                             continue;
 
                         bool isDrive = false;

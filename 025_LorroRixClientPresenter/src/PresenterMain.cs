@@ -232,6 +232,11 @@ namespace LorroRix.Client.Presenter
 
     #region IPresenterMain Members
 
+    /// <summary>
+    /// The layout's active view changed; the other presenters are told with the view as argument.
+    /// </summary>
+    public void ActiveViewChanged(IView e) => this.SendMvpMsg(MvpLabelMsg.ActiveViewChanged, e);
+
     #region Property MainViewModel
 
     public MainViewModel MainViewModel
@@ -872,7 +877,7 @@ namespace LorroRix.Client.Presenter
       get
       {
         // The pit board is only offered when a pit board type is configured.
-        return this.cmdOpenPitBoard ?? (this.cmdOpenPitBoard = new RelayCommand(c => this.Exe_OpenPitBoard(), c => this.serviceConfig.ConfigMng.GetValue().PitBoardType != EPitBoardType.disable));
+        return this.cmdOpenPitBoard ?? (this.cmdOpenPitBoard = new RelayCommand(c => this.Exe_OpenPitBoard(), c => this.serviceConfig.ConfigMng.GetValue().PitBoardType != PitBoardType.None));
       }
     }
 
@@ -1149,7 +1154,7 @@ namespace LorroRix.Client.Presenter
       var lstPresenter = this.ViewManager.GetAllPresenter();
       if (lstPresenter.IsNullOrEmpty() == false)
       {
-        var result = lstPresenter.Any(c => c.IsPasswordModalView());
+        var result = lstPresenter.Any(c => c is Atom.Mvp.Wpf.Views.PresenterSecurity);
         if (result == false)
         {
           ((IViewBaseWpf)this.View).ViewDispatcher.Invoke(this.ViewOpenTryReconnectAsync);
@@ -1656,9 +1661,9 @@ namespace LorroRix.Client.Presenter
           return;
         }
 
-        // A stream of type SrvApi needs the server time offset. Without it the stream is refused
+        // A SwissTiming stream needs the server time offset. Without it the stream is refused
         // before any data-deletion or latency prompt is shown.
-        if (dataStreamConfig.EDataStreamType == (int)DataStreamType.SrvApi)
+        if (dataStreamConfig.EDataStreamType == (int)EDataStream.SwissTiming)
         {
           var serverTimeOffset = DateTimeHelper.LocalTimeOffset;
           if (serverTimeOffset == null)
@@ -1751,11 +1756,11 @@ namespace LorroRix.Client.Presenter
       var needToBeDelete = false;
 
       // This Ask call must come before the Get below. It fills the data that the Get reads.
-      this.serviceTimes.AskAllInterTimes(this.serviceCtxSelector.CurrentSessionId, withRaceRef: true, anonymized: true);
+      this.serviceTimes.AskAllInterTimes(this.serviceCtxSelector.CurrentSessionId, true);
       needToBeDelete = !this.serviceTimes.GetAllInterTimesBySession(this.serviceCtxSelector.CurrentSessionId, true).IsNullOrEmpty();
       if (needToBeDelete == false)
       {
-        this.serviceTimes.AskAllLapTimes(this.serviceCtxSelector.CurrentSessionId, withRaceRef: true, anonymized: true);
+        this.serviceTimes.AskAllLapTimes(this.serviceCtxSelector.CurrentSessionId, true);
         needToBeDelete = !this.serviceTimes.GetAllLapTimesBySession(this.serviceCtxSelector.CurrentSessionId, true).IsNullOrEmpty();
       }
 
@@ -2411,7 +2416,7 @@ namespace LorroRix.Client.Presenter
         return;
       }
 
-      this.mainViewModel?.SendPropertyChanged(nameof(MainViewModel.MainEventSessionText));
+      this.mainViewModel?.SendPropertyChanged(nameof(MainViewModel.CurrentSessionFullName));
 
       IEnumerable<CarSelection> schedules;
 
@@ -2540,9 +2545,14 @@ namespace LorroRix.Client.Presenter
         return new List<string>();
       }
 
-      var strings = cars.Select(x => x.Number).OrderBy(x => x, new AlphanumComparator())?.ToList();
+      var strings = cars.Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
       return strings;
     }
+
+    /// <summary>
+    /// A car can be shown with ghosts when ghosts are defined for it.
+    /// </summary>
+    private bool IsAvailableGhostCar(Car car, long eventId) => !this.serviceCar.GetAllGhosts(car.Id).IsNullOrEmpty();
 
     /// <summary>
     /// Same ordering as LoadGhostCars, filtered to the cars IsAvailableGhostCar accepts for the
@@ -2556,7 +2566,7 @@ namespace LorroRix.Client.Presenter
         return new List<string>();
       }
 
-      var strings = cars.Where(x => this.IsAvailableGhostCar(x, eventId)).Select(x => x.Number).OrderBy(x => x, new AlphanumComparator())?.ToList();
+      var strings = cars.Where(x => this.IsAvailableGhostCar(x, eventId)).Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
       return strings;
     }
 

@@ -1,3 +1,4 @@
+using Atom.Core;
 using Atom.Mvp;
 using Atom.Mvp.Wpf;
 using LorroRix.Client.IService.Service;
@@ -74,8 +75,8 @@ public class PresenterMediaControl : PresenterAsyncWpf<IViewMediaControl>, IPres
     {
         // The view is closed only when both the remote and the local media permission are missing;
         // either one alone is enough to stay open.
-        if (!LicenseInformation.Instance.GetPermission(StaticData.LorroRixPermissions.RemoteViewMediaControlVideoStream) &&
-            !LicenseInformation.Instance.GetPermission(StaticData.LorroRixPermissions.LocalViewMediaControlVideoStream))
+        if (!LicenseInformation.Instance.GetPermission(LorroRix.StaticData.LorroRixPermissions.RemoteViewMediaControlVideoStream) &&
+            !LicenseInformation.Instance.GetPermission(LorroRix.StaticData.LorroRixPermissions.LocalViewMediaControlVideoStream))
         {
             CloseView();
             return;
@@ -160,7 +161,7 @@ public class PresenterMediaControl : PresenterAsyncWpf<IViewMediaControl>, IPres
                 // On parcours les flux vidéo, triés par nom
                 foreach (var streamInfo in evt
                              .VideoStreams
-                             .OrderBy(id => id.Name))
+                             .OrderBy(id => id.VideoStreamName))
                     // Création du MediaViewModel
                 {
                     var model = CreateViewModel(streamInfo, null);
@@ -204,7 +205,7 @@ public class PresenterMediaControl : PresenterAsyncWpf<IViewMediaControl>, IPres
     {
         // _cars holds the cars loaded once per LoadData, so building each view model needs no
         // service call. A stream with no matching car gets a null car and a null display colour.
-        var car = _cars.FirstOrDefault(c => c.Id == stream.CarId);
+        var car = _cars.FirstOrDefault(c => c.CarNumber == stream.CarNumber);
         var localCarColor = _srvCarDriver.GetCarLocalColor(car?.CarNumber);
         // A non-empty local colour for the car number takes precedence over the car's own Color
         // when the display colour is computed.
@@ -275,7 +276,7 @@ public class PresenterMediaControl : PresenterAsyncWpf<IViewMediaControl>, IPres
                 lock (_dataLock) // Vu qu'il peut être accédé à partir de plusieurs thread, on fait un petit lock
                 {
                     //Cherche le MediaViewModel qui correspond au status en cour
-                    var model = _data.FirstOrDefault(m => m.Stream.VideoStreamId == statusInfo.VideoStreamId);
+                    var model = _data.FirstOrDefault(m => m.MediaId == statusInfo.StreamId);
                     model?.SetStatusInfos(statusInfo); // Enregistrement de la nouvelle session pour le VM
                 }
             }

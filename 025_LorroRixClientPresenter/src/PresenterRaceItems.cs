@@ -214,7 +214,7 @@ namespace LorroRix.Client.Presenter
           {
             cancel = true;
           }
-        }, ConfirmationMessageButtons.YesNo, Atom.Icons.IconEnumShared.BaseCross);
+        }, ConfirmationMessageButtons.YesNo, "Confirmation");
       }
 
       if (cancel)
@@ -448,7 +448,7 @@ namespace LorroRix.Client.Presenter
         // returns or nothing is deleted.
         View.ShowConfirmationMessage("Are you sure to delete this message?",
           choice => { result = choice; }, ConfirmationMessageButtons.YesNo,
-          Atom.Icons.IconEnumShared.BaseCross);
+          "Confirmation");
 
         if (result)
         {
@@ -581,6 +581,15 @@ namespace LorroRix.Client.Presenter
       // Creating is blocked while there are unsaved edits, so only one draft exists at a time.
       return mSrvClient.UserLevel == MvpUserLevel.Admin && !mHasChanges && !IsWorking;
     }
+
+    /// <summary>
+    /// How the view selects rows: one item (bound to CurrentItem) or several.
+    /// </summary>
+    public SelectionTypeMvp ViewSelectionType { get; set; } = SelectionTypeMvp.Single;
+
+    public RaceItemViewModel ViewBindingSelectedItem { get => CurrentItem; set => CurrentItem = value; }
+
+    public ObservableCollection<RaceItemViewModel> BindingSelectedItems { get; } = new();
 
     private bool CommandDeleteItem_CanExecuted(object obj)
     {

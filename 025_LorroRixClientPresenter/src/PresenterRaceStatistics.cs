@@ -8,7 +8,6 @@ using LorroRix.Client.IService.Service;
 using LorroRix.Client.IView.Presenter;
 using LorroRix.Client.IView.View;
 using LorroRix.Client.ObjectData.PersistenceData;
-using LorroRix.Client.ObjectData.PersistenceObject;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.Client.ObjectData.ViewModel.Scheduler;
 using LorroRix.ObjectData;
@@ -22,6 +21,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter
 {
@@ -298,7 +298,7 @@ namespace LorroRix.Client.Presenter
                                 SelectedGridConfig = config.Id;
                                 SaveCurrentGridLayout();
                             }
-                        }, System.Windows.MessageBoxImage.Question, "Overwrite", null);
+                        }, (int)System.Windows.MessageBoxImage.Question, "Overwrite", null);
                     }
                 }
             });
@@ -319,7 +319,7 @@ namespace LorroRix.Client.Presenter
                         SelectedGridConfig = GridConfigs.FirstOrDefault()?.Id ?? Guid.Empty;
                         SaveGridConfigs();
                     }
-                }, System.Windows.MessageBoxImage.Question, "Confirmation", null);
+                }, (int)System.Windows.MessageBoxImage.Question, "Confirmation", null);
             }
         }
 
@@ -388,10 +388,10 @@ namespace LorroRix.Client.Presenter
                             var colors = _srvCarDriver.GetViewModelCarColors(currentState);
                             // Only existing rows are recoloured; a car without a row gets none
                             // here.
-                            RaceStatisticsViewModel orgEntry = Data.FirstOrDefault(a => a.CarOriginId == car.Id);
+                            RaceStatisticsViewModel orgEntry = Data.FirstOrDefault(a => a.CarId == car.Id);
                             if (orgEntry != null)
                             {
-                                orgEntry.ForegroundColor = colors.ForegroundColor;
+                                orgEntry.ForegroundColor = colors.fontColor;
                                 orgEntry.CarColor = currentState.CarColorDisplay.ToString();
                             }
                         }
@@ -471,7 +471,7 @@ namespace LorroRix.Client.Presenter
                                 // updated in place rather than replaced, keeping bound row objects
                                 // stable.
                                 var statsItem = this._srvRaceStatistics.CreateCarItem(carHashCode, this._syncContext, SchedulerOptions.CreateDefault(), out _, 50);
-                                var found = Data.FirstOrDefault(a => a.CarOriginId == carHashCode);
+                                var found = Data.FirstOrDefault(a => a.CarId == carHashCode);
 
                                 if (found != null)
                                 {
@@ -504,6 +504,11 @@ namespace LorroRix.Client.Presenter
                 }
             }
         }
+
+        /// <summary>
+        /// Name of the built-in layout (Guid.Empty).
+        /// </summary>
+        private const string CreateDefaultConfigName = "Default";
 
         private void CleanData()
         {

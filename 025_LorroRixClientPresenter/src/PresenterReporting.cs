@@ -140,7 +140,7 @@ namespace LorroRix.Client.Presenter
                 }
                 else if (message == Messages.ReportChanged)
                 {
-                    var rptm = args as Report;
+                    var rptm = args as LorroRix.ObjectData.Report;
                     if(rptm != null && rptm.Id > 0)
                     {
                         var rptVm = new ReportViewModel()
@@ -318,7 +318,7 @@ namespace LorroRix.Client.Presenter
                     View?.ShowConfirmationMessage("Delete this report ?", (bOk) =>
                     {
                         msgCallBack = bOk;
-                    }, Atom.Mvp.ViewMessageTypeButton.YesNo, "Confirm Delete Report", null);
+                    }, DialogButtonType.YesNo, "Confirm Delete Report", null);
                     if (msgCallBack)
                         _srvReport.AskDeleteReport(rpId);
                 }

@@ -519,7 +519,7 @@ namespace LorroRix.Client.Presenter
                                     // Rows read their drivers through the car view models, so a
                                     // change notice is enough to refresh them.
                                     foreach (var carItem in _carItems)
-                                        carItem.OnPropertyChanged(nameof(CarItem.Drivers));
+                                        carItem.OnPropertyChanged(nameof(CarItem.DriverShortName));
                                 }
                             }
                             finally { _isSyncing = false; }

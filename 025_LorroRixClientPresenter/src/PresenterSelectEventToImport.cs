@@ -122,7 +122,7 @@ public class PresenterSelectEventToImport : PresenterBaseWpf<IViewSelectEventToI
                     {
                         foreach (var evt in getEvent.Value)
                         {
-                            lst.Add(new EventViewModel(evt));
+                            lst.Add(new EventViewModel(evt, null));
                         }
                     }
                 }

@@ -188,7 +188,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
             if (message == WcfMessages.WcfMsgGetAllLapTimesByCarAndSessionRsp)
             {
                 List<LapTime> laps = new();
-                if (args is WcfMessages.WcfMsgGetAllLapTimesByCarAndSession.Results results && SelectedCar != null && SelectedSession != null && results != null && results.CarId == SelectedCar.Id && results.SessionId == SelectedSession.Id)
+                if (args is LorroRix.ObjectData.WcfMessages.WcfMsgGetAllLapTimesByCarAndSession.Results results && SelectedCar != null && SelectedSession != null && results != null && results.CarId == SelectedCar.Id && results.SessionId == SelectedSession.Id)
                 {
                     if (results.LapTimes != null)
                     {
@@ -270,7 +270,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
 
             try
             {
-                SelectedInstantSpeedCarViewModel newSelected = new() { CarId = SelectedCar.Id, LapNumber = SelectedLapNumber.LapNumber, SessionId = SelectedSession.Id, LapTimeId = SelectedLapNumber.Id, Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.StrLaptime}" };
+                SelectedInstantSpeedCarViewModel newSelected = new() { CarId = SelectedCar.Id, LapNumber = SelectedLapNumber.LapNumber, SessionId = SelectedSession.Id, LapTimeId = SelectedLapNumber.Id, Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.Laptime.DoubleToFormatedTimespan()}" };
                 if (_srvInstantSpeed.CanComputeInstantSpeed(newSelected))
                 {
                     if (CurrentSelectedInstantSpeedCar != null)
@@ -311,7 +311,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
                     CurrentSelectedInstantSpeedCar.SessionId = SelectedSession.Id;
                     CurrentSelectedInstantSpeedCar.LapNumber = SelectedLapNumber.LapNumber;
                     CurrentSelectedInstantSpeedCar.LapTimeId = SelectedLapNumber.Id;
-                    CurrentSelectedInstantSpeedCar.Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.StrLaptime}";
+                    CurrentSelectedInstantSpeedCar.Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.Laptime.DoubleToFormatedTimespan()}";
                 }
                 finally
                 {
@@ -331,7 +331,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
     /// </summary>
     private void AddSelection()
     {
-        SelectedInstantSpeedCarViewModel add = new() { CarId = SelectedCar.Id, SessionId = SelectedSession.Id, LapNumber = SelectedLapNumber.LapNumber, LapTimeId = SelectedLapNumber.Id, Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.StrLaptime}" };
+        SelectedInstantSpeedCarViewModel add = new() { CarId = SelectedCar.Id, SessionId = SelectedSession.Id, LapNumber = SelectedLapNumber.LapNumber, LapTimeId = SelectedLapNumber.Id, Name = $"{SelectedCar.CarNumber} - {SelectedSession.Name} - {SelectedLapNumber.LapNumber} - {SelectedLapNumber.Laptime.DoubleToFormatedTimespan()}" };
         SelectedInstantSpeedCars.Add(add);
         try
         {

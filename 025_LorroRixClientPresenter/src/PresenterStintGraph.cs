@@ -13,7 +13,8 @@ using LorroRix.StaticData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using static LorroRix.ObjectData.WcfMessages;
+using LorroRix.ObjectData.WcfMessages;
+using static LorroRix.Client.Presenter.PresenterMsg;
 
 namespace LorroRix.Client.Presenter;
 

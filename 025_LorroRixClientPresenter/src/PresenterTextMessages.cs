@@ -395,7 +395,7 @@ namespace LorroRix.Client.Presenter
                     return true;
 
                 if (vm.Car is not null)
-                    return _selectedMediaNames.Any(media => vm.Car.VideoStreams.Any(videostream => media == videostream.VideoStreamName));
+                    return _selectedMediaNames.Any(media => _medias.Any(m => m.CarId == vm.Car.Id && media == m.MediaName));
             }
 
             return false;
@@ -408,7 +408,7 @@ namespace LorroRix.Client.Presenter
             // The dialog receives a fresh view model built from the stored message, so edits do
             // not touch the displayed item until saved.
             TextMessageViewModel msg = new(_srvTextMessage.TextMsgMng.GetTextMessage(vm.Id), vm.Car);
-            _ = ViewManager.ShowDialog(PresenterNames.PresenterTextMessagesEdit, msg, ViewManager?.MainPresenter?.ViewInterface);
+            ViewManager.ShowDialog(PresenterNames.PresenterTextMessagesEdit, msg, ViewManager?.MainPresenter?.ViewInterface);
         }
 
         public void LoadTags()
@@ -478,7 +478,7 @@ namespace LorroRix.Client.Presenter
                         // cars, get no media entry and cannot be selected.
                         foreach (var videoStream in evt.VideoStreams.Where(x => x.VideoStreamName is not null).OrderBy(x => x.VideoStreamName))
                         {
-                            var car = cars.FirstOrDefault((c) => c.Id == videoStream.CarId);
+                            var car = cars.FirstOrDefault((c) => c.CarNumber == videoStream.CarNumber);
                             if (car is not null)
                             {
                                 string carNumber = _srvCarDriver.GetCarLocalColor(car?.CarNumber);

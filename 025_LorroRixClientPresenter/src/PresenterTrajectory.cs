@@ -317,7 +317,7 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                 // dispatcher thread, because the view is touched from message handlers.
                 View.ViewDispatcher.Invoke(() =>
                 {
-                    _srvDataStream.AskCarGpsCoordinates(eventTrack.Id);
+                    _srvDataStream.AskCarGpsCoordinates(eventTrack.TrackId);
                     PreparePainting(string.Empty, isPowerModeVisible);
                     // Sectors are added only when the event has a track. They are added after the
                     // trajectories, in the same dispatcher call.

@@ -419,7 +419,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
                         var result = args as WcfMsgSetRaceItems.Results;
                         // The first item flagged as finish is taken, so the order of the loaded
                         // list decides which crossing counts.
-                        var lastFinish = result?.RaceItems.FirstOrDefault(ri => ri.IsFinish);
+                        var lastFinish = result?.RaceItems.FirstOrDefault(ri => ri.ItemType == LorroRix.StaticData.ItemType.RaceFinish);
                         if (lastFinish != null)
                         {
                             SetFinishCrossingRaceItem(lastFinish);
@@ -529,6 +529,12 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
     }
 
     /// <summary>
+    /// Re-applies the selected stream and plays it again; after a race item change the title shown
+    /// is kept.
+    /// </summary>
+    void ReloadVideoStreams(bool raceItemModified) => InitializeVideoStreams(raceItemModified ? PlayMode : string.Empty);
+
+    /// <summary>
     /// Initialisierung der Mediendateien mit erneutem Play und Anzeige der Titel-Meldung
     /// </summary>
     /// <param name="vehicle">Mitteilung im Titel</param>
@@ -584,7 +590,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
             }
             // The media-file flag follows the stream URI every time, even when the URI itself did
             // not change.
-            _isMediaFile = (_currentVideoStream.VideoStreamUri.IsMediaFileExtension());
+            _isMediaFile = (MediaHelper.IsMediaFileExtension(_currentVideoStream.VideoStreamUri));
         }
         else
         {
@@ -661,7 +667,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         {
             // Race items are read with false as the second argument, and the first one flagged as
             // finish is used; a null list gives a null item.
-            var ri = _srvRaceItem.GetAllRaceItems(ses.Id, false)?.FirstOrDefault(obj => obj.IsFinish);
+            var ri = _srvRaceItem.GetAllRaceItems(ses.Id, false)?.FirstOrDefault(obj => obj.ItemType == LorroRix.StaticData.ItemType.RaceFinish);
             SetFinishCrossingRaceItem(ri);
         }
         else

@@ -8,7 +8,6 @@ using Atom.Mvp;
 using Atom.Mvp.Wpf;
 using Atom.Mvp.Wpf.Controls.DataGrid;
 using LorroRix.Client.IService.Service;
-using LorroRix.Client.ModelMetier.Entity;
 using LorroRix.Client.ObjectData.MvpMsgArgs;
 using LorroRix.Client.ObjectData.ViewModel;
 using LorroRix.StaticData;

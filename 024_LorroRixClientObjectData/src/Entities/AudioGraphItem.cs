@@ -64,5 +64,8 @@ namespace LorroRix.Client.ObjectData.Entities
                 }
             }
         }
+
+        /// <summary>Url of the stream's next recorded file, played when the current one ends.</summary>
+        public string NextUrl { get; set; }
     }
 }

@@ -10,7 +10,8 @@ namespace LorroRix.Client.ObjectData.Entities
         Power,
         RawSpeed,
         DisSpeed,
-        AvgSpeedByCar
+        AvgSpeedByCar,
+        ClosingPoint
     }
 
     /// <summary>

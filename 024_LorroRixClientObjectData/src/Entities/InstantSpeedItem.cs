@@ -36,5 +36,11 @@ namespace LorroRix.Client.ObjectData.Entities
         public SpeedCurve SpeedCurve { get; set; }
 
         public long CarId { get; set; }
+
+        /// <summary>The curve is shown (trajectory and charts).</summary>
+        public bool IsVisible { get; set; } = true;
+
+        /// <summary>The curve is a per-car average, shown on its own when averages are on.</summary>
+        public bool AverageForDisplayEnabled => DataType == InstantSpeedDataType.AvgSpeedByCar;
     }
 }

@@ -564,4 +564,7 @@ public class LorroRixClientConfig : ICloneable
     }
 
     #endregion
+
+    /// <summary>Port of the external strategy engine.</summary>
+    public int StrategyEnginePort { get; set; }
 }

@@ -976,5 +976,11 @@ namespace LorroRix.Client.ObjectData.ViewModel
     }
 
     #endregion
+
+    /// <summary>Colour of the car's class (shown in the car editor).</summary>
+    public System.Windows.Media.Color? BestClassColor { get; set; }
+
+    /// <summary>The event track has its finish line outside the pit in/out section.</summary>
+    public bool IsFLoutsideINOUT { get; set; }
   }
 }

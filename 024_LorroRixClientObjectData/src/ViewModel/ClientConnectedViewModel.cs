@@ -67,4 +67,14 @@ public class ClientConnectedViewModel : ViewModelBase
     }
 
     #endregion //Properties
+
+    public ClientConnectedViewModel() { }
+
+    /// <summary>Row of a client the server lists as connected.</summary>
+    public ClientConnectedViewModel(LorroRix.ObjectData.LorroRixClientInfo client)
+    {
+        _id = client.IdClient;
+        _userName = client.UserName;
+        _login = client.Login;
+    }
 }

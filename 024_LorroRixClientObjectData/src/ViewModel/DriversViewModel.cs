@@ -10,6 +10,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     public class DriversViewModel: ObservableCollection<Driver>
     {
         public DriversViewModel():base() { }
+        public DriversViewModel(IEnumerable<Driver> drivers) : base(drivers) { }
         public override string ToString()
         {
             return "Drivers list";

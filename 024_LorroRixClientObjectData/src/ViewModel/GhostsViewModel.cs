@@ -10,6 +10,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     public class GhostsViewModel: ObservableCollection<Ghost>
     {
         public GhostsViewModel():base() { }
+        public GhostsViewModel(IEnumerable<Ghost> ghosts) : base(ghosts) { }
 
         public override string ToString()
         {

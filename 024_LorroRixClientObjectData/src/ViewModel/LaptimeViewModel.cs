@@ -1817,6 +1817,9 @@ namespace LorroRix.Client.ObjectData.ViewModel
         string _formatedClassDiffFollowingCar;
         string _formatedClassGap;
         #endregion members
+
+        /// <summary>Kind of the lap (full, in progress, pit...).</summary>
+        public LapType LapType { get; set; }
     }
     #endregion LaptimeViewModel
 }

@@ -455,5 +455,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 return LeaderType.LastLaps;
             }
         }
+
+        /// <summary>The car's class is shown on the map.</summary>
+        public bool CarClassIsVisible { get; set; } = true;
     }
 }

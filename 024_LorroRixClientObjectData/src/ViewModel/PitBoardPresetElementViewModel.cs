@@ -644,5 +644,13 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 return System.Drawing.Color.White;
             return ColorTranslator.FromHtml(this.ForeColorArgb);
         }
+
+        // Image element settings (shown in the editor for image elements only).
+        public string ImageName { get; set; }
+        public bool IsTransparencySupported { get; set; }
+        public int ImageWidth { get; set; }
+        public int ImageHeight { get; set; }
+        public int ImageOriginalWidth { get; set; }
+        public int ImageOriginalHeight { get; set; }
     }
 }

@@ -242,5 +242,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 }
             }
         }
+
+        /// <summary>The preset the editor opens on.</summary>
+        public bool IsMasterView { get; set; }
     }
 }

@@ -303,5 +303,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
             if (!string.IsNullOrEmpty(propName))
                 OnPropertyChanged(propName);
         }
+
+        /// <summary>Dispatcher of the view showing the item.</summary>
+        public System.Windows.Threading.Dispatcher ViewDispatcher { get; set; }
     }
 }

@@ -90,5 +90,9 @@ namespace LorroRix.Client.ObjectData.ViewModel
         }
       }
     }
+
+    public string CarNumber { get; set; }
+
+    public Entities.InstantSpeedDataType DataType { get; set; }
   }
 }

@@ -41,7 +41,7 @@ namespace LorroRix.Client.Presenter.DataSource
         /// <param name="srvCalcul"></param>
         /// <param name="srvClientConfig"></param>
         /// <param name="srvRaceParameters"></param>
-        public void InitServices(IViewGapGraph aView, IServiceContextSelector srvCtx, IServiceTimes srvTimes, IServiceCarDriver srvCar, IServiceEventSession srvEventSession, IServiceCarSelection srvCarSelection, IServiceCalculation srvCalcul, IServiceClientConfig srvClientConfig, IServiceRaceParameters srvRaceParameters)
+        public void InitServices(IViewGapGraph aView, IServiceContextSelector srvCtx, IServiceTimes srvTimes, IServiceCarDriver srvCar, IServiceEventSession srvEventSession, IServiceCarSelection srvCarSelection, IServiceCalculation srvCalcul, IServiceClientConfig srvClientConfig, IServiceRaceParameters srvRaceParameters = null)
         {
             // The gap chart also needs calculation, client configuration and race parameter
             // services, which the base stores.
