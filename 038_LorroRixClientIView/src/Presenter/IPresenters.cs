@@ -106,7 +106,14 @@ namespace LorroRix.Client.IView.Presenter
 
     public interface IPresenterFtpBrowser : IPresenterBaseWpf { }
 
-    public interface IPresenterGapGraph : IPresenterBaseWpf { }
+    public interface IPresenterGapGraph : IPresenterBaseWpf
+    {
+        string SelectedRefCar { get; }
+
+        TimeSpan? SelectedRefLaptime { get; }
+
+        bool ShowExtrapolated { get; }
+    }
 
     public interface IPresenterGenerateReport : IPresenterBaseWpf { }
 
@@ -253,7 +260,12 @@ namespace LorroRix.Client.IView.Presenter
 
     public interface IPresenterStrategyEngineLogs : IPresenterBaseWpf { }
 
-    public interface IPresenterTextMessages : IPresenterBaseWpf { }
+    public interface IPresenterTextMessages : IPresenterBaseWpf
+    {
+        void PlayAudio(TextMessageViewModel vm);
+
+        void EditMessage(TextMessageViewModel vm);
+    }
 
     public interface IPresenterTrajectory : IPresenterBaseWpf { }
 
@@ -265,5 +277,20 @@ namespace LorroRix.Client.IView.Presenter
         /// True while a recorded race is replayed.
         /// </summary>
         bool IsReplayingRecord { get; }
+
+        /// <summary>
+        /// Folder of the VLC libraries, null when none is configured.
+        /// </summary>
+        string VlcLibDirectory { get; }
+
+        bool IsMute { get; }
+
+        Guid VideoStreamId { get; }
+
+        void PlayerInitialized();
+
+        void VideoPlaying();
+
+        void VideoEndReached();
     }
 }

@@ -387,6 +387,11 @@ namespace LorroRix.Client.IView.View
         void OpenReport(byte[] reportContent, ReportViewModel vm);
 
         /// <summary>
+        /// Reloads an open, unchanged report after it changed on the server.
+        /// </summary>
+        void UpdateOpenedReports(ReportViewModel vm);
+
+        /// <summary>
         /// Opens the report in the designer; false when it could not.
         /// </summary>
         bool OpenDocumentReport(ReportViewModel report);

@@ -79,6 +79,10 @@ namespace DevExpress.Xpf.Editors
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public bool IsTextEditable { get; set; } = true;
         public bool IsPopupOpen { get; set; }
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
+        /// <summary>With CheckedComboBoxStyleSettings the EditValue is a List&lt;object&gt; of the checked items' values.</summary>
+        public BaseEditStyleSettings StyleSettings { get; set; }
         public ICommand OpenPopupCommand { get; }
         public event ProcessNewValueEventHandler ProcessNewValue;
 
@@ -91,6 +95,9 @@ namespace DevExpress.Xpf.Editors
             public void Execute(object parameter) => edit.IsPopupOpen = true;
         }
     }
+
+    public class BaseEditStyleSettings : DependencyObject { }
+    public class CheckedComboBoxStyleSettings : BaseEditStyleSettings { }
 
     public class ListBoxEdit : BaseEdit { }
 
