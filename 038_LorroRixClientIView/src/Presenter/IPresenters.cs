@@ -51,6 +51,11 @@ namespace LorroRix.Client.IView.Presenter
         /// The "last X" window of the chart was changed in the view.
         /// </summary>
         void ViewXLastScaleChanged();
+
+        /// <summary>
+        /// The cars or drivers selected in the chart's legend were changed in the view.
+        /// </summary>
+        void ViewSelectionChanged();
     }
 
     public interface IPresenterCustomView : IPresenterBaseWpf
@@ -183,7 +188,10 @@ namespace LorroRix.Client.IView.Presenter
         void SetDefaultScale();
     }
 
-    public interface IPresenterLeaderBoard : IPresenterBaseWpf { }
+    public interface IPresenterLeaderBoard : IPresenterBaseWpf
+    {
+        string GetViewTitle();
+    }
 
     public interface IPresenterLiveGaps : IPresenterBaseWpf
     {
