@@ -291,12 +291,12 @@ namespace LorroRix.Client.View
 
                             if (series.Visible)
                             {
-                                if (instantSpeedItem.DataType == InstantSpeedDataType.RefDriver)
+                                if (instantSpeedItem.DataType == InstantSpeedDataType.Gap)
                                 {
                                     DevExpress.Xpf.Charts.XYDiagram2D.SetSeriesAxisY((DevExpress.Xpf.Charts.XYSeries)series, this.refDriverAxisY);
                                     refDriverAxisVisible = true;
                                 }
-                                else if (instantSpeedItem.DataType == InstantSpeedDataType.PowerModes)
+                                else if (instantSpeedItem.DataType == InstantSpeedDataType.Power)
                                 {
                                     DevExpress.Xpf.Charts.XYDiagram2D.SetSeriesAxisY((DevExpress.Xpf.Charts.XYSeries)series, this.powerModesAxisY);
                                     powerModesAxisVisible = true;
@@ -501,7 +501,7 @@ namespace LorroRix.Client.View
                             // same.
                             switch (item.DataType)
                             {
-                                case InstantSpeedDataType.RefDriver:
+                                case InstantSpeedDataType.Gap:
                                     line.LineStyle = new DevExpress.Xpf.Charts.LineStyle(2)
                                     {
                                         DashStyle = new System.Windows.Media.DashStyle()
@@ -514,7 +514,7 @@ namespace LorroRix.Client.View
                                         }
                                     };
                                     break;
-                                case InstantSpeedDataType.PowerModes:
+                                case InstantSpeedDataType.Power:
                                     line.LineStyle = new DevExpress.Xpf.Charts.LineStyle(2)
                                     {
                                         DashStyle = new System.Windows.Media.DashStyle()
@@ -705,10 +705,10 @@ namespace LorroRix.Client.View
                 {
                     switch (vm.DataType)
                     {
-                        case InstantSpeedDataType.RefDriver:
+                        case InstantSpeedDataType.Gap:
                             series.Visible = visible && presenter.RefCarEnabled;
                             break;
-                        case InstantSpeedDataType.PowerModes:
+                        case InstantSpeedDataType.Power:
                             series.Visible = visible && presenter.PowerModesEnabled;
                             break;
                         case InstantSpeedDataType.RawSpeed:
@@ -717,7 +717,7 @@ namespace LorroRix.Client.View
                         case InstantSpeedDataType.DisSpeed:
                             series.Visible = visible && presenter.RawSpeedEnabled;
                             break;
-                        case InstantSpeedDataType.InstantSpeedAverage:
+                        case InstantSpeedDataType.AvgSpeedByCar:
                             // The legend check and Visible are both set so the legend box and the
                             // curve stay in step for the average series.
                             series.CheckedInLegend = visible;

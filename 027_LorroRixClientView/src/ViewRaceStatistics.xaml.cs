@@ -308,7 +308,7 @@ namespace LorroRix.Client.View
 				AddExtension = true,
 				RestoreDirectory = true,
 				CheckFileExists = false,
-				Title = Atom.Core.Text.DialogTitle_ExportToExcel,
+				Title = Text.DialogTitle_ExportToExcel,
 				FileName = $"StintGrid_gridstate_{DateTime.Now.ToString("dd.MM.yyyy_HHmmss")}",
 				DefaultExt = "xlsx"
 			};

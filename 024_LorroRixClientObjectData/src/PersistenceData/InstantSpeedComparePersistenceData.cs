@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 
 using Atom.Core.Persistence;
+using LorroRix.Client.ObjectData.PersistenceData.Reports;
 
 namespace LorroRix.Client.ObjectData.PersistenceData
 {
@@ -14,7 +15,7 @@ namespace LorroRix.Client.ObjectData.PersistenceData
 
         public bool IsRefCarEnabled { get; set; }
 
-        public List<SelectedInstantSpeedCarItem> InstantSpeedCarsToComapre { get; set; }
+        public List<InstantSpeedCarItemPersistenceData> InstantSpeedCarsToComapre { get; set; }
 
         public bool IsPowerModesEnabled { get; set; }
 
@@ -37,7 +38,7 @@ namespace LorroRix.Client.ObjectData.PersistenceData
         /// </summary>
         public override object Clone() => new InstantSpeedComparePersistenceData()
         {
-            RefCarName = RefCarName, IsRefCarEnabled = IsRefCarEnabled, InstantSpeedCarsToComapre = InstantSpeedCarsToComapre != null ? new List<SelectedInstantSpeedCarItem>(InstantSpeedCarsToComapre) : null, IsPowerModesEnabled = IsPowerModesEnabled,
+            RefCarName = RefCarName, IsRefCarEnabled = IsRefCarEnabled, InstantSpeedCarsToComapre = InstantSpeedCarsToComapre != null ? new List<InstantSpeedCarItemPersistenceData>(InstantSpeedCarsToComapre) : null, IsPowerModesEnabled = IsPowerModesEnabled,
             FilterLevel = FilterLevel, DisSpeedEnabled = DisSpeedEnabled, RawSpeedEnabled = RawSpeedEnabled, DisAlgorithmEnabled = DisAlgorithmEnabled,
             IsSpeedAverageByCarsEnabled = IsSpeedAverageByCarsEnabled, ShowAllCarsForSpeedAverageEnabled = ShowAllCarsForSpeedAverageEnabled
         };

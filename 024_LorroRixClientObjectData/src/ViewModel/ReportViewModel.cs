@@ -41,6 +41,10 @@ namespace LorroRix.Client.ObjectData.ViewModel
         OnPropertyChanged(nameof(LastUpdateDateLocal));
       }
     }
+    /// <summary>
+    /// Saved layout of the report, null when the entry was listed without its content.
+    /// </summary>
+    public byte[] ReportContent { get; set; }
     public bool IsNewReport
     {
       // An id of 0 marks a report that has not been saved yet.

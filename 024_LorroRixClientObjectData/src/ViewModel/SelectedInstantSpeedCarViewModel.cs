@@ -94,5 +94,10 @@ namespace LorroRix.Client.ObjectData.ViewModel
     public string CarNumber { get; set; }
 
     public Entities.InstantSpeedDataType DataType { get; set; }
+
+    public PersistenceData.Reports.InstantSpeedCarItemPersistenceData CreatePersistenceData() => new()
+    {
+      CarId = CarId, SessionId = SessionId, LapNumber = LapNumber, LapTimeId = LapTimeId, Name = Name
+    };
   }
 }

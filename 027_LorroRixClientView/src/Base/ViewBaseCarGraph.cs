@@ -188,8 +188,7 @@ namespace LorroRix.Client.View.Base
                 _selectedDrivers = _selection.ToList();
             else
                 _selectedCars = _selection.ToList();
-            // The presenter is to be told here once IPresenterBaseCarGraph declares the method
-            // PresenterBaseCarGraph has: (Presenter as IPresenterBaseCarGraph)?.ViewSelectionChanged();
+            (Presenter as IPresenterBaseCarGraph)?.ViewSelectionChanged();
         }
 
         private List<string> GetSeriesSelection()
