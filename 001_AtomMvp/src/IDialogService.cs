@@ -9,9 +9,9 @@ namespace Atom.Mvp
     {
         /// <summary>
         /// key and owner are optional; a null owner leaves the choice of parent window to the
-        /// implementation.
+        /// implementation. Without a type, a warning (as the views' own two-argument form).
         /// </summary>
-        void DisplayMessage(string title, string message, ViewMessageType msgType, string key = null, IView owner = null);
+        void DisplayMessage(string title, string message, ViewMessageType msgType = ViewMessageType.Warning, string key = null, IView owner = null);
 
         /// <summary>
         /// The callback receives the user's answer, so the call may return before the answer is

@@ -93,9 +93,10 @@ namespace LorroRix.Client.Presenter
             _changedDriverIds = new List<long>();
 
             SubscribeMvpMsg(AppMsg.RefreshData, MsgPriority.Normal);
-            SubscribeMvpMsg(WcfMsgSetCars.Ok, MsgPriority.High);
-            SubscribeMvpMsg(WcfMsgDeleteCars.Ok, MsgPriority.High);
-            SubscribeMvpMsg(WcfMsgDeleteDrivers.Ok, MsgPriority.High);
+            SubscribeMvpMsg(ModelMetier.rPresenter.Msg_M2V_UpdateCars, MsgPriority.High);
+            SubscribeMvpMsg(ModelMetier.LorroRixMsgType.WcfMsgDeleteCarsResult, MsgPriority.High);
+            SubscribeMvpMsg(ModelMetier.CstRC.MPV_SET_DRIVERS, MsgPriority.High);
+            SubscribeMvpMsg(ModelMetier.MessageDefaultIDs.MVP_MSG_DRIVERSDELETED, MsgPriority.High);
         }
 
         public bool HasChanges
@@ -264,7 +265,7 @@ namespace LorroRix.Client.Presenter
                     case AppMsg.RefreshData:
                         Refresh();
                         break;
-                    case WcfMsgSetCars.Ok:
+                    case ModelMetier.rPresenter.Msg_M2V_UpdateCars:
                         var setCarsResults = args as WcfMsgSetCars.Results;
                         if (setCarsResults == null)
                         {
@@ -282,7 +283,7 @@ namespace LorroRix.Client.Presenter
                             RefreshCars(setCarsResults.Cars);
                         }
                         break;
-                    case WcfMsgDeleteCars.Ok:
+                    case ModelMetier.LorroRixMsgType.WcfMsgDeleteCarsResult:
                         var deleteCarsResults = args as WcfMsgDeleteCars.Results;
                         if (deleteCarsResults == null)
                         {
@@ -298,7 +299,7 @@ namespace LorroRix.Client.Presenter
                             RemoveCars(deleteCarsResults.CarIds);
                         }
                         break;
-                    case WcfMsgSetDrivers.Ok:
+                    case ModelMetier.CstRC.MPV_SET_DRIVERS:
                         var setDriversResults = args as WcfMsgSetDrivers.Results;
                         if (setDriversResults == null)
                         {
@@ -321,7 +322,7 @@ namespace LorroRix.Client.Presenter
                             }
                         }
                         break;
-                    case WcfMsgDeleteDrivers.Ok:
+                    case ModelMetier.MessageDefaultIDs.MVP_MSG_DRIVERSDELETED:
                         var deleteDriversResults = args as WcfMsgDeleteDrivers.Results;
                         if (deleteDriversResults == null)
                         {
@@ -642,7 +643,7 @@ namespace LorroRix.Client.Presenter
                     _driverColorChanged.Clear();
                     CurrentSelectedProperty = string.Empty;
                     // The selection is cleared as soon as the request is sent. IsWorking stays set
-                    // until the matching WcfMsgSetCars.Ok resets it.
+                    // until the matching set-cars result resets it.
                     CurrentCar = null;
                 }
                 return true;

@@ -384,7 +384,7 @@ namespace LorroRix.Client.Presenter
                                 && !lNewEvent.VideoStreams.IsNullOrEmpty()
                                 && lNewEvent.VideoStreams.Count > 0)
                             {
-                                var lNewVidStreams = lNewEvent.VideoStreams.Where(x => !x.IsExternStream).ToList();
+                                var lNewVidStreams = lNewEvent.VideoStreams.Where(x => x.StreamType == MediaStreamType.Audio).ToList();
                                 if (mVideoStreams.Count != lNewVidStreams.Count)
                                 {
                                     Refresh();
@@ -716,7 +716,7 @@ namespace LorroRix.Client.Presenter
 
             if (lEvt != null && !lEvt.VideoStreams.IsNullOrEmpty() && lEvt.VideoStreams.Count > 0)
             {
-                mVideoStreams = lEvt.VideoStreams.Where(x => !x.IsExternStream).ToList();
+                mVideoStreams = lEvt.VideoStreams.Where(x => x.StreamType == MediaStreamType.Audio).ToList();
 
                 if (mVideoStreams.Count > 0)
                 {
@@ -1143,9 +1143,9 @@ namespace LorroRix.Client.Presenter
                     if (lSeqs != null && lSeqs.Count > 0)
                     {
                         iItem.IsRecord = true;
-                        // An item counts as sound-detected when any of its sequences has AudioMode
-                        // None; this chooses the level-based drawing below.
-                        iItem.IsSoundDetected = lSeqs.Any(x => x.AudioMode == AudioAnalysisMode.None);
+                        // An item counts as sound-detected when any of its sequences has audio
+                        // levels; this chooses the level-based drawing below.
+                        iItem.IsSoundDetected = lSeqs.Any(x => !x.AudioLevels.IsNullOrEmpty());
 
                         VideoStreamSequence lLastSeq = null;
 

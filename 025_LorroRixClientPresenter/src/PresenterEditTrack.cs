@@ -55,8 +55,8 @@ namespace LorroRix.Client.Presenter
             // Context changes are handled at high priority, so the editor is reset before ordinary
             // track updates are processed.
             this.SubscribeMvpMsg(MvpMessages.msgMvpReceived, MsgPriority.High);
-            this.SubscribeMvpMsg(WcfMsgSetTracks.Results.PATH, MsgPriority.Normal);
-            this.SubscribeMvpMsg(WcfMsgDeleteTracks.Results.PATH, MsgPriority.Normal);
+            this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.DataTrack, MsgPriority.Normal);
+            this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.EndOfDeleteTracks, MsgPriority.Normal);
         }
 
         #endregion
@@ -251,7 +251,7 @@ namespace LorroRix.Client.Presenter
                         break;
                     }
 
-                    case WcfMsgSetTracks.Results.PATH:
+                    case ModelMetier.LorroRixClientModel.DataTrack:
                     {
                         if (args is not WcfMsgSetTracks.Results results)
                             return;
@@ -273,7 +273,7 @@ namespace LorroRix.Client.Presenter
                         break;
                     }
 
-                    case WcfMsgDeleteTracks.Results.PATH:
+                    case ModelMetier.LorroRixClientModel.EndOfDeleteTracks:
                     {
                         if (args is not WcfMsgDeleteTracks.Results results)
                             return;
@@ -489,14 +489,14 @@ namespace LorroRix.Client.Presenter
 
                 switch (e.PropertyName)
                 {
-                    case nameof(Track.HasNewKmlPath):
+                    case nameof(Track.KmlFile):
                     {
                         loadKml();
                         break;
                     }
                     // The DIS load result is checked right after the path changes, so the user
                     // sees the failure before trying to save.
-                    case nameof(Track.HasNewDistoPath):
+                    case nameof(Track.DisFile):
                     {
                         loadDis();
 
@@ -518,7 +518,7 @@ namespace LorroRix.Client.Presenter
                         loadSectors(false);
                         break;
                     }
-                    case nameof(Track.IsFlipped):
+                    case nameof(Track.TrackWidth):
                     {
                         View?.AdjustTrackWidth();
                         break;

@@ -122,10 +122,14 @@ public class PresenterGenerateReport
                 }
                 else
                 {
+                    // The saved report is also written to the local reports folder, which the view
+                    // opens with the file selected.
+                    string file = PathTools.GetApplicationLocalAppDataPath(System.IO.Path.Combine("Reports", result.Value.ReportName + ".repx"));
+                    System.IO.File.WriteAllBytes(file, bytes);
                     // Opening the folder is queued on the view's dispatcher and not awaited, so
                     // CloseView below runs without waiting for it.
                     _ = this.View.ViewDispatcher.InvokeAsync(() =>
-                    { this.View.OpenFolderAndSelectFile(result.ResultQuery.PathName, result.ResultQuery.Name);}).Task?.ConfigureAwait(false);
+                    { this.View.OpenFolderAndSelectFile(System.IO.Path.GetDirectoryName(file), System.IO.Path.GetFileName(file));}).Task?.ConfigureAwait(false);
                     this.CloseView();
                 }
             }

@@ -407,7 +407,7 @@ namespace LorroRix.Client.Presenter
                     if (dta.InstantSpeedCarsToComapre != null)
                     {
                         SelectedInstantSpeedCarViewModel car;
-                        foreach (SelectedInstantSpeedCarItem carToAdd in dta.InstantSpeedCarsToComapre)
+                        foreach (var carToAdd in dta.InstantSpeedCarsToComapre)
                         {
                             car = new SelectedInstantSpeedCarViewModel()
                             {

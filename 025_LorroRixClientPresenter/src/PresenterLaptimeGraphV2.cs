@@ -175,7 +175,7 @@ namespace LorroRix.Client.Presenter
             // segments added below are never drawn twice.
             View.ViewDispatcher.Invoke(() => View.DestroyingExtraLines());
             var eventTrack = bdt.GetEventTrack(_srvCtxSelector.CurrentEventId);
-            counterSectors = eventTrack?.TrackSections.Count(x => x.Used == true) ?? 0;
+            counterSectors = eventTrack?.TrackSections.Count(x => x.IsUsed == true) ?? 0;
             // At least four sections are drawn, plus one more: three used sections still give five
             // sector lines, and six used sections give seven.
             counterSectors = Math.Max(counterSectors, 4) + 1;

@@ -79,30 +79,30 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
         // at line 78 and subscribed to at line 83.
         this.GroupMessageList.Add(MsgConsts.LAP_TIMES_CHANGED);
 
-        this.ProcessActions.Add(WcfMsgSetCars.JSON_MSG_PARAM, ProcessReceiveCars);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgCars, ProcessReceiveCars);
         this.ProcessActions.Add(FOLLOW_CAR_DRIVER_CHANGED, ProcessUpdateCarDriver);
-        this.ProcessActions.Add(WcfMsgSetInterTimes.JSON_MSG_PARAM, ProcessGetInterTimes);
-        this.ProcessActions.Add(WcfMsgSetLoopTimes.JSON_MSG_PARAM, ProcessGetLoopTimes);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgInterTimes, ProcessGetInterTimes);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgLoopTimes, ProcessGetLoopTimes);
         this.ProcessActions.Add(SET_LOOP_DEFINITIONS, ProcessGetSpeedLoops);
-        this.ProcessActions.Add(WcfMsgSetLapTimes.JSON_MSG_PARAM, ProcessGetLapTimes);
-        this.ProcessActions.Add(WcfMsgSetSpeedAcs.JSON_MSG_PARAM, ProcessGetSpeedAcs);
-        this.ProcessActions.Add(WcfMsgSetInOuts.JSON_MSG_PARAM, ProcessUpdateInOut);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgLapTimes, ProcessGetLapTimes);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgSpeedAcs, ProcessGetSpeedAcs);
+        this.ProcessActions.Add(ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated, ProcessUpdateInOut);
         this.ProcessActions.Add(LAP_TIMES_CHANGED, ProcessLapTimesChanged);
-        this.ProcessActions.Add(RaceItem.JSON_MSG_PARAM, ProcessReceiveRaceItems);
+        this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgRaceItems, ProcessReceiveRaceItems);
 
         this.SubscribeMvpMsg(SET_RACE_PROVIDER_PROGPRESSINFO, MsgPriority.HIGH);
         this.SubscribeMvpMsg(UPDATE_PM_DEFINITION, MsgPriority.NORMAL);
         this.SubscribeMvpMsg(LAP_TIMES_CHANGED, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(WcfMsgSetCars.JSON_MSG_PARAM, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgCars, MsgPriority.HIGH);
         this.SubscribeMvpMsg(FOLLOW_CAR_DRIVER_CHANGED, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(WcfMsgSetInOuts.JSON_MSG_PARAM, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated, MsgPriority.HIGH);
 
-        this.SubscribeMvpMsg(WcfMsgSetInterTimes.JSON_MSG_PARAM, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(WcfMsgSetLoopTimes.JSON_MSG_PARAM, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgInterTimes, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLoopTimes, MsgPriority.HIGH);
         this.SubscribeMvpMsg(SET_LOOP_DEFINITIONS, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(WcfMsgSetLapTimes.JSON_MSG_PARAM, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(WcfMsgSetSpeedAcs.JSON_MSG_PARAM, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(RaceItem.JSON_MSG_PARAM, MsgPriority.CRITICAL);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLapTimes, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgSpeedAcs, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgRaceItems, MsgPriority.CRITICAL);
 
         this.SubscribeMvpMsg(RACE_CONNECTION_STATE_CHANGED, MsgPriority.CRITICAL);
         this.SubscribeMvpMsg(PUBLISH_DATASTREAM, MsgPriority.CRITICAL);
@@ -239,16 +239,16 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
         {
             switch (message)
             {
-                case WcfMsgSetCars.JSON_MSG_PARAM:
+                case ModelMetier.Service.ServiceMsg.MsgCars:
                 case FOLLOW_CAR_DRIVER_CHANGED:
                 case SET_LOOP_DEFINITIONS:
-                case WcfMsgSetInterTimes.JSON_MSG_PARAM:
-                case WcfMsgSetLoopTimes.JSON_MSG_PARAM:
-                case WcfMsgSetLapTimes.JSON_MSG_PARAM:
-                case WcfMsgSetSpeedAcs.JSON_MSG_PARAM:
-                case WcfMsgSetInOuts.JSON_MSG_PARAM:  
+                case ModelMetier.Service.ServiceMsg.MsgInterTimes:
+                case ModelMetier.Service.ServiceMsg.MsgLoopTimes:
+                case ModelMetier.Service.ServiceMsg.MsgLapTimes:
+                case ModelMetier.Service.ServiceMsg.MsgSpeedAcs:
+                case ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated:  
                 case LAP_TIMES_CHANGED:
-                case RaceItem.JSON_MSG_PARAM:
+                case ModelMetier.Service.ServiceMsg.MsgRaceItems:
                     // Data messages are queued instead of handled here, and are later handed in
                     // batches to the handlers registered in ProcessActions. That is why each
                     // handler takes a list.
@@ -420,10 +420,10 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
         List<RaceItem> raceItems = [];
         for (int i = 0; i < objects.Count; i++)
         {
-            var item = objects[i] as RaceItem;
-            if (item is null) continue;
+            // The race items arrive in their set result.
+            if (objects[i] is not WcfMsgSetRaceItems.Results { RaceItems: not null } results) continue;
 
-            raceItems.Add(item);
+            raceItems.AddRange(results.RaceItems);
         }
 
         try

@@ -126,10 +126,10 @@ public static class MessageType
 }
 public static class ModuleMessages
 {
-	public const string ShowAboutViewFromMainView = nameof(ShowAboutViewFromMainView),
-		ShowConnectedClientsViewFromMainView = nameof(ShowConnectedClientsViewFromMainView),
+	public const string ShowAboutViewFromMainView = Atom.Mvp.MvpLabelView.About,
+		ShowConnectedClientsViewFromMainView = Atom.Mvp.MvpLabelView.ClientConnected,
 		ShowLicenseViewFromMainView = nameof(ShowLicenseViewFromMainView),
-		ShowServerConfigViewFromMainView = nameof(ShowServerConfigViewFromMainView);
+		ShowServerConfigViewFromMainView = StaticData.LabelView.ViewEditServerConfig;
 }
 public static class MsgBroker
 {
@@ -189,7 +189,7 @@ public static class ServicesMessages
 }
 public static class ViewMvpMessages
 {
-	public const string EditEventView = nameof(EditEventView),
+	public const string EditEventView = StaticData.LabelView.EditEvent,
 		MainViewShowMessageFromView = nameof(MainViewShowMessageFromView),
 		OpenCarSelectionViewFromMainView = nameof(OpenCarSelectionViewFromMainView),
 		OpenChangeLogFromNews = nameof(OpenChangeLogFromNews);
@@ -268,8 +268,6 @@ public static class Messages
 		WcfMsgDeleteInOutTimes_Results = nameof(WcfMsgDeleteInOutTimes_Results), WcfMsgSetInOutTimes_Results = nameof(WcfMsgSetInOutTimes_Results),
 		WcfMsgSetLapTimes_Results = nameof(WcfMsgSetLapTimes_Results);
 }
-public static class WcfMsgSetInOuts { public const string JSON_MSG_PARAM = nameof(WcfMsgSetInOuts); }
-public static class WcfMsgSetLoopTimes { public const string JSON_MSG_PARAM = nameof(WcfMsgSetLoopTimes); }
 public static class Mvp
 {
 	public static class MessageId
@@ -290,29 +288,29 @@ public static class Message
 		MediaFileFormatWarning = "The media file format is not supported.", WaitingMessage = "Waiting for the stream...";
 }
 
-// View names.
+// View names: the names the application registers the views under (its ApplicationGuid names).
 public static class ViewsNames
 {
-	public const string AUDIOPLAYERVIEW = "AppAudioPlayerViewName", CARSELECTIONVIEW = "AppEditCarViewName",
-		CHANGELOGVIEW = "AppChangeLogViewName", DRIVERSTATVIEW = "AppRaceStatisticsViewName",
-		DRIVINGTIMEVIEW = "AppDrivingTimesViewName", EDITCLASSVIEW = "AppEditClassViewName",
-		EDITREPORTVIEW = "AppReportingViewName", EDITSCHEDULERVIEW = "AppSchedulerViewName",
-		GAPCLASSIFICATIONGRAPHVIEW = "AppGapGraphViewName", GPSVIEW = "AppEditGpsPositionViewName",
-		GRIDCUSTOMVIEW = "AppCustomViewViewName", GRIDLAPSVIEW = "AppLapGridViewName", GRIDSTINTSVIEW = "AppStintGridViewName",
-		IMPORTTIMINGREPORTVIEW = "AppImportTimingReportViewName", LAPDETAILVIEW = "AppLapDetailViewName",
-		LAPTIMECOMPARISONVIEW = "AppLaptimeGraphViewName", LEADERBOARDVIEW = "AppLeaderboardViewName",
-		LIVEGAPSVIEW = "AppLiveGapsViewName", LIVETRACKVIEW = "AppLiveTrackViewName", LOGINVIEW = "AppConnectionViewName",
-		MEDIACONTROLVIEW = "AppMediaControlViewName", MEDIAPLAYERVIEW = "AppVideoPlayerViewName",
-		MESSAGEGRIDVIEW = "AppTextMessagesViewName", NOTIFICATIONSVIEW = "AppNotificationViewName",
-		PITBOARDVIEW = "AppPitBoardViewName", RACEITEMVIEW = "AppRaceItemsViewName",
-		REPLAYERSERVERLOGSVIEW = "AppReplayerLogsViewName", REPORTINGLAPGRIDVIEW = "AppGenerateReportViewName",
-		SERVERLOGSTATVIEW = "AppErrorLogViewName", SETTINGSMENUVIEW = "AppClientConfigViewName",
-		SPEEDCOMPARISONVIEW = "AppInstantSpeedCompareViewName", STINTTIMECOMPARISONVIEW = "AppStintGraphViewName",
-		STRATEGYLOGSTATVIEW = "AppSeLogViewName", STRATEGYSIMULATORVIEW = "AppStrategySimulatorViewName",
-		TEXTMESSAGESVIEW = "AppTextMessageViewName", TRACKSELECTIONVIEW = "AppEditTrackViewName",
-		EDITLAPVIEW = "AppEditLapViewName", SPEEDEXPORTVIEW = "AppSpeedExportViewName",
-		SELECTINSTANTSPEEDCARSVIEW = "AppSelectInstantSpeedCarsViewName", EDITTEXTMESSAGEVIEW = "AppEditTextMessageViewName",
-		FTPBROWSERVIEW = "AppFtpBrowserViewName";
+	public const string AUDIOPLAYERVIEW = StaticData.LabelView.ViewAudioPlayer, CARSELECTIONVIEW = StaticData.LabelView.ViewEditCar,
+		CHANGELOGVIEW = Atom.Mvp.MvpLabelView.ChangeLog, DRIVERSTATVIEW = StaticData.LabelView.ViewRaceStatistics,
+		DRIVINGTIMEVIEW = StaticData.LabelView.ViewGridDrivingTimes, EDITCLASSVIEW = StaticData.LabelView.ViewEditClass,
+		EDITREPORTVIEW = StaticData.LabelView.ViewReporting, EDITSCHEDULERVIEW = StaticData.LabelView.ViewScheduler,
+		GAPCLASSIFICATIONGRAPHVIEW = StaticData.LabelView.ViewGapGraph, GPSVIEW = StaticData.LabelView.ViewEditGpsPosition,
+		GRIDCUSTOMVIEW = StaticData.LabelView.ViewCustomView, GRIDLAPSVIEW = StaticData.LabelView.ViewGridLaps, GRIDSTINTSVIEW = StaticData.LabelView.ViewGridStints,
+		IMPORTTIMINGREPORTVIEW = StaticData.LabelView.ViewImportTimingReport, LAPDETAILVIEW = StaticData.LabelView.ViewLapDetail,
+		LAPTIMECOMPARISONVIEW = StaticData.LabelView.ViewLaptimeGraph, LEADERBOARDVIEW = StaticData.LabelView.ViewLeaderBoard,
+		LIVEGAPSVIEW = StaticData.LabelView.ViewLiveGaps, LIVETRACKVIEW = StaticData.LabelView.ViewLiveTrack, LOGINVIEW = "Connect",
+		MEDIACONTROLVIEW = StaticData.LabelView.ViewMediaControl, MEDIAPLAYERVIEW = StaticData.LabelView.ViewVideoPlayer,
+		MESSAGEGRIDVIEW = StaticData.LabelView.ViewRaceMessages, NOTIFICATIONSVIEW = Atom.Mvp.MvpLabelView.Notifications,
+		PITBOARDVIEW = StaticData.LabelView.ViewPitBoard, RACEITEMVIEW = StaticData.LabelView.ViewRaceItems,
+		REPLAYERSERVERLOGSVIEW = StaticData.LabelView.ViewReplayerLogs, REPORTINGLAPGRIDVIEW = StaticData.LabelView.ViewGenerateReport,
+		SERVERLOGSTATVIEW = Atom.Mvp.MvpLabelView.Log, SETTINGSMENUVIEW = Atom.Mvp.MvpLabelView.ConfigEditor,
+		SPEEDCOMPARISONVIEW = StaticData.LabelView.ViewInstantSpeedCompare, STINTTIMECOMPARISONVIEW = StaticData.LabelView.ViewStintGraph,
+		STRATEGYLOGSTATVIEW = StaticData.LabelView.ViewStrategyEngineLogs, STRATEGYSIMULATORVIEW = "AppStrategySimulatorViewName",
+		TEXTMESSAGESVIEW = StaticData.LabelView.ViewTextMessages, TRACKSELECTIONVIEW = StaticData.LabelView.ViewEditTrack,
+		EDITLAPVIEW = StaticData.LabelView.ViewEditLap, SPEEDEXPORTVIEW = StaticData.LabelView.ViewExportSpeed,
+		SELECTINSTANTSPEEDCARSVIEW = StaticData.LabelView.ViewSelectInstantSpeedCars, EDITTEXTMESSAGEVIEW = StaticData.LabelView.ViewEditTextMessage,
+		FTPBROWSERVIEW = StaticData.LabelView.FtpBrowser, EDITPITBOARDVIEW = StaticData.LabelView.ViewEditPitBoard;
 }
 public static class MvpViewType
 {

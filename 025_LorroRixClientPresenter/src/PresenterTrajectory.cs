@@ -75,13 +75,13 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
         _srvCtxSelector = srvCtxSelector;
         _srvDataStream = srvDataStream;
 
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_LAYOUT_LOADED, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_SET_TRACKS, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_REFRESH_CONTEXT, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_REFRESH_INSTANT_SPEED, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_SELECT_TRAJECTORY, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_SET_VISIBLE_TRAJECTORY, MsgPriority.Normal);
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_SET_TRAJECTORY_HIGHLIGHT, MsgPriority.Normal);
+        SubscribeMvpMsg(MvpLabelMsg.AllLayoutLoaded, MsgPriority.Normal);
+        SubscribeMvpMsg(ModelMetier.LorroRixClientModel.DataTrack, MsgPriority.Normal);
+        SubscribeMvpMsg(ModelMetier.LorroRixClientModel.SrvContextSelectorRefreshed, MsgPriority.Normal);
+        SubscribeMvpMsg(MvpMsgType.InstantSpeedRefresh, MsgPriority.Normal);
+        SubscribeMvpMsg(MvpMsgType.LaptimeSearch, MsgPriority.Normal);
+        SubscribeMvpMsg(MvpMsgType.InstantSpeedChartVisibilityChanged, MsgPriority.Normal);
+        SubscribeMvpMsg(MvpMsgType.SelectedPointChanged, MsgPriority.Normal);
     }
 
     #endregion
@@ -105,7 +105,7 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
         // Refresh has no selected car, so it repaints through the event overload with power mode
         // off.
         PreparePainting(_srvCtxSelector.CurrentEventId, false);
-        SendMvpMsg(StaticData.Constants.MvpMessage.MSG_REFRESH_TRACK_SECTOR, null);
+        SendMvpMsg(StaticData.LabelMvpMsg.RefreshTrackSector, null);
     }
 
     public override void OnMvpMsgreceived(string message, object args)
@@ -114,11 +114,11 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
         {
             switch (message)
             {
-                case StaticData.Constants.MvpMessage.MSG_LAYOUT_LOADED:
+                case MvpLabelMsg.AllLayoutLoaded:
                     Refresh();
                     break;
 
-                case StaticData.Constants.MvpMessage.MSG_SET_TRACKS:
+                case ModelMetier.LorroRixClientModel.DataTrack:
                 {
                     // The message is ignored when it carries no tracks.
                     if (args is not WcfMsgSetTracks.Results results || results.Tracks.IsNullOrEmpty())
@@ -140,7 +140,7 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                     break;
                 }
 
-                case StaticData.Constants.MvpMessage.MSG_REFRESH_CONTEXT:
+                case ModelMetier.LorroRixClientModel.SrvContextSelectorRefreshed:
                 {
                     var eventId = _srvCtxSelector.CurrentEventId;
                     // The repaint is skipped when the event already has a track.
@@ -153,7 +153,7 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                     break;
                 }
 
-                case StaticData.Constants.MvpMessage.MSG_REFRESH_INSTANT_SPEED:
+                case MvpMsgType.InstantSpeedRefresh:
                 {
                     if (args is not InstantSpeedRefreshArgs refreshArgs)
                     {
@@ -164,11 +164,11 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                     break;
                 }
 
-                case StaticData.Constants.MvpMessage.MSG_SELECT_TRAJECTORY:
+                case MvpMsgType.LaptimeSearch:
                     View.SelectTrajectory(args as string);
                     break;
 
-                case StaticData.Constants.MvpMessage.MSG_SET_VISIBLE_TRAJECTORY:
+                case MvpMsgType.InstantSpeedChartVisibilityChanged:
                     if (args is not IEnumerable<string> carNames)
                     {
                         return;
@@ -177,7 +177,7 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                     View.SetVisibleTrajectory(carNames);
                     break;
 
-                case StaticData.Constants.MvpMessage.MSG_SET_TRAJECTORY_HIGHLIGHT:
+                case MvpMsgType.SelectedPointChanged:
                     if (args is InstantSpeedValue instantSpeedValue)
                     {
                         // Only the single point carried by the speed value is highlighted. Any

@@ -89,7 +89,7 @@ public class PresenterTryReconnect : PresenterBaseWpf<IViewTryReconnect>, IPrese
         _countDownTimer = new System.Timers.Timer(1000);
         _countDownTimer.Elapsed += OnCountDownElapsed;
 
-        SubscribeMvpMsg(StaticData.Constants.MvpMessage.MSG_REFRESH_CONTEXT, MsgPriority.Normal);
+        SubscribeMvpMsg(ModelMetier.LorroRixClientModel.SrvContextSelectorRefreshed, MsgPriority.Normal);
     }
 
     #endregion
@@ -104,7 +104,7 @@ public class PresenterTryReconnect : PresenterBaseWpf<IViewTryReconnect>, IPrese
 
     public override void OnMvpMsgreceived(string message, object args)
     {
-        if (message == StaticData.Constants.MvpMessage.MSG_REFRESH_CONTEXT)
+        if (message == ModelMetier.LorroRixClientModel.SrvContextSelectorRefreshed)
         {
             // Once set, this flag is never cleared. It blocks every later reconnect attempt and
             // the close command.
@@ -193,7 +193,7 @@ public class PresenterTryReconnect : PresenterBaseWpf<IViewTryReconnect>, IPrese
                     // is checked again. The window closes only if the client still reports itself
                     // connected.
                     _srvCtxSelector.LoadDataFromServer();
-                    SendMvpMsg(StaticData.Constants.MvpMessage.MSG_DIALOGS_RECONNECT_SUCCESS, null);
+                    SendMvpMsg(StaticData.LabelMvpMsg.RefreshAfterReconnection, null);
                     if (_srvRpcClient.IsClientConnected)
                     {
                         View?.CloseWindow();

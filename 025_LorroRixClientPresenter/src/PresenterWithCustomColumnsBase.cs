@@ -10,6 +10,7 @@ using Atom.Mvp.Wpf.Controls.DataGrid;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ObjectData.MvpMsgArgs;
 using LorroRix.Client.ObjectData.ViewModel;
+using LorroRix.Client.StaticData;
 using LorroRix.StaticData;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.Types;
@@ -65,18 +66,18 @@ namespace LorroRix.Client.Presenter
             }
             else
             {
-                ProcessActions.Add(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsAdded), ProcessCustomValueDataSourceItemsAdded);
-                ProcessActions.Add(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsUpdated), ProcessCustomValueDataSourceItemsUpdated);
-                ProcessActions.Add(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsRemoved), ProcessCustomValueDataSourceItemsRemoved);
-                ProcessActions.Add(nameof(IServiceCustomFieldValue.CustomValueDataSourceCleared), ProcessCustomValueDataSourceCleared);
+                ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceItemsAdded, ProcessCustomValueDataSourceItemsAdded);
+                ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceItemsUpdated, ProcessCustomValueDataSourceItemsUpdated);
+                ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceItemsRemoved, ProcessCustomValueDataSourceItemsRemoved);
+                ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceCleared, ProcessCustomValueDataSourceCleared);
 
-                SubscribeMvpMsg(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsAdded), MsgPriority.High);
-                SubscribeMvpMsg(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsUpdated), MsgPriority.High);
-                SubscribeMvpMsg(nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsRemoved), MsgPriority.High);
-                SubscribeMvpMsg(nameof(IServiceCustomFieldValue.CustomValueDataSourceCleared), MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsAdded, MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsUpdated, MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsRemoved, MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceCleared, MsgPriority.High);
                 // Property change notices only matter in data-source mode. There they re-raise
                 // Data so bindings read the values again.
-                SubscribeMvpMsg(nameof(INotifyPropertyChangedObjectManager.ObjectPropertyChanged), MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.ObjectPropertyChanged, MsgPriority.High);
             }
         } 
         #endregion
@@ -127,13 +128,13 @@ namespace LorroRix.Client.Presenter
                     case "CustomColumnsReady":
                     case "ClearCustomValues":
                     case "CustomValuesReady":
-                    case nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsUpdated):
-                    case nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsRemoved):
-                    case nameof(IServiceCustomFieldValue.CustomValueDataSourceItemsAdded):
-                    case nameof(IServiceCustomFieldValue.CustomValueDataSourceCleared):
+                    case LabelMvpMsg.CustomValueDataSourceItemsUpdated:
+                    case LabelMvpMsg.CustomValueDataSourceItemsRemoved:
+                    case LabelMvpMsg.CustomValueDataSourceItemsAdded:
+                    case LabelMvpMsg.CustomValueDataSourceCleared:
                         TryAddToMsQueue(new KeyValuePair<string, object>(message, args));
                         break;
-                    case nameof(INotifyPropertyChangedObjectManager.ObjectPropertyChanged):
+                    case LabelMvpMsg.ObjectPropertyChanged:
                         if (!_handleCustomValueChanges)
                             OnPropertyChanged(nameof(Data));
                         break;

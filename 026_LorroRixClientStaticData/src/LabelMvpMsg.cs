@@ -108,6 +108,8 @@ namespace LorroRix.Client.StaticData
 		public const string CustomValueDataSourceItemsRemoved = @"CustomValueDataSourceItemsRemoved";
 		public const string CustomValueDataSourceItemsAdded = @"CustomValueDataSourceItemsAdded";
 		public const string CustomValueDataSourceItemsUpdated = @"CustomValueDataSourceItemsUpdated";
+		public const string ObjectPropertyChanged = @"ObjectPropertyChanged";
+		public const string RefreshTrackSector = @"RefreshTrackSector";
 		public const string GetAllCustomViews = @"GetAllCustomViews";
 		public const string SetCustomViews = @"SetCustomViews";
 		public const string DeleteCustomViews = @"DeleteCustomViews";

@@ -89,9 +89,28 @@ namespace LorroRix.ObjectData
         }
 
 
+        private bool _isOverride;
+
+        /// <summary>
+        /// False for the copy ClearCacheValues makes (what a car keeps for its class's ghost); a
+        /// ghost its class defines is local. Not stored.
+        /// </summary>
+        [IgnoreDataMember]
+        [Browsable(false)]
+        public bool IsLocal => !_isOverride;
+
         #endregion
 
         #region Other
+        /// <summary>
+        /// Copy with only the values a car keeps for a ghost of its class (short name and offset);
+        /// the icon stays the class's.
+        /// </summary>
+        public Ghost ClearCacheValues()
+        {
+            return new Ghost() { _shortName = this._shortName, _offsetTime = this._offsetTime, _isOverride = true };
+        }
+
         public static string SerializeGhostsToJSON(IEnumerable<Ghost> ghosts)
         {
             if (ghosts == null) return null;

@@ -427,6 +427,13 @@ namespace LorroRix.ObjectData
 			}
 		}
 
+		/// <summary>
+		/// Background image of the live map; not stored, so null (no image) unless set.
+		/// </summary>
+		[Browsable(false)]
+		[IgnoreDataMember]
+		public byte[] Image { get; set; }
+
 		[Browsable(false)]
 		public long? ParentId
 		{
@@ -804,6 +811,28 @@ namespace LorroRix.ObjectData
 
 			return track;
 
+		}
+		/// <summary>
+		/// Takes the stored values of another version of this track (a server update) in place, so
+		/// whoever holds this instance sees them; a read-only track too.
+		/// </summary>
+		public void UpdateFrom(Track track)
+		{
+			var c = (Track)track.Clone();
+			_trackId = c._trackId; _trackName = c._trackName; _trackLength = c._trackLength; _isDefault = c._isDefault;
+			_trackLaptime = c._trackLaptime; _kmlFile = c._kmlFile; _disFile = c._disFile; _trackSections = c._trackSections;
+			_parentId = c._parentId; _trackWidth = c._trackWidth; _distanceIn = c._distanceIn; _distanceOut = c._distanceOut;
+			_ratioIN = c._ratioIN; _ratioOUT = c._ratioOUT; _pitlaneSpeed = c._pitlaneSpeed; _loopsMapping = c._loopsMapping;
+			_disFileOffset = c._disFileOffset; _extraSectionsMapping = c._extraSectionsMapping;
+			NotifyAllPropertyChanged();
+		}
+
+		/// <summary>
+		/// Makes the track read-only, as the tracks a manager holds; edits go through a writable copy.
+		/// </summary>
+		public void Lock()
+		{
+			_isReadOnly = true;
 		}
 		#endregion
 

@@ -141,6 +141,20 @@ namespace LorroRix.ObjectData
 			get { return TrackSectionType == TrackSectionType.PacelapSection || TrackSectionType == TrackSectionType.PitinSection || TrackSectionType == TrackSectionType.PitoutSection; }
 		}
 
+		/// <summary>
+		/// True for an intermediate section: one that splits the lap into timed sectors.
+		/// </summary>
+		[IgnoreDataMember]
+		[Browsable(false)]
+		public bool IsUsed => TrackSectionType == TrackSectionType.IntermediateSection;
+
+		/// <summary>
+		/// True for a plain section, the kind that cuts the track into segments.
+		/// </summary>
+		[IgnoreDataMember]
+		[Browsable(false)]
+		public bool Segmented => TrackSectionType == TrackSectionType.Section;
+
 		#endregion
 
 		#region public methods

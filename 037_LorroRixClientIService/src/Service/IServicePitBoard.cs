@@ -16,4 +16,13 @@ public interface IServicePitBoard
     long OtherLapsPitPoardPreset { get; set; }
     System.Drawing.Size PitBoardSize { get; }
     long SecondToLastLapPitPoardPreset { get; set; }
+    long CurrentPresetId { get; set; }
+    bool IsAutoSelect { get; set; }
+    bool IsAutoControl { get; set; }
+    double? PitBoardBrightness { get; set; }
+    string? PitBoardLastError { get; }
+    Result SendToPitBoard(long presetId);
+    Result ClearPitBoard();
+    Result DeployPitBoard();
+    Result RetractPitBoard();
 }

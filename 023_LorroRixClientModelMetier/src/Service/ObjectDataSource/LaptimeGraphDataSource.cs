@@ -574,7 +574,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
         /// <param name="argument">X axis</param>
         /// <param name="value">Y axis</param>
         /// <param name="forceNew">Force new data row</param>
-        public void AddData(long id, int lapNumber, object argument, object value, bool forceNew)
+        public void AddData(long id, int lapNumber, object argument, object value, bool forceNew = false)
         {
             if (argument == null) return;   // do not continue with null argument
             if (argument is double && double.IsNaN((double)argument)) return;    // do not continue with NaN

@@ -216,7 +216,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
          return vm;
       }
 
-      public bool AddData(StintViewModel vm, bool forceNew)
+      public bool AddData(StintViewModel vm, bool forceNew = false)
       {
          bool refresh = false;
 
