@@ -145,11 +145,11 @@ namespace Atom.Mvp
 		{
 			get
 			{
-				// Resolved lazily from the kernel under the component name "ViewManager" on first
-				// read, then reused; it depends on Kernel, so the container must hold that
+				// Resolved lazily from the kernel under the component name of the view factory on
+				// first read, then reused; it depends on Kernel, so the container must hold that
 				// registration before this is read.
 				if (viewManager == null)
-					viewManager = Kernel.Resolve<IViewFactory>("ViewManager");
+					viewManager = Kernel.Resolve<IViewFactory>(MvpLabelComponent.ViewFactory);
 				return viewManager;
 			}
 		}

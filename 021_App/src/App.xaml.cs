@@ -4,7 +4,6 @@ using Castle.Core;
 using Castle.MicroKernel.Registration;
 using DevExpress.Xpf.Core;
 using NLog;
-using LorroRix.Client.IService.Classes;
 using LorroRix.Client.IService.Service;
 using LorroRix.Client.ModelMetier;
 using LorroRix.Client.ModelMetier.Service;
@@ -24,7 +23,6 @@ using LorroRix.Client.WebApi.Controllers;
 using Atom.Core.Listener;
 using Atom.Core.Proxy;
 using Atom.Mvp.WebApi;
-using Atom.Network.Common;
 using Atom.Network.Grpc.Client;
 using Atom.Network.Rpc;
 using LorroRix.Client.Report;
@@ -81,7 +79,7 @@ public sealed partial class MainApplication : AppBaseWpf
         _ = Kernel;
 
         // The property pattern skips the filter setup when the lookup returns null.
-        if (MvpKernel.GetInstance().Kernel.Resolve<IServiceListening>("HandlerMessageEventArgs") is { } handlerParse)
+        if (MvpKernel.GetInstance().Kernel.Resolve<IServiceListening>(MvpLabelComponent.Listener) is { } handlerParse)
         {
             // The filter accepts every name, so no message is filtered out by name.
             handlerParse.ShouldFilter = (name) => true;
@@ -92,14 +90,11 @@ public sealed partial class MainApplication : AppBaseWpf
 
         RegisterTypeService.InitializeTypes();
 
-        // This component is named AppModel. The two factories below resolve the Model under
-        // AppGuidString instead.
+        // This component is named AppModel. The two factories below resolve that same Model.
         Kernel.Register(Component.For(typeof(Model)).ImplementedBy(typeof(LorroRixClientModel)).Named(ApplicationGuid.AppModel).LifeStyle.Is(LifestyleType.Singleton));
-        // The factory casts that Model to MainApplication. If anything else is registered under
-        // AppGuidString, the cast throws InvalidCastException on first resolve. Being a singleton,
-        // the factory runs at most once per service.
-        Kernel.Register(Component.For(typeof(LorroRixClientModel)).UsingFactoryMethod(k => ((MainApplication)k.Resolve(ApplicationGuid.AppGuidString, typeof(Model))).GetModel<LorroRixClientModel>()).LifeStyle.Is(LifestyleType.Singleton));
-        Kernel.Register(Component.For(typeof(ILorroRixClientModel)).UsingFactoryMethod(k => ((MainApplication)k.Resolve(ApplicationGuid.AppGuidString, typeof(Model))).GetModel<LorroRixClientModel>()).LifeStyle.Is(LifestyleType.Singleton));
+        // Being a singleton, the factory runs at most once per service.
+        Kernel.Register(Component.For(typeof(LorroRixClientModel)).UsingFactoryMethod(k => (LorroRixClientModel)k.Resolve(ApplicationGuid.AppModel, typeof(Model))).LifeStyle.Is(LifestyleType.Singleton));
+        Kernel.Register(Component.For(typeof(ILorroRixClientModel)).UsingFactoryMethod(k => (LorroRixClientModel)k.Resolve(ApplicationGuid.AppModel, typeof(Model))).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(WebApiHost)).ImplementedBy(typeof(LorroRixWebApiHost)).Named(ApplicationGuid.AppWebApiHost).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServiceClientConfig)).ImplementedBy(typeof(ServiceClientConfig)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(GrpcClientChannelManager)).ImplementedBy(typeof(GrpcClientChannelManager)).LifeStyle.Is(LifestyleType.Singleton));
@@ -110,12 +105,12 @@ public sealed partial class MainApplication : AppBaseWpf
         Kernel.Register(Component.For(typeof(IServiceInitalizeServer)).ImplementedBy(typeof(ServiceInitalizeServer)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(
             Component.For(typeof(IGrpcClientFactory)).ImplementedBy(typeof(LorroRixClientFactoryLocal))
-            .Named("LorroRixGrpcClientFactoryLocal").LifeStyle.Is(LifestyleType.Singleton).IsDefault()
+            .Named(LorroRix.StaticData.LabelComponant.IGrpcClientFactoryLocal).LifeStyle.Is(LifestyleType.Singleton).IsDefault()
         );
 
         Kernel.Register(
             Component.For(typeof(IGrpcClientFactory)).ImplementedBy(typeof(GrpcClientFactory))
-            .Named("GrpcClientFactory").LifeStyle.Is(LifestyleType.Singleton).IsDefault()
+            .Named(LorroRix.StaticData.LabelComponant.IGrpcClientFactoryRemote).LifeStyle.Is(LifestyleType.Singleton).IsDefault()
         );
 
         Kernel.Register(Component.For(typeof(IServiceEventSession)).ImplementedBy(typeof(ServiceEventSession)).LifeStyle.Is(LifestyleType.Singleton));
@@ -149,6 +144,7 @@ public sealed partial class MainApplication : AppBaseWpf
         Kernel.Register(Component.For(typeof(IServiceClass)).ImplementedBy(typeof(ServiceClass)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServiceStrategyEngine)).ImplementedBy(typeof(ServiceStrategyEngine)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServicePitBoard)).ImplementedBy(typeof(ServicePitBoard)).LifeStyle.Is(LifestyleType.Singleton));
+        Kernel.Register(Component.For(typeof(IServiceExcelAddin)).ImplementedBy(typeof(ServiceExcelAddin)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServiceDataSourceBuilder)).ImplementedBy(typeof(ServiceDataSourceBuilder)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServiceStint)).ImplementedBy(typeof(ServiceStint)).LifeStyle.Is(LifestyleType.Singleton));
         Kernel.Register(Component.For(typeof(IServiceReport)).ImplementedBy(typeof(ServiceReport)).LifeStyle.Is(LifestyleType.Singleton));
@@ -172,7 +168,7 @@ public sealed partial class MainApplication : AppBaseWpf
         // Each name maps to a presenter, a view class and the view interface the presenter talks
         // to.
         ViewManager.RegisterView(ApplicationGuid.AppMainViewName, typeof(PresenterMain), typeof(ViewMain), typeof(IViewMain));
-        ViewManager.RegisterView(ApplicationGuid.AppSplashScreenViewName, typeof(PresenterLorroRixClientSplashscreen), typeof(Atom.Mvp.Wpf.Views.ViewSplashScreen), typeof(Atom.Mvp.Wpf.Views.Interfaces.IViewSplashScreen));
+        ViewManager.RegisterView(ApplicationGuid.AppSplashScreenViewName, typeof(Atom.Mvp.Wpf.Views.PresenterSplashScreen), typeof(Atom.Mvp.Wpf.Views.ViewSplashScreen), typeof(Atom.Mvp.Wpf.Views.Interfaces.IViewSplashScreen));
         ViewManager.RegisterView(ApplicationGuid.AppLoadingScreenViewName, typeof(Atom.Mvp.Wpf.Views.PresenterLoadingScreen), typeof(Atom.Mvp.Wpf.Views.ViewLoadingScreen), typeof(Atom.Mvp.Wpf.Views.Interfaces.IViewLoadingScreen));
         ViewManager.RegisterView(ApplicationGuid.AppAboutViewName, typeof(Atom.Mvp.Wpf.Views.PresenterAbout), typeof(Atom.Mvp.Wpf.Views.ViewAbout), typeof(Atom.Mvp.Wpf.Views.Interfaces.IViewAbout));
         ViewManager.RegisterView(ApplicationGuid.AppErrorLogViewName, typeof(Atom.Mvp.Wpf.Views.PresenterLog), typeof(Atom.Mvp.Wpf.Views.ViewLog), typeof(Atom.Mvp.Wpf.Views.Interfaces.IViewLog));
@@ -320,8 +316,8 @@ public sealed partial class MainApplication : AppBaseWpf
                 // The server components are set up for the chosen mode and port before the client
                 // connects.
                 initiAlizeServer.InitializeServerComponents(mode, port);
-                // The connect mode is passed as the name of RpcConnectMode.Client.
-                rpcClient.ConnectToServer(serverIp, port, $"{RpcConnectMode.Client}", string.Empty, string.Empty);
+                // The connect mode is passed as the name of RpcConnectMode.Grpc.
+                rpcClient.ConnectToServer(serverIp, port, $"{RpcConnectMode.Grpc}", string.Empty, string.Empty);
                 // True means both calls returned without throwing.
                 return true;
             }
