@@ -6,16 +6,18 @@ namespace LorroRix.Client.ModelMetier;
 // value is its own name, except where one result goes out under several names: these share the
 // name of its main task (notifications: the notification view's message; a session, a track, an
 // event, cars, a class or a stream config set: the name its Set task sends it under; the custom
-// view and car deletions: the names the custom view presenter handles).
+// view and car deletions: the names the custom view presenter handles; custom fields and values:
+// the Wcf message names the custom field service handles; lap, sector, loop, speed loop and in/out
+// times: the names the race time replayer sends recorded results under).
 public static class CstRC
 {
 	public const string TASK_EXEC_EXCEPTION = " - ";
 	public const string MPV_NEW_NOTIF = MvpLabelMsg.NotificationMessage;
-	public const string MPV_SET_LAP_TIMES = nameof(MPV_SET_LAP_TIMES);
-	public const string MPV_SET_MVP_SECTOR_TIMES = nameof(MPV_SET_MVP_SECTOR_TIMES);
-	public const string MPV_SET_MVP_LAP_SPEED_TIMES = nameof(MPV_SET_MVP_LAP_SPEED_TIMES);
-	public const string MPV_SET_MVP_ACCEL_TIMES = nameof(MPV_SET_MVP_ACCEL_TIMES);
-	public const string MPV_NEW_IN_OUT_TIMES = nameof(MPV_NEW_IN_OUT_TIMES);
+	public const string MPV_SET_LAP_TIMES = LorroRix.Client.StaticData.LabelMvpMsg.SetLapTime;
+	public const string MPV_SET_MVP_SECTOR_TIMES = LorroRix.Client.StaticData.LabelMvpMsg.SetInterTime;
+	public const string MPV_SET_MVP_LAP_SPEED_TIMES = LorroRix.Client.StaticData.LabelMvpMsg.SetLoopTime;
+	public const string MPV_SET_MVP_ACCEL_TIMES = LorroRix.Client.StaticData.LabelMvpMsg.SetSpeedAccLoopTime;
+	public const string MPV_NEW_IN_OUT_TIMES = LorroRix.Client.StaticData.LabelMvpMsg.SetInOutTime;
 	public const string MPV_SET_MVP_CAR_RETIRED = nameof(MPV_SET_MVP_CAR_RETIRED);
 	public const string MPV_SET_MVP_CAR_NOT_RETIRED = nameof(MPV_SET_MVP_CAR_NOT_RETIRED);
 	public const string MPV_SET_GPS_LIVE_POSITION = nameof(MPV_SET_GPS_LIVE_POSITION);
@@ -35,8 +37,8 @@ public static class LorroRixMsgType
 	public const string WcfMsgSetCarsResult = rPresenter.Msg_M2V_UpdateCars;
 	public const string WcfMsgDeleteCarsResult = LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_CAR;
 	public const string WcfMsgDeleteCustomViewsResult = "mMsgDbEvtDeleteCustomViews";
-	public const string WcfMsgDeleteCustomValuesResult = nameof(WcfMsgDeleteCustomValuesResult);
-	public const string WcfMsgDeleteCustomFieldsResult = nameof(WcfMsgDeleteCustomFieldsResult);
+	public const string WcfMsgDeleteCustomValuesResult = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCustomValues);
+	public const string WcfMsgDeleteCustomFieldsResult = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCustomFields);
 	public const string WcfMsgDeleteClassResult = nameof(WcfMsgDeleteClassResult);
 	public const string IllegalClassNameFound = nameof(IllegalClassNameFound);
 	public const string DatabaseChanging = nameof(DatabaseChanging);
@@ -48,8 +50,8 @@ public static class rPresenter
 	public const string Msg_ShowNotification = MvpLabelMsg.NotificationMessage;
 	public const string Msg_M2V_UpdateCars = LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_CARS_BY_EVENT;
 	public const string Msg_M2V_UpdateClass = nameof(Msg_M2V_UpdateClass);
-	public const string Msg_M2V_UpdateCustomFields = nameof(Msg_M2V_UpdateCustomFields);
-	public const string Msg_M2V_UpdateCustomValues = nameof(Msg_M2V_UpdateCustomValues);
+	public const string Msg_M2V_UpdateCustomFields = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgSetCustomFields);
+	public const string Msg_M2V_UpdateCustomValues = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgSetCustomValues);
 	public const string Msg_M2V_UpdateCustomViews = "mMsgDbEvtSetCustomViews";
 	public const string Msg_M2V_CarsPropertyOverrideChanged = nameof(Msg_M2V_CarsPropertyOverrideChanged);
 	public const string Msg_M2VRefreshDataStreamConfig = nameof(Msg_M2VRefreshDataStreamConfig);

@@ -7,7 +7,7 @@ public static class SdMessage
 	public const string SD_ALL_CARS_SET = nameof(SD_ALL_CARS_SET);
 	public const string SD_ALL_CONNECTED_CLIENT_SET = nameof(SD_ALL_CONNECTED_CLIENT_SET);
 	public const string SD_ALL_CUSTOM_FIELDS_SET = nameof(SD_ALL_CUSTOM_FIELDS_SET);
-	public const string SD_ALL_CUSTOM_VALUES_SET = nameof(SD_ALL_CUSTOM_VALUES_SET);
+	public const string SD_ALL_CUSTOM_VALUES_SET = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgGetAllCustomValues);
 	public const string SD_ALL_CUSTOM_VIEWS_SET = nameof(SD_ALL_CUSTOM_VIEWS_SET);
 	public const string SD_ALL_DRIVERS_SET = nameof(SD_ALL_DRIVERS_SET);
 	public const string SD_ALL_EVENT_SET = nameof(SD_ALL_EVENT_SET);

@@ -52,7 +52,7 @@ namespace LorroRix.Client.Presenter
             ProcessActions.Add(MSG.InterPassAdded, AddInterPassTime);
             ProcessActions.Add(MSG.LapAdded, AddLapTime);
             ProcessActions.Add(MSG.SpeedAcsAdd, AddSpeedAcTime);
-            ProcessActions.Add(nameof(MsgLapUsedOrUnused), LapUsedOrUnused);
+            ProcessActions.Add(MsgLapUsedOrUnused, LapUsedOrUnused);
 
             SubscribeMvpMsg(nameof(MsgLapAdded), MsgPriority.Sync);
             SubscribeMvpMsg(nameof(MsgLapDel), MsgPriority.Sync);
@@ -62,7 +62,7 @@ namespace LorroRix.Client.Presenter
             SubscribeMvpMsg(MSG.InterPassAdded, MsgPriority.Sync);
             SubscribeMvpMsg(MSG.LapAdded, MsgPriority.Sync);
             SubscribeMvpMsg(MSG.SpeedAcsAdd, MsgPriority.Sync);
-            SubscribeMvpMsg(nameof(MsgLapUsedOrUnused), MsgPriority.Sync);
+            SubscribeMvpMsg(MsgLapUsedOrUnused, MsgPriority.Sync);
         }
 
         public ObservableCollection<Tuple<Enum, string>> TimeTypes => _dataSourceBuilder.TimeTypes;
@@ -122,7 +122,7 @@ namespace LorroRix.Client.Presenter
                     case nameof(MsgLapAdded):
                     case nameof(MsgInterAdded):
                     case nameof(MsgInterPassAdded):
-                    case nameof(MsgLapUsedOrUnused):
+                    case MsgLapUsedOrUnused:
                         TryAddToMsQueue(new KeyValuePair<string, object>(message, args));
                         break;
                     default:

@@ -1,14 +1,14 @@
 namespace LorroRix.Client.Presenter
 {
-// Names the presenters use. Message names: each value is its own name, so a sender and its
-// subscribers meet by using the same constant. View names: the names the views are registered
+// Names the presenters use. Message names: a message the model or another presenter sends takes
+// the name its sender sends it under; the others are their own names. View names: the names the views are registered
 // under (the ApplicationGuid names of the application's RegisterView calls). Texts: shown to the user.
 
 public static class AppMessageList
 {
 	public const string MsgCalculationIsReady = nameof(MsgCalculationIsReady),
-		MsgClassDataModified = nameof(MsgClassDataModified), MsgDriverDataModified = nameof(MsgDriverDataModified),
-		MsgRefreshVisibleContent = nameof(MsgRefreshVisibleContent),
+		MsgClassDataModified = ModelMetier.rPresenter.Msg_M2V_UpdateClass, MsgDriverDataModified = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		MsgRefreshVisibleContent = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		MsgSettingModified = nameof(MsgSettingModified);
 }
 public static class AppMsg
@@ -17,19 +17,19 @@ public static class AppMsg
 }
 public static class C
 {
-	public const string MsgMVP_CARS_CHANGED = nameof(MsgMVP_CARS_CHANGED),
+	public const string MsgMVP_CARS_CHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED,
 		MsgMVP_DATA_SESSION_INITIALIZED = nameof(MsgMVP_DATA_SESSION_INITIALIZED),
-		MsgMVP_DRIVERS_CHANGED = nameof(MsgMVP_DRIVERS_CHANGED),
-		MsgMVP_EVENT_CHANGED = nameof(MsgMVP_EVENT_CHANGED), MsgMVP_RACE_CHANGED = nameof(MsgMVP_RACE_CHANGED),
-		MsgMVP_SELECTED_SESSION_EVT_CHANGED = nameof(MsgMVP_SELECTED_SESSION_EVT_CHANGED),
+		MsgMVP_DRIVERS_CHANGED = LorroRix.Client.IService.Constants.MessagesDriversCars.DRIVER_SELECTION_CHANGED,
+		MsgMVP_EVENT_CHANGED = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, MsgMVP_RACE_CHANGED = nameof(MsgMVP_RACE_CHANGED),
+		MsgMVP_SELECTED_SESSION_EVT_CHANGED = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
 		MsgMVP_YEAR_CHANGED = nameof(MsgMVP_YEAR_CHANGED);
 }
 public static class CconstantMsg
 {
-	public const string CalculationResultA = nameof(CalculationResultA),
+	public const string CalculationResultA = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		CarDriverTimesUpdated = nameof(CarDriverTimesUpdated), RefLapChanged = nameof(RefLapChanged),
 		RefreshLiveTimingData = nameof(RefreshLiveTimingData), RefreshRefCarList = nameof(RefreshRefCarList),
-		ResultCalcBroadcastEvent = nameof(ResultCalcBroadcastEvent), TimesChanged = nameof(TimesChanged);
+		ResultCalcBroadcastEvent = nameof(ResultCalcBroadcastEvent), TimesChanged = ModelMetier.CstRC.MPV_SET_LAP_TIMES;
 }
 public static class ClientConstantes
 {
@@ -37,85 +37,85 @@ public static class ClientConstantes
 }
 public static class ConstantMessageIdsClients
 {
-	public const string DATASTREAM_CONFIG_CHANGED = nameof(DATASTREAM_CONFIG_CHANGED);
+	public const string DATASTREAM_CONFIG_CHANGED = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig;
 }
 public static class ConstantMessageMvp
 {
-	public const string RAW_GPS_REFRESH = nameof(RAW_GPS_REFRESH),
-		RAW_INOUTTIMES_AVAILABLE = nameof(RAW_INOUTTIMES_AVAILABLE),
-		UI_CURRENTEVENT_CHANGE = nameof(UI_CURRENTEVENT_CHANGE),
-		UI_CURRENTSESSION_CHANGE = nameof(UI_CURRENTSESSION_CHANGE), UI_SET_CARCONFIG = nameof(UI_SET_CARCONFIG),
-		UI_SET_CARLIST = nameof(UI_SET_CARLIST), UI_SET_CURRENT_STATUS = nameof(UI_SET_CURRENT_STATUS),
-		UI_SET_DATASTREAMCONFIG = nameof(UI_SET_DATASTREAMCONFIG), UI_SET_DRIVER = nameof(UI_SET_DRIVER),
-		UI_SET_LAST_RACEMESSAGE = nameof(UI_SET_LAST_RACEMESSAGE), UI_SET_RACEITEM = nameof(UI_SET_RACEITEM),
-		UI_SET_RACETIME = nameof(UI_SET_RACETIME), UI_SET_SESSION = nameof(UI_SET_SESSION),
-		UI_SET_TIME = nameof(UI_SET_TIME), UI_SET_TRACKTIME = nameof(UI_SET_TRACKTIME),
+	public const string RAW_GPS_REFRESH = ModelMetier.LorroRixClientModel.DataTrack,
+		RAW_INOUTTIMES_AVAILABLE = ModelMetier.SdMessage.SD_ALL_INOUTTIMES_SET,
+		UI_CURRENTEVENT_CHANGE = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
+		UI_CURRENTSESSION_CHANGE = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED, UI_SET_CARCONFIG = ModelMetier.LorroRixMsgType.WcfMsgSetSessionResult,
+		UI_SET_CARLIST = ModelMetier.rPresenter.Msg_M2V_UpdateCars, UI_SET_CURRENT_STATUS = ModelMetier.CstRC.MPV_SET_GPS_LIVE_POSITION,
+		UI_SET_DATASTREAMCONFIG = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, UI_SET_DRIVER = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeShortNameDisplayOption,
+		UI_SET_LAST_RACEMESSAGE = ModelMetier.Service.MvpMsgs.LastRaceMessage, UI_SET_RACEITEM = ModelMetier.Service.MessageLorroRixString.MvpMsgCurrentFlagChanged,
+		UI_SET_RACETIME = ModelMetier.Service.Messages.General.ReloadClockMsg, UI_SET_SESSION = nameof(UI_SET_SESSION),
+		UI_SET_TIME = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES, UI_SET_TRACKTIME = nameof(UI_SET_TRACKTIME),
 		UI_TRACK_REFRESH = nameof(UI_TRACK_REFRESH),
 		UI_TRACK_REFRESH_DATASTREAM = nameof(UI_TRACK_REFRESH_DATASTREAM);
 }
 public static class EMvpMessage
 {
-	public const string Calculation_LapReceived = nameof(Calculation_LapReceived),
-		Calculation_ResultReceived = nameof(Calculation_ResultReceived),
+	public const string Calculation_LapReceived = ModelMetier.CstRC.MPV_SET_LAP_TIMES,
+		Calculation_ResultReceived = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		LiveGap_RangeZoomRequested = nameof(LiveGap_RangeZoomRequested),
 		LiveGap_RefCarChanged = nameof(LiveGap_RefCarChanged),
 		LiveGap_RefCarPassAroundChanged = nameof(LiveGap_RefCarPassAroundChanged),
 		LiveGap_ShowWatchedOnlyChanged = nameof(LiveGap_ShowWatchedOnlyChanged),
-		Live_Times_Changed = nameof(Live_Times_Changed), PitBoardLinked = nameof(PitBoardLinked),
-		Session_Changed = nameof(Session_Changed);
+		Live_Times_Changed = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, PitBoardLinked = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
+		Session_Changed = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED;
 }
 public static class LorroRixMessageConstants
 {
-	public const string CarChanged = nameof(CarChanged), ScreenDeviceChanged = nameof(ScreenDeviceChanged),
+	public const string CarChanged = ModelMetier.rPresenter.Msg_M2V_UpdateCars, ScreenDeviceChanged = nameof(ScreenDeviceChanged),
 		ScreenUpdated = nameof(ScreenUpdated), VideoStreamChanged = nameof(VideoStreamChanged);
 }
 public static class MSG
 {
-	public const string InterAdded = nameof(InterAdded), InterPassAdded = nameof(InterPassAdded),
-		LapAdded = nameof(LapAdded), LapDel = nameof(LapDel), SpeedAcsAdd = nameof(SpeedAcsAdd);
+	public const string InterAdded = ModelMetier.CstRC.MPV_SET_MVP_SECTOR_TIMES, InterPassAdded = ModelMetier.CstRC.MPV_SET_MVP_LAP_SPEED_TIMES,
+		LapAdded = ModelMetier.CstRC.MPV_SET_LAP_TIMES, LapDel = nameof(LapDel), SpeedAcsAdd = ModelMetier.Service.ServiceMsg.MsgSpeedAcs;
 }
 public static class MVPMessage
 {
-	public const string ComputeReady = nameof(ComputeReady), InstantSpeed = nameof(InstantSpeed);
+	public const string ComputeReady = nameof(ComputeReady), InstantSpeed = ModelMetier.Service.ServiceMsg.MsgCalculationResults;
 }
 public static class MVPMessages
 {
-	public const string EventChanged = nameof(EventChanged),
-		EventChangedUiRefresh = nameof(EventChangedUiRefresh), EventGroupChanged = nameof(EventGroupChanged),
+	public const string EventChanged = ModelMetier.LorroRixClientModel.SetEventResult,
+		EventChangedUiRefresh = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, EventGroupChanged = nameof(EventGroupChanged),
 		EventGroupChangedUiRefresh = nameof(EventGroupChangedUiRefresh),
-		EventRaceItemsChanged = nameof(EventRaceItemsChanged), EventSessionChanged = nameof(EventSessionChanged),
+		EventRaceItemsChanged = ModelMetier.Service.ServiceMsg.MsgRaceItems, EventSessionChanged = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
 		EventSessionChangedUiRefresh = nameof(EventSessionChangedUiRefresh),
 		EventSessionsActivationChanged = nameof(EventSessionsActivationChanged),
 		EventSettingsChanged = nameof(EventSettingsChanged),
 		EventVideoStreamProcessEnded = nameof(EventVideoStreamProcessEnded),
-		EventVideoStreamSequencesLoaded = nameof(EventVideoStreamSequencesLoaded),
-		EventVideoStreamServiceInfosChanged = nameof(EventVideoStreamServiceInfosChanged),
+		EventVideoStreamSequencesLoaded = ModelMetier.LorroRixMvpMessages.Action.OnGetVideoStreamSequences,
+		EventVideoStreamServiceInfosChanged = ModelMetier.LorroRixMvpMessages.Action.OnVideoStreamServiceInfo,
 		EventVideoStreamsChanged = nameof(EventVideoStreamsChanged);
 }
 public static class MainViewMessages
 {
 	public const string ApplicationMenuRequest = nameof(ApplicationMenuRequest),
-		ImportTimingReport = nameof(ImportTimingReport), OnClose = nameof(OnClose),
-		RefreshData = nameof(RefreshData), SelectAndDisplayEvent = nameof(SelectAndDisplayEvent),
-		SelectAndDisplaySession = nameof(SelectAndDisplaySession);
+		ImportTimingReport = ModelMetier.Service.MVCMessagesName.TiminsReportSave, OnClose = Atom.Mvp.Msg.DisconnectServerAll,
+		RefreshData = nameof(RefreshData), SelectAndDisplayEvent = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
+		SelectAndDisplaySession = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED;
 }
 public static class MessageId
 {
-	public const string PROGRAM_RACETIME_STATE_CHANGED = nameof(PROGRAM_RACETIME_STATE_CHANGED),
+	public const string PROGRAM_RACETIME_STATE_CHANGED = StaticData.LabelMvpMsg.RaceTimeStatusChanged,
 		PROGRAM_SWITCH_CHRONO_MODE = nameof(PROGRAM_SWITCH_CHRONO_MODE),
-		PROGRAM_SWITCH_PREFERENCES_SETTINGS = nameof(PROGRAM_SWITCH_PREFERENCES_SETTINGS),
-		WCF_MSG_MODEL_CALCULATION_RESULT = nameof(WCF_MSG_MODEL_CALCULATION_RESULT),
-		WCF_MSG_SET_CARS_RESULTS = nameof(WCF_MSG_SET_CARS_RESULTS),
-		WCF_MSG_SET_DRIVERS_RESULTS = nameof(WCF_MSG_SET_DRIVERS_RESULTS),
-		WCF_MSG_SET_INOUT_RESULTS = nameof(WCF_MSG_SET_INOUT_RESULTS),
-		WCF_MSG_SET_INTERTIMES_RESULTS = nameof(WCF_MSG_SET_INTERTIMES_RESULTS),
-		WCF_MSG_SET_LAPTIMES_RESULTS = nameof(WCF_MSG_SET_LAPTIMES_RESULTS),
-		WCF_MSG_SET_LOOPTIMES_RESULTS = nameof(WCF_MSG_SET_LOOPTIMES_RESULTS),
-		WCF_MSG_SET_SPEEDACS_RESULTS = nameof(WCF_MSG_SET_SPEEDACS_RESULTS);
+		PROGRAM_SWITCH_PREFERENCES_SETTINGS = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
+		WCF_MSG_MODEL_CALCULATION_RESULT = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
+		WCF_MSG_SET_CARS_RESULTS = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		WCF_MSG_SET_DRIVERS_RESULTS = ModelMetier.CstRC.MPV_SET_DRIVERS,
+		WCF_MSG_SET_INOUT_RESULTS = ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated,
+		WCF_MSG_SET_INTERTIMES_RESULTS = ModelMetier.CstRC.MPV_SET_MVP_SECTOR_TIMES,
+		WCF_MSG_SET_LAPTIMES_RESULTS = ModelMetier.CstRC.MPV_SET_LAP_TIMES,
+		WCF_MSG_SET_LOOPTIMES_RESULTS = ModelMetier.CstRC.MPV_SET_MVP_LAP_SPEED_TIMES,
+		WCF_MSG_SET_SPEEDACS_RESULTS = ModelMetier.Service.ServiceMsg.MsgSpeedAcs;
 }
 public static class MessageKeys
 {
-	public const string LaptimesSelected = nameof(LaptimesSelected);
+	public const string LaptimesSelected = PresenterMsg.MsgObjRaceItemChanged;
 }
 public static class MessageType
 {
@@ -134,7 +134,7 @@ public static class ModuleMessages
 public static class MsgBroker
 {
 	public const string ClientConfigChanged = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
-		DisconnectClient = nameof(DisconnectClient), DlgCancel = nameof(DlgCancel), DlgSave = nameof(DlgSave),
+		DisconnectClient = "SwmSetSrvResultsPitBoardPresetsReceived", DlgCancel = ModelMetier.MessageDefaultIDs.MVP_MSG_PITBOARDPRESETSDELETED, DlgSave = ModelMetier.SdMessage.SD_ALL_PIT_BOARD_PRESETS_SET,
 		UpdateData = nameof(UpdateData);
 }
 public static class MsgConsts
@@ -144,48 +144,48 @@ public static class MsgConsts
 public static class MvpMessages
 {
 	public const string DataRefreshed = nameof(DataRefreshed),
-		ModelMetier_RaceItemsChanged = nameof(ModelMetier_RaceItemsChanged),
-		ModelMetier_RaceItemsDeleted = nameof(ModelMetier_RaceItemsDeleted),
-		ModelMetier_RaceMessageAdded = nameof(ModelMetier_RaceMessageAdded),
+		ModelMetier_RaceItemsChanged = ModelMetier.Service.ServiceMsg.MsgRaceItems,
+		ModelMetier_RaceItemsDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteRaceItems,
+		ModelMetier_RaceMessageAdded = ModelMetier.Service.MvpMsgs.LastRaceMessage,
 		MvpMessage_DataUpdateRequest = nameof(MvpMessage_DataUpdateRequest),
-		RaceDataRequested = nameof(RaceDataRequested), SelectedContextChanged = nameof(SelectedContextChanged),
-		msgMvpReceived = nameof(msgMvpReceived);
+		RaceDataRequested = nameof(RaceDataRequested), SelectedContextChanged = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
+		msgMvpReceived = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED;
 }
 public static class MvpMsgType
 {
 	public const string InstantSpeedChartVisibilityChanged = nameof(InstantSpeedChartVisibilityChanged),
 		InstantSpeedRefresh = nameof(InstantSpeedRefresh),
-		LaptimeCollectionChanged = nameof(LaptimeCollectionChanged), LaptimeSearch = nameof(LaptimeSearch),
+		LaptimeCollectionChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, LaptimeSearch = nameof(LaptimeSearch),
 		PerformReset = nameof(PerformReset), SelectedPointChanged = nameof(SelectedPointChanged),
-		SessionDeleted = nameof(SessionDeleted), TrackDelete = nameof(TrackDelete),
-		TrackSessionCarLaptimed = nameof(TrackSessionCarLaptimed);
+		SessionDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteSession, TrackDelete = ModelMetier.LorroRixClientModel.EndOfDeleteTracks,
+		TrackSessionCarLaptimed = ModelMetier.LorroRixClientModel.DataTrack;
 }
 public static class ServiceContextMessages
 {
-	public const string CarSelectionUpdated = nameof(CarSelectionUpdated), CarsUpdated = nameof(CarsUpdated),
-		CurrentDataStreamStatusChanged = nameof(CurrentDataStreamStatusChanged),
+	public const string CarSelectionUpdated = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED, CarsUpdated = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		CurrentDataStreamStatusChanged = ModelMetier.LorroRixClientModel.DataStartStopDataStream,
 		CurrentMediaProgressChanged = nameof(CurrentMediaProgressChanged),
 		CurrentVideoStreamRecordingCountChanged = nameof(CurrentVideoStreamRecordingCountChanged),
-		DriversUpdated = nameof(DriversUpdated), EventsUpdated = nameof(EventsUpdated),
-		IsVideoStreamServiceAvailable = nameof(IsVideoStreamServiceAvailable),
-		RaceItemChanged = nameof(RaceItemChanged), VideoStreamStatusUpdated = nameof(VideoStreamStatusUpdated);
+		DriversUpdated = ModelMetier.CstRC.MPV_SET_DRIVERS, EventsUpdated = ModelMetier.LorroRixClientModel.SetEventResult,
+		IsVideoStreamServiceAvailable = ModelMetier.LorroRixMvpMessages.Action.OnVideoStreamServiceInfo,
+		RaceItemChanged = ModelMetier.Service.MessageLorroRixString.MvpMsgCurrentFlagChanged, VideoStreamStatusUpdated = ModelMetier.LorroRixClientModel.DataStartStopVideoStream;
 }
 public static class ServiceRpcClientMessages
 {
-	public const string ConnectionModeChanged = nameof(ConnectionModeChanged), OnClose = nameof(OnClose);
+	public const string ConnectionModeChanged = nameof(ConnectionModeChanged), OnClose = Atom.Mvp.MvpLabelMsg.ClientDisconnected;
 }
 public static class ServiceTextMessageMessages
 {
-	public const string GpsConfigurationChanged = nameof(GpsConfigurationChanged),
-		GpsStatusChanged = nameof(GpsStatusChanged), TextMessageRequestRead = nameof(TextMessageRequestRead);
+	public const string GpsConfigurationChanged = ModelMetier.Service.MvpMsgType.GpsActive,
+		GpsStatusChanged = nameof(GpsStatusChanged), TextMessageRequestRead = Messages.MsgIsrPlayTextMessage;
 }
 public static class ServicesMessages
 {
-	public const string CCCalculationAvailable = nameof(CCCalculationAvailable),
-		CRCarsAvailable = nameof(CRCarsAvailable), CRCurrentEventChanged = nameof(CRCurrentEventChanged),
-		CRRaceItemAvailable_DraggedCars = nameof(CRRaceItemAvailable_DraggedCars), RRefresh = nameof(RRefresh),
-		RUpdateCarSelection = nameof(RUpdateCarSelection),
-		RUpdateCurrentCarViewModel = nameof(RUpdateCurrentCarViewModel);
+	public const string CCCalculationAvailable = ModelMetier.Service.Consts.Mvp_CalculationResultsUpdated,
+		CRCarsAvailable = ModelMetier.rPresenter.Msg_M2V_UpdateCars, CRCurrentEventChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
+		CRRaceItemAvailable_DraggedCars = ModelMetier.Service.ServiceMsg.MsgRaceItems, RRefresh = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
+		RUpdateCarSelection = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED,
+		RUpdateCurrentCarViewModel = ModelMetier.Service.Consts.Mvp_PrivateDriverUpdated;
 }
 public static class ViewMvpMessages
 {
@@ -196,77 +196,77 @@ public static class ViewMvpMessages
 }
 public static class WcfMessageConstants
 {
-	public const string GetVideoStreamStatus = nameof(GetVideoStreamStatus),
-		GetVideoStreamUpdatedStatus = nameof(GetVideoStreamUpdatedStatus);
+	public const string GetVideoStreamStatus = ModelMetier.LorroRixMvpMessages.Action.OnGetVideoStreamStatus,
+		GetVideoStreamUpdatedStatus = ModelMetier.LorroRixMvpMessages.Action.OnGetVideoStreamUpdatedStatus;
 }
 public static class WcfMessagesIdentifier
 {
-	public const string WcfMessageDeleteClassResult = nameof(WcfMessageDeleteClassResult),
-		WcfMessageSetClassResult = nameof(WcfMessageSetClassResult);
+	public const string WcfMessageDeleteClassResult = ModelMetier.LorroRixMsgType.WcfMsgDeleteClassResult,
+		WcfMessageSetClassResult = ModelMetier.rPresenter.Msg_M2V_UpdateClass;
 }
 public static class WcfMessages
 {
-	public const string WcfMsgGetAllLapTimesByCarAndSessionRsp = nameof(WcfMsgGetAllLapTimesByCarAndSessionRsp),
-		WcfMsgNewEventSelected = nameof(WcfMsgNewEventSelected),
+	public const string WcfMsgGetAllLapTimesByCarAndSessionRsp = ModelMetier.SdMessage.SD_ALL_LAPTIMES_BY_CAR_AND_SESSION_SET,
+		WcfMsgNewEventSelected = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
 		WcfMsgUpdateLapTimeInterval = nameof(WcfMsgUpdateLapTimeInterval);
 }
 public static class PresenterMsg
 {
-	public const string FOLLOW_CAR_DRIVER_CHANGED = nameof(FOLLOW_CAR_DRIVER_CHANGED),
-		LAP_TIMES_CHANGED = nameof(LAP_TIMES_CHANGED), MSG_CARCHANGED = nameof(MSG_CARCHANGED),
-		MSG_CARCLASSCHANGED = nameof(MSG_CARCLASSCHANGED), MSG_CARNUMBERCHANGED = nameof(MSG_CARNUMBERCHANGED),
-		MSG_CARSELECTIONCHANGED = nameof(MSG_CARSELECTIONCHANGED),
-		MSG_CONNECTEDCLIENTS = nameof(MSG_CONNECTEDCLIENTS), MSG_DRIVERCHANGED = nameof(MSG_DRIVERCHANGED),
+	public const string FOLLOW_CAR_DRIVER_CHANGED = ModelMetier.CstRC.MPV_SET_DRIVERS,
+		LAP_TIMES_CHANGED = ModelMetier.Service.ServiceMsg.MsgCalculationResults, MSG_CARCHANGED = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		MSG_CARCLASSCHANGED = ModelMetier.rPresenter.Msg_M2V_UpdateClass, MSG_CARNUMBERCHANGED = nameof(MSG_CARNUMBERCHANGED),
+		MSG_CARSELECTIONCHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED,
+		MSG_CONNECTEDCLIENTS = ModelMetier.SdMessage.SD_ALL_CONNECTED_CLIENT_SET, MSG_DRIVERCHANGED = ModelMetier.CstRC.MPV_SET_DRIVERS,
 		MSG_DRIVERCURRENTDRIVERCHANGED = nameof(MSG_DRIVERCURRENTDRIVERCHANGED),
-		MSG_DRIVERSELECTIONCHANGED = nameof(MSG_DRIVERSELECTIONCHANGED),
-		MsgAddInterTimes = nameof(MsgAddInterTimes), MsgBeginSession = nameof(MsgBeginSession),
+		MSG_DRIVERSELECTIONCHANGED = LorroRix.Client.IService.Constants.MessagesDriversCars.DRIVER_SELECTION_CHANGED,
+		MsgAddInterTimes = ModelMetier.CstRC.MPV_SET_MVP_LAP_SPEED_TIMES, MsgBeginSession = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
 		MsgBeginSessionMemento = nameof(MsgBeginSessionMemento), MsgCloseView = nameof(MsgCloseView),
 		MsgDataChanged = nameof(MsgDataChanged), MsgEditDateEventHasChanged = nameof(MsgEditDateEventHasChanged),
-		MsgEditEventHasChanged = nameof(MsgEditEventHasChanged), MsgGpsChanged = nameof(MsgGpsChanged),
-		MsgGridLayoutUpdated = nameof(MsgGridLayoutUpdated),
-		MsgIdAskPlayTextMessage = nameof(MsgIdAskPlayTextMessage),
-		MsgIdAskSaveSession = nameof(MsgIdAskSaveSession), MsgIdSaveSession = nameof(MsgIdSaveSession),
+		MsgEditEventHasChanged = ModelMetier.LorroRixClientModel.SetEventResult, MsgGpsChanged = ModelMetier.Service.MvpMsgType.GpsLivePositionUpdated,
+		MsgGridLayoutUpdated = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		MsgIdAskPlayTextMessage = Messages.MsgIsrPlayTextMessage,
+		MsgIdAskSaveSession = nameof(MsgIdAskSaveSession), MsgIdSaveSession = ModelMetier.LorroRixMsgType.WcfMsgSetSessionResult,
 		MsgInterAdded = nameof(MsgInterAdded), MsgInterPassAdded = nameof(MsgInterPassAdded),
 		MsgLapAdded = nameof(MsgLapAdded), MsgLapDel = nameof(MsgLapDel),
-		MsgLapUsedOrUnused = nameof(MsgLapUsedOrUnused), MsgLoadExtrapolation = nameof(MsgLoadExtrapolation),
+		MsgLapUsedOrUnused = ModelMetier.Service.ServiceMsg.MsgUpdateLaptimeIsUsedFlag, MsgLoadExtrapolation = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_UPDATED,
 		MsgLoadSession = nameof(MsgLoadSession), MsgObjAskRetirementCar = nameof(MsgObjAskRetirementCar),
 		MsgObjAskSetCarActiveLap = nameof(MsgObjAskSetCarActiveLap),
 		MsgObjClientStatusChanged = nameof(MsgObjClientStatusChanged),
 		MsgObjCommandStatusChanged = nameof(MsgObjCommandStatusChanged),
 		MsgObjDataGridLayoutUpdated = nameof(MsgObjDataGridLayoutUpdated),
-		MsgObjDataRowChanged = nameof(MsgObjDataRowChanged), MsgObjDataRowDeleted = nameof(MsgObjDataRowDeleted),
+		MsgObjDataRowChanged = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED, MsgObjDataRowDeleted = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_REMOVED,
 		MsgObjDataRowNotCancelled = nameof(MsgObjDataRowNotCancelled), MsgObjGridLaps = nameof(MsgObjGridLaps),
 		MsgObjLapEditorViewClosed = nameof(MsgObjLapEditorViewClosed),
 		MsgObjRaceControlChanged = nameof(MsgObjRaceControlChanged),
-		MsgObjRaceItemChanged = nameof(MsgObjRaceItemChanged),
+		MsgObjRaceItemChanged = "mMsgGuiLapHistorySelectionChanged",
 		MsgObjRaceItemDataChanged = nameof(MsgObjRaceItemDataChanged),
 		MsgObjRaceItemDataUpdated = nameof(MsgObjRaceItemDataUpdated), MsgObjRefreshRow = nameof(MsgObjRefreshRow),
-		MsgSetCarOnTrack = nameof(MsgSetCarOnTrack), MsgSetExtrapolation = nameof(MsgSetExtrapolation),
-		MsgSetInterTimes = nameof(MsgSetInterTimes), MsgSetLapTimes = nameof(MsgSetLapTimes),
-		MsgSetSpeedAcs = nameof(MsgSetSpeedAcs), MsgTaskFetched = nameof(MsgTaskFetched),
+		MsgSetCarOnTrack = nameof(MsgSetCarOnTrack), MsgSetExtrapolation = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED,
+		MsgSetInterTimes = ModelMetier.CstRC.MPV_SET_MVP_SECTOR_TIMES, MsgSetLapTimes = ModelMetier.CstRC.MPV_SET_LAP_TIMES,
+		MsgSetSpeedAcs = ModelMetier.Service.ServiceMsg.MsgSpeedAcs, MsgTaskFetched = ModelMetier.Service.Consts.Mvp_CalculationResultsUpdated,
 		PUBLISH_DATASTREAM = nameof(PUBLISH_DATASTREAM),
-		RACE_CONNECTION_STATE_CHANGED = nameof(RACE_CONNECTION_STATE_CHANGED),
+		RACE_CONNECTION_STATE_CHANGED = StaticData.LabelMvpMsg.RaceTimeStatusChanged,
 		RESTART_COUNTINUE_INITIALYZE_DATA = nameof(RESTART_COUNTINUE_INITIALYZE_DATA),
-		SET_LOOP_DEFINITIONS = nameof(SET_LOOP_DEFINITIONS),
+		SET_LOOP_DEFINITIONS = ModelMetier.CstRC.MPV_SET_MVP_ACCEL_TIMES,
 		SET_RACE_PROVIDER_PROGPRESSINFO = nameof(SET_RACE_PROVIDER_PROGPRESSINFO),
-		UPDATE_PM_DEFINITION = nameof(UPDATE_PM_DEFINITION), WcfMsgCacheResetRsp = nameof(WcfMsgCacheResetRsp),
-		WcfMsgCalculationStintResultsRsp = nameof(WcfMsgCalculationStintResultsRsp),
+		UPDATE_PM_DEFINITION = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, WcfMsgCacheResetRsp = nameof(WcfMsgCacheResetRsp),
+		WcfMsgCalculationStintResultsRsp = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		WcfMsgLanguageSelectResult = nameof(WcfMsgLanguageSelectResult);
 }
-public static class WcfMsgNotifyCarsUpdate { public const string Id = nameof(WcfMsgNotifyCarsUpdate); }
+public static class WcfMsgNotifyCarsUpdate { public const string Id = ModelMetier.rPresenter.Msg_M2V_UpdateCars; }
 public static class WcfMsgNotifyContextUpdate { public const string Id = nameof(WcfMsgNotifyContextUpdate); }
-public static class WcfMsgNotifyRaceItemCreate { public const string Id = nameof(WcfMsgNotifyRaceItemCreate); }
+public static class WcfMsgNotifyRaceItemCreate { public const string Id = ModelMetier.Service.ServiceMsg.MsgRaceItems; }
 public static class WcfMsgNotifyRaceItemUpdate { public const string Id = nameof(WcfMsgNotifyRaceItemUpdate); }
-public static class WcfMsgNotifyStintUpdate { public const string Id = nameof(WcfMsgNotifyStintUpdate); }
+public static class WcfMsgNotifyStintUpdate { public const string Id = ModelMetier.Service.ServiceMsg.MsgCalculationResults; }
 public static class WcfMsgNotifyTrackConditionsUpdate { public const string Id = nameof(WcfMsgNotifyTrackConditionsUpdate); }
 public static class Messages
 {
-	public const string DisplayReplayDataContext = nameof(DisplayReplayDataContext), DisplayReportArea = nameof(DisplayReportArea),
+	public const string DisplayReplayDataContext = ModelMetier.LorroRixMvpMessages.Action.SetReplayerLogsResults, DisplayReportArea = nameof(DisplayReportArea),
 		MessageReloadData = nameof(MessageReloadData), MessageReloadedData = nameof(MessageReloadedData),
-		MsgChangedTab = nameof(MsgChangedTab), MsgEndLoad = nameof(MsgEndLoad), MsgIsrIntercomTalking = nameof(MsgIsrIntercomTalking),
-		MsgIsrPlayTextMessage = nameof(MsgIsrPlayTextMessage), MsgStartLoad = nameof(MsgStartLoad), ReportChanged = nameof(ReportChanged),
-		WcfMsgDeleteInOutTimes_Results = nameof(WcfMsgDeleteInOutTimes_Results), WcfMsgSetInOutTimes_Results = nameof(WcfMsgSetInOutTimes_Results),
-		WcfMsgSetLapTimes_Results = nameof(WcfMsgSetLapTimes_Results);
+		MsgChangedTab = nameof(MsgChangedTab), MsgEndLoad = ModelMetier.Service.MvpMsg.ProcessTextMessagesWhenContextSetted, MsgIsrIntercomTalking = ModelMetier.Service.MvpMsg.CurrentTextMessageChanged,
+		MsgIsrPlayTextMessage = nameof(MsgIsrPlayTextMessage), MsgStartLoad = ModelMetier.Service.MvpMsg.ProcessTextMessagesWhenContextCleared, ReportChanged = "SwmAsyncReportReceived",
+		WcfMsgDeleteInOutTimes_Results = ModelMetier.MessageDefaultIDs.MVP_MSG_INOUTTIMESDELETED, WcfMsgSetInOutTimes_Results = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
+		WcfMsgSetLapTimes_Results = ModelMetier.CstRC.MPV_SET_LAP_TIMES;
 }
 public static class Mvp
 {
@@ -277,12 +277,12 @@ public static class Mvp
 }
 public static class Message
 {
-	public const string EventChanged = nameof(EventChanged), EventSelected = nameof(EventSelected),
-		LorroRixConnectionEstablished = nameof(LorroRixConnectionEstablished), ProjectSelected = nameof(ProjectSelected),
-		RaceItemAdded = nameof(RaceItemAdded), RaceItemChanged = nameof(RaceItemChanged), RaceItemDeleted = nameof(RaceItemDeleted),
+	public const string EventChanged = ModelMetier.LorroRixClientModel.SetEventResult, EventSelected = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
+		LorroRixConnectionEstablished = Atom.Mvp.MvpLabelMsg.ConnectionRemotingValidated, ProjectSelected = nameof(ProjectSelected),
+		RaceItemAdded = nameof(RaceItemAdded), RaceItemChanged = nameof(RaceItemChanged), RaceItemDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteRaceItems,
 		RaceItemRaceTimeChanged = nameof(RaceItemRaceTimeChanged), RaceItemViaNetworkSentFinish = nameof(RaceItemViaNetworkSentFinish),
-		RaceItemsLoadEnded = nameof(RaceItemsLoadEnded), RaceItemsPreloaded = nameof(RaceItemsPreloaded),
-		SessionSelected = nameof(SessionSelected), WriteConfigFile = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
+		RaceItemsLoadEnded = ModelMetier.Service.ServiceMsg.MsgRaceItems, RaceItemsPreloaded = nameof(RaceItemsPreloaded),
+		SessionSelected = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED, WriteConfigFile = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
 		ListEnded = "List ended", CallBanner = "Call", PresenterViewVideoPlayer = ViewsNames.MEDIAPLAYERVIEW,
 		AccessRefusedTitle = "Access refused", AudioMaxPlugged = "The maximum number of audio streams is already plugged.",
 		MediaFileFormatWarning = "The media file format is not supported.", WaitingMessage = "Waiting for the stream...";

@@ -46,9 +46,9 @@ namespace LorroRix.Client.Presenter
       mSrvClient = srvClient;
       mSrvRaceTime = srvRaceTime;
 
-      SubscribeMvpMsg(nameof(MvpMessages.SelectedContextChanged), MsgPriority.Highest);
-      SubscribeMvpMsg(nameof(MvpMessages.ModelMetier_RaceItemsChanged), MsgPriority.High);
-      SubscribeMvpMsg(nameof(MvpMessages.ModelMetier_RaceItemsDeleted), MsgPriority.High);
+      SubscribeMvpMsg(MvpMessages.SelectedContextChanged, MsgPriority.Highest);
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsChanged, MsgPriority.High);
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsDeleted, MsgPriority.High);
     }
 
 
@@ -151,11 +151,11 @@ namespace LorroRix.Client.Presenter
     {
       try
       {
-        if (message == nameof(MvpMessages.SelectedContextChanged))
+        if (message == MvpMessages.SelectedContextChanged)
         {
           Refresh();
         }
-        if (message == nameof(MvpMessages.ModelMetier_RaceItemsChanged))
+        if (message == MvpMessages.ModelMetier_RaceItemsChanged)
         {
           WcfMsgSetRaceItems.Results results = args as WcfMsgSetRaceItems.Results;
           if (results == null)
@@ -174,7 +174,7 @@ namespace LorroRix.Client.Presenter
             RaceItem_IncomingChange(results.RaceItems);
           }
         }
-        if (message == nameof(MvpMessages.ModelMetier_RaceItemsDeleted))
+        if (message == MvpMessages.ModelMetier_RaceItemsDeleted)
         {
           WcfMsgDeleteRaceItems.Results results = args as WcfMsgDeleteRaceItems.Results;
           if (results == null)

@@ -30,7 +30,7 @@ namespace LorroRix.Client.Presenter
       mSrvMsg = srvMessages;
       mSrvRaceTime = srvRaceTime;
 
-      SubscribeMvpMsg(nameof(MvpMessages.ModelMetier_RaceMessageAdded), MsgPriority.High);
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceMessageAdded, MsgPriority.High);
       SubscribeMvpMsg(nameof(MvpMessages.DataRefreshed), MsgPriority.Highest);      
     }
 
@@ -119,7 +119,7 @@ namespace LorroRix.Client.Presenter
         {
           LastMessage = null;
         }        
-        if (message == nameof(MvpMessages.ModelMetier_RaceMessageAdded))
+        if (message == MvpMessages.ModelMetier_RaceMessageAdded)
         {
           RaceMessageViewModel vm = args as RaceMessageViewModel;
           // A payload that is not a RaceMessageViewModel sets LastMessage to null.

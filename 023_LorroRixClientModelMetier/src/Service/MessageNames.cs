@@ -5,97 +5,97 @@ using LorroRix.StaticData;
 namespace LorroRix.Client.ModelMetier.Service;
 
 // Names of the model messages (SendMvpMsg / SubscribeMvpMsg) that the services send and handle;
-// each value is its own name, so a sender and its handlers match by using the same constant.
+// a handled message takes the name its sender sends it under, the others are their own names.
 public static class MvpMsg
 {
 	public const string ASK_BLOCK_GUI = nameof(ASK_BLOCK_GUI);
 	public const string ASK_FORCE_APPLICATION_REFRESH = nameof(ASK_FORCE_APPLICATION_REFRESH);
-	public const string ASK_GET_DATA_STREAM_STATUS = nameof(ASK_GET_DATA_STREAM_STATUS);
-	public const string ASK_GET_VIDEO_STREAM_SERVICE_INFO = nameof(ASK_GET_VIDEO_STREAM_SERVICE_INFO);
-	public const string ASK_SET_REPLAY_WITH_TIMING_SERVER = nameof(ASK_SET_REPLAY_WITH_TIMING_SERVER);
-	public const string ASK_START_STOP_DATASTREAM = nameof(ASK_START_STOP_DATASTREAM);
+	public const string ASK_GET_DATA_STREAM_STATUS = LorroRixMvpMessages.Action.OnGetDataStreamStatus;
+	public const string ASK_GET_VIDEO_STREAM_SERVICE_INFO = LorroRixMvpMessages.Action.OnVideoStreamServiceInfo;
+	public const string ASK_SET_REPLAY_WITH_TIMING_SERVER = LorroRixMvpMessages.Action.SetReplayerLogsResults;
+	public const string ASK_START_STOP_DATASTREAM = LorroRixClientModel.DataStartStopDataStream;
 	public const string ASK_START_STOP_REPLAYER_LOGS = nameof(ASK_START_STOP_REPLAYER_LOGS);
-	public const string ASK_START_STOP_VIDEO_STREAM = nameof(ASK_START_STOP_VIDEO_STREAM);
+	public const string ASK_START_STOP_VIDEO_STREAM = LorroRixClientModel.DataStartStopVideoStream;
 	public const string ASK_UNBLOCK_GUI = nameof(ASK_UNBLOCK_GUI);
 	public const string BeginGlobalContextChange = nameof(BeginGlobalContextChange);
-	public const string CAR_DATA_DELETED = nameof(CAR_DATA_DELETED);
-	public const string CAR_DATA_UPDATED = nameof(CAR_DATA_UPDATED);
+	public const string CAR_DATA_DELETED = LorroRixMsgType.WcfMsgDeleteCarsResult;
+	public const string CAR_DATA_UPDATED = rPresenter.Msg_M2V_UpdateCars;
 	public const string CURRENT_EVENT_CHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.EVENT_SELECTION_CHANGED;
-	public const string CURRENT_SESSION_CHANGED = nameof(CURRENT_SESSION_CHANGED);
+	public const string CURRENT_SESSION_CHANGED = "mMsgGuiNewContextSession";
 	public const string CURRENT_TIMEZONE_CHANGED = nameof(CURRENT_TIMEZONE_CHANGED);
 	public const string CurrentTextMessageChanged = nameof(CurrentTextMessageChanged);
 	public const string DRIVER_DATA_ADDED = nameof(DRIVER_DATA_ADDED);
-	public const string DRIVER_DATA_DELETED = nameof(DRIVER_DATA_DELETED);
-	public const string DRIVER_DATA_UPDATED = nameof(DRIVER_DATA_UPDATED);
-	public const string EVENT_SELECTED_CHANGED = nameof(EVENT_SELECTED_CHANGED);
+	public const string DRIVER_DATA_DELETED = MessageDefaultIDs.MVP_MSG_DRIVERSDELETED;
+	public const string DRIVER_DATA_UPDATED = CstRC.MPV_SET_DRIVERS;
+	public const string EVENT_SELECTED_CHANGED = CURRENT_EVENT_CHANGED;
 	public const string EndGlobalContextChange = nameof(EndGlobalContextChange);
-	public const string GPS_POSITION_LIST = nameof(GPS_POSITION_LIST);
-	public const string LAP_TIME_DATA_ADDED = nameof(LAP_TIME_DATA_ADDED);
-	public const string LAP_TIME_DATA_UPDATED = nameof(LAP_TIME_DATA_UPDATED);
+	public const string GPS_POSITION_LIST = SdMessage.SD_ALL_GPS_INFOS_SET;
+	public const string LAP_TIME_DATA_ADDED = LaptimeViewModelMessages.LAPTIMES_ADDED;
+	public const string LAP_TIME_DATA_UPDATED = LaptimeViewModelMessages.LAPTIMES_UPDATED;
 	public const string ProcessTextMessagesWhenContextCleared = nameof(ProcessTextMessagesWhenContextCleared);
 	public const string ProcessTextMessagesWhenContextSetted = nameof(ProcessTextMessagesWhenContextSetted);
-	public const string SESSION_SELECTED_CHANGED = nameof(SESSION_SELECTED_CHANGED);
-	public const string SET_LAPTIMES_CMDLSHALLOW_RSP = nameof(SET_LAPTIMES_CMDLSHALLOW_RSP);
+	public const string SESSION_SELECTED_CHANGED = CURRENT_SESSION_CHANGED;
+	public const string SET_LAPTIMES_CMDLSHALLOW_RSP = CstRC.MPV_SET_LAP_TIMES;
 	public const string StartupDone = nameof(StartupDone);
-	public const string TRACK_DATA_UPDATED = nameof(TRACK_DATA_UPDATED);
-	public const string TextMessageDeleted = nameof(TextMessageDeleted);
+	public const string TRACK_DATA_UPDATED = LorroRixClientModel.DataTrack;
+	public const string TextMessageDeleted = LorroRixClientModel.EndOfDeleteTextMessages;
 	public const string TextMessageSelectionReset = nameof(TextMessageSelectionReset);
-	public const string TextMessageSent = nameof(TextMessageSent);
+	public const string TextMessageSent = LorroRixClientModel.DataTextMessage;
 	public const string UPDATE_MESSAGE_INFO = nameof(UPDATE_MESSAGE_INFO);
 }
 public static class MsgDefine
 {
 	public const string MSG_CarDriverChangements_Changed = nameof(MSG_CarDriverChangements_Changed);
-	public const string MSG_CarDriver_Changed = nameof(MSG_CarDriver_Changed);
-	public const string MSG_CarForm_Changed = nameof(MSG_CarForm_Changed);
+	public const string MSG_CarDriver_Changed = CstRC.MPV_SET_DRIVERS;
+	public const string MSG_CarForm_Changed = rPresenter.Msg_M2V_UpdateCars;
 	public const string MSG_CarLive_Changed = nameof(MSG_CarLive_Changed);
 	public const string MSG_ClientConfig_Changed = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration;
-	public const string MSG_Event_Changed = nameof(MSG_Event_Changed);
+	public const string MSG_Event_Changed = MvpMsg.CURRENT_EVENT_CHANGED;
 	public const string MSG_ModelMetier_Duration_Tick = nameof(MSG_ModelMetier_Duration_Tick);
 	public const string MSG_ModelMetier_PitBoard_CurrentPresetId_Changed = nameof(MSG_ModelMetier_PitBoard_CurrentPresetId_Changed);
 	public const string MSG_ModelMetier_PitBoard_Ping_Failed = nameof(MSG_ModelMetier_PitBoard_Ping_Failed);
-	public const string MSG_ModelMetier_PitPoardPresetManager_Changed = nameof(MSG_ModelMetier_PitPoardPresetManager_Changed);
+	public const string MSG_ModelMetier_PitPoardPresetManager_Changed = SdMessage.SD_ALL_PIT_BOARD_PRESETS_SET;
 	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_Added = nameof(MSG_ModelMetier_PitPoardPresetManager_Preset_Added);
-	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_Changed = nameof(MSG_ModelMetier_PitPoardPresetManager_Preset_Changed);
+	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_Changed = "SwmSetSrvResultsPitBoardPresetsReceived";
 	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_DataChanged = nameof(MSG_ModelMetier_PitPoardPresetManager_Preset_DataChanged);
-	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted = nameof(MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted);
+	public const string MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted = MessageDefaultIDs.MVP_MSG_PITBOARDPRESETSDELETED;
 	public const string MSG_ModelMetier_Position_Changed = nameof(MSG_ModelMetier_Position_Changed);
 	public const string MSG_ModelMetier_StintCount_Changed = nameof(MSG_ModelMetier_StintCount_Changed);
 	public const string MSG_RaceTimeFilter_Changed = nameof(MSG_RaceTimeFilter_Changed);
-	public const string MSG_RaceTime_Changed = nameof(MSG_RaceTime_Changed);
+	public const string MSG_RaceTime_Changed = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeValueChangedByUser;
 }
 public static class MvpMessage
 {
-	public const string M_CURRENT_EVENT_UPDATED = nameof(M_CURRENT_EVENT_UPDATED);
+	public const string M_CURRENT_EVENT_UPDATED = MvpMsg.CURRENT_EVENT_CHANGED;
 	public const string M_GETDBVALUES_PRACTICE = nameof(M_GETDBVALUES_PRACTICE);
 	public const string M_PROPERTY_CHANGE_CANCEL = nameof(M_PROPERTY_CHANGE_CANCEL);
 	public const string M_PROPERTY_CHANGE_CONFIRM = nameof(M_PROPERTY_CHANGE_CONFIRM);
 	public const string M_PROPERTY_LAPTIME_MODE = nameof(M_PROPERTY_LAPTIME_MODE);
-	public const string M_SEND_GPS = nameof(M_SEND_GPS);
-	public const string M_SET_INOUTTIMES = nameof(M_SET_INOUTTIMES);
-	public const string M_SET_INTERTIMES = nameof(M_SET_INTERTIMES);
-	public const string M_SET_LAPTIMES = nameof(M_SET_LAPTIMES);
-	public const string M_SET_TRACKS = nameof(M_SET_TRACKS);
+	public const string M_SEND_GPS = LorroRixClientModel.SetGpsReception;
+	public const string M_SET_INOUTTIMES = CstRC.MPV_NEW_IN_OUT_TIMES;
+	public const string M_SET_INTERTIMES = CstRC.MPV_SET_MVP_SECTOR_TIMES;
+	public const string M_SET_LAPTIMES = CstRC.MPV_SET_LAP_TIMES;
+	public const string M_SET_TRACKS = LorroRixClientModel.DataTrack;
 }
 public static class MvpMsgs
 {
 	public const string SetRaceMessages = "SwmSetSrvResultsRaceMessagesReceived";
 	public const string DeleteRaceMessages = LorroRixClientModel.EndOfDeleteRaceMessages;
 	public const string ApplicationReady = nameof(ApplicationReady);
-	public const string CarManagerReady = nameof(CarManagerReady);
+	public const string CarManagerReady = SdMessage.SD_ALL_CARS_SET;
 	public const string ConfigEpcObliation = nameof(ConfigEpcObliation);
-	public const string CurrentSessionChanged = nameof(CurrentSessionChanged);
+	public const string CurrentSessionChanged = MvpMsg.CURRENT_SESSION_CHANGED;
 	public const string LastRaceMessage = nameof(LastRaceMessage);
 	public const string LoadServices = nameof(LoadServices);
-	public const string ReplayStateChanged = nameof(ReplayStateChanged);
+	public const string ReplayStateChanged = LorroRixMvpMessages.Action.SetReplayerLogsResults;
 	public const string SessionResultChanged = nameof(SessionResultChanged);
 	public const string TransponderChanged = nameof(TransponderChanged);
 }
 public static class Consts
 {
 	public const string Mvp_CalculationResultsUpdated = nameof(Mvp_CalculationResultsUpdated);
-	public const string Mvp_PrivateDataAdded = nameof(Mvp_PrivateDataAdded);
-	public const string Mvp_PrivateDataUpdated = nameof(Mvp_PrivateDataUpdated);
+	public const string Mvp_PrivateDataAdded = LaptimeViewModelMessages.LAPTIMES_ADDED;
+	public const string Mvp_PrivateDataUpdated = LaptimeViewModelMessages.LAPTIMES_UPDATED;
 	public const string Mvp_PrivateDriverUpdated = nameof(Mvp_PrivateDriverUpdated);
 	public const string Mvp_PrivateInOutUpdated = nameof(Mvp_PrivateInOutUpdated);
 }
@@ -107,14 +107,14 @@ public static class MvpMsgType
 }
 public static class WcfSrvMessage
 {
-	public const string LorroRixCLT_CalculationResultArgs = nameof(LorroRixCLT_CalculationResultArgs);
-	public const string LorroRixCLT_NewCurrentRaceItem = nameof(LorroRixCLT_NewCurrentRaceItem);
-	public const string LorroRixCLT_SetReplayerLogsResult = nameof(LorroRixCLT_SetReplayerLogsResult);
-	public const string LorroRixCLT_StartStopDataStreamResult = nameof(LorroRixCLT_StartStopDataStreamResult);
+	public const string LorroRixCLT_CalculationResultArgs = ServiceMsg.MsgCalculationResults;
+	public const string LorroRixCLT_NewCurrentRaceItem = MessageLorroRixString.MvpMsgCurrentFlagChanged;
+	public const string LorroRixCLT_SetReplayerLogsResult = LorroRixMvpMessages.Action.SetReplayerLogsResults;
+	public const string LorroRixCLT_StartStopDataStreamResult = LorroRixClientModel.DataStartStopDataStream;
 }
 public static class ClientMvpMessage
 {
-	public const string LorroRixCLT_RaceTimeStateChanged = nameof(LorroRixCLT_RaceTimeStateChanged);
+	public const string LorroRixCLT_RaceTimeStateChanged = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeStatusChanged;
 	public const string LorroRixCLT_RefreshRealTimeData = nameof(LorroRixCLT_RefreshRealTimeData);
 }
 public static class MessageLorroRixString
@@ -127,7 +127,7 @@ public static class MessageLorroRixString
 }
 public static class InstantSpeedMsg
 {
-	public const string LAP_GET_ALL_LAP_TIMES_BY_CAR_AND_SESSION_RESPONSE = nameof(LAP_GET_ALL_LAP_TIMES_BY_CAR_AND_SESSION_RESPONSE);
+	public const string LAP_GET_ALL_LAP_TIMES_BY_CAR_AND_SESSION_RESPONSE = SdMessage.SD_ALL_LAPTIMES_BY_CAR_AND_SESSION_SET;
 }
 public static class LaptimeViewModelMessages
 {
@@ -224,8 +224,8 @@ public static class ServiceMsg
 	public const string MsgStopWorkingMode = nameof(MsgStopWorkingMode);
 	public const string MsgReStartWorkingMode = nameof(MsgReStartWorkingMode);
 	public const string MsgMasterSelectionChanged = nameof(MsgMasterSelectionChanged);
-	public const string MsgContextSelectCarChanged = nameof(MsgContextSelectCarChanged);
-	public const string MsgContextSelectDriverChanged = nameof(MsgContextSelectDriverChanged);
+	public const string MsgContextSelectCarChanged = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED;
+	public const string MsgContextSelectDriverChanged = LorroRix.Client.IService.Constants.MessagesDriversCars.DRIVER_SELECTION_CHANGED;
 	public const string MsgRemoveLaptime = LaptimeViewModelMessages.LAPTIMES_REMOVED;
 	public const string MsgUpdateLaptime = LaptimeViewModelMessages.LAPTIMES_UPDATED;
 	public const string MsgUpdateLaptimeIsUsedFlag = nameof(MsgUpdateLaptimeIsUsedFlag);
@@ -233,7 +233,7 @@ public static class ServiceMsg
 	public const string MsgSrvContextSelectorSessionContextChanged = MvpMsg.CURRENT_SESSION_CHANGED;
 	public const string MsgSrvContextSelectorContextChanged = MvpMsg.BeginGlobalContextChange;
 	public const string MsgSrvContextSelectorSessionResetToDefaultWithNoClientNotify = nameof(MsgSrvContextSelectorSessionResetToDefaultWithNoClientNotify);
-	public const string MsgSrvContextSelectorSessionContextLapDeleted = MvpMsg.LAP_TIME_DATA_UPDATED;
+	public const string MsgSrvContextSelectorSessionContextLapDeleted = MessageDefaultIDs.MVP_MSG_LAPTIMESDELETED;
 	public const string MsgSrvTimesGroupedTimesChanged = MsgLapTimes;
 	public const string MsgSrvTimesGroupedInterTimesChanged = MsgInterTimes;
 	public const string MsgInterTimesReceived = MsgLoopTimes;
@@ -252,7 +252,7 @@ public static class ServiceMsg
 	public const string MsgAddCustomValues = "CustomValuesReady";
 	public const string MsgOnServerChangedSelectedEvent = MvpMsg.CURRENT_EVENT_CHANGED;
 	public const string MsgOnReplayDataReady = nameof(MsgOnReplayDataReady);
-	public const string MsgOnServerDisconnection = nameof(MsgOnServerDisconnection);
+	public const string MsgOnServerDisconnection = MvpLabelMsg.ClientDisconnected;
 }
 public static class MsgId
 {
@@ -261,7 +261,7 @@ public static class MsgId
 public static class Messages
 {
 	public const string LTS_SessionChanged = MvpMsg.CURRENT_SESSION_CHANGED;
-	public const string STC_LoadSessionCompleted = nameof(STC_LoadSessionCompleted);
+	public const string STC_LoadSessionCompleted = LorroRixMsgType.WcfMsgSetSessionResult;
 	public const string LTC_ConfigChanged = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration;
 	public const string LTC_ExitApplication = RctMsg.CLOSE_REQUEST;
 	public const string ServerErrorOccured = "ErrorNotificationReceived";
@@ -276,8 +276,8 @@ public static class Messages
 		public const string DataStreamChangedMsg = LorroRixClientModel.DataStartStopDataStream;
 		public const string ReplayerChangedMsg = "SwmSetSrvResultsReplayerLogsReceived";
 		public const string ConsultationSavedMsg = nameof(ConsultationSavedMsg);
-		public const string PlayStopClockMsg = nameof(PlayStopClockMsg);
-		public const string ReloadClockMsg = nameof(ReloadClockMsg);
+		public const string PlayStopClockMsg = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeStatusChanged;
+		public const string ReloadClockMsg = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeValueChangedByUser;
 		public const string ClientAttendeeTouchedMsg = nameof(ClientAttendeeTouchedMsg);
 	}
 }
@@ -285,8 +285,8 @@ public static class Tags
 {
 	public const string MDL_IS_CURRENTSESSION_CHANGED = MvpMsg.CURRENT_SESSION_CHANGED;
 	public const string MCR_EVENT_SELECTED = MvpMsg.CURRENT_EVENT_CHANGED;
-	public const string MCR_RACETIME_PLAY = nameof(MCR_RACETIME_PLAY);
-	public const string MCR_RACETIME_JUMP_TO = nameof(MCR_RACETIME_JUMP_TO);
+	public const string MCR_RACETIME_PLAY = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeStatusChanged;
+	public const string MCR_RACETIME_JUMP_TO = LorroRix.Client.StaticData.LabelMvpMsg.RaceTimeValueChangedByUser;
 	public const string MDL_IS_SWITCHINGDB = nameof(MDL_IS_SWITCHINGDB);
 	public const string MDL_IS_CONNECTED = nameof(MDL_IS_CONNECTED);
 }

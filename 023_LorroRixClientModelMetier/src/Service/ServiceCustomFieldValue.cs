@@ -41,9 +41,9 @@ namespace LorroRix.Client.ModelMetier.Service
 			this.ProcessActions.Add(nameof(WcfMsgGetAllCustomValues), AfterGetAllCustomValues);
 			
 			//Traitement sur message reçu depuis le client (évènement ou demande de commande)
-			this.SubscribeMvpMsg(nameof(MsgOnServerChangedSelectedEvent), MsgPriority.Normal);
+			this.SubscribeMvpMsg(MsgOnServerChangedSelectedEvent, MsgPriority.Normal);
 			this.SubscribeMvpMsg(nameof(MsgOnReplayDataReady), MsgPriority.Normal);
-			this.SubscribeMvpMsg(nameof(MsgOnServerDisconnection), MsgPriority.Normal);
+			this.SubscribeMvpMsg(MsgOnServerDisconnection, MsgPriority.Normal);
 			// The same names are subscribed so arriving messages reach the queue. Value messages
 			// take low priority, field messages normal.
 			this.SubscribeMvpMsg(nameof(WcfMsgSetCustomFields), MsgPriority.Normal);
@@ -65,7 +65,7 @@ namespace LorroRix.Client.ModelMetier.Service
 			{
 				// Processing stops here and restarts only on an event change. The ask caches are
 				// kept.
-				case nameof(MsgOnServerDisconnection):
+				case MsgOnServerDisconnection:
 					StopProcessTask();
 					return;
 
@@ -78,7 +78,7 @@ namespace LorroRix.Client.ModelMetier.Service
 				// Order matters. Caches are cleared so the new event is asked again. The queue is
 				// reset after the task stops, so pending messages for the old event are dropped.
 				// Then the timer restarts processing.
-				case nameof(MsgOnServerChangedSelectedEvent):
+				case MsgOnServerChangedSelectedEvent:
 					ClearAlreadyAskCustomValuesList();
 					StopProcessTask();
 					ReInitMessageQueue();
@@ -944,7 +944,7 @@ namespace LorroRix.Client.ModelMetier.Service
 					// from the reply objects.
 					var columns = FieldMng.GetCustomColumns(refreshFields.Select(AddCorrectValues).ToArray());
 
-					if (!columns.IsNullOrEmpty()) SendMvpMsg(nameof(MsgAddCustomColums), columns);
+					if (!columns.IsNullOrEmpty()) SendMvpMsg(MsgAddCustomColums, columns);
 				}
 			}
 			catch (Exception ex)
@@ -970,7 +970,7 @@ namespace LorroRix.Client.ModelMetier.Service
 					listIds.AddRange(result.CustomFieldIds);
 				}
 
-				if (listIds.Count > 0) SendMvpMsg(nameof(MsgClearCustomColumns), new ClearCustomColumnsArg(false, listIds.ToArray()));
+				if (listIds.Count > 0) SendMvpMsg(MsgClearCustomColumns, new ClearCustomColumnsArg(false, listIds.ToArray()));
 			}
 			catch (Exception ex)
 			{
@@ -998,7 +998,7 @@ namespace LorroRix.Client.ModelMetier.Service
 					}
 				}
 
-				SendMvpMsg(nameof(MsgClearCustomValues), new ClearCustomValuesArg(false, fieldIds, null));
+				SendMvpMsg(MsgClearCustomValues, new ClearCustomValuesArg(false, fieldIds, null));
 			}
 			catch (Exception ex)
 			{
@@ -1023,7 +1023,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 				if (finalList.Count == 0) return;
 
-				SendMvpMsg(nameof(MsgAddCustomValues), finalList);
+				SendMvpMsg(MsgAddCustomValues, finalList);
 			}
 			catch (Exception ex)
 			{
@@ -1057,7 +1057,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 				if (listIds.Count == 0) return;
 
-				SendMvpMsg(nameof(MsgClearCustomValues), new ClearCustomValuesArg(false, null, listIds.ToArray()));
+				SendMvpMsg(MsgClearCustomValues, new ClearCustomValuesArg(false, null, listIds.ToArray()));
 			}
 			catch (Exception ex)
 			{
@@ -1083,7 +1083,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 				if (finalList.IsNullOrEmpty()) return;
 
-				SendMvpMsg(nameof(MsgAddCustomValues), finalList);
+				SendMvpMsg(MsgAddCustomValues, finalList);
 			}
 			catch (Exception ex)
 			{

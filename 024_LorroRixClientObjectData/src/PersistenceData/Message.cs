@@ -5,6 +5,6 @@ namespace LorroRix.Client.ObjectData.PersistenceData
     /// </summary>
     public static class Message
     {
-        public const string ConnectionEnded = nameof(ConnectionEnded), ConnectionError = nameof(ConnectionError);
+        public const string ConnectionEnded = Atom.Mvp.MvpLabelMsg.ConnectionRemotingValidated, ConnectionError = Atom.Mvp.MvpLabelMsg.ConnectionRemotingFailed;
     }
 }

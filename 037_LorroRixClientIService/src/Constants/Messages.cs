@@ -5,14 +5,14 @@ namespace LorroRix.Client.IService.Constants;
 // Names of the model messages the car/driver selection and client configuration services handle
 // and send. Each takes the name its message already goes out under: the server result tasks'
 // (Msg_M2V_UpdateCars, MPV_SET_DRIVERS, mMsgDbEvtDeleteCars, MVP_MSG_DRIVERSDELETED), the context
-// selector's (CURRENT_EVENT_CHANGED) or the view labels of LabelMvpMsg.
+// selector's event change (under the name the custom view awaits) or the view labels of LabelMvpMsg.
 public static class MessagesCarSelection
 {
 	public const string COUNT_CARS_BY_EVENT = "Msg_M2V_UpdateCars";
 	public const string COUNT_DRIVES_BY_EVENT = "MPV_SET_DRIVERS";
 	public const string COUNT_DRIVES_BY_CAR = "mMsgDbEvtDeleteCars";
 	public const string GET_DRIVERS_BY_EVENT_CAR = "MVP_MSG_DRIVERSDELETED";
-	public const string EVENT_SELECTION_CHANGED = "CURRENT_EVENT_CHANGED";
+	public const string EVENT_SELECTION_CHANGED = "mMsgGuiNewContextEvent";
 	public const string CAR_SELECTION_CHANGED = LabelMvpMsg.CarSelectionChanged;
 }
 
