@@ -11,9 +11,5 @@ namespace Atom.Mvp
         Yes = 0,
         No = 1,
         Other = 2,
-        // Names of the three-button dialog: first, second and cancel button.
-        Btn1 = Yes,
-        Btn2 = No,
-        Cancel = Other
     }
 }

@@ -30,33 +30,5 @@ namespace Atom.Mvp
         /// </summary>
         After,
 
-        // Other names used by the subscribers; each is delivered at one of the four levels above.
-        Asap = Major,
-        Immediate = Major,
-        Urgent = Major,
-        CRITICAL = Major,
-        Max = Major,
-        Highest = Major,
-        High = Before,
-        HIGH = Before,
-        Hight = Before,
-        Higher = Before,
-        AboveNormal = Before,
-        Important = Before,
-        MediumHigh = Before,
-        NORMAL = Normal,
-        Medium = Normal,
-        Regular = Normal,
-        Service = Normal,
-        Sync = Normal,
-        Asynchrone = Normal,
-        ProcessMessage = Normal,
-        ProcessData = Normal,
-        Low = After,
-        LOW = After,
-        BelowNormal = After,
-        Lowest = After,
-        Loose = After,
-        Logging = After
     }
 }

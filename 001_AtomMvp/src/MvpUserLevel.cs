@@ -20,12 +20,5 @@ namespace Atom.Mvp
         ///</summary>
         Admin = 2,
 
-        // Other names of the administrator level used by the services.
-        Administrator = Admin,
-        ADVANCED = Admin,
-        Expert = Admin,
-        Pro = Admin,
-        TimingControler = Admin,
-        WebApi = Admin
     }
 }

@@ -22,12 +22,5 @@ namespace Atom.Mvp
         DockedBottomChildRow1 = 14,
         DockedTopChildRow1 = 15,
 
-        // Names the WPF views use for the same states.
-        Unknow = Unknown,
-        Left = DockLeft,
-        Right = DockRight,
-        Bottom = DockBottom,
-        Top = DockTop,
-        DocumentMDITabbed = Document
     }
 }

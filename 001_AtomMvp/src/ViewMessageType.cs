@@ -11,8 +11,5 @@ namespace Atom.Mvp
         Info = 0,
         Warning = 1,
         Error = 2,
-        Message = Info,
-        Information = Info,
-        Debug = Info
     }
 }

@@ -21,11 +21,5 @@ namespace Atom.Mvp
         /// Shown in its own form; its options are not kept in the global persistence data.
         /// </summary>
         InSeparatedForm = 6,
-        // Names the WPF views use for the same modes.
-        Window = Normal,
-        MODELESS = Normal,
-        WindowModal = Dialog,
-        WindowSingleTopMost = Modal,
-        WindowTopMost = AllwaysOnTop
     }
 }

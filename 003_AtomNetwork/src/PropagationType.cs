@@ -20,18 +20,5 @@ namespace Atom.Network
         /// </summary>
         All = 3,
 
-        // Names the messages and the handlers use for the same three kinds; a message combining
-        // Local and Broadcast goes to all clients.
-        Local = None,
-        JustTarget = None,
-        UpToDownOnly = None,
-        ToSender = OnlyMe,
-        SenderClient = OnlyMe,
-        ToAll = All,
-        AllClients = All,
-        Broad = All,
-        Broadcast = All,
-        BroadcastToSource = All,
-        ToServerAndAll = All
     }
 }

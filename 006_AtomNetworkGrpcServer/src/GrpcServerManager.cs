@@ -42,7 +42,7 @@ namespace Atom.Network.Grpc.Server
         {
             // Only broadcast messages are accepted; the null second argument to
             // WorkCommandFinished means no single originating client.
-            if (msg.Propagation == PropagationType.Broad)
+            if (msg.Propagation == PropagationType.All)
             {
                 _messageHandler.WorkCommandFinished(msg, null);
             }

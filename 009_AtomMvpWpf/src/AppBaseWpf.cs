@@ -200,7 +200,7 @@ namespace Atom.Mvp.Wpf
             var viewMain = (ViewMainBaseWpf)viewManager.GetView("Main");
             this.Infos.ViewManager.DockPanel = (ILayoutControl)((IViewMainBaseWpf)viewMain).AtomDockManager;
             viewManager.SetMainWindow(viewMain.GetWindow());            
-            viewMain.Show(ViewMode.MODELESS, null);
+            viewMain.Show(ViewMode.Normal, null);
         }
 
         /// <summary>

@@ -359,7 +359,7 @@ namespace Atom.Mvp.Wpf
             OpenViewMode = mode;
             switch (mode)
             {
-                case ViewMode.Window:
+                case ViewMode.Normal:
                     // RenderWindow touches WPF objects directly, so Show must be called on the
                     // view's UI thread.
                     RenderWindow();
@@ -369,7 +369,7 @@ namespace Atom.Mvp.Wpf
                         ViewWindow.Show();
                     });
                     break;
-                case ViewMode.WindowModal:
+                case ViewMode.Dialog:
                     RenderWindow();
                     // The owner is only taken from a parent that is a ViewBaseWpf with a window.
                     // It is never set when RenderWindow already assigned one for CenterOwner.
@@ -378,7 +378,7 @@ namespace Atom.Mvp.Wpf
                     // Invoke blocks until the modal window closes.
                     this.ViewDispatcher.Invoke(() => { return ViewWindow.ShowDialog(); });
                     break;
-                case ViewMode.WindowTopMost:
+                case ViewMode.AllwaysOnTop:
                     RenderWindow();
                     // This is set after RenderWindow so the setter reaches the window that now
                     // exists. _topMost stays true for later renders.
@@ -388,7 +388,7 @@ namespace Atom.Mvp.Wpf
                         ViewWindow.Show();
                     });
                     break;
-                case ViewMode.WindowSingleTopMost:
+                case ViewMode.Modal:
                     RenderWindow();
                     // Shown modally like WindowModal, but no parent owner is assigned here.
                     this.ViewDispatcher.Invoke(() => { return ViewWindow.ShowDialog(); });
@@ -436,28 +436,28 @@ namespace Atom.Mvp.Wpf
         {
             // Only docked views with a known state move. States not listed below leave
             // DockType.None.
-            if (_dockableContent != null && this.OpenViewMode == ViewMode.DockableContent && viewDockState != ViewDockState.Unknow)
+            if (_dockableContent != null && this.OpenViewMode == ViewMode.DockableContent && viewDockState != ViewDockState.Unknown)
                 {
                     DockType dt = DockType.None;
                     switch (viewDockState)
                     {
-                        case ViewDockState.Left:
+                        case ViewDockState.DockLeft:
                         case ViewDockState.DockedLeftChildRow1:
                             dt = DockType.Right;
                             break;
-                        case ViewDockState.Right:
+                        case ViewDockState.DockRight:
                         case ViewDockState.DockedRightChildRow1:
                             dt = DockType.Left;
                             break;
                         case ViewDockState.DockedBottomChildRow1:
-                        case ViewDockState.Bottom:
+                        case ViewDockState.DockBottom:
                             dt = DockType.Bottom;
                             break;
                         case ViewDockState.DockedTopChildRow1:
-                        case ViewDockState.Top:
+                        case ViewDockState.DockTop:
                             dt = DockType.Top;
                             break;
-                        case ViewDockState.DocumentMDITabbed:
+                        case ViewDockState.Document:
                             dt = DockType.Fill;
                             break;
                     }
@@ -521,7 +521,7 @@ namespace Atom.Mvp.Wpf
                 MessageBoxImage msgType2 = MessageBoxImage.None;
                 switch (msgType)
                 {
-                    case ViewMessageType.Message:
+                    case ViewMessageType.Info:
                         msgType2 = MessageBoxImage.Information;
                         break;
                     case ViewMessageType.Warning:
@@ -724,7 +724,7 @@ namespace Atom.Mvp.Wpf
             try
             {
                 // Cancel is kept when the dialog is closed without pressing a button.
-                res = ConfirmationDialogResult.Cancel;
+                res = ConfirmationDialogResult.Other;
 
                 // Anything but exactly three names falls back to the defaults: for example, two
                 // names give Yes, No and Cancel.
@@ -774,14 +774,14 @@ namespace Atom.Mvp.Wpf
                     else
                         DevExpress.Xpf.Core.ThemedMessageBox.Show(commands, null, title, new System.Windows.Controls.TextBlock { Text = message }, MessageBoxImage.Question);
 
-                    // Cancel or no button leaves res at ConfirmationDialogResult.Cancel.
+                    // Cancel or no button leaves res at ConfirmationDialogResult.Other.
                     switch (msgRes)
                     {
                         case MessageBoxResult.Yes:
-                            res = ConfirmationDialogResult.Btn1;
+                            res = ConfirmationDialogResult.Yes;
                             break;
                         case MessageBoxResult.No:
-                            res = ConfirmationDialogResult.Btn2;
+                            res = ConfirmationDialogResult.No;
                             break;
                     }
 

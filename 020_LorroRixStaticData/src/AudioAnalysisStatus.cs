@@ -16,12 +16,5 @@ namespace LorroRix.StaticData
         SetTextMessage = 5,
         Error = 6,
 
-        // Steps of the audio analysis under the names the video service uses.
-        ToDo = None,
-        ExtractAudio = GetAudioLevel,
-        AnalysisInProgress = GetAudioLevelEdges,
-        Analysed = GetAudioLevelEdges,
-        Transcription = GetTextFromSpeech,
-        Transcribed = SetTextMessage
     }
 }

@@ -9,9 +9,5 @@ namespace LorroRix.StaticData
         InPits = 1,
         Retired = 2,
 
-        // Names the times and views use for the same states.
-        Out = Running, Run = Running, InRace = Running, NORMAL = Running, Stop = Running,
-        IN = InPits, OUT = InPits, Track = InPits,
-        OutAtEnd = Retired, MANUAL_FINISH_WAITING = Retired
     }
 }

@@ -11,8 +11,5 @@ namespace LorroRix.StaticData
         CarSession = 3,
         Lap = 4,
 
-        // Names the custom field service uses for the same parents.
-        EventCar = Car,
-        LapTime = Lap
     }
 }

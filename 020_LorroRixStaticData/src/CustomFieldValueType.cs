@@ -14,11 +14,5 @@ namespace LorroRix.StaticData
         // Whole numbers, shown in an integer column, and colours kept as text.
         INTEGER = 4,
         RGB = 5,
-        // Names the custom fields and views use for the same kinds.
-        Text = String, Memo = String,
-        DECIMAL = Number, Double = Number, Boolean = Number,
-        Time = Timespan, TimeSpan = Timespan,
-        EnumeratedString = Enumeration,
-        Int = INTEGER
     }
 }

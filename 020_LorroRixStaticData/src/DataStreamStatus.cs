@@ -10,17 +10,6 @@ namespace LorroRix.StaticData
         Started = 2,
         Stopping = 3,
 
-        // Names the data streams use for the same states.
-        Connected = Started,
-        CONNECTED = Started,
-        Connecting = Starting,
-        CONNECTING = Starting,
-        Disconnected = Stopped,
-        DISCONNECTED = Stopped,
-        Idle = Stopped,
-        NotStarted = Stopped,
-        OffLine = Stopped,
-        OnLine = Started
     }
     /// <summary>
     /// Members have no explicit numbers, so inserting or reordering one shifts the number of every
@@ -39,11 +28,5 @@ namespace LorroRix.StaticData
         Sector,
         PitStopTime,
         StopTime,
-        // Names the graphs use for the same axes.
-        Time = RaceTime, TimeSerie = RaceTime, LAPTIME = RaceTime,
-        TimeOfDay = TimeOfTheDay, Date = TimeOfTheDay, TIMESTAMP = TimeOfTheDay, LapTime = TimeOfTheDay, CircularArea = TimeOfTheDay,
-        Lap = LapNumber, DistanceMeters = LapNumber, TRACK_DISTANCE = LapNumber,
-        TimeHack = Sorted,
-        TRACK_POSITION = RaisingAverage
     }
 }

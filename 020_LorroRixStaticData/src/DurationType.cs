@@ -20,10 +20,5 @@ namespace LorroRix.StaticData
         [Display(Name = "Duration (mn) and Distance (laps)")]
         DurationAndDistance = 4,
 
-        // Names the sessions and views use for the same types.
-        Unknown = Not_Defined,
-        ByDistance = Distance,
-        ByTime = Duration, TimeBased = Duration, Time = Duration,
-        ByDistanceThenTime = DurationAndDistance, LapAndTime = DurationAndDistance
     }
 }

@@ -55,18 +55,5 @@ namespace LorroRix.StaticData
         [Value("Todo")]
         LapStintTodo = 12,
 
-        // Names the pit board uses for the same fields.
-        CurrentDriver = DrvShortName,
-        Gap = GapLeader,
-        ClassGap = GapClassLeader,
-        Diff = DiffCarFront,
-        DiffFollowingCar = DiffCarBehind,
-        ClassDiff = DiffClassCarFront,
-        ClassDiffFollowingCar = DiffClassCarBehind,
-        Pos = Position,
-        PositionLive_NUMBER = Position,
-        ClassPos = PositionClass,
-        StintLapNumber = LapStintDone,
-        StintLapCountRemaining = LapStintTodo,
     }
 }

@@ -10,8 +10,5 @@ namespace LorroRix.StaticData
         Dot,
         DashDot,
         DashDotDot,
-        // Names the graphs use for the same styles.
-        SolidLine = Solid,
-        DashLine = Dash
     }
 }

@@ -38,13 +38,6 @@ namespace LorroRix.StaticData
         Clear = 25,
         OvertakeIsAllowed = 26,
 
-        // Names the database uses for the same items.
-        Unknow = Not_Defined,
-        RaceFinish = RaceFinished,
-        CheckerBlack = CheckeredFlag,
-        Slow = SlowZone,
-        Stopped = RacePaused,
-        VirtualSafetyCarStart = VirtualSafetyCar,
 
         // Race control states the feeds send that have no item of their own.
         RaceRestart = 27,
@@ -76,8 +69,6 @@ namespace LorroRix.StaticData
         Threshold = 49,
         PitStop = 50,
         Stint = 51,
-        Speed = RelativeTime,
-        PitIn = Gap,
         // Flags shown by their own icon.
         FLAG_GENERAL_BLACK = 52,
         FLAG_GENERAL_MEATBALL = 53,
@@ -88,27 +79,5 @@ namespace LorroRix.StaticData
         // A car's retirement.
         Retired = 58,
 
-        // Names the feeds and views use for the same items. StatusC1..C8 are the session states of
-        // the TSL feed (Yellow, Green, FCY, Red, Active, Pending, Finished, Complete).
-        None = Not_Defined, Undefined = Not_Defined, NotSpecified = Not_Defined, NO_FLAG = Not_Defined,
-        Start = RaceStart, SESSION_START = RaceStart, SessionName = RaceStart, StartRace = RaceStart, Session = RaceStart,
-        End = RaceFinished, EndOfSession = RaceFinished, SessionEnd = RaceFinished, EndingRace = RaceFinished,
-        FINISHED = RaceFinished, Track = RaceFinished, StatusC8 = RaceFinished,
-        SessionStopped = RacePaused,
-        Yellow = YellowFlag, FlagYellow = YellowFlag, FLAG_TRACK_YELLOW = YellowFlag, StatusC1 = YellowFlag,
-        Sc = SafetyCar, SafetyCarEnd = SafetyCar, FlagSafetyCar = SafetyCar, SC_EXPECTED_START = SafetyCar, Formation = SafetyCar,
-        LocalYellow = SlowZone, FlagDoubleYellow = SlowZone,
-        Fcy = FullCourseYellow, FullYellow = FullCourseYellow, FCYEnd = FullCourseYellow, FlagFullCourseYellow = FullCourseYellow,
-        FLAG_TRACK_FCY = FullCourseYellow, StatusC3 = FullCourseYellow,
-        Red = RedFlag, Rf = RedFlag, RED_FLAG = RedFlag, FlagRed = RedFlag, StatusC4 = RedFlag,
-        Green = GreenFlag, GREEN_FLAG = GreenFlag, Neutralized = GreenFlag, FlagGreen = GreenFlag, FLAG_GENERAL_GREEN = GreenFlag,
-        StatusC2 = GreenFlag, USE_SessionStart = GreenFlag,
-        Chequered = CheckeredFlag, Checkered = CheckeredFlag, CHECKERED = CheckeredFlag, Finished = CheckeredFlag, StatusC7 = CheckeredFlag,
-        StatusC6 = PendingSession,
-        SessionStart = ActiveSession, StatusC5 = ActiveSession,
-        FlagVirtualSafetyCar = VirtualSafetyCar, VSC_EXPECTED_START = VirtualSafetyCar,
-        FlagCode60 = Code60, FLAG_TRACK_CODE60 = Code60, FCYLongEnd = Code60,
-        FLAG_CAR_BLUE = BlueFlag,
-        FLAG_GENERAL_WHITE = White
     }
 }

@@ -7,7 +7,5 @@ namespace LorroRix.StaticData
     {
         Video = 0,
         Audio = 1,
-        // Name the video player uses for video streams.
-        Stream = Video
     }
 }

@@ -8,8 +8,5 @@ namespace LorroRix.StaticData
         None,
         SodaRacingEquipement,
         Caseliner,
-        // Names the pit board service uses.
-        Unknown = None,
-        Soda = SodaRacingEquipement
     }
 }

@@ -52,11 +52,6 @@ namespace LorroRix.StaticData
         A19 = 119,
         A20 = 120,
 
-        // Names the data streams use for the same speeds.
-        None = Not_Defined,
-        NO_SPEED = Not_Defined,
-        Speed1 = V1,
-        BestTripSpeed = VMax,
         /// <summary>
         /// Speeds at the start lines: StartLine n is 200 plus n.
         /// </summary>
@@ -64,10 +59,5 @@ namespace LorroRix.StaticData
         StartLine2 = 202,
         StartLine3 = 203,
         StartLine4 = 204,
-        // Names the views and graphs use for the speed points Vn and the top speed.
-        Sector1 = V1, Sector2 = V2, Sector3 = V3, Sector4 = V4, Sector5 = V5, Sector6 = V6, Sector7 = V7, Sector8 = V8, Sector9 = V9, Sector10 = V10,
-        Short1 = V1, Short2 = V2, Short3 = V3, Short4 = V4, Short5 = V5, Short6 = V6, Short7 = V7, Short8 = V8, Short9 = V9, Short10 = V10,
-        SpeedInt1 = V1, SpeedInt2 = V2, SpeedInt3 = V3, SpeedInt4 = V4, SpeedInt5 = V5,
-        Sector100 = VMax, Vmax = VMax, SpeedTrap = VMax
     }
 }

@@ -14,9 +14,5 @@ namespace LorroRix.StaticData
         MaxLapTime,
         [Description("Std deviation")]
         StandardDeviation,
-        // Names the stint graph uses for the same values.
-        LapMin = MinLapTime,
-        LapMax = MaxLapTime,
-        StdDev = StandardDeviation
     }
 }

@@ -85,12 +85,6 @@ namespace LorroRix.StaticData
         SpecialLap = 202,
         Pace = 203,
         Cordon = 204,
-        // Names the track model uses for the pit times.
-        PitIn = IN,
-        PitOut = OUT,
-        None = Not_Defined,
-        RegularLap = FL,
-        PitLap = FLBox,
         // Passings of a timing decoder line (several per lap are possible).
         TIMINGPASSING = 600,
         TIMINGPASSING_INIT = 601,
@@ -145,44 +139,5 @@ namespace LorroRix.StaticData
         // In/out records that are no pit passing: the car's current max lap number and its starting position.
         CurrentMaxLapNumber = 205,
         StartingPosition = 206,
-        // Other names of the intermediate times In.
-        Inter1 = I1, Inter2 = I2, Inter3 = I3, Inter4 = I4, Inter5 = I5, Inter6 = I6, Inter7 = I7, Inter8 = I8, Inter9 = I9, Inter10 = I10,
-        SplitTime1 = I1, SplitTime2 = I2, SplitTime3 = I3, SplitTime4 = I4, SplitTime5 = I5, SplitTime6 = I6, SplitTime7 = I7, SplitTime8 = I8, SplitTime9 = I9, SplitTime10 = I10,
-        Intermediary_001 = I1, InterTimeSector1 = I1, SECTOR1_CAR = I1, Sector01 = I1, Time1 = I1,
-        INTERSECTORPMORIGINAL = I1, Live = I1, FrontCamera = I1,
-        // Other names of the loop times Ln; X2 loops run from L1 (X2) to L49 (LAP_END).
-        Loop1 = L1, Loop2 = L2, Loop3 = L3, Loop4 = L4, Loop5 = L5, Loop6 = L6, Loop7 = L7, Loop8 = L8, Loop9 = L9, Loop10 = L10,
-        Loop11 = L11, Loop12 = L12, Loop13 = L13, Loop14 = L14, Loop15 = L15, Loop16 = L16, Loop17 = L17, Loop18 = L18, Loop19 = L19, Loop20 = L20,
-        Loop21 = L21, Loop22 = L22, Loop23 = L23, Loop24 = L24, Loop25 = L25, Loop26 = L26, Loop27 = L27, Loop28 = L28, Loop29 = L29, Loop30 = L30,
-        Loop31 = L31, Loop32 = L32, Loop33 = L33, Loop34 = L34, Loop35 = L35, Loop36 = L36, Loop37 = L37, Loop38 = L38, Loop39 = L39, Loop40 = L40,
-        Loop41 = L41, Loop42 = L42, Loop43 = L43, Loop44 = L44, Loop45 = L45, Loop46 = L46, Loop47 = L47, Loop48 = L48, Loop49 = L49,
-        LoopSTart = L1, LoopTime01 = L1, LoopTime0_20 = L1, SPEEDTRAP1_CAR = L1, LOOPPMORIGINAL = L1, X2 = L1, SpeedCamera = L1,
-        LoopSTartingTime = L49, LAP_END = L49,
-        // Other names of the extra section times XTRAFEED_In.
-        XtraSection1 = XTRAFEED_I1, XtraSection2 = XTRAFEED_I2, XtraSection3 = XTRAFEED_I3, XtraSection4 = XTRAFEED_I4, XtraSection5 = XTRAFEED_I5, XtraSection6 = XTRAFEED_I6, XtraSection7 = XTRAFEED_I7, XtraSection8 = XTRAFEED_I8, XtraSection9 = XTRAFEED_I9, XtraSection10 = XTRAFEED_I10,
-        XtraSectorTime1 = XTRAFEED_I1, XtraSectorTime2 = XTRAFEED_I2, XtraSectorTime3 = XTRAFEED_I3, XtraSectorTime4 = XTRAFEED_I4, XtraSectorTime5 = XTRAFEED_I5, XtraSectorTime6 = XTRAFEED_I6, XtraSectorTime7 = XTRAFEED_I7, XtraSectorTime8 = XTRAFEED_I8, XtraSectorTime9 = XTRAFEED_I9, XtraSectorTime10 = XTRAFEED_I10,
-        XtraSection_001 = XTRAFEED_I1, XtraInterTimeSector1 = XTRAFEED_I1, XTRA_SECTION_01 = XTRAFEED_I1,
-        SectorXtra01 = XTRAFEED_I1, S7ExtraSectionSTart = XTRAFEED_I1, S7ExtraSectionSTartingTime = XTRAFEED_I10,
-        // Other names of the 400 to 422 block (speed acquisition loops), first and last by number.
-        TIMEA18_2 = A18_2, TIMEA18_3 = A18_3, TIMES6_1 = S6_1, TIMES6_2 = S6_2, TIMEA6_1 = A6_1, TIMEA6_2 = A6_2, TIMEA6_3 = A6_3, TIMES7_1 = S7_1,
-        TIMES7_2 = S7_2, TIMEA7_1 = A7_1, TIMEA7_2 = A7_2, TIMEA7_3 = A7_3, TIMES8_1 = S8_1, TIMES8_2 = S8_2, TIMEA8_1 = A8_1, TIMEA8_2 = A8_2,
-        TIMEA8_3 = A8_3, TIMES9_1 = S9_1, TIMES9_2 = S9_2, TIMEA11_1 = A11_1, TIMEA11_2 = A11_2, TIMEA11_3 = A11_3, TIMEA18_1 = A18_1,
-        SPEEDLOOPPMORIGINAL = A18_2, KartSpeedStart_400 = A18_2, KartSpeedLastEnd_422 = A18_1,
-        // Other names of the lap time types: FL a lap, FLBox a lap through the pits.
-        Lap = FL, LapTime = FL, Laptime = FL, LAPTIME = FL, TO = FL, BestLapTime = FL, SpeedLoopTime = FL, SECTOR_10 = FL,
-        LapNonDisplay = FLBox,
-        // Other names of the pit in (IN), pit out (OUT, with the time spent in the pits) and special lap passings.
-        Pit = IN, Pitin = IN, In = IN, InTime = IN, TimeInPit = IN, PitIn_200 = IN, PitIN_Time = IN, CarInPit = IN, LIT = IN, OUTIN = IN,
-        Stop = OUT, Out = OUT, OutTime = OUT, OutLap = OUT, TimeOutPit = OUT, PitOut_201 = OUT, PitOutTm = OUT, PitIN_PitOUTTime = OUT,
-        CarOutOfPit = OUT, P1 = OUT, INOUT = OUT,
-        PitStopTime = SpecialLap, PitInSpecial_202 = SpecialLap, TimeStartPit = SpecialLap,
-        // Other names of the 300 block: car on track and the power modes (standard, fanboost, attack).
-        Finish_300 = CarOnTrack, LightOn = CarOnTrack, Standing_Lap = CarOnTrack,
-        FCY_301 = PowerModeStandard, PowerNeutral = PowerModeStandard, MS = PowerModeStandard, All = PowerModeStandard,
-        Toe_302 = PowerModeFanboost, FullLoadPass = PowerModeFanboost,
-        Cooling_303 = PowerModeAttack, PowerModePass = PowerModeAttack,
-        // Other names of no time type.
-        UnknowTimeType = Not_Defined, DEFAULT = Not_Defined, NOTHING = Not_Defined, NO_TIME = Not_Defined,
-        Reserved = Not_Defined, InvalidLap = Not_Defined
     }
 }

@@ -7,8 +7,5 @@ namespace LorroRix.StaticData
     {
         None = 0,
         AlkamelAnalysisCSV = 1,
-        // Names the import uses.
-        Non_Pris_En_Compte = None,
-        RCR = AlkamelAnalysisCSV
     }
 }

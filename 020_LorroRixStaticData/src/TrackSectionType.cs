@@ -29,21 +29,5 @@ namespace LorroRix.StaticData
         PitLane,
         KotRefComplete,
 
-        // Names the track model uses for the same sections.
-        IntermediateSection = Intermediary,
-        SpeedSection = Speed,
-        DecelerationSection = Acceleration,
-        PitinSection = IN,
-        PitoutSection = OUT,
-        FL = FinishLine,
-        // Names the track editor and position service use for the same sections.
-        StartFinish = FinishLine,
-        BoxInput = IN,
-        BoxOutput = OUT,
-        DetectionLoop = Marker,
-        TrackStart = Intermediary,
-        TrackSectionInOut = OUT,
-        TrackSectionTransistion = IN,
-        TrackSectionZone = CordonSection
     }
 }

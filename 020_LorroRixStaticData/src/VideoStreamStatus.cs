@@ -16,11 +16,5 @@ namespace LorroRix.StaticData
         Retrying = 5,
         Error = 6,
 
-        // Names the video service uses for the same states.
-        Idle = Stopped,
-        RecordingKO = Error,
-        WaitingRetry = Retrying,
-        Ready = Stopped,
-        Started = Recording
     }
 }

@@ -14,11 +14,5 @@ namespace LorroRix.StaticData
         Combobox = 7,
         // A check box item.
         CHECKBOX = 8,
-        // Names the custom views use for the same items.
-        TextBox = StringSingle, LABEL = StringSingle,
-        Button = StringMulti,
-        TEXTBOX = Numeric,
-        LinearModelChart = LinearModel, BUTTON_BOOLEAN = LinearModel,
-        CircularModelChart = CircularModel, BUTTON_INT = CircularModel
     }
 }

@@ -271,26 +271,26 @@ public sealed partial class MainApplication : AppBaseWpf
             }
 
             // The switch below always overwrites this value.
-            var mode = EConnectionMode.LocalHost;
+            var mode = EConnectionMode.ClientServer;
 
             // The match ignores case. Any value other than simulated or connected, including a
             // misspelling, falls back to LocalHost.
             switch (connectionMode.ToLowerInvariant())
             {
                 case "simulated":
-                    mode = EConnectionMode.Simulated;
+                    mode = EConnectionMode.StandAlone;
                     break;
                 case "connected":
-                    mode = EConnectionMode.Connected;
+                    mode = EConnectionMode.Remote;
                     break;
                 default:
-                    mode = EConnectionMode.LocalHost;
+                    mode = EConnectionMode.ClientServer;
                     break;
             }
 
             // Only Connected needs both serverIp and serverPort. Simulated and LocalHost go ahead
             // even when serverIp is empty.
-            if (mode == EConnectionMode.Connected && (string.IsNullOrEmpty(serverIp) || string.IsNullOrEmpty(serverPort)))
+            if (mode == EConnectionMode.Remote && (string.IsNullOrEmpty(serverIp) || string.IsNullOrEmpty(serverPort)))
             {
                 return false;
             }
@@ -298,7 +298,7 @@ public sealed partial class MainApplication : AppBaseWpf
             // Simulated and LocalHost always use 5598 and ignore serverPort. For example,
             // connectionMode=SIMULATED serverPort=6000 still connects on 5598.
             int port = 5598;
-            if (mode == EConnectionMode.Connected)
+            if (mode == EConnectionMode.Remote)
             {
                 // TryParse sets port to 0 on failure. The early return keeps that 0 from being
                 // used.

@@ -324,23 +324,23 @@ public sealed partial class LorroRixClientApp : AppBaseWpf
 
 			// Any mode text other than the three listed below keeps this default, so an unknown
 			// value still attempts a connection in StrategyEngine mode.
-			EConnectionMode eConnectionMode = EConnectionMode.StrategyEngine;
+			EConnectionMode eConnectionMode = EConnectionMode.StandAlone;
             // Matching is case-insensitive: "TCP", "Tcp" and "tcp" all select Tcp mode.
             switch (parameter2.ToLowerInvariant())
             {
                 case "see":
-                    eConnectionMode = EConnectionMode.StrategyEngine;
+                    eConnectionMode = EConnectionMode.StandAlone;
                     break;
                 case "local":
-                    eConnectionMode = EConnectionMode.Local;
+                    eConnectionMode = EConnectionMode.ClientServer;
                     break;
                 case "tcp":
-                    eConnectionMode = EConnectionMode.Tcp;
+                    eConnectionMode = EConnectionMode.Remote;
                     break;
             }
             // Tcp mode needs both a host and a port argument; without either the method returns
             // false and no connection is attempted.
-            if (eConnectionMode == EConnectionMode.Tcp && (string.IsNullOrEmpty(parameter) || string.IsNullOrEmpty(text)))
+            if (eConnectionMode == EConnectionMode.Remote && (string.IsNullOrEmpty(parameter) || string.IsNullOrEmpty(text)))
 			{
 				return false;
 			}
@@ -350,7 +350,7 @@ public sealed partial class LorroRixClientApp : AppBaseWpf
 			// for example "tcp" with a port of "6000" connects on 6000, while "local" always uses
 			// 5598.
 			int result = 5598;
-			if (eConnectionMode == EConnectionMode.Tcp)
+			if (eConnectionMode == EConnectionMode.Remote)
 			{
 				// A port text that is not an integer aborts auto-connect instead of falling back
 				// to the default port.

@@ -63,12 +63,12 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                     // If a lap holds several pit-ins or pit-outs, the last in list order wins.
                     foreach (InOutTime ioc in inOut)
                     {
-                        if (ioc.TimeType == TimeType.PitIn)
+                        if (ioc.TimeType == TimeType.IN)
                         {
                             this.lastIn = ioc;
                             lastInOut = ioc;
                         }
-                        if (ioc.TimeType == TimeType.PitOut)
+                        if (ioc.TimeType == TimeType.OUT)
                         {
                             this.lastOut = ioc;
                             lastCarIn = ioc;

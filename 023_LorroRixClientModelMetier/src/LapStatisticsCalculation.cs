@@ -30,7 +30,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
     private long bestLaptimeId = 0;
     private Int32 bestLapNumber = 0;
     private double bestLaptimeRacetime = 0;
-    private TimeType mLastCalculatedBLimeTimeType = TimeType.All;
+    private TimeType mLastCalculatedBLimeTimeType = TimeType.PowerModeStandard;
     private double currentSumLaptimes = 0;
     private Int32 nbSpecialLap = 0;
     /// <summary>
@@ -195,7 +195,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                                 inAndOutsTimeForStatsTriee[v + 1] : null;
 
                             //Calculs seulement sur le permier passages POWER /FULL LOAD
-                            if (tminOut.TimeType == TimeType.PowerModePass || tminOut.TimeType == TimeType.FullLoadPass)
+                            if (tminOut.TimeType == TimeType.PowerModeAttack || tminOut.TimeType == TimeType.PowerModeFanboost)
                             {
                                 curPowerModeFl = 0;
                                 // The last pass has no successor, so it runs to the best lap's end
@@ -222,7 +222,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                                     }
                                 }
 
-                                if (tminOut.TimeType == TimeType.PowerModePass)
+                                if (tminOut.TimeType == TimeType.PowerModeAttack)
                                 {
                                     powerModePwr = (powerModePwr ?? 0) + curPowerModeFl;
                                 }
@@ -263,17 +263,17 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                         // FullLoadPass.
                         if(ratioPowerModeFL==0 && ratioPowerModePW== 0)
                         {
-                            this.mLastCalculatedBLimeTimeType = TimeType.All;
+                            this.mLastCalculatedBLimeTimeType = TimeType.PowerModeStandard;
                         }
                         else
                         {
                             if (ratioPowerModePW > ratioPowerModeFL)
                             {
-                                this.mLastCalculatedBLimeTimeType = TimeType.PowerModePass;
+                                this.mLastCalculatedBLimeTimeType = TimeType.PowerModeAttack;
                             }
                             else
                             {
-                                this.mLastCalculatedBLimeTimeType = TimeType.FullLoadPass;
+                                this.mLastCalculatedBLimeTimeType = TimeType.PowerModeFanboost;
                             }
                         }                            
                     }

@@ -129,8 +129,8 @@ namespace LorroRix.Client.ModelMetier
 			{ 
 				get 
 				{
-					return (_srvWcfClient.ConnectionMode == EConnectionMode.Local ||
-							_srvWcfClient.ConnectionMode == EConnectionMode.Standalone) ? MvpUserLevel.Administrator : MvpUserLevel.User;
+					return (_srvWcfClient.ConnectionMode == EConnectionMode.ClientServer ||
+							_srvWcfClient.ConnectionMode == EConnectionMode.StandAlone) ? MvpUserLevel.Admin : MvpUserLevel.User;
 				}
 			}
 
@@ -865,7 +865,7 @@ namespace LorroRix.Client.ModelMetier
 				this._srvServerConfig.AskGetServerConfig(true);
 
 				LorroRixConfig config = this.ConfigServerManager.GetConfig();
-				if (this.SrvWcfClient.ConnectionMode == EConnectionMode.Online)
+				if (this.SrvWcfClient.ConnectionMode == EConnectionMode.Remote)
 				{
 					if (this.ConfigMng.FollowCurrentSession && config != null)
 					{

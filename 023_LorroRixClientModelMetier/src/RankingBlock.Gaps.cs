@@ -35,11 +35,11 @@ internal sealed partial class RankingBlock
         LapTime lapLine = lapCount > 0 ? Model.LapTimeManager.GetAllLapTimeByCarSessionLapNumber(carId, sessionId, lapCount) : null;
         if (lapLine != null)
         {
-            points.Add(new(lapLine.RaceTime, TimeType.DEFAULT));
+            points.Add(new(lapLine.RaceTime, TimeType.Not_Defined));
         }
         foreach (var inter in Model.InterManager.GetAllInterTimesByCarSessionAndLapNumber(carId, sessionId, lapCount + 1) ?? [])
         {
-            if (inter.TimeType <= TimeType.LoopSTartingTime && inter.RaceTime <= raceTime && (lapLine == null || inter.RaceTime > lapLine.RaceTime))
+            if (inter.TimeType <= TimeType.L49 && inter.RaceTime <= raceTime && (lapLine == null || inter.RaceTime > lapLine.RaceTime))
             {
                 points.Add(new(inter.RaceTime, inter.TimeType));
             }

@@ -70,7 +70,7 @@ internal sealed partial class RankingBlock : CalculationBlocBase
                     driverId = carResult.LaptimeResult.CurrentDriverId;
                 }
                 var signLaps = 0.0;
-                var minIntertime = TimeType.DEFAULT;
+                var minIntertime = TimeType.Not_Defined;
                 InterTime min = null;
                 if (carResult.InterTimeResult != null)
                 {

@@ -67,7 +67,7 @@ internal sealed class StintCalculation : CalculationBlocBase
 
                     // A last lap of type IN or OUTIN ends its stint in the pits, so the next stint
                     // cannot continue it.
-                    if (lastLap.LapType != LapType.IN && lastLap.LapType != LapType.OUTIN)
+                    if (lastLap.LapType != LapType.In && lastLap.LapType != LapType.Out_In)
                     {
                         bool isLapInAvailable = lap.PitInfos?.PitInRacetime is double pitInTime && pitInTime > 0;
                         bool isLapOutAvailable = lap.PitInfos?.PitOutRacetime is double pitOutTime && pitOutTime > 0;
@@ -156,7 +156,7 @@ internal sealed class StintCalculation : CalculationBlocBase
             {
                 double lapPitInTime = -1;
                 double lapPitOutTime = -1;
-                LapType lapType = LapType.NORMAL;
+                LapType lapType = LapType.Normal;
 
                 Action checkPitIn = () =>
                 {
@@ -240,15 +240,15 @@ internal sealed class StintCalculation : CalculationBlocBase
                 // before in gives OUTIN.
                 if (lapPitInTime >= 0 && lapPitOutTime >= 0)
                 {
-                    lapType = lapPitInTime < lapPitOutTime ? LapType.INOUT : LapType.OUTIN;
+                    lapType = lapPitInTime < lapPitOutTime ? LapType.In_Out : LapType.Out_In;
                 }
                 else if (lapPitInTime >= 0 && lapPitOutTime < 0)
                 {
-                    lapType = LapType.IN;
+                    lapType = LapType.In;
                 }
                 else if (lapPitInTime < 0 && lapPitOutTime >= 0)
                 {
-                    lapType = LapType.OUT;
+                    lapType = LapType.Out;
                 }
 
                 if (!_currentStint.GetLaptimes().Any(l => l.LapNumber == context.CurrentLap.LapNumber))
@@ -273,7 +273,7 @@ internal sealed class StintCalculation : CalculationBlocBase
 
                 if (!_currentStint.GetLaptimes().Any(l => l.LapNumber == context.CurrentLap.LapNumber))
                 {
-                    _currentStint.GetLaptimes().Add(new LapInfo((Int64)context.CurrentLap.LapNumber, LapType.NORMAL, context.CurrentLap.LapNumber));
+                    _currentStint.GetLaptimes().Add(new LapInfo((Int64)context.CurrentLap.LapNumber, LapType.Normal, context.CurrentLap.LapNumber));
                 }
 
                 StintAccumulator currentEntry = _currentStint;

@@ -93,10 +93,10 @@ namespace LorroRix.Client.Presenter
             _changedDriverIds = new List<long>();
 
             SubscribeMvpMsg(AppMsg.RefreshData, MsgPriority.Normal);
-            SubscribeMvpMsg(ModelMetier.rPresenter.Msg_M2V_UpdateCars, MsgPriority.High);
-            SubscribeMvpMsg(ModelMetier.LorroRixMsgType.WcfMsgDeleteCarsResult, MsgPriority.High);
-            SubscribeMvpMsg(ModelMetier.CstRC.MPV_SET_DRIVERS, MsgPriority.High);
-            SubscribeMvpMsg(ModelMetier.MessageDefaultIDs.MVP_MSG_DRIVERSDELETED, MsgPriority.High);
+            SubscribeMvpMsg(ModelMetier.rPresenter.Msg_M2V_UpdateCars, MsgPriority.Before);
+            SubscribeMvpMsg(ModelMetier.LorroRixMsgType.WcfMsgDeleteCarsResult, MsgPriority.Before);
+            SubscribeMvpMsg(ModelMetier.CstRC.MPV_SET_DRIVERS, MsgPriority.Before);
+            SubscribeMvpMsg(ModelMetier.MessageDefaultIDs.MVP_MSG_DRIVERSDELETED, MsgPriority.Before);
         }
 
         public bool HasChanges
@@ -627,7 +627,7 @@ namespace LorroRix.Client.Presenter
                     // Lane, whatever was chosen.
                     if (track != null && track.IsFLoutsideINOUT)
                     {
-                        updateCar.PitPosition = CarPitStopPosition.Lane;
+                        updateCar.PitPosition = CarPitStopPosition.FL_IN_PIT_OUT;
                     }
 
                     if (_currentCar.Ghosts != null)
@@ -936,11 +936,11 @@ namespace LorroRix.Client.Presenter
         {
             // The default pit position depends on the license. A track with IsFLoutsideINOUT
             // always overrides it to Lane.
-            CarPitStopPosition carPitStopPosition = LicenseInformation.Instance.IsWrxLicense ? CarPitStopPosition.Lane : CarPitStopPosition.Box;
+            CarPitStopPosition carPitStopPosition = LicenseInformation.Instance.IsWrxLicense ? CarPitStopPosition.FL_IN_PIT_OUT : CarPitStopPosition.IN_PIT_FL_OUT;
             var track = _srvTrack.GetEventTrack(_srvContext.CurrentEventId);
             if (track != null && track.IsFLoutsideINOUT)
             {
-                carPitStopPosition = CarPitStopPosition.Lane;
+                carPitStopPosition = CarPitStopPosition.FL_IN_PIT_OUT;
             }
 
             var newCar = new CarViewModel {

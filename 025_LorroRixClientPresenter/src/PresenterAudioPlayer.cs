@@ -82,11 +82,11 @@ namespace LorroRix.Client.Presenter
             mSrvCar = srvCar;
             mSrvClient = srvClient;
 
-            mSelectedXAxisType = AxisType.Date;
+            mSelectedXAxisType = AxisType.TimeOfTheDay;
 
             mXAxisTypes.Add(new Tuple<AxisType, string>(
-                AxisType.Date,
-                AxisType.Date.GetEnumDescription()));
+                AxisType.TimeOfTheDay,
+                AxisType.TimeOfTheDay.GetEnumDescription()));
 
             mXAxisTypes.Add(new Tuple<AxisType, string>(
                 AxisType.RaceTime,
@@ -100,7 +100,7 @@ namespace LorroRix.Client.Presenter
 
             SubscribeMvpMsg(MVPMessages.EventChanged);
             SubscribeMvpMsg(MVPMessages.EventChangedUiRefresh);
-            SubscribeMvpMsg(MVPMessages.EventGroupChanged, MsgPriority.High);
+            SubscribeMvpMsg(MVPMessages.EventGroupChanged, MsgPriority.Before);
             SubscribeMvpMsg(MVPMessages.EventGroupChangedUiRefresh);
             SubscribeMvpMsg(MVPMessages.EventSessionsActivationChanged);
             SubscribeMvpMsg(MVPMessages.EventVideoStreamProcessEnded);
@@ -274,7 +274,7 @@ namespace LorroRix.Client.Presenter
             }
         }
 
-        public bool IsRefreshAnalysisAllowed { get { return mSrvClient.UserLevel == MvpUserLevel.Administrator; } }
+        public bool IsRefreshAnalysisAllowed { get { return mSrvClient.UserLevel == MvpUserLevel.Admin; } }
 
         #endregion
 
@@ -871,7 +871,7 @@ namespace LorroRix.Client.Presenter
                 mRunoutCts.Cancel();
             }
 
-            var lRaceState = mSrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Race;
+            var lRaceState = mSrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started;
 
             // Replay-live is offered only when the source is live but the race is not running.
             // Setting this property also stops any replay-live in progress.
@@ -1103,7 +1103,7 @@ namespace LorroRix.Client.Presenter
                 // a width.
                 if (mSrvRaceTime.RaceTimeViewModel.RaceTime < 1000)
                 {
-                    if (mSession.DurationType == DurationType.TimeBased)
+                    if (mSession.DurationType == DurationType.Duration)
                     {
                         mRaceEndTime = mRaceEndTime.AddMinutes(mSession.SessionDuration);
                     }

@@ -69,13 +69,13 @@ namespace LorroRix.Client.Presenter
             _srvEventSession = srvEventSession;
             _srvCarSelection = srvCarSelection;
 
-            SubscribeMvpMsg(C.MsgMVP_YEAR_CHANGED, MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_RACE_CHANGED, MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_EVENT_CHANGED, MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_SELECTED_SESSION_EVT_CHANGED,MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_CARS_CHANGED, MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_DRIVERS_CHANGED, MsgPriority.Medium);
-            SubscribeMvpMsg(C.MsgMVP_DATA_SESSION_INITIALIZED, MsgPriority.Medium);
+            SubscribeMvpMsg(C.MsgMVP_YEAR_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_RACE_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_EVENT_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_SELECTED_SESSION_EVT_CHANGED,MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_CARS_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_DRIVERS_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(C.MsgMVP_DATA_SESSION_INITIALIZED, MsgPriority.Normal);
         }
         #endregion
 
@@ -208,7 +208,7 @@ namespace LorroRix.Client.Presenter
                 var session = _srvEventSession.SessionMng.GetValue(_currentSessionId);
                 // A session that is not known leaves the session type as Undefined instead of
                 // throwing.
-                _sessionType = session?.SessionType ?? SessionType.Undefined;
+                _sessionType = session?.SessionType ?? SessionType.Not_Defined;
                 _showExtrapolated = false;
 
                 // Refresh(false) runs Initialize on the calling thread. DoRefresh uses this form.
@@ -687,7 +687,7 @@ namespace LorroRix.Client.Presenter
             {
                 // Only lap-number and time-hack axes are re-sorted. Other axes keep the order the
                 // rows were loaded in.
-                if (_selectedXAxisType == AxisType.LapNumber || _selectedXAxisType == AxisType.TimeHack)
+                if (_selectedXAxisType == AxisType.LapNumber || _selectedXAxisType == AxisType.Sorted)
                 {
                     SortData();
                 }

@@ -70,13 +70,13 @@ namespace LorroRix.Client.Presenter
             ProcessActions.Add(MSG_CARSELECTIONCHANGED, DoSelectCarOrDriver);
             ProcessActions.Add(MSG_DRIVERSELECTIONCHANGED, DoSelectCarDriver);
 
-            SubscribeMvpMsg(MSG_DRIVERCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_CARCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_CARNUMBERCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_CARCLASSCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_CARSELECTIONCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_DRIVERSELECTIONCHANGED, MsgPriority.High);
-            SubscribeMvpMsg(MSG_DRIVERCURRENTDRIVERCHANGED, MsgPriority.High);
+            SubscribeMvpMsg(MSG_DRIVERCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_CARCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_CARNUMBERCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_CARCLASSCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_CARSELECTIONCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_DRIVERSELECTIONCHANGED, MsgPriority.Before);
+            SubscribeMvpMsg(MSG_DRIVERCURRENTDRIVERCHANGED, MsgPriority.Before);
         }
 
         #endregion

@@ -43,14 +43,14 @@ public class PresenterConfigClient : PresenterBaseWpf<IViewClientConfig>
         {
             // This writes to the live config manager, not to the edited copy, so the value holds
             // even if the dialog is cancelled.
-            this.srvConfig.ConfigMng!.StrategyEngineInstanceType = StrategyEngineInstanceType.Internal;
+            this.srvConfig.ConfigMng!.StrategyEngineInstanceType = StrategyEngineInstanceType.Not_Defined;
             // Read-only and browsable flags are set on the LorroRixClientConfig type, not on one
             // instance, so they stay in force for every later editor of that type.
             PropertyTools.SetReadOnlyAttributeProperty(typeof(LorroRixClientConfig), nameof(LorroRixClientConfig.StrategyEngineInstanceType), true);
         }
 
         // Read after the remote override, so in remote mode this is always false.
-        bool isExternal = this.srvConfig.ConfigMng!.StrategyEngineInstanceType == StrategyEngineInstanceType.External;
+        bool isExternal = this.srvConfig.ConfigMng!.StrategyEngineInstanceType == StrategyEngineInstanceType.Custom;
 
         if (!LicenseInformation.Instance.GetPermission(LorroRixPermissions.Wpf_StrategyEngine))
         {
@@ -65,7 +65,7 @@ public class PresenterConfigClient : PresenterBaseWpf<IViewClientConfig>
             // options that edit it are hidden.
             if (isExternal)
             {
-                this.srvConfig.ConfigMng.StrategyEngineInstanceType = StrategyEngineInstanceType.Internal;
+                this.srvConfig.ConfigMng.StrategyEngineInstanceType = StrategyEngineInstanceType.Not_Defined;
             }
         }
         else
@@ -117,18 +117,18 @@ public class PresenterConfigClient : PresenterBaseWpf<IViewClientConfig>
     {
         // Clamps values the licence or mode no longer allows before comparing. A value changed
         // this way counts as a change.
-        if (!View.AllowExternalStrategyEngine && Config!.StrategyEngineInstanceType == StrategyEngineInstanceType.External)
+        if (!View.AllowExternalStrategyEngine && Config!.StrategyEngineInstanceType == StrategyEngineInstanceType.Custom)
         {
-            Config.StrategyEngineInstanceType = StrategyEngineInstanceType.Internal;
+            Config.StrategyEngineInstanceType = StrategyEngineInstanceType.Not_Defined;
         }
 
         // The Light variants depend on AllowInternalStrategyEngine. If it is false they fall back
         // to Internal.
         if (!View.AllowInternalStrategyEngine)
         {
-            if (Config!.StrategyEngineInstanceType == StrategyEngineInstanceType.InternalLight || Config.StrategyEngineInstanceType == StrategyEngineInstanceType.ExternalLight)
+            if (Config!.StrategyEngineInstanceType == StrategyEngineInstanceType.Endurance || Config.StrategyEngineInstanceType == StrategyEngineInstanceType.Zenvetor)
             {
-                Config.StrategyEngineInstanceType = StrategyEngineInstanceType.Internal;
+                Config.StrategyEngineInstanceType = StrategyEngineInstanceType.Not_Defined;
             }
         }
 
@@ -139,7 +139,7 @@ public class PresenterConfigClient : PresenterBaseWpf<IViewClientConfig>
         // External exe path and args are cleared for any non-External type. Because this runs
         // before the comparison, switching away from External also counts as an external strategy
         // change.
-        if (Config.StrategyEngineInstanceType != StrategyEngineInstanceType.External)
+        if (Config.StrategyEngineInstanceType != StrategyEngineInstanceType.Custom)
         {
             Config.ExternalStrategyExePath = null;
             Config.ExternalStrategyExeArgs = null;

@@ -76,7 +76,7 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
 
             // Choosing Local always resets the address to localhost, so setting the mode after the
             // address overwrites it.
-            if (value == EConnectionMode.Local)
+            if (value == EConnectionMode.ClientServer)
             {
                 ServerAddress = "localhost";
             }
@@ -259,7 +259,7 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
 
         // In Local mode the server's own config file takes priority for the port. The last saved
         // port is used only when that file is missing or unreadable.
-        if (ConnectionModeSelected == EConnectionMode.Local)
+        if (ConnectionModeSelected == EConnectionMode.ClientServer)
         {
             LorroRixConfig? serverConfig = null;
             string serverConfigPath = PathTools.GetApplicationLocalAppDataPath("LorroRix", false);
@@ -291,7 +291,7 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
         {
             IsRemoteModeAllowed = false;
             IsServerModeAllowed = false;
-            this.connectionMode = EConnectionMode.Standalone;
+            this.connectionMode = EConnectionMode.StandAlone;
         }
         else
         {
@@ -364,7 +364,7 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
 
                 goto default;
 
-            case EConnectionMode.Local:
+            case EConnectionMode.ClientServer:
                 if (ServerPort == 0)
                 {
                     IsError = true;

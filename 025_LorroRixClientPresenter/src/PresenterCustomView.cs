@@ -50,14 +50,14 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
         _srvCustomFieldValue = srvCustomFieldValue;
         _srvTimes = srvTime;
         _displayItems = new ObservableCollection<DisplayItemBase>();
-        SubscribeMvpMsg("mMsgGuiActiveLicenseChanged", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgGuiNewContextEvent", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgGuiNewContextSession", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgGuiTimingNewLaptime", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgDbEvtSetCustomViews", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgDbEvtDeleteCustomViews", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgDbEvtDeleteCars", MsgPriority.Higher);
-        SubscribeMvpMsg("mMsgGuiLapHistorySelectionChanged", MsgPriority.Higher);
+        SubscribeMvpMsg("mMsgGuiActiveLicenseChanged", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgGuiNewContextEvent", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgGuiNewContextSession", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgGuiTimingNewLaptime", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgDbEvtSetCustomViews", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgDbEvtDeleteCustomViews", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgDbEvtDeleteCars", MsgPriority.Before);
+        SubscribeMvpMsg("mMsgGuiLapHistorySelectionChanged", MsgPriority.Before);
         SubscribeMvpMsg("mMsgGuiTimingDataInitialized", MsgPriority.Normal);
         SubscribeMvpMsg("mMsgGuiAllCustomFieldValuesChanged", MsgPriority.Normal);
         SubscribeMvpMsg("mMsgGuiAllCustomFieldValuesRGBChanged", MsgPriority.Normal);
@@ -587,8 +587,8 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             _isUpdatingDisplay = true;
             switch (aItem.ViewItemType)
             {
-                case ViewItemType.TextBox:
-                case ViewItemType.Button:
+                case ViewItemType.StringSingle:
+                case ViewItemType.StringMulti:
                     var withValueBase1 = aItem as DisplayCustomFieldWithValueBase<string>;
                     switch (customField.ValueType)
                     {
@@ -654,13 +654,13 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                         : customField.DefaultNumberValue;
                     ((DisplayCustomFieldBase)displayNumericItem1).CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
-                case ViewItemType.LinearModelChart:
+                case ViewItemType.LinearModel:
                     DisplayLinearModelItem linearModelItem = aItem as DisplayLinearModelItem;
                     ((DisplayCustomFieldWithValueBase<double?>)(aItem as DisplayLinearModelItem)).Value =
                         aValue != null ? aValue.Value as double? : customField.DefaultNumberValue;
                     ((DisplayCustomFieldBase)linearModelItem).CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
-                case ViewItemType.CircularModelChart:
+                case ViewItemType.CircularModel:
                     DisplayCircularModelItem circularModelItem = aItem as DisplayCircularModelItem;
                     ((DisplayCustomFieldWithValueBase<double?>)(aItem as DisplayCircularModelItem)).Value =
                         aValue != null ? aValue.Value as double? : customField.DefaultNumberValue;

@@ -104,11 +104,11 @@ namespace LorroRix.Client.Presenter
 
             // Settings and calculation-ready messages are handled directly in OnMvpMsgreceived at
             // high priority. The other three go through the queue and the ProcessActions handlers.
-            this.SubscribeMvpMsg(AppMessageList.MsgCalculationIsReady, MsgPriority.High);
-            this.SubscribeMvpMsg(AppMessageList.MsgSettingModified, MsgPriority.High);
-            this.SubscribeMvpMsg(AppMessageList.MsgRefreshVisibleContent, MsgPriority.Medium);
-            this.SubscribeMvpMsg(AppMessageList.MsgDriverDataModified, MsgPriority.Low);
-            this.SubscribeMvpMsg(AppMessageList.MsgClassDataModified, MsgPriority.Low);
+            this.SubscribeMvpMsg(AppMessageList.MsgCalculationIsReady, MsgPriority.Before);
+            this.SubscribeMvpMsg(AppMessageList.MsgSettingModified, MsgPriority.Before);
+            this.SubscribeMvpMsg(AppMessageList.MsgRefreshVisibleContent, MsgPriority.Normal);
+            this.SubscribeMvpMsg(AppMessageList.MsgDriverDataModified, MsgPriority.After);
+            this.SubscribeMvpMsg(AppMessageList.MsgClassDataModified, MsgPriority.After);
         }
         #endregion
 

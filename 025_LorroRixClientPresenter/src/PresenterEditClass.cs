@@ -52,8 +52,8 @@ namespace LorroRix.Client.Presenter
             _data = new ObservableCollection<Class>();
 
             SubscribeMvpMsg(MvpMessages.MvpMessage_DataUpdateRequest);
-            SubscribeMvpMsg(WcfMessagesIdentifier.WcfMessageSetClassResult, MsgPriority.High);
-            SubscribeMvpMsg(WcfMessagesIdentifier.WcfMessageDeleteClassResult, MsgPriority.High);
+            SubscribeMvpMsg(WcfMessagesIdentifier.WcfMessageSetClassResult, MsgPriority.Before);
+            SubscribeMvpMsg(WcfMessagesIdentifier.WcfMessageDeleteClassResult, MsgPriority.Before);
         }
 
         public bool HasChanges

@@ -303,7 +303,7 @@ namespace LorroRix.Client.Presenter
 
 			switch (conf.DataStreamType)
 			{
-				case EDataStream.TslTiming:
+				case EDataStream.Tsl_Timing:
 
 					var timingConfig = conf as TslTimingDataStreamConfig;
 					
@@ -380,7 +380,7 @@ namespace LorroRix.Client.Presenter
 					
 					break;
 
-				case EDataStream.TslTimingOfficial:
+				case EDataStream.Tsl_Timing_Official:
 					
 					var tslTimingOfficialConfig = conf as TslTimingOfficialConfig;
 
@@ -463,11 +463,11 @@ namespace LorroRix.Client.Presenter
 					// information message.
 					if (!DateTimeHelper.LocalTimeOffset.HasValue)
 					{
-						View.DisplayMessage(ConstantMessagesNoticeResources.DATETIME_HELPER_NO_SERVER_TIMING, ConstantMessagesNoticeResources.DATETIME_HELPER_TOP_MESSAGE, ViewMessageType.Information);
+						View.DisplayMessage(ConstantMessagesNoticeResources.DATETIME_HELPER_NO_SERVER_TIMING, ConstantMessagesNoticeResources.DATETIME_HELPER_TOP_MESSAGE, ViewMessageType.Info);
 					}
 					break;
 
-				case EDataStream.Demo: break;
+				case EDataStream.Not_Defined: break;
 				default: break;
 			}
 
@@ -483,7 +483,7 @@ namespace LorroRix.Client.Presenter
 			if (currentConfig is not IDataStreamConfig conf) return;
 
 			var info = $"{conf.DataStreamType} (session {conf.SessionId}): {srvCtxSelector.CurrentDataStreamStatus}";
-			View.ViewDispatcher.BeginInvoke(new Action(() => View.DisplayMessage(nameof(EDataStream), info, ViewMessageType.Information)));
+			View.ViewDispatcher.BeginInvoke(new Action(() => View.DisplayMessage(nameof(EDataStream), info, ViewMessageType.Info)));
 		}
 
 		private void PerformBrowseFtp()

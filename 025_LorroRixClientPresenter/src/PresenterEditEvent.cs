@@ -429,7 +429,7 @@ namespace LorroRix.Client.Presenter
 						if(storedTrack!= null&& storedTrack.TrackId!= CurrentEvent.TrackId)
 						{
 							string trackMessage= $"You change the track of this event.{Environment.NewLine}Your sessions will be reset to the new track selected.{Environment.NewLine}All your sessions data as video streams, laps or participants will be lost.";
-							View.DisplayMessage("Track updated.", trackMessage, ViewMessageType.Information);
+							View.DisplayMessage("Track updated.", trackMessage, ViewMessageType.Info);
 						}
 					}
 

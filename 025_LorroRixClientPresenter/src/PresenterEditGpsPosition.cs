@@ -206,7 +206,7 @@ namespace LorroRix.Client.Presenter
 			}
 			else
 			{
-				SubscribeMvpMsg(MsgGpsChanged, MsgPriority.High);
+				SubscribeMvpMsg(MsgGpsChanged, MsgPriority.Before);
 			}
 		}
 

@@ -362,7 +362,7 @@ namespace LorroRix.Client.Presenter
                 // dereference _currentLap.
                 Comment = this._currentLap?.Comment;
 
-                var pitPos = CarPitStopPosition.After;
+                var pitPos = CarPitStopPosition.IN_PIT_FL_OUT;
                 if (car != null)
                 {
                     pitPos = car.PitPosition;
@@ -380,10 +380,10 @@ namespace LorroRix.Client.Presenter
                     case CarPitStopPosition.None:
                         lap = this._currentLap.LapNumber;
                         break;
-                    case CarPitStopPosition.Before:
+                    case CarPitStopPosition.IN_FL_PIT_OUT:
                         lap = hasInOutTime ? this._currentLap.LapNumber + 1 : this._currentLap.LapNumber;
                         break;
-                    case CarPitStopPosition.After:
+                    case CarPitStopPosition.IN_PIT_FL_OUT:
                         lap = hasInOutTime ? this._currentLap.LapNumber + 1 : this._currentLap.LapNumber;
                         break;
                     default:
@@ -602,7 +602,7 @@ namespace LorroRix.Client.Presenter
                         if (oldLaps.Item1 > 0)
                         {
                             var inout = inOutTimes != null
-                                ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item1 && c.TimeType == TimeType.InTime)
+                                ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item1 && c.TimeType == TimeType.IN)
                                 : null;
 
                             if (inout == null)
@@ -612,7 +612,7 @@ namespace LorroRix.Client.Presenter
                                     CarId = this._currentLap.CarId,
                                     SessionId = this._currentLap.SessionId,
                                     LapNumber = oldLaps.Item1,
-                                    TimeType = TimeType.InTime
+                                    TimeType = TimeType.IN
                                 };
                             }
                             else
@@ -634,7 +634,7 @@ namespace LorroRix.Client.Presenter
                         if (oldLaps.Item2 > 0)
                         {
                             var inout = inOutTimes != null
-                                ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item2 && c.TimeType == TimeType.OutTime)
+                                ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item2 && c.TimeType == TimeType.OUT)
                                 : null;
 
                             if (inout == null)
@@ -644,7 +644,7 @@ namespace LorroRix.Client.Presenter
                                     CarId = this._currentLap.CarId,
                                     SessionId = this._currentLap.SessionId,
                                     LapNumber = oldLaps.Item2,
-                                    TimeType = TimeType.OutTime
+                                    TimeType = TimeType.OUT
                                 };
                             }
                             else
@@ -818,7 +818,7 @@ namespace LorroRix.Client.Presenter
                         }
 
                         var inout = inOutTimes != null
-                            ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item1 && c.TimeType == TimeType.InTime)
+                            ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item1 && c.TimeType == TimeType.IN)
                             : null;
                         if (inout != null && oldLaps.Item3 > inout.RaceTime)
                         {
@@ -837,7 +837,7 @@ namespace LorroRix.Client.Presenter
                         }
 
                         var inout = inOutTimes != null
-                            ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item2 && c.TimeType == TimeType.OutTime)
+                            ? inOutTimes.FirstOrDefault(c => c.LapNumber == oldLaps.Item2 && c.TimeType == TimeType.OUT)
                             : null;
                         // The new out race time must not pass the stored out record's race time.
                         if (inout != null && oldLaps.Item4 > inout.RaceTime)
@@ -889,7 +889,7 @@ namespace LorroRix.Client.Presenter
         {
             var curLap = this._currentLap.LapNumber;
             var inOutTimes = _srvTimes.GetAllInOutTimesByCarAndSession(_currentLap.CarId, _currentLap.SessionId, false);
-            var chkInTime = inOutTimes != null && inOutTimes.Any(c => c.LapNumber == curLap && c.TimeType == TimeType.InTime);
+            var chkInTime = inOutTimes != null && inOutTimes.Any(c => c.LapNumber == curLap && c.TimeType == TimeType.IN);
             var hasInOutTheRest = inOutTimes != null && inOutTimes.Any(c => c.LapNumber >= curLap && c.TimeType != TimeType.CurrentMaxLapNumber && c.TimeType != TimeType.StartingPosition);
 
             // A pit being newly added has no stored records yet, so the stored-data checks are
@@ -902,7 +902,7 @@ namespace LorroRix.Client.Presenter
 
             var car = _srvCarDriver.CarMng.GetValue(_currentLap.CarId);
             var track = _srvTrack.GetEventTrack(this._srvCtxSelector.CurrentEventId);
-            var pitPos = CarPitStopPosition.After;
+            var pitPos = CarPitStopPosition.IN_PIT_FL_OUT;
             // Track pit-lane figures are in seconds and are scaled to milliseconds to match the
             // lap race times.
             double inT = track.TimeInPitlane * 1000;
@@ -942,7 +942,7 @@ namespace LorroRix.Client.Presenter
                     laptNewRt1 = rt + circT;
                     laptNewRt2 = rt + circT + pitT + outT; // outTime
                     break;
-                case CarPitStopPosition.Before: // Avant le box
+                case CarPitStopPosition.IN_FL_PIT_OUT: // Avant le box
                     lapN1 = curLap;
                     lapN2 = curLap + 1;
                     // Before the box: the in point is moved back by the larger of (pit minus out)
@@ -951,7 +951,7 @@ namespace LorroRix.Client.Presenter
                     laptNewRt1 = rt - Math.Max((pitT - outT), inT);
                     laptNewRt2 = rt + outT;
                     break;
-                case CarPitStopPosition.After: // Après le box
+                case CarPitStopPosition.IN_PIT_FL_OUT: // Après le box
                     lapN1 = curLap;
                     lapN2 = curLap + 1;
                     laptNewRt1 = rt - inT;

@@ -43,9 +43,9 @@ public class PresenterEditPitBoard
         // Server results arrive through these messages. A result of a preset save comes as
         // DisconnectClient and a result of a delete comes as DlgCancel, and both are handled in
         // OnMvpMsgreceived.
-        SubscribeMvpMsg(MsgBroker.DlgSave, MsgPriority.MediumHigh);
-        SubscribeMvpMsg(MsgBroker.DisconnectClient, MsgPriority.MediumHigh);
-        SubscribeMvpMsg(MsgBroker.DlgCancel, MsgPriority.MediumHigh);
+        SubscribeMvpMsg(MsgBroker.DlgSave, MsgPriority.Before);
+        SubscribeMvpMsg(MsgBroker.DisconnectClient, MsgPriority.Before);
+        SubscribeMvpMsg(MsgBroker.DlgCancel, MsgPriority.Before);
         SubscribeMvpMsg(MsgBroker.UpdateData, MsgPriority.Normal);
         SubscribeMvpMsg(MsgBroker.ClientConfigChanged, MsgPriority.Normal);
     }

@@ -70,7 +70,7 @@ namespace LorroRix.Client.Presenter
 
         public LorroRixConfig Config { get { return currentConfig; } set { currentConfig = value; } }
 
-        public Boolean IsReadOnly { get { return (mSrvWcfClient.UserLevel != MvpUserLevel.Administrator); } }
+        public Boolean IsReadOnly { get { return (mSrvWcfClient.UserLevel != MvpUserLevel.Admin); } }
 
         #endregion
 
@@ -153,7 +153,7 @@ namespace LorroRix.Client.Presenter
             // CloseView.
             if (wRestart)
             {
-                if (mSrvWcfClient.UserLevel == MvpUserLevel.Administrator)
+                if (mSrvWcfClient.UserLevel == MvpUserLevel.Admin)
                 {
                     System.Threading.Tasks.Task.Run(delegate { CloseAppProcess("LorroRix CONFIG UPDATE", true); });
                 }
@@ -197,7 +197,7 @@ namespace LorroRix.Client.Presenter
         private Boolean CanSaveConfigAction(Object aObj)
         {
             // The same administrator rule drives IsReadOnly.
-            return (mSrvWcfClient.UserLevel == MvpUserLevel.Administrator);
+            return (mSrvWcfClient.UserLevel == MvpUserLevel.Admin);
         }
 
         #endregion

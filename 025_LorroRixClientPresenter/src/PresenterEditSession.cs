@@ -43,8 +43,8 @@ namespace LorroRix.Client.Presenter
             mSrvClient = srvClient;
             // Both subscriptions are high priority. The save result message closes this view or
             // reloads it.
-            this.SubscribeMvpMsg(MsgIdSaveSession, MsgPriority.High);
-            this.SubscribeMvpMsg(MsgIdAskSaveSession, MsgPriority.High);
+            this.SubscribeMvpMsg(MsgIdSaveSession, MsgPriority.Before);
+            this.SubscribeMvpMsg(MsgIdAskSaveSession, MsgPriority.Before);
         }
 
         public Boolean HasChanges { get { return mHasChanges; } set { mHasChanges = value; OnPropertyChanged("HasChanges"); } }
@@ -220,8 +220,8 @@ namespace LorroRix.Client.Presenter
             {
                 // ByDistanceThenTime shows both fields. ByDistance shows only distance, and ByTime
                 // only duration.
-                PropertyTools.SetBrowsableAttributeProperty(typeof(Session), "SessionDistance", mCurrentSession.DurationType == DurationType.ByDistance || mCurrentSession.DurationType == DurationType.ByDistanceThenTime);
-                PropertyTools.SetBrowsableAttributeProperty(typeof(Session), "SessionDuration", mCurrentSession.DurationType == DurationType.ByTime || mCurrentSession.DurationType == DurationType.ByDistanceThenTime);
+                PropertyTools.SetBrowsableAttributeProperty(typeof(Session), "SessionDistance", mCurrentSession.DurationType == DurationType.Distance || mCurrentSession.DurationType == DurationType.DurationAndDistance);
+                PropertyTools.SetBrowsableAttributeProperty(typeof(Session), "SessionDuration", mCurrentSession.DurationType == DurationType.Duration || mCurrentSession.DurationType == DurationType.DurationAndDistance);
             }
             else
             {
@@ -295,19 +295,19 @@ namespace LorroRix.Client.Presenter
 
 
 
-            if (mCurrentSession.SessionType == SessionType.Unknown)
+            if (mCurrentSession.SessionType == SessionType.Not_Defined)
             {
                 View.DisplayMessage("Attention", "Veuillez renseigner le type de session.", ViewMessageType.Warning);
                 return false;
             }
 
-            if (mCurrentSession.DurationType == DurationType.Unknown)
+            if (mCurrentSession.DurationType == DurationType.Not_Defined)
             {
                 View.DisplayMessage("Attention", "Veuillez renseigner le type de durée.", ViewMessageType.Warning);
                 return false;
             }
 
-            if (mCurrentSession.DurationType == DurationType.ByDistance || mCurrentSession.DurationType == DurationType.ByDistanceThenTime)
+            if (mCurrentSession.DurationType == DurationType.Distance || mCurrentSession.DurationType == DurationType.DurationAndDistance)
             {
                 // Zero or negative values are rejected for any duration type that uses the field.
                 if (mCurrentSession.SessionDistance <= 0)
@@ -317,7 +317,7 @@ namespace LorroRix.Client.Presenter
                 }
             }
 
-            if (mCurrentSession.DurationType == DurationType.ByTime || mCurrentSession.DurationType == DurationType.ByDistanceThenTime)
+            if (mCurrentSession.DurationType == DurationType.Duration || mCurrentSession.DurationType == DurationType.DurationAndDistance)
             {
                 if (mCurrentSession.SessionDuration <= 0)
                 {

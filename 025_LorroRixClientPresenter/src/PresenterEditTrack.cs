@@ -54,7 +54,7 @@ namespace LorroRix.Client.Presenter
             m_tracks = new ObservableCollection<Track>();
             // Context changes are handled at high priority, so the editor is reset before ordinary
             // track updates are processed.
-            this.SubscribeMvpMsg(MvpMessages.msgMvpReceived, MsgPriority.High);
+            this.SubscribeMvpMsg(MvpMessages.msgMvpReceived, MsgPriority.Before);
             this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.DataTrack, MsgPriority.Normal);
             this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.EndOfDeleteTracks, MsgPriority.Normal);
         }
@@ -102,7 +102,7 @@ namespace LorroRix.Client.Presenter
                 m_current_track = value != null ? value.CreateWritableCopy<Track>() : null;
                 if (m_current_track != null && !value.TrackSections.IsNullOrEmpty())
                 {
-                    m_current_track.TrackSections = new ObservableCollection<TrackSection>(value.TrackSections.Where(i => i.TrackSectionType != TrackSectionType.DetectionLoop).Select(i => i.CreateWritableCopy<TrackSection>()));
+                    m_current_track.TrackSections = new ObservableCollection<TrackSection>(value.TrackSections.Where(i => i.TrackSectionType != TrackSectionType.Marker).Select(i => i.CreateWritableCopy<TrackSection>()));
                 }
 
                 TrackViewModel.Track = m_current_track;
@@ -387,7 +387,7 @@ namespace LorroRix.Client.Presenter
                         {
                             string theory = "The merge should be about loading the tracks and not about creating new objects";
                             Logger.Info(theory);
-                            View.DisplayMessage(theory, "Merge error", ViewMessageType.Debug);
+                            View.DisplayMessage(theory, "Merge error", ViewMessageType.Info);
 
                             track.Lock();
                             // New tracks are inserted at a position found from TrackName, which
@@ -670,7 +670,7 @@ namespace LorroRix.Client.Presenter
                 TrackSectionStart = 0,
                 TrackSectionEnd = 0,
                 TrackSectionName = "Start/Finish",
-                TrackSectionType = TrackSectionType.StartFinish,
+                TrackSectionType = TrackSectionType.FinishLine,
                 TrackSectionColor = System.Windows.Media.Colors.White.ToString()
             });
             new_track.TrackSections.Add(new TrackSection()
@@ -678,7 +678,7 @@ namespace LorroRix.Client.Presenter
                 TrackSectionStart = 0,
                 TrackSectionEnd = 0,
                 TrackSectionName = "BX Input",
-                TrackSectionType = TrackSectionType.BoxInput,
+                TrackSectionType = TrackSectionType.IN,
                 TrackSectionColor = System.Windows.Media.Colors.White.ToString()
             });
             new_track.TrackSections.Add(new TrackSection()
@@ -686,7 +686,7 @@ namespace LorroRix.Client.Presenter
                 TrackSectionStart = 0,
                 TrackSectionEnd = 0,
                 TrackSectionName = "BX Output",
-                TrackSectionType = TrackSectionType.BoxOutput,
+                TrackSectionType = TrackSectionType.OUT,
                 TrackSectionColor = System.Windows.Media.Colors.White.ToString()
             });
 
@@ -902,7 +902,7 @@ namespace LorroRix.Client.Presenter
 
                     // End checks apply only to detection loops. An end of 0 means the loop has no
                     // end, so start 50 and end 0 passes, while start 50 and end 20 fails.
-                    if (section.TrackSectionType == TrackSectionType.DetectionLoop)
+                    if (section.TrackSectionType == TrackSectionType.Marker)
                     {
                         if (section.TrackSectionEnd < 0)
                         {

@@ -190,7 +190,7 @@ namespace LorroRix.Client.Presenter
 
         private void OpenInformation(string message)
         {
-            View.DisplayMessage("Information", message, ViewMessageType.Information);
+            View.DisplayMessage("Information", message, ViewMessageType.Info);
         }
 
         private bool CanSave(object obj)

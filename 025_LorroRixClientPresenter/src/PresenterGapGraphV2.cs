@@ -65,13 +65,13 @@ namespace LorroRix.Client.Presenter
             // redraw is deferred through the timer.
             this.ProcessActions.Add(CconstantMsg.CalculationResultA, this.OnDoCalcResult);
 
-            SubscribeMvpMsg(CconstantMsg.RefreshRefCarList, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.RefLapChanged, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.RefreshLiveTimingData, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.ResultCalcBroadcastEvent, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.TimesChanged, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.CarDriverTimesUpdated, MsgPriority.Low);
-            SubscribeMvpMsg(CconstantMsg.CalculationResultA, MsgPriority.Low);
+            SubscribeMvpMsg(CconstantMsg.RefreshRefCarList, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.RefLapChanged, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.RefreshLiveTimingData, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.ResultCalcBroadcastEvent, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.TimesChanged, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.CarDriverTimesUpdated, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.CalculationResultA, MsgPriority.After);
         }
 
         #endregion
@@ -186,7 +186,7 @@ namespace LorroRix.Client.Presenter
             {
                 // The graph is shown only in qualifying sessions, but the data is still refreshed
                 // for every session type.
-                this.IsGraphVisible = this._dataSourceBuilder.SessionType == SessionType.QUALIFICATION;
+                this.IsGraphVisible = this._dataSourceBuilder.SessionType == SessionType.Qualification;
 
                 this.RefreshAllData();
             }

@@ -105,15 +105,15 @@ namespace LorroRix.Client.Presenter
             this.SubscribeMvpMsg(MsgObjRaceControlChanged, MsgPriority.Normal);
             this.SubscribeMvpMsg(MsgObjRefreshRow, MsgPriority.Normal);
 
-            this.SubscribeMvpMsg(MsgObjDataRowChanged, MsgPriority.Low);
-            this.SubscribeMvpMsg(MsgObjDataRowDeleted, MsgPriority.Low);
-            this.SubscribeMvpMsg(MsgObjDataRowNotCancelled, MsgPriority.Low);
+            this.SubscribeMvpMsg(MsgObjDataRowChanged, MsgPriority.After);
+            this.SubscribeMvpMsg(MsgObjDataRowDeleted, MsgPriority.After);
+            this.SubscribeMvpMsg(MsgObjDataRowNotCancelled, MsgPriority.After);
 
-            this.SubscribeMvpMsg(MsgObjLapEditorViewClosed, MsgPriority.Low);
-            this.SubscribeMvpMsg(MsgObjRaceItemDataChanged, MsgPriority.Lowest);
-            this.SubscribeMvpMsg(MsgObjRaceItemDataUpdated, MsgPriority.Lowest);
+            this.SubscribeMvpMsg(MsgObjLapEditorViewClosed, MsgPriority.After);
+            this.SubscribeMvpMsg(MsgObjRaceItemDataChanged, MsgPriority.After);
+            this.SubscribeMvpMsg(MsgObjRaceItemDataUpdated, MsgPriority.After);
 
-            this.SubscribeMvpMsg(MsgObjDataGridLayoutUpdated, MsgPriority.Lowest);
+            this.SubscribeMvpMsg(MsgObjDataGridLayoutUpdated, MsgPriority.After);
         }
         #endregion
         #region Props

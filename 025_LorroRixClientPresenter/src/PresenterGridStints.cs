@@ -85,13 +85,13 @@ namespace LorroRix.Client.Presenter
 
             // Context changes and logins are handled at once in OnMvpMsgreceived, while data
             // notifications go through the message queue and their ProcessActions.
-            SubscribeMvpMsg(WcfMsgNotifyContextUpdate.Id, MsgPriority.Logging);
-            SubscribeMvpMsg(MvpLabelMsg.ConnectionRemotingValidated, MsgPriority.Logging);
-            SubscribeMvpMsg(WcfMsgNotifyStintUpdate.Id, MsgPriority.ProcessMessage);
-            SubscribeMvpMsg(WcfMsgNotifyCarsUpdate.Id, MsgPriority.ProcessData);
-            SubscribeMvpMsg(WcfMsgNotifyRaceItemCreate.Id, MsgPriority.ProcessData);
-            SubscribeMvpMsg(WcfMsgNotifyRaceItemUpdate.Id, MsgPriority.ProcessData);
-            SubscribeMvpMsg(WcfMsgNotifyTrackConditionsUpdate.Id, MsgPriority.ProcessMessage);
+            SubscribeMvpMsg(WcfMsgNotifyContextUpdate.Id, MsgPriority.After);
+            SubscribeMvpMsg(MvpLabelMsg.ConnectionRemotingValidated, MsgPriority.After);
+            SubscribeMvpMsg(WcfMsgNotifyStintUpdate.Id, MsgPriority.Normal);
+            SubscribeMvpMsg(WcfMsgNotifyCarsUpdate.Id, MsgPriority.Normal);
+            SubscribeMvpMsg(WcfMsgNotifyRaceItemCreate.Id, MsgPriority.Normal);
+            SubscribeMvpMsg(WcfMsgNotifyRaceItemUpdate.Id, MsgPriority.Normal);
+            SubscribeMvpMsg(WcfMsgNotifyTrackConditionsUpdate.Id, MsgPriority.Normal);
         }
 
         public BindingList<StintViewModel> Data

@@ -78,11 +78,11 @@ namespace LorroRix.Client.Presenter
             instantSpeedSrv = srvInstantSpeed;
             timesSrv = srvTime;
             currentEventId = ctxSelectorSrv.CurrentEventId;
-            SubscribeMvpMsg(MvpMsgType.PerformReset, MsgPriority.High);
-            SubscribeMvpMsg(MvpMsgType.LaptimeCollectionChanged, MsgPriority.Regular);
-            SubscribeMvpMsg(MvpMsgType.SessionDeleted, MsgPriority.Regular);
-            SubscribeMvpMsg(MvpMsgType.TrackDelete, MsgPriority.High);
-            SubscribeMvpMsg(MvpMsgType.TrackSessionCarLaptimed, MsgPriority.Regular);
+            SubscribeMvpMsg(MvpMsgType.PerformReset, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsgType.LaptimeCollectionChanged, MsgPriority.Normal);
+            SubscribeMvpMsg(MvpMsgType.SessionDeleted, MsgPriority.Normal);
+            SubscribeMvpMsg(MvpMsgType.TrackDelete, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsgType.TrackSessionCarLaptimed, MsgPriority.Normal);
         }
 
         #endregion === Constructors & Destructor ================================================
@@ -881,7 +881,7 @@ namespace LorroRix.Client.Presenter
             {
                 if (selectedCar?.Data == null)
                 {
-                    this.View.DisplayMessage(Resources.Lang.W_InstantSpeed, Resources.Lang.I_InstantSpeed__CanNotCalculateInstantSpeedLack, ViewMessageType.Information);
+                    this.View.DisplayMessage(Resources.Lang.W_InstantSpeed, Resources.Lang.I_InstantSpeed__CanNotCalculateInstantSpeedLack, ViewMessageType.Info);
                     return;
                 }
             }

@@ -49,15 +49,15 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
         ProcessActions.Add(MsgSetSpeedAcs, OnMsgSetSpeedAcs);
         ProcessActions.Add(MsgSetCarOnTrack, OnMsgSetCarOnTrack);
 
-        SubscribeMvpMsg(MsgBeginSession, MsgPriority.Important);
-        SubscribeMvpMsg(MsgLoadSession, MsgPriority.Important);
-        SubscribeMvpMsg(MsgSetExtrapolation, MsgPriority.Important);
-        SubscribeMvpMsg(MsgLoadExtrapolation, MsgPriority.Important);
-        SubscribeMvpMsg(MsgSetInterTimes, MsgPriority.Important);
-        SubscribeMvpMsg(MsgAddInterTimes, MsgPriority.Important);
-        SubscribeMvpMsg(MsgSetLapTimes, MsgPriority.Important);
-        SubscribeMvpMsg(MsgSetSpeedAcs, MsgPriority.Important);
-        SubscribeMvpMsg(MsgSetCarOnTrack, MsgPriority.Important);
+        SubscribeMvpMsg(MsgBeginSession, MsgPriority.Before);
+        SubscribeMvpMsg(MsgLoadSession, MsgPriority.Before);
+        SubscribeMvpMsg(MsgSetExtrapolation, MsgPriority.Before);
+        SubscribeMvpMsg(MsgLoadExtrapolation, MsgPriority.Before);
+        SubscribeMvpMsg(MsgSetInterTimes, MsgPriority.Before);
+        SubscribeMvpMsg(MsgAddInterTimes, MsgPriority.Before);
+        SubscribeMvpMsg(MsgSetLapTimes, MsgPriority.Before);
+        SubscribeMvpMsg(MsgSetSpeedAcs, MsgPriority.Before);
+        SubscribeMvpMsg(MsgSetCarOnTrack, MsgPriority.Before);
     }
 
     /// <summary>
@@ -592,7 +592,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
     private void OnMsgSetLapTimes(List<object> args)
     {
         // Laptimes are handled only when the selected time type is the laptime.
-        if (args.IsNullOrEmpty() || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.LapTime))
+        if (args.IsNullOrEmpty() || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.FL))
         {
             return;
         }
@@ -674,7 +674,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
                         doUpdateGraph = true;
                     }
 
-                    if (item.LapType == LapType.PitInLap || item.LapType == LapType.PitOutLap || item.LapType == LapType.PitInOutLap)
+                    if (item.LapType == LapType.In || item.LapType == LapType.Out || item.LapType == LapType.In_Out)
                     {
                         if (_dataSourceBuilder.SelectedXAxisType != AxisType.PitStopTime && _dataSourceBuilder.SelectedXAxisType != AxisType.StopTime)
                         {
@@ -813,7 +813,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
     {
         // Extrapolated points are handled only when extrapolation is shown and the laptime type is
         // selected.
-        if (!_dataSourceBuilder.ShowExtrapolated || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.LapTime) || args.IsNullOrEmpty())
+        if (!_dataSourceBuilder.ShowExtrapolated || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.FL) || args.IsNullOrEmpty())
         {
             return;
         }

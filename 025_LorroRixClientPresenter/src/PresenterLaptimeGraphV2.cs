@@ -54,15 +54,15 @@ namespace LorroRix.Client.Presenter
             ProcessActions.Add(MSG.SpeedAcsAdd, AddSpeedAcTime);
             ProcessActions.Add(MsgLapUsedOrUnused, LapUsedOrUnused);
 
-            SubscribeMvpMsg(nameof(MsgLapAdded), MsgPriority.Sync);
-            SubscribeMvpMsg(nameof(MsgLapDel), MsgPriority.Sync);
-            SubscribeMvpMsg(nameof(MsgInterAdded), MsgPriority.Sync);
-            SubscribeMvpMsg(nameof(MsgInterPassAdded), MsgPriority.Sync);
-            SubscribeMvpMsg(MSG.InterAdded, MsgPriority.Sync);
-            SubscribeMvpMsg(MSG.InterPassAdded, MsgPriority.Sync);
-            SubscribeMvpMsg(MSG.LapAdded, MsgPriority.Sync);
-            SubscribeMvpMsg(MSG.SpeedAcsAdd, MsgPriority.Sync);
-            SubscribeMvpMsg(MsgLapUsedOrUnused, MsgPriority.Sync);
+            SubscribeMvpMsg(nameof(MsgLapAdded), MsgPriority.Normal);
+            SubscribeMvpMsg(nameof(MsgLapDel), MsgPriority.Normal);
+            SubscribeMvpMsg(nameof(MsgInterAdded), MsgPriority.Normal);
+            SubscribeMvpMsg(nameof(MsgInterPassAdded), MsgPriority.Normal);
+            SubscribeMvpMsg(MSG.InterAdded, MsgPriority.Normal);
+            SubscribeMvpMsg(MSG.InterPassAdded, MsgPriority.Normal);
+            SubscribeMvpMsg(MSG.LapAdded, MsgPriority.Normal);
+            SubscribeMvpMsg(MSG.SpeedAcsAdd, MsgPriority.Normal);
+            SubscribeMvpMsg(MsgLapUsedOrUnused, MsgPriority.Normal);
         }
 
         public ObservableCollection<Tuple<Enum, string>> TimeTypes => _dataSourceBuilder.TimeTypes;
@@ -502,7 +502,7 @@ namespace LorroRix.Client.Presenter
             {
                 return;
             }
-            if (!Equals(_dataSourceBuilder.SelectedTimeType, TimeType.Laptime))
+            if (!Equals(_dataSourceBuilder.SelectedTimeType, TimeType.FL))
             {
                 return;
             }
@@ -586,9 +586,9 @@ namespace LorroRix.Client.Presenter
                         }
                     }
 
-                    if (item.LapType == LapType.InProgress || item.LapType == LapType.InPit || item.LapType == LapType.InPitLaneOut)
+                    if (item.LapType == LapType.InProgress || item.LapType == LapType.In || item.LapType == LapType.Out_In)
                     {
-                        if (!(_dataSourceBuilder.SelectedXAxisType == AxisType.Time || _dataSourceBuilder.SelectedXAxisType == AxisType.Sector))
+                        if (!(_dataSourceBuilder.SelectedXAxisType == AxisType.RaceTime || _dataSourceBuilder.SelectedXAxisType == AxisType.Sector))
                         {
                             // Laps still running or ending in the pit lane get an extra row keyed
                             // by the negated lap number with no value, except on time and sector X
@@ -710,7 +710,7 @@ namespace LorroRix.Client.Presenter
         {
             // Extrapolated points are only drawn on the laptime graph and only when that option is
             // enabled.
-            if (!_dataSourceBuilder.ShowExtrapolated || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.Laptime) || dataAdd.IsNullOrEmpty())
+            if (!_dataSourceBuilder.ShowExtrapolated || !Equals(_dataSourceBuilder.SelectedTimeType, TimeType.FL) || dataAdd.IsNullOrEmpty())
             {
                 return;
             }
@@ -722,7 +722,7 @@ namespace LorroRix.Client.Presenter
                 {
                     // Only full, in-progress and pit laps are drawn as extrapolated points; other
                     // lap types are dropped before taking the lock.
-                    data.AddRange(lstLap.Where(x => x.LapType == LapType.Full || x.LapType == LapType.InProgress || x.LapType == LapType.InPit || x.LapType == LapType.InPitLaneOut));
+                    data.AddRange(lstLap.Where(x => x.LapType == LapType.Normal || x.LapType == LapType.InProgress || x.LapType == LapType.In || x.LapType == LapType.Out_In));
                 }
             }
 

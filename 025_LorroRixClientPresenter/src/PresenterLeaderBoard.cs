@@ -90,23 +90,23 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
         this.ProcessActions.Add(LAP_TIMES_CHANGED, ProcessLapTimesChanged);
         this.ProcessActions.Add(ModelMetier.Service.ServiceMsg.MsgRaceItems, ProcessReceiveRaceItems);
 
-        this.SubscribeMvpMsg(SET_RACE_PROVIDER_PROGPRESSINFO, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(UPDATE_PM_DEFINITION, MsgPriority.NORMAL);
-        this.SubscribeMvpMsg(LAP_TIMES_CHANGED, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgCars, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(FOLLOW_CAR_DRIVER_CHANGED, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated, MsgPriority.HIGH);
+        this.SubscribeMvpMsg(SET_RACE_PROVIDER_PROGPRESSINFO, MsgPriority.Before);
+        this.SubscribeMvpMsg(UPDATE_PM_DEFINITION, MsgPriority.Normal);
+        this.SubscribeMvpMsg(LAP_TIMES_CHANGED, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgCars, MsgPriority.Before);
+        this.SubscribeMvpMsg(FOLLOW_CAR_DRIVER_CHANGED, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.Consts.Mvp_PrivateInOutUpdated, MsgPriority.Before);
 
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgInterTimes, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLoopTimes, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(SET_LOOP_DEFINITIONS, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLapTimes, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgSpeedAcs, MsgPriority.HIGH);
-        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgRaceItems, MsgPriority.CRITICAL);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgInterTimes, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLoopTimes, MsgPriority.Before);
+        this.SubscribeMvpMsg(SET_LOOP_DEFINITIONS, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgLapTimes, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgSpeedAcs, MsgPriority.Before);
+        this.SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgRaceItems, MsgPriority.Major);
 
-        this.SubscribeMvpMsg(RACE_CONNECTION_STATE_CHANGED, MsgPriority.CRITICAL);
-        this.SubscribeMvpMsg(PUBLISH_DATASTREAM, MsgPriority.CRITICAL);
-        this.SubscribeMvpMsg(RESTART_COUNTINUE_INITIALYZE_DATA, MsgPriority.CRITICAL);
+        this.SubscribeMvpMsg(RACE_CONNECTION_STATE_CHANGED, MsgPriority.Major);
+        this.SubscribeMvpMsg(PUBLISH_DATASTREAM, MsgPriority.Major);
+        this.SubscribeMvpMsg(RESTART_COUNTINUE_INITIALYZE_DATA, MsgPriority.Major);
     }
 
     public CrossThreadObservableCollection<ObjectData.ViewModel.LaptimeViewModel> Data => dataSource.Data;
@@ -263,7 +263,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
                 case RACE_CONNECTION_STATE_CHANGED:
                     // Only the LOAD state reloads the board. Other connection states, or a missing
                     // or mistyped argument, are ignored.
-                    if (args != null && args is RaceTimeState && (RaceTimeState)args == RaceTimeState.LOAD)
+                    if (args != null && args is RaceTimeState && (RaceTimeState)args == RaceTimeState.Started)
                         this.Refresh();
                     break;
 
@@ -436,7 +436,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
 
                 // The first FINISHED or CHECKERED item in the batch order is used, and any later
                 // ones in the same batch are ignored.
-                if ((item.ItemType == ItemType.FINISHED) || (item.ItemType == ItemType.CHECKERED))
+                if ((item.ItemType == ItemType.RaceFinished) || (item.ItemType == ItemType.CheckeredFlag))
                 {
                     finishedItem = item;
                 }
@@ -559,7 +559,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
                         // them. Example: the row is on lap 5 and a lap 6 sector arrives, so the
                         // row moves to lap 6, is cleared, and then gets the new value at line 537.
                         // A lap 4 sector is still written at line 537, but nothing is reset.
-                        if (iTime.LapNumber > vm.LapNumber || ((iTime.LapNumber == vm.LapNumber) && (iTime.TimeType == TimeType.INTERSECTORPMORIGINAL)))
+                        if (iTime.LapNumber > vm.LapNumber || ((iTime.LapNumber == vm.LapNumber) && (iTime.TimeType == TimeType.I1)))
                         {
                             vm.LapNumber = iTime.LapNumber;
                             vm.ResetInterAndSpeedByLapNumber();
@@ -639,7 +639,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
                     {
                         // Loop cells reset on a newer lap, or on any LOOPPMORIGINAL time whatever
                         // its lap. A null LoopTime skips both the reset and the set at line 600.
-                        if ((vm.LoopTime is not null) && ((iTime.LapNumber > vm.LoopTime.LapNumber) || (iTime.TimeType == TimeType.LOOPPMORIGINAL)))
+                        if ((vm.LoopTime is not null) && ((iTime.LapNumber > vm.LoopTime.LapNumber) || (iTime.TimeType == TimeType.L1)))
                         {
                             vm.LoopTime.LapNumber = iTime.LapNumber;
                             vm.LoopTime.ResetLoops();
@@ -757,7 +757,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
                     {
                         // Same rule as the loop times, using SPEEDLOOPPMORIGINAL and the row's own
                         // lap counter for speed-acquisition loops.
-                        if ((vm.SpeedAccLoopTimes is not null) && ((sAc.LapNumber > vm.SpeedAccLoopTimes.LapNumber) || (sAc.TimeType == TimeType.SPEEDLOOPPMORIGINAL)))
+                        if ((vm.SpeedAccLoopTimes is not null) && ((sAc.LapNumber > vm.SpeedAccLoopTimes.LapNumber) || (sAc.TimeType == TimeType.A18_2)))
                         {
                             vm.SpeedAccLoopTimes.LapNumber = sAc.LapNumber;
                             vm.SpeedAccLoopTimes.ResetLoops();
@@ -933,7 +933,7 @@ public class PresenterLeaderBoard : PresenterAsyncWpf<IView.View.IViewLeaderBoar
                                 vm.LapNumber = ioInfo.LapNumber;
                             }
 
-                            if ((ioInfo.PitOutRacetime != null) && (ioInfo.CarStatus == CarStatus.NORMAL)) vm.ResetInterAndSpeed();
+                            if ((ioInfo.PitOutRacetime != null) && (ioInfo.CarStatus == CarStatus.Running)) vm.ResetInterAndSpeed();
 
                             if (serviceRaceTime.RaceTimeViewModel.IsLive == false)
                             {

@@ -84,20 +84,20 @@ namespace LorroRix.Client.Presenter
 
             // Data messages are only queued here and handled in batches by the handlers registered
             // above. Mode and preference switches are handled straight away in OnMvpMsgreceived.
-            SubscribeMvpMsg(MessageId.PROGRAM_SWITCH_CHRONO_MODE, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.PROGRAM_SWITCH_PREFERENCES_SETTINGS, MsgPriority.High);
+            SubscribeMvpMsg(MessageId.PROGRAM_SWITCH_CHRONO_MODE, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.PROGRAM_SWITCH_PREFERENCES_SETTINGS, MsgPriority.Before);
 
-            SubscribeMvpMsg(MessageId.WCF_MSG_MODEL_CALCULATION_RESULT, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_CARS_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_DRIVERS_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_INOUT_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_INTERTIMES_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_LOOPTIMES_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_LAPTIMES_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.WCF_MSG_SET_SPEEDACS_RESULTS, MsgPriority.Medium);
-            SubscribeMvpMsg(MessageId.PROGRAM_RACETIME_STATE_CHANGED, MsgPriority.Loose);
-            SubscribeMvpMsg(Mvp.MessageId.MODE_SWITCHED_TO_B, MsgPriority.Loose);
-            SubscribeMvpMsg(Mvp.MessageId.MODE_SWITCHED_TO_A, MsgPriority.Loose);
+            SubscribeMvpMsg(MessageId.WCF_MSG_MODEL_CALCULATION_RESULT, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_CARS_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_DRIVERS_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_INOUT_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_INTERTIMES_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_LOOPTIMES_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_LAPTIMES_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.WCF_MSG_SET_SPEEDACS_RESULTS, MsgPriority.Normal);
+            SubscribeMvpMsg(MessageId.PROGRAM_RACETIME_STATE_CHANGED, MsgPriority.After);
+            SubscribeMvpMsg(Mvp.MessageId.MODE_SWITCHED_TO_B, MsgPriority.After);
+            SubscribeMvpMsg(Mvp.MessageId.MODE_SWITCHED_TO_A, MsgPriority.After);
         }
 
         #region implement IPresenterLeaderBoard
@@ -299,7 +299,7 @@ namespace LorroRix.Client.Presenter
                     case MessageId.PROGRAM_RACETIME_STATE_CHANGED:
                         // Only a change into the Live race-time state reloads the board. Other
                         // states are ignored.
-                        if (args != null && args is RaceTimeState && (RaceTimeState)args == RaceTimeState.Live)
+                        if (args != null && args is RaceTimeState && (RaceTimeState)args == RaceTimeState.Started)
                         {
                             Refresh();
                         }
@@ -540,7 +540,7 @@ namespace LorroRix.Client.Presenter
                     // live time for the lap already shown also clears them. A non-live time for
                     // the current lap, or any time for an older lap, only writes its sector and
                     // keeps the other cells.
-                    if (interTime.LapNumber > car.LapNumber || (interTime.LapNumber == car.LapNumber && interTime.TimeType == TimeType.Live))
+                    if (interTime.LapNumber > car.LapNumber || (interTime.LapNumber == car.LapNumber && interTime.TimeType == TimeType.I1))
                     {
                         car.LapNumber = interTime.LapNumber;
                         car.ResetInterAndSpeed();
@@ -820,7 +820,7 @@ namespace LorroRix.Client.Presenter
                         {
                             vmCar.LapNumber = inOut.LapNumber;
                         }
-                        if (inOut.PitOutRacetime != null && inOut.CarStatus == CarStatus.Stop)
+                        if (inOut.PitOutRacetime != null && inOut.CarStatus == CarStatus.Running)
                         {
                             vmCar.ResetInterAndSpeed();
                         }

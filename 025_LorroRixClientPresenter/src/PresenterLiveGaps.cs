@@ -68,10 +68,10 @@ namespace LorroRix.Client.Presenter
             SubscribeMvpMsg(EMvpMessage.PitBoardLinked, MsgPriority.Normal);
             // Filter, pass-around, timing and zoom messages are subscribed at low priority.
             // Session, result, lap and pit-board messages are subscribed at normal priority.
-            SubscribeMvpMsg(EMvpMessage.LiveGap_ShowWatchedOnlyChanged, MsgPriority.Low);
-            SubscribeMvpMsg(EMvpMessage.LiveGap_RefCarPassAroundChanged, MsgPriority.Low);
-            SubscribeMvpMsg(EMvpMessage.Live_Times_Changed, MsgPriority.Low);
-            SubscribeMvpMsg(EMvpMessage.LiveGap_RangeZoomRequested, MsgPriority.Low);
+            SubscribeMvpMsg(EMvpMessage.LiveGap_ShowWatchedOnlyChanged, MsgPriority.After);
+            SubscribeMvpMsg(EMvpMessage.LiveGap_RefCarPassAroundChanged, MsgPriority.After);
+            SubscribeMvpMsg(EMvpMessage.Live_Times_Changed, MsgPriority.After);
+            SubscribeMvpMsg(EMvpMessage.LiveGap_RangeZoomRequested, MsgPriority.After);
         }
 
         public List<LiveGapViewModel> Data { get => _data; set { _data = value; OnPropertyChanged(); } }
@@ -334,8 +334,8 @@ namespace LorroRix.Client.Presenter
 
                   // Fanboost wins over attack when both flags are set. A lap with neither flag
                   // clears any earlier highlight.
-                  var highlightMode = info.PowerModeFanboostOn ? TrackCarHighlightMode.FanboostOn
-                    : info.PowerModeAttackOn ? TrackCarHighlightMode.AttackOn
+                  var highlightMode = info.PowerModeFanboostOn ? TrackCarHighlightMode.PowerModeFanBoost
+                    : info.PowerModeAttackOn ? TrackCarHighlightMode.PowerModeAttack
                     : TrackCarHighlightMode.None;
 
                   // Cars not in the chart and cars whose highlight already matches are skipped, so

@@ -117,16 +117,16 @@ namespace LorroRix.Client.Presenter
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_CARLIST, MsgPriority.Normal);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_RACETIME, MsgPriority.Normal);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_CARCONFIG, MsgPriority.Normal);
-            SubscribeMvpMsg(ConstantMessageMvp.UI_TRACK_REFRESH, MsgPriority.High);
+            SubscribeMvpMsg(ConstantMessageMvp.UI_TRACK_REFRESH, MsgPriority.Before);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_TIME, MsgPriority.Normal);
-            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_SESSION, MsgPriority.Low);
+            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_SESSION, MsgPriority.After);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_LAST_RACEMESSAGE, MsgPriority.Normal);
             SubscribeMvpMsg(ConstantMessageMvp.RAW_INOUTTIMES_AVAILABLE, MsgPriority.Normal);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_CURRENT_STATUS, MsgPriority.Normal);
-            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_DRIVER, MsgPriority.High);
-            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_TRACKTIME, MsgPriority.High);
+            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_DRIVER, MsgPriority.Before);
+            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_TRACKTIME, MsgPriority.Before);
             SubscribeMvpMsg(ConstantMessageMvp.UI_SET_RACEITEM, MsgPriority.Normal);
-            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_DATASTREAMCONFIG, MsgPriority.High);
+            SubscribeMvpMsg(ConstantMessageMvp.UI_SET_DATASTREAMCONFIG, MsgPriority.Before);
         }
 
         public override void LoadOptions(AtomPersistenceData persistenceData)
@@ -335,7 +335,7 @@ namespace LorroRix.Client.Presenter
 
                                 switch (time.TimeType)
                                 {
-                                    case TimeType.Pitin:
+                                    case TimeType.IN:
                                         {
                                             // On pit-in the car and all its ghosts are hidden and
                                             // its highlight is cleared.
@@ -358,9 +358,9 @@ namespace LorroRix.Client.Presenter
                                             break;
                                         }
 
-                                    case TimeType.Lap:
-                                    case TimeType.Standing_Lap:
-                                    case TimeType.OutLap:
+                                    case TimeType.FL:
+                                    case TimeType.CarOnTrack:
+                                    case TimeType.OUT:
                                     case TimeType.LastLap:
                                         // On a lap-type time a hidden car is shown again unless
                                         // retired; its ghosts are shown whenever the car is
@@ -471,7 +471,7 @@ namespace LorroRix.Client.Presenter
 
         private void StartOrStopTimer()
         {
-            if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.WaitingForLight)
+            if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Paused)
             {
                 if (_timer.Enabled)
                 {
@@ -535,7 +535,7 @@ namespace LorroRix.Client.Presenter
 
                         if (_trackViewModel.CarsToFollow != null && _trackViewModel.CarsToFollow.Contains(mapCar.CarNumber))
                         {
-                            mapCar.FollowingMode |= FollowingCarMode.Manual;
+                            mapCar.FollowingMode |= FollowingCarMode.FollowedCar;
                         }
 
                         _mapCars[car.Id] = mapCar;
@@ -588,11 +588,11 @@ namespace LorroRix.Client.Presenter
 
                         // A car starts hidden unless its current lap shows it running and it isn't
                         // retired.
-                        mapCar.Hide = inoutInfoLapByLap == null || inoutInfoLapByLap.CarStatus != CarStatus.Run || _srvTimes.IsCarRetired(car.Id, currentSessionId) > 0;
+                        mapCar.Hide = inoutInfoLapByLap == null || inoutInfoLapByLap.CarStatus != CarStatus.Running || _srvTimes.IsCarRetired(car.Id, currentSessionId) > 0;
 
                         if (inoutInfoLapByLap is not null)
                         {
-                            mapCar.TrackCarHighlightMode = inoutInfoLapByLap.PowerModeFanboostOn ? TrackCarHighlightMode.Fanboost : inoutInfoLapByLap.PowerModeAttackOn ? TrackCarHighlightMode.Attack : TrackCarHighlightMode.None;
+                            mapCar.TrackCarHighlightMode = inoutInfoLapByLap.PowerModeFanboostOn ? TrackCarHighlightMode.PowerModeFanBoost : inoutInfoLapByLap.PowerModeAttackOn ? TrackCarHighlightMode.PowerModeAttack : TrackCarHighlightMode.None;
                         }
 
                         if (showGhost)
@@ -697,7 +697,7 @@ namespace LorroRix.Client.Presenter
 
                         if (_trackViewModel.CarsToFollow != null && _trackViewModel.CarsToFollow.Contains(mapCarModel.CarNumber))
                         {
-                            mapCarModel.FollowingMode |= FollowingCarMode.Manual;
+                            mapCarModel.FollowingMode |= FollowingCarMode.FollowedCar;
                         }
 
                         MapCarViewModel? existingCarModel = null;
@@ -807,7 +807,7 @@ namespace LorroRix.Client.Presenter
             {
                 // While waiting for the light the clock is frozen at the filter value and no ticks
                 // run; any other state resyncs the clock and restarts ticking.
-                if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.WaitingForLight)
+                if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Paused)
                 {
                     _timer.Stop();
                     lock (_raceTimeLock)
@@ -892,7 +892,7 @@ namespace LorroRix.Client.Presenter
             {
                 // Outside the Race state the timer stays stopped after this tick, so a paused or
                 // finished session doesn't keep moving cars.
-                if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Race)
+                if (_srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started)
                 {
                     try
                     {
@@ -914,7 +914,7 @@ namespace LorroRix.Client.Presenter
                     return;
 
                 var ListUpdate = new List<MapCarViewModel>();
-                var isLive = _srvRaceTime.RaceTimeViewModel.IsLive && _srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Race;
+                var isLive = _srvRaceTime.RaceTimeViewModel.IsLive && _srvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started;
 
                 var raceLeaderInfo = _srvInstantGap.GetAllLeaderByClass();
                 RaceItem? flag = null;
@@ -969,7 +969,7 @@ namespace LorroRix.Client.Presenter
                             continue;
                         }
 
-                        item.Value.Hide = currentLap.laptime.CarStatus != CarStatus.Run;
+                        item.Value.Hide = currentLap.laptime.CarStatus != CarStatus.Running;
                         if (!string.IsNullOrEmpty(currentLap.laptime.DriverShortName))
                         {
                             item.Value.DriverShortName = currentLap.laptime.DriverShortName;
@@ -980,7 +980,7 @@ namespace LorroRix.Client.Presenter
                     {
                         // The current flag is fetched at most once per pass, and only when no flag
                         // type is known yet; later safety cars in the same pass reuse it.
-                        if (_currentFlagType == LorroRix.StaticData.ItemType.None && flag is null)
+                        if (_currentFlagType == LorroRix.StaticData.ItemType.Not_Defined && flag is null)
                         {
                             flag = _srvRaceItem.GetCurrentFlagRaceItem(sessionId);
                             if (flag is not null)
@@ -990,7 +990,7 @@ namespace LorroRix.Client.Presenter
                         }
 
                         // The safety car is shown only during a formation flag.
-                        item.Value.Hide = !(_currentFlagType == LorroRix.StaticData.ItemType.Formation);
+                        item.Value.Hide = !(_currentFlagType == LorroRix.StaticData.ItemType.SafetyCar);
 
                         if (item.Value.Hide)
                         {
@@ -1004,8 +1004,8 @@ namespace LorroRix.Client.Presenter
 
                     if (inOutInfoLapByLap is not null)
                     {
-                        item.Value.Hide = inOutInfoLapByLap.CarStatus != CarStatus.Run;
-                        item.Value.TrackCarHighlightMode = inOutInfoLapByLap.PowerModeFanboostOn ? TrackCarHighlightMode.Fanboost : inOutInfoLapByLap.PowerModeAttackOn ? TrackCarHighlightMode.Attack : TrackCarHighlightMode.None;
+                        item.Value.Hide = inOutInfoLapByLap.CarStatus != CarStatus.Running;
+                        item.Value.TrackCarHighlightMode = inOutInfoLapByLap.PowerModeFanboostOn ? TrackCarHighlightMode.PowerModeFanBoost : inOutInfoLapByLap.PowerModeAttackOn ? TrackCarHighlightMode.PowerModeAttack : TrackCarHighlightMode.None;
                     }
 
                     if (item.Value.Hide)
@@ -1100,11 +1100,11 @@ namespace LorroRix.Client.Presenter
                     {
                         if (_trackViewModel.CarsToFollow != null && _trackViewModel.CarsToFollow.Contains(item.Value.CarNumber))
                         {
-                            item.Value.FollowingMode |= FollowingCarMode.Manual;
+                            item.Value.FollowingMode |= FollowingCarMode.FollowedCar;
                         }
                         else
                         {
-                            item.Value.FollowingMode &= ~FollowingCarMode.Manual;
+                            item.Value.FollowingMode &= ~FollowingCarMode.FollowedCar;
                         }
                     }
 

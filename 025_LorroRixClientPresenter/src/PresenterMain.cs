@@ -193,27 +193,27 @@ namespace LorroRix.Client.Presenter
 
       // Urgent subscriptions cover connection loss and event or session selection, which change
       // everything shown in the window.
-      this.SubscribeMvpMsg(ServiceRpcClientMessages.OnClose, MsgPriority.Urgent);
-      this.SubscribeMvpMsg(MainViewMessages.SelectAndDisplayEvent, MsgPriority.Urgent);
-      this.SubscribeMvpMsg(MainViewMessages.SelectAndDisplaySession, MsgPriority.Urgent);
-      this.SubscribeMvpMsg(ServiceContextMessages.EventsUpdated, MsgPriority.High);
-      this.SubscribeMvpMsg(MainViewMessages.ImportTimingReport, MsgPriority.High);
+      this.SubscribeMvpMsg(ServiceRpcClientMessages.OnClose, MsgPriority.Major);
+      this.SubscribeMvpMsg(MainViewMessages.SelectAndDisplayEvent, MsgPriority.Major);
+      this.SubscribeMvpMsg(MainViewMessages.SelectAndDisplaySession, MsgPriority.Major);
+      this.SubscribeMvpMsg(ServiceContextMessages.EventsUpdated, MsgPriority.Before);
+      this.SubscribeMvpMsg(MainViewMessages.ImportTimingReport, MsgPriority.Before);
       this.SubscribeMvpMsg(ServiceContextMessages.CurrentDataStreamStatusChanged, MsgPriority.Normal);
       this.SubscribeMvpMsg(ServiceContextMessages.VideoStreamStatusUpdated, MsgPriority.Normal);
       this.SubscribeMvpMsg(ServiceContextMessages.CurrentVideoStreamRecordingCountChanged, MsgPriority.Normal);
       this.SubscribeMvpMsg(ServiceContextMessages.IsVideoStreamServiceAvailable, MsgPriority.Normal);
       this.SubscribeMvpMsg(ServiceContextMessages.CurrentMediaProgressChanged, MsgPriority.Normal);
       this.SubscribeMvpMsg(ServiceRpcClientMessages.ConnectionModeChanged, MsgPriority.Normal);
-      this.SubscribeMvpMsg(MainViewMessages.ApplicationMenuRequest, MsgPriority.High);
+      this.SubscribeMvpMsg(MainViewMessages.ApplicationMenuRequest, MsgPriority.Before);
       this.SubscribeMvpMsg(MainViewMessages.RefreshData, MsgPriority.Normal);
-      this.SubscribeMvpMsg(ServiceContextMessages.RaceItemChanged, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceTextMessageMessages.GpsStatusChanged, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceTextMessageMessages.GpsConfigurationChanged, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceTextMessageMessages.TextMessageRequestRead, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceContextMessages.CarsUpdated, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceContextMessages.CarSelectionUpdated, MsgPriority.High);
-      this.SubscribeMvpMsg(ViewMvpMessages.OpenCarSelectionViewFromMainView, MsgPriority.High);
-      this.SubscribeMvpMsg(ServiceContextMessages.DriversUpdated, MsgPriority.High);
+      this.SubscribeMvpMsg(ServiceContextMessages.RaceItemChanged, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceTextMessageMessages.GpsStatusChanged, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceTextMessageMessages.GpsConfigurationChanged, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceTextMessageMessages.TextMessageRequestRead, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceContextMessages.CarsUpdated, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceContextMessages.CarSelectionUpdated, MsgPriority.Before);
+      this.SubscribeMvpMsg(ViewMvpMessages.OpenCarSelectionViewFromMainView, MsgPriority.Before);
+      this.SubscribeMvpMsg(ServiceContextMessages.DriversUpdated, MsgPriority.Before);
 
       // Fires at once, then every 1000 ms on a thread-pool thread, to refresh the displayed local
       // time.
@@ -584,7 +584,7 @@ namespace LorroRix.Client.Presenter
       {
         // Importing a timing report is allowed only for admins while the feed is offline, so
         // imported times do not mix with live data.
-        return this.cmdImportTimingReport ?? (this.cmdImportTimingReport = new RelayCommand(c => this.Exe_ImportTimingReport(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.OffLine));
+        return this.cmdImportTimingReport ?? (this.cmdImportTimingReport = new RelayCommand(c => this.Exe_ImportTimingReport(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Stopped));
       }
     }
 
@@ -659,7 +659,7 @@ namespace LorroRix.Client.Presenter
       get
       {
         // Replay is admin only and only while the live feed is offline.
-        return this.cmdOpenReplayerLogs ?? (this.cmdOpenReplayerLogs = new RelayCommand(c => this.Exe_OpenReplayerServer(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.OffLine));
+        return this.cmdOpenReplayerLogs ?? (this.cmdOpenReplayerLogs = new RelayCommand(c => this.Exe_OpenReplayerServer(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Stopped));
       }
     }
 
@@ -864,7 +864,7 @@ namespace LorroRix.Client.Presenter
       get
       {
         // Media control is for admins in any connection mode except View.
-        return this.cmdOpenMediaControl ?? (this.cmdOpenMediaControl = new RelayCommand(c => this.Exe_OpenMediaControl(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceRpcClient.ConnectionMode != EConnectionMode.View));
+        return this.cmdOpenMediaControl ?? (this.cmdOpenMediaControl = new RelayCommand(c => this.Exe_OpenMediaControl(), c => this.serviceRpcClient.UserLevel == MvpUserLevel.Admin && this.serviceRpcClient.ConnectionMode != EConnectionMode.StandAlone));
       }
     }
 
@@ -1732,7 +1732,7 @@ namespace LorroRix.Client.Presenter
     /// </summary>
     private bool IsDataStreamCanBeStarted()
     {
-      return this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.OffLine
+      return this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Stopped
              && this.serviceCtxSelector.CurrentDataStreamSessionId <= 0
              && !(this.serviceCtxSelector.CurrentReplayerSessionId > 0);
     }
@@ -1743,7 +1743,7 @@ namespace LorroRix.Client.Presenter
     /// </summary>
     private bool IsDataStreamCanBeStopped()
     {
-      return (this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.OnLine || this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Connecting)
+      return (this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Started || this.serviceCtxSelector.CurrentDataStreamStatus == DataStreamStatus.Starting)
              && this.serviceCtxSelector.CurrentDataStreamSessionId > 0;
     }
 
@@ -1879,10 +1879,10 @@ namespace LorroRix.Client.Presenter
         case EConnectionMode.Remote:
           connectionMode = "Remote";
           break;
-        case EConnectionMode.View:
+        case EConnectionMode.StandAlone:
           connectionMode = "Viewer";
           break;
-        case EConnectionMode.Local:
+        case EConnectionMode.ClientServer:
         default:
           connectionMode = "Local";
           break;
@@ -2594,14 +2594,14 @@ namespace LorroRix.Client.Presenter
     private bool IsVideoStreamCanBeStarted()
     {
       return this.serviceCtxSelector.IsVideoStreamServiceAvailable
-             && this.serviceCtxSelector.CurrentVideoStreamStatus != VideoStreamStatus.Started
+             && this.serviceCtxSelector.CurrentVideoStreamStatus != VideoStreamStatus.Recording
              && this.serviceVideoStream.IsVideoStreamRecordingAvailable;
     }
 
     private bool IsVideoStreamCanBeStopped()
     {
       return this.serviceCtxSelector.IsVideoStreamServiceAvailable
-             && this.serviceCtxSelector.CurrentVideoStreamStatus == VideoStreamStatus.Started;
+             && this.serviceCtxSelector.CurrentVideoStreamStatus == VideoStreamStatus.Recording;
     }
 
     /// <summary>
@@ -2621,7 +2621,7 @@ namespace LorroRix.Client.Presenter
         this.serviceVideoStream.AskStartStopAllVideoStream(true, false);
         // The status is set to Started right away so the button state changes before the service
         // reports back. The next status message overwrites it with the real value.
-        this.mainViewModel.CurrentVideoStreamStatus = VideoStreamStatus.Started;
+        this.mainViewModel.CurrentVideoStreamStatus = VideoStreamStatus.Recording;
       }
     }
 

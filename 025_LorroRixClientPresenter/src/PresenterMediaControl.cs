@@ -44,12 +44,12 @@ public class PresenterMediaControl : PresenterAsyncWpf<IViewMediaControl>, IPres
         BindingOperations.EnableCollectionSynchronization(_data, _dataLock);
         ProcessActions.Add(WcfMessageConstants.GetVideoStreamUpdatedStatus, OnVideoStreamUpdatedStatusRequests);
         ProcessActions.Add(WcfMessageConstants.GetVideoStreamStatus, OnVideoStreamStatusResults);
-        SubscribeMvpMsg(LorroRixMessageConstants.CarChanged, MsgPriority.Highest);
-        SubscribeMvpMsg(LorroRixMessageConstants.VideoStreamChanged, MsgPriority.Highest);
-        SubscribeMvpMsg(LorroRixMessageConstants.ScreenDeviceChanged, MsgPriority.High);
-        SubscribeMvpMsg(LorroRixMessageConstants.ScreenUpdated, MsgPriority.Low);
-        SubscribeMvpMsg(WcfMessageConstants.GetVideoStreamStatus, MsgPriority.Low);
-        SubscribeMvpMsg(WcfMessageConstants.GetVideoStreamUpdatedStatus, MsgPriority.Low);
+        SubscribeMvpMsg(LorroRixMessageConstants.CarChanged, MsgPriority.Major);
+        SubscribeMvpMsg(LorroRixMessageConstants.VideoStreamChanged, MsgPriority.Major);
+        SubscribeMvpMsg(LorroRixMessageConstants.ScreenDeviceChanged, MsgPriority.Before);
+        SubscribeMvpMsg(LorroRixMessageConstants.ScreenUpdated, MsgPriority.After);
+        SubscribeMvpMsg(WcfMessageConstants.GetVideoStreamStatus, MsgPriority.After);
+        SubscribeMvpMsg(WcfMessageConstants.GetVideoStreamUpdatedStatus, MsgPriority.After);
     }
 
     public CrossThreadBindingList<MediaViewModel> Data

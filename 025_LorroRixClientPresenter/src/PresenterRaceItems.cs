@@ -46,9 +46,9 @@ namespace LorroRix.Client.Presenter
       mSrvClient = srvClient;
       mSrvRaceTime = srvRaceTime;
 
-      SubscribeMvpMsg(MvpMessages.SelectedContextChanged, MsgPriority.Highest);
-      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsChanged, MsgPriority.High);
-      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsDeleted, MsgPriority.High);
+      SubscribeMvpMsg(MvpMessages.SelectedContextChanged, MsgPriority.Major);
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsChanged, MsgPriority.Before);
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceItemsDeleted, MsgPriority.Before);
     }
 
 

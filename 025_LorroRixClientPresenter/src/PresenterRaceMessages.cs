@@ -30,8 +30,8 @@ namespace LorroRix.Client.Presenter
       mSrvMsg = srvMessages;
       mSrvRaceTime = srvRaceTime;
 
-      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceMessageAdded, MsgPriority.High);
-      SubscribeMvpMsg(nameof(MvpMessages.DataRefreshed), MsgPriority.Highest);      
+      SubscribeMvpMsg(MvpMessages.ModelMetier_RaceMessageAdded, MsgPriority.Before);
+      SubscribeMvpMsg(nameof(MvpMessages.DataRefreshed), MsgPriority.Major);      
     }
 
     #region Props

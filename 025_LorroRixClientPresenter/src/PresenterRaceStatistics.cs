@@ -81,9 +81,9 @@ namespace LorroRix.Client.Presenter
             ProcessActions.Add(MsgTaskFetched, Msg_TaskRaceStatisticsTaskFetched);
             ProcessActions.Add(MsgGridLayoutUpdated, Msg_GridLayoutUpdated);
 
-            this.SubscribeMvpMsg(MsgCloseView, MsgPriority.High);
-            this.SubscribeMvpMsg(MsgDataChanged, MsgPriority.High);
-            this.SubscribeMvpMsg(MsgTaskFetched, MsgPriority.AboveNormal);
+            this.SubscribeMvpMsg(MsgCloseView, MsgPriority.Before);
+            this.SubscribeMvpMsg(MsgDataChanged, MsgPriority.Before);
+            this.SubscribeMvpMsg(MsgTaskFetched, MsgPriority.Before);
             this.SubscribeMvpMsg(MsgGridLayoutUpdated, MsgPriority.Normal);
         }
 

@@ -100,16 +100,16 @@ namespace LorroRix.Client.Presenter
 
                     // Only one of IsStarted, IsPaused or IsStoped is set here, and only to true;
                     // the other flags keep the defaults of the freshly built view model.
-                    if(_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Idle)
-                        ReplayerContext.IsStarted = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Idle;
-                    else if(_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Pause)
-                        ReplayerContext.IsPaused = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Pause;
+                    if(_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Started)
+                        ReplayerContext.IsStarted = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Started;
+                    else if(_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Paused)
+                        ReplayerContext.IsPaused = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Paused;
                     else 
-                        ReplayerContext.IsStoped = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Stop;
+                        ReplayerContext.IsStoped = _srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Stopped;
                 }
                 // Also runs when a saved config exists but its file type is None, so the session's
                 // data stream type fills the gap.
-                if (replayerConfig == null || ReplayerContext.FileType == EDataStream.None)
+                if (replayerConfig == null || ReplayerContext.FileType == EDataStream.Not_Defined)
                 {
                     //We recover type of replayer if it is displayed by default.
                     var dbstreamConfig = _srvDataStream.GetDataStreamConfig(_srvCtx.CurrentSessionId);
@@ -135,9 +135,9 @@ namespace LorroRix.Client.Presenter
                     //Get Replayer status
                     switch (_srvCtx.CurrentReplayerStatus)
                     {
-                        case ReplayerLogsStatus.Idle: ReplayerContext.IsStarted = true; break;
-                        case ReplayerLogsStatus.Pause: ReplayerContext.IsPaused = true; break;
-                        case ReplayerLogsStatus.Stop: ReplayerContext.IsStoped = true; break;
+                        case ReplayerLogsStatus.Started: ReplayerContext.IsStarted = true; break;
+                        case ReplayerLogsStatus.Paused: ReplayerContext.IsPaused = true; break;
+                        case ReplayerLogsStatus.Stopped: ReplayerContext.IsStoped = true; break;
                     }
                 }
 
@@ -231,7 +231,7 @@ namespace LorroRix.Client.Presenter
             try
             {
                 byte[] replayContent = null;
-                if (_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Stop)
+                if (_srvCtx.CurrentReplayerStatus == ReplayerLogsStatus.Stopped)
                 {
                     //Check the session content against the replay mode
                     if (HasSessionTimes())
@@ -247,7 +247,7 @@ namespace LorroRix.Client.Presenter
                         View.DisplayMessage("Replayer Logs", "The session contains no times to replay with the timing server.", ViewMessageType.Warning, null, null);
                         return;
                     }
-                    if (ReplayerContext.FileType == EDataStream.None)
+                    if (ReplayerContext.FileType == EDataStream.Not_Defined)
                     {
                         View.DisplayMessage("Replayer Logs", "Please select a file type.", ViewMessageType.Warning, null, null);
                         return;
@@ -259,7 +259,7 @@ namespace LorroRix.Client.Presenter
                     }
                     // The log path must be an existing file unless this is LogAndEntry with the
                     // timing server, where both paths are directories checked below.
-                    if (ReplayerContext.FileType != EDataStream.LogAndEntry || !ReplayerContext.IsReplayWithTimingServer && ReplayerContext.FileType == EDataStream.LogAndEntry)
+                    if (ReplayerContext.FileType != EDataStream.SwissTiming || !ReplayerContext.IsReplayWithTimingServer && ReplayerContext.FileType == EDataStream.SwissTiming)
                     {
                         if (!File.Exists(ReplayerContext.FilePath))
                         {
@@ -267,7 +267,7 @@ namespace LorroRix.Client.Presenter
                             return;
                         }
                     }
-                    if (ReplayerContext.FileType == EDataStream.LogAndEntry)
+                    if (ReplayerContext.FileType == EDataStream.SwissTiming)
                     {
                         if (string.IsNullOrEmpty(ReplayerContext.EntryFilePath))
                         {
@@ -302,7 +302,7 @@ namespace LorroRix.Client.Presenter
                     SaveReplayerContext();
                     ReplayerContext.IsStarted = true;
 
-                    if (ReplayerContext.FileType == EDataStream.LogAndEntry)
+                    if (ReplayerContext.FileType == EDataStream.SwissTiming)
                     {
                         if (ReplayerContext.IsReplayWithTimingServer)
                         {

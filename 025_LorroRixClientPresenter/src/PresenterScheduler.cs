@@ -292,13 +292,13 @@ namespace LorroRix.Client.Presenter
             ProcessActions.Add(ServicesMessages.RUpdateCurrentCarViewModel, OnGeneralMessages);
             ProcessActions.Add(ServicesMessages.CRRaceItemAvailable_DraggedCars, OnRaceItemsAvailable);
 
-            SubscribeMvpMsg(ServicesMessages.CRCurrentEventChanged, MsgPriority.High);
+            SubscribeMvpMsg(ServicesMessages.CRCurrentEventChanged, MsgPriority.Before);
             SubscribeMvpMsg(ServicesMessages.CCCalculationAvailable, MsgPriority.Normal);
-            SubscribeMvpMsg(ServicesMessages.RRefresh, MsgPriority.High);
-            SubscribeMvpMsg(ServicesMessages.RUpdateCarSelection, MsgPriority.Low);
-            SubscribeMvpMsg(ServicesMessages.RUpdateCurrentCarViewModel, MsgPriority.Low);
-            SubscribeMvpMsg(ServicesMessages.CRCarsAvailable, MsgPriority.Low);
-            SubscribeMvpMsg(ServicesMessages.CRRaceItemAvailable_DraggedCars, MsgPriority.Low);
+            SubscribeMvpMsg(ServicesMessages.RRefresh, MsgPriority.Before);
+            SubscribeMvpMsg(ServicesMessages.RUpdateCarSelection, MsgPriority.After);
+            SubscribeMvpMsg(ServicesMessages.RUpdateCurrentCarViewModel, MsgPriority.After);
+            SubscribeMvpMsg(ServicesMessages.CRCarsAvailable, MsgPriority.After);
+            SubscribeMvpMsg(ServicesMessages.CRRaceItemAvailable_DraggedCars, MsgPriority.After);
 
             ProcessTimer.Start();
         }
@@ -544,14 +544,14 @@ namespace LorroRix.Client.Presenter
                 foreach (var ri in opResult.RaceItems)
                 {
                     // Only take the flag items
-                    if (ri.ItemType is not (LorroRix.StaticData.ItemType.FlagYellow
-                        or LorroRix.StaticData.ItemType.FlagSafetyCar
-                        or LorroRix.StaticData.ItemType.FlagDoubleYellow
-                        or LorroRix.StaticData.ItemType.FlagCode60
-                        or LorroRix.StaticData.ItemType.FlagRed
-                        or LorroRix.StaticData.ItemType.FlagGreen
-                        or LorroRix.StaticData.ItemType.FlagVirtualSafetyCar
-                        or LorroRix.StaticData.ItemType.FlagFullCourseYellow)) continue;
+                    if (ri.ItemType is not (LorroRix.StaticData.ItemType.YellowFlag
+                        or LorroRix.StaticData.ItemType.SafetyCar
+                        or LorroRix.StaticData.ItemType.SlowZone
+                        or LorroRix.StaticData.ItemType.Code60
+                        or LorroRix.StaticData.ItemType.RedFlag
+                        or LorroRix.StaticData.ItemType.GreenFlag
+                        or LorroRix.StaticData.ItemType.VirtualSafetyCar
+                        or LorroRix.StaticData.ItemType.FullCourseYellow)) continue;
                     results.Add(ri);
                     // The newest race time in the batch bounds the flag query, so the service
                     // returns the flag in force at that point.
@@ -993,16 +993,16 @@ namespace LorroRix.Client.Presenter
 
             switch (vm.ItemType)
             {
-                case LorroRix.StaticData.ItemType.FlagYellow:
-                case LorroRix.StaticData.ItemType.FlagDoubleYellow:
-                case LorroRix.StaticData.ItemType.FlagCode60:
-                case LorroRix.StaticData.ItemType.FlagFullCourseYellow: color = Colors.Yellow; break;
-                case LorroRix.StaticData.ItemType.FlagSafetyCar:
-                case LorroRix.StaticData.ItemType.FlagVirtualSafetyCar: color = Colors.Orange; break;
-                case LorroRix.StaticData.ItemType.FlagRed: color = Colors.Red; break;
+                case LorroRix.StaticData.ItemType.YellowFlag:
+                case LorroRix.StaticData.ItemType.SlowZone:
+                case LorroRix.StaticData.ItemType.Code60:
+                case LorroRix.StaticData.ItemType.FullCourseYellow: color = Colors.Yellow; break;
+                case LorroRix.StaticData.ItemType.SafetyCar:
+                case LorroRix.StaticData.ItemType.VirtualSafetyCar: color = Colors.Orange; break;
+                case LorroRix.StaticData.ItemType.RedFlag: color = Colors.Red; break;
                 // Green flags get a transparent band, so they show as gaps between colored
                 // periods.
-                case LorroRix.StaticData.ItemType.FlagGreen: color = Colors.Transparent; break;
+                case LorroRix.StaticData.ItemType.GreenFlag: color = Colors.Transparent; break;
                 default: break;
             }
 
@@ -1128,7 +1128,7 @@ namespace LorroRix.Client.Presenter
                 case TimeScale.Minutes10: durationSecond = 10.0 * 60.0; break;
                 case TimeScale.Minutes5: durationSecond = 5.0 * 60.0; break;
                 case TimeScale.Minutes2: durationSecond = 2.0 * 60.0; break;
-                case TimeScale.Minute: durationSecond = 1.0 * 60.0; break;
+                case TimeScale.Minutes1: durationSecond = 1.0 * 60.0; break;
             }
             // Converts the race clock to a pixel offset where one TimeScaleWidth spans one scale
             // unit. For example, 45 min at Minutes30 and 200 px gives 2700 × 200 / 1800 = 300 px.

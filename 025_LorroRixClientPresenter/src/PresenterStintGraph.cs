@@ -45,8 +45,8 @@ public class PresenterStintGraph : PresenterBaseCarGraph<IViewStintGraph, Presen
         SubscribeMvpMsg(WcfMsgCacheResetRsp, MsgPriority.Normal);
         // Priorities differ: language and cache reset are Normal, stint results Low, and a new
         // event selection Lowest.
-        SubscribeMvpMsg(WcfMsgCalculationStintResultsRsp, MsgPriority.Low);
-        SubscribeMvpMsg(WcfMessages.WcfMsgNewEventSelected, MsgPriority.Lowest);
+        SubscribeMvpMsg(WcfMsgCalculationStintResultsRsp, MsgPriority.After);
+        SubscribeMvpMsg(WcfMessages.WcfMsgNewEventSelected, MsgPriority.After);
     }
 
     public ObservableCollection<Tuple<StintValueType, string>> ValueTypes => _dataSourceBuilder.ValueTypes;

@@ -103,7 +103,7 @@ namespace LorroRix.Client.Presenter
             _showFollow = true;
 
             // S'abonner aux messages
-            SubscribeMvpMsg(Messages.MessageReloadData, MsgPriority.High);
+            SubscribeMvpMsg(Messages.MessageReloadData, MsgPriority.Before);
             SubscribeMvpMsg(Messages.MessageReloadedData, MsgPriority.Normal);
             SubscribeMvpMsg(Messages.MsgIsrIntercomTalking, MsgPriority.Normal);
             SubscribeMvpMsg(Messages.MsgStartLoad, MsgPriority.Normal);

@@ -90,8 +90,8 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         SubscribeMvpMsg(Message.RaceItemAdded, MsgPriority.Normal);
         SubscribeMvpMsg(Message.RaceItemDeleted, MsgPriority.Normal);
         SubscribeMvpMsg(Message.RaceItemChanged, MsgPriority.Normal);
-        SubscribeMvpMsg(Message.RaceItemViaNetworkSentFinish, MsgPriority.Low);
-        SubscribeMvpMsg(Message.ProjectSelected, MsgPriority.Low);
+        SubscribeMvpMsg(Message.RaceItemViaNetworkSentFinish, MsgPriority.After);
+        SubscribeMvpMsg(Message.ProjectSelected, MsgPriority.After);
         SubscribeMvpMsg(Message.LorroRixConnectionEstablished, MsgPriority.Normal);
         SubscribeMvpMsg(Message.RaceItemRaceTimeChanged, MsgPriority.Normal);
         SubscribeMvpMsg(Message.SessionSelected, MsgPriority.Normal);
@@ -124,7 +124,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
 
             // Only entries of type Stream are listed; other media types on the event are left out,
             // and a null list yields just the placeholder.
-            var onlyStreams = @event.VideoStreams?.Where(v => v.StreamType == LorroRix.StaticData.MediaStreamType.Stream).ToArray() ?? [];
+            var onlyStreams = @event.VideoStreams?.Where(v => v.StreamType == LorroRix.StaticData.MediaStreamType.Video).ToArray() ?? [];
             return empty.Concat(onlyStreams);
         }
     }
@@ -347,7 +347,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
                     VideoStreamId = Guid.Empty;
                     var selectedEvent = _srvEventSession.EventMng.GetValue(_srvContext.CurrentEventId);
                     if (selectedEvent != null && !selectedEvent.VideoStreams.IsNullOrEmpty() && selectedEvent.VideoStreams.Count > 0)
-                        VideoStreamId = selectedEvent.VideoStreams.FirstOrDefault(obj => obj.StreamType == LorroRix.StaticData.MediaStreamType.Stream)?.VideoStreamId ?? Guid.Empty;
+                        VideoStreamId = selectedEvent.VideoStreams.FirstOrDefault(obj => obj.StreamType == LorroRix.StaticData.MediaStreamType.Video)?.VideoStreamId ?? Guid.Empty;
                     break;
 
                 case (Message.SessionSelected):
@@ -419,7 +419,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
                         var result = args as WcfMsgSetRaceItems.Results;
                         // The first item flagged as finish is taken, so the order of the loaded
                         // list decides which crossing counts.
-                        var lastFinish = result?.RaceItems.FirstOrDefault(ri => ri.ItemType == LorroRix.StaticData.ItemType.RaceFinish);
+                        var lastFinish = result?.RaceItems.FirstOrDefault(ri => ri.ItemType == LorroRix.StaticData.ItemType.RaceFinished);
                         if (lastFinish != null)
                         {
                             SetFinishCrossingRaceItem(lastFinish);
@@ -667,7 +667,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         {
             // Race items are read with false as the second argument, and the first one flagged as
             // finish is used; a null list gives a null item.
-            var ri = _srvRaceItem.GetAllRaceItems(ses.Id, false)?.FirstOrDefault(obj => obj.ItemType == LorroRix.StaticData.ItemType.RaceFinish);
+            var ri = _srvRaceItem.GetAllRaceItems(ses.Id, false)?.FirstOrDefault(obj => obj.ItemType == LorroRix.StaticData.ItemType.RaceFinished);
             SetFinishCrossingRaceItem(ri);
         }
         else
@@ -780,7 +780,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         SetVideoStreamById();
     }
 
-    bool IsSelectedStream(VideoStream videoStream) => videoStream.VideoStreamId == VideoStreamId && videoStream.StreamType == LorroRix.StaticData.MediaStreamType.Stream;
+    bool IsSelectedStream(VideoStream videoStream) => videoStream.VideoStreamId == VideoStreamId && videoStream.StreamType == LorroRix.StaticData.MediaStreamType.Video;
 
     void CheckVideoStreamAvailable() // Ende der Medien im Playlist
     {
@@ -804,7 +804,7 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         }
     }
 
-    bool IsSelectedVideoStream(VideoStream videoStream) => videoStream.VideoStreamId == VideoStreamId && videoStream.StreamType == LorroRix.StaticData.MediaStreamType.Stream;
+    bool IsSelectedVideoStream(VideoStream videoStream) => videoStream.VideoStreamId == VideoStreamId && videoStream.StreamType == LorroRix.StaticData.MediaStreamType.Video;
 
     void CheckVideoStreamAndSetUri()
     {

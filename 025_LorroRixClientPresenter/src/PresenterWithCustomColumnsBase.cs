@@ -61,8 +61,8 @@ namespace LorroRix.Client.Presenter
                 ProcessActions.Add("CustomValuesReady", ProcessCustomValuesReady);
                 ProcessActions.Add("ClearCustomValues", ProcessClearCustomValues);
 
-                SubscribeMvpMsg("ClearCustomValues", MsgPriority.High);
-                SubscribeMvpMsg("CustomValuesReady", MsgPriority.High);
+                SubscribeMvpMsg("ClearCustomValues", MsgPriority.Before);
+                SubscribeMvpMsg("CustomValuesReady", MsgPriority.Before);
             }
             else
             {
@@ -71,13 +71,13 @@ namespace LorroRix.Client.Presenter
                 ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceItemsRemoved, ProcessCustomValueDataSourceItemsRemoved);
                 ProcessActions.Add(LabelMvpMsg.CustomValueDataSourceCleared, ProcessCustomValueDataSourceCleared);
 
-                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsAdded, MsgPriority.High);
-                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsUpdated, MsgPriority.High);
-                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsRemoved, MsgPriority.High);
-                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceCleared, MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsAdded, MsgPriority.Before);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsUpdated, MsgPriority.Before);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceItemsRemoved, MsgPriority.Before);
+                SubscribeMvpMsg(LabelMvpMsg.CustomValueDataSourceCleared, MsgPriority.Before);
                 // Property change notices only matter in data-source mode. There they re-raise
                 // Data so bindings read the values again.
-                SubscribeMvpMsg(LabelMvpMsg.ObjectPropertyChanged, MsgPriority.High);
+                SubscribeMvpMsg(LabelMvpMsg.ObjectPropertyChanged, MsgPriority.Before);
             }
         } 
         #endregion
@@ -440,7 +440,7 @@ namespace LorroRix.Client.Presenter
                                         {
                                             switch (parent.ValueType)
                                             {
-                                                case CustomFieldValueType.Int:
+                                                case CustomFieldValueType.INTEGER:
                                                 case CustomFieldValueType.String:
                                                     // Int columns take their default from
                                                     // DefaultStringValue, not DefaultNumberValue, so an
@@ -448,14 +448,14 @@ namespace LorroRix.Client.Presenter
                                                     // here.
                                                     value.Value = parent.DefaultStringValue;
                                                     break;
-                                                case CustomFieldValueType.Double:
+                                                case CustomFieldValueType.Number:
                                                     // DefaultNumberValue.Value throws when a Double
                                                     // field has only a string or time default. The catch
                                                     // below then stops the whole message and leaves
                                                     // later rows unchanged.
                                                     value.Value = parent.DefaultNumberValue.Value;
                                                     break;
-                                                case CustomFieldValueType.TimeSpan:
+                                                case CustomFieldValueType.Timespan:
                                                     value.Value = parent.DefaultTimespanValue.Value;
                                                     break;
                                                 default:
@@ -486,14 +486,14 @@ namespace LorroRix.Client.Presenter
                                             {
                                                 switch (parent.ValueType)
                                                 {
-                                                    case CustomFieldValueType.Int:
+                                                    case CustomFieldValueType.INTEGER:
                                                     case CustomFieldValueType.String:
                                                         kvValue.Value.Value = parent.DefaultStringValue;
                                                         break;
-                                                    case CustomFieldValueType.Double:
+                                                    case CustomFieldValueType.Number:
                                                         kvValue.Value.Value = parent.DefaultNumberValue.Value;
                                                         break;
-                                                    case CustomFieldValueType.TimeSpan:
+                                                    case CustomFieldValueType.Timespan:
                                                         kvValue.Value.Value = parent.DefaultTimespanValue.Value;
                                                         break;
                                                     default:

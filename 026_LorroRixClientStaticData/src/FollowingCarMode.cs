@@ -14,10 +14,5 @@ namespace LorroRix.Client.StaticData
 		EnemyCar = 2,
 		MyCar = 4,
 		FollowedCar = 8,
-		// Names the live track uses for the same flags.
-		Watched = WatchedCar,
-		Enemy = EnemyCar,
-		Myteam = MyCar,
-		Manual = FollowedCar
 	}
 }

@@ -14,9 +14,5 @@ namespace LorroRix.Client.StaticData
 		None = 0,
 		RaceLeader = 1,
 		ClassLeader = 2,
-		// Names the map and gaps use.
-		LastLaps = None,
-		Overall = RaceLeader,
-		Class = ClassLeader
 	}
 }

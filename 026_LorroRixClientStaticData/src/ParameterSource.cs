@@ -10,10 +10,5 @@ namespace LorroRix.Client.StaticData
 		Car = 1,
 		Class = 2,
 		Track = 3,
-		// Names the race parameters use: the car's own value (also set by hand), its class's, the track's.
-		Default = NotDefined,
-		LOCAL = Car, Manually = Car,
-		INHERITED = Class,
-		GLOBAL = Track
 	}
 }

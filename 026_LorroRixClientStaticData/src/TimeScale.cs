@@ -21,8 +21,5 @@ namespace LorroRix.Client.StaticData
 		Minutes2,
 		[Description("1 min")]
 		Minutes1,
-		// Names the scheduler uses for the same scales.
-		TS_01H = Hour, TS_30M = Minutes30, TS_15M = Minutes15, TS_10M = Minutes10, TS_05M = Minutes5, TS_02M = Minutes2,
-		TS_01M = Minutes1, Minute = Minutes1, Minutes = Minutes1,
 	}
 }

@@ -10,8 +10,5 @@ namespace LorroRix.Client.StaticData
 		PowerModeAttack,
 		PowerModeFanBoost,
 		SafetyCar,
-		// Names the live track and gaps use.
-		Attack = PowerModeAttack, AttackOn = PowerModeAttack,
-		Fanboost = PowerModeFanBoost, FanboostOn = PowerModeFanBoost, PowerModeFanboost = PowerModeFanBoost
 	}
 }

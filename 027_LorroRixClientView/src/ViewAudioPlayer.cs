@@ -373,7 +373,7 @@ namespace LorroRix.Client.View
 					return;
 
 				((Axis2D)diagram.ActualAxisX).ActualWholeRange.SetAuto();
-				if (presenter.SelectedXAxisType == AxisType.TimeOfDay)
+				if (presenter.SelectedXAxisType == AxisType.TimeOfTheDay)
 					((Axis2D)diagram.ActualAxisX).ActualWholeRange.MinValue = presenter.RaceStartTime.Subtract(presenter.RaceStartTime.TimeOfDay);
 				else
 					((Axis2D)diagram.ActualAxisX).ActualWholeRange.MinValue = presenter.RaceStartTime;

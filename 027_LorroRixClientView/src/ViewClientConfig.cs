@@ -46,12 +46,12 @@ public partial class ViewClientConfig : ViewWpfDevExpress, IViewClientConfig
       // intentional fall-through
       switch ((StrategyEngineInstanceType)e.NewValue)
       {
-        case StrategyEngineInstanceType.None:
+        case StrategyEngineInstanceType.Not_Defined:
           PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748092351), false);
           PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748091473), false);
           break;
-        case StrategyEngineInstanceType.MultiInstance:
-        case StrategyEngineInstanceType.MultiLLM:
+        case StrategyEngineInstanceType.Endurance:
+        case StrategyEngineInstanceType.Zenvetor:
           // The chosen kind is kept even when the internal engine is not allowed; the user only
           // gets a warning, and both dependent properties are hidden, as for None.
           if (!AllowInternalStrategyEngine)
@@ -59,7 +59,7 @@ public partial class ViewClientConfig : ViewWpfDevExpress, IViewClientConfig
           PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748092351), false);
           PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748091473), false);
           break;
-        case StrategyEngineInstanceType.External:
+        case StrategyEngineInstanceType.Custom:
           // The dependent properties are shown only when the external engine is allowed. Otherwise
           // only a warning appears and their visibility stays as it was.
           if (AllowExternalStrategyEngine)

@@ -36,7 +36,7 @@ public partial class ViewImportTimingReport : ViewWpfDevExpress, IViewImportTimi
         return new ImportTimingReportPersistenceData
         {
             TimingReportFilePath = this.FilePath.Text,
-            TimingReportFileType = this.lwFileType.EditValue is null ? TimingReportFileType.RCR : (TimingReportFileType)this.lwFileType.EditValue
+            TimingReportFileType = this.lwFileType.EditValue is null ? TimingReportFileType.AlkamelAnalysisCSV : (TimingReportFileType)this.lwFileType.EditValue
         };
     }
 

@@ -32,7 +32,7 @@ namespace LorroRix.Client.View
 			DevExpress.Xpf.Dialogs.OpenFileDialogMode openFileDialogMode = OpenFileDialogMode.ChooseFile;
 			// Folder mode is used only when the toggle is on and the stream type is Directory.
 			// EditValue must hold an EDataStream, or the cast throws.
-			if (this.tsview_checktime.IsChecked == true && (EDataStream)this.cbxEdit_streamType.EditValue == EDataStream.Directory)
+			if (this.tsview_checktime.IsChecked == true && (EDataStream)this.cbxEdit_streamType.EditValue == EDataStream.SwissTiming)
 			{
 				openFileDialogMode = OpenFileDialogMode.ChooseDirectory;
 			}

@@ -547,7 +547,7 @@ namespace LorroRix.Client.View
                             {
                                 askForSave = true;
                             }
-                            else if (result == ConfirmationDialogResult.Cancel)
+                            else if (result == ConfirmationDialogResult.Other)
                             {
                                 cancelSaveActiveDocument = true;
                             }

@@ -75,7 +75,7 @@ namespace LorroRix.Client.View
                 var p = Presenter as IPresenterScheduler;
 
                 // With no time scale chosen yet, the saved value falls back to minutes.
-                var tmpTimeScale = barEditItem_TimeScale.EditValue != null ? (TimeScale)barEditItem_TimeScale.EditValue : TimeScale.Minutes;
+                var tmpTimeScale = barEditItem_TimeScale.EditValue != null ? (TimeScale)barEditItem_TimeScale.EditValue : TimeScale.Minutes1;
 
                 // With no width entered yet, the saved width falls back to 200.
                 var tmpTimeScaleWidth = barEditItem_TimeScaleFactor.EditValue != null ? (double)barEditItem_TimeScaleFactor.EditValue : 200;

@@ -48,20 +48,20 @@ public class DataStreamFactory : IDataStreamFactory
 		// here.
 		switch (dataStreamConfig.DataStreamType)
 		{
-			case EDataStream.NULL:
+			case EDataStream.Not_Defined:
 				return null;
 
-			case EDataStream.TSL_TIMING:
+			case EDataStream.Tsl_Timing:
 				// Only the TSL stream receives the license flag, read once at creation time.
 				return new TslTiming.TslTimingDataStream(dataStreamConfig, ev, session, raceStart, IsFensatixLicense(), instanceId, mdl);
 
-			case EDataStream.AL_KAMEL_V2:
+			case EDataStream.AlKamelV2:
 				return new AlKamelV2.AlKamelV2DataStream(dataStreamConfig, ev, session, raceStart, instanceId, mdl);
 
-			case EDataStream.SWISS_TIMING:
+			case EDataStream.SwissTiming:
 				return new SwissTiming.SwissTimingDataStream(dataStreamConfig, ev, session, raceStart, instanceId, mdl);
 
-			case EDataStream.TSL_TIMING_OFFICIAL:
+			case EDataStream.Tsl_Timing_Official:
 				return new TslTimingOfficial.TslTimingOfficialDataStream(dataStreamConfig, ev, session, raceStart, instanceId, mdl);
 
 			default:

@@ -107,7 +107,7 @@ internal class LastX2TimeSaver
 
 			// Relies on TimeType values being consecutive, with LAP_END as the last one.
 			TimeType nextType = timeType + 1;
-			if (nextType > TimeType.LAP_END)
+			if (nextType > TimeType.L49)
 			{
 				return null;
 			}

@@ -41,10 +41,10 @@ public class ReplayerFactory : IReplayerFactory
 		// NULL and unknown types fall through to the null return below.
 		switch (replayerType)
 		{
-			case EDataStream.NULL:
+			case EDataStream.Not_Defined:
 				break;
 
-			case EDataStream.TSL_TIMING:
+			case EDataStream.Tsl_Timing:
 				// The TSL replayer alone takes the license flag and no data stream configuration.
 				return new TslTiming.TslTimingReplayer(
 					ev,
@@ -55,7 +55,7 @@ public class ReplayerFactory : IReplayerFactory
 					mdl,
 					instanceId);
 
-			case EDataStream.AL_KAMEL_V2:
+			case EDataStream.AlKamelV2:
 				return new AlKamelV2.AlKamelV2Replayer(
 					dataStreamConfig,
 					ev,
@@ -65,7 +65,7 @@ public class ReplayerFactory : IReplayerFactory
 					mdl,
 					instanceId);
 
-			case EDataStream.SWISS_TIMING:
+			case EDataStream.SwissTiming:
 				return new SwissTiming.SwissTimingReplayer(
 					dataStreamConfig,
 					ev,
@@ -75,7 +75,7 @@ public class ReplayerFactory : IReplayerFactory
 					mdl,
 					instanceId);
 
-			case EDataStream.TSL_TIMING_OFFICIAL:
+			case EDataStream.Tsl_Timing_Official:
 				return new TslTimingOfficial.TslTimingOfficialReplayer(
 					dataStreamConfig,
 					ev,
@@ -112,7 +112,7 @@ public class ReplayerFactory : IReplayerFactory
 		// TSL_TIMING has no server-backed replayer and yields null.
 		switch (replayerType)
 		{
-			case EDataStream.AL_KAMEL_V2:
+			case EDataStream.AlKamelV2:
 				return new AlKamelV2.AlKamelV2ReplayerWithTimingServer(
 					dataStreamConfig,
 					ev,
@@ -121,7 +121,7 @@ public class ReplayerFactory : IReplayerFactory
 					mdl,
 					instanceId);
 
-			case EDataStream.SWISS_TIMING:
+			case EDataStream.SwissTiming:
 				return new SwissTiming.SwissTimingReplayerWithTimingServer(
 					dataStreamConfig,
 					ev,
@@ -130,7 +130,7 @@ public class ReplayerFactory : IReplayerFactory
 					mdl,
 					instanceId);
 
-			case EDataStream.TSL_TIMING_OFFICIAL:
+			case EDataStream.Tsl_Timing_Official:
 				return new TslTimingOfficial.TslTimingOfficialReplayerWithTimingServer(
 					dataStreamConfig,
 					ev,
@@ -159,7 +159,7 @@ public class ReplayerFactory : IReplayerFactory
 	{
 		switch (replayerType)
 		{
-			case EDataStream.AL_KAMEL_V2:
+			case EDataStream.AlKamelV2:
 				// The config must be an AlKamelV2Config; any other type becomes null here and the
 				// property access throws.
 				AlKamelV2Config alKamelV2Config = dataStreamConfig as AlKamelV2Config;
@@ -175,7 +175,7 @@ public class ReplayerFactory : IReplayerFactory
 					true,
 					TimingServer.TcpTimingServer.EndOfFileSearch.NR, logger);
 
-			case EDataStream.SWISS_TIMING:
+			case EDataStream.SwissTiming:
 				// Swiss Timing is served through an FTP-style server that receives its whole
 				// config.
 				return new TimingServer.FakeFtpTimingServer(
@@ -183,7 +183,7 @@ public class ReplayerFactory : IReplayerFactory
 					dataStreamConfig as SwissTimingConfig,
 					logger);
 
-			case EDataStream.TSL_TIMING_OFFICIAL:
+			case EDataStream.Tsl_Timing_Official:
 				// A config of the wrong type also fails at the port access below.
 				TslTimingOfficialConfig tslFtpConfig = dataStreamConfig as TslTimingOfficialConfig;
 

@@ -31,7 +31,7 @@ namespace LorroRix.IService
         /// The tuple returns the saved session, its track and a long value.
         /// </summary>
         Tuple<Session, Track, long> SetSession(Session session, out string err);
-        (Session, DataStreamConfig, Track) CopySession(long sessionId, out string err, string sessionName = null, SessionType sessionType = SessionType.None);
+        (Session, DataStreamConfig, Track) CopySession(long sessionId, out string err, string sessionName = null, SessionType sessionType = SessionType.Not_Defined);
         /// <summary>
         /// Returns false when the session could not be deleted.
         /// </summary>

@@ -25,7 +25,7 @@ namespace LorroRix.ObjectData
         {
             // Goes through the setter, which is safe here because a new object is not yet
             // read-only.
-            FixedField = FixedField.PositionLive_NUMBER;
+            FixedField = FixedField.Position;
         }
 
         /// <summary>

@@ -302,7 +302,7 @@ namespace LorroRix.ObjectData
 				OnPropertyChanged("DistanceIn");
 				NotifyAllComputedField();
 				// Keeps the start of the pit in section in step with this distance.
-				UpdateSection(TrackSectionType.PitinSection);
+				UpdateSection(TrackSectionType.IN);
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace LorroRix.ObjectData
 				_distanceOut = value;
 				OnPropertyChanged("DistanceOut");
 				NotifyAllComputedField();
-				UpdateSection(TrackSectionType.PitoutSection);
+				UpdateSection(TrackSectionType.OUT);
 			}
 		}
 
@@ -656,18 +656,18 @@ namespace LorroRix.ObjectData
 			{
 				switch (section.TrackSectionType)
 				{
-					case TrackSectionType.IntermediateSection:
+					case TrackSectionType.Intermediary:
 						// Assigning by index means a later section with the same key replaces an
 						// earlier one, so only the last-starting pit in, pit out, pace or cordon
 						// section is kept.
 						sectionTimeTypes[(TimeType)currentSection] = section;
 						currentSection += 1;
 						break;
-					case TrackSectionType.PitinSection:
-						sectionTimeTypes[TimeType.PitIn] = section;
+					case TrackSectionType.IN:
+						sectionTimeTypes[TimeType.IN] = section;
 						break;
-					case TrackSectionType.PitoutSection:
-						sectionTimeTypes[TimeType.PitOut] = section;
+					case TrackSectionType.OUT:
+						sectionTimeTypes[TimeType.OUT] = section;
 						break;
 					case TrackSectionType.PacelapSection:
 						sectionTimeTypes[TimeType.Pace] = section;
@@ -704,11 +704,11 @@ namespace LorroRix.ObjectData
 			{
 				switch (section.TrackSectionType)
 				{
-					case TrackSectionType.SpeedSection:
+					case TrackSectionType.Speed:
 						sectionSpeedTypes[(SpeedType)currentSectionSpeed] = section;
 						currentSectionSpeed += 1;
 						break;
-					case TrackSectionType.DecelerationSection:
+					case TrackSectionType.Acceleration:
 						sectionSpeedTypes[(SpeedType)currentSectionDeceleration] = section;
 						currentSectionDeceleration += 1;
 						break;
@@ -854,9 +854,9 @@ namespace LorroRix.ObjectData
 			{
 				switch (sectionType)
 				{
-					case TrackSectionType.PitinSection:
+					case TrackSectionType.IN:
 						{
-							TrackSection pitin = (from x in _trackSections where x.TrackSectionType == TrackSectionType.PitinSection select x).FirstOrDefault();
+							TrackSection pitin = (from x in _trackSections where x.TrackSectionType == TrackSectionType.IN select x).FirstOrDefault();
 							// Only the first matching section is moved. Its end is reset to 0 only
 							// when the start actually changes, so setting the same distance again
 							// keeps the section as it is.
@@ -867,9 +867,9 @@ namespace LorroRix.ObjectData
 							}
 						}
 						break;
-					case TrackSectionType.PitoutSection:
+					case TrackSectionType.OUT:
 						{
-							TrackSection pitout = (from x in _trackSections where x.TrackSectionType == TrackSectionType.PitoutSection select x).FirstOrDefault();
+							TrackSection pitout = (from x in _trackSections where x.TrackSectionType == TrackSectionType.OUT select x).FirstOrDefault();
 							if (pitout != null && pitout.TrackSectionStart != _distanceOut)
 							{
 								pitout.TrackSectionStart = _distanceOut;

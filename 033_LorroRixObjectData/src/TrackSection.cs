@@ -138,7 +138,7 @@ namespace LorroRix.ObjectData
 		{
 			// Pace lap, pit in and pit out sections count as auto generated. Track moves the start
 			// of the pit sections when the IN/OUT distances change.
-			get { return TrackSectionType == TrackSectionType.PacelapSection || TrackSectionType == TrackSectionType.PitinSection || TrackSectionType == TrackSectionType.PitoutSection; }
+			get { return TrackSectionType == TrackSectionType.PacelapSection || TrackSectionType == TrackSectionType.IN || TrackSectionType == TrackSectionType.OUT; }
 		}
 
 		/// <summary>
@@ -146,7 +146,7 @@ namespace LorroRix.ObjectData
 		/// </summary>
 		[IgnoreDataMember]
 		[Browsable(false)]
-		public bool IsUsed => TrackSectionType == TrackSectionType.IntermediateSection;
+		public bool IsUsed => TrackSectionType == TrackSectionType.Intermediary;
 
 		/// <summary>
 		/// True for a plain section, the kind that cuts the track into segments.

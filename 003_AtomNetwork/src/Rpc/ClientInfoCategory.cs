@@ -10,8 +10,5 @@ namespace Atom.Network.Rpc
         WebApp,
         Server,        
         WebComponent,
-        // Names the server authentication uses for the same kinds.
-        Standard = Client,
-        Web = WebApp,
     }
 }

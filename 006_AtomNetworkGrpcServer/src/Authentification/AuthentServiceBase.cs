@@ -44,7 +44,7 @@ namespace Atom.Network.Grpc.Server.Authentification
 
                 // Any handler name other than the default makes the client a Web client, and web
                 // tokens are the ones RevokeOlderWebTokens can expire.
-                var category = authentType == "TokenAuthenticationHandler" ? Rpc.ClientInfoCategory.Standard : Rpc.ClientInfoCategory.Web;
+                var category = authentType == "TokenAuthenticationHandler" ? Rpc.ClientInfoCategory.Client : Rpc.ClientInfoCategory.WebApp;
                 var ci = new Rpc.ClientInfo(clientCredentials, clientCredentials.VersionClient, clientCredentials.IdClient, clientCredentials.TypeClient, login, DateTime.Now, clientCredentials.UserName, clientCredentials.HostName, category);
 
                 bool isGoodversion = checkVersion ? ClientIsGoodVersion(clientCredentials.VersionClient, out errMsg) : true;

@@ -312,7 +312,7 @@ namespace Atom.Network.Grpc.Server.Broadcast
             {
                 // Messages with UpToDownOnly propagation are never queued, and neither are
                 // messages with no payload. After Dispose, writes are refused.
-                if (msg.IsValid && msg.Message.Propagation != PropagationType.UpToDownOnly)
+                if (msg.IsValid && msg.Message.Propagation != PropagationType.None)
                 {
                     if (_readQueueCancellationToken.IsCancellationRequested)
                         return;

@@ -28,12 +28,12 @@ namespace Atom.Mvp.Wpf.Views
             IsIndeterminate = true;
             _listWaitingMsg = new List<Guid>();
 
-            SubscribeMvpMsg("WaitingStart", MsgPriority.Asap);
-            SubscribeMvpMsg("WaitingMessage", MsgPriority.Asap);
-            SubscribeMvpMsg("LoadingMessage", MsgPriority.Asap);
-            SubscribeMvpMsg("WaitingPourcent", MsgPriority.Asap);
-            SubscribeMvpMsg("WaitingEnd", MsgPriority.Asap);
-            SubscribeMvpMsg("ApplicationClosing", MsgPriority.Asap);
+            SubscribeMvpMsg("WaitingStart", MsgPriority.Major);
+            SubscribeMvpMsg("WaitingMessage", MsgPriority.Major);
+            SubscribeMvpMsg("LoadingMessage", MsgPriority.Major);
+            SubscribeMvpMsg("WaitingPourcent", MsgPriority.Major);
+            SubscribeMvpMsg("WaitingEnd", MsgPriority.Major);
+            SubscribeMvpMsg("ApplicationClosing", MsgPriority.Major);
         }
 
         public string Message

@@ -21,7 +21,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             _notifications = new ObservableCollection<NotificationItem>();
 
-            SubscribeMvpMsg("NotificationMessage", MsgPriority.Low);
+            SubscribeMvpMsg("NotificationMessage", MsgPriority.After);
         }
 
         public ObservableCollection<NotificationItem> Notifications

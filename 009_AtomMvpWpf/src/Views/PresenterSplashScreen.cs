@@ -10,8 +10,8 @@ namespace Atom.Mvp.Wpf.Views
         public PresenterSplashScreen(IViewSplashScreen view)
             : base(view)
         {
-            SubscribeMvpMsg("LoadingMessage", MsgPriority.Asap);
-            SubscribeMvpMsg("MainFormLoad", MsgPriority.Asap);
+            SubscribeMvpMsg("LoadingMessage", MsgPriority.Major);
+            SubscribeMvpMsg("MainFormLoad", MsgPriority.Major);
         }
 
         /// <summary>

@@ -118,7 +118,7 @@ namespace LorroRix.Client.WebApi.Controllers
         {
             // Writes are accepted only from a local call made at the WebApi user level; either
             // condition failing returns 401 before the body is looked at.
-            if(!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.WebApi)
+            if(!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
             {
                 throw CreateHttpResponseException(System.Net.HttpStatusCode.Unauthorized, "Your are not authorized to update cars.");
             }
@@ -169,7 +169,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
         public LorroRix.Client.WebApi.Model.Car[] UpdateCars([Microsoft.AspNetCore.Mvc.FromBody][System.ComponentModel.DataAnnotations.Required] System.Collections.Generic.IEnumerable<LorroRix.Client.WebApi.Model.Car> cars)
         {
-            if (!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.WebApi)
+            if (!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
             {
                 throw CreateHttpResponseException(System.Net.HttpStatusCode.Unauthorized, "Your are not authorized to update cars.");
             }
@@ -323,11 +323,11 @@ namespace LorroRix.Client.WebApi.Controllers
                 // The pit position must agree with the track in both directions. On a
                 // FLoutsideINOUT track every car needs that position, and on any other track no
                 // car may have it.
-                if (mdlCar.PitPosition == LorroRix.StaticData.CarPitStopPosition.FLoutsideINOUT && currentTrack.IsFLoutsideINOUT == false)
+                if (mdlCar.PitPosition == LorroRix.StaticData.CarPitStopPosition.FL_IN_PIT_OUT && currentTrack.IsFLoutsideINOUT == false)
                 {
                     throw CreateHttpResponseException(System.Net.HttpStatusCode.BadRequest, "The car number " + mdlCar.CarNumber + " can't have pit position = FL outside IN and OUT. This value is not compatible with the track definition.");
                 }
-                else if (mdlCar.PitPosition != LorroRix.StaticData.CarPitStopPosition.FLoutsideINOUT && currentTrack.IsFLoutsideINOUT == true)
+                else if (mdlCar.PitPosition != LorroRix.StaticData.CarPitStopPosition.FL_IN_PIT_OUT && currentTrack.IsFLoutsideINOUT == true)
                 {
                     throw CreateHttpResponseException(System.Net.HttpStatusCode.BadRequest, "The car number " + mdlCar.CarNumber + " must have pit position = FL outside IN and OUT. This value is not compatible with the track definition.");
                 }

@@ -93,7 +93,7 @@ namespace LorroRix.Client.WebApi.Controllers
         {
             // Both conditions must hold: a caller that is local but not an administrator, or an
             // administrator calling remotely, gets 401 before any field is converted or sent.
-            if ((!IsLocalCall()) || (Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator))
+            if ((!IsLocalCall()) || (Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin))
             {
                 throw CreateHttpResponseException(HttpStatusCode.Unauthorized, $"Your are not authorized to update custom fields.");
             }
@@ -123,7 +123,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [LicenseLevel("ADVANCED")]
         public bool DeleteCustomFields([FromBody][Required] IEnumerable<long> customFieldIds)
         {
-            if ((!IsLocalCall()) || (Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator))
+            if ((!IsLocalCall()) || (Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin))
             {
                 throw CreateHttpResponseException(HttpStatusCode.Unauthorized, $"Your are not authorized to delete custom fields.");
             }

@@ -369,7 +369,7 @@ namespace LorroRix.Client.WebApi.Controllers
     {
       // Writing needs both a local call and the Administrator level; either failing gives 401
       // before the body is looked at.
-      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator)
+      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin)
       {
         throw this.CreateHttpResponseException(HttpStatusCode.Unauthorized, "Your are not authorized to set custom views.");
       }
@@ -413,7 +413,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
     public bool UpdateCustomValues([FromBody, Required] IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> customValues)
     {
-      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator)
+      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin)
       {
         throw this.CreateHttpResponseException(HttpStatusCode.Unauthorized, "Your are not authorized to set custom views.");
       }
@@ -461,7 +461,7 @@ namespace LorroRix.Client.WebApi.Controllers
         throw this.CreateHttpResponseException(HttpStatusCode.BadRequest, "The CutomValueIds list is empty.");
       }
 
-      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator)
+      if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin)
       {
         throw this.CreateHttpResponseException(HttpStatusCode.Unauthorized, "Your are not authorized to delete custom values.");
       }

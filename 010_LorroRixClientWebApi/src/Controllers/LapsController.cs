@@ -108,7 +108,7 @@ namespace LorroRix.Client.WebApi.Controllers
 		public void CreateRealLap([FromBody, Required] LorroRix.Client.WebApi.Model.Lap newLap)
 		{
 			// Only local calls from a Pro user may write laps.
-			if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Pro)
+			if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
 			{
 				throw this.CreateHttpResponseException(HttpStatusCode.Unauthorized, $"Your are not authorized to create laps.");
 			}
@@ -187,17 +187,17 @@ namespace LorroRix.Client.WebApi.Controllers
 				lapType = newLap.InOuts.PitInRacetime.Value < newLap.InOuts.PitOutRacetime.Value ? LorroRix.StaticData.LapType.Out_In : LorroRix.StaticData.LapType.In_Out;
 				// A lap with both pit-in and pit-out keeps an unknown time type, so no single pit
 				// event is recorded for it below.
-				timeType = lapType == LorroRix.StaticData.LapType.Out_In ? LorroRix.StaticData.TimeType.Not_Defined : LorroRix.StaticData.TimeType.PitLap;
+				timeType = lapType == LorroRix.StaticData.LapType.Out_In ? LorroRix.StaticData.TimeType.Not_Defined : LorroRix.StaticData.TimeType.FLBox;
             }
 			else if (newLap.InOuts != null && newLap.InOuts.PitInRacetime.HasValue && newLap.InOuts.PitInRacetime.Value >= 0 && (!newLap.InOuts.PitOutRacetime.HasValue || newLap.InOuts.PitOutRacetime.Value < 0)) 
 			{
                 lapType = LorroRix.StaticData.LapType.In;
-                timeType = LorroRix.StaticData.TimeType.PitIn;
+                timeType = LorroRix.StaticData.TimeType.IN;
             }
 			else if (newLap.InOuts != null && (!newLap.InOuts.PitInRacetime.HasValue || newLap.InOuts.PitInRacetime.Value < 0) && newLap.InOuts.PitOutRacetime.HasValue && newLap.InOuts.PitOutRacetime.Value >= 0)
 			{
                 lapType = LorroRix.StaticData.LapType.Out;
-                timeType = LorroRix.StaticData.TimeType.PitOut;
+                timeType = LorroRix.StaticData.TimeType.OUT;
             }
 
             lapTime = new LorroRix.ObjectData.LapTime
@@ -245,9 +245,9 @@ namespace LorroRix.Client.WebApi.Controllers
 					if (newLap.InOuts != null)
 					{
 						// Only single pit-in or pit-out events are stored as in/out times.
-						if (timeType == LorroRix.StaticData.TimeType.PitIn || timeType == LorroRix.StaticData.TimeType.PitOut)
+						if (timeType == LorroRix.StaticData.TimeType.IN || timeType == LorroRix.StaticData.TimeType.OUT)
 						{
-							var time = timeType == LorroRix.StaticData.TimeType.PitIn ? newLap.InOuts.PitInRacetime.Value : newLap.InOuts.PitOutRacetime.Value;
+							var time = timeType == LorroRix.StaticData.TimeType.IN ? newLap.InOuts.PitInRacetime.Value : newLap.InOuts.PitOutRacetime.Value;
 
 							inOutTime = new LorroRix.ObjectData.InOutTime
 							{
@@ -356,14 +356,14 @@ namespace LorroRix.Client.WebApi.Controllers
 		[LicenseLevel("ADVANCED")]
 		public void SetExtrapolatedLaps([Required] long carId, [Required] bool clearAllExistingLaps, [FromBody, Required] LorroRix.Client.WebApi.Model.Lap[] extrapolatedLaps)
 		{
-			if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Pro)
+			if (!this.IsLocalCall() || this.Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
 			{
 				throw this.CreateHttpResponseException(HttpStatusCode.Unauthorized, $"Your are not authorized to update laps.");
 			}
 
 			// In live mode with a Pro user, extrapolated laps are broadcast; otherwise they are
 			// stored locally and a message is sent out.
-			if (this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Pro)
+			if (this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Admin)
 			{
                 // A clear request with no laps is a pure delete and returns without further
                 // checks.
@@ -463,7 +463,7 @@ namespace LorroRix.Client.WebApi.Controllers
                 throw this.CreateHttpResponseException(HttpStatusCode.BadRequest, $"Some laps are invalid. Operation has been aborted. Please check laps at index : " + valuesString);
             }
 
-            if (this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Pro)
+            if (this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Admin)
 			{
 				this.Mdl.SrvCalcul.AskSendExtrapolationToAll(carId, laps, clearAllExistingLaps);
 			}
@@ -627,7 +627,7 @@ namespace LorroRix.Client.WebApi.Controllers
                     int index = 0;
                     foreach (var c in speedAcs.Where(s => s != null).OrderBy(s => s.SpeedAcType))
                     {
-                        if (c.SpeedAcType == LorroRix.StaticData.SpeedType.SpeedTrap)
+                        if (c.SpeedAcType == LorroRix.StaticData.SpeedType.VMax)
                         {
                             // VMax comes from the speed-trap reading only, and a value of zero or
                             // less leaves it null.
@@ -832,7 +832,7 @@ namespace LorroRix.Client.WebApi.Controllers
                                 int index = 0;
                                 foreach (var c in speedAcs.Where(s => s != null).OrderBy(s => s.SpeedAcType))
                                 {
-                                    if (c.SpeedAcType == LorroRix.StaticData.SpeedType.SpeedTrap)
+                                    if (c.SpeedAcType == LorroRix.StaticData.SpeedType.VMax)
                                     {
                                         carResult.VMax = c.SpeedAcInfo > 0 ? (double)c.SpeedAcInfo : default(double?);
                                     }
@@ -952,7 +952,7 @@ namespace LorroRix.Client.WebApi.Controllers
 
             // The database is skipped only when not live and the user is Pro; every other
             // combination may load from the database.
-            bool noDbLoad = this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive == false && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Pro;
+            bool noDbLoad = this.Mdl.SrvRaceTime.RaceTimeViewModel.IsLive == false && this.Mdl.CurrentUserLevelPriority == Atom.Mvp.MvpUserLevel.Admin;
 
             var calculationResult = this.Mdl.CalculByCarResultManager.GetCalculationResult(carId);
 

@@ -87,7 +87,7 @@ namespace LorroRix.Client.WebApi.Controllers
         {
             // Rejects the call unless it comes from the local machine and the current user level
             // is Expert. Both conditions are required.
-            if (!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Expert)
+            if (!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
                 throw CreateHttpResponseException(HttpStatusCode.Unauthorized, $"Your are not authorized to update the session.");
 
             // Only authorize the update of the session coming from the client running in local. This way it prevent remote access to update an important information that could result to a bad session (driver confusion, or team confusion...).

@@ -185,13 +185,13 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                             // laps 5 to 11 and 2 from lap 12 on.
                             foreach (InOutTime inOut in inOutsTmp)
                             {
-                                if (inOut.LapNumber <= lap.LapNumber && inOut.TimeType == TimeType.TimeInPit)
+                                if (inOut.LapNumber <= lap.LapNumber && inOut.TimeType == TimeType.IN)
                                 {
                                     nbPitstop++;
                                 }
                                 // A lap is special only when the pit-start event carries this
                                 // exact lap number.
-                                if (inOut.LapNumber == lap.LapNumber && inOut.TimeType == TimeType.TimeStartPit)
+                                if (inOut.LapNumber == lap.LapNumber && inOut.TimeType == TimeType.SpecialLap)
                                 {
                                     isSpecialLap = true;
                                 }
@@ -356,11 +356,11 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                 foreach (InOutTime inOut in inOuts)
                 {
                     // Counts pit entries up to and including the running lap, as for real laps.
-                    if (inOut.LapNumber <= currentLap && inOut.TimeType == TimeType.TimeInPit)
+                    if (inOut.LapNumber <= currentLap && inOut.TimeType == TimeType.IN)
                     {
                         nbPits++;
                     }
-                    if (inOut.LapNumber == currentLap && inOut.TimeType == TimeType.TimeStartPit)
+                    if (inOut.LapNumber == currentLap && inOut.TimeType == TimeType.SpecialLap)
                     {
                         isSpecialLap = true;
                     }
@@ -368,7 +368,7 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                     if (inOut.LapNumber == currentLap)
                     {
                         //pit exit or in
-                        if (inOut.TimeType == TimeType.TimeInPit || inOut.TimeType == TimeType.TimeOutPit)
+                        if (inOut.TimeType == TimeType.IN || inOut.TimeType == TimeType.OUT)
                         {
                             hasPitted = true;
                         }

@@ -52,7 +52,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
                 // Value types other than decimal and integer are shown as string columns.
                 switch (field.ValueType)
                 {
-                    case CustomFieldValueType.DECIMAL:
+                    case CustomFieldValueType.Number:
                         customCol.ColumnDataType = CustomColumnDataType.Decimal;
                         break;
                     case CustomFieldValueType.INTEGER:

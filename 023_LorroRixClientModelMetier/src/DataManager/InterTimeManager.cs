@@ -18,11 +18,11 @@ namespace LorroRix.Client.ModelMetier.DataManager
     IInterTimeManager
   {
     public IEnumerable<InterTime> GetAllInterTimeByCar(long carId) =>
-      GetValueByParent(carId, interTime => interTime.TimeType < TimeType.S7ExtraSectionSTart);
+      GetValueByParent(carId, interTime => interTime.TimeType < TimeType.XTRAFEED_I1);
 
 
     public IEnumerable<InterTime> GetAllInterTimeByCarAndSession(long carId, long sessionId) => GetValueByParent(
-      carId, interTime => interTime.SessionId == sessionId && interTime.TimeType < TimeType.S7ExtraSectionSTart);
+      carId, interTime => interTime.SessionId == sessionId && interTime.TimeType < TimeType.XTRAFEED_I1);
 
     public IEnumerable<InterTime> GetAllInterTimeBySession(long sessionId)
     {
@@ -35,7 +35,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
 
       foreach (var interTime in Values)
       {
-        if (interTime.SessionId == sessionId && interTime.TimeType < TimeType.S7ExtraSectionSTart)
+        if (interTime.SessionId == sessionId && interTime.TimeType < TimeType.XTRAFEED_I1)
         {
           ret.Add(interTime);
         }
@@ -65,11 +65,11 @@ namespace LorroRix.Client.ModelMetier.DataManager
     /// extra sections.
     /// </summary>
     public IEnumerable<InterTime> GetAllInterAndLoopTimesByCarAndSession(long carId, long sessionId) => GetValueByParent(
-      carId, interTime => interTime.SessionId == sessionId && interTime.TimeType <= TimeType.LoopSTartingTime);
+      carId, interTime => interTime.SessionId == sessionId && interTime.TimeType <= TimeType.L49);
 
     public IEnumerable<InterTime> GetAllLoopTimeByCar(long carId) => GetValueByParent(carId,
-      interTime => (interTime.TimeType >= TimeType.LoopSTart) &&
-                   (interTime.TimeType <= TimeType.LoopSTartingTime));
+      interTime => (interTime.TimeType >= TimeType.L1) &&
+                   (interTime.TimeType <= TimeType.L49));
 
 
     /// <summary>
@@ -84,7 +84,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
       }
 
       return GetValueByParent(carId, interTime =>
-        interTime.SessionId == sessionId && interTime.TimeType <= TimeType.LoopSTartingTime &&
+        interTime.SessionId == sessionId && interTime.TimeType <= TimeType.L49 &&
         lapNumbers.Contains(interTime.LapNumber) &&
         (racetimeFilter >= ((double)interTime.LapNumber - 1) * 30 * 60 &&
          racetimeFilter <= (double)interTime.LapNumber * 30 * 60));
@@ -100,8 +100,8 @@ namespace LorroRix.Client.ModelMetier.DataManager
 
       foreach (var interTime in Values)
       {
-        if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.LoopSTart &&
-            interTime.TimeType <= TimeType.LoopSTartingTime)
+        if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.L1 &&
+            interTime.TimeType <= TimeType.L49)
         {
           ret.Add(interTime);
         }
@@ -122,8 +122,8 @@ namespace LorroRix.Client.ModelMetier.DataManager
     public IEnumerable<InterTime> GetAllLoopTimesByCarSessionAndLapNumber(long carId, long sessionId, int lapNumber) =>
       GetValueByParent(carId,
         interTime => interTime.SessionId == sessionId && interTime.LapNumber == lapNumber &&
-                     interTime.TimeType >= TimeType.LoopSTart &&
-                     interTime.TimeType <= TimeType.LoopSTartingTime);
+                     interTime.TimeType >= TimeType.L1 &&
+                     interTime.TimeType <= TimeType.L49);
 
     #region Loop and Inter Time
 
@@ -158,7 +158,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
             continue;
           }
 
-          var currentType = TimeType.UnknowTimeType;
+          var currentType = TimeType.Not_Defined;
           var previousTime = 0D;
           var newOrderedDictionnary = new SortedList<TimeType, InterTime>();
           // Stored loops hold splits, not cumulative times, so they are summed back onto the
@@ -169,7 +169,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
           //le timetype max doit être au moins jusqu'au lap time, voir plus loin si il existe des trous dans les données
           var maxTimeType = orderedLoopsByLap.Value.Max(x => x.Key);
           var maxTimeTypeCalc = allLoopsTimeByLap.IsNullOrEmpty()
-            ? TimeType.LoopSTart
+            ? TimeType.L1
             : allLoopsTimeByLap.Max(x => x.TimeType);
 
           if (maxTimeTypeCalc > maxTimeType)
@@ -181,7 +181,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
           var stopLoop = false;
           // The walk starts at UnknowTimeType and goes one type at a time up to LoopSTartingTime.
           // It stops once past the highest known type.
-          while (!stopLoop && currentType <= TimeType.LoopSTartingTime)
+          while (!stopLoop && currentType <= TimeType.L49)
           {
             if (orderedLoopsByLap.Value.TryGetValue(currentType, out var nextValue))
             {
@@ -224,12 +224,12 @@ namespace LorroRix.Client.ModelMetier.DataManager
 
           // Second pass: each cumulative time minus the running total gives the split. Example:
           // 60, 85, 130 become 60, 25, 45. The first entry keeps its value as is.
-          currentType = TimeType.UnknowTimeType;
+          currentType = TimeType.Not_Defined;
           previousTime = 0D;
           foreach (var keyValueData in newOrderedDictionnary)
           {
             var currentLoop = keyValueData.Value;
-            if (currentType != TimeType.UnknowTimeType)
+            if (currentType != TimeType.Not_Defined)
             {
               // A gap in consecutive types ends this lap, because the following splits would span
               // more than one loop. Entries after the gap are neither stored nor returned.
@@ -271,8 +271,8 @@ namespace LorroRix.Client.ModelMetier.DataManager
     #region Extra Section Time
 
     public IEnumerable<InterTime> GetAllXtraSectionTimeByCar(long carId) => GetValueByParent(carId,
-      interTime => (interTime.TimeType >= TimeType.S7ExtraSectionSTart) &&
-                   (interTime.TimeType <= TimeType.S7ExtraSectionSTartingTime));
+      interTime => (interTime.TimeType >= TimeType.XTRAFEED_I1) &&
+                   (interTime.TimeType <= TimeType.XTRAFEED_I10));
 
     public IEnumerable<InterTime> GetAllXtraSectionTimeBySession(long sessionId)
     {
@@ -284,8 +284,8 @@ namespace LorroRix.Client.ModelMetier.DataManager
 
       foreach (var interTime in Values)
       {
-        if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.S7ExtraSectionSTart &&
-            interTime.TimeType <= TimeType.S7ExtraSectionSTartingTime)
+        if (interTime.SessionId == sessionId && interTime.TimeType >= TimeType.XTRAFEED_I1 &&
+            interTime.TimeType <= TimeType.XTRAFEED_I10)
         {
           ret.Add(interTime);
         }
@@ -306,8 +306,8 @@ namespace LorroRix.Client.ModelMetier.DataManager
     public IEnumerable<InterTime> GetAllXtraSectionTimesByCarSessionAndLapNumber(long carId, long sessionId,
       int lapNumber) => GetValueByParent(carId,
       interTime => interTime.SessionId == sessionId && interTime.LapNumber == lapNumber &&
-                   interTime.TimeType >= TimeType.S7ExtraSectionSTart &&
-                   interTime.TimeType <= TimeType.S7ExtraSectionSTartingTime);
+                   interTime.TimeType >= TimeType.XTRAFEED_I1 &&
+                   interTime.TimeType <= TimeType.XTRAFEED_I10);
 
     #endregion
 

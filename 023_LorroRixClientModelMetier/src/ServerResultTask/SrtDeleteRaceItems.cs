@@ -54,7 +54,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
                                 // selected are collected for the extra notification.
                                 if ((raceItem != null) && (raceItem.SessionId == Mdl.SrvContextSelector.CurrentSessionId))
                                 {
-                                    if ((raceItem.ItemType == ItemType.Checkered) || (raceItem.ItemType == ItemType.EndOfSession))
+                                    if ((raceItem.ItemType == ItemType.CheckeredFlag) || (raceItem.ItemType == ItemType.RaceFinished))
                                     {
                                         raceItemsCheckered.Add(raceItem);
                                     }

@@ -31,7 +31,7 @@ namespace LorroRix.Client.ModelMetier.ServerResultTask
                     bool camBoxStatusChg = Mdl.ConfigServerManager.GetConfig().CamBoxEnabled != Msg.Result.CamBoxEnabled;
                     // The flag passed tells the manager whether the connected user has the
                     // advanced level.
-                    Mdl.ConfigServerManager.SetConfig(Msg.Result, Mdl.SrvWcfClient.UserLevel == MvpUserLevel.ADVANCED);
+                    Mdl.ConfigServerManager.SetConfig(Msg.Result, Mdl.SrvWcfClient.UserLevel == MvpUserLevel.Admin);
 
                     long sessionId = Msg.Result.CurrentSessionId;
                     long eventId = Msg.Result.CurrentEventId;

@@ -434,7 +434,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // Time types outside the ten slots after Intermediary_001 give an
                             // index outside 0..9 and are ignored, which keeps the array access in
                             // range.
-                            index = it.TimeType - TimeType.Intermediary_001;
+                            index = it.TimeType - TimeType.I1;
 
                             if (index >= 0 && index < 10)
                             {
@@ -474,7 +474,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     foreach (var xst in xtraSectionTimes?.OrderBy(x => x.RaceTime).ToList() ?? Enumerable.Empty<InterTime>())
                     {
                         // Same ten-slot rule as the intermediaries, offset from XtraSection_001.
-                        index = xst.TimeType - TimeType.XtraSection_001;
+                        index = xst.TimeType - TimeType.XTRAFEED_I1;
 
                         if (index >= 0 && index < 10)
                         {

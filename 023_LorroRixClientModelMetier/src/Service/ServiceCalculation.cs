@@ -74,11 +74,11 @@ namespace LorroRix.Client.ModelMetier.Service
             SubscribeMvpMsg(MsgSrvContextSelectorSessionContextLapDeleted,                  MsgPriority.Normal);
             SubscribeMvpMsg(MsgCalculPerformAskWhenSessionIsReset,                          MsgPriority.Normal);
             
-            SubscribeMvpMsg(MsgCalculResultByCarManagerResultReceived,      MsgPriority.BelowNormal);
-            SubscribeMvpMsg(MsgCalculValidLapTimeReceived,                  MsgPriority.BelowNormal);
-            SubscribeMvpMsg(MsgAskCalculateFourTyreWearBlueAndRed,          MsgPriority.BelowNormal);
-            SubscribeMvpMsg(MsgCalculTyrePressOverAllReceived,              MsgPriority.BelowNormal);
-            SubscribeMvpMsg(MsgSendExtrapolationToAll,                      MsgPriority.BelowNormal);
+            SubscribeMvpMsg(MsgCalculResultByCarManagerResultReceived,      MsgPriority.After);
+            SubscribeMvpMsg(MsgCalculValidLapTimeReceived,                  MsgPriority.After);
+            SubscribeMvpMsg(MsgAskCalculateFourTyreWearBlueAndRed,          MsgPriority.After);
+            SubscribeMvpMsg(MsgCalculTyrePressOverAllReceived,              MsgPriority.After);
+            SubscribeMvpMsg(MsgSendExtrapolationToAll,                      MsgPriority.After);
         }
         #endregion
 
@@ -119,7 +119,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     {
                         // Extrapolation laps are recalculated only outside live timing and only
                         // for an administrator.
-                        bool forExtrapolation = !Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.CurrentUserLevelPriority == MvpUserLevel.Administrator;
+                        bool forExtrapolation = !Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.CurrentUserLevelPriority == MvpUserLevel.Admin;
                         StartCalculations(forExtrapolation);
                         break;
                     }
@@ -224,7 +224,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 // An administrator does not fetch extrapolated laps. A session id of zero or less
                 // is ignored.
-                if (Mdl.CurrentUserLevelPriority == MvpUserLevel.Administrator || sessionId <= 0)
+                if (Mdl.CurrentUserLevelPriority == MvpUserLevel.Admin || sessionId <= 0)
                     return;
 
                 Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgGetExtrapolatedLaps(new WcfMsgGetExtrapolatedLaps.Arguments(sessionId)));
@@ -240,7 +240,7 @@ namespace LorroRix.Client.ModelMetier.Service
             try
             {
                 // Only an administrator may clear all extrapolated laps.
-                if (Mdl.CurrentUserLevelPriority != MvpUserLevel.Administrator)
+                if (Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin)
                     return;
 
                 Mdl.SrvWcfClient.SendWcfMsg(new WcfMsgClearAllExtrapolatedLaps());
@@ -306,7 +306,7 @@ namespace LorroRix.Client.ModelMetier.Service
         public void DeleteExtrapolatedLapsInternal(long carId)
         {
             // En tant que admin on as premier.
-            if (Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.CurrentUserLevelPriority == MvpUserLevel.Administrator)
+            if (Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.CurrentUserLevelPriority == MvpUserLevel.Admin)
             {
                 Mdl.SrvCalcul.AskSendExtrapolationToAll(carId, null, true);
             }

@@ -194,7 +194,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 // retrieve last time
                 var lastTimeItem = LastITimeObjectManager.GetLastITimeObject(carId);
-                TimeType timeType = TimeType.None;
+                TimeType timeType = TimeType.Not_Defined;
                 if (lastTimeItem != null)
                 {
                     if (lastTimeItem is InterTime inter)
@@ -513,7 +513,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 if (_currentTrack?.TrackSections != null)
                 {
-                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.TrackStart))
+                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.Intermediary))
                     {
                         DistanceData distData = _dataManagerDis.GetNearestDistance(ttsPair.Value.TrackSectionStart);
 
@@ -522,7 +522,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
 
                     bool flagPitOut = false;
-                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.TrackSectionInOut))
+                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.OUT))
                     {
                         DistanceData distData = _dataManagerDis.GetNearestDistance(ttsPair.Value.TrackSectionStart);
                         _listTimeTypes[ttsPair.Key] = distData;
@@ -535,18 +535,18 @@ namespace LorroRix.Client.ModelMetier.Service
                     if (!flagPitOut)
                     {
                         var d = _dataManagerDis.GetDistanceAt(0) ?? default(DistanceData);
-                        _listTimeTypes[TimeType.PitOutTm] = d;
+                        _listTimeTypes[TimeType.OUT] = d;
                         _listDistances.Add(d.DistanceNormalized);
                     }
 
                     // Transition and zone sections give start points, but they are not added to
                     // the distances that limit how far a car can run ahead.
-                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.TrackSectionTransistion))
+                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.IN))
                     {
                         DistanceData distData = _dataManagerDis.GetNearestDistance(ttsPair.Value.TrackSectionStart);
                         _listTimeTypes[ttsPair.Key] = distData;
                     }
-                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.TrackSectionZone))
+                    foreach (var ttsPair in _currentTrack.GetTrackSectionTimeTypes(TrackSectionType.CordonSection))
                     {
                         DistanceData distData = _dataManagerDis.GetNearestDistance(ttsPair.Value.TrackSectionStart);
                         _listTimeTypes[ttsPair.Key] = distData;
@@ -571,7 +571,7 @@ namespace LorroRix.Client.ModelMetier.Service
             int nextIndex;
             double delta_trackLimit_DistanceNormalized = double.NaN;
 
-            if (timeType == TimeType.None)
+            if (timeType == TimeType.Not_Defined)
             {
                 return delta_trackLimit_DistanceNormalized;
             }

@@ -39,15 +39,15 @@ namespace LorroRix.Client.ModelMetier.Service
         /// </summary>
         public ServiceContextSelector()
         {
-            _CurrentDataStreamStatus = DataStreamStatus.NotStarted;
-            _CurrentReplayerStatus = ReplayerLogsStatus.None;
-            _CurrentVideoStreamStatus = VideoStreamStatus.Ready;
-            SubscribeMvpMsg(MvpMsg.ASK_GET_DATA_STREAM_STATUS, MsgPriority.Hight);
-            SubscribeMvpMsg(MvpMsg.ASK_SET_REPLAY_WITH_TIMING_SERVER, MsgPriority.Hight);
-            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_REPLAYER_LOGS, MsgPriority.Hight);
-            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_DATASTREAM, MsgPriority.Hight);
-            SubscribeMvpMsg(MvpMsg.ASK_GET_VIDEO_STREAM_SERVICE_INFO, MsgPriority.Hight);
-            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_VIDEO_STREAM, MsgPriority.Hight);
+            _CurrentDataStreamStatus = DataStreamStatus.Stopped;
+            _CurrentReplayerStatus = ReplayerLogsStatus.Stopped;
+            _CurrentVideoStreamStatus = VideoStreamStatus.Stopped;
+            SubscribeMvpMsg(MvpMsg.ASK_GET_DATA_STREAM_STATUS, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsg.ASK_SET_REPLAY_WITH_TIMING_SERVER, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_REPLAYER_LOGS, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_DATASTREAM, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsg.ASK_GET_VIDEO_STREAM_SERVICE_INFO, MsgPriority.Before);
+            SubscribeMvpMsg(MvpMsg.ASK_START_STOP_VIDEO_STREAM, MsgPriority.Before);
         }
 
         #endregion
@@ -136,7 +136,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                             // -1 is the "no session" value. A stream that has not started never
                             // keeps a session id, whatever the server returned.
-                            if (_CurrentDataStreamStatus == DataStreamStatus.NotStarted)
+                            if (_CurrentDataStreamStatus == DataStreamStatus.Stopped)
                                 _CurrentDataStreamSessionId = -1;
                         }
                         break;
@@ -150,7 +150,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                             // With no replay active, the session id and the timing-server flag are
                             // reset together.
-                            if (_CurrentReplayerStatus == ReplayerLogsStatus.None)
+                            if (_CurrentReplayerStatus == ReplayerLogsStatus.Stopped)
                             {
                                 _CurrentReplayerSessionId = -1;
                                 _IsReplayWithTimingServer = false;
@@ -168,7 +168,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         if (args is WcfMsgStartStopDataStream.Results lDataStreamStartResult)
                         {
                             _CurrentDataStreamStatus = lDataStreamStartResult.Status;
-                            if (_CurrentDataStreamStatus != DataStreamStatus.NotStarted)
+                            if (_CurrentDataStreamStatus != DataStreamStatus.Stopped)
                                 _CurrentDataStreamSessionId = lDataStreamStartResult.SessionId;
                             else
                                 _CurrentDataStreamSessionId = -1;
@@ -303,7 +303,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // Following the server's live session applies only in Client connection mode. In other
             // modes the local selection is what drives the server (see AskSetCurrentSession).
-            if (Mdl.SrvWcfClient.ConnectionMode != EConnectionMode.Client)
+            if (Mdl.SrvWcfClient.ConnectionMode != EConnectionMode.Remote)
                 return;
 
             IConfigClientManager lConfigClientManager = Mdl.ConfigMng;
@@ -431,7 +431,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // Outside Client mode this instance owns the server config, so the selection is pushed
             // to it. The push is skipped when the server already holds this session, which avoids
             // a redundant config write.
-            if (Mdl.SrvWcfClient.ConnectionMode != EConnectionMode.Client)
+            if (Mdl.SrvWcfClient.ConnectionMode != EConnectionMode.Remote)
             {
                 LorroRixConfig lConfig = Mdl.SrvServerConfig.ConfigMng.GetConfig();
                 if (lConfig.CurrentSessionId != sessionId)

@@ -48,9 +48,9 @@ namespace LorroRix.Client.ModelMetier.Service
 			// take low priority, field messages normal.
 			this.SubscribeMvpMsg(nameof(WcfMsgSetCustomFields), MsgPriority.Normal);
 			this.SubscribeMvpMsg(nameof(WcfMsgDeleteCustomFields), MsgPriority.Normal);
-			this.SubscribeMvpMsg(nameof(WcfMsgSetCustomValues), MsgPriority.Low);
-			this.SubscribeMvpMsg(nameof(WcfMsgDeleteCustomValues), MsgPriority.Low);
-			this.SubscribeMvpMsg(nameof(WcfMsgGetAllCustomValues), MsgPriority.Low);
+			this.SubscribeMvpMsg(nameof(WcfMsgSetCustomValues), MsgPriority.After);
+			this.SubscribeMvpMsg(nameof(WcfMsgDeleteCustomValues), MsgPriority.After);
+			this.SubscribeMvpMsg(nameof(WcfMsgGetAllCustomValues), MsgPriority.After);
 			// Started here so queued messages are processed from construction on.
 			this.ProcessTimer.Start();
 		}
@@ -175,7 +175,7 @@ namespace LorroRix.Client.ModelMetier.Service
 						break;
 					}
 
-					if (cf.ValueType == CustomFieldValueType.Time)
+					if (cf.ValueType == CustomFieldValueType.Timespan)
 					{
 						if (cf.DefaultNumberValue != null || cf.DefaultTimespanValue != null)
 						{
@@ -204,7 +204,7 @@ namespace LorroRix.Client.ModelMetier.Service
 							break;
 						}
 					}
-					else if (cf.ValueType == CustomFieldValueType.EnumeratedString)
+					else if (cf.ValueType == CustomFieldValueType.Enumeration)
 					{
 						if (cf.DefaultNumberValue != null || cf.DefaultTimespanValue != null)
 						{
@@ -525,7 +525,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 					switch (field.ValueType)
 					{
-						case CustomFieldValueType.Time:
+						case CustomFieldValueType.Timespan:
 							if (cf.TimespanValue != null || cf.NumberValue != null)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", time or number value need to be empty, it's a time custom value";
@@ -549,7 +549,7 @@ namespace LorroRix.Client.ModelMetier.Service
 							}
 							break;
 
-						case CustomFieldValueType.EnumeratedString:
+						case CustomFieldValueType.Enumeration:
 							if (cf.NumberValue != null || cf.TimespanValue != null)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", number or mumber value need to be empty, it's a custom string field";
@@ -710,7 +710,7 @@ namespace LorroRix.Client.ModelMetier.Service
 				// A field with a stored value for any car counts as present, so no car gets a
 				// default for it. With three cars and one value stored for car 1, cars 2 and 3 get
 				// nothing for that field.
-				if (!listFieldId.Contains(field.Id) && field.ParentType == CustomFieldParentType.EventCar)
+				if (!listFieldId.Contains(field.Id) && field.ParentType == CustomFieldParentType.Car)
 				{
 					foreach (var car in cars)
 					{

@@ -142,18 +142,18 @@ namespace LorroRix.Client.ModelMetier.Service
               // next item, so a field item is never tested as an image.
               switch (itemField.ViewItemType)
               {
-                case ViewItemType.LABEL:
+                case ViewItemType.StringSingle:
                   if (fld.ValueType != CustomFieldValueType.String)
                     return $"The label {fld.Name} is associated with to the {fld.ValueType} " +
                       CustomFieldValueType.String.ToString() + " is required";
                   continue;
-                case ViewItemType.TEXTBOX:
+                case ViewItemType.Numeric:
                   if (fld.ValueType == CustomFieldValueType.Number)
                     continue;
                   return $"The textbox {fld.Name} is associated with to the {fld.ValueType} " +
                     CustomFieldValueType.Number.ToString() + " is required";
-                case ViewItemType.BUTTON_BOOLEAN:
-                case ViewItemType.BUTTON_INT:
+                case ViewItemType.LinearModel:
+                case ViewItemType.CircularModel:
                   if (fld.ValueType != CustomFieldValueType.Number)
                     return $"The textbox {fld.Name} is associated with to the {fld.ValueType} " +
                       CustomFieldValueType.Number.ToString() + " is required";
@@ -163,9 +163,9 @@ namespace LorroRix.Client.ModelMetier.Service
                       itemField.MinValue + " mais vous avez entré " + itemField.MaxValue;
                   continue;
                 case ViewItemType.CHECKBOX:
-                  if (fld.ValueType != CustomFieldValueType.Boolean)
+                  if (fld.ValueType != CustomFieldValueType.Number)
                     return $"The checkbox {fld.Name} is associated with to the {fld.ValueType} " +
-                      CustomFieldValueType.Boolean.ToString() + " is required";
+                      CustomFieldValueType.Number.ToString() + " is required";
                   continue;
               }
             }

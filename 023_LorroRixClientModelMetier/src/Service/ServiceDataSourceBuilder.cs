@@ -200,8 +200,8 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                         // share XLastScaleTime, and any axis not listed explicitly falls back to
                         // the sorted scale.
                         double? rescaleValue;
-                        if (laptimeGraphDataContext.SelectedXAxisType == AxisType.TimeSerie
-                            || laptimeGraphDataContext.SelectedXAxisType == AxisType.CircularArea)
+                        if (laptimeGraphDataContext.SelectedXAxisType == AxisType.RaceTime
+                            || laptimeGraphDataContext.SelectedXAxisType == AxisType.TimeOfTheDay)
                         {
                             rescaleValue = laptimeGraphDataContext.XLastScaleTime;
                         }
@@ -209,7 +209,7 @@ public class ServiceDataSourceBuilder : Service<LorroRixClientModel>, IServiceDa
                         {
                             rescaleValue = laptimeGraphDataContext.XLastScaleRaisingAverage;
                         }
-                        else if (laptimeGraphDataContext.SelectedXAxisType == AxisType.DistanceMeters)
+                        else if (laptimeGraphDataContext.SelectedXAxisType == AxisType.LapNumber)
                         {
                             rescaleValue = laptimeGraphDataContext.XLastScale;
                         }

@@ -42,7 +42,7 @@ public class ServiceDataStream : Service<LorroRixClientModel>, IServiceDataStrea
             foreach (PairStringKey<EDataStream> pair in all)
             {
                 // Exclude the base stream type.
-                if (pair.Key != EDataStream.Base)
+                if (pair.Key != EDataStream.Not_Defined)
                 {
                     filtered.Add(pair);
                 }

@@ -197,7 +197,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // Mutates the caller's session before it is sent. A Time session has
                 // SessionDuration zeroed and a Distance session has SessionDistance zeroed. Any
                 // other DurationType is sent unchanged.
-                if (session.DurationType == LorroRix.StaticData.DurationType.Time)
+                if (session.DurationType == LorroRix.StaticData.DurationType.Duration)
                     session.SessionDuration = 0;
                 else if (session.DurationType == LorroRix.StaticData.DurationType.Distance)
                     session.SessionDistance = 0;

@@ -99,7 +99,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 sessionValues = Mdl.SrvCustomFieldValue.GetCustomValuesBySession(sessionId, customFields.Where(f => f.ParentType == LorroRix.StaticData.CustomFieldParentType.Session).ToList());
                 carValues = Mdl.SrvCustomFieldValue.GetCustomValuesByCar(carId, customFields.Where(f => f.ParentType == LorroRix.StaticData.CustomFieldParentType.Car).ToList());
                 carSessionValues = Mdl.SrvCustomFieldValue.GetCustomValuesByCarSession(sessionId, carId, customFields.Where(f => f.ParentType == LorroRix.StaticData.CustomFieldParentType.CarSession).ToList());
-                lapValues = Mdl.SrvCustomFieldValue.GetCustomValuesByLap(sessionId, carId, laps.Select(l => l.LapNumber).ToList(), customFields.Where(f => f.ParentType == LorroRix.StaticData.CustomFieldParentType.LapTime).ToList());
+                lapValues = Mdl.SrvCustomFieldValue.GetCustomValuesByLap(sessionId, carId, laps.Select(l => l.LapNumber).ToList(), customFields.Where(f => f.ParentType == LorroRix.StaticData.CustomFieldParentType.Lap).ToList());
             }
             // The first row holds the column titles, and later code widens it in place with custom
             // field names. Every data row must follow the same order, so a column added here needs
@@ -126,7 +126,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 switch (lap.LapType)
                 {
                     case LorroRix.StaticData.LapType.FirstOut:
-                    case LorroRix.StaticData.LapType.OutLap:
+                    case LorroRix.StaticData.LapType.Out:
                         lapKind = "I";
                         break;
                     case LorroRix.StaticData.LapType.Normal:
@@ -157,11 +157,11 @@ namespace LorroRix.Client.ModelMetier.Service
                 // field value under the wrong title.
                 object[] row = new object[] { stintNumber, lap.LapNumber, stintLap, lap.Laptime.DoubleMsToTimeSpan().ToString("hh\\:mm\\:ss\\.fff"), lapKind,
                     (Atom.Core.AtomConverter.UnixTimeStampToDateTime(lap.PassingTime / 1000)).TimeOfDay, drivers.FirstOrDefault(d => (d.Id == lap.DriverId))?.Name, car.TeamName,
-                    car.Category, pitStops, lap.Laptime.DoubleMsToTimeSpan().ToString("hh\\:mm\\:ss\\.fff"), interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime1 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
-                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime2 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime3 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime4 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime5 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
-                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime6 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime7 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime8 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime9 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.SplitTime10 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
-                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector1 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector2 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector3 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector4 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector5 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
-                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector6 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector7 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector8 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector9 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.Sector10 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
+                    car.Category, pitStops, lap.Laptime.DoubleMsToTimeSpan().ToString("hh\\:mm\\:ss\\.fff"), interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I1 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I2 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I3 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I4 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I5 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I6 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I7 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I8 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I9 && t.LapNumber == lap.LapNumber))?.IntermediaryTime, interTimes.FirstOrDefault(t => (t.TimeType == LorroRix.StaticData.TimeType.I10 && t.LapNumber == lap.LapNumber))?.IntermediaryTime,
+                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V1 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V2 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V3 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V4 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V5 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
+                    speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V6 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V7 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V8 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V9 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo, speedAcs.FirstOrDefault(s => (s.SpeedAcType == LorroRix.StaticData.SpeedType.V10 && s.LapNumber == lap.LapNumber))?.SpeedAcInfo,
                 };
                 // This guard also covers lapValues and the other value lists, which are only
                 // filled when customFields is not null. A call above that returns null would make
@@ -189,12 +189,12 @@ namespace LorroRix.Client.ModelMetier.Service
                             case LorroRix.StaticData.CustomFieldParentType.CarSession:
                                 customValue = carSessionValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
-                            case LorroRix.StaticData.CustomFieldParentType.LapTime:
+                            case LorroRix.StaticData.CustomFieldParentType.Lap:
                                 customValue = currentLapValues.FirstOrDefault(v => v.CustomFieldId == field.Id);
                                 break;
                         }
                         object value = new CustomValueViewModel(customValue).Value;
-                        if (field.ValueType == LorroRix.StaticData.CustomFieldValueType.Text || field.ValueType == LorroRix.StaticData.CustomFieldValueType.Memo)
+                        if (field.ValueType == LorroRix.StaticData.CustomFieldValueType.String || field.ValueType == LorroRix.StaticData.CustomFieldValueType.String)
                         {
                             String text = value?.ToString();
                             if (!String.IsNullOrEmpty(text))

@@ -19,7 +19,7 @@ namespace LorroRix.Client.ModelMetier.Service
             mGpsCheckTimer.Elapsed += mGpsCheckTimer_Elapsed;
             // One check per second.
             mGpsCheckTimer.Interval = 1000;
-            SubscribeMvpMsg(MvpMsgType.ConfigurationChanged, MsgPriority.Low);
+            SubscribeMvpMsg(MvpMsgType.ConfigurationChanged, MsgPriority.After);
         }
 
         /// <summary>

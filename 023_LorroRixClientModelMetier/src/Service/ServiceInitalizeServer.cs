@@ -26,7 +26,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // Local mode registers the local components before the shared services, and
                 // registers them without a gRPC client.
-                case EConnectionMode.localMode:
+                case EConnectionMode.StandAlone:
                     {
                         ServerLabel.GetInstance().IsLocal = true;
 
@@ -44,12 +44,12 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
                 // Remote mode switches the client out of local mode but registers nothing and
                 // starts no stream.
-                case EConnectionMode.remoteMode:
+                case EConnectionMode.Remote:
                     {
                         this.Mdl.SrvWcfClient.ActiveLocalMode(false);
                         break;
                     }
-                case EConnectionMode.mainMode:
+                case EConnectionMode.ClientServer:
                     {
                         this.Mdl.SrvWcfClient.ActiveLocalMode(false);
 

@@ -46,10 +46,10 @@ namespace LorroRix.Client.ModelMetier.Service
             //Messages écoutés
             this.SubscribeMvpMsg(ClientMvpMessage.LorroRixCLT_RefreshRealTimeData, MsgPriority.Normal);
             this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_CalculationResultArgs, MsgPriority.Normal);
-            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_StartStopDataStreamResult, MsgPriority.Low);
-            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_SetReplayerLogsResult, MsgPriority.Low);
-            this.SubscribeMvpMsg(ClientMvpMessage.LorroRixCLT_RaceTimeStateChanged, MsgPriority.Low);
-            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_NewCurrentRaceItem, MsgPriority.Low);
+            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_StartStopDataStreamResult, MsgPriority.After);
+            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_SetReplayerLogsResult, MsgPriority.After);
+            this.SubscribeMvpMsg(ClientMvpMessage.LorroRixCLT_RaceTimeStateChanged, MsgPriority.After);
+            this.SubscribeMvpMsg(WcfSrvMessage.LorroRixCLT_NewCurrentRaceItem, MsgPriority.After);
         }
 
         public IInstantGapManager InstantGapMng => Mdl.InstantGapManager;
@@ -86,8 +86,8 @@ namespace LorroRix.Client.ModelMetier.Service
                                 // special session, which freezes the front-car gap extrapolation.
                                 _isSpecialSessionType = currentItem is
                                                         {
-                                                            ItemType: ItemType.SC_EXPECTED_START
-                                                            or ItemType.VSC_EXPECTED_START or ItemType.RED_FLAG
+                                                            ItemType: ItemType.SafetyCar
+                                                            or ItemType.VirtualSafetyCar or ItemType.RedFlag
                                                         };
                                 ComputeInstantGaps();
                             }
@@ -95,7 +95,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             {
                                 // This sits in finally, so the timer resumes even if recomputing
                                 // throws, but only while the race clock is running.
-                                if (Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Running) _refreshTimer.Start();
+                                if (Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started) _refreshTimer.Start();
                             }
                         }
                         break;
@@ -105,7 +105,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         // Any argument that is not a RaceTimeState throws on this cast, and the
                         // outer catch logs it.
-                        if ((RaceTimeState)args == RaceTimeState.Running)
+                        if ((RaceTimeState)args == RaceTimeState.Started)
                             _refreshTimer.Start();
                         else
                             _refreshTimer.Stop();
@@ -116,8 +116,8 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         // This flag is kept in step with each new flag item, so the next tick uses
                         // it.
-                        _isSpecialSessionType = raceItem.ItemType is ItemType.RED_FLAG or ItemType.SC_EXPECTED_START
-                                                or ItemType.VSC_EXPECTED_START;
+                        _isSpecialSessionType = raceItem.ItemType is ItemType.RedFlag or ItemType.SafetyCar
+                                                or ItemType.VirtualSafetyCar;
                         break;
 
                     case WcfSrvMessage.LorroRixCLT_StartStopDataStreamResult:
@@ -140,7 +140,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         {
                             // Both Running and Started replayer states start the refresh for the
                             // current session.
-                            if (replayerLogsResult.Status == ReplayerLogsStatus.Running ||
+                            if (replayerLogsResult.Status == ReplayerLogsStatus.Play ||
                                 replayerLogsResult.Status == ReplayerLogsStatus.Started)
                             {
                                 if (!_refreshTimer.Enabled)
@@ -258,7 +258,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     if (inOutInfo != null)
                     {
                         //Any pitstops
-                        if (inOutInfo.CarStatus == CarStatus.IN || inOutInfo.CarStatus == CarStatus.OUT)
+                        if (inOutInfo.CarStatus == CarStatus.InPits || inOutInfo.CarStatus == CarStatus.InPits)
                         {
                             if (isRefCar)
                                 return Result.Fail<IEnumerable<LiveGapViewModel>>($"No data to display because ref car number {refCar.CarNumber} is in pitstop. Pleasy try later or select another ref number");
@@ -266,7 +266,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         }
                         //Any special modes ?
-                        Mode = inOutInfo.PowerModeFanboostOn ? TrackCarHighlightMode.PowerModeFanboost : inOutInfo.PowerModeAttackOn ? TrackCarHighlightMode.PowerModeAttack : TrackCarHighlightMode.None;
+                        Mode = inOutInfo.PowerModeFanboostOn ? TrackCarHighlightMode.PowerModeFanBoost : inOutInfo.PowerModeAttackOn ? TrackCarHighlightMode.PowerModeAttack : TrackCarHighlightMode.None;
                     }
                 }
 
@@ -276,7 +276,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // The overall leader is shown as Overall even when it also leads its class.
                 var isLeader = res.IsSuccess && res.Value.Item2 == car.Id;
                 var isClassLeader = res.IsSuccess && res.Value.Item1 != null && res.Value.Item1.TryGetValue(category, out var classLeader) && classLeader == car.Id;
-                var leaderType = isLeader ? LeaderType.Overall : isClassLeader ? LeaderType.Class : LeaderType.None;
+                var leaderType = isLeader ? LeaderType.RaceLeader : isClassLeader ? LeaderType.ClassLeader : LeaderType.None;
 
                 var item = new LiveGapViewModel
                 {

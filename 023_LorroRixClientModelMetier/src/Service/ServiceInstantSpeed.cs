@@ -31,7 +31,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
 
     public ServiceInstantSpeed()
     {
-        SubscribeMvpMsg(InstantSpeedMsg.LAP_GET_ALL_LAP_TIMES_BY_CAR_AND_SESSION_RESPONSE, MsgPriority.Asynchrone);
+        SubscribeMvpMsg(InstantSpeedMsg.LAP_GET_ALL_LAP_TIMES_BY_CAR_AND_SESSION_RESPONSE, MsgPriority.Normal);
     }
 
     #endregion
@@ -1324,7 +1324,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
         double ret = 0d;
 
         var car = Mdl.SrvCarDriver.CarMng.GetValue(carId);
-        CarPitStopPosition pitPosition = CarPitStopPosition.IntoPitGarage;
+        CarPitStopPosition pitPosition = CarPitStopPosition.IN_PIT_FL_OUT;
         if (car != null)
         {
             pitPosition = car.PitPosition;
@@ -1378,15 +1378,15 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                 {
                     switch (pitPosition)
                     {
-                        case CarPitStopPosition.BeforeEnter:
+                        case CarPitStopPosition.FL_IN_PIT_OUT:
                             ret = (time - pitTime) / 1000;
                             break;
 
-                        case CarPitStopPosition.AfterExit:
+                        case CarPitStopPosition.IN_FL_PIT_OUT:
                             ret = (time - pitTime) / 1000;
                             break;
 
-                        case CarPitStopPosition.IntoPitGarage:
+                        case CarPitStopPosition.IN_PIT_FL_OUT:
                         default:
                             ret = (time - pitTime) / 1000;
                             break;
@@ -1396,7 +1396,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                 {
                     switch (pitPosition)
                     {
-                        case CarPitStopPosition.BeforeEnter:
+                        case CarPitStopPosition.FL_IN_PIT_OUT:
                             if (lapNumber > 1)
                             {
                                 ret = (time - pitTime) / 1000;
@@ -1407,7 +1407,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                             }
                             break;
 
-                        case CarPitStopPosition.AfterExit:
+                        case CarPitStopPosition.IN_FL_PIT_OUT:
                             if (lapNumber > 1)
                             {
                                 ret = time / 1000d;
@@ -1418,7 +1418,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                             }
                             break;
 
-                        case CarPitStopPosition.IntoPitGarage:
+                        case CarPitStopPosition.IN_PIT_FL_OUT:
                         default:
                             ret = (time - pitTime) / 1000;
                             break;
@@ -1428,11 +1428,11 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                 {
                     switch (pitPosition)
                     {
-                        case CarPitStopPosition.BeforeEnter:
+                        case CarPitStopPosition.FL_IN_PIT_OUT:
                             ret = (time - pitTime) / 1000;
                             break;
 
-                        case CarPitStopPosition.AfterExit:
+                        case CarPitStopPosition.IN_FL_PIT_OUT:
                             var afterInOut = this.Mdl.SrvTimes.GetInOutInfosLapByLap(carId, sessionId, lapNumber + 1, true, false, false)?.FirstOrDefault().Value;
 
                             if (afterInOut != null)
@@ -1449,7 +1449,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
                             }
                             break;
 
-                        case CarPitStopPosition.IntoPitGarage:
+                        case CarPitStopPosition.IN_PIT_FL_OUT:
                         default:
                             ret = time / 1000;
                             break;
@@ -1546,7 +1546,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
         // last one before it. The next index is the fix just before it in distance.
         var spdOrdered = spdDist.OrderByDescending(a => a.Altitude).ToList();
 
-        TimeType lastInout = TimeType.NOTHING;
+        TimeType lastInout = TimeType.Not_Defined;
         double lastTimeType = PowerModeStandard;
 
         bool start = true;

@@ -74,22 +74,22 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
         ProcessActions.Add(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Added, OnPresetsChanged);
         ProcessActions.Add(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted, OnPresetsChanged);
 
-        SubscribeMvpMsg(MsgDefine.MSG_Event_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_CarLive_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_CarDriver_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_CarForm_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_CarDriverChangements_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ClientConfig_Changed, MsgPriority.Low);
+        SubscribeMvpMsg(MsgDefine.MSG_Event_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_CarLive_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_CarDriver_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_CarForm_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_CarDriverChangements_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ClientConfig_Changed, MsgPriority.After);
         SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_Duration_Tick, MsgPriority.Normal);
         SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_StintCount_Changed, MsgPriority.Normal);
         SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_Position_Changed, MsgPriority.Normal);
-        SubscribeMvpMsg(MsgDefine.MSG_RaceTime_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_RaceTimeFilter_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Changed, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_DataChanged, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Added, MsgPriority.Low);
-        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted, MsgPriority.Low);
+        SubscribeMvpMsg(MsgDefine.MSG_RaceTime_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_RaceTimeFilter_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Changed, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_DataChanged, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Added, MsgPriority.After);
+        SubscribeMvpMsg(MsgDefine.MSG_ModelMetier_PitPoardPresetManager_Preset_Deleted, MsgPriority.After);
 
         // Started last, so queued messages are handled only after every handler is registered.
         ProcessTimer.Start();
@@ -786,7 +786,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
                 return string.Empty;
             case FixedField.CarNumber:
                 return PitPoardControlCarNumber;
-            case FixedField.CurrentDriver:
+            case FixedField.DrvShortName:
                 // Assumes OnTimerCheck has already loaded a car view model.
                 return _currentCarVm!.CurrentDriverShortName ?? string.Empty;
             default:
@@ -795,25 +795,25 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
                 { 
                     switch (enm)
                     {
-                        case FixedField.Gap:
+                        case FixedField.GapLeader:
                             return _lastLapTimeView.FormatedGap;
-                        case FixedField.Diff:
+                        case FixedField.DiffCarFront:
                             return _lastLapTimeView.FormatedDiff;
-                        case FixedField.DiffFollowingCar:
+                        case FixedField.DiffCarBehind:
                             return _lastLapTimeView.FormatedDiffFollowingCar;
-                        case FixedField.Pos:
+                        case FixedField.Position:
                             return _lastLapTimeView.Position.ToString()!;
-                        case FixedField.ClassGap:
+                        case FixedField.GapClassLeader:
                             return _lastLapTimeView.FormatedClassGap;
-                        case FixedField.ClassDiff:
+                        case FixedField.DiffClassCarFront:
                             return _lastLapTimeView.FormatedClassDiff;
-                        case FixedField.ClassDiffFollowingCar:
+                        case FixedField.DiffClassCarBehind:
                             return _lastLapTimeView.FormatedClassDiffFollowingCar;
-                        case FixedField.ClassPos:
+                        case FixedField.PositionClass:
                             return _lastLapTimeView.ClassPosition.ToString()!;
-                        case FixedField.StintLapNumber:
+                        case FixedField.LapStintDone:
                             return CurrentStintLapNumber.ToString()!;
-                        case FixedField.StintLapCountRemaining:
+                        case FixedField.LapStintTodo:
                             int stintLapCount = StintLapCount;
                             int? stintLapNber = CurrentStintLapNumber;
                             // A null lap number makes the difference null and shows 0; negative
@@ -871,7 +871,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
                 var cfg = Mdl.ConfigMng.GetValue();
                 switch (cfg.PitBoardType)
                 {
-                    case PitBoardType.Soda:
+                    case PitBoardType.SodaRacingEquipement:
                         if (cfg.PitBoardConfig is PitBoardSodaConfig sodConfig)
                             _pitBoard = new PitBoardSoda(sodConfig);
                         else
@@ -883,7 +883,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
                         else
                             _pitBoard = null;
                         break;
-                    case PitBoardType.Unknown:
+                    case PitBoardType.None:
                         _pitBoard = null;
                         break;
                 }
@@ -919,7 +919,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
     {
         // Without a car matching PitPoardControlCarNumber or a configured board type, nothing is
         // computed and the cached snapshots stay as they were.
-        if (_car == null || Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.Unknown)
+        if (_car == null || Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.None)
             return;
 
         bool changed = false;
@@ -998,7 +998,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
             long currentPresetId = 0;
             // A retired car, a car not in race or missing lap data selects preset 0, which
             // SendToPitBoard treats as a clear.
-            if (_lastLapTimeView != null && !_lastLapTimeView.IsRetired && _lastLapTimeView.CarStatus == CarStatus.InRace)
+            if (_lastLapTimeView != null && !_lastLapTimeView.IsRetired && _lastLapTimeView.CarStatus == CarStatus.Running)
             {
                 currentPresetId = OtherLapsPitPoardPreset;
 
@@ -1059,7 +1059,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
     {
         // With no board type, the driver is dropped under the lock so a later TryInitPitBoard
         // rebuilds it from config.
-        if (Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.Unknown)
+        if (Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.None)
         {
             lock (_lockSetPresetAndDisplayOrCheck)
             {
@@ -1111,7 +1111,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
         { 
             // With no lap data the thresholds still apply. A retired car, or one not in race,
             // keeps inout false, so the board is retracted after the debounce.
-            if (_lastLapTimeView == null || (!_lastLapTimeView.IsRetired && _lastLapTimeView.CarStatus == CarStatus.InRace))
+            if (_lastLapTimeView == null || (!_lastLapTimeView.IsRetired && _lastLapTimeView.CarStatus == CarStatus.Running))
             { 
                 // With both distances at zero, auto response is off and the target is always
                 // retracted.
@@ -1195,7 +1195,7 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
 
     private void OnTimerPing()
     {
-        if (Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.Unknown)
+        if (Mdl.ConfigMng.GetValue().PitBoardType == PitBoardType.None)
             return;
 
         _timerPing.Change(-1, -1);

@@ -165,7 +165,7 @@ namespace LorroRix.Client.ModelMetier.Service
 		{
 			// The None item is returned for a non-positive session, an empty session, or when no
 			// flag item passes the filter.
-			RaceItem retour = new RaceItem { ItemType = ItemType.None };
+			RaceItem retour = new RaceItem { ItemType = ItemType.Not_Defined };
 
 			if (sessionId <= 0)
 			{
@@ -205,12 +205,12 @@ namespace LorroRix.Client.ModelMetier.Service
 
                     switch (ri.ItemType)
                     {
-                       case ItemType.SessionStart:
+                       case ItemType.ActiveSession:
                        case ItemType.RaceStart:
                        case ItemType.RaceRestart:
                            retour = ri;
                            break;
-                       case ItemType.Neutralized:
+                       case ItemType.GreenFlag:
                            bool velo = string.IsNullOrEmpty(ri.SectorId);
                            if (!velo)
                            {
@@ -228,8 +228,8 @@ namespace LorroRix.Client.ModelMetier.Service
                                retour = ri;
                            }
                            break;
-                       case ItemType.FCYEnd:
-                       case ItemType.FCYLongEnd:
+                       case ItemType.FullCourseYellow:
+                       case ItemType.Code60:
                            
                            // FCY items do not replace a Red, White or SafetyCarEnd that is still
                            // active.
@@ -241,8 +241,8 @@ namespace LorroRix.Client.ModelMetier.Service
                            retour = ri;
                            flagFCY = true;
                            break;
-                       case ItemType.Yellow:
-                       case ItemType.LocalYellow:
+                       case ItemType.YellowFlag:
+                       case ItemType.SlowZone:
                            if (!string.IsNullOrEmpty(ri.SectorId))
                            {
                                sectorIdYellow.Add(ri.SectorId);
@@ -257,8 +257,8 @@ namespace LorroRix.Client.ModelMetier.Service
                            retour = ri;
                            break;
 					   case ItemType.White:
-					   case ItemType.Red:
-					   case ItemType.SafetyCarEnd:
+					   case ItemType.RedFlag:
+					   case ItemType.SafetyCar:
 							flagYellow = true;
                            retour = ri;
 							break;
@@ -317,7 +317,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         switch (raceItem.ItemType)
                         {
-                            case ItemType.Neutralized:
+                            case ItemType.GreenFlag:
                                 bool velo = string.IsNullOrEmpty(raceItem.SectorId);
                                 if (!velo)
                                 {
@@ -399,7 +399,7 @@ namespace LorroRix.Client.ModelMetier.Service
 								}
 
 								break;
-							case ItemType.Yellow:
+							case ItemType.YellowFlag:
 								retour.IsGreen = false;
 								retour.IsYellow = true;
 
@@ -419,7 +419,7 @@ namespace LorroRix.Client.ModelMetier.Service
 								}
 								break;
 							case ItemType.White:
-							case ItemType.SafetyCarEnd:
+							case ItemType.SafetyCar:
 								retour.IsGreen = false;
 								retour.IsSafetyCar = true;
 
@@ -428,7 +428,7 @@ namespace LorroRix.Client.ModelMetier.Service
 									dateTmpSafetyCar = raceItem.PassingTime <= startPassingTime ? startPassingTime : raceItem.PassingTime <= endPassingTime ? raceItem.PassingTime : -1;
 								}
 								break;
-							case ItemType.LocalYellow:
+							case ItemType.SlowZone:
 								retour.IsGreen = false;
 								retour.IsSlowZone = true;
 
@@ -442,8 +442,8 @@ namespace LorroRix.Client.ModelMetier.Service
 									dateTmpSlowZone = raceItem.PassingTime <= startPassingTime ? startPassingTime : raceItem.PassingTime <= endPassingTime ? raceItem.PassingTime : -1;
 								}
 								break;
-							case ItemType.FCYEnd:
-							case ItemType.FCYLongEnd:
+							case ItemType.FullCourseYellow:
+							case ItemType.Code60:
 								retour.IsGreen = false;
 								retour.IsFCY = true;
 
@@ -452,7 +452,7 @@ namespace LorroRix.Client.ModelMetier.Service
 									dateTmpFCY = raceItem.PassingTime <= startPassingTime ? startPassingTime : raceItem.PassingTime <= endPassingTime ? raceItem.PassingTime : -1;
 								}
 								break;
-							case ItemType.Red:
+							case ItemType.RedFlag:
 								retour.IsGreen = false;
 								retour.IsRed = true;
 								break;
@@ -593,8 +593,8 @@ namespace LorroRix.Client.ModelMetier.Service
 				RaceItemViewModel flag = new RaceItemViewModel();
 				flag.BeginUpdate();
 				flag.Id = 0;
-				flag.ItemType = (ItemType.Neutralized);
-				flag.Name = ItemType.Neutralized.ToString();
+				flag.ItemType = (ItemType.GreenFlag);
+				flag.Name = ItemType.GreenFlag.ToString();
 				flag.RaceTime = (0);
 				flag.EndUpdate();
 				retour.Add( flag );
@@ -624,7 +624,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         switch (raceItem.ItemType)
                         {
-                            case ItemType.Neutralized:
+                            case ItemType.GreenFlag:
                                 bool velo = string.IsNullOrEmpty(raceItem.SectorId);
                                 if (!velo)
                                 {
@@ -634,7 +634,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 // A Neutralized is skipped when the current entry is already
                                 // Neutralized, or when it is sectored while sectors stay yellow or
                                 // a Red, White or SafetyCarEnd is active.
-                                if ((!velo && (sectorIdYellow.Count != 0 || flagYellow)) || flag.ItemType == ItemType.Neutralized)
+                                if ((!velo && (sectorIdYellow.Count != 0 || flagYellow)) || flag.ItemType == ItemType.GreenFlag)
                                 {
                                     continue;
                                 }
@@ -654,10 +654,10 @@ namespace LorroRix.Client.ModelMetier.Service
                                 flag.EndUpdate();
                                 retour.Add( flag );
                                 break;
-                            case ItemType.Yellow:
-                            case ItemType.LocalYellow:
-                            case ItemType.FCYEnd:
-                            case ItemType.FCYLongEnd:
+                            case ItemType.YellowFlag:
+                            case ItemType.SlowZone:
+                            case ItemType.FullCourseYellow:
+                            case ItemType.Code60:
 
                                 // The sector is recorded before the includedYellow filter, so
                                 // clearances are tracked even when yellows are hidden.
@@ -666,21 +666,21 @@ namespace LorroRix.Client.ModelMetier.Service
                                     sectorIdYellow.Add(raceItem.SectorId);
                                 }
 
-                                if (!includedYellow && (raceItem.ItemType == ItemType.LocalYellow || raceItem.ItemType == ItemType.Yellow))
+                                if (!includedYellow && (raceItem.ItemType == ItemType.SlowZone || raceItem.ItemType == ItemType.YellowFlag))
                                 {
                                     continue;
                                 }
 
                                 // Yellow and FCY entries never interrupt a Red, SafetyCarEnd or
                                 // White entry.
-                                if (flag.ItemType == ItemType.Red || flag.ItemType == ItemType.SafetyCarEnd || flag.ItemType == ItemType.White)
+                                if (flag.ItemType == ItemType.RedFlag || flag.ItemType == ItemType.SafetyCar || flag.ItemType == ItemType.White)
                                 {
                                     continue;
                                 }
 
                                 // A Yellow or LocalYellow is shown only while some sector is
                                 // yellow. FCY items always pass.
-                                if ((raceItem.ItemType != ItemType.FCYEnd && raceItem.ItemType != ItemType.FCYLongEnd) && sectorIdYellow.Count <= 0)
+                                if ((raceItem.ItemType != ItemType.FullCourseYellow && raceItem.ItemType != ItemType.Code60) && sectorIdYellow.Count <= 0)
                                 {
                                     continue;
                                 }
@@ -704,10 +704,10 @@ namespace LorroRix.Client.ModelMetier.Service
                                 retour.Add( flag );
                                 break;
                             case ItemType.White:
-                            case ItemType.SafetyCarEnd:
+                            case ItemType.SafetyCar:
                                 // White and SafetyCarEnd do not replace a Red or each other.
-                                if (flag.ItemType == ItemType.SafetyCarEnd || flag.ItemType == ItemType.White ||
-                                    flag.ItemType == ItemType.Red)
+                                if (flag.ItemType == ItemType.SafetyCar || flag.ItemType == ItemType.White ||
+                                    flag.ItemType == ItemType.RedFlag)
                                 {
                                     continue;
                                 }
@@ -725,8 +725,8 @@ namespace LorroRix.Client.ModelMetier.Service
                                 flag.EndUpdate();
                                 retour.Add(flag);
                                 break;
-                            case ItemType.Red:
-                                if (flag.ItemType == ItemType.Red)
+                            case ItemType.RedFlag:
+                                if (flag.ItemType == ItemType.RedFlag)
                                 {
                                     continue;
                                 }

@@ -42,18 +42,18 @@ namespace LorroRix.Client.ModelMetier.Service
             // construction. Later changes to those fields do not affect it.
             specialCharactersRegex = new Regex($@"[\?\{specialCharacter1}{specialCharacter2}\\\{specialCharacter3}\$\{specialCharacter4}!]", RegexOptions.IgnoreCase);
 
-            SubscribeMvpMsg(MvpMsgs.LoadServices, MsgPriority.Max);
-            SubscribeMvpMsg(MvpMsgs.CurrentSessionChanged, MsgPriority.Max);
-            SubscribeMvpMsg(MvpMsgs.SessionResultChanged, MsgPriority.Max);
+            SubscribeMvpMsg(MvpMsgs.LoadServices, MsgPriority.Major);
+            SubscribeMvpMsg(MvpMsgs.CurrentSessionChanged, MsgPriority.Major);
+            SubscribeMvpMsg(MvpMsgs.SessionResultChanged, MsgPriority.Major);
 
-            SubscribeMvpMsg(MvpMsgs.SetRaceMessages, MsgPriority.Low);
-            SubscribeMvpMsg(MvpMsgs.DeleteRaceMessages, MsgPriority.Low);
+            SubscribeMvpMsg(MvpMsgs.SetRaceMessages, MsgPriority.After);
+            SubscribeMvpMsg(MvpMsgs.DeleteRaceMessages, MsgPriority.After);
 
-            SubscribeMvpMsg(MvpMsgs.ConfigEpcObliation, MsgPriority.Low);
-            SubscribeMvpMsg(MvpMsgs.ApplicationReady, MsgPriority.Low);
-            SubscribeMvpMsg(MvpMsgs.CarManagerReady, MsgPriority.Low);
-            SubscribeMvpMsg(MvpMsgs.TransponderChanged, MsgPriority.Low);
-            SubscribeMvpMsg(MvpMsgs.ReplayStateChanged, MsgPriority.Low);
+            SubscribeMvpMsg(MvpMsgs.ConfigEpcObliation, MsgPriority.After);
+            SubscribeMvpMsg(MvpMsgs.ApplicationReady, MsgPriority.After);
+            SubscribeMvpMsg(MvpMsgs.CarManagerReady, MsgPriority.After);
+            SubscribeMvpMsg(MvpMsgs.TransponderChanged, MsgPriority.After);
+            SubscribeMvpMsg(MvpMsgs.ReplayStateChanged, MsgPriority.After);
         }
 
         public IRaceMessageManager RaceMsgMng

@@ -40,21 +40,21 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
     {
         // Les abonnements sont faits avec la plus basse priorité
         // pour que les autres services et vues puissent se mettre à jour avant.
-        SubscribeMvpMsg(MvpMsg.SESSION_SELECTED_CHANGED, MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.CAR_DATA_DELETED   , MsgPriority.LOW);
+        SubscribeMvpMsg(MvpMsg.SESSION_SELECTED_CHANGED, MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.CAR_DATA_DELETED   , MsgPriority.After);
 
-        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_ADDED  , MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_DELETED, MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_UPDATED, MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.CAR_DATA_UPDATED   , MsgPriority.LOW);
+        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_ADDED  , MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_DELETED, MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.DRIVER_DATA_UPDATED, MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.CAR_DATA_UPDATED   , MsgPriority.After);
 
-        SubscribeMvpMsg(MvpMsg.EVENT_SELECTED_CHANGED  , MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.TRACK_DATA_UPDATED , MsgPriority.LOW);
+        SubscribeMvpMsg(MvpMsg.EVENT_SELECTED_CHANGED  , MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.TRACK_DATA_UPDATED , MsgPriority.After);
 
-        SubscribeMvpMsg(MvpMsg.LAP_TIME_DATA_ADDED         , MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.GPS_POSITION_LIST           , MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.LAP_TIME_DATA_UPDATED       , MsgPriority.LOW);
-        SubscribeMvpMsg(MvpMsg.SET_LAPTIMES_CMDLSHALLOW_RSP, MsgPriority.LOW);
+        SubscribeMvpMsg(MvpMsg.LAP_TIME_DATA_ADDED         , MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.GPS_POSITION_LIST           , MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.LAP_TIME_DATA_UPDATED       , MsgPriority.After);
+        SubscribeMvpMsg(MvpMsg.SET_LAPTIMES_CMDLSHALLOW_RSP, MsgPriority.After);
     }
 
     /// <summary>
@@ -447,12 +447,12 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
             if (car.DefaultLapTime != null && car.DefaultLapTime.Value > 0)
             {
                 laptimeRef = car.DefaultLapTime.Value;
-                raceParamsSource.LaptimeRefSource = ParameterSource.LOCAL;
+                raceParamsSource.LaptimeRefSource = ParameterSource.Car;
             }
             else if (classOfCar != null && classOfCar.LapTimeRef != null)
             {
                 laptimeRef = classOfCar.LapTimeRef.Value;
-                raceParamsSource.LaptimeRefSource = ParameterSource.INHERITED;
+                raceParamsSource.LaptimeRefSource = ParameterSource.Class;
             }
             else
             {
@@ -462,7 +462,7 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
                 if (track != null)
                 {
                     laptimeRef = track.TrackLaptime;
-                    raceParamsSource.LaptimeRefSource = ParameterSource.GLOBAL;
+                    raceParamsSource.LaptimeRefSource = ParameterSource.Track;
                 }
                 else
                     return null;
@@ -472,36 +472,36 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
             if (car.LapStint != null)
             {
                 lapStint = car.LapStint.Value;
-                raceParamsSource.LapStintSource = ParameterSource.LOCAL;
+                raceParamsSource.LapStintSource = ParameterSource.Car;
             }
             else if (classOfCar != null)
             {
                 lapStint = classOfCar.LapStint;
-                raceParamsSource.LapStintSource = ParameterSource.INHERITED;
+                raceParamsSource.LapStintSource = ParameterSource.Class;
             }
 
             // PitStopTime
             if (car.PitStopTime != null)
             {
                 pitStop = car.PitStopTime.Value;
-                raceParamsSource.PitStopTimeSource = ParameterSource.LOCAL;
+                raceParamsSource.PitStopTimeSource = ParameterSource.Car;
             }
             else if (classOfCar != null)
             {
                 pitStop = classOfCar.PitStopTime;
-                raceParamsSource.PitStopTimeSource = ParameterSource.INHERITED;
+                raceParamsSource.PitStopTimeSource = ParameterSource.Class;
             }
 
             // LastPitStopTime
             if (car.LastPitStopTime != null)
             {
                 lastPit = car.LastPitStopTime.Value;
-                raceParamsSource.LastPitStopTimeSource = ParameterSource.LOCAL;
+                raceParamsSource.LastPitStopTimeSource = ParameterSource.Car;
             }
             else if (classOfCar != null)
             {
                 lastPit = classOfCar.LastPitStopTime;
-                raceParamsSource.LastPitStopTimeSource = ParameterSource.INHERITED;
+                raceParamsSource.LastPitStopTimeSource = ParameterSource.Class;
             }
 
             // StintDuration + EndRaceMode
@@ -511,7 +511,7 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
                 // them.
                 stintDur = classOfCar.StintDuration;
                 endRace = classOfCar.EndRaceMode;
-                raceParamsSource.StintDurationSource = ParameterSource.INHERITED;
+                raceParamsSource.StintDurationSource = ParameterSource.Class;
             }
 
             return new RaceParameters(laptimeRef, lapStint, pitStop, lastPit, stintDur, endRace, raceParamsSource);

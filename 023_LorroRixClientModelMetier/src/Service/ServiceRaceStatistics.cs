@@ -802,11 +802,11 @@ namespace LorroRix.Client.ModelMetier.Service
 
             switch (lap.LapType)
             {
-                case LapType.OutLap:
+                case LapType.Out:
                     lapLabel = @"Out";
                     break;
 
-                case LapType.InLap:
+                case LapType.In:
                     lapLabel = @"In";
                     break;
 

@@ -50,11 +50,11 @@ namespace LorroRix.Client.ModelMetier.Service
             this.SubscribeMvpMsg(Messages.General.ConsultationSavedMsg, MsgPriority.Normal);
             this.SubscribeMvpMsg(Messages.General.LapTimeChangedMsg, MsgPriority.Normal);
             this.SubscribeMvpMsg(Messages.General.SpeedAccChangedMsg, MsgPriority.Normal);
-            this.SubscribeMvpMsg(Messages.General.DataStreamChangedMsg, MsgPriority.High);
-            this.SubscribeMvpMsg(Messages.General.ReplayerChangedMsg, MsgPriority.High);
-            this.SubscribeMvpMsg(Messages.General.PlayStopClockMsg, MsgPriority.High);
-            this.SubscribeMvpMsg(Messages.General.ReloadClockMsg, MsgPriority.High);
-            this.SubscribeMvpMsg(Messages.General.ClientAttendeeTouchedMsg, MsgPriority.Low);
+            this.SubscribeMvpMsg(Messages.General.DataStreamChangedMsg, MsgPriority.Before);
+            this.SubscribeMvpMsg(Messages.General.ReplayerChangedMsg, MsgPriority.Before);
+            this.SubscribeMvpMsg(Messages.General.PlayStopClockMsg, MsgPriority.Before);
+            this.SubscribeMvpMsg(Messages.General.ReloadClockMsg, MsgPriority.Before);
+            this.SubscribeMvpMsg(Messages.General.ClientAttendeeTouchedMsg, MsgPriority.After);
          
         }
 
@@ -67,7 +67,7 @@ namespace LorroRix.Client.ModelMetier.Service
         
         public long ConvertRaceTimeToPassingTime(long sessionId, double racetime)
         {
-            var firstRaceItem = Mdl.SrvRaceItem.GetAllRaceItems(sessionId)?.OrderBy(x => x.PassingTime).FirstOrDefault(x => x.ItemType == ItemType.Session);
+            var firstRaceItem = Mdl.SrvRaceItem.GetAllRaceItems(sessionId)?.OrderBy(x => x.PassingTime).FirstOrDefault(x => x.ItemType == ItemType.RaceStart);
             if (firstRaceItem is null)
             {
                 return 0;
@@ -122,12 +122,12 @@ namespace LorroRix.Client.ModelMetier.Service
                         // This service drives the clock only for replays that are not run through
                         // the timing server.
                         if (replayerResult.IsReplayWithTimingServer) return;
-                        if (replayerResult.Status == ReplayerLogsStatus.Closing || replayerResult.Status == ReplayerLogsStatus.NotLoaded)
+                        if (replayerResult.Status == ReplayerLogsStatus.Paused || replayerResult.Status == ReplayerLogsStatus.Stopped)
                         {
                             StopClock();
                             InitializeRaceTime();
                         }
-                        else if (replayerResult.Status == ReplayerLogsStatus.Loaded)
+                        else if (replayerResult.Status == ReplayerLogsStatus.Started)
                         {
                             InitializeTimeObjectProvider_DisposeAsync();
                             InitializeRaceTime();
@@ -146,7 +146,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // A Track item for the live data-stream session stops the data stream
                             // and all video streams. This happens only while the stream is not
                             // stopped and the user is a TimingControler.
-                            if (currentDataStreamSessionId == raceItem.SessionId && raceItem.ItemType == ItemType.Track && Mdl.SrvContextSelector.CurrentDataStreamStatus != DataStreamStatus.Stopped && Mdl.SrvWcfClient.UserLevel == MvpUserLevel.TimingControler)
+                            if (currentDataStreamSessionId == raceItem.SessionId && raceItem.ItemType == ItemType.RaceFinished && Mdl.SrvContextSelector.CurrentDataStreamStatus != DataStreamStatus.Stopped && Mdl.SrvWcfClient.UserLevel == MvpUserLevel.Admin)
                             {
                                 Mdl.SrvDataStream.AskStartStopDataStream(false);
                                 Mdl.SrvVideoStream.AskStartStopAllVideoStream(false, false);
@@ -156,14 +156,14 @@ namespace LorroRix.Client.ModelMetier.Service
                                 UpdateControlState(raceItem);
                                 // A Session item while live restarts the race time from 0 and
                                 // starts the clock.
-                                if (raceItem.ItemType == ItemType.Session && raceTimeViewModel.IsLive)
+                                if (raceItem.ItemType == ItemType.RaceStart && raceTimeViewModel.IsLive)
                                 {
                                     RefreshDuration(currentSessionId);
                                     raceTimeViewModel.RaceTime = 0;
                                     StartClock();
                                     break;
                                 }
-                                else if (raceItem.ItemType == ItemType.Track && raceTimeViewModel.RaceTimeState != RaceTimeState.Undefined)
+                                else if (raceItem.ItemType == ItemType.RaceFinished && raceTimeViewModel.RaceTimeState != RaceTimeState.Paused)
                                 {
                                     StopClock();
                                     Task.Run(Task_RaceItemChanged_SessionClock);
@@ -274,7 +274,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     // Undefined also pauses the replay loop and stops the receiver forwarding
                     // messages.
-                    raceTimeViewModel.RaceTimeState = RaceTimeState.Undefined;
+                    raceTimeViewModel.RaceTimeState = RaceTimeState.Paused;
                 }
             }
         }
@@ -285,12 +285,12 @@ namespace LorroRix.Client.ModelMetier.Service
             raceTimeViewModel.ClockTime = TimeSpan.FromMilliseconds(raceTimeViewModel.RaceTime);
             // IsReplayingLogs also holds while the replayer is Closing, but canRun requires
             // Loaded. So a closing replay can be live with the clock state Undefined.
-            raceTimeViewModel.IsReplayingLogs = Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentReplayerSessionId && !Mdl.SrvContextSelector.IsReplayWithTimingServer && (Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Loaded || Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Closing);
+            raceTimeViewModel.IsReplayingLogs = Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentReplayerSessionId && !Mdl.SrvContextSelector.IsReplayWithTimingServer && (Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started || Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Paused);
             raceTimeViewModel.IsLive = Mdl.SrvContextSelector.CurrentSessionId > 0 && (Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentDataStreamSessionId && Mdl.SrvContextSelector.CurrentDataStreamStatus == DataStreamStatus.Started || raceTimeViewModel.IsReplayingLogs);
             var canRun = Mdl.SrvContextSelector.CurrentSessionId > 0 &&
                 ((Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentDataStreamSessionId && Mdl.SrvContextSelector.CurrentDataStreamStatus == DataStreamStatus.Started)
-                || (Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentReplayerSessionId && !Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Loaded));
-            raceTimeViewModel.RaceTimeState = canRun ? RaceTimeState.Started : RaceTimeState.Undefined;
+                || (Mdl.SrvContextSelector.CurrentSessionId == Mdl.SrvContextSelector.CurrentReplayerSessionId && !Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started));
+            raceTimeViewModel.RaceTimeState = canRun ? RaceTimeState.Started : RaceTimeState.Paused;
             // Controls stay disabled until UpdateControlState sees a Session or Track race item.
             raceTimeViewModel.ControlEnabled = false;
             var sessionId = Mdl.SrvContextSelector.CurrentSessionId;
@@ -445,16 +445,16 @@ namespace LorroRix.Client.ModelMetier.Service
                 foreach (var raceItem in raceItems.OrderByDescending(x => x.RaceTime))
                 {
                     UpdateControlState(raceItem);
-                    if (raceItem.ItemType == ItemType.Session && raceTimeViewModel.IsLive)
+                    if (raceItem.ItemType == ItemType.RaceStart && raceTimeViewModel.IsLive)
                     {
-                        if (Mdl.SrvContextSelector.CurrentReplayerStatus != ReplayerLogsStatus.Loaded && Mdl.SrvContextSelector.CurrentDataStreamStatus != DataStreamStatus.Started)
+                        if (Mdl.SrvContextSelector.CurrentReplayerStatus != ReplayerLogsStatus.Started && Mdl.SrvContextSelector.CurrentDataStreamStatus != DataStreamStatus.Started)
                         {
                             break;
                         }
                         StartClock();
                         break;
                     }
-                    else if (raceItem.ItemType == ItemType.Track)
+                    else if (raceItem.ItemType == ItemType.RaceFinished)
                     {
                         StopClock();
                         break;
@@ -491,7 +491,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // Only Time and LapAndTime sessions with a positive duration have an estimate.
                 // SessionDuration is in minutes, so 45 gives 00:45:00.
-                if (session.DurationType == DurationType.Time || session.DurationType == DurationType.LapAndTime)
+                if (session.DurationType == DurationType.Duration || session.DurationType == DurationType.DurationAndDistance)
                 {
                     if (session.SessionDuration > 0)
                     {
@@ -629,7 +629,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // This method only enables controls, never disables them.
             if (!raceTimeViewModel.ControlEnabled)
             {
-                if (raceItem.ItemType == ItemType.Session || raceItem.ItemType == ItemType.Track)
+                if (raceItem.ItemType == ItemType.RaceStart || raceItem.ItemType == ItemType.RaceFinished)
                 {
                     raceTimeViewModel.ControlEnabled = true;
                 }
@@ -914,7 +914,7 @@ namespace LorroRix.Client.ModelMetier.Service
             while (_replayerContext.ReplayerCurrentIndex < _replayerContext.ReplayerMsgList.Count)
             {
                 // Pendant la pause, on attend que l'horloge redémarre.
-                while (raceTimeViewModel != null && raceTimeViewModel.RaceTimeState == RaceTimeState.Undefined)
+                while (raceTimeViewModel != null && raceTimeViewModel.RaceTimeState == RaceTimeState.Paused)
                 {
                     if (cancellationTokenSourceForReplayer is null || cancellationTokenSourceForReplayer.IsCancellationRequested)
                     {
@@ -1020,7 +1020,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     var data = await _messageBuffer.ReceiveAsync();
                     // Messages received while the clock is stopped or the user is moving it are
                     // taken from the buffer and dropped, not forwarded.
-                    if (raceTimeViewModel.RaceTimeState != RaceTimeState.Undefined && !raceTimeViewModel.UserIsMoving)
+                    if (raceTimeViewModel.RaceTimeState != RaceTimeState.Paused && !raceTimeViewModel.UserIsMoving)
                     {
                         // ReplayerMappingMessage gives the message identifier for each payload
                         // type.

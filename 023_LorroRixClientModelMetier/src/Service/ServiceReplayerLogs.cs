@@ -19,9 +19,9 @@ namespace LorroRix.Client.ModelMetier.Service
             // level change does not add or remove them.
             if (Mdl.CurrentUserLevelPriority == MvpUserLevel.Admin)
             {
-                SubscribeMvpMsg(Tags.MDL_IS_CURRENTSESSION_CHANGED, MsgPriority.Medium);
-                SubscribeMvpMsg(Tags.MCR_RACETIME_PLAY, MsgPriority.Low);
-                SubscribeMvpMsg(Tags.MCR_RACETIME_JUMP_TO, MsgPriority.Low);
+                SubscribeMvpMsg(Tags.MDL_IS_CURRENTSESSION_CHANGED, MsgPriority.Normal);
+                SubscribeMvpMsg(Tags.MCR_RACETIME_PLAY, MsgPriority.After);
+                SubscribeMvpMsg(Tags.MCR_RACETIME_JUMP_TO, MsgPriority.After);
             }
         }
 
@@ -32,7 +32,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 if (message == Tags.MDL_IS_CURRENTSESSION_CHANGED)
                 {
                     //En cas de plante dans une sessions de replay en cours
-                    if (Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerSessionId > 0 && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started_ConvertPassingToCurrentTimeOfTheDay)
+                    if (Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerSessionId > 0 && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started)
                     {
                         // The level is checked again on each message because it may have changed
                         // since the subscriptions were made.
@@ -47,14 +47,14 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 else if (message == Tags.MCR_RACETIME_JUMP_TO || message == Tags.MCR_RACETIME_PLAY)
                 {
-                    if (Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerSessionId > 0 && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started_ConvertPassingToCurrentTimeOfTheDay)
+                    if (Mdl.SrvContextSelector.IsReplayWithTimingServer && Mdl.SrvContextSelector.CurrentReplayerSessionId > 0 && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Started)
                     {
                         if (Mdl.CurrentUserLevelPriority != MvpUserLevel.Admin)
                             return;
 
                         // Play maps to a restart from the current race-time filter, and any other
                         // state maps to a pause.
-                        if (Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Play)
+                        if (Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started)
                             StartOrRestart();
                         else
                             AskPauseReplay();
@@ -76,12 +76,12 @@ namespace LorroRix.Client.ModelMetier.Service
         public void AskStartReplay(byte[] compressData, int dataStreamType, bool convertPassingToCurrentTimeOfTheDay, bool isReplayWithTimingServer)
         {
             //Si c est un import de logs eso, et qu une session est en cours et je touche pas à la base et on informe pas le client de la coupure de la session
-            long sessionId = (compressData != null && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Stoped) ? Mdl.SrvContextSelector.CurrentSessionId : Mdl.SrvContextSelector.CurrentReplayerSessionId;
+            long sessionId = (compressData != null && Mdl.SrvContextSelector.CurrentReplayerStatus == ReplayerLogsStatus.Stopped) ? Mdl.SrvContextSelector.CurrentSessionId : Mdl.SrvContextSelector.CurrentReplayerSessionId;
             // When there is data to import and no replay is active, the current session is used;
             // otherwise the replay's own session is used.
             if (sessionId > 0)
             {
-                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(compressData, Mdl.InstanceID, ReplayerLogsStatus.Started_ConvertPassingToCurrentTimeOfTheDay, dataStreamType, sessionId, convertPassingToCurrentTimeOfTheDay, isReplayWithTimingServer, 0)));
+                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(compressData, Mdl.InstanceID, ReplayerLogsStatus.Started, dataStreamType, sessionId, convertPassingToCurrentTimeOfTheDay, isReplayWithTimingServer, 0)));
             }
         }
 
@@ -91,7 +91,7 @@ namespace LorroRix.Client.ModelMetier.Service
             bool isReplayWithTimingServer = Mdl.SrvContextSelector.IsReplayWithTimingServer;
             if (sessionId > 0)
             {
-                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Stoped, -1, sessionId, false, isReplayWithTimingServer, 0)));
+                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Stopped, -1, sessionId, false, isReplayWithTimingServer, 0)));
             }
         }
 
@@ -104,7 +104,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // The pause carries the current race-time filter, so the server knows where
                 // playback stopped.
-                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Stoped_PauseItAtAnyTime, -1, sessionId, false, isReplayWithTimingServer, currentRaceTimeFilter)));
+                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Paused, -1, sessionId, false, isReplayWithTimingServer, currentRaceTimeFilter)));
             }
         }
 
@@ -120,7 +120,7 @@ namespace LorroRix.Client.ModelMetier.Service
             double currentRaceTimeFilter = Mdl.SrvRaceTime.CurrentRaceTimeFilter;
             if (sessionId > 0)
             {
-                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Restarted, -1, sessionId, false, isReplayWithTimingServer, currentRaceTimeFilter)));
+                Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Mdl.InstanceID, ReplayerLogsStatus.Play, -1, sessionId, false, isReplayWithTimingServer, currentRaceTimeFilter)));
             }
         }
 

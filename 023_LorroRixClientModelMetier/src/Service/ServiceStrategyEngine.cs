@@ -27,9 +27,9 @@ namespace LorroRix.Client.ModelMetier.Service
         private CancellationToken cancellationToken;
         public ServiceStrategyEngine()
         {
-            this.SubscribeMvpMsg(Messages.LTS_SessionChanged, MsgPriority.Service);
-            this.SubscribeMvpMsg(Messages.STC_LoadSessionCompleted, MsgPriority.Service);
-            this.SubscribeMvpMsg(Messages.LTC_ConfigChanged, MsgPriority.Service);
+            this.SubscribeMvpMsg(Messages.LTS_SessionChanged, MsgPriority.Normal);
+            this.SubscribeMvpMsg(Messages.STC_LoadSessionCompleted, MsgPriority.Normal);
+            this.SubscribeMvpMsg(Messages.LTC_ConfigChanged, MsgPriority.Normal);
             // Exit is handled at Normal priority, while the other messages use Service priority.
             this.SubscribeMvpMsg(Messages.LTC_ExitApplication, MsgPriority.Normal);
         }
@@ -113,16 +113,16 @@ namespace LorroRix.Client.ModelMetier.Service
                     var session = this.Mdl.SessionManager.GetValue(this.Mdl.SrvContextSelector.CurrentSessionId);
 
                     //INTERDICTION !!! : L'engine est désactivé en connexion via Proxy(WPF->RSS->RCS)
-                    if (this.Mdl.SrvWcfClient.ConnectionMode == EConnectionMode.Proxy &&
-                        strategyEngineInstanceType != StrategyEngineInstanceType.Disable)
+                    if (this.Mdl.SrvWcfClient.ConnectionMode == EConnectionMode.Remote &&
+                        strategyEngineInstanceType != StrategyEngineInstanceType.Not_Defined)
                     {
                         // In proxy connection mode every request is treated as Disable, whatever
                         // type was asked for.
-                        strategyEngineInstanceType = StrategyEngineInstanceType.Disable;
+                        strategyEngineInstanceType = StrategyEngineInstanceType.Not_Defined;
                     }
 
                     // Si le moteur n'est pas activé on ne va pas plus loin.
-                    if (strategyEngineInstanceType == StrategyEngineInstanceType.Disable)
+                    if (strategyEngineInstanceType == StrategyEngineInstanceType.Not_Defined)
                     {
                         // Disabling stops any running engine and clears the extrapolated laps.
                         StopStrategyEngine();
@@ -154,7 +154,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         switch (this.Mdl.ConfigMng.StrategyEngineInstanceType)
                         {
-                            case StrategyEngineInstanceType.External:
+                            case StrategyEngineInstanceType.Custom:
                                 this.strategyEngine = null;
                                 this.LaunchStrategyEngineProcess();
                                 break;
@@ -206,7 +206,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // there is nothing to stop.
                     switch (this._moteurType)
                     {
-                        case StrategyEngineInstanceType.External:
+                        case StrategyEngineInstanceType.Custom:
                             // fiche 5549
                             this.KillProcess(this._currentExternalStrategyExePath);
                             this.KillProcess(this.Mdl.ConfigMng.ExternalStrategyExePath);
@@ -244,9 +244,9 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     // These resets run even when killing or disposing throws, so state is never
                     // left describing an engine that failed to stop.
-                    this._moteurType = StrategyEngineInstanceType.Disable;
+                    this._moteurType = StrategyEngineInstanceType.Not_Defined;
                     this._currentSessionId = 0;
-                    this._currentSessionType = SessionType.Unknown;
+                    this._currentSessionType = SessionType.Not_Defined;
                     this._currentExternalStrategyExePath = null; // fiche 5549
                     this.strategyEngine = null;
                 }
@@ -408,8 +408,8 @@ namespace LorroRix.Client.ModelMetier.Service
         /// 0 means no engine is running; the duplicate check refuses to match on it.
         /// </summary>
         private long _currentSessionId = 0;
-        private SessionType _currentSessionType = SessionType.Unknown;
-        private StrategyEngineInstanceType _moteurType = StrategyEngineInstanceType.Disable;
+        private SessionType _currentSessionType = SessionType.Not_Defined;
+        private StrategyEngineInstanceType _moteurType = StrategyEngineInstanceType.Not_Defined;
         private string _currentExternalStrategyExePath = null; // fiche 5549
         private StrategyEngineBase strategyEngine = null;
     }

@@ -32,7 +32,7 @@ namespace LorroRix.Client.ModelMetier.Service
             viewModelMessages = new CrossThreadBindingList<TextMessageViewModel>();
             // Begin is handled at Asap priority; both Begin and End start a full reload of the
             // current session.
-            SubscribeMvpMsg(MvpMsg.BeginGlobalContextChange, MsgPriority.Asap);
+            SubscribeMvpMsg(MvpMsg.BeginGlobalContextChange, MsgPriority.Major);
             SubscribeMvpMsg(MvpMsg.EndGlobalContextChange, MsgPriority.Normal);
             SubscribeMvpMsg(MvpMsg.TextMessageSent, MsgPriority.Normal);
             SubscribeMvpMsg(MvpMsg.TextMessageDeleted, MsgPriority.Normal);
@@ -510,7 +510,7 @@ namespace LorroRix.Client.ModelMetier.Service
         /// Video mode means not live, stopped, and the filter within the last second of the race
         /// time, e.g. RaceTime 600000 needs a filter above 599000.
         /// </summary>
-        private Boolean IsVideoMode() { return !Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Stop && Mdl.SrvRaceTime.CurrentRaceTimeFilter > Mdl.SrvRaceTime.RaceTimeViewModel.RaceTime - 1000; }
+        private Boolean IsVideoMode() { return !Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Paused && Mdl.SrvRaceTime.CurrentRaceTimeFilter > Mdl.SrvRaceTime.RaceTimeViewModel.RaceTime - 1000; }
 
         private Boolean IsRaceLive() { return Mdl.SrvRaceTime.RaceTimeViewModel.IsLive && Mdl.SrvRaceTime.RaceTimeViewModel.RaceTimeState == RaceTimeState.Started; }
 

@@ -82,7 +82,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // cars in carIds are not handled either.
                             if(passingTime > 0 && raceTime > 0 )
                                 lapTimeDummy = new LapTime() { Id = id, CarId = carId, SessionId = currentSessionId, LapNumber = lastLapNumber
-                                                               , LapType = LapType.Real, TimeType = TimeType.SpeedLoopTime, IsUsed = false
+                                                               , LapType = LapType.Normal, TimeType = TimeType.FL, IsUsed = false
                                                                , RaceTime = raceTime, PassingTime = passingTime, Laptime = 0, IsRetired = value };
                             else
                                 return;
@@ -174,7 +174,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // Builds the live timing row for one car in the current session. Returns null when the
             // car has no lap, inter or speed times, even when loop or extra section times exist.
             var currentSessionId = this.Mdl.SrvContextSelector.CurrentSessionId;
-            var sessionType = this.Mdl.SessionManager?.GetValue(currentSessionId)?.SessionType ?? SessionType.Unknown;
+            var sessionType = this.Mdl.SessionManager?.GetValue(currentSessionId)?.SessionType ?? SessionType.Not_Defined;
             var lapTimes = this.GetAllLapTimesByCarAndSession(car.Id, currentSessionId, true);
             var inters = this.GetAllInterTimesByCarAndSession(car.Id, currentSessionId, true);
             var loops = this.GetAllLoopTimesByCarAndSession(car.Id, currentSessionId, true);
@@ -213,7 +213,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
             }
             // The comment is shown only when the last lap time is a real lap on the displayed lap.
-            string comment = (lastLapTime?.LapNumber == lapNumber && lastLapTime?.LapType == LapType.Real ? lastLapTime?.Comment : null);
+            string comment = (lastLapTime?.LapNumber == lapNumber && lastLapTime?.LapType == LapType.Normal ? lastLapTime?.Comment : null);
 
             long driverId = 0;
             if (lastLapTime is not null)
@@ -229,14 +229,14 @@ namespace LorroRix.Client.ModelMetier.Service
             // of the displayed lap, then from the speed camera loop.
             if (driverId <= 0)
             {
-                var interDummy = GetInterTimesByCarSessionLapNumber(car.Id, currentSessionId, lapNumber)?.FirstOrDefault(x => x.TimeType == TimeType.FrontCamera);
+                var interDummy = GetInterTimesByCarSessionLapNumber(car.Id, currentSessionId, lapNumber)?.FirstOrDefault(x => x.TimeType == TimeType.I1);
                 if(interDummy != null)
                 {
                     driverId = interDummy.DriverId;
                 }
                 else
                 {
-                    var loopDummy = GetLoopTimesByCarSessionLapNumber(car.Id, currentSessionId, lapNumber)?.FirstOrDefault(x => x.TimeType == TimeType.SpeedCamera);
+                    var loopDummy = GetLoopTimesByCarSessionLapNumber(car.Id, currentSessionId, lapNumber)?.FirstOrDefault(x => x.TimeType == TimeType.L1);
                     if(loopDummy != null)
                     {
                         driverId = loopDummy.DriverId;
@@ -289,7 +289,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 
             TimeSpan? bestLaptime = null;
-            TimeType bestLappowerMode = TimeType.None;
+            TimeType bestLappowerMode = TimeType.Not_Defined;
             TimeSpan? movinLaptime = null;
             TimeSpan? idealLaptime = null;
 

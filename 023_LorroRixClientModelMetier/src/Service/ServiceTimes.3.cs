@@ -96,7 +96,7 @@ namespace LorroRix.Client.ModelMetier.Service
             int indexPitIn = -1;
             foreach (InOutTime value in values)
             {
-                if (value.TimeType == TimeType.PitIn_200)
+                if (value.TimeType == TimeType.IN)
                 {
                     // Only a pit-in on the same lap as the pit-in last kept replaces it. The newer
                     // record takes the older one's slot and nothing is appended, so each lap keeps
@@ -210,7 +210,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         int nbSpecialLap = previousInfo != null ? previousInfo.NbSpecialLap : 0;
                         // With no previous lap, the status starts as OutAtEnd once retired,
                         // otherwise Track.
-                        CarStatus carStatus = previousInfo != null ? previousInfo.CarStatus : packetOutpitActive ? CarStatus.OutAtEnd : CarStatus.Track;
+                        CarStatus carStatus = previousInfo != null ? previousInfo.CarStatus : packetOutpitActive ? CarStatus.Retired : CarStatus.InPits;
                         int lastPitStopLapNumber = previousInfo != null ? previousInfo.LastPitStopLapNumber : 0;
 
                         //LastInterToInTime
@@ -260,39 +260,39 @@ namespace LorroRix.Client.ModelMetier.Service
 
                     // The counters add to the carried-over totals. IsSpecialLap reflects only the
                     // last record seen on the lap.
-                    currentInfo.NbPitStop += ioTime.TimeType == TimeType.PitIn_200 ? 1 : 0;
-                    currentInfo.NbSpecialLap += ioTime.TimeType == TimeType.PitInSpecial_202 ? 1 : 0;
-                    currentInfo.IsSpecialLap = ioTime.TimeType == TimeType.PitInSpecial_202;
+                    currentInfo.NbPitStop += ioTime.TimeType == TimeType.IN ? 1 : 0;
+                    currentInfo.NbSpecialLap += ioTime.TimeType == TimeType.SpecialLap ? 1 : 0;
+                    currentInfo.IsSpecialLap = ioTime.TimeType == TimeType.SpecialLap;
 
-                    if (ioTime.TimeType == TimeType.Finish_300 ||
-                        ioTime.TimeType == TimeType.Toe_302 ||
-                        ioTime.TimeType == TimeType.Cooling_303 ||
-                        ioTime.TimeType == TimeType.FCY_301)
+                    if (ioTime.TimeType == TimeType.CarOnTrack ||
+                        ioTime.TimeType == TimeType.PowerModeFanboost ||
+                        ioTime.TimeType == TimeType.PowerModeAttack ||
+                        ioTime.TimeType == TimeType.PowerModeStandard)
                     {
                         // Finish, Toe, Cooling and FCY set the status to Out. A pit-in or pit-out
                         // later on the same lap overrides it.
-                        currentInfo.CarStatus = CarStatus.Out;
+                        currentInfo.CarStatus = CarStatus.Running;
                     }
 
-                    if (ioTime.TimeType == TimeType.PitIn_200)
+                    if (ioTime.TimeType == TimeType.IN)
                     {
                         currentInfo.PitInRacetime = ioTime.RaceTime;
-                        currentInfo.CarStatus = CarStatus.Track;
+                        currentInfo.CarStatus = CarStatus.InPits;
                     }
 
-                    if (ioTime.TimeType == TimeType.PitOut_201)
+                    if (ioTime.TimeType == TimeType.OUT)
                     {
                         currentInfo.PitOutRacetime = ioTime.RaceTime;
                         currentInfo.PitTime = ioTime.InOut_Time;
-                        currentInfo.CarStatus = CarStatus.Out;
+                        currentInfo.CarStatus = CarStatus.Running;
                         currentInfo.LastPitStopLapNumber = ioTime.LapNumber;
                     }
 
                     // Once retired, OutAtEnd wins over any status set above for this record.
                     if (packetOutpitActive)
-                        currentInfo.CarStatus = CarStatus.OutAtEnd;
+                        currentInfo.CarStatus = CarStatus.Retired;
 
-                    if (ioTime.TimeType == TimeType.Cooling_303 || ioTime.TimeType == TimeType.Toe_302)
+                    if (ioTime.TimeType == TimeType.PowerModeAttack || ioTime.TimeType == TimeType.PowerModeFanboost)
                     {
                         double durationMs = 0;
                         // With no later record, the boost is taken to run until the end of the
@@ -323,7 +323,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         }
                         // Cooling counts as attack mode and Toe counts as fanboost. Durations add
                         // up over the lap when the mode is used more than once.
-                        if (ioTime.TimeType == TimeType.Cooling_303)
+                        if (ioTime.TimeType == TimeType.PowerModeAttack)
                         {
                             currentInfo.PowerModeAttackOn = true;
                             currentInfo.PowerModeAttackDurationOnLap = (currentInfo.PowerModeAttackDurationOnLap ?? 0) + durationMs;
@@ -334,7 +334,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             currentInfo.PowerModeFanboostDurationOnLap = (currentInfo.PowerModeFanboostDurationOnLap ?? 0) + durationMs;
                         }
                     }
-                    else if (ioTime.TimeType == TimeType.FCY_301)
+                    else if (ioTime.TimeType == TimeType.PowerModeStandard)
                     {
                         // FCY turns both modes off but keeps the durations already added.
                         currentInfo.PowerModeFanboostOn = false;
@@ -351,7 +351,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // lap.
                             if (lastLaptime > 0)
                             {
-                                double laptimeMs = currentInfo.PitTime > 0 && car.PitPosition != CarPitStopPosition.EntryLine ? lastLaptime - (double)currentInfo.PitTime : lastLaptime;
+                                double laptimeMs = currentInfo.PitTime > 0 && car.PitPosition != CarPitStopPosition.FL_IN_PIT_OUT ? lastLaptime - (double)currentInfo.PitTime : lastLaptime;
                                 if (currentInfo.PowerModeFanboostDurationOnLap != null)
                                 {
                                     // Example: 15000 ms of fanboost with a 30000 ms mean gives
@@ -399,7 +399,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 if (lapNum > 0 && !retValue.ContainsKey(lapNum))
                 {
                     if (createDefaultWhenEmpty && previousInfo == null)
-                        previousInfo = new InOutInfo() { CarStatus = CarStatus.Out };
+                        previousInfo = new InOutInfo() { CarStatus = CarStatus.Running };
                     if (previousInfo != null)
                     {
                         //LastInterToInTime
@@ -426,7 +426,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         InOutInfo info = new InOutInfo()
                         {
                             CarId = carId,
-                            CarStatus = packetOutpitActive ? CarStatus.OutAtEnd : previousInfo.CarStatus,
+                            CarStatus = packetOutpitActive ? CarStatus.Retired : previousInfo.CarStatus,
                             LapNumber = lapNum,
                             NbPitStop = previousInfo.NbPitStop,
                             NbSpecialLap = previousInfo.NbSpecialLap,
@@ -581,7 +581,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // Limited to the time types between KartSpeedStart_400 and KartSpeedLastEnd_422.
             // Returns null when none match.
-            IEnumerable<InterTime> values = InterMng.GetAllInterTimeByCarSessionAndTimeTypeRange(carId, sessionId, TimeType.KartSpeedStart_400, TimeType.KartSpeedLastEnd_422);
+            IEnumerable<InterTime> values = InterMng.GetAllInterTimeByCarSessionAndTimeTypeRange(carId, sessionId, TimeType.A18_2, TimeType.A18_1);
             if (EnumerableTools.IsNullOrEmpty(values))
                 return null;
 
@@ -594,7 +594,7 @@ namespace LorroRix.Client.ModelMetier.Service
         public IEnumerable<InterTime> GetAllSpeedAccLoopTimesBySession(long sessionId, bool useRaceTimeFilter = true)
         {
             // Same type range as the per-car query, but over the whole session.
-            IEnumerable<InterTime> values = InterMng.GetAllInterTimeBySessionAndTimeTypeRange(sessionId, TimeType.KartSpeedStart_400, TimeType.KartSpeedLastEnd_422);
+            IEnumerable<InterTime> values = InterMng.GetAllInterTimeBySessionAndTimeTypeRange(sessionId, TimeType.A18_2, TimeType.A18_1);
             if (EnumerableTools.IsNullOrEmpty(values))
                 return null;
 

@@ -184,7 +184,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
                 LaptimeViewModel lapViewModel = new LaptimeViewModel(
                     sessionId, car.Id, car.CarNumber, car.PitPosition, isUsed, retiredLapNumber == lapNumber,
                     car.TeamName, lapNumber, category,
-                    tyreManufacturer, driverId, driverName, driverShortName, laptime, nbPitStop, null, TimeType.Laptime, 0, null, null, null, displayColor, raceTime, passingTime,
+                    tyreManufacturer, driverId, driverName, driverShortName, laptime, nbPitStop, null, TimeType.FL, 0, null, null, null, displayColor, raceTime, passingTime,
                     null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, lapTime.Comment);
                 try
                 {
@@ -322,7 +322,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
         LaptimeViewModel currentLapViewModel = new LaptimeViewModel(
             sessionId, car.Id, car.CarNumber, car.PitPosition, true, isRetiredLap,
             car.TeamName, currentLapNumber, category,
-            tyreManufacturer, previousDriverId, previousDriverName, previousDriverShortName, null, previousNbPitStop, null, TimeType.Laptime, 0, null, null, null, displayColor, null,
+            tyreManufacturer, previousDriverId, previousDriverName, previousDriverShortName, null, previousNbPitStop, null, TimeType.FL, 0, null, null, null, displayColor, null,
             null, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, null);
         try
         {
@@ -526,7 +526,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
                     sessionId, car.Id, car.CarNumber, car.PitPosition, extrapolatedLap.IsUsed, extrapolatedLap.IsRetired,
                     car.TeamName, extrapolatedLap.LapNumber,
                     category,
-                    tyreManufacturer, driverId, driverName, driverShortName, laptime, nbPitStop, null, TimeType.Laptime, 0, null, null, null, displayColor, raceTime,
+                    tyreManufacturer, driverId, driverName, driverShortName, laptime, nbPitStop, null, TimeType.FL, 0, null, null, null, displayColor, raceTime,
                     passingTime, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, null);
                 try
                 {

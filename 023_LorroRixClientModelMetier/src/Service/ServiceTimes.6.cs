@@ -222,7 +222,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         }
                         int nbPitStop = lapExtra.NbPitstop;
 
-                        LaptimeViewModel laptimeViewModel = new LaptimeViewModel(sessionId, car.Id, car.CarNumber, car.PitPosition, lapExtra.IsUsed, lapExtra.IsRetired, car.TeamName, lapExtra.LapNumber, carCategory, tyreManufacturer, driverId, drvName, driverShortName, laptime, nbPitStop, null, TimeType.MS, 0, null, null, null, carColor, racetime, passingtime, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, null);
+                        LaptimeViewModel laptimeViewModel = new LaptimeViewModel(sessionId, car.Id, car.CarNumber, car.PitPosition, lapExtra.IsUsed, lapExtra.IsRetired, car.TeamName, lapExtra.LapNumber, carCategory, tyreManufacturer, driverId, drvName, driverShortName, laptime, nbPitStop, null, TimeType.PowerModeStandard, 0, null, null, null, carColor, racetime, passingtime, null, null, car.IsInMyTeam, car.IsEnemyToFollow, 0, null, null, null, null);
 
                         // EndUpdate and adding to the list happen in finally, so the lap is added
                         // even if one of the setters throws.

@@ -81,7 +81,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     vm.CarId = e.CarId;
                     Car value = base.Mdl.SrvCarDriver.CarMng.GetValue(e.CarId);
                     vm.CarNumber = ((value != null) ? value.CarNumber : null) ?? string.Empty;
-                    vm.PitPosition = ((value != null) ? value.PitPosition : CarPitStopPosition.Stop);
+                    vm.PitPosition = ((value != null) ? value.PitPosition : CarPitStopPosition.IN_PIT_FL_OUT);
                 }
                 if (vm.LapNumber != e.LapNumber)
                 {
@@ -173,7 +173,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 InOutInfo inOutInfo = new InOutInfo
                 {
                     CarId = vm.CarId,
-                    CarStatus = (vm.IsRetired ? CarStatus.MANUAL_FINISH_WAITING : vm.CarStatus),
+                    CarStatus = (vm.IsRetired ? CarStatus.Retired : vm.CarStatus),
                     LapNumber = e.LapNumber,
                     PitInRacetime = e.PitInfos.PitInRacetime,
                     PitOutRacetime = e.PitInfos.PitOutRacetime,
@@ -204,7 +204,7 @@ namespace LorroRix.Client.ModelMetier.Service
             bool[] carSectorImproved = new bool[10];
             for (int i = 0; i < 10; i++)
             {
-                TimeSpan? interTime = e.InterTime.GetInterTime(TimeType.SECTOR1_CAR + i);
+                TimeSpan? interTime = e.InterTime.GetInterTime(TimeType.I1 + i);
                 if (!calcSectorRacetimeBest[i].HasValue || (interTime.HasValue && interTime.Value < calcSectorRacetimeBest[i].Value))
                 {
                     carSectorImproved[i] = true;
@@ -220,7 +220,7 @@ namespace LorroRix.Client.ModelMetier.Service
             flag3 = false;
             for (int i = 0; i < 49; i++)
             {
-                TimeSpan? loopTime = e.LoopTime.GetLoopTime(TimeType.SPEEDTRAP1_CAR + i);
+                TimeSpan? loopTime = e.LoopTime.GetLoopTime(TimeType.L1 + i);
                 if (!calcLoopTime[i].HasValue || (loopTime.HasValue && loopTime.Value < calcLoopTime[i].Value))
                 {
                     loopImproved[i] = true;
@@ -236,7 +236,7 @@ namespace LorroRix.Client.ModelMetier.Service
             flag3 = false;
             for (int i = 0; i < 10; i++)
             {
-                TimeSpan? interTime2 = e.XtraSectionTime.GetInterTime(TimeType.XTRA_SECTION_01 + i);
+                TimeSpan? interTime2 = e.XtraSectionTime.GetInterTime(TimeType.XTRAFEED_I1 + i);
                 if (!calcXtraSectorBest[i].HasValue || (interTime2.HasValue && interTime2.Value < calcXtraSectorBest[i].Value))
                 {
                     bestXtraSectionImproved[i] = true;
@@ -321,7 +321,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 return null;
             }
-            if (e == SessionType.RACE)
+            if (e == SessionType.Race)
             {
                 if (laptimePrevious.HasValue && i > 0 && (t ?? throw new InvalidOperationException()).TotalMilliseconds > laptimePrevious.GetValueOrDefault())
                 {

@@ -50,11 +50,11 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		ProcessActions.Add(MsgTmSimulation, OnReadyStartManualChanged);
 		ProcessActions.Add(MsgDataCmpCars, OnRaceItemsDeleted);
 
-		SubscribeMvpMsg(MsgStopWorkingMode, MsgPriority.Immediate);
-		SubscribeMvpMsg(MsgReStartWorkingMode, MsgPriority.Urgent);
-		SubscribeMvpMsg(MsgMasterSelectionChanged, MsgPriority.Urgent);
-		SubscribeMvpMsg(MsgContextSelectCarChanged, MsgPriority.Urgent);
-		SubscribeMvpMsg(MsgContextSelectDriverChanged, MsgPriority.Urgent);
+		SubscribeMvpMsg(MsgStopWorkingMode, MsgPriority.Major);
+		SubscribeMvpMsg(MsgReStartWorkingMode, MsgPriority.Major);
+		SubscribeMvpMsg(MsgMasterSelectionChanged, MsgPriority.Major);
+		SubscribeMvpMsg(MsgContextSelectCarChanged, MsgPriority.Major);
+		SubscribeMvpMsg(MsgContextSelectDriverChanged, MsgPriority.Major);
 
 		SubscribeMvpMsg(MsgInOutTimes);
 		SubscribeMvpMsg(MsgDataCmpCars);
@@ -66,7 +66,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		SubscribeMvpMsg(MsgCalculationResults);
 		SubscribeMvpMsg(MsgDeleteCars);
 		SubscribeMvpMsg(MsgDeleteDrivers);
-		SubscribeMvpMsg(MsgCalculationRefresh, MsgPriority.Urgent);
+		SubscribeMvpMsg(MsgCalculationRefresh, MsgPriority.Major);
 		SubscribeMvpMsg(MsgExtrapolatedLaps);
 		SubscribeMvpMsg(MsgCars);
 		SubscribeMvpMsg(MsgRaceItems);

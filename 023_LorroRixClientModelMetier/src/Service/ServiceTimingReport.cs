@@ -33,7 +33,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
         {
             // Invalid input, or a file type that is not handled, ends the import quietly without
             // an error.
-            if (string.IsNullOrEmpty(filePath) || sessionId <= 0 || fileType == TimingReportFileType.Non_Pris_En_Compte)
+            if (string.IsNullOrEmpty(filePath) || sessionId <= 0 || fileType == TimingReportFileType.None)
             {
                 return;
             }
@@ -180,7 +180,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                             PassingTime = CalcPassingTime(startTimeStamp, raceTime - data.BestLapTime),
                             RaceTime = raceTime - data.BestLapTime,
                             SessionId = sessionId,
-                            TimeType = TimeType.LightOn
+                            TimeType = TimeType.CarOnTrack
                         });
 
                     piste.Add(carId);
@@ -419,7 +419,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
 
         var startRaceItem = new RaceItem()
         {
-            ItemType = ItemType.StartRace,
+            ItemType = ItemType.RaceStart,
             RaceTime = 0,
             PassingTime = startTimeStamp,
             SessionId = sessionId
@@ -427,7 +427,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
 
         var endRaceItem = new RaceItem()
         {
-            ItemType = ItemType.EndingRace,
+            ItemType = ItemType.RaceFinished,
             RaceTime = last.TotalRaceTime - delayStart,
             PassingTime = CalcPassingTime(startTimeStamp, last.TotalRaceTime - delayStart),
             SessionId = sessionId
@@ -524,7 +524,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
         {
             switch (times.Key)
             {
-                case TimeType.In:
+                case TimeType.IN:
                     double timingIn = times.Value.TimeIn <= 0 ? delayEndTimings : times.Value.TimeIn - delayStart;
 
                     var inTime = new InOutTime()
@@ -532,7 +532,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                         CarId = carId,
                         SessionId = sessionId,
                         LapNumber = dataline.IntermediaryTime,
-                        TimeType = TimeType.In,
+                        TimeType = TimeType.IN,
                         PassingTime = CalcPassingTime(startTimeStamp, timingIn),
                         RaceTime = timingIn,
                     };
@@ -540,7 +540,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                     intermediateTimes.Add(inTime);
                     break;
 
-                case TimeType.Out:
+                case TimeType.OUT:
                     // The Out case also takes its time from TimeIn, the same field the In case
                     // uses.
                     double timingOut = times.Value.TimeIn <= 0 ? delayEndTimings : times.Value.TimeIn - delayStart;
@@ -552,7 +552,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                         CarId = carId,
                         SessionId = sessionId,
                         LapNumber = dataline.IntermediaryTime,
-                        TimeType = TimeType.Out,
+                        TimeType = TimeType.OUT,
                         PassingTime = CalcPassingTime(startTimeStamp, timingOut),
                         RaceTime = timingOut,
                         InOut_Time = inOutTime,

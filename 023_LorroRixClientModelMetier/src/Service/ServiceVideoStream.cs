@@ -24,8 +24,8 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // These subscriptions are routed through OnMvpMsgreceived. The server-connected
             // handler runs at low priority, after normal-priority handlers.
-            this.SubscribeMvpMsg(MvpLabelMsg.ClientConnected, MsgPriority.LOW);
-            this.SubscribeMvpMsg(MvpLabelMsg.AllLayoutLoaded, MsgPriority.NORMAL);
+            this.SubscribeMvpMsg(MvpLabelMsg.ClientConnected, MsgPriority.After);
+            this.SubscribeMvpMsg(MvpLabelMsg.AllLayoutLoaded, MsgPriority.Normal);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace LorroRix.Client.ModelMetier.Service
         /// <returns></returns>
         public string GetSequenceUrl(VideoStreamSequence sequence)
         {
-            if (sequence?.Url != null && this.Mdl.SrvWcfClient.ConnectionMode == Client.StaticData.EConnectionMode.WAN)
+            if (sequence?.Url != null && this.Mdl.SrvWcfClient.ConnectionMode == Client.StaticData.EConnectionMode.Remote)
             {// capture mode local urlServer = 127.0.0.1 => deviens l'adresse du serveur
                 return sequence.Url.Replace("127.0.0.1", "http://" + this.Mdl.SrvWcfClient.GetServerHostName() + ":8081");
             }

@@ -36,7 +36,7 @@ namespace LorroRix.Client.ModelMetier.Service
             SubscribeMvpMsg(TextLookup.jm(1470143154));
             // Shutdown is handled synchronously so the web server is stopped before the shutdown
             // continues.
-            SubscribeMvpMsg(TextLookup.jm(1470138543), MsgPriority.Sync);
+            SubscribeMvpMsg(TextLookup.jm(1470138543), MsgPriority.Normal);
         }
 
         public override void OnMvpMsgreceived(string message, object args)

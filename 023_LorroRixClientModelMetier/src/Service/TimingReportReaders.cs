@@ -69,12 +69,12 @@ internal class TimingDataReader
         for (int s = 1; s <= 10; s++)
         {
             double t = ParseTime(row.Get("S" + s));
-            if (t > 0) line.IntermediatesTimes[TimeType.Intermediary_001 + (s - 1)] = t;
+            if (t > 0) line.IntermediatesTimes[TimeType.I1 + (s - 1)] = t;
         }
         double kph = double.TryParse(row.Get("TOP_SPEED") ?? row.Get("KPH"), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0;
         if (kph > 0) line.SpeedAcsTime[SpeedType.V1] = kph;
-        if (inPit) line.InAndOutTimes[TimeType.In] = new Sample { TimeIn = line.TotalRaceTime };
-        if (pitTime > 0) line.InAndOutTimes[TimeType.Out] = new Sample { TimeIn = line.TotalRaceTime - line.BestLapTime + pitTime, InOutTime = pitTime };
+        if (inPit) line.InAndOutTimes[TimeType.IN] = new Sample { TimeIn = line.TotalRaceTime };
+        if (pitTime > 0) line.InAndOutTimes[TimeType.OUT] = new Sample { TimeIn = line.TotalRaceTime - line.BestLapTime + pitTime, InOutTime = pitTime };
         return line;
     }
 

@@ -269,8 +269,8 @@ public class CalculationResult : ReadOnlyViewModelBase
     {
         return
         [
-            GetBestCarSpeedValue(SpeedType.SpeedTrap), GetBestCarSpeedValue(SpeedType.SpeedInt1), GetBestCarSpeedValue(SpeedType.SpeedInt2), GetBestCarSpeedValue(SpeedType.SpeedInt3),
-            GetBestCarSpeedValue(SpeedType.SpeedInt4), GetBestCarSpeedValue(SpeedType.SpeedInt5), GetBestCarSpeedValue(SpeedType.StartLine1), GetBestCarSpeedValue(SpeedType.StartLine2),
+            GetBestCarSpeedValue(SpeedType.VMax), GetBestCarSpeedValue(SpeedType.V1), GetBestCarSpeedValue(SpeedType.V2), GetBestCarSpeedValue(SpeedType.V3),
+            GetBestCarSpeedValue(SpeedType.V4), GetBestCarSpeedValue(SpeedType.V5), GetBestCarSpeedValue(SpeedType.StartLine1), GetBestCarSpeedValue(SpeedType.StartLine2),
             GetBestCarSpeedValue(SpeedType.StartLine3), GetBestCarSpeedValue(SpeedType.StartLine4)
         ];
     }

@@ -116,7 +116,7 @@ namespace LorroRix.Client.ObjectData.Calculation
 			// Ten sectors, read from consecutive TimeType values starting at Sector01 or
 			// SectorXtra01; the enum must keep those ten members in order.
 			double[] bestSectorArray = new double[10];
-            TimeType tType = this._isXtraSectionInterResult ? TimeType.SectorXtra01 : TimeType.Sector01;
+            TimeType tType = this._isXtraSectionInterResult ? TimeType.XTRAFEED_I1 : TimeType.I1;
 			
             for (int i = 0; i < bestSectorArray.Length; i++)
 			{
@@ -133,7 +133,7 @@ namespace LorroRix.Client.ObjectData.Calculation
 		public TimeSpan?[] GetBestSectorArrayAsTimeSpan(bool returnNullIfSectorEmpty)
         {
 			TimeSpan?[] bestSectorArray = new TimeSpan?[10];
-            TimeType tType = this._isXtraSectionInterResult ? TimeType.SectorXtra01 : TimeType.Sector01;
+            TimeType tType = this._isXtraSectionInterResult ? TimeType.XTRAFEED_I1 : TimeType.I1;
 			
             for (int i = 0; i < bestSectorArray.Length; i++)
 			{

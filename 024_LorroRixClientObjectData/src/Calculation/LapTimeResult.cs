@@ -239,7 +239,7 @@ namespace LorroRix.Client.ObjectData.Calculation
         /// <summary>
         /// The best lap power mode starts as PowerNeutral rather than the enum default.
         /// </summary>
-        private TimeType _bestLaptimePowerMode = TimeType.PowerNeutral;
+        private TimeType _bestLaptimePowerMode = TimeType.PowerModeStandard;
         private double _idealLaptime;
         private int _lapCount;
         private double _lastLapRaceTime;

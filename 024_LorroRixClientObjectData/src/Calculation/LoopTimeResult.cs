@@ -100,7 +100,7 @@ namespace LorroRix.Client.ObjectData.Calculation
             for (int i = 0; i < bestLoopArray.Length; i++)
             {
                 // Update loop table with best loop time
-                bestLoopArray[i] = GetBestLoop(TimeType.LoopTime01 + i);
+                bestLoopArray[i] = GetBestLoop(TimeType.L1 + i);
             }
 
             return bestLoopArray;
@@ -116,7 +116,7 @@ namespace LorroRix.Client.ObjectData.Calculation
             for (int i = 0; i < bestLoopArray.Length; i++)
             {
                 // Update loop table with best loop time
-                double interTime = GetBestLoop(TimeType.LoopTime01 + i);
+                double interTime = GetBestLoop(TimeType.L1 + i);
                 // An empty loop is either null or the double.MaxValue time converted as is,
                 // depending on the flag.
                 if (returnNullIfSectorEmpty && interTime == double.MaxValue)

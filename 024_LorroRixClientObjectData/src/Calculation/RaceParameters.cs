@@ -22,7 +22,7 @@ namespace LorroRix.Client.ObjectData.Calculation
             PitStopTime = new RaceParametersValue<double>(pitStopTime, parametersSource.PitStopTimeSource);
             // EndRaceMode has no entry in RaceParametersSource, so its source is always Manually
             // here, whatever the caller passes.
-            EndRaceMode = new RaceParametersValue<bool>(endRaceMode, ParameterSource.Manually);
+            EndRaceMode = new RaceParametersValue<bool>(endRaceMode, ParameterSource.Car);
             StintDuration = new RaceParametersValue<int>(stintDuration, parametersSource.StintDurationSource);
         }
 
@@ -63,12 +63,12 @@ namespace LorroRix.Client.ObjectData.Calculation
         {
             return new RaceParameters
                 {
-                   EndRaceMode = new RaceParametersValue<bool>(false, ParameterSource.Default),
-                   LapStint = new RaceParametersValue<int>(0, ParameterSource.Default),
-                   LaptimeRef = new RaceParametersValue<double>(0, ParameterSource.Default),
-                   LastPitStopTime = new RaceParametersValue<double>(0, ParameterSource.Default),
-                   PitStopTime = new RaceParametersValue<double>(0, ParameterSource.Default),
-                   StintDuration = new RaceParametersValue<int>(0, ParameterSource.Default)
+                   EndRaceMode = new RaceParametersValue<bool>(false, ParameterSource.NotDefined),
+                   LapStint = new RaceParametersValue<int>(0, ParameterSource.NotDefined),
+                   LaptimeRef = new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   LastPitStopTime = new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   PitStopTime = new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   StintDuration = new RaceParametersValue<int>(0, ParameterSource.NotDefined)
                 };
 
         }
@@ -99,12 +99,12 @@ namespace LorroRix.Client.ObjectData.Calculation
             
             // Throws NullReferenceException if this instance's own value is null, because only the
             // argument's values are null-checked.
-            EndRaceMode.CopyValueFrom(rp.EndRaceMode ?? new RaceParametersValue<bool>(false, ParameterSource.Default));
-            LapStint.CopyValueFrom(rp.LapStint ?? new RaceParametersValue<int>(0, ParameterSource.Default));
-            LaptimeRef.CopyValueFrom(rp.LaptimeRef ?? new RaceParametersValue<double>(0, ParameterSource.Default));
-            LastPitStopTime.CopyValueFrom(rp.LastPitStopTime ?? new RaceParametersValue<double>(0, ParameterSource.Default));
-            PitStopTime.CopyValueFrom(rp.PitStopTime ?? new RaceParametersValue<double>(0, ParameterSource.Default));
-            StintDuration.CopyValueFrom(rp.StintDuration ?? new RaceParametersValue<int>(0, ParameterSource.Default));
+            EndRaceMode.CopyValueFrom(rp.EndRaceMode ?? new RaceParametersValue<bool>(false, ParameterSource.NotDefined));
+            LapStint.CopyValueFrom(rp.LapStint ?? new RaceParametersValue<int>(0, ParameterSource.NotDefined));
+            LaptimeRef.CopyValueFrom(rp.LaptimeRef ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined));
+            LastPitStopTime.CopyValueFrom(rp.LastPitStopTime ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined));
+            PitStopTime.CopyValueFrom(rp.PitStopTime ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined));
+            StintDuration.CopyValueFrom(rp.StintDuration ?? new RaceParametersValue<int>(0, ParameterSource.NotDefined));
         }
 
         
@@ -116,12 +116,12 @@ namespace LorroRix.Client.ObjectData.Calculation
         {
             return new RaceParameters
                 {
-                   EndRaceMode = EndRaceMode?.Clone() ?? new RaceParametersValue<bool>(false, ParameterSource.Default),
-                   LapStint = LapStint?.Clone() ?? new RaceParametersValue<int>(0, ParameterSource.Default),
-                   LaptimeRef = LaptimeRef?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.Default),
-                   LastPitStopTime = LastPitStopTime?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.Default),
-                   PitStopTime = PitStopTime?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.Default),
-                   StintDuration = StintDuration?.Clone() ?? new RaceParametersValue<int>(0, ParameterSource.Default)
+                   EndRaceMode = EndRaceMode?.Clone() ?? new RaceParametersValue<bool>(false, ParameterSource.NotDefined),
+                   LapStint = LapStint?.Clone() ?? new RaceParametersValue<int>(0, ParameterSource.NotDefined),
+                   LaptimeRef = LaptimeRef?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   LastPitStopTime = LastPitStopTime?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   PitStopTime = PitStopTime?.Clone() ?? new RaceParametersValue<double>(0, ParameterSource.NotDefined),
+                   StintDuration = StintDuration?.Clone() ?? new RaceParametersValue<int>(0, ParameterSource.NotDefined)
                 };
         }
 

@@ -972,7 +972,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     /// </summary>
     public ICollection<CarPitStopPosition> GetValues()
     {
-      return new[] {CarPitStopPosition.Unknown, CarPitStopPosition.DuringPitStop, CarPitStopPosition.OutOfPit};
+      return new[] {CarPitStopPosition.None, CarPitStopPosition.IN_PIT_FL_OUT, CarPitStopPosition.FL_IN_PIT_OUT};
     }
 
     #endregion

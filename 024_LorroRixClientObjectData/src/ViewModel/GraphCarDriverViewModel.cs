@@ -208,7 +208,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
         /// A ghost is always dashed, a car always solid, and a driver uses its own style (solid
         /// when none was given).
         /// </summary>
-        public GraphLineStyle LineStyle => !IsGhost ? !_isDriver ? GraphLineStyle.SolidLine : _driverLineStyle : GraphLineStyle.DashLine;
+        public GraphLineStyle LineStyle => !IsGhost ? !_isDriver ? GraphLineStyle.Solid : _driverLineStyle : GraphLineStyle.Dash;
 
         #endregion
         
@@ -262,7 +262,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
             _driverColor = string.IsNullOrEmpty(driver?.Color)
                 ? _carColor
                 : (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(driver.Color);
-            _driverLineStyle = driver?.DriverLineStyle ?? GraphLineStyle.SolidLine;
+            _driverLineStyle = driver?.DriverLineStyle ?? GraphLineStyle.Solid;
         }
 
         /// <summary>

@@ -767,44 +767,44 @@ public class InterTimeViewModel : ViewModelBase
             {
                 // Inter n and XtraSectorTime n share slot n. Which kind the slots hold is set by
                 // the caller, not here.
-                case TimeType.Inter1:                               //Sector times now all stored as intermediate times
-                case TimeType.XtraSectorTime1:
+                case TimeType.I1:                               //Sector times now all stored as intermediate times
+                case TimeType.XTRAFEED_I1:
                     I1 = time;
                     break;
-                case TimeType.Inter2:
-                case TimeType.XtraSectorTime2:
+                case TimeType.I2:
+                case TimeType.XTRAFEED_I2:
                     I2 = time;
                     break;
-                case TimeType.Inter3:
-                case TimeType.XtraSectorTime3:
+                case TimeType.I3:
+                case TimeType.XTRAFEED_I3:
                     I3 = time;
                     break;
-                case TimeType.Inter4:
-                case TimeType.XtraSectorTime4:
+                case TimeType.I4:
+                case TimeType.XTRAFEED_I4:
                     I4 = time;
                     break;
-                case TimeType.Inter5:
-                case TimeType.XtraSectorTime5:
+                case TimeType.I5:
+                case TimeType.XTRAFEED_I5:
                     I5 = time;
                     break;
-                case TimeType.Inter6:
-                case TimeType.XtraSectorTime6:
+                case TimeType.I6:
+                case TimeType.XTRAFEED_I6:
                     I6 = time;
                     break;
-                case TimeType.Inter7:
-                case TimeType.XtraSectorTime7:
+                case TimeType.I7:
+                case TimeType.XTRAFEED_I7:
                     I7 = time;
                     break;
-                case TimeType.Inter8:
-                case TimeType.XtraSectorTime8:
+                case TimeType.I8:
+                case TimeType.XTRAFEED_I8:
                     I8 = time;
                     break;
-                case TimeType.Inter9:
-                case TimeType.XtraSectorTime9:
+                case TimeType.I9:
+                case TimeType.XTRAFEED_I9:
                     I9 = time;
                     break;
-                case TimeType.Inter10:
-                case TimeType.XtraSectorTime10:
+                case TimeType.I10:
+                case TimeType.XTRAFEED_I10:
                     I10 = time;
                     break;
                 // Any other time type is ignored without error.
@@ -827,35 +827,35 @@ public class InterTimeViewModel : ViewModelBase
         {
             switch (timeType)
             {
-                case TimeType.Inter1:                               //Sector times now all stored as intermediate times
-                case TimeType.XtraSectorTime1:
+                case TimeType.I1:                               //Sector times now all stored as intermediate times
+                case TimeType.XTRAFEED_I1:
                     return I1;
-                case TimeType.Inter2:
-                case TimeType.XtraSectorTime2:
+                case TimeType.I2:
+                case TimeType.XTRAFEED_I2:
                     return I2;
-                case TimeType.Inter3:
-                case TimeType.XtraSectorTime3:
+                case TimeType.I3:
+                case TimeType.XTRAFEED_I3:
                     return I3;
-                case TimeType.Inter4:
-                case TimeType.XtraSectorTime4:
+                case TimeType.I4:
+                case TimeType.XTRAFEED_I4:
                     return I4;
-                case TimeType.Inter5:
-                case TimeType.XtraSectorTime5:
+                case TimeType.I5:
+                case TimeType.XTRAFEED_I5:
                     return I5;
-                case TimeType.Inter6:
-                case TimeType.XtraSectorTime6:
+                case TimeType.I6:
+                case TimeType.XTRAFEED_I6:
                     return I6;
-                case TimeType.Inter7:
-                case TimeType.XtraSectorTime7:
+                case TimeType.I7:
+                case TimeType.XTRAFEED_I7:
                     return I7;
-                case TimeType.Inter8:
-                case TimeType.XtraSectorTime8:
+                case TimeType.I8:
+                case TimeType.XTRAFEED_I8:
                     return I8;
-                case TimeType.Inter9:
-                case TimeType.XtraSectorTime9:
+                case TimeType.I9:
+                case TimeType.XTRAFEED_I9:
                     return I9;
-                case TimeType.Inter10:
-                case TimeType.XtraSectorTime10:
+                case TimeType.I10:
+                case TimeType.XTRAFEED_I10:
                     return I10;
                 default:
                     break;

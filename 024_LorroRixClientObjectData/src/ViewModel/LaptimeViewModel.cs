@@ -378,7 +378,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 // With a Full pit position the whole stop is reported through OutTime as the pit
                 // time. InTime stays empty, so PitlaneTime and the estimated lap subtract the stop
                 // only once.
-                if (_pitPosition == CarPitStopPosition.Full)
+                if (_pitPosition == CarPitStopPosition.FL_IN_PIT_OUT)
                 {
                     return null;
                 }
@@ -405,7 +405,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     return null;
                 }
-                if (_pitPosition == CarPitStopPosition.Full)
+                if (_pitPosition == CarPitStopPosition.FL_IN_PIT_OUT)
                 {
                     // PitTime is in milliseconds. A null PitTime gives a null out time.
                     return PitTime != null ? PitTime / 1000.0 : null;

@@ -1155,151 +1155,151 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
 
             switch (loop.TimeType)
             {
-                case TimeType.Loop1:
+                case TimeType.L1:
                     L1 = loopTime;
                     break;
-                case TimeType.Loop2:
+                case TimeType.L2:
                     L2 = loopTime;
                     break;
-                case TimeType.Loop3:
+                case TimeType.L3:
                     L3 = loopTime;
                     break;
-                case TimeType.Loop4:
+                case TimeType.L4:
                     L4 = loopTime;
                     break;
-                case TimeType.Loop5:
+                case TimeType.L5:
                     L5 = loopTime;
                     break;
-                case TimeType.Loop6:
+                case TimeType.L6:
                     L6 = loopTime;
                     break;
-                case TimeType.Loop7:
+                case TimeType.L7:
                     L7 = loopTime;
                     break;
-                case TimeType.Loop8:
+                case TimeType.L8:
                     L8 = loopTime;
                     break;
-                case TimeType.Loop9:
+                case TimeType.L9:
                     L9 = loopTime;
                     break;
-                case TimeType.Loop10:
+                case TimeType.L10:
                     L10 = loopTime;
                     break;
-                case TimeType.Loop11:
+                case TimeType.L11:
                     L11 = loopTime;
                     break;
-                case TimeType.Loop12:
+                case TimeType.L12:
                     L12 = loopTime;
                     break;
-                case TimeType.Loop13:
+                case TimeType.L13:
                     L13 = loopTime;
                     break;
-                case TimeType.Loop14:
+                case TimeType.L14:
                     L14 = loopTime;
                     break;
-                case TimeType.Loop15:
+                case TimeType.L15:
                     L15 = loopTime;
                     break;
-                case TimeType.Loop16:
+                case TimeType.L16:
                     L16 = loopTime;
                     break;
-                case TimeType.Loop17:
+                case TimeType.L17:
                     L17 = loopTime;
                     break;
-                case TimeType.Loop18:
+                case TimeType.L18:
                     L18 = loopTime;
                     break;
-                case TimeType.Loop19:
+                case TimeType.L19:
                     L19 = loopTime;
                     break;
-                case TimeType.Loop20:
+                case TimeType.L20:
                     L20 = loopTime;
                     break;
-                case TimeType.Loop21:
+                case TimeType.L21:
                     L21 = loopTime;
                     break;
-                case TimeType.Loop22:
+                case TimeType.L22:
                     L22 = loopTime;
                     break;
-                case TimeType.Loop23:
+                case TimeType.L23:
                     L23 = loopTime;
                     break;
-                case TimeType.Loop24:
+                case TimeType.L24:
                     L24 = loopTime;
                     break;
-                case TimeType.Loop25:
+                case TimeType.L25:
                     L25 = loopTime;
                     break;
-                case TimeType.Loop26:
+                case TimeType.L26:
                     L26 = loopTime;
                     break;
-                case TimeType.Loop27:
+                case TimeType.L27:
                     L27 = loopTime;
                     break;
-                case TimeType.Loop28:
+                case TimeType.L28:
                     L28 = loopTime;
                     break;
-                case TimeType.Loop29:
+                case TimeType.L29:
                     L29 = loopTime;
                     break;
-                case TimeType.Loop30:
+                case TimeType.L30:
                     L30 = loopTime;
                     break;
-                case TimeType.Loop31:
+                case TimeType.L31:
                     L31 = loopTime;
                     break;
-                case TimeType.Loop32:
+                case TimeType.L32:
                     L32 = loopTime;
                     break;
-                case TimeType.Loop33:
+                case TimeType.L33:
                     L33 = loopTime;
                     break;
-                case TimeType.Loop34:
+                case TimeType.L34:
                     L34 = loopTime;
                     break;
-                case TimeType.Loop35:
+                case TimeType.L35:
                     L35 = loopTime;
                     break;
-                case TimeType.Loop36:
+                case TimeType.L36:
                     L36 = loopTime;
                     break;
-                case TimeType.Loop37:
+                case TimeType.L37:
                     L37 = loopTime;
                     break;
-                case TimeType.Loop38:
+                case TimeType.L38:
                     L38 = loopTime;
                     break;
-                case TimeType.Loop39:
+                case TimeType.L39:
                     L39 = loopTime;
                     break;
-                case TimeType.Loop40:
+                case TimeType.L40:
                     L40 = loopTime;
                     break;
-                case TimeType.Loop41:
+                case TimeType.L41:
                     L41 = loopTime;
                     break;
-                case TimeType.Loop42:
+                case TimeType.L42:
                     L42 = loopTime;
                     break;
-                case TimeType.Loop43:
+                case TimeType.L43:
                     L43 = loopTime;
                     break;
-                case TimeType.Loop44:
+                case TimeType.L44:
                     L44 = loopTime;
                     break;
-                case TimeType.Loop45:
+                case TimeType.L45:
                     L45 = loopTime;
                     break;
-                case TimeType.Loop46:
+                case TimeType.L46:
                     L46 = loopTime;
                     break;
-                case TimeType.Loop47:
+                case TimeType.L47:
                     L47 = loopTime;
                     break;
-                case TimeType.Loop48:
+                case TimeType.L48:
                     L48 = loopTime;
                     break;
-                case TimeType.Loop49:
+                case TimeType.L49:
                     L49 = loopTime;
                     break;
                 // TimeType values that are not loops are dropped without effect, so the same
@@ -1323,103 +1323,103 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
         {
             switch (timeType)
             {
-                case TimeType.Loop1:
+                case TimeType.L1:
                     return L1;
-                case TimeType.Loop2:
+                case TimeType.L2:
                     return L2;
-                case TimeType.Loop3:
+                case TimeType.L3:
                     return L3;
-                case TimeType.Loop4:
+                case TimeType.L4:
                     return L4;
-                case TimeType.Loop5:
+                case TimeType.L5:
                     return L5;
-                case TimeType.Loop6:
+                case TimeType.L6:
                     return L6;
-                case TimeType.Loop7:
+                case TimeType.L7:
                     return L7;
-                case TimeType.Loop8:
+                case TimeType.L8:
                     return L8;
-                case TimeType.Loop9:
+                case TimeType.L9:
                     return L9;
-                case TimeType.Loop10:
+                case TimeType.L10:
                     return L10;
-                case TimeType.Loop11:
+                case TimeType.L11:
                     return L11;
-                case TimeType.Loop12:
+                case TimeType.L12:
                     return L12;
-                case TimeType.Loop13:
+                case TimeType.L13:
                     return L13;
-                case TimeType.Loop14:
+                case TimeType.L14:
                     return L14;
-                case TimeType.Loop15:
+                case TimeType.L15:
                     return L15;
-                case TimeType.Loop16:
+                case TimeType.L16:
                     return L16;
-                case TimeType.Loop17:
+                case TimeType.L17:
                     return L17;
-                case TimeType.Loop18:
+                case TimeType.L18:
                     return L18;
-                case TimeType.Loop19:
+                case TimeType.L19:
                     return L19;
-                case TimeType.Loop20:
+                case TimeType.L20:
                     return L20;
-                case TimeType.Loop21:
+                case TimeType.L21:
                     return L21;
-                case TimeType.Loop22:
+                case TimeType.L22:
                     return L22;
-                case TimeType.Loop23:
+                case TimeType.L23:
                     return L23;
-                case TimeType.Loop24:
+                case TimeType.L24:
                     return L24;
-                case TimeType.Loop25:
+                case TimeType.L25:
                     return L25;
-                case TimeType.Loop26:
+                case TimeType.L26:
                     return L26;
-                case TimeType.Loop27:
+                case TimeType.L27:
                     return L27;
-                case TimeType.Loop28:
+                case TimeType.L28:
                     return L28;
-                case TimeType.Loop29:
+                case TimeType.L29:
                     return L29;
-                case TimeType.Loop30:
+                case TimeType.L30:
                     return L30;
-                case TimeType.Loop31:
+                case TimeType.L31:
                     return L31;
-                case TimeType.Loop32:
+                case TimeType.L32:
                     return L32;
-                case TimeType.Loop33:
+                case TimeType.L33:
                     return L33;
-                case TimeType.Loop34:
+                case TimeType.L34:
                     return L34;
-                case TimeType.Loop35:
+                case TimeType.L35:
                     return L35;
-                case TimeType.Loop36:
+                case TimeType.L36:
                     return L36;
-                case TimeType.Loop37:
+                case TimeType.L37:
                     return L37;
-                case TimeType.Loop38:
+                case TimeType.L38:
                     return L38;
-                case TimeType.Loop39:
+                case TimeType.L39:
                     return L39;
-                case TimeType.Loop40:
+                case TimeType.L40:
                     return L40;
-                case TimeType.Loop41:
+                case TimeType.L41:
                     return L41;
-                case TimeType.Loop42:
+                case TimeType.L42:
                     return L42;
-                case TimeType.Loop43:
+                case TimeType.L43:
                     return L43;
-                case TimeType.Loop44:
+                case TimeType.L44:
                     return L44;
-                case TimeType.Loop45:
+                case TimeType.L45:
                     return L45;
-                case TimeType.Loop46:
+                case TimeType.L46:
                     return L46;
-                case TimeType.Loop47:
+                case TimeType.L47:
                     return L47;
-                case TimeType.Loop48:
+                case TimeType.L48:
                     return L48;
-                case TimeType.Loop49:
+                case TimeType.L49:
                     return L49;
             }
         }
@@ -1439,103 +1439,103 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
         {
             switch (timeType)
             {
-                case TimeType.Loop1:
+                case TimeType.L1:
                     return BestL1;
-                case TimeType.Loop2:
+                case TimeType.L2:
                     return BestL2;
-                case TimeType.Loop3:
+                case TimeType.L3:
                     return BestL3;
-                case TimeType.Loop4:
+                case TimeType.L4:
                     return BestL4;
-                case TimeType.Loop5:
+                case TimeType.L5:
                     return BestL5;
-                case TimeType.Loop6:
+                case TimeType.L6:
                     return BestL6;
-                case TimeType.Loop7:
+                case TimeType.L7:
                     return BestL7;
-                case TimeType.Loop8:
+                case TimeType.L8:
                     return BestL8;
-                case TimeType.Loop9:
+                case TimeType.L9:
                     return BestL9;
-                case TimeType.Loop10:
+                case TimeType.L10:
                     return BestL10;
-                case TimeType.Loop11:
+                case TimeType.L11:
                     return BestL11;
-                case TimeType.Loop12:
+                case TimeType.L12:
                     return BestL12;
-                case TimeType.Loop13:
+                case TimeType.L13:
                     return BestL13;
-                case TimeType.Loop14:
+                case TimeType.L14:
                     return BestL14;
-                case TimeType.Loop15:
+                case TimeType.L15:
                     return BestL15;
-                case TimeType.Loop16:
+                case TimeType.L16:
                     return BestL16;
-                case TimeType.Loop17:
+                case TimeType.L17:
                     return BestL17;
-                case TimeType.Loop18:
+                case TimeType.L18:
                     return BestL18;
-                case TimeType.Loop19:
+                case TimeType.L19:
                     return BestL19;
-                case TimeType.Loop20:
+                case TimeType.L20:
                     return BestL20;
-                case TimeType.Loop21:
+                case TimeType.L21:
                     return BestL21;
-                case TimeType.Loop22:
+                case TimeType.L22:
                     return BestL22;
-                case TimeType.Loop23:
+                case TimeType.L23:
                     return BestL23;
-                case TimeType.Loop24:
+                case TimeType.L24:
                     return BestL24;
-                case TimeType.Loop25:
+                case TimeType.L25:
                     return BestL25;
-                case TimeType.Loop26:
+                case TimeType.L26:
                     return BestL26;
-                case TimeType.Loop27:
+                case TimeType.L27:
                     return BestL27;
-                case TimeType.Loop28:
+                case TimeType.L28:
                     return BestL28;
-                case TimeType.Loop29:
+                case TimeType.L29:
                     return BestL29;
-                case TimeType.Loop30:
+                case TimeType.L30:
                     return BestL30;
-                case TimeType.Loop31:
+                case TimeType.L31:
                     return BestL31;
-                case TimeType.Loop32:
+                case TimeType.L32:
                     return BestL32;
-                case TimeType.Loop33:
+                case TimeType.L33:
                     return BestL33;
-                case TimeType.Loop34:
+                case TimeType.L34:
                     return BestL34;
-                case TimeType.Loop35:
+                case TimeType.L35:
                     return BestL35;
-                case TimeType.Loop36:
+                case TimeType.L36:
                     return BestL36;
-                case TimeType.Loop37:
+                case TimeType.L37:
                     return BestL37;
-                case TimeType.Loop38:
+                case TimeType.L38:
                     return BestL38;
-                case TimeType.Loop39:
+                case TimeType.L39:
                     return BestL39;
-                case TimeType.Loop40:
+                case TimeType.L40:
                     return BestL40;
-                case TimeType.Loop41:
+                case TimeType.L41:
                     return BestL41;
-                case TimeType.Loop42:
+                case TimeType.L42:
                     return BestL42;
-                case TimeType.Loop43:
+                case TimeType.L43:
                     return BestL43;
-                case TimeType.Loop44:
+                case TimeType.L44:
                     return BestL44;
-                case TimeType.Loop45:
+                case TimeType.L45:
                     return BestL45;
-                case TimeType.Loop46:
+                case TimeType.L46:
                     return BestL46;
-                case TimeType.Loop47:
+                case TimeType.L47:
                     return BestL47;
-                case TimeType.Loop48:
+                case TimeType.L48:
                     return BestL48;
-                case TimeType.Loop49:
+                case TimeType.L49:
                     return BestL49;
             }
         }
@@ -1555,151 +1555,151 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
         {
             switch (timeType)
             {
-                case TimeType.Loop1:
+                case TimeType.L1:
                     BestL1 = time;
                     break;
-                case TimeType.Loop2:
+                case TimeType.L2:
                     BestL2 = time;
                     break;
-                case TimeType.Loop3:
+                case TimeType.L3:
                     BestL3 = time;
                     break;
-                case TimeType.Loop4:
+                case TimeType.L4:
                     BestL4 = time;
                     break;
-                case TimeType.Loop5:
+                case TimeType.L5:
                     BestL5 = time;
                     break;
-                case TimeType.Loop6:
+                case TimeType.L6:
                     BestL6 = time;
                     break;
-                case TimeType.Loop7:
+                case TimeType.L7:
                     BestL7 = time;
                     break;
-                case TimeType.Loop8:
+                case TimeType.L8:
                     BestL8 = time;
                     break;
-                case TimeType.Loop9:
+                case TimeType.L9:
                     BestL9 = time;
                     break;
-                case TimeType.Loop10:
+                case TimeType.L10:
                     BestL10 = time;
                     break;
-                case TimeType.Loop11:
+                case TimeType.L11:
                     BestL11 = time;
                     break;
-                case TimeType.Loop12:
+                case TimeType.L12:
                     BestL12 = time;
                     break;
-                case TimeType.Loop13:
+                case TimeType.L13:
                     BestL13 = time;
                     break;
-                case TimeType.Loop14:
+                case TimeType.L14:
                     BestL14 = time;
                     break;
-                case TimeType.Loop15:
+                case TimeType.L15:
                     BestL15 = time;
                     break;
-                case TimeType.Loop16:
+                case TimeType.L16:
                     BestL16 = time;
                     break;
-                case TimeType.Loop17:
+                case TimeType.L17:
                     BestL17 = time;
                     break;
-                case TimeType.Loop18:
+                case TimeType.L18:
                     BestL18 = time;
                     break;
-                case TimeType.Loop19:
+                case TimeType.L19:
                     BestL19 = time;
                     break;
-                case TimeType.Loop20:
+                case TimeType.L20:
                     BestL20 = time;
                     break;
-                case TimeType.Loop21:
+                case TimeType.L21:
                     BestL21 = time;
                     break;
-                case TimeType.Loop22:
+                case TimeType.L22:
                     BestL22 = time;
                     break;
-                case TimeType.Loop23:
+                case TimeType.L23:
                     BestL23 = time;
                     break;
-                case TimeType.Loop24:
+                case TimeType.L24:
                     BestL24 = time;
                     break;
-                case TimeType.Loop25:
+                case TimeType.L25:
                     BestL25 = time;
                     break;
-                case TimeType.Loop26:
+                case TimeType.L26:
                     BestL26 = time;
                     break;
-                case TimeType.Loop27:
+                case TimeType.L27:
                     BestL27 = time;
                     break;
-                case TimeType.Loop28:
+                case TimeType.L28:
                     BestL28 = time;
                     break;
-                case TimeType.Loop29:
+                case TimeType.L29:
                     BestL29 = time;
                     break;
-                case TimeType.Loop30:
+                case TimeType.L30:
                     BestL30 = time;
                     break;
-                case TimeType.Loop31:
+                case TimeType.L31:
                     BestL31 = time;
                     break;
-                case TimeType.Loop32:
+                case TimeType.L32:
                     BestL32 = time;
                     break;
-                case TimeType.Loop33:
+                case TimeType.L33:
                     BestL33 = time;
                     break;
-                case TimeType.Loop34:
+                case TimeType.L34:
                     BestL34 = time;
                     break;
-                case TimeType.Loop35:
+                case TimeType.L35:
                     BestL35 = time;
                     break;
-                case TimeType.Loop36:
+                case TimeType.L36:
                     BestL36 = time;
                     break;
-                case TimeType.Loop37:
+                case TimeType.L37:
                     BestL37 = time;
                     break;
-                case TimeType.Loop38:
+                case TimeType.L38:
                     BestL38 = time;
                     break;
-                case TimeType.Loop39:
+                case TimeType.L39:
                     BestL39 = time;
                     break;
-                case TimeType.Loop40:
+                case TimeType.L40:
                     BestL40 = time;
                     break;
-                case TimeType.Loop41:
+                case TimeType.L41:
                     BestL41 = time;
                     break;
-                case TimeType.Loop42:
+                case TimeType.L42:
                     BestL42 = time;
                     break;
-                case TimeType.Loop43:
+                case TimeType.L43:
                     BestL43 = time;
                     break;
-                case TimeType.Loop44:
+                case TimeType.L44:
                     BestL44 = time;
                     break;
-                case TimeType.Loop45:
+                case TimeType.L45:
                     BestL45 = time;
                     break;
-                case TimeType.Loop46:
+                case TimeType.L46:
                     BestL46 = time;
                     break;
-                case TimeType.Loop47:
+                case TimeType.L47:
                     BestL47 = time;
                     break;
-                case TimeType.Loop48:
+                case TimeType.L48:
                     BestL48 = time;
                     break;
-                case TimeType.Loop49:
+                case TimeType.L49:
                     BestL49 = time;
                     break;
             }

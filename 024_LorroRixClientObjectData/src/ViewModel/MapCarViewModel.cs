@@ -69,15 +69,15 @@ namespace LorroRix.Client.ObjectData.ViewModel
             // matching none keeps None.
             if (car.IsEnemyToFollow)
             {
-                _followingMode = FollowingCarMode.Enemy;
+                _followingMode = FollowingCarMode.EnemyCar;
             }
             else if (car.IsInMyTeam)
             {
-                _followingMode = FollowingCarMode.Myteam;
+                _followingMode = FollowingCarMode.MyCar;
             }
             else if (car.Watch)
             {
-                _followingMode = FollowingCarMode.Watched;
+                _followingMode = FollowingCarMode.WatchedCar;
             }
 
             _color = car.CarColorDisplay;
@@ -442,7 +442,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
             {
                 if (IsGhost)
                 {
-                    return LeaderType.LastLaps;
+                    return LeaderType.None;
                 }
                 if (IsRaceLeader)
                 {
@@ -452,7 +452,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     return LeaderType.ClassLeader;
                 }
-                return LeaderType.LastLaps;
+                return LeaderType.None;
             }
         }
 

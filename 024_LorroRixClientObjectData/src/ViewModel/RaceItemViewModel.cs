@@ -272,7 +272,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
         /// type. Every other type stays read-only.
         /// </summary>
         [Browsable(false)]
-        public bool IsReadOnly { get { return base.IsReadOnly || (_itemType != ItemType.Speed && _itemType != ItemType.PitIn); } }
+        public bool IsReadOnly { get { return base.IsReadOnly || (_itemType != ItemType.RelativeTime && _itemType != ItemType.Gap); } }
         #endregion
 
         /// <summary>

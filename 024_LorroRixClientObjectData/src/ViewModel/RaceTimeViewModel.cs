@@ -17,7 +17,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     private object _padlock = new object();
     private double _raceTime = 0;
     private TimeSpan _sessionTime = new TimeSpan(0);
-    private RaceTimeState _raceTimeState = RaceTimeState.Stopped;
+    private RaceTimeState _raceTimeState = RaceTimeState.Paused;
     private TimeSpan _clockTime = new TimeSpan(0);
     private string _formatedClockTimeEditable = string.Empty;
     private bool _hasEstimatedDuration = false;
@@ -78,7 +78,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
         OnPropertyChanged(nameof(RaceTimeState));
         // PlayChecked also rewrites _raceTimeState, so both fields stay in step whichever setter
         // is used.
-        PlayChecked = _raceTimeState == RaceTimeState.Running;
+        PlayChecked = _raceTimeState == RaceTimeState.Started;
       }
     }
     public TimeSpan ClockTime
@@ -119,7 +119,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
       {
         // Bound slider values are ignored while the clock is running, unless the user is dragging.
         // This keeps playback ticks from being overwritten by the binding.
-        if (RaceTimeState == RaceTimeState.Stopped || UserIsMoving)
+        if (RaceTimeState == RaceTimeState.Paused || UserIsMoving)
         {
           ClockTime = TimeSpan.FromMilliseconds(value);
         }
@@ -240,7 +240,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
           _playChecked = value;
           // The backing field is written directly to avoid recursing through the RaceTimeState
           // setter, which sets PlayChecked.
-          _raceTimeState = value ? RaceTimeState.Running : RaceTimeState.Stopped;
+          _raceTimeState = value ? RaceTimeState.Started : RaceTimeState.Paused;
           OnPropertyChanged(nameof(PlayChecked));
           OnPropertyChanged(nameof(CanMove));
         }
@@ -308,7 +308,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
           {
             // The state is read from _playChecked, which the toggle binding has already updated
             // before the command runs.
-            RaceTimeState state = _playChecked ? RaceTimeState.Running : RaceTimeState.Stopped;
+            RaceTimeState state = _playChecked ? RaceTimeState.Started : RaceTimeState.Paused;
             Task.Run(() => {
               // The message is sent on a worker thread so the UI thread is not blocked by its
               // subscribers.

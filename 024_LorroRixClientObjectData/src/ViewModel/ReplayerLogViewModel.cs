@@ -49,7 +49,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     public bool IsEntryFilePathVisible
     {
       // An entry file is needed only for the FullVersion stream type.
-      get { return _fileType == EDataStream.FullVersion; }
+      get { return _fileType == EDataStream.SwissTiming; }
     }
     public EDataStream FileType
     {
@@ -159,7 +159,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
         {
           // The LorroRixProtocol stream is excluded in timing-server mode. A new array is built on
           // every read, and the result is null if no list was set.
-          return _dataStreamTypes?.Where(x => x.Key != EDataStream.LorroRixProtocol)?.ToArray();
+          return _dataStreamTypes?.Where(x => x.Key != EDataStream.Tsl_Timing)?.ToArray();
         }
         else
         {
@@ -208,11 +208,11 @@ namespace LorroRix.Client.ObjectData.ViewModel
       {
         // The timing-server FullVersion case is checked first because it overrides the plain
         // FullVersion label.
-        if (_isReplayWithTimingServer && _fileType == EDataStream.FullVersion)
+        if (_isReplayWithTimingServer && _fileType == EDataStream.SwissTiming)
         {
           return "Replay files folder";
         }
-        else if(_fileType == EDataStream.FullVersion)
+        else if(_fileType == EDataStream.SwissTiming)
         {
           return "FullVersion file path";
         }
@@ -226,7 +226,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
     {
       get
       {
-        if (_isReplayWithTimingServer && _fileType == EDataStream.FullVersion)
+        if (_isReplayWithTimingServer && _fileType == EDataStream.SwissTiming)
         {
           return "Ftp destination folder";
         }

@@ -67,16 +67,16 @@ namespace LorroRix.Client.ObjectData.ViewModel
       bool mustBeRefreshed = false;
       switch (raceItem.ItemType)
       {
-        case ItemType.SessionStart:
+        case ItemType.ActiveSession:
           _sessionStartPassingTime = raceItem.PassingTime;
           _isSessionRunning = true;
           mustBeRefreshed = true;
           break;
         case ItemType.LiveTimingSop:
-        case ItemType.Fcy:
-        case ItemType.Sc:
-        case ItemType.Rf:
-        case ItemType.Green:
+        case ItemType.FullCourseYellow:
+        case ItemType.SafetyCar:
+        case ItemType.RedFlag:
+        case ItemType.GreenFlag:
         case ItemType.Warmup:
         case ItemType.VisualWarmup:
         case ItemType.LeaderInactiv:
@@ -94,7 +94,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
           }
           _isSessionRunning = true;
           break;
-        case ItemType.SessionStopped:
+        case ItemType.RacePaused:
           // A repeated stop at the same passing time refreshes only if the session was still
           // marked running.
           if (_lastStoppedPassingTime != raceItem.PassingTime)

@@ -892,29 +892,29 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 // a line in ResetLoops and both properties.
                 switch (loop.TimeType)
                 {
-                    case TimeType.TIMEA18_2: A18_2 = timeSpan; break;
-                    case TimeType.TIMEA18_3: A18_3 = timeSpan; break;
-                    case TimeType.TIMES6_1: S6_1 = timeSpan; break;
-                    case TimeType.TIMES6_2: S6_2 = timeSpan; break;
-                    case TimeType.TIMEA6_1: A6_1 = timeSpan; break;
-                    case TimeType.TIMEA6_2: A6_2 = timeSpan; break;
-                    case TimeType.TIMEA6_3: A6_3 = timeSpan; break;
-                    case TimeType.TIMES7_1: S7_1 = timeSpan; break;
-                    case TimeType.TIMES7_2: S7_2 = timeSpan; break;
-                    case TimeType.TIMEA7_1: A7_1 = timeSpan; break;
-                    case TimeType.TIMEA7_2: A7_2 = timeSpan; break;
-                    case TimeType.TIMEA7_3: A7_3 = timeSpan; break;
-                    case TimeType.TIMES8_1: S8_1 = timeSpan; break;
-                    case TimeType.TIMES8_2: S8_2 = timeSpan; break;
-                    case TimeType.TIMEA8_1: A8_1 = timeSpan; break;
-                    case TimeType.TIMEA8_2: A8_2 = timeSpan; break;
-                    case TimeType.TIMEA8_3: A8_3 = timeSpan; break;
-                    case TimeType.TIMES9_1: S9_1 = timeSpan; break;
-                    case TimeType.TIMES9_2: S9_2 = timeSpan; break;
-                    case TimeType.TIMEA11_1: A11_1 = timeSpan; break;
-                    case TimeType.TIMEA11_2: A11_2 = timeSpan; break;
-                    case TimeType.TIMEA11_3: A11_3 = timeSpan; break;
-                    case TimeType.TIMEA18_1: A18_1 = timeSpan; break;
+                    case TimeType.A18_2: A18_2 = timeSpan; break;
+                    case TimeType.A18_3: A18_3 = timeSpan; break;
+                    case TimeType.S6_1: S6_1 = timeSpan; break;
+                    case TimeType.S6_2: S6_2 = timeSpan; break;
+                    case TimeType.A6_1: A6_1 = timeSpan; break;
+                    case TimeType.A6_2: A6_2 = timeSpan; break;
+                    case TimeType.A6_3: A6_3 = timeSpan; break;
+                    case TimeType.S7_1: S7_1 = timeSpan; break;
+                    case TimeType.S7_2: S7_2 = timeSpan; break;
+                    case TimeType.A7_1: A7_1 = timeSpan; break;
+                    case TimeType.A7_2: A7_2 = timeSpan; break;
+                    case TimeType.A7_3: A7_3 = timeSpan; break;
+                    case TimeType.S8_1: S8_1 = timeSpan; break;
+                    case TimeType.S8_2: S8_2 = timeSpan; break;
+                    case TimeType.A8_1: A8_1 = timeSpan; break;
+                    case TimeType.A8_2: A8_2 = timeSpan; break;
+                    case TimeType.A8_3: A8_3 = timeSpan; break;
+                    case TimeType.S9_1: S9_1 = timeSpan; break;
+                    case TimeType.S9_2: S9_2 = timeSpan; break;
+                    case TimeType.A11_1: A11_1 = timeSpan; break;
+                    case TimeType.A11_2: A11_2 = timeSpan; break;
+                    case TimeType.A11_3: A11_3 = timeSpan; break;
+                    case TimeType.A18_1: A18_1 = timeSpan; break;
                 }
             }
             catch (Exception) { }
@@ -933,29 +933,29 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 // missing here would be written and never read back.
                 return timeType switch
                 {
-                    TimeType.TIMEA18_2 => A18_2,
-                    TimeType.TIMEA18_3 => A18_3,
-                    TimeType.TIMES6_1 => S6_1,
-                    TimeType.TIMES6_2 => S6_2,
-                    TimeType.TIMEA6_1 => A6_1,
-                    TimeType.TIMEA6_2 => A6_2,
-                    TimeType.TIMEA6_3 => A6_3,
-                    TimeType.TIMES7_1 => S7_1,
-                    TimeType.TIMES7_2 => S7_2,
-                    TimeType.TIMEA7_1 => A7_1,
-                    TimeType.TIMEA7_2 => A7_2,
-                    TimeType.TIMEA7_3 => A7_3,
-                    TimeType.TIMES8_1 => S8_1,
-                    TimeType.TIMES8_2 => S8_2,
-                    TimeType.TIMEA8_1 => A8_1,
-                    TimeType.TIMEA8_2 => A8_2,
-                    TimeType.TIMEA8_3 => A8_3,
-                    TimeType.TIMES9_1 => S9_1,
-                    TimeType.TIMES9_2 => S9_2,
-                    TimeType.TIMEA11_1 => A11_1,
-                    TimeType.TIMEA11_2 => A11_2,
-                    TimeType.TIMEA11_3 => A11_3,
-                    TimeType.TIMEA18_1 => A18_1,
+                    TimeType.A18_2 => A18_2,
+                    TimeType.A18_3 => A18_3,
+                    TimeType.S6_1 => S6_1,
+                    TimeType.S6_2 => S6_2,
+                    TimeType.A6_1 => A6_1,
+                    TimeType.A6_2 => A6_2,
+                    TimeType.A6_3 => A6_3,
+                    TimeType.S7_1 => S7_1,
+                    TimeType.S7_2 => S7_2,
+                    TimeType.A7_1 => A7_1,
+                    TimeType.A7_2 => A7_2,
+                    TimeType.A7_3 => A7_3,
+                    TimeType.S8_1 => S8_1,
+                    TimeType.S8_2 => S8_2,
+                    TimeType.A8_1 => A8_1,
+                    TimeType.A8_2 => A8_2,
+                    TimeType.A8_3 => A8_3,
+                    TimeType.S9_1 => S9_1,
+                    TimeType.S9_2 => S9_2,
+                    TimeType.A11_1 => A11_1,
+                    TimeType.A11_2 => A11_2,
+                    TimeType.A11_3 => A11_3,
+                    TimeType.A18_1 => A18_1,
                     _ => null
                 };
             }

@@ -317,39 +317,39 @@ public class SpeedViewModel : ViewModelBase
             _lapNumber = speed.LapNumber;
             switch (speed.SpeedAcType)
             {
-                case SpeedType.Sector1:
+                case SpeedType.V1:
                     V1 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector2:
+                case SpeedType.V2:
                     V2 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector3:
+                case SpeedType.V3:
                     V3 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector4:
+                case SpeedType.V4:
                     V4 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector5:
+                case SpeedType.V5:
                     V5 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector6:
+                case SpeedType.V6:
                     V6 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector7:
+                case SpeedType.V7:
                     V7 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector8:
+                case SpeedType.V8:
                     V8 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector9:
+                case SpeedType.V9:
                     V9 = speed.SpeedAcInfo;
                     break;
-                case SpeedType.Sector10:
+                case SpeedType.V10:
                     V10 = speed.SpeedAcInfo;
                     break;
                 // Sector100 carries the top speed of the lap and fills Vmax rather than a numbered
                 // sector.
-                case SpeedType.Sector100:
+                case SpeedType.VMax:
                     Vmax = speed.SpeedAcInfo;
                     break;
             }

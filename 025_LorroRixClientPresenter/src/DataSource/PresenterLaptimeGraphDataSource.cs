@@ -70,10 +70,10 @@ namespace LorroRix.Client.Presenter.DataSource
             // four axis types, and none if it is another. The last two flags come from the
             // selected time type, speed versus lap time.
             _vw.SetScales(
-                SelectedXAxisType == AxisType.LAPTIME, 
-                SelectedXAxisType == AxisType.TIMESTAMP, 
-                SelectedXAxisType == AxisType.TRACK_DISTANCE, 
-                SelectedXAxisType == AxisType.TRACK_POSITION,
+                SelectedXAxisType == AxisType.RaceTime, 
+                SelectedXAxisType == AxisType.TimeOfTheDay, 
+                SelectedXAxisType == AxisType.LapNumber, 
+                SelectedXAxisType == AxisType.RaisingAverage,
                 IsSelectedTimeTypeSpeed(),
                 IsSelectedTimeTypeLapTime());
         }

@@ -44,28 +44,28 @@ namespace LorroRix.Client.View.Converter
                         case ItemType.FLAG_TRACK_RAIN:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_filledrhombus.svg", UriKind.Absolute);
                             break;
-                        case ItemType.FLAG_GENERAL_WHITE:
+                        case ItemType.White:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_filledsquare.svg", UriKind.Absolute);
                             break;
                         // Full course yellow gets the filled triangle. Code 60 uses the outline
                         // triangle below.
-                        case ItemType.FLAG_TRACK_FCY:
+                        case ItemType.FullCourseYellow:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_filledtriangle.svg", UriKind.Absolute);
                             break;
                         // Track yellow and filled blue share the same square triforce icon.
-                        case ItemType.FLAG_TRACK_YELLOW:
+                        case ItemType.YellowFlag:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_filledsquaretriforceend.svg", UriKind.Absolute);
                             break;
                         case ItemType.FLAG_CAR_BLUE_FILLED:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_filledsquaretriforceend.svg", UriKind.Absolute);
                             break;
-                        case ItemType.FLAG_TRACK_CODE60:
+                        case ItemType.Code60:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_triangle.svg", UriKind.Absolute);
                             break;
                         // Green and plain blue share the outline square. Filled blue uses a filled
                         // icon instead.
-                        case ItemType.FLAG_GENERAL_GREEN:
-                        case ItemType.FLAG_CAR_BLUE:
+                        case ItemType.GreenFlag:
+                        case ItemType.BlueFlag:
                             imgSrc.Uri = new Uri("pack://application:,,,/LorroRix.Client.Resources;component/Icons/Ghost/Final/ghost_icon_square.svg", UriKind.Absolute);
                             break;
                         // Values that are not an ItemType never reach this switch, and they also

@@ -199,7 +199,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
                         {
                             // An unknown stored pit position falls back to Middle instead of being
                             // cast blindly.
-                            CarPitStopPosition carPitPos = CarPitStopPosition.Middle;
+                            CarPitStopPosition carPitPos = CarPitStopPosition.IN_PIT_FL_OUT;
                             if (Enum.IsDefined(typeof(CarPitStopPosition), carDB.PitPosition))
                             {
                                 carPitPos = (CarPitStopPosition)carDB.PitPosition;

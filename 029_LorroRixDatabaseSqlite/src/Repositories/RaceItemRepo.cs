@@ -195,15 +195,15 @@ public class RaceItemRepo(SQLiteConnection dbConnection) : BaseRepoSqlite(dbConn
         // Types not listed here are kept without any check.
         switch (ri.ItemType)
         {
-            case ItemType.Unknow:
+            case ItemType.Not_Defined:
                 return null;
             case ItemType.RaceStart:
                 // Race start, race finish and overtake allowance may occur only once per session.
                 if (previousRaceItems.Any(x => x.ItemType == (int)ItemType.RaceStart))
                     return null;
                 break;
-            case ItemType.RaceFinish:
-                if (previousRaceItems.Any(x => x.ItemType == (int)ItemType.RaceFinish))
+            case ItemType.RaceFinished:
+                if (previousRaceItems.Any(x => x.ItemType == (int)ItemType.RaceFinished))
                     return null;
                 break;
             case ItemType.OvertakeIsAllowed:
@@ -211,7 +211,7 @@ public class RaceItemRepo(SQLiteConnection dbConnection) : BaseRepoSqlite(dbConn
                     return null;
                 break;
             case ItemType.Clear:
-            case ItemType.CheckerBlack:
+            case ItemType.CheckeredFlag:
                 if (filterSectoredItem(previousRaceItems, ri, (int)ri.ItemType) == null)
                     return null;
                 break;
@@ -243,9 +243,9 @@ public class RaceItemRepo(SQLiteConnection dbConnection) : BaseRepoSqlite(dbConn
             case ItemType.BlueFlag:
             case ItemType.SlowDown:
             case ItemType.Stop:
-            case ItemType.Slow:
-            case ItemType.Stopped:
-            case ItemType.VirtualSafetyCarStart:
+            case ItemType.SlowZone:
+            case ItemType.RacePaused:
+            case ItemType.VirtualSafetyCar:
             case ItemType.VirtualSafetyCarFinish:
                 if (filterGlobalItem(previousRaceItems, ri, (int)ri.ItemType) == null)
                     return null;

@@ -423,10 +423,10 @@ namespace LorroRix.DatabaseSqlite.Repositories
               {
                 if (lap.IsUsed)
                   lap.IsUsed = false;
-                if (lap.TimeType == LorroRix.StaticData.TimeType.RegularLap)
+                if (lap.TimeType == LorroRix.StaticData.TimeType.FL)
                 {
-                  LorroRix.StaticData.LapType newLaptype = LorroRix.StaticData.LapType.Unkwon;
-                  LorroRix.StaticData.TimeType newTimeType = LorroRix.StaticData.TimeType.None;
+                  LorroRix.StaticData.LapType newLaptype = LorroRix.StaticData.LapType.Not_Defined;
+                  LorroRix.StaticData.TimeType newTimeType = LorroRix.StaticData.TimeType.Not_Defined;
                   // This is a two-step state. The first passing gives Pit for OUT or In for IN.
                   // Any later passing gives PitIn for OUT or InOut for IN. Example: IN then OUT
                   // gives PitIn, and OUT then IN gives InOut. Passings of any other type leave the
@@ -438,21 +438,21 @@ namespace LorroRix.DatabaseSqlite.Repositories
                     {
                       case LorroRix.StaticData.TimeType.OUT:
                         {
-                          newLaptype = newLaptype == LorroRix.StaticData.LapType.Unkwon ? LorroRix.StaticData.LapType.Pit : LorroRix.StaticData.LapType.PitIn;
-                          newTimeType = LorroRix.StaticData.TimeType.PitLap;
+                          newLaptype = newLaptype == LorroRix.StaticData.LapType.Not_Defined ? LorroRix.StaticData.LapType.Out : LorroRix.StaticData.LapType.In_Out;
+                          newTimeType = LorroRix.StaticData.TimeType.FLBox;
                           break;
                         }
                       case LorroRix.StaticData.TimeType.IN:
                         {
-                          newLaptype = newLaptype == LorroRix.StaticData.LapType.Unkwon ? LorroRix.StaticData.LapType.In : LorroRix.StaticData.LapType.InOut;
-                          newTimeType = LorroRix.StaticData.TimeType.PitLap;
+                          newLaptype = newLaptype == LorroRix.StaticData.LapType.Not_Defined ? LorroRix.StaticData.LapType.In : LorroRix.StaticData.LapType.Out_In;
+                          newTimeType = LorroRix.StaticData.TimeType.FLBox;
                           break;
                         }
                     }
                   }
 
                   // If no IN or OUT case matched, the lap keeps its original LapType and TimeType.
-                  if (newLaptype != LorroRix.StaticData.LapType.Unkwon)
+                  if (newLaptype != LorroRix.StaticData.LapType.Not_Defined)
                   {
                     lap.LapType = newLaptype;
                     lap.TimeType = newTimeType;

@@ -47,7 +47,7 @@ internal static class MigrateToVersion4
                             var trackSection = track.TrackSections[i];
                             switch (trackSection.TrackSectionType)
                             {
-                                case TrackSectionType.FL:
+                                case TrackSectionType.FinishLine:
                                     needFL = true;
                                     if (trackSection.TrackSectionStart != 0)
                                     {
@@ -83,7 +83,7 @@ internal static class MigrateToVersion4
                                 TrackSectionName = "FL",
                                 TrackSectionStart = 0,
                                 TrackSectionEnd = 0,
-                                TrackSectionType = TrackSectionType.FL
+                                TrackSectionType = TrackSectionType.FinishLine
                             });
                             needSave = true;
                         }

@@ -998,7 +998,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     {
                         // Flag types without a mapping are ignored.
                         ItemType itemType = _mappingTables.GetRaceItem(flag.Type);
-                        if (itemType != ItemType.None)
+                        if (itemType != ItemType.Not_Defined)
                         {
                             long passingTime = ConvertPassing(flag.Time);
                             // The flag info text becomes the name when present. Otherwise the item
@@ -1184,7 +1184,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                 if (LorroRixRaceStart == null)
                 {
                     // first data for session race start
-                    if (flag != ItemType.None)
+                    if (flag != ItemType.Not_Defined)
                     {
                         if (sessionStatusVal.SessionStartTime != null)
                         {
@@ -1199,8 +1199,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                         // The start passing becomes the session date, so race time
                                         // 0 lines up with it.
                                         long passingTime = ConvertPassing(sessionStatusVal.SessionStartTime.Value, true);
-                                        defaultRaceItem.ItemType = ItemType.Start;
-                                        defaultRaceItem.Name = ItemType.Start.ToString();
+                                        defaultRaceItem.ItemType = ItemType.RaceStart;
+                                        defaultRaceItem.Name = ItemType.RaceStart.ToString();
                                         defaultRaceItem.PassingTime = passingTime;
                                         defaultRaceItem.RaceTime = 0;
                                         this._sessionInfo.Date = passingTime;
@@ -1278,12 +1278,12 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
 
                     // Finished is added while the session is finished, unless the current flag
                     // already maps to Finished.
-                    if (sessionStatusVal.IsFinished && defaultRaceItem.ItemType != ItemType.Finished)
+                    if (sessionStatusVal.IsFinished && defaultRaceItem.ItemType != ItemType.CheckeredFlag)
                     {
                         RaceItem ri = new RaceItem()
                         {
-                            ItemType = ItemType.Finished,
-                            Name = ItemType.Finished.ToString(),
+                            ItemType = ItemType.CheckeredFlag,
+                            Name = ItemType.CheckeredFlag.ToString(),
                             SessionId = LorroRixSession.Id,
                             PassingTime = passingTime,
                             RaceTime = ComputeRaceTime(passingTime),
@@ -1297,8 +1297,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     // time.
                     if (sessionStatusVal.IsClosed)
                     {
-                        defaultRaceItem.ItemType = ItemType.End;
-                        defaultRaceItem.Name = ItemType.End.ToString();
+                        defaultRaceItem.ItemType = ItemType.RaceFinished;
+                        defaultRaceItem.Name = ItemType.RaceFinished.ToString();
                         defaultRaceItem.PassingTime = passingTime;
                         defaultRaceItem.RaceTime = ComputeRaceTime(passingTime);
 
@@ -1479,17 +1479,17 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
 
                             // Plain laps are OutLap/Lap. Laps with pit in or pit out become InLap
                             // or OutLap, marked not to be displayed.
-                            LapType lapType = LapType.OutLap;
-                            TimeType timeType = TimeType.Lap;
+                            LapType lapType = LapType.Out;
+                            TimeType timeType = TimeType.FL;
                             if (analysisLapLap.PitIn != null)
                             {
-                                timeType = TimeType.LapNonDisplay;
-                                lapType = LapType.InLap;
+                                timeType = TimeType.FLBox;
+                                lapType = LapType.In;
                             }
                             else if (analysisLapLap.PitOut != null)
                             {
-                                timeType = TimeType.LapNonDisplay;
-                                lapType = LapType.OutLap;
+                                timeType = TimeType.FLBox;
+                                lapType = LapType.Out;
                             }
                             LapTime lapTime = new LapTime()
                             {
@@ -1570,7 +1570,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                 {
                                     CarId = carId,
                                     LapNumber = analysisLapLap.LapNum,
-                                    SpeedAcType = SpeedType.BestTripSpeed,
+                                    SpeedAcType = SpeedType.VMax,
                                     SpeedAcInfo = (float)analysisLapLap.TopSpeed,
                                     SessionId = _lorroRixSession.Id,
                                     PassingTime = passingTimeTopSpeed,
@@ -1599,7 +1599,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                                 {
                                                     loopSector.Number = 0;
                                                 }
-                                                TimeType timeTp = TimeType.None;
+                                                TimeType timeTp = TimeType.Not_Defined;
                                                 if (_mappingTables.MapLoop.TryGetValue(loopSector.Number.ToString(), out timeTp))
                                                 {
                                                     long passingTimeLoopSector = ConvertPassing(loopSector.DayTime);
@@ -1831,7 +1831,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                 CarId = carId,
                                 LapNumber = lapNumber,
                                 SessionId = _lorroRixSession.Id,
-                                TimeType = TimeType.Pit,
+                                TimeType = TimeType.IN,
                                 InOut_Time = 0,
                                 PassingTime = passingTime,
                                 RaceTime = ComputeRaceTime(passingTime),
@@ -1936,7 +1936,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                 CarId = carId,
                                 LapNumber = lapNumber,
                                 SessionId = _lorroRixSession.Id,
-                                TimeType = TimeType.Stop,
+                                TimeType = TimeType.OUT,
                                 InOut_Time = pit.PitTime,
                                 PassingTime = passingTime,
                                 RaceTime = ComputeRaceTime(passingTime),
@@ -2119,8 +2119,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     PassingTime = passingTime,
                     RaceTime = liveEventsFL.ElapsedTime,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.Lap,
-                    LapType = LapType.OutLap,
+                    TimeType = TimeType.FL,
+                    LapType = LapType.Out,
                     ReceivedTime = AtomConverter.ConvertDateTimeToLongUnixEpochMilliseconde(receivedTimeUtc)
                 };
                 _fifos.AddLapTime(new List<LapTime>() { lapTime });
@@ -2154,9 +2154,9 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
             var liveEnTimingFlag = jToken.ToObject<TimingLiveEventsFlag>();
             if (liveEnTimingFlag != null)
             {
-                ItemType itemType = ItemType.None;
+                ItemType itemType = ItemType.Not_Defined;
                 this._mappingTables.MapRaceItem.TryGetValue(liveEnTimingFlag.Type, out itemType);
-                if (itemType == ItemType.None)
+                if (itemType == ItemType.Not_Defined)
                 {
                     return false;
                 }
@@ -2233,7 +2233,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     CarId = carId,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.Pit,
+                    TimeType = TimeType.IN,
                     InOut_Time = 0,
                     PassingTime = passingTime,
                     RaceTime = ComputeRaceTime(passingTime),
@@ -2303,7 +2303,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     CarId = carId,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.Stop,
+                    TimeType = TimeType.OUT,
                     InOut_Time = pitOut.PitTime,
                     PassingTime = passingTime,
                     RaceTime = ComputeRaceTime(passingTime),
@@ -2492,7 +2492,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     {
                         CarId = carId,
                         LapNumber = lapNumber,
-                        SpeedAcType = SpeedType.BestTripSpeed,
+                        SpeedAcType = SpeedType.VMax,
                         SpeedAcInfo = (float)speed.Speed,
                         SessionId = _lorroRixSession.Id,
                         PassingTime = passingTime,
@@ -2858,8 +2858,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                 // The step before X2 is the lap line. For later X2 types, the previous step is the
                 // enum value one below, so this only works while the X2 time types stay
                 // consecutive in the enum.
-                TimeType previousTimeType = timeTpX2 == TimeType.X2 ? TimeType.Lap : (TimeType)((int)timeTpX2 - 1);
-                if (previousTimeType == TimeType.Lap)
+                TimeType previousTimeType = timeTpX2 == TimeType.L1 ? TimeType.FL : (TimeType)((int)timeTpX2 - 1);
+                if (previousTimeType == TimeType.FL)
                 {
                     previousPassingTime = _lastLapTimeSaver.GetLastLapPassingTime(carId, passingTime);
                 }
@@ -2876,9 +2876,9 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                 // Stop the chain in three cases: no previous passing exists (except for the first
                 // X2 on lap 0 or 1), a lap reference is paired with anything other than X2, or the
                 // two X2 types are not adjacent in the enum.
-                if (previousPassingTime <= 0 && ((lapNumber > 1) || (lapNumber <= 1 && timeTpX2 != TimeType.X2))
-                    || previousTimeType == TimeType.Lap && timeTpX2 != TimeType.X2
-                    || previousTimeType != TimeType.Lap && Math.Abs((int)previousTimeType - (int)timeTpX2) != 1)
+                if (previousPassingTime <= 0 && ((lapNumber > 1) || (lapNumber <= 1 && timeTpX2 != TimeType.L1))
+                    || previousTimeType == TimeType.FL && timeTpX2 != TimeType.L1
+                    || previousTimeType != TimeType.FL && Math.Abs((int)previousTimeType - (int)timeTpX2) != 1)
                 {
                     break;
                 }
@@ -2889,7 +2889,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                 // An X2 passing more than 1000 ms after the lap line is taken to start the next
                 // lap. With the lap line at 100000 and X2 at 101500, the difference is 1500, so no
                 // interval is emitted and the chain restarts on lapNumber + 1.
-                if (diffPassingTime > 1000 && timeTpX2 == TimeType.X2)
+                if (diffPassingTime > 1000 && timeTpX2 == TimeType.L1)
                 {
                     lapNumber++;
                     // Clear the saved X2 passings for the new lap before storing this one, so a
@@ -2950,7 +2950,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
     {
         if (string.IsNullOrWhiteSpace(sesType))
         {
-            return SessionType.None;
+            return SessionType.Not_Defined;
         }
 
         if (sesType.Contains("race", StringComparison.InvariantCultureIgnoreCase)) 
@@ -2959,7 +2959,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
         }
         else if (sesType.Contains("qualif", StringComparison.InvariantCultureIgnoreCase))
         {
-            return SessionType.Qualifying;
+            return SessionType.Qualification;
         }
         else if (sesType.Contains("practice", StringComparison.InvariantCultureIgnoreCase)
             || sesType.Contains("warmup", StringComparison.InvariantCultureIgnoreCase) 
@@ -2969,7 +2969,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
         }
         else
         {
-            return SessionType.None;
+            return SessionType.Not_Defined;
         }
     }
 }

@@ -148,7 +148,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
                 return null;
             }
 
-            this._status = DataStreamStatus.CONNECTED;
+            this._status = DataStreamStatus.Started;
             this.ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(this._status));
 
             // The dequeue timer must run before ProcessLoop starts queueing lines. The ping timer
@@ -177,7 +177,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
         public bool TryConnect(AlKamelV2Config conf, out string errMsg) {
             errMsg = null;
 
-            this._status = DataStreamStatus.CONNECTING;
+            this._status = DataStreamStatus.Starting;
             this.ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(this._status, "Connection in progress"));
 
             if (Interlocked.Read(ref this._isCancelled) > 0) {
@@ -369,7 +369,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
                 this._logger.Flush();
             }
 
-            this._status = DataStreamStatus.DISCONNECTED;
+            this._status = DataStreamStatus.Stopped;
             this.ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(this._status));
         }
 
@@ -562,7 +562,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
                 this._processLoopTaskCancellationSource?.Cancel();
             }
             catch (Exception) { }
-            this._status = DataStreamStatus.DISCONNECTED;
+            this._status = DataStreamStatus.Stopped;
             this.ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(this._status, "Connection to the datastream lost.", false, true));
         }
 

@@ -28,9 +28,9 @@ public class AlKamelV2MappingTables
         };
         // X2 loops are numbered from the lap line: "1" is X2, "2" the next type, up to LAP_END.
         X2Time = new Dictionary<string, TimeType>(StringComparer.InvariantCultureIgnoreCase);
-        for (TimeType t = TimeType.X2; t <= TimeType.LAP_END; t++)
+        for (TimeType t = TimeType.L1; t <= TimeType.L49; t++)
         {
-            X2Time[(t - TimeType.X2 + 1).ToString()] = t;
+            X2Time[(t - TimeType.L1 + 1).ToString()] = t;
         }
     }
 

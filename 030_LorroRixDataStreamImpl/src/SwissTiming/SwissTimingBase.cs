@@ -445,7 +445,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                         Name = _currentSwSession.Session,
                         PassingTime = sessionStartTime.Value,
                         RaceTime = 0d,
-                        ItemType = ItemType.SESSION_START,
+                        ItemType = ItemType.RaceStart,
                         ReceivedTime = receivedMs
                     };
                     LorroRixRaceStart = raceStart;
@@ -486,7 +486,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                             EventId = this.LorroRixEvent.Id,
                             ProviderId = entry.CarNumber,
                             TeamName = entry.Team,
-                            PitPosition = CarPitStopPosition.NO_CHANGE_MADE
+                            PitPosition = CarPitStopPosition.None
                         };
                     }
 
@@ -673,7 +673,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                     var rcFlag = _mappingTables.GetRaceItem(flag.FlagType);
                     // Flag types the mapping table does not know, which map to NO_FLAG, are
                     // dropped.
-                    if (rcFlag != ItemType.NO_FLAG)
+                    if (rcFlag != ItemType.Not_Defined)
                     {
                         long passingTime = 0L;
                         if (flag.PassingDatetime != null && flag.PassingDatetime > 0)
@@ -683,7 +683,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                             passingTime = ConvertPassing(flag.PassingDatetime.Value, true, _convertPassingTimeToUtcWithEventLocalTimeOffset);
 
                             // Only a green flag at "Track" level can create the race start.
-                            if (rcFlag == ItemType.GREEN_FLAG && string.IsNullOrWhiteSpace(flag.FlagLevel) == false && flag.FlagLevel.Equals("Track", StringComparison.InvariantCultureIgnoreCase))
+                            if (rcFlag == ItemType.GreenFlag && string.IsNullOrWhiteSpace(flag.FlagLevel) == false && flag.FlagLevel.Equals("Track", StringComparison.InvariantCultureIgnoreCase))
                                 CreateRaceStart(receivedTimeUtc, passingTime);
                         }
 
@@ -775,14 +775,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                         var passingType = _mappingTables.GetPassingType(passing.SectorName);
                         // A sector name that maps to neither a time type nor a speed type is
                         // skipped.
-                        if (passingType.Item1 == TimeType.NO_TIME && passingType.Item2 == SpeedType.NO_SPEED)
+                        if (passingType.Item1 == TimeType.Not_Defined && passingType.Item2 == SpeedType.Not_Defined)
                         {
                             _internalLogger.Warn("ConvertPassings error : Unable to find the passing type with id " + passing.SectorName);
                             continue;
                         }
 
                         // ------- SPEED PASSING ------ //
-                        if (passingType.Item2 != SpeedType.NO_SPEED)
+                        if (passingType.Item2 != SpeedType.Not_Defined)
                         {
                             var spd = ConvertSpeedAc(receivedTimeUtc, car, passing, passingType.Item2, passingTime, isFullVersion, existingSpeeds);
                             if (spd != null)
@@ -795,10 +795,10 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                         {
                             switch (passingType.Item1)
                             {
-                                case TimeType.NO_TIME:
+                                case TimeType.Not_Defined:
                                     break;
 
-                                case TimeType.LAPTIME:
+                                case TimeType.FL:
                                     // The existing sectors are copied per lap passing and merged
                                     // with the sectors converted so far in this batch. This lets
                                     // the closing-sector calculation see sectors from the same
@@ -820,7 +820,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                                         }
                                     }
 
-                                    var llResult = ConvertLaptime(receivedTimeUtc, car, passing, TimeType.LAPTIME, passingTime, isFullVersion, existingLaptimes, existingIntertimes_t);
+                                    var llResult = ConvertLaptime(receivedTimeUtc, car, passing, TimeType.FL, passingTime, isFullVersion, existingLaptimes, existingIntertimes_t);
                                     if (llResult.Item1 != null)
                                         laptimesLst.Add(llResult.Item1);
 
@@ -837,8 +837,8 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
                                     break;
 
-                                case TimeType.INOUT:
-                                case TimeType.OUTIN:
+                                case TimeType.OUT:
+                                case TimeType.IN:
                                     var inout = ConvertInOutTime(receivedTimeUtc, car, passing, passingType.Item1, passingTime, inoutLst, isFullVersion, existingInOutTimes);
                                     if (inout != null)
                                     {
@@ -899,7 +899,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
         private InterTime? ConvertInterTime(DateTime receivedTimeUtc, Car car, SwPassing passing, TimeType timeType, long passingTime, bool isFullVersion, Dictionary<long, List<InterTime>> existingInterTimes)
         {
-            if (passing == null || passingTime <= 0 || timeType == TimeType.NO_TIME || passing.SectorTime == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
+            if (passing == null || passingTime <= 0 || timeType == TimeType.Not_Defined || passing.SectorTime == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
             {
                 _internalLogger.Warn("ConvertInterTime error : Invalid InterTime passing " + passing.ToString());
                 return null;
@@ -975,7 +975,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
         private InOutTime? ConvertInOutTime(DateTime receivedTimeUtc, Car car, SwPassing passing, TimeType timeType, long passingTime, IEnumerable<InOutTime> inOutTimes, bool isFullVersion, IEnumerable<InOutTime> existingInOutTimes)
         {
-            if (passing == null || passingTime <= 0 || timeType == TimeType.NO_TIME || passing.LapNumber == null || passing.LapNumber.Value <= 0)
+            if (passing == null || passingTime <= 0 || timeType == TimeType.Not_Defined || passing.LapNumber == null || passing.LapNumber.Value <= 0)
             {
                 _internalLogger.Warn("ConvertInOutTime error : Invalid INOUT passing " + passing.ToString());
                 return null;
@@ -1059,14 +1059,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
             foreach (var inout in inOutTimes)
             {
-                if (inout.TimeType == TimeType.INOUT)
+                if (inout.TimeType == TimeType.OUT)
                 {
                     long? passingTimeInFilledFormat = null;
                     foreach (var io in inOutTimes)
                     {
                         // For each in-passing, the latest out-passing of the same car at or before
                         // it is the reference.
-                        if (io.CarId == inout.CarId && io.TimeType == TimeType.OUTIN && inout.PassingTime >= io.PassingTime)
+                        if (io.CarId == inout.CarId && io.TimeType == TimeType.IN && inout.PassingTime >= io.PassingTime)
                         {
                             if (passingTimeInFilledFormat == null)
                                 passingTimeInFilledFormat = io.PassingTime;
@@ -1095,7 +1095,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
         {
             InterTime? lastSector = null;
 
-            if (passing == null || passingTime <= 0 || timeType == TimeType.NO_TIME || passing.LapTime == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
+            if (passing == null || passingTime <= 0 || timeType == TimeType.Not_Defined || passing.LapTime == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
             {
                 _internalLogger.Warn("ConvertLaptime error : Invalid Laptime passing " + passing.ToString());
                 return (null, null);
@@ -1122,8 +1122,8 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                     RaceTime = ComputeRaceTime(passingTime),
                     SessionId = LorroRixSession.Id,
                     Laptime = passing.LapTime.Value,
-                    TimeType = TimeType.LAPTIME,
-                    LapType = LapType.OUTLAP_INLAP,
+                    TimeType = TimeType.FL,
+                    LapType = LapType.Out_In,
                     IsUsed = true,
                     ReceivedTime = receivedMs
                 };
@@ -1204,7 +1204,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
             if (!indermediateTimes.IsNullOrEmpty())
             {
                 double sumIntermediaryTimes = 0;
-                var lastTimeType = TimeType.SECTOR_10;
+                var lastTimeType = TimeType.FL;
                 double allInterTimeSum = 0;
 
                 foreach (var interTime in indermediateTimes.Values)
@@ -1251,7 +1251,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
         private SpeedAc? ConvertSpeedAc(DateTime receivedTimeUtc, Car car, SwPassing passing, SpeedType speedType, long passingTime, bool isFullVersion, IEnumerable<SpeedAc> existingSpeeds)
         {
-            if (passing == null || passingTime <= 0 || speedType == SpeedType.NO_SPEED || passing.Velocity == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
+            if (passing == null || passingTime <= 0 || speedType == SpeedType.Not_Defined || passing.Velocity == null || passing.LapNumber == null || passing.LapNumber.Value <= 0)
             {
                 _internalLogger.Warn("ConvertSpeedAc error : Invalid Speed passing " + passing.ToString());
                 return null;
@@ -1310,18 +1310,18 @@ namespace LorroRix.DataStream.Impl.SwissTiming
         private SessionType GetSessionType(string session)
         {
             if (string.IsNullOrWhiteSpace(session))
-                return SessionType.NO_SESSION;
+                return SessionType.Not_Defined;
 
             if (session.Contains("race", StringComparison.InvariantCultureIgnoreCase))
-                return SessionType.RACE;
+                return SessionType.Race;
 
             if (session.Contains("qualif", StringComparison.InvariantCultureIgnoreCase))
-                return SessionType.QUALIF;
+                return SessionType.Qualification;
 
             if (session.Contains("practice", StringComparison.InvariantCultureIgnoreCase) || session.Contains("warmup", StringComparison.InvariantCultureIgnoreCase) || session.Contains("free", StringComparison.InvariantCultureIgnoreCase))
-                return SessionType.PRACTICE;
+                return SessionType.Practice;
 
-            return SessionType.NO_SESSION;
+            return SessionType.Not_Defined;
         }
 
         #endregion

@@ -172,7 +172,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 return null;
             }
 
-            _status = DataStreamStatus.Connected;
+            _status = DataStreamStatus.Started;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
 
             InitReceivedMsgDequeueTimer();
@@ -189,7 +189,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
         {
             errMsg = null;
 
-            _status = DataStreamStatus.Connecting;
+            _status = DataStreamStatus.Starting;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status, "Connection in progress"));
 
             // look for a cancellation request
@@ -264,7 +264,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
             DisconnectStream();
 
-            _status = DataStreamStatus.Disconnected;
+            _status = DataStreamStatus.Stopped;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
         }
 

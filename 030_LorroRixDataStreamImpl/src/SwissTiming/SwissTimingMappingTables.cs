@@ -21,24 +21,24 @@ namespace LorroRix.DataStream.Impl.SwissTiming
             // to one ItemType.
             MapRaceItem = new Dictionary<string, ItemType>(StringComparer.InvariantCultureIgnoreCase)
             {
-                {"GREEN",ItemType.Green},
-                {"RED",ItemType.Red},
-                {"YELLOW",ItemType.Yellow},
-                {"FULL YELLOW",ItemType.FullYellow},
-                {"FULL_YELLOW",ItemType.FullYellow},
-                {"FULL COURSE YELLOW",ItemType.FullYellow},
-                {"FULL_COURSE_YELLOW",ItemType.FullYellow},
-                {"FCY",ItemType.FullYellow},
+                {"GREEN",ItemType.GreenFlag},
+                {"RED",ItemType.RedFlag},
+                {"YELLOW",ItemType.YellowFlag},
+                {"FULL YELLOW",ItemType.FullCourseYellow},
+                {"FULL_YELLOW",ItemType.FullCourseYellow},
+                {"FULL COURSE YELLOW",ItemType.FullCourseYellow},
+                {"FULL_COURSE_YELLOW",ItemType.FullCourseYellow},
+                {"FCY",ItemType.FullCourseYellow},
                 {"SAFETY",ItemType.SafetyCar},
                 {"SAFETYCAR",ItemType.SafetyCar},
                 {"SAFETY CAR",ItemType.SafetyCar},
                 {"SAFETY_CAR",ItemType.SafetyCar},
-                {"SLOW",ItemType.Slow},
-                {"SLOWZONE",ItemType.Slow},
-                {"SLOW_ZONE",ItemType.Slow},
-                {"NONE",ItemType.None},
-                {"CHEQUERED",ItemType.Chequered},
-                {"FINISH",ItemType.Chequered},
+                {"SLOW",ItemType.SlowZone},
+                {"SLOWZONE",ItemType.SlowZone},
+                {"SLOW_ZONE",ItemType.SlowZone},
+                {"NONE",ItemType.Not_Defined},
+                {"CHEQUERED",ItemType.CheckeredFlag},
+                {"FINISH",ItemType.CheckeredFlag},
             };
         }
         #endregion
@@ -82,34 +82,34 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
         public (TimeType Type, SpeedType Speed) GetPassingType(string typeCode)
         {
-            if (string.IsNullOrWhiteSpace(typeCode)) return (TimeType.Reserved, default(SpeedType));
+            if (string.IsNullOrWhiteSpace(typeCode)) return (TimeType.Not_Defined, default(SpeedType));
             // The fixed codes are checked before the dynamic maps and are case-sensitive, unlike
             // the maps.
             switch (typeCode)
             {
-                case "PO": return (TimeType.P1, default(SpeedType));          // Pit Out
-                case "PI": return (TimeType.LIT, default(SpeedType));         // Pit In
-                case "F": return (TimeType.TO, default(SpeedType));
+                case "PO": return (TimeType.OUT, default(SpeedType));          // Pit Out
+                case "PI": return (TimeType.IN, default(SpeedType));         // Pit In
+                case "F": return (TimeType.FL, default(SpeedType));
 
                 default:
                     if (MapTime.TryGetValue(typeCode, out var intermediateType))
                         return (intermediateType, default(SpeedType));    // Intermediate
 
                     if (MapSpeed.TryGetValue(typeCode, out var speedType))
-                        return (TimeType.Reserved, speedType);      // Speed
+                        return (TimeType.Not_Defined, speedType);      // Speed
                     break;
             }
 
             // An unknown code gives Reserved with the default SpeedType, which is the same result
             // as for an empty code.
-            return (TimeType.Reserved, default(SpeedType));
+            return (TimeType.Not_Defined, default(SpeedType));
         }
 
         public ItemType GetRaceItem(string item)
         {
-            if (string.IsNullOrEmpty(item)) return ItemType.None;
+            if (string.IsNullOrEmpty(item)) return ItemType.Not_Defined;
 
-            var res = ItemType.None;
+            var res = ItemType.Not_Defined;
             // An exact match on the trimmed text wins first. After that comes a substring scan in
             // dictionary enumeration order, so text containing several keys matches whichever key
             // comes first. For example, "FULL YELLOW" would be caught exactly, but "YELLOW FLAG"

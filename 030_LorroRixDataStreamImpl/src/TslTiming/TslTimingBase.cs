@@ -236,7 +236,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 CarPitStopPosition pitPosition = lorroRixCar.PitPosition;
                 // For None and BatLap the car leaves on the lap after the one it entered; for
                 // Before, the entry and exit share a lap number.
-                if (pitPosition == CarPitStopPosition.None || pitPosition == CarPitStopPosition.BatLap)
+                if (pitPosition == CarPitStopPosition.None || pitPosition == CarPitStopPosition.IN_PIT_FL_OUT)
                 {
                     if (lastInfoByCar.InPitsLapNum > 0)
                     {
@@ -244,7 +244,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         outPitsLapNum = inPitsLapNum + 1;
                     }
                 }
-                else if (pitPosition == CarPitStopPosition.Before)
+                else if (pitPosition == CarPitStopPosition.IN_FL_PIT_OUT)
                 {
                     if (lastInfoByCar.InPitsLapNum > 0)
                     {
@@ -306,7 +306,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     RaceTime = racetime,
                     PassingTime = passingTime,
                     InOut_Time = inPitsTime,
-                    TimeType = TimeType.PitIN_PitOUTTime,
+                    TimeType = TimeType.OUT,
                     LapNumber = outPitsLapNum,
                     SessionId = LorroRixSession.Id,
                 };
@@ -323,7 +323,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                             CarId = raceCrtlCarID,
                             RaceTime = io.RaceTime - io.InOut_Time,
                             PassingTime = io.PassingTime - (long)io.InOut_Time,
-                            TimeType = TimeType.PitIN_Time,
+                            TimeType = TimeType.IN,
                             LapNumber = inPitsLapNum,
                             SessionId = LorroRixSession.Id,
                         };
@@ -518,7 +518,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     EventId = LorroRixEvent.Id,
                     ProviderId = classification.ID.ToString(),
                     TeamName = classification.Vehicle,
-                    PitPosition = _isWrwStream ? CarPitStopPosition.Before : CarPitStopPosition.None,
+                    PitPosition = _isWrwStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
                     Drivers = string.IsNullOrEmpty(classification.Name) ? null : new List<Driver>()
                     {
                         new Driver()
@@ -578,7 +578,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     EventId = LorroRixEvent.Id,
                     ProviderId = competitor.ID.ToString(),
                     TeamName = competitor.TeamName,
-                    PitPosition = _isWrwStream ? CarPitStopPosition.Before : CarPitStopPosition.None,
+                    PitPosition = _isWrwStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
                 };
                 if (!competitor.Drivers.IsNullOrEmpty())
                 {
@@ -668,7 +668,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         LapType = LapType.Normal,
                         RaceTime = racetime,
                         PassingTime = ComputePassingTime(racetime),
-                        TimeType = TimeType.LapTime,
+                        TimeType = TimeType.FL,
                         SessionId = LorroRixSession.Id,
                     };
                     if (lap.RaceTime > 0 && lap.PassingTime > 0)
@@ -855,7 +855,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     {
                         double racetime = classification.RaceTime / 1000.0;
                         int calculateLap = classification.Laps;
-                        if (lorroRixCar.PitPosition == CarPitStopPosition.Before)
+                        if (lorroRixCar.PitPosition == CarPitStopPosition.IN_FL_PIT_OUT)
                         {
                             // Cars that pit before the line have the stop counted on the next lap.
                             calculateLap++;
@@ -868,7 +868,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                             LapNumber = calculateLap,
                             RaceTime = racetime,
                             PassingTime = ComputePassingTime(racetime),
-                            TimeType = TimeType.PitStopTime,
+                            TimeType = TimeType.SpecialLap,
                         };
 
                         if (pitStop.RaceTime > 0 && pitStop.PassingTime > 0)
@@ -939,7 +939,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 if (classification.InPits && !linfoIsInPits)
                 {
                     int calculateLap = classification.Laps;
-                    if (lorroRixCar.PitPosition == CarPitStopPosition.Before || lorroRixCar.PitPosition == CarPitStopPosition.BatLap)
+                    if (lorroRixCar.PitPosition == CarPitStopPosition.IN_FL_PIT_OUT || lorroRixCar.PitPosition == CarPitStopPosition.IN_PIT_FL_OUT)
                     {
                         calculateLap++;
                     }
@@ -958,7 +958,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         LapNumber = calculateLap,
                         RaceTime = currentTime,
                         PassingTime = ComputePassingTime(currentTime),
-                        TimeType = TimeType.PitIN_Time,
+                        TimeType = TimeType.IN,
                     };
 
                     if (pitIN.RaceTime > 0 && pitIN.PassingTime > 0)
@@ -1035,7 +1035,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
             if (ses != null && _tslSession != null && _tslSession.ID == ses.ID)
             {
                 ItemType rit = _mappingTables.GetRaceItem(_tslSession.State);
-                if (rit != ItemType.None)
+                if (rit != ItemType.Not_Defined)
                 {
                     // Without any timing, the race time falls back to the wall-clock ms since
                     // _timeOffset. If no offset has been set, it falls back to the full epoch ms.
@@ -1052,7 +1052,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     {
                         if (ses.ActualStart != null)
                         {
-                            if (rit == ItemType.USE_SessionStart)
+                            if (rit == ItemType.GreenFlag)
                             {
                                 long sActStart = ses.ActualStart.Value;
                                 // For USE_SessionStart, the state item becomes the race start
@@ -1078,7 +1078,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                             }
 
                         }
-                        else if (rit == ItemType.USE_SessionStart)
+                        else if (rit == ItemType.GreenFlag)
                         {
                             if (_tslSession?.TimeRemaining != null && _tslSession?.LengthTime != null)
                             {

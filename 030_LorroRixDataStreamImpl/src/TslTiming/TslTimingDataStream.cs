@@ -115,7 +115,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 return null;
             }
 
-            _status = DataStreamStatus.Connected;
+            _status = DataStreamStatus.Started;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
             return Task.CompletedTask;
         }
@@ -127,7 +127,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
         public bool TryConnect(TslTimingDataStreamConfig conf, out string errMsg)
         {
             errMsg = null;
-            _status = DataStreamStatus.Connecting;
+            _status = DataStreamStatus.Starting;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status, "Connection in progress"));
             DisconnectHub();
 
@@ -179,7 +179,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 _fifos.MapsChanged -= MapsChanged;
             }
             _logger.Flush();
-            _status = DataStreamStatus.Disconnected;
+            _status = DataStreamStatus.Stopped;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
         }
 
@@ -223,7 +223,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
             {
                 return;
             }
-            _status = DataStreamStatus.Disconnected;
+            _status = DataStreamStatus.Stopped;
             ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status, "Connection to the datastream lost.", false, true));
         }
 

@@ -19,13 +19,13 @@ namespace LorroRix.DataStream.Impl.TslTiming
         /// </summary>
         private readonly Dictionary<string, ItemType> _mapRaceItem = new(StringComparer.InvariantCultureIgnoreCase)
         {
-            { "Green", ItemType.USE_SessionStart },
-            { "Active", ItemType.USE_SessionStart },
+            { "Green", ItemType.GreenFlag },
+            { "Active", ItemType.GreenFlag },
             { "Yellow", ItemType.YellowFlag },
             { "FCY", ItemType.FullCourseYellow },
             { "Red", ItemType.RedFlag },
-            { "Finished", ItemType.SessionEnd },
-            { "Complete", ItemType.SessionEnd },
+            { "Finished", ItemType.RaceFinished },
+            { "Complete", ItemType.RaceFinished },
         };
 
         /// <summary>Sector id to intermediate time type.</summary>

@@ -220,7 +220,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         // The first session seen is kept. Updates for another session ID are
                         // ignored, and so are updates after the kept session reaches its end
                         // state.
-                        if (_tslSession != null && (_tslSession.ID != session.ID || (_tslSession.ID == session.ID && _mappingTables.GetRaceItem(_tslSession.State) == ItemType.SessionEnd)))
+                        if (_tslSession != null && (_tslSession.ID != session.ID || (_tslSession.ID == session.ID && _mappingTables.GetRaceItem(_tslSession.State) == ItemType.RaceFinished)))
                             break;
 
                         var lastSessionStart = _tslSession?.ActualStart;

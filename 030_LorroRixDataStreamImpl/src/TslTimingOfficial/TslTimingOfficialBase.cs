@@ -35,7 +35,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
         protected volatile DataStreamStatus _status;
         protected long _lastPingReceived;
 
-        private readonly IEnumerable<ItemType> _itemTypeIgnoreList = new[] { ItemType.SessionName, ItemType.None, ItemType.Finalclassification };
+        private readonly IEnumerable<ItemType> _itemTypeIgnoreList = new[] { ItemType.RaceStart, ItemType.Not_Defined, ItemType.Finalclassification };
         private object _handleMessageSyncLock = new object();
 
 #pragma warning disable SA1401 // Fields should be private
@@ -602,10 +602,10 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     bool isStart = false;
                     switch (itemType)
                     {
-                        case ItemType.SessionName:
-                        case ItemType.SessionStart:
-                        case ItemType.Chequered:
-                        case ItemType.EndOfSession:
+                        case ItemType.RaceStart:
+                        case ItemType.ActiveSession:
+                        case ItemType.CheckeredFlag:
+                        case ItemType.RaceFinished:
                         case ItemType.SafetyCar:
                         case ItemType.SafetyCarDeployed:
                         case ItemType.SafetyCarInThisLap:
@@ -632,7 +632,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                             Name = _sessionInfo.Name,
                             PassingTime = _sessionInfo.ActualStartUtcMilliseconds,
                             RaceTime = 0,
-                            ItemType = ItemType.SessionName,
+                            ItemType = ItemType.RaceStart,
                             ReceivedTime = receivedTimeStampUnixEpochMilliseconde
                         };
 
@@ -641,7 +641,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 
                     // Session-name, none and final-classification states produce no state item.
                     // Their only effect is the possible start item above.
-                    if (itemType != ItemType.SessionName && !_itemTypeIgnoreList.Contains(itemType))
+                    if (itemType != ItemType.RaceStart && !_itemTypeIgnoreList.Contains(itemType))
                     {
                         // The state message has no server timestamp, so the reception time stands
                         // in for it. It is corrected by any large reception offset and then
@@ -824,7 +824,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     CarId = car.Id,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.CarOutOfPit,
+                    TimeType = TimeType.OUT,
                     InOut_Time = inOutTime,
                     PassingTime = passingTime,
                     RaceTime = raceTime,
@@ -890,7 +890,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     CarId = car.Id,
                     LapNumber = lapNumber,
                     SessionId = _lorroRixSession.Id,
-                    TimeType = TimeType.CarInPit,
+                    TimeType = TimeType.IN,
                     InOut_Time = 0,
                     PassingTime = passingTime,
                     RaceTime = raceTime,
@@ -986,8 +986,8 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     RaceTime = raceTime,
                     SessionId = _lorroRixSession.Id,
                     Laptime = lap.LapTime.Value / 1000.0,
-                    TimeType = TimeType.BestLapTime,
-                    LapType = LapType.OnTrack,
+                    TimeType = TimeType.FL,
+                    LapType = LapType.Normal,
                     IsUsed = true,
                     ReceivedTime = receivedTimeStampUnixEpochMilliseconde
                 };
@@ -1045,7 +1045,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                 // one is checked and emitted on its own.
                 if (inter.SectorID.HasValue && inter.SectorID.Value > 0)
                 {
-                    if (!_mappingTables.MapTime.TryGetValue(inter.SectorID.Value, out var timeType) || timeType == TimeType.None)
+                    if (!_mappingTables.MapTime.TryGetValue(inter.SectorID.Value, out var timeType) || timeType == TimeType.Not_Defined)
                     {
                         _internalLogger.Warn($"HandleInter error: Unable to find the sector with ID {inter.SectorID.Value}");
                     }
@@ -1085,7 +1085,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                         }
                         else
                         {
-                            if (!_mappingTables.MapSpeed.TryGetValue(speedSectorID, out var speedType) || speedType == SpeedType.None)
+                            if (!_mappingTables.MapSpeed.TryGetValue(speedSectorID, out var speedType) || speedType == SpeedType.Not_Defined)
                             {
                                 _internalLogger.Warn("HandleInter error: Invalid Speed ignored. Unable to find the speed sector with ID " + inter.SpeedTrapID);
                             }
@@ -1134,14 +1134,14 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 
             try
             {
-                if (!_mappingTables.FlagType.TryGetValue(flag.FlagType, out var raceType) || raceType == LorroRix.StaticData.ItemType.None)
+                if (!_mappingTables.FlagType.TryGetValue(flag.FlagType, out var raceType) || raceType == LorroRix.StaticData.ItemType.Not_Defined)
                 {
                     return;
                 }
 
                 // Session-name flags are ignored here, because session naming comes from the
                 // ActiveSession state.
-                if (raceType != LorroRix.StaticData.ItemType.SessionName)
+                if (raceType != LorroRix.StaticData.ItemType.RaceStart)
                 {
                     long passingTime = ConvertPassing(flag.Timestamp.Value, true);
                     var raceTime = ComputeRaceTime(passingTime);
@@ -1224,7 +1224,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                         EventId = _lorroRixEvent.Id,
                         ProviderId = competitor.ID.Value.ToString(),
                         TeamName = teamName,
-                        PitPosition = CarPitStopPosition.Unknown
+                        PitPosition = CarPitStopPosition.None
                     };
                 }
 
@@ -1394,8 +1394,8 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
         {
             if(string.IsNullOrWhiteSpace(sesType))
             {
-                // Blank or unmapped types yield SessionType.None.
-                return SessionType.None;
+                // Blank or unmapped types yield SessionType.Not_Defined.
+                return SessionType.Not_Defined;
             }
 
             if(_mappingTables.SessionType.TryGetValue(sesType, out var otype))
@@ -1403,7 +1403,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                 return otype;
             }
 
-            return SessionType.None;
+            return SessionType.Not_Defined;
         }
     }
 }

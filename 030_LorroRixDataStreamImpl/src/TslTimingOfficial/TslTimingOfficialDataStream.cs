@@ -148,7 +148,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 				Disconnect();
 				return default;
 			}
-			_status = DataStreamStatus.CONNECTED;
+			_status = DataStreamStatus.Started;
 			ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
 			// The dequeue timer starts before the read loop, so queued messages, including the
 			// session-begin one, get handled.
@@ -164,7 +164,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 		public bool TryConnect(TslTimingOfficialConfig conf, out string errMsg)
 		{
 			errMsg = null;
-			_status = DataStreamStatus.CONNECTING;
+			_status = DataStreamStatus.Starting;
 			ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status, "Connection in progress"));
 			// In TryConnect, true on cancel means stop retrying, not connected.
 			if (Interlocked.Read(ref _isCancelled) > 0)
@@ -366,7 +366,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 			{
 				_logger.Flush();
 			}
-			_status = DataStreamStatus.DISCONNECTED;
+			_status = DataStreamStatus.Stopped;
 			ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status));
 		}
 
@@ -498,7 +498,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 			}
 			catch (Exception) { }
 
-			_status = DataStreamStatus.DISCONNECTED;
+			_status = DataStreamStatus.Stopped;
 			ConnectionStatusChanged?.Invoke(this, new DataStreamStatusEventArgs(_status, "Connection to the datastream lost.", false, true));
 		}
 

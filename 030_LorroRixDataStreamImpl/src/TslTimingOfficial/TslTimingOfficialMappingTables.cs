@@ -31,14 +31,14 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
             MapCurrentDriver = new Dictionary<long, long?>();
             // The keys compare without regard to case, so "green" and "GREEN" both resolve.
             MapRaceItem = new Dictionary<string, ItemType>(StringComparer.InvariantCultureIgnoreCase) {
-                { "Green", ItemType.StatusC2 },
-                { "Red", ItemType.StatusC4 },
-                { "Yellow", ItemType.StatusC1 },
-                { "FCY", ItemType.StatusC3 },
-                { "Active", ItemType.StatusC5 },
-                { "Pending", ItemType.StatusC6 },
-                { "Finished", ItemType.StatusC7 },
-                { "Complete", ItemType.StatusC8 },
+                { "Green", ItemType.GreenFlag },
+                { "Red", ItemType.RedFlag },
+                { "Yellow", ItemType.YellowFlag },
+                { "FCY", ItemType.FullCourseYellow },
+                { "Active", ItemType.ActiveSession },
+                { "Pending", ItemType.PendingSession },
+                { "Finished", ItemType.CheckeredFlag },
+                { "Complete", ItemType.RaceFinished },
             };
             SessionType= new Dictionary<string, StaticData.SessionType>(StringComparer.InvariantCultureIgnoreCase) {
                 { "Qual", StaticData.SessionType.Qualification },
@@ -47,14 +47,14 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
             // The "...Down" entries map to NotSpecified, so a withdrawn flag is recognised but
             // gives no status.
             FlagType = new Dictionary<string, ItemType>(StringComparer.InvariantCultureIgnoreCase) {
-                { "Green", ItemType.StatusC2 },
-                { "Red", ItemType.StatusC4 },
-                { "Yellow", ItemType.StatusC1 },
-                { "FCY", ItemType.StatusC3 },
-                { "YellowDown", ItemType.NotSpecified },
-                { "FCYDown", ItemType.NotSpecified },
-                { "RedDown", ItemType.NotSpecified },
-                { "Finish", ItemType.StatusC7 },
+                { "Green", ItemType.GreenFlag },
+                { "Red", ItemType.RedFlag },
+                { "Yellow", ItemType.YellowFlag },
+                { "FCY", ItemType.FullCourseYellow },
+                { "YellowDown", ItemType.Not_Defined },
+                { "FCYDown", ItemType.Not_Defined },
+                { "RedDown", ItemType.Not_Defined },
+                { "Finish", ItemType.CheckeredFlag },
             };
         }
 
@@ -177,7 +177,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
             if (isSpeedTrap)
             {
                 MapSpeed.Clear();
-                SpeedType speedType = SpeedType.Speed1;
+                SpeedType speedType = SpeedType.V1;
                 var i = 0;
                 foreach (var item in sectorOrSpeed)
                 {
@@ -189,7 +189,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
             else
             {
                 MapTime.Clear();
-                TimeType timeType = TimeType.Time1;
+                TimeType timeType = TimeType.I1;
                 var i = 0;
                 foreach (var item in sectorOrSpeed)
                 {

@@ -29,7 +29,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                 string errorMessage = null;
                 // Defaults to STOPPED, so an unmatched status or a failing call still reports
                 // STOPPED unless a branch overwrites it.
-                StaticData.ReplayerLogsStatus status = StaticData.ReplayerLogsStatus.STOPPED;
+                StaticData.ReplayerLogsStatus status = StaticData.ReplayerLogsStatus.Stopped;
 
                 // The two replayers take different arguments; only the timing-server path passes
                 // the race time and supports PLAYING.
@@ -58,7 +58,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                                         .PauseReplayer(this.Msg.Arg.ReplayWithTimingServerRacetime, out errorMessage);
                             break;
 
-                        case StaticData.ReplayerLogsStatus.STOPPED:
+                        case StaticData.ReplayerLogsStatus.Stopped:
                             status = this.Mdl.SrvReplayerLogsWithTimingServer.StopServer(out errorMessage);
                             break;
 
@@ -90,7 +90,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                             status = this.Mdl.SrvReplayerLogs.PauseReplayer(out errorMessage);
                             break;
 
-                        case StaticData.ReplayerLogsStatus.STOPPED:
+                        case StaticData.ReplayerLogsStatus.Stopped:
                             status = this.Mdl.SrvReplayerLogs.StopReplayer(out errorMessage);
                             break;
 

@@ -31,7 +31,7 @@ namespace LorroRix.ModelMetier.Service
 
         #region Properties
 
-        public DataStreamStatus Status => _dataStreamSource?.Status ?? DataStreamStatus.Idle;
+        public DataStreamStatus Status => _dataStreamSource?.Status ?? DataStreamStatus.Stopped;
 
         public long DataSourceCurrentSessionId => (_dataStreamSource as IDataStreamContext)?.LorroRixSession == null ? -1 : (_dataStreamSource as IDataStreamContext).LorroRixSession.Id;
 
@@ -106,7 +106,7 @@ namespace LorroRix.ModelMetier.Service
                         _dataStreamListenerTask.Status == TaskStatus.Running &&
                         _dataStreamSource != null)
                     {
-                        if (_dataStreamSource.Status is DataStreamStatus.Connected or DataStreamStatus.Connecting)
+                        if (_dataStreamSource.Status is DataStreamStatus.Started or DataStreamStatus.Starting)
                         {
                             err = "A datastream is already running. Stop it before to start a new instance.";
                             return false;
@@ -214,7 +214,7 @@ namespace LorroRix.ModelMetier.Service
             try
             {
                 // Cancel current streaming in progress
-                if (_dataStreamSource is not null && _dataStreamSource.Status == DataStreamStatus.Connecting)
+                if (_dataStreamSource is not null && _dataStreamSource.Status == DataStreamStatus.Starting)
                     _dataStreamSource.CancelConnect();
 
                 // Disconect properly the dataStream and stop internal streaming
@@ -287,7 +287,7 @@ namespace LorroRix.ModelMetier.Service
             {
                 // The handler is removed only after Disconnect, so the disconnect status change is
                 // still broadcast before the source is released.
-                if (_dataStreamSource.Status is DataStreamStatus.Connected or DataStreamStatus.Connecting) _dataStreamSource.Disconnect();
+                if (_dataStreamSource.Status is DataStreamStatus.Started or DataStreamStatus.Starting) _dataStreamSource.Disconnect();
                 _dataStreamSource.ConnectionStatusChanged -= DataStreamSource_ConnectionStatusChanged;
                 _dataStreamSource = null;
             }
@@ -317,7 +317,7 @@ namespace LorroRix.ModelMetier.Service
                     //Calculate the session to be created
                     if (string.IsNullOrWhiteSpace(newSessionName))
                     {
-                        if (newSessionType != SessionType.Unknown)
+                        if (newSessionType != SessionType.Not_Defined)
                         {
                             newSessionName = $"Auto Session {newSessionType} {DateTime.Now:HHmmssfff}";
                         }

@@ -377,7 +377,7 @@ namespace LorroRix.ModelMetier.Service
             }
         }
 
-        public (Session, DataStreamConfig, Track) CopySession(long sessionId, out string err, string sessionName = null, SessionType sessionType = SessionType.None)
+        public (Session, DataStreamConfig, Track) CopySession(long sessionId, out string err, string sessionName = null, SessionType sessionType = SessionType.Not_Defined)
         {
             err = null;
             try
@@ -414,7 +414,7 @@ namespace LorroRix.ModelMetier.Service
                 }
 
                 // Si none, conserver le type de la source
-                if (sessionType == SessionType.None)
+                if (sessionType == SessionType.Not_Defined)
                 {
                     newSession.SessionType = sourceSession.SessionType;
                 }

@@ -122,16 +122,16 @@ namespace LorroRix.ModelMetier.Service
                     // Pause has priority
                     if (_pauseReplay)
                     {
-                        return ReplayerLogsStatus.RUNNING_PAUSED;
+                        return ReplayerLogsStatus.Paused;
                     }
                     // then if playing
                     if (_isReplayRunning)
                     {
-                        return ReplayerLogsStatus.RUNNING;
+                        return ReplayerLogsStatus.Started;
                     }
                 }
 
-                return ReplayerLogsStatus.STOPPED;
+                return ReplayerLogsStatus.Stopped;
             }
         }
 
@@ -148,8 +148,8 @@ namespace LorroRix.ModelMetier.Service
         /// recorded.</param>
         /// <param name="instanceId">A unique identifier for the replayer instance. Used to distinguish between multiple replayers.</param>
         /// <param name="err">When this method returns, contains an error message if the replay could not be started; otherwise, null.</param>
-        /// <returns>A value of type ReplayerLogsStatus indicating the result of the operation. Returns ReplayerLogsStatus.RUNNING
-        /// if replay starts or is already running; otherwise, returns ReplayerLogsStatus.STOPPED and sets the out parameter
+        /// <returns>A value of type ReplayerLogsStatus indicating the result of the operation. Returns ReplayerLogsStatus.Started
+        /// if replay starts or is already running; otherwise, returns ReplayerLogsStatus.Stopped and sets the out parameter
         /// err to an explanatory message.</returns>
         public ReplayerLogsStatus StartReplayer(byte[] rawData, int streamType, long sessionId, bool convertPassingToCurrentTimeOfTheDay, Guid instanceId, out string err)
         {
@@ -170,14 +170,14 @@ namespace LorroRix.ModelMetier.Service
                         // Turn off pause if necessary
                         _pauseReplay = false;
 
-                        return ReplayerLogsStatus.RUNNING;
+                        return ReplayerLogsStatus.Started;
                     }
 
                     // Check new data to replay if no valid session had been found (running or in pause)
                     if (rawData.IsNullOrEmpty())
                     {
                         err = "There is no data to replay.";
-                        return ReplayerLogsStatus.STOPPED;
+                        return ReplayerLogsStatus.Stopped;
                     }
 
                     // Normal process to restart
@@ -185,7 +185,7 @@ namespace LorroRix.ModelMetier.Service
                     if (_isReplayRunning)
                     {
                         err = "A replay is currently running. You have to stop the current one before to start a new replay.";
-                        return ReplayerLogsStatus.RUNNING;
+                        return ReplayerLogsStatus.Started;
                     }
 
                     //
@@ -208,14 +208,14 @@ namespace LorroRix.ModelMetier.Service
                     if (session == null)
                     {
                         err = "Unable to find the current session.";
-                        return ReplayerLogsStatus.STOPPED;
+                        return ReplayerLogsStatus.Stopped;
                     }
 
                     Event evt = Mdl.SrvEventSession.GetEvent(session.EventId);
                     if (evt == null)
                     {
                         err = "Unable to find the current event.";
-                        return ReplayerLogsStatus.STOPPED;
+                        return ReplayerLogsStatus.Stopped;
                     }
 
                     RaceItem raceStart = Db.RaceItemRepo.GetRaceStartBySession(sessionId);
@@ -236,13 +236,13 @@ namespace LorroRix.ModelMetier.Service
                     if (_replayerSource == null)
                     {
                         err = "Unable to initialize the replayer.";
-                        return ReplayerLogsStatus.STOPPED;
+                        return ReplayerLogsStatus.Stopped;
                     }
 
                     // Fill raw messages needed from file/datatable
                     if (!_replayerSource.PrepareDataToReplay(rawData, out err))
                     {
-                        return ReplayerLogsStatus.STOPPED;
+                        return ReplayerLogsStatus.Stopped;
                     }
 
                     // Initialize source (fifo, timer, events, etc...)
@@ -300,8 +300,8 @@ namespace LorroRix.ModelMetier.Service
                         // _replayerSource is read here after StopReplayer, which leaves it set, so
                         // the notification still carries the session id of the replay that just
                         // ended.
-                        WcfMsgSetReplayerLogs wcfEvtModeNotif = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.STOPPED, -1, _replayerSource.LorroRixSession.Id, _replayerSource.ConvertPassingTimeToTimeOfTheDay, false, 0d));
-                        wcfEvtModeNotif.Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, msg, ReplayerLogsStatus.STOPPED, _replayerSource.LorroRixSession.Id, false);
+                        WcfMsgSetReplayerLogs wcfEvtModeNotif = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stopped, -1, _replayerSource.LorroRixSession.Id, _replayerSource.ConvertPassingTimeToTimeOfTheDay, false, 0d));
+                        wcfEvtModeNotif.Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, msg, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, false);
                         Mdl.WcfServer.SendToAllClient(wcfEvtModeNotif);
                     });
 
@@ -309,7 +309,7 @@ namespace LorroRix.ModelMetier.Service
                     // once, StopReplayer may run before this line, and the flag can stay true even
                     // though the tasks have already ended.
                     _isReplayRunning = (_dataStreamListenerTask != null && _dataStreamProviderTask != null) ? true : false;
-                    return _isReplayRunning ? ReplayerLogsStatus.RUNNING : ReplayerLogsStatus.STOPPED;
+                    return _isReplayRunning ? ReplayerLogsStatus.Started : ReplayerLogsStatus.Stopped;
 
                 }
             }
@@ -320,7 +320,7 @@ namespace LorroRix.ModelMetier.Service
 
                 ResetReceivedMsgDequeueTimer();
 
-                return ReplayerLogsStatus.STOPPED;
+                return ReplayerLogsStatus.Stopped;
             }
         }
 
@@ -331,7 +331,7 @@ namespace LorroRix.ModelMetier.Service
         /// requesting cancellation. If a task does not exit within the timeout, it is not forcibly terminated. After stopping, all
         /// replayer task resources are cleared and the replayer can be restarted.</remarks>
         /// <param name="err">Always set to null.</param>
-        /// <returns>The status of the replayer after attempting to stop, ReplayerLogsStatus.STOPPED.</returns>
+        /// <returns>The status of the replayer after attempting to stop, ReplayerLogsStatus.Stopped.</returns>
         public ReplayerLogsStatus StopReplayer(out string err)
         {
             err = null;
@@ -372,12 +372,12 @@ namespace LorroRix.ModelMetier.Service
                         }
                     }
 
-                    return ReplayerLogsStatus.STOPPED;
+                    return ReplayerLogsStatus.Stopped;
                 }
                 catch (Exception ex)
                 {
                     Mdl.Logger.Error("StartReplayer error " + ex.Message);
-                    return ReplayerLogsStatus.STOPPED;
+                    return ReplayerLogsStatus.Stopped;
                 }
                 finally
                 {
@@ -404,7 +404,7 @@ namespace LorroRix.ModelMetier.Service
                 // This only sets the flag. The provider loop checks it once per group, so a group
                 // already being enqueued is finished before the pause takes effect.
                 _pauseReplay = true;
-                return ReplayerLogsStatus.RUNNING_PAUSED;
+                return ReplayerLogsStatus.Paused;
             }
         }
 
@@ -521,7 +521,7 @@ namespace LorroRix.ModelMetier.Service
                     // Create new session
                     if (string.IsNullOrWhiteSpace(currentSessionName))
                     {
-                        if (newType != SessionType.UNKNOWN)
+                        if (newType != SessionType.Not_Defined)
                         {
                             currentSessionName = $"Auto Session {newType} {DateTime.Now.ToString("HHmmssfff")}";
                         }

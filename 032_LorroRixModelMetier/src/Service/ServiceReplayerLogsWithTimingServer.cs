@@ -85,7 +85,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 			{
 				return ReplayerLogsStatus.Started;
 			}
-			return ReplayerLogsStatus.Stoped;
+			return ReplayerLogsStatus.Stopped;
 		}
 	}
 
@@ -117,19 +117,19 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				if (rawData.IsNullOrEmpty())
 				{
 					err = "There is no data to replay.";
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				Session session = base.Mdl.SrvEventSession.GetSession(sessionId);
 				if (session == null)
 				{
 					err = "Unable to find the current session.";
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				Event @event = base.Mdl.SrvEventSession.GetEvent(session.EventId);
 				if (@event == null)
 				{
 					err = "Unable to find the current event.";
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				RaceItem raceStartBySession = _db.RaceItemRepo.GetRaceStartBySession(sessionId);
 				DataStreamConfig dataStreamConfig = base.Mdl.SrvDataStream.GetDataStreamConfig(sessionId);
@@ -142,11 +142,11 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				if (_replayerSource == null)
 				{
 					err = "Unable to initialize the replayer.";
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				if (!_replayerSource.PrepareDataToReplay(rawData, out err))
 				{
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				_replayLogsTaskCancellationSource = new CancellationTokenSource();
 				_replayLogsTaskCancellationToken = _replayLogsTaskCancellationSource.Token;
@@ -163,7 +163,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				if (_timingServer == null)
 				{
 					err = "Unable to create the timing server corresponding to the data stream type";
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				// If the replay loop ends with an error, the server is torn down. Normal
 				// cancellation returns null and leaves it running.
@@ -185,8 +185,8 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 					StopReplayer(out string _);
 					if (_replayerSource != null)
 					{
-						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stoped, -1, _replayerSource.LorroRixSession.Id, false, false, 0.0));
-						((global::Atom.Network.Rpc.Message<WcfMsgSetReplayerLogs.Arguments, WcfMsgSetReplayerLogs.Results>)(object)wcfMsgSetReplayerLogs).Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stoped, _replayerSource.LorroRixSession.Id, true);
+						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stopped, -1, _replayerSource.LorroRixSession.Id, false, false, 0.0));
+						((global::Atom.Network.Rpc.Message<WcfMsgSetReplayerLogs.Arguments, WcfMsgSetReplayerLogs.Results>)(object)wcfMsgSetReplayerLogs).Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, true);
 						_replayerSource = null;
 						base.Mdl.WcfServer.SendToAllClient(wcfMsgSetReplayerLogs);
 					}
@@ -198,7 +198,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				err = serverStartErr;
 				if (!_isReplayRunning)
 				{
-					return ReplayerLogsStatus.Stoped;
+					return ReplayerLogsStatus.Stopped;
 				}
 				return ReplayerLogsStatus.Started;
 			}
@@ -207,7 +207,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		{
 			base.Mdl.Logger.Error("StartReplayer error " + ex.Message);
 			_isReplayRunning = false;
-			return ReplayerLogsStatus.Stoped;
+			return ReplayerLogsStatus.Stopped;
 		}
 	}
 
@@ -223,12 +223,12 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				{
 					_timingServer.Stop();
 				}
-				return ReplayerLogsStatus.Stoped;
+				return ReplayerLogsStatus.Stopped;
 			}
 			catch (Exception ex)
 			{
 				base.Mdl.Logger.Error("StartReplayer error " + ex.Message);
-				return ReplayerLogsStatus.Stoped;
+				return ReplayerLogsStatus.Stopped;
 			}
 			finally
 			{

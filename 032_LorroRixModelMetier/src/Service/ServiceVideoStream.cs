@@ -401,15 +401,15 @@ namespace LorroRix.ModelMetier.Service
                     var status = GetStreamStatus(sm);
                     if (   status == VideoStreamStatus.Recording 
                         || status == VideoStreamStatus.Starting
-                        || status == VideoStreamStatus.RecordingKO
-                        || status == VideoStreamStatus.WaitingRetry)
+                        || status == VideoStreamStatus.Error
+                        || status == VideoStreamStatus.Retrying)
                         return VideoStreamStatus.Recording;
 
-                    if (status == VideoStreamStatus.Idle)
+                    if (status == VideoStreamStatus.Stopped)
                         idle = true;
                 }
                 if (idle)
-                    return VideoStreamStatus.Idle;
+                    return VideoStreamStatus.Stopped;
             }
             return VideoStreamStatus.Error;
         }
@@ -622,10 +622,10 @@ namespace LorroRix.ModelMetier.Service
                     lock (_audioAnalysisSyncLock)
                     {
                         if (_audioAnalysisInfos.TryGetValue(streamId, out analysisInfos) 
-                            && analysisInfos.analysisStatus != AudioAnalysisStatus.ToDo)
+                            && analysisInfos.analysisStatus != AudioAnalysisStatus.None)
                         {
                             var infos = analysisInfos;
-                            infos.analysisStatus = AudioAnalysisStatus.ToDo;
+                            infos.analysisStatus = AudioAnalysisStatus.None;
                             _audioAnalysisInfos[streamId] = infos;
 
                             _streamStatusQueue.Enqueue(streamId);
@@ -860,7 +860,7 @@ namespace LorroRix.ModelMetier.Service
                         }
                     }
                     if (detectedSeconds > 0 || transcribedSeconds > 0)
-                        SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.ToDo, detectedSeconds, transcribedSeconds);
+                        SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.None, detectedSeconds, transcribedSeconds);
                 }
                 catch (Exception ex)
                 {
@@ -932,16 +932,16 @@ namespace LorroRix.ModelMetier.Service
             if (!_isServerStarted || streamManager == null)
                 return VideoStreamStatus.Error;
             if (!streamManager.IsRunning)
-                return VideoStreamStatus.Idle;
+                return VideoStreamStatus.Stopped;
 
             if (streamManager.IsStarting)
                 return VideoStreamStatus.Starting;
             if (streamManager.IsWaitingRetry)
-                return VideoStreamStatus.WaitingRetry;
+                return VideoStreamStatus.Retrying;
             if (streamManager.IsRecordingOk)
                 return VideoStreamStatus.Recording;
 
-            return VideoStreamStatus.RecordingKO;
+            return VideoStreamStatus.Error;
         }
 
         private StreamManager GetStreamManager(VideoStream videoStream, out string err)
@@ -1492,7 +1492,7 @@ namespace LorroRix.ModelMetier.Service
 
             if (!ok)
             {
-                SetAudioAnalysisStatus(stream.VideoStreamId, AudioAnalysisStatus.AnalysisInProgress);
+                SetAudioAnalysisStatus(stream.VideoStreamId, AudioAnalysisStatus.GetAudioLevelEdges);
                 return false;
             }
 
@@ -1518,7 +1518,7 @@ namespace LorroRix.ModelMetier.Service
             if (rs != null)
                 return;
 
-            SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.ExtractAudio);
+            SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.GetAudioLevel);
 
             var levels = AudioHelper.GetAudioLevel(fileName, AudioAnalysisFreq);
             if (levels == null)
@@ -1545,7 +1545,7 @@ namespace LorroRix.ModelMetier.Service
             _db.MediaRepo.SetMediaRecordFile(rs);
 
             var seconds = GetDetectedSeconds(list, startTime, fileDuration);
-            SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.Analysed, seconds);
+            SetAudioAnalysisStatus(streamId, AudioAnalysisStatus.GetAudioLevelEdges, seconds);
         }
 
         /// <summary>
@@ -1670,7 +1670,7 @@ namespace LorroRix.ModelMetier.Service
                     {
                         if (AudioHelper.JoinAudioFiles(fileNames, tempFile, offset, duration, samplingRate))
                         {
-                            SetAudioAnalysisStatus(mediaRecordInfo.StreamId, AudioAnalysisStatus.Transcription);
+                            SetAudioAnalysisStatus(mediaRecordInfo.StreamId, AudioAnalysisStatus.GetTextFromSpeech);
 
                             string text;
                             var random = new Random();
@@ -1711,7 +1711,7 @@ namespace LorroRix.ModelMetier.Service
                             };
                             _db.TextMessageRepo.SetTextMessage(message);
 
-                            SetAudioAnalysisStatus(mediaRecordInfo.StreamId, AudioAnalysisStatus.Transcribed, 0, duration.TotalSeconds);
+                            SetAudioAnalysisStatus(mediaRecordInfo.StreamId, AudioAnalysisStatus.SetTextMessage, 0, duration.TotalSeconds);
 
                             var msg = new WcfMsgSetTextMessages(null)
                             {

@@ -18,30 +18,30 @@ namespace LorroRix.ObjectData.DataStream
 
 			switch (eDataStream)
 			{
-				case EDataStream.none: return null;
+				case EDataStream.Not_Defined: return null;
 
-				case EDataStream.tsltiming:
+				case EDataStream.Tsl_Timing:
 				{
 					string path = ".\\DataStreamLogs";
 					// 30 * 60 gives 1800 for TimingRetryGetSession.
 					return new TslTimingDataStreamConfig() { SessionId = sessionId, LogPath = path, TimingRetryGetSession = 30 * 60 };
 				}
 
-				case EDataStream.tsltiming_official:
+				case EDataStream.Tsl_Timing_Official:
 				{
 					string path = ".\\DataStreamLogs";
 					int portNumber = 5100;
 					return new TslTimingOfficialConfig() { SessionId = sessionId, LogPath = path, ServerPortNumber = portNumber };
 				}
 
-				case EDataStream.alkamelv2:
+				case EDataStream.AlKamelV2:
 				{
 					string path = ".\\DataStreamLogs";
 					int portNumber = 11001;
 					return new AlKamelV2Config() { SessionId = sessionId, LogPath = path, ServerPortNumber = portNumber };
 				}
 
-				case EDataStream.swisstiming:
+				case EDataStream.SwissTiming:
 				{
 					string path = ".\\DataStreamLogs";
 					int portNumber = 22;
@@ -80,11 +80,11 @@ namespace LorroRix.ObjectData.DataStream
 			// text cannot be read back.
 			switch (eDataStream)
 			{
-				case EDataStream.none: return null;
-				case EDataStream.tsltiming: typeObject = typeof(TslTimingDataStreamConfig); break;
-				case EDataStream.tsltiming_official: typeObject = typeof(TslTimingOfficialConfig); break;
-				case EDataStream.alkamelv2: typeObject = typeof(AlKamelV2Config); break;
-				case EDataStream.swisstiming: typeObject = typeof(SwissTimingConfig); break;
+				case EDataStream.Not_Defined: return null;
+				case EDataStream.Tsl_Timing: typeObject = typeof(TslTimingDataStreamConfig); break;
+				case EDataStream.Tsl_Timing_Official: typeObject = typeof(TslTimingOfficialConfig); break;
+				case EDataStream.AlKamelV2: typeObject = typeof(AlKamelV2Config); break;
+				case EDataStream.SwissTiming: typeObject = typeof(SwissTimingConfig); break;
 			}
 
 			if (typeObject == null)

@@ -86,7 +86,7 @@ namespace LorroRix.ObjectData.DataStream
         {
             get
             {
-                return EDataStream.TslTiming;
+                return EDataStream.Tsl_Timing;
             }
         }
 

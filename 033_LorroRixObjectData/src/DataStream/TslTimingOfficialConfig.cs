@@ -106,7 +106,7 @@ namespace LorroRix.ObjectData.DataStream
         {
             get
             {
-                return EDataStream.TslTimingOfficial;
+                return EDataStream.Tsl_Timing_Official;
             }
         }
 

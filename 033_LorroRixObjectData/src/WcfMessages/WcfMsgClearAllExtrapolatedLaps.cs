@@ -14,7 +14,7 @@ public class WcfMsgClearAllExtrapolatedLaps : WcfMessageLorroRix<int, bool>
     public WcfMsgClearAllExtrapolatedLaps( )
         : base( -1 )
     {
-        Propagation = PropagationType.Broadcast;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 }

@@ -14,7 +14,7 @@ public class WcfMsgCopyEvent : WcfMessageLorroRix<WcfMsgCopyEvent.Arguments, Wcf
     public WcfMsgCopyEvent( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

@@ -15,7 +15,7 @@ public class WcfMsgCopySession : WcfMessageLorroRix<WcfMsgCopySession.Arguments,
     public WcfMsgCopySession( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

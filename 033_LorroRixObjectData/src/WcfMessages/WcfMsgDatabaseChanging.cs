@@ -13,7 +13,7 @@ public class WcfMsgDatabaseChanging : WcfMessageLorroRix<WcfMsgDatabaseChanging.
     public WcfMsgDatabaseChanging( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteCars : WcfMessageLorroRix<WcfMsgDeleteCars.Arguments, W
     public WcfMsgDeleteCars( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteClass : WcfMessageLorroRix<WcfMsgDeleteClass.Arguments,
     public WcfMsgDeleteClass( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteCustomFields : WcfMessageLorroRix<WcfMsgDeleteCustomFie
     public WcfMsgDeleteCustomFields( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteCustomValues : WcfMessageLorroRix<WcfMsgDeleteCustomVal
     public WcfMsgDeleteCustomValues( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteCustomViews : WcfMessageLorroRix<WcfMsgDeleteCustomView
     public WcfMsgDeleteCustomViews( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

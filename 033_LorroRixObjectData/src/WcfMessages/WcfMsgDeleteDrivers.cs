@@ -13,7 +13,7 @@ public class WcfMsgDeleteDrivers : WcfMessageLorroRix<WcfMsgDeleteDrivers.Argume
     public WcfMsgDeleteDrivers( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteEvent : WcfMessageLorroRix<WcfMsgDeleteEvent.Arguments,
     public WcfMsgDeleteEvent( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

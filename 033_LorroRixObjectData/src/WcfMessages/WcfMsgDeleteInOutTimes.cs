@@ -13,7 +13,7 @@ public class WcfMsgDeleteInOutTimes : WcfMessageLorroRix<WcfMsgDeleteInOutTimes.
     public WcfMsgDeleteInOutTimes( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

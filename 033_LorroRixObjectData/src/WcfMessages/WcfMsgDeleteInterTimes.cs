@@ -13,7 +13,7 @@ public class WcfMsgDeleteInterTimes : WcfMessageLorroRix<WcfMsgDeleteInterTimes.
     public WcfMsgDeleteInterTimes( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgDeleteLapTimes : WcfMessageLorroRix<WcfMsgDeleteLapTimes.Argu
     public WcfMsgDeleteLapTimes( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

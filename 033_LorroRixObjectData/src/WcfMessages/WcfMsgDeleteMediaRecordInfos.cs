@@ -13,7 +13,7 @@ public class WcfMsgDeleteMediaRecordInfos : WcfMessageLorroRix<WcfMsgDeleteMedia
     public WcfMsgDeleteMediaRecordInfos( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

@@ -14,7 +14,7 @@ public class WcfMsgDeletePitBoardPresets : WcfMessageLorroRix<WcfMsgDeletePitBoa
     public WcfMsgDeletePitBoardPresets( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

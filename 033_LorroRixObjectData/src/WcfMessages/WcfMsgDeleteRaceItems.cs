@@ -16,7 +16,7 @@ public class WcfMsgDeleteRaceItems : WcfMessageLorroRix<WcfMsgDeleteRaceItems.Ar
     public WcfMsgDeleteRaceItems( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

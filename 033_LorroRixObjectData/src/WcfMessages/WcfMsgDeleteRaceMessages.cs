@@ -16,7 +16,7 @@ public class WcfMsgDeleteRaceMessages : WcfMessageLorroRix<WcfMsgDeleteRaceMessa
     public WcfMsgDeleteRaceMessages( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

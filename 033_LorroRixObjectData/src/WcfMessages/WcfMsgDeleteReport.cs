@@ -17,7 +17,7 @@ public class WcfMsgDeleteReport : WcfMessageLorroRix<WcfMsgDeleteReport.Argument
     public WcfMsgDeleteReport( Arguments arg )
         : base( arg, true )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
 

@@ -16,7 +16,7 @@ public class WcfMsgDeleteSession : WcfMessageLorroRix<WcfMsgDeleteSession.Argume
     public WcfMsgDeleteSession( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

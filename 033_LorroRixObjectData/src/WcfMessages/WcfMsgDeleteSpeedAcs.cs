@@ -16,7 +16,7 @@ public class WcfMsgDeleteSpeedAcs : WcfMessageLorroRix<WcfMsgDeleteSpeedAcs.Argu
     public WcfMsgDeleteSpeedAcs( Arguments arg )
         : base( arg )
     {
-        Propagation = PropagationType.BroadcastToSource;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
 

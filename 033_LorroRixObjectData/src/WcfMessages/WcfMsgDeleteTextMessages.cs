@@ -20,7 +20,7 @@ public class WcfMsgDeleteTextMessages
     public WcfMsgDeleteTextMessages(WcfMsgDeleteTextMessages.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         // Level 2 is the highest level that appears on these messages. Only deletes, disconnects,
         // client listing, video stream status and import use it.
         AutorizationLevel = 2;

@@ -21,7 +21,7 @@ public class WcfMsgDeleteTracks
     public WcfMsgDeleteTracks(WcfMsgDeleteTracks.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
     #endregion

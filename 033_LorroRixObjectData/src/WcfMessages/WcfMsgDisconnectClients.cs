@@ -17,7 +17,7 @@ public class WcfMsgDisconnectClients
     public WcfMsgDisconnectClients(Guid[] args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 2;
     }
     #endregion

@@ -17,7 +17,7 @@ public class WcfMsgDuplicateTrack
     public WcfMsgDuplicateTrack(WcfMsgDuplicateTrack.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
     #endregion

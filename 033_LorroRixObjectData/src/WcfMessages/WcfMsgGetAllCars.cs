@@ -17,7 +17,7 @@ public class WcfMsgGetAllCars
     public WcfMsgGetAllCars(Int64 args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

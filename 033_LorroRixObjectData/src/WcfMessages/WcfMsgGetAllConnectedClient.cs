@@ -15,7 +15,7 @@ public class WcfMsgGetAllConnectedClient
     public WcfMsgGetAllConnectedClient()
         : base(-1)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 2;
     }
     #endregion

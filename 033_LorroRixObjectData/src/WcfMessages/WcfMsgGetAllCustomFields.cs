@@ -17,7 +17,7 @@ public class WcfMsgGetAllCustomFields
     public WcfMsgGetAllCustomFields(Int64 args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -17,7 +17,7 @@ public class WcfMsgGetAllCustomViews
     public WcfMsgGetAllCustomViews(Int64 args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

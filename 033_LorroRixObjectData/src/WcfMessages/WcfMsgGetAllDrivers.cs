@@ -17,7 +17,7 @@ public class WcfMsgGetAllDrivers
     public WcfMsgGetAllDrivers(Int64 args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -17,7 +17,7 @@ public class WcfMsgGetAllGpsInfos
     public WcfMsgGetAllGpsInfos(WcfMsgGetAllGpsInfos.Arguments args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
         // IsLogged is false here, unlike in the other messages shown.
         IsLogged = false;

@@ -17,7 +17,7 @@ public class WcfMsgGetAllInterTimes
     public WcfMsgGetAllInterTimes(WcfMsgGetAllInterTimes.Arguments args)
         : base(args)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -16,7 +16,7 @@ public class WcfMsgGetAllPitBoardPresets
     public WcfMsgGetAllPitBoardPresets()
         : base(-1)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -17,7 +17,7 @@ public class WcfMsgGetAllRaceItems
     public WcfMsgGetAllRaceItems(Int64 arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -16,7 +16,7 @@ public class WcfMsgGetAllReport
     public WcfMsgGetAllReport()
         : base(-1L)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -15,7 +15,7 @@ public class WcfMsgGetAllTracks
     public WcfMsgGetAllTracks()
         : base(-1)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -18,7 +18,7 @@ public class WcfMsgGetDataStreamStatus
     public WcfMsgGetDataStreamStatus(bool arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
     #endregion

@@ -16,7 +16,7 @@ public class WcfMsgGetEventTrack
     public WcfMsgGetEventTrack(Int64 arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -18,7 +18,7 @@ public class WcfMsgGetExtrapolatedLaps
     public WcfMsgGetExtrapolatedLaps(WcfMsgGetExtrapolatedLaps.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -15,7 +15,7 @@ public class WcfMsgGetLorroRixConfig
     public WcfMsgGetLorroRixConfig()
         : base(-1)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -16,7 +16,7 @@ public class WcfMsgGetReport
     public WcfMsgGetReport(Int64 arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 0;
     }
     #endregion

@@ -17,7 +17,7 @@ public class WcfMsgGetVideoStreamSequences
     public WcfMsgGetVideoStreamSequences(WcfMsgGetVideoStreamSequences.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
     #endregion

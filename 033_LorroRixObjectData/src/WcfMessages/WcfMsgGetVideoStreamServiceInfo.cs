@@ -15,7 +15,7 @@ public class WcfMsgGetVideoStreamServiceInfo
     public WcfMsgGetVideoStreamServiceInfo(WcfMsgGetVideoStreamServiceInfo.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 0;
     }
     #endregion

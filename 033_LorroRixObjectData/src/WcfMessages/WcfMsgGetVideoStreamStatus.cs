@@ -17,7 +17,7 @@ public class WcfMsgGetVideoStreamStatus
     public WcfMsgGetVideoStreamStatus(WcfMsgGetVideoStreamStatus.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToSender;
+        Propagation = PropagationType.OnlyMe;
         AutorizationLevel = 2;
     }
     #endregion

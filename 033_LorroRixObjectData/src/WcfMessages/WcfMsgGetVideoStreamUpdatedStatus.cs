@@ -17,7 +17,7 @@ public class WcfMsgGetVideoStreamUpdatedStatus
     public WcfMsgGetVideoStreamUpdatedStatus(WcfMsgGetVideoStreamUpdatedStatus.Arguments arg)
         : base(arg)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
     #endregion

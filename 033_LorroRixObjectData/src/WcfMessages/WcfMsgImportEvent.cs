@@ -16,7 +16,7 @@ public class WcfMsgImportEvent
     public WcfMsgImportEvent(WcfMsgImportEvent.Arguments arg)
         : base(arg, true)
     {
-        Propagation = PropagationType.ToAll;
+        Propagation = PropagationType.All;
         AutorizationLevel = 2;
     }
     #endregion

@@ -115,7 +115,7 @@ namespace LorroRix.ObjectData.WcfMessages
         public WcfMsgImportTimingReport (WcfMsgImportTimingReport.Arguments arg, int nbMessage, int currentMessage) : base(arg)
         {
             // Local plus Broadcast: applied on this station and sent to every networked station.
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             // Importing timing data needs level 2, higher than the routine edits at level 0.
             base.AutorizationLevel=2;
             _nbMessages=nbMessage;

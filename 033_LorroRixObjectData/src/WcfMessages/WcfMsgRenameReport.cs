@@ -54,7 +54,7 @@ namespace LorroRix.ObjectData.WcfMessages
         /// </summary>
         public WcfMsgRenameReport (WcfMsgRenameReport.Arguments arg) : base(arg, true)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
         }
         public override string Name

@@ -66,7 +66,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSendExtrapolationToAll (WcfMsgSendExtrapolationToAll.Arguments arg) : base(arg)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             // Level 2 is required because this overwrites calculated data on every station.
             base.AutorizationLevel=2;
         }

@@ -22,7 +22,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSendGps (int arg) : base(-1)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
             // Not logged because GPS updates are frequent and would flood the log.
             base.IsLogged=false;

@@ -57,7 +57,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSetClass (WcfMsgSetClass.Arguments arg) : base(arg)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
         }
     }

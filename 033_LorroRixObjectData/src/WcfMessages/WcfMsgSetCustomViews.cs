@@ -50,7 +50,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSetCustomViews (WcfMsgSetCustomViews.Arguments arg) : base(arg)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
         }
     }

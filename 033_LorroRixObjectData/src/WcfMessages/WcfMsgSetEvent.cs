@@ -78,7 +78,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSetEvent (WcfMsgSetEvent.Arguments arg) : base(arg)
         {
-            base.Propagation=Atom.Network.PropagationType.Local|Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.None|Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
         }
     }

@@ -48,7 +48,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgSetGpsLivePosition (WcfMsgSetGpsLivePosition.Arguments arg) : base(arg)
         {
-            base.Propagation=Atom.Network.PropagationType.Broadcast;
+            base.Propagation=Atom.Network.PropagationType.All;
             base.AutorizationLevel=0;
             // Not logged because positions arrive often.
             base.IsLogged=false;

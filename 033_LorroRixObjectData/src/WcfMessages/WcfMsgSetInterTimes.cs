@@ -15,7 +15,7 @@ public class WcfMsgSetInterTimes : WcfMessageLorroRix<WcfMsgSetInterTimes.Argume
     {
         // ToServerAndAll also brings the message back to the sender, so receivers compare
         // InstanceId with their own to skip their own update.
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

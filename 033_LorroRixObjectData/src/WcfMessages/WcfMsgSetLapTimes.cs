@@ -11,7 +11,7 @@ public class WcfMsgSetLapTimes : WcfMessageLorroRix<WcfMsgSetLapTimes.Arguments,
     public WcfMsgSetLapTimes(WcfMsgSetLapTimes.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

@@ -12,7 +12,7 @@ public class WcfMsgSetLorroRixConfig : WcfMessageLorroRix<LorroRixConfig, LorroR
     public WcfMsgSetLorroRixConfig(LorroRixConfig args)
         : base(args)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 }

@@ -12,7 +12,7 @@ public class WcfMsgSetMediaRecordInfos : WcfMessageLorroRix<WcfMsgSetMediaRecord
     public WcfMsgSetMediaRecordInfos(WcfMsgSetMediaRecordInfos.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         // LeaderOrClient is a wider authorization than the Leader level used by most set messages.
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }

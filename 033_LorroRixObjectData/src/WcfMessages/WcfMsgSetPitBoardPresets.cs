@@ -12,7 +12,7 @@ public class WcfMsgSetPitBoardPresets : WcfMessageLorroRix<WcfMsgSetPitBoardPres
     public WcfMsgSetPitBoardPresets(WcfMsgSetPitBoardPresets.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

@@ -11,7 +11,7 @@ public class WcfMsgSetRaceItems : WcfMessageLorroRix<WcfMsgSetRaceItems.Argument
     public WcfMsgSetRaceItems(WcfMsgSetRaceItems.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

@@ -12,7 +12,7 @@ public class WcfMsgSetRaceMessages : WcfMessageLorroRix<WcfMsgSetRaceMessages.Ar
     public WcfMsgSetRaceMessages(WcfMsgSetRaceMessages.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

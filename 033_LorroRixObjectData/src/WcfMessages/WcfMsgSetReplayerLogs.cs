@@ -13,7 +13,7 @@ public class WcfMsgSetReplayerLogs : WcfMessageLorroRix<WcfMsgSetReplayerLogs.Ar
     public WcfMsgSetReplayerLogs(WcfMsgSetReplayerLogs.Arguments args)
         : base(args)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 

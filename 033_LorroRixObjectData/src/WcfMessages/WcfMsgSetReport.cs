@@ -14,7 +14,7 @@ public class WcfMsgSetReport : WcfMessageLorroRix<WcfMsgSetReport.Arguments, Wcf
     public WcfMsgSetReport(WcfMsgSetReport.Arguments arg)
         : base(arg, true)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

@@ -11,7 +11,7 @@ public class WcfMsgSetSession : WcfMessageLorroRix<WcfMsgSetSession.Arguments, W
     public WcfMsgSetSession(WcfMsgSetSession.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

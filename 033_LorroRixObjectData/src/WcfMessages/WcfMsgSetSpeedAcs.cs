@@ -14,7 +14,7 @@ public class WcfMsgSetSpeedAcs : WcfMessageLorroRix<WcfMsgSetSpeedAcs.Arguments,
     public WcfMsgSetSpeedAcs(WcfMsgSetSpeedAcs.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

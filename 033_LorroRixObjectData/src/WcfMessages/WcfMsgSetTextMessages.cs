@@ -12,7 +12,7 @@ public class WcfMsgSetTextMessages : WcfMessageLorroRix<WcfMsgSetTextMessages.Ar
     public WcfMsgSetTextMessages(WcfMsgSetTextMessages.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

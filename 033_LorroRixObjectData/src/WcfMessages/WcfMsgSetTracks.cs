@@ -11,7 +11,7 @@ public class WcfMsgSetTracks : WcfMessageLorroRix<WcfMsgSetTracks.Arguments, Wcf
     public WcfMsgSetTracks(WcfMsgSetTracks.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

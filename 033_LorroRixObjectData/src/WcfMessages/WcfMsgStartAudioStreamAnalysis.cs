@@ -16,7 +16,7 @@ public class WcfMsgStartAudioStreamAnalysis : WcfMessageLorroRix<WcfMsgStartAudi
     public WcfMsgStartAudioStreamAnalysis(WcfMsgStartAudioStreamAnalysis.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.Leader;
     }
 

@@ -16,7 +16,7 @@ public class WcfMsgStartStopDataStream : WcfMessageLorroRix<WcfMsgStartStopDataS
     public WcfMsgStartStopDataStream(WcfMsgStartStopDataStream.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 

@@ -13,7 +13,7 @@ public class WcfMsgStartStopVideoStream : WcfMessageLorroRix<WcfMsgStartStopVide
     public WcfMsgStartStopVideoStream(WcfMsgStartStopVideoStream.Arguments arg)
         : base(arg)
     {
-        Propagation = Atom.Network.PropagationType.ToServerAndAll;
+        Propagation = Atom.Network.PropagationType.All;
         AutorizationLevel = Atom.Network.Rpc.AutorizationStatus.LeaderOrClient;
     }
 

@@ -730,7 +730,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
                             item.BestCarLaptime = null;
                             // InvalidLap is the value used for "no power mode" when a car-best lap
                             // is cleared.
-                            item.BestLaptimePowerMode = LorroRix.StaticData.TimeType.InvalidLap;
+                            item.BestLaptimePowerMode = LorroRix.StaticData.TimeType.Not_Defined;
                         }
                     }
                     carResult.BestLaptime = new BestLaptimeItem();
@@ -753,7 +753,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
                             if (item != null)
                             {
                                 item.BestCarLaptime = null;
-                                item.BestLaptimePowerMode = LorroRix.StaticData.TimeType.InvalidLap;
+                                item.BestLaptimePowerMode = LorroRix.StaticData.TimeType.Not_Defined;
                             }
                         }
 
@@ -812,7 +812,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             }
 
             // Set bool
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.InterTimeSector1;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.I1;
             for (int i = 0; i < 10; i++)
             {
                 if (timeType == baseType + i)
@@ -848,7 +848,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             TimeSpan?[] bestResults = item.InterTime.BestCarSectorArray;
 
             // Set value
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.InterTimeSector1;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.I1;
             for (int i = 0; i < 10; i++)
             {
                 if (timeType == baseType + i)
@@ -885,7 +885,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             }
 
             // Set bool
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.XtraInterTimeSector1;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.XTRAFEED_I1;
             for (int i = 0; i < 10; i++)
             {
                 if (timeType == baseType + i)
@@ -917,7 +917,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             TimeSpan?[] bestResults = item.XtraSectionTime.BestCarSectorArray;
 
             // Set value
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.XtraInterTimeSector1;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.XTRAFEED_I1;
             for (int i = 0; i < 10; i++)
             {
                 if (timeType == baseType + i)
@@ -954,7 +954,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             }
 
             // Set bool
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.LoopTime0_20;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.L1;
             for (int i = 0; i < 49; i++)
             {
                 if (timeType == baseType + i)
@@ -986,7 +986,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             TimeSpan?[] bestResults = item.LoopTime.BestCarLoopArray;
 
             // Set value
-            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.LoopTime0_20;
+            LorroRix.StaticData.TimeType baseType = LorroRix.StaticData.TimeType.L1;
             for (int i = 0; i < 49; i++)
             {
                 if (timeType == baseType + i)

@@ -159,7 +159,7 @@ public abstract class CarGraphDataSourceBase : ISeriesDataSource
 		lock (_lockSyncDatatable)
 		{
 			_currentSessionId = _srvCtxSelector.CurrentSessionId;
-			_sessionType = _srvEventSession.SessionMng.GetValue(_currentSessionId)?.SessionType ?? SessionType.Unknown;
+			_sessionType = _srvEventSession.SessionMng.GetValue(_currentSessionId)?.SessionType ?? SessionType.Not_Defined;
 			_carsOrDrivers.Clear();
 			lstCarsOrDriversGraph.Clear();
 			_dataTables.Clear();

@@ -328,7 +328,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
         {
             // Gaps are computed only in race sessions; any other session returns false without
             // touching the data.
-            if (_sessionType != LorroRix.StaticData.SessionType.RACE)
+            if (_sessionType != LorroRix.StaticData.SessionType.Race)
             {
                 return false;
             }

@@ -11,7 +11,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
         /// seventh to null, so callers cannot set them for this chart.
         /// </summary>
         public GapGraphDataSourceArgs(bool showGlobalSelection, bool rangeManualEnabled, bool showWatchedOnly, List<string> selectedCars, double? xAxisLastScale, string selectedRefCar,
-            TimeSpan? selectedRefLaptime, bool showExtrapoled, bool showGhosts) : base(AxisType.Lap, showGlobalSelection, rangeManualEnabled, showWatchedOnly, false, selectedCars, null, xAxisLastScale, showExtrapoled)
+            TimeSpan? selectedRefLaptime, bool showExtrapoled, bool showGhosts) : base(AxisType.LapNumber, showGlobalSelection, rangeManualEnabled, showWatchedOnly, false, selectedCars, null, xAxisLastScale, showExtrapoled)
         {
             SelectedRefCar = selectedRefCar;
             SelectedRefLaptime = selectedRefLaptime;

@@ -44,7 +44,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
             _speedFirst = all.Min();
             _speedLast = all.Max();
             _interLast = Enum.GetValues(typeof(TimeType)).Cast<TimeType>().Max();
-            _selectedTimeType = TimeType.LapTime;
+            _selectedTimeType = TimeType.FL;
             _selectedXAxisType = AxisType.RaceTime;
             _xaxisTypes.Add(new Tuple<AxisType, string>(AxisType.RaceTime, EnumTools.GetEnumDescription(AxisType.RaceTime)));
             _xaxisTypes.Add(new Tuple<AxisType, string>(AxisType.LapNumber, EnumTools.GetEnumDescription(AxisType.LapNumber)));
@@ -172,7 +172,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
             {
                 Columns =
                 {
-                    { "Argument", _selectedXAxisType == AxisType.LapTime ? typeof(DateTime) : typeof(double) },
+                    { "Argument", _selectedXAxisType == AxisType.TimeOfTheDay ? typeof(DateTime) : typeof(double) },
                     { "Value", IsSelectedTimeTypeSpeed() ? typeof(double) : typeof(DateTime) },
                     { ColumnNameLapNumber, typeof(int) },
                     { ColumnNameValueRaw, IsSelectedTimeTypeSpeed() ? typeof(double) : typeof(DateTime) }
@@ -258,7 +258,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                                         if (double_value > maxOther)
                                             maxOther = double_value;
                                     }
-                                    else if (_selectedXAxisType == AxisType.LapTime)
+                                    else if (_selectedXAxisType == AxisType.TimeOfTheDay)
                                     {
                                         DateTime date_value = dataTable.AsEnumerable().Max(o => o.Field<DateTime>("Argument"));
                                         if (date_value > maxTime)
@@ -266,7 +266,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                                     }
                                 }
                         double axisTimeLastSelected = (double)XAxisLastScale.Value;
-                        if (_selectedXAxisType == AxisType.LapTime)
+                        if (_selectedXAxisType == AxisType.TimeOfTheDay)
                         {
                             // MinValue means no table had rows, and the filter is then cleared.
                             if (maxTime > DateTime.MinValue)
@@ -383,93 +383,93 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
             {
                 switch (speedType)
                 {
-                    case SpeedType.Short1: timeValue = vm.Speeds.V1; break;
-                    case SpeedType.Short2: timeValue = vm.Speeds.V2; break;
-                    case SpeedType.Short3: timeValue = vm.Speeds.V3; break;
-                    case SpeedType.Short4: timeValue = vm.Speeds.V4; break;
-                    case SpeedType.Short5: timeValue = vm.Speeds.V5; break;
-                    case SpeedType.Short6: timeValue = vm.Speeds.V6; break;
-                    case SpeedType.Short7: timeValue = vm.Speeds.V7; break;
-                    case SpeedType.Short8: timeValue = vm.Speeds.V8; break;
-                    case SpeedType.Short9: timeValue = vm.Speeds.V9; break;
-                    case SpeedType.Short10: timeValue = vm.Speeds.V10; break;
-                    case SpeedType.Vmax: timeValue = vm.Speeds.Vmax; break;
+                    case SpeedType.V1: timeValue = vm.Speeds.V1; break;
+                    case SpeedType.V2: timeValue = vm.Speeds.V2; break;
+                    case SpeedType.V3: timeValue = vm.Speeds.V3; break;
+                    case SpeedType.V4: timeValue = vm.Speeds.V4; break;
+                    case SpeedType.V5: timeValue = vm.Speeds.V5; break;
+                    case SpeedType.V6: timeValue = vm.Speeds.V6; break;
+                    case SpeedType.V7: timeValue = vm.Speeds.V7; break;
+                    case SpeedType.V8: timeValue = vm.Speeds.V8; break;
+                    case SpeedType.V9: timeValue = vm.Speeds.V9; break;
+                    case SpeedType.V10: timeValue = vm.Speeds.V10; break;
+                    case SpeedType.VMax: timeValue = vm.Speeds.Vmax; break;
                 }
             }
             else // Other types
             {
                 switch (_selectedTimeType)
                 {
-                    case TimeType.LapTime: timeValue = vm.LastLaptime?.TotalMilliseconds; break;
-                    case TimeType.Inter1: timeValue = vm.InterTime.I1?.TotalMilliseconds; break;
-                    case TimeType.Inter2: timeValue = vm.InterTime.I2?.TotalMilliseconds; break;
-                    case TimeType.Inter3: timeValue = vm.InterTime.I3?.TotalMilliseconds; break;
-                    case TimeType.Inter4: timeValue = vm.InterTime.I4?.TotalMilliseconds; break;
-                    case TimeType.Inter5: timeValue = vm.InterTime.I5?.TotalMilliseconds; break;
-                    case TimeType.Inter6: timeValue = vm.InterTime.I6?.TotalMilliseconds; break;
-                    case TimeType.Inter7: timeValue = vm.InterTime.I7?.TotalMilliseconds; break;
-                    case TimeType.Inter8: timeValue = vm.InterTime.I8?.TotalMilliseconds; break;
-                    case TimeType.Inter9: timeValue = vm.InterTime.I9?.TotalMilliseconds; break;
-                    case TimeType.Inter10: timeValue = vm.InterTime.I10?.TotalMilliseconds; break;
-                    case TimeType.Loop1: timeValue = vm.LoopTime?.L1?.TotalMilliseconds; break;
-                    case TimeType.Loop2: timeValue = vm.LoopTime?.L2?.TotalMilliseconds; break;
-                    case TimeType.Loop3: timeValue = vm.LoopTime?.L3?.TotalMilliseconds; break;
-                    case TimeType.Loop4: timeValue = vm.LoopTime?.L4?.TotalMilliseconds; break;
-                    case TimeType.Loop5: timeValue = vm.LoopTime?.L5?.TotalMilliseconds; break;
-                    case TimeType.Loop6: timeValue = vm.LoopTime?.L6?.TotalMilliseconds; break;
-                    case TimeType.Loop7: timeValue = vm.LoopTime?.L7?.TotalMilliseconds; break;
-                    case TimeType.Loop8: timeValue = vm.LoopTime?.L8?.TotalMilliseconds; break;
-                    case TimeType.Loop9: timeValue = vm.LoopTime?.L9?.TotalMilliseconds; break;
-                    case TimeType.Loop10: timeValue = vm.LoopTime?.L10?.TotalMilliseconds; break;
-                    case TimeType.Loop11: timeValue = vm.LoopTime?.L11?.TotalMilliseconds; break;
-                    case TimeType.Loop12: timeValue = vm.LoopTime?.L12?.TotalMilliseconds; break;
-                    case TimeType.Loop13: timeValue = vm.LoopTime?.L13?.TotalMilliseconds; break;
-                    case TimeType.Loop14: timeValue = vm.LoopTime?.L14?.TotalMilliseconds; break;
-                    case TimeType.Loop15: timeValue = vm.LoopTime?.L15?.TotalMilliseconds; break;
-                    case TimeType.Loop16: timeValue = vm.LoopTime?.L16?.TotalMilliseconds; break;
-                    case TimeType.Loop17: timeValue = vm.LoopTime?.L17?.TotalMilliseconds; break;
-                    case TimeType.Loop18: timeValue = vm.LoopTime?.L18?.TotalMilliseconds; break;
-                    case TimeType.Loop19: timeValue = vm.LoopTime?.L19?.TotalMilliseconds; break;
-                    case TimeType.Loop20: timeValue = vm.LoopTime?.L20?.TotalMilliseconds; break;
-                    case TimeType.Loop21: timeValue = vm.LoopTime?.L21?.TotalMilliseconds; break;
-                    case TimeType.Loop22: timeValue = vm.LoopTime?.L22?.TotalMilliseconds; break;
-                    case TimeType.Loop23: timeValue = vm.LoopTime?.L23?.TotalMilliseconds; break;
-                    case TimeType.Loop24: timeValue = vm.LoopTime?.L24?.TotalMilliseconds; break;
-                    case TimeType.Loop25: timeValue = vm.LoopTime?.L25?.TotalMilliseconds; break;
-                    case TimeType.Loop26: timeValue = vm.LoopTime?.L26?.TotalMilliseconds; break;
-                    case TimeType.Loop27: timeValue = vm.LoopTime?.L27?.TotalMilliseconds; break;
-                    case TimeType.Loop28: timeValue = vm.LoopTime?.L28?.TotalMilliseconds; break;
-                    case TimeType.Loop29: timeValue = vm.LoopTime?.L29?.TotalMilliseconds; break;
-                    case TimeType.Loop30: timeValue = vm.LoopTime?.L30?.TotalMilliseconds; break;
-                    case TimeType.Loop31: timeValue = vm.LoopTime?.L31?.TotalMilliseconds; break;
-                    case TimeType.Loop32: timeValue = vm.LoopTime?.L32?.TotalMilliseconds; break;
-                    case TimeType.Loop33: timeValue = vm.LoopTime?.L33?.TotalMilliseconds; break;
-                    case TimeType.Loop34: timeValue = vm.LoopTime?.L34?.TotalMilliseconds; break;
-                    case TimeType.Loop35: timeValue = vm.LoopTime?.L35?.TotalMilliseconds; break;
-                    case TimeType.Loop36: timeValue = vm.LoopTime?.L36?.TotalMilliseconds; break;
-                    case TimeType.Loop37: timeValue = vm.LoopTime?.L37?.TotalMilliseconds; break;
-                    case TimeType.Loop38: timeValue = vm.LoopTime?.L38?.TotalMilliseconds; break;
-                    case TimeType.Loop39: timeValue = vm.LoopTime?.L39?.TotalMilliseconds; break;
-                    case TimeType.Loop40: timeValue = vm.LoopTime?.L40?.TotalMilliseconds; break;
-                    case TimeType.Loop41: timeValue = vm.LoopTime?.L41?.TotalMilliseconds; break;
-                    case TimeType.Loop42: timeValue = vm.LoopTime?.L42?.TotalMilliseconds; break;
-                    case TimeType.Loop43: timeValue = vm.LoopTime?.L43?.TotalMilliseconds; break;
-                    case TimeType.Loop44: timeValue = vm.LoopTime?.L44?.TotalMilliseconds; break;
-                    case TimeType.Loop45: timeValue = vm.LoopTime?.L45?.TotalMilliseconds; break;
-                    case TimeType.Loop46: timeValue = vm.LoopTime?.L46?.TotalMilliseconds; break;
-                    case TimeType.Loop47: timeValue = vm.LoopTime?.L47?.TotalMilliseconds; break;
-                    case TimeType.Loop48: timeValue = vm.LoopTime?.L48?.TotalMilliseconds; break;
-                    case TimeType.Loop49: timeValue = vm.LoopTime?.L49?.TotalMilliseconds; break;
-                    case TimeType.XtraSection1: timeValue = vm.XtraSectionTime.I1?.TotalMilliseconds; break;
-                    case TimeType.XtraSection2: timeValue = vm.XtraSectionTime.I2?.TotalMilliseconds; break;
-                    case TimeType.XtraSection3: timeValue = vm.XtraSectionTime.I3?.TotalMilliseconds; break;
-                    case TimeType.XtraSection4: timeValue = vm.XtraSectionTime.I4?.TotalMilliseconds; break;
-                    case TimeType.XtraSection5: timeValue = vm.XtraSectionTime.I5?.TotalMilliseconds; break;
-                    case TimeType.XtraSection6: timeValue = vm.XtraSectionTime.I6?.TotalMilliseconds; break;
-                    case TimeType.XtraSection7: timeValue = vm.XtraSectionTime.I7?.TotalMilliseconds; break;
-                    case TimeType.XtraSection8: timeValue = vm.XtraSectionTime.I8?.TotalMilliseconds; break;
-                    case TimeType.XtraSection9: timeValue = vm.XtraSectionTime.I9?.TotalMilliseconds; break;
-                    case TimeType.XtraSection10: timeValue = vm.XtraSectionTime.I10?.TotalMilliseconds; break;
+                    case TimeType.FL: timeValue = vm.LastLaptime?.TotalMilliseconds; break;
+                    case TimeType.I1: timeValue = vm.InterTime.I1?.TotalMilliseconds; break;
+                    case TimeType.I2: timeValue = vm.InterTime.I2?.TotalMilliseconds; break;
+                    case TimeType.I3: timeValue = vm.InterTime.I3?.TotalMilliseconds; break;
+                    case TimeType.I4: timeValue = vm.InterTime.I4?.TotalMilliseconds; break;
+                    case TimeType.I5: timeValue = vm.InterTime.I5?.TotalMilliseconds; break;
+                    case TimeType.I6: timeValue = vm.InterTime.I6?.TotalMilliseconds; break;
+                    case TimeType.I7: timeValue = vm.InterTime.I7?.TotalMilliseconds; break;
+                    case TimeType.I8: timeValue = vm.InterTime.I8?.TotalMilliseconds; break;
+                    case TimeType.I9: timeValue = vm.InterTime.I9?.TotalMilliseconds; break;
+                    case TimeType.I10: timeValue = vm.InterTime.I10?.TotalMilliseconds; break;
+                    case TimeType.L1: timeValue = vm.LoopTime?.L1?.TotalMilliseconds; break;
+                    case TimeType.L2: timeValue = vm.LoopTime?.L2?.TotalMilliseconds; break;
+                    case TimeType.L3: timeValue = vm.LoopTime?.L3?.TotalMilliseconds; break;
+                    case TimeType.L4: timeValue = vm.LoopTime?.L4?.TotalMilliseconds; break;
+                    case TimeType.L5: timeValue = vm.LoopTime?.L5?.TotalMilliseconds; break;
+                    case TimeType.L6: timeValue = vm.LoopTime?.L6?.TotalMilliseconds; break;
+                    case TimeType.L7: timeValue = vm.LoopTime?.L7?.TotalMilliseconds; break;
+                    case TimeType.L8: timeValue = vm.LoopTime?.L8?.TotalMilliseconds; break;
+                    case TimeType.L9: timeValue = vm.LoopTime?.L9?.TotalMilliseconds; break;
+                    case TimeType.L10: timeValue = vm.LoopTime?.L10?.TotalMilliseconds; break;
+                    case TimeType.L11: timeValue = vm.LoopTime?.L11?.TotalMilliseconds; break;
+                    case TimeType.L12: timeValue = vm.LoopTime?.L12?.TotalMilliseconds; break;
+                    case TimeType.L13: timeValue = vm.LoopTime?.L13?.TotalMilliseconds; break;
+                    case TimeType.L14: timeValue = vm.LoopTime?.L14?.TotalMilliseconds; break;
+                    case TimeType.L15: timeValue = vm.LoopTime?.L15?.TotalMilliseconds; break;
+                    case TimeType.L16: timeValue = vm.LoopTime?.L16?.TotalMilliseconds; break;
+                    case TimeType.L17: timeValue = vm.LoopTime?.L17?.TotalMilliseconds; break;
+                    case TimeType.L18: timeValue = vm.LoopTime?.L18?.TotalMilliseconds; break;
+                    case TimeType.L19: timeValue = vm.LoopTime?.L19?.TotalMilliseconds; break;
+                    case TimeType.L20: timeValue = vm.LoopTime?.L20?.TotalMilliseconds; break;
+                    case TimeType.L21: timeValue = vm.LoopTime?.L21?.TotalMilliseconds; break;
+                    case TimeType.L22: timeValue = vm.LoopTime?.L22?.TotalMilliseconds; break;
+                    case TimeType.L23: timeValue = vm.LoopTime?.L23?.TotalMilliseconds; break;
+                    case TimeType.L24: timeValue = vm.LoopTime?.L24?.TotalMilliseconds; break;
+                    case TimeType.L25: timeValue = vm.LoopTime?.L25?.TotalMilliseconds; break;
+                    case TimeType.L26: timeValue = vm.LoopTime?.L26?.TotalMilliseconds; break;
+                    case TimeType.L27: timeValue = vm.LoopTime?.L27?.TotalMilliseconds; break;
+                    case TimeType.L28: timeValue = vm.LoopTime?.L28?.TotalMilliseconds; break;
+                    case TimeType.L29: timeValue = vm.LoopTime?.L29?.TotalMilliseconds; break;
+                    case TimeType.L30: timeValue = vm.LoopTime?.L30?.TotalMilliseconds; break;
+                    case TimeType.L31: timeValue = vm.LoopTime?.L31?.TotalMilliseconds; break;
+                    case TimeType.L32: timeValue = vm.LoopTime?.L32?.TotalMilliseconds; break;
+                    case TimeType.L33: timeValue = vm.LoopTime?.L33?.TotalMilliseconds; break;
+                    case TimeType.L34: timeValue = vm.LoopTime?.L34?.TotalMilliseconds; break;
+                    case TimeType.L35: timeValue = vm.LoopTime?.L35?.TotalMilliseconds; break;
+                    case TimeType.L36: timeValue = vm.LoopTime?.L36?.TotalMilliseconds; break;
+                    case TimeType.L37: timeValue = vm.LoopTime?.L37?.TotalMilliseconds; break;
+                    case TimeType.L38: timeValue = vm.LoopTime?.L38?.TotalMilliseconds; break;
+                    case TimeType.L39: timeValue = vm.LoopTime?.L39?.TotalMilliseconds; break;
+                    case TimeType.L40: timeValue = vm.LoopTime?.L40?.TotalMilliseconds; break;
+                    case TimeType.L41: timeValue = vm.LoopTime?.L41?.TotalMilliseconds; break;
+                    case TimeType.L42: timeValue = vm.LoopTime?.L42?.TotalMilliseconds; break;
+                    case TimeType.L43: timeValue = vm.LoopTime?.L43?.TotalMilliseconds; break;
+                    case TimeType.L44: timeValue = vm.LoopTime?.L44?.TotalMilliseconds; break;
+                    case TimeType.L45: timeValue = vm.LoopTime?.L45?.TotalMilliseconds; break;
+                    case TimeType.L46: timeValue = vm.LoopTime?.L46?.TotalMilliseconds; break;
+                    case TimeType.L47: timeValue = vm.LoopTime?.L47?.TotalMilliseconds; break;
+                    case TimeType.L48: timeValue = vm.LoopTime?.L48?.TotalMilliseconds; break;
+                    case TimeType.L49: timeValue = vm.LoopTime?.L49?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I1: timeValue = vm.XtraSectionTime.I1?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I2: timeValue = vm.XtraSectionTime.I2?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I3: timeValue = vm.XtraSectionTime.I3?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I4: timeValue = vm.XtraSectionTime.I4?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I5: timeValue = vm.XtraSectionTime.I5?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I6: timeValue = vm.XtraSectionTime.I6?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I7: timeValue = vm.XtraSectionTime.I7?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I8: timeValue = vm.XtraSectionTime.I8?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I9: timeValue = vm.XtraSectionTime.I9?.TotalMilliseconds; break;
+                    case TimeType.XTRAFEED_I10: timeValue = vm.XtraSectionTime.I10?.TotalMilliseconds; break;
                 }
             }
             if (timeValue != null) // If value has been found, set to graph
@@ -477,7 +477,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                 // Get race and passing TIme
                 double? timeValueRace = -1;
                 long? timeValueTime = -1;
-                if (_selectedXAxisType == AxisType.RaceTime || _selectedXAxisType == AxisType.LapTime)
+                if (_selectedXAxisType == AxisType.RaceTime || _selectedXAxisType == AxisType.TimeOfTheDay)
                 {
                     // The view model's own times are used when both exist; otherwise the matching
                     // record is looked up by car, session and lap number for the selected type.
@@ -486,7 +486,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                         timeValueRace = (double)vm.Racetime.Value;
                         timeValueTime = vm.PassingTime.Value;
                     }
-                    else if (Equals(_selectedTimeType, TimeType.LapTime)) // lap time
+                    else if (Equals(_selectedTimeType, TimeType.FL)) // lap time
                     {
                         // By lapnumber
                         LapTime lap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(vm.CarId, _currentSessionId, vm.LapNumber);
@@ -537,7 +537,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
             {
                 argument = raceTime;
             }
-            else if (_selectedXAxisType == AxisType.LapTime && passingTime > 0)
+            else if (_selectedXAxisType == AxisType.TimeOfTheDay && passingTime > 0)
             {
                 // Passing time is divided by 1000 before the Unix conversion, so it is taken to be
                 // in milliseconds.
@@ -563,7 +563,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
 
         public bool IsSelectedTimeTypeLapTime()
         {
-            return (TimeType)_selectedTimeType == TimeType.LapTime;
+            return (TimeType)_selectedTimeType == TimeType.FL;
         }
 
         /// <summary>

@@ -75,7 +75,7 @@ public class LeaderBoardDataSource(bool withGlobalState, SynchronizationContext 
 		foreach (var car in _srvCar.GetAllCars(_srvCtx.CurrentEventId) ?? [])
 			AddViewModelToDataCollection(CreateLaptimeViewModel(car));
 		SetOverallData(_srvCalcul.CalculResultOverallManager.GetOverallCalculationResult());
-		var finished = _srvRaceItem?.GetAllRaceItems(_srvCtx.CurrentSessionId)?.FirstOrDefault(i => i.ItemType == ItemType.FINISHED || i.ItemType == ItemType.CHECKERED);
+		var finished = _srvRaceItem?.GetAllRaceItems(_srvCtx.CurrentSessionId)?.FirstOrDefault(i => i.ItemType == ItemType.RaceFinished || i.ItemType == ItemType.CheckeredFlag);
 		if (finished != null)
 			UpdateViewModelFinishedRacetime(finished.RaceTime);
 	}
@@ -111,7 +111,7 @@ public class LeaderBoardDataSource(bool withGlobalState, SynchronizationContext 
 		var cars = new string[SectorCount];
 		for (int i = 0; i < SectorCount; i++)
 		{
-			if (!bestSectors.TryGetValue(TimeType.Intermediary_001 + i, out var inter) || inter == null || inter.IntermediaryTime <= 0) continue;
+			if (!bestSectors.TryGetValue(TimeType.I1 + i, out var inter) || inter == null || inter.IntermediaryTime <= 0) continue;
 			times[i] = TimeSpan.FromMilliseconds(inter.IntermediaryTime);
 			names[i] = $"S{i + 1}";
 			var car = _srvCar.CarMng.GetValue(inter.CarId);

@@ -235,13 +235,13 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                case StintValueType.Median:
                   valueY = vm.StintMedian;
                   break;
-               case StintValueType.StdDev:
+               case StintValueType.StandardDeviation:
                   valueY = vm.StintStdDeviation;
                   break;
-               case StintValueType.LapMin:
+               case StintValueType.MinLapTime:
                   valueY = vm.StintLapMin;
                   break;
-               case StintValueType.LapMax:
+               case StintValueType.MaxLapTime:
                   valueY = vm.StintLapMax;
                   break;
             }
@@ -292,7 +292,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
       {
          // Only the deviation is plotted as a plain number; every other statistic is plotted as a
          // DateTime so the axis reads as a lap time.
-         return _selectedValueType == StintValueType.StdDev;
+         return _selectedValueType == StintValueType.StandardDeviation;
       }
 
       #region Private methods

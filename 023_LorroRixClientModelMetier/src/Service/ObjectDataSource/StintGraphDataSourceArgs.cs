@@ -10,7 +10,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
       /// data source.
       /// </summary>
       public StintGraphDataSourceArgs(bool showGlobalSelection, bool rangeManualEnabled, bool showWatchedOnly, List<string> selectedCars, string selectedValueType, double? xLastScaleTime) :
-         base(AxisType.Time, showGlobalSelection, rangeManualEnabled, showWatchedOnly, false, selectedCars, null, xLastScaleTime, false)
+         base(AxisType.RaceTime, showGlobalSelection, rangeManualEnabled, showWatchedOnly, false, selectedCars, null, xLastScaleTime, false)
       {
          SelectedValueType = selectedValueType;
       }

@@ -34,7 +34,7 @@ namespace LorroRix.Client.View.Controls.Scheduler
         /// Three registrations share OnTimeScalePropertyChanged, so changing the scale, its width
         /// or the duration refreshes every item's display width.
         /// </summary>
-        public static readonly DependencyProperty TimeScaleProperty = DependencyProperty.Register(n.hc(-748090748), typeof(TimeScale), typeof(SchedulerControl), new PropertyMetadata(TimeScale.Minutes, OnTimeScalePropertyChanged));
+        public static readonly DependencyProperty TimeScaleProperty = DependencyProperty.Register(n.hc(-748090748), typeof(TimeScale), typeof(SchedulerControl), new PropertyMetadata(TimeScale.Minutes1, OnTimeScalePropertyChanged));
         public static readonly DependencyProperty TimeScaleWidthProperty = DependencyProperty.Register(n.hc(-748090636), typeof(int), typeof(SchedulerControl), new PropertyMetadata(150, OnTimeScalePropertyChanged));
         public static readonly DependencyProperty DurationProperty = DependencyProperty.Register(n.hc(-748090663), typeof(int), typeof(SchedulerControl), new PropertyMetadata(3600, OnTimeScalePropertyChanged));
         public static readonly DependencyProperty CarItemsProperty = DependencyProperty.Register(n.hc(-748090680), typeof(CrossThreadBindingList<CarItem>), typeof(SchedulerControl), new PropertyMetadata(null));

@@ -95,7 +95,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial.DataModel
             if (!ID.HasValue
                 || !(ID.Value > 0)
                 || (Deleted.HasValue && Deleted.Value)
-                || ((!string.IsNullOrEmpty(State) && mappingTables.MapRaceItem.TryGetValue(State, out var s) && s == ItemType.Undefined)))
+                || ((!string.IsNullOrEmpty(State) && mappingTables.MapRaceItem.TryGetValue(State, out var s) && s == ItemType.Not_Defined)))
             {
                 return false;
             }

@@ -30,7 +30,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
 
         protected override void ReceiveMessageSyncCompleted(IMessage msg, ClientInfo clientInfo)
         {
-            if (msg.Propagation == PropagationType.SenderClient)
+            if (msg.Propagation == PropagationType.OnlyMe)
             {
                 _ = Task.Run(async () =>
                 {
@@ -48,7 +48,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
         {
             switch (msg.Propagation)
             {
-                case PropagationType.SenderClient:
+                case PropagationType.OnlyMe:
                     if (clientInfo != null)
                     {
                         _ = Task.Run(async () =>
@@ -57,13 +57,13 @@ namespace LorroRix.ModelMetier.Service.Grpc
                         });
                     }
                     break;
-                case PropagationType.AllClients:
+                case PropagationType.All:
                     _ = Task.Run(async () =>
                     {
                         await _broadCastService.BroadcastMessageAsync(new BroadcastMessage<IMessage>(msg, default));
                     });
                     break;
-                case PropagationType.JustTarget:
+                case PropagationType.None:
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(msg), "Propagation Type invalid.");

@@ -61,7 +61,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
 
         public void SendToAllClient(IMessage msg)
         {
-            if (msg.Propagation == PropagationType.AllClients)
+            if (msg.Propagation == PropagationType.All)
             {
                 _messageHandler.WorkCommandFinished(msg, null);
             }
