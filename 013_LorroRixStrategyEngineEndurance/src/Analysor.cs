@@ -231,11 +231,11 @@ namespace LorroRix.StrategyEngine.Endurance
 			double carPitstopTime = isLast ? carCtx.Param.LastPitstopTime : carCtx.Param.PitstopTime;
 
 			double laptime;
-			if (carCtx.Param.PitPosition == ISePitPositionEnum.Back)
+			if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
 			{
 				laptime = carCtx.Var.TrackInTime + globalCtx.Param.PitlaneTime + carCtx.Var.TrackOutTime + carPitstopTime;
 			}
-			else if (carCtx.Param.PitPosition == ISePitPositionEnum.Side)
+			else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
 			{
 				laptime = carCtx.Var.TrackInTime + globalCtx.Param.PitLaneInTime + carPitstopTime;
 			}
@@ -252,11 +252,11 @@ namespace LorroRix.StrategyEngine.Endurance
 			double carPitstopTime = isLast ? carCtx.Param.LastPitstopTime : carCtx.Param.PitstopTime;
 
 			double laptime;
-			if (carCtx.Param.PitPosition == ISePitPositionEnum.Back)
+			if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
 			{
 				laptime = carCtx.Var.TrackInTime + globalCtx.Param.PitlaneTime + carCtx.Var.TrackOutTime + carPitstopTime;
 			}
-			else if (carCtx.Param.PitPosition == ISePitPositionEnum.Side)
+			else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
 			{
 				laptime = (globalCtx.Param.PitLaneOutTime + carCtx.Var.TrackOutTime);
 			}
@@ -271,7 +271,7 @@ namespace LorroRix.StrategyEngine.Endurance
 		private static int GetFullStintLapCount(ContextCar carCtx, ContextGlobal globalCtx)
 		{
 			int fullStintLapCount;
-			if (carCtx.Param.PitPosition == ISePitPositionEnum.Back)
+			if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
 			{
 				double time = (carCtx.Param.StintDuration - carCtx.Var.TrackInTime - carCtx.Var.TrackOutTime);
 				double laptime = (carCtx.Var.LapTime);
@@ -297,7 +297,7 @@ namespace LorroRix.StrategyEngine.Endurance
 		private static double GetFullStintTime(ContextCar carCtx, ContextGlobal globalCtx)
 		{
 			double fullStintTime;
-			if (carCtx.Param.PitPosition == ISePitPositionEnum.Back)
+			if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
 			{
 				// Must match the lap count formula above: with 36 laps, 35 × 100 s + 10 s + 85 s
 				// gives 3595 s.
@@ -327,13 +327,13 @@ namespace LorroRix.StrategyEngine.Endurance
 
 			switch (globalCtx.Param.RaceType)
 			{
-				case ISeDurationTypeEnum.Countdown:
+				case ISeDurationTypeEnum.Duration:
 					remainingLaps = laps1;
 					break;
-				case ISeDurationTypeEnum.Laps:
+				case ISeDurationTypeEnum.Distance:
 					remainingLaps = laps2;
 					break;
-				case ISeDurationTypeEnum.LapsAndTime:
+				case ISeDurationTypeEnum.Both:
 				default:
 					remainingLaps = Math.Min(laps1, laps2);
 					break;

@@ -38,7 +38,7 @@ internal static class CustomItems
             // event. The other four have a Car parent and hold one value per car.
             item.Name = CustomFieldNames.CommonParametersInfo;
             item.ValueType = ISeCustomFieldValueTypeEnum.String;
-            item.ParentType = ISeCustomFieldParentTypeEnum.Global;
+            item.ParentType = ISeCustomFieldParentTypeEnum.Event;
             // This text is the default string value of the field. The same default is used for all
             // five fields.
             item.DefaultStringValue = "Parameters not defined";
@@ -161,7 +161,7 @@ internal static class CustomItems
         displayFieldInfo.TabOrder = 1;
         displayFieldInfo.CustomFieldId = customFieldId;
         // The field value is displayed as HTML rather than as plain text.
-        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.Html;
+        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.StringMulti;
         item.AddDisplayFieldInformation(displayFieldInfo);
 
         return item;
@@ -200,7 +200,7 @@ internal static class CustomItems
         displayFieldInfo.ZOrder = 1;
         displayFieldInfo.TabOrder = 1;
         displayFieldInfo.CustomFieldId = customFieldId;
-        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.Html;
+        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.StringMulti;
         item.AddDisplayFieldInformation(displayFieldInfo);
 
         return item;
@@ -238,7 +238,7 @@ internal static class CustomItems
         displayFieldInfo.ZOrder = 1;
         displayFieldInfo.TabOrder = 1;
         displayFieldInfo.CustomFieldId = customFieldId;
-        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.Html;
+        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.StringMulti;
         item.AddDisplayFieldInformation(displayFieldInfo);
 
         return item;
@@ -274,7 +274,7 @@ internal static class CustomItems
         displayFieldInfo.ZOrder = 1;
         displayFieldInfo.TabOrder = 1;
         displayFieldInfo.CustomFieldId = customFieldId;
-        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.Html;
+        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.StringMulti;
         item.AddDisplayFieldInformation(displayFieldInfo);
 
         return item;
@@ -313,7 +313,7 @@ internal static class CustomItems
         displayFieldInfo.ZOrder = 1;
         displayFieldInfo.TabOrder = 1;
         displayFieldInfo.CustomFieldId = customFieldId;
-        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.Html;
+        displayFieldInfo.ViewItemType = ISeViewItemTypeEnum.StringMulti;
         item.AddDisplayFieldInformation(displayFieldInfo);
 
         return item;

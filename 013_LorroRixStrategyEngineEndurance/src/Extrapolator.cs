@@ -221,12 +221,12 @@ internal static class Extrapolator
 
         // This works back from the end of the lap. For example, with racetime 3600, TrackOutTime
         // 20, pitstop 60 and PitlaneTime 30, the result is 3490.
-        if (carCtx.Param.PitPosition == ISePitPositionEnum.Near)
+        if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
         {
             // We are already in the pitlane
             pitInRacetime = racetime - carCtx.Var.TrackOutTime - pitstopTime - globalCtx.Param.PitlaneTime;
         }
-        else if (carCtx.Param.PitPosition == ISePitPositionEnum.Far)
+        else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
         {
             // We are already in the pitlane
             pitInRacetime = racetime - pitstopTime - globalCtx.Param.PitLaneInTime;
@@ -260,12 +260,12 @@ internal static class Extrapolator
         double pitstopTime = isLastStint ? carCtx.Param.LastPitstopTime : carCtx.Param.PitstopTime;
 
         // For example, with racetime 3600 and TrackOutTime 20, the exit is at 3580.
-        if (carCtx.Param.PitPosition == ISePitPositionEnum.Near)
+        if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
         {
             // We are already in the pitlane
             pitOutRacetime = racetime - carCtx.Var.TrackOutTime;
         }
-        else if (carCtx.Param.PitPosition == ISePitPositionEnum.Far)
+        else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
         {
             // We are already in the pitlane
             pitOutRacetime = racetime - laptime + globalCtx.Param.PitLaneOutTime;

@@ -167,7 +167,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
             // When the car sits in its box, the lap it will stop on is already counted in
             // CurrentStintLapDoneCount, hence the minus one.
-            if (carCtx.Param.PitPosition == ISePitPositionEnum.Box)
+            if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
             {
                 calcStintTotalLapMin = carCtx.Var.CurrentStintLapDoneCount;
                 ret = realLapCount + carCtx.Var.CurrentStintLapDoneCount - 1;
@@ -233,11 +233,11 @@ namespace LorroRix.StrategyEngine.Endurance
                 double pitStopTime;
                 switch (carCtx.Param.PitPosition)
                 {
-                    case ISePitPositionEnum.Box:
+                    case ISePitPositionEnum.PIT_OUT:
                         pitStopTime = 0.0;
                         break;
 
-                    case ISePitPositionEnum.DriveThrough:
+                    case ISePitPositionEnum.PIT_IN:
                         pitStopTime = globalCtx.Param.PitLaneOutTime;
                         break;
 

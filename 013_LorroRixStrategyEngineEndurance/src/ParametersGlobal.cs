@@ -27,9 +27,9 @@ namespace LorroRix.StrategyEngine.Endurance
             // The session and track below are used without a null check, so both must exist.
             RaceType = sessionContext.DurationType;
             // A distance race uses 600000 s as its duration, so the time limit never binds first.
-            RaceDuration = sessionContext.DurationType == ISeDurationTypeEnum.DISTANCE ? 600 * 1000 : sessionContext.SessionDuration;
+            RaceDuration = sessionContext.DurationType == ISeDurationTypeEnum.Distance ? 600 * 1000 : sessionContext.SessionDuration;
             // A timed race uses 10000 laps, so the lap limit never binds first.
-            RaceLapCount = sessionContext.DurationType == ISeDurationTypeEnum.TIME ? 10000 : sessionContext.SessionDistance;
+            RaceLapCount = sessionContext.DurationType == ISeDurationTypeEnum.Duration ? 10000 : sessionContext.SessionDistance;
 
             TrackLenght = trackContext.Length;
             TrackLapTime = trackContext.Laptime;

@@ -695,7 +695,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
             if (ses.SessionDuration <= 0)
             {
-                if (type == ISeDurationTypeEnum.Time || type == ISeDurationTypeEnum.TimeAndDistance)
+                if (type == ISeDurationTypeEnum.Duration || type == ISeDurationTypeEnum.Both)
                 {
                     base.Logger.Warn("The race duration is not set in LorroRix");
                     return false;
@@ -704,7 +704,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
             if (ses.SessionDistance <= 0)
             {
-                if (type == ISeDurationTypeEnum.Distance || type == ISeDurationTypeEnum.TimeAndDistance)
+                if (type == ISeDurationTypeEnum.Distance || type == ISeDurationTypeEnum.Both)
                 {
                     base.Logger.Warn("The number of lap of the race is not set in LorroRix");
                     return false;

@@ -57,31 +57,31 @@ internal static class CustomItems
         // Positionally, "0" is the display format, the text lands in defaultStringValue and 10 in
         // defaultNumberValue. Because the field is Double, AddField ignores the text, so the
         // default is 10 laps shown with no decimals.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapsForTimeWindow, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.EngineProject, "0", "Parameters not defined", 10);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapsForTimeWindow, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", 10);
         // This default of 0.05 is shown with the "0.00" format. The Global view labels it as lying
         // in ]0;1] and as a percentage of LapTimeRef.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.DeltaOfLapTimeRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.EngineProject, "0.00", "Parameters not defined", 0.05);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WeightEffect, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.EngineProject, "0.000", "Parameters not defined", 0.0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.DeltaOfLapTimeRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.00", "Parameters not defined", 0.05);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WeightEffect, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.000", "Parameters not defined", 0.0);
         // This is a global default of 2 stints. Each car's Auto and Manual counterparts are
         // created further down as CarCustom fields with a default of 0.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.EngineProject, "0", "Parameters not defined", 2.0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.EngineProject, "0.00", "Parameters not defined", 0.0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", 2.0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.00", "Parameters not defined", 0.0);
 
         // In the C# string "\\:" becomes "\:", which escapes the separator so the format engine
         // prints it literally. The same applies to "\\." before the milliseconds.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.EngineProjectComputed, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.EngineProjectComputed, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.Session, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.Session, "HH\\:mm\\:ss", defaultTimespanValue: 0);
         // This is a String field, so any format argument would be ignored. "-" is shown until a
         // value is computed.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceLapCount, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.EngineProjectComputed, defaultStringValue: "-");
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.RaceLapCount, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.Session, defaultStringValue: "-");
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.RaceType, 
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.EngineProjectComputed, 
+            ISeCustomFieldParentTypeEnum.Session, 
             defaultStringValue: "-");
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerCarNumber, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.EngineProjectComputed, defaultStringValue: "-");
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerEndRacetime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.EngineProjectComputed, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerEndLapCount, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.EngineProjectComputed, defaultStringValue: "-");
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerCarNumber, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.Session, defaultStringValue: "-");
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerEndRacetime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.Session, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WinnerEndLapCount, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.Session, defaultStringValue: "-");
 
         #endregion
 
@@ -91,143 +91,143 @@ internal static class CustomItems
 
         // No default is passed, so the String default "Parameters not defined" from AddField's
         // signature is stored.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CarNb, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintLapCount, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintEndLapNumber, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.SlackTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CarPosition, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.EndLapCount, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.EndTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Sequence, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CarNb, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintLapCount, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CurrentStintEndLapNumber, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.SlackTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.CarPosition, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.EndLapCount, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.EndTime, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Sequence, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.LapsSummary,
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.CarCustom);
+            ISeCustomFieldParentTypeEnum.CarSession);
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.DurationSummary,
             ISeCustomFieldValueTypeEnum.String, 
-            ISeCustomFieldParentTypeEnum.CarCustom);
+            ISeCustomFieldParentTypeEnum.CarSession);
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.Driver1Name, 
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime1, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime1, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+            ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime1, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime1, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.Driver2Name, 
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime2, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime2, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+            ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime2, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime2, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
         AddField(eventId, customFieldsProxy, fields,
             CustomFieldNames.Driver3Name, 
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime3, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime3, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+            ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime3, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime3, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
         AddField(eventId, customFieldsProxy, fields, 
             CustomFieldNames.Driver4Name, 
             ISeCustomFieldValueTypeEnum.String,
-            ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime4, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime4, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+            ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4Laps, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.ActualDriveTime4, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TotalDriveTime4, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.000", defaultNumberValue: 0);
 
         // The default string must be one of EnumValues. "Auto" is in the two-item list {Auto,
         // Manual}. Driver pace and stint choices have no Default option because no Ref field is
         // created for them.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1PaceChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2PaceChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3PaceChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4PaceChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver1StintsChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver2StintsChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver3StintsChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.Driver4StintsChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeRef, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeAuto, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "mm\\:ss\\.fff", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeManual, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeRef, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeAuto, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "mm\\:ss\\.fff", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeManual, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "mm\\:ss\\.fff", defaultTimespanValue: 0);
         // This list has three items, Auto, Default and Manual. Default matches the Ref field that
         // the Car Analysis view shows in its "Default" column.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapTimeChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintLapCountChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
         // No choice field is created for fuel stint duration, so the Car Analysis view leaves the
         // Choice column empty on this row.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationRef, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationAuto, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationManual, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationRef, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationAuto, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelStintDurationManual, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.FuelPitStopChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintLapCountManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresPitStopManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopRef, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopAuto, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopManual, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0.00", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopChoice, ISeCustomFieldValueTypeEnum.Enum, ISeCustomFieldParentTypeEnum.CarCustom, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopAuto, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopManual, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0.00", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastPitStopChoice, ISeCustomFieldValueTypeEnum.Enumeration, ISeCustomFieldParentTypeEnum.CarSession, defaultStringValue: autoComboboxValue, EnumValue: new() { autoComboboxValue, defaultComboboxValue, manualComboboxValue });
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastStintLapCount, ISeCustomFieldValueTypeEnum.Double, ISeCustomFieldParentTypeEnum.CarCustom, "0", defaultNumberValue: 0);
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastStintDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarCustom, "HH\\:mm\\:ss", defaultTimespanValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastStintLapCount, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.CarSession, "0", defaultNumberValue: 0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LastStintDuration, ISeCustomFieldValueTypeEnum.Timespan, ISeCustomFieldParentTypeEnum.CarSession, "HH\\:mm\\:ss", defaultTimespanValue: 0);
 
         #endregion
 
         #region Car Analysis-Parameters
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresDegradation, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresDegradation, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
 
         #endregion
 
         #region Car Analysis-Stats
 
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TrackEvolution, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarCustom);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TrackEvolution, ISeCustomFieldValueTypeEnum.String, ISeCustomFieldParentTypeEnum.CarSession);
 
         #endregion
 
@@ -265,7 +265,7 @@ internal static class CustomItems
             case ISeCustomFieldValueTypeEnum.String: // String
                 field.DefaultStringValue = defaultStringValue;
                 break;
-            case ISeCustomFieldValueTypeEnum.Double: // Double
+            case ISeCustomFieldValueTypeEnum.Number: // Double
                 field.DefaultNumberValue = defaultNumberValue;
                 field.DisplayFormat = displayFormat;
                 break;
@@ -273,7 +273,7 @@ internal static class CustomItems
                 field.DefaultTimespanValue = defaultTimespanValue;
                 field.DisplayFormat = displayFormat;
                 break;
-            case ISeCustomFieldValueTypeEnum.Enum: // Enum
+            case ISeCustomFieldValueTypeEnum.Enumeration: // Enum
                 // The list is assigned as passed. Each call site builds a new list, so no two
                 // fields share one.
                 field.EnumValues = EnumValue;
@@ -335,14 +335,14 @@ internal static class CustomItems
         Lb = CreateLabel(customViewsProxy, "Race Lap Count", 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId3 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.RaceLapCount);
-        var cF3 = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.String, fieldId3, 180,
+        var cF3 = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId3, 180,
             startY, colX1, rowY);
         customView.AddDisplayFieldInformation(cF3);
 
         Lb = CreateLabel(customViewsProxy, "Race Type", 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId4 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.RaceType);
-        var cF4 = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.String, fieldId4, 180,
+        var cF4 = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId4, 180,
             startY, colX1, rowY);
         customView.AddDisplayFieldInformation(cF4);
 
@@ -354,7 +354,7 @@ internal static class CustomItems
         Lb = CreateLabel(customViewsProxy, "Winner Car Number", 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId5 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.WinnerCarNumber);
-        var cF5 = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId5, 180, startY, colX1,
+        var cF5 = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId5, 180, startY, colX1,
             rowY);
         customView.AddDisplayFieldInformation(cF5);
 
@@ -368,7 +368,7 @@ internal static class CustomItems
         Lb = CreateLabel(customViewsProxy, "Winner End Lap Count", 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId7 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.WinnerEndLapCount);
-        var cF7 = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId7, 180, startY, colX1,
+        var cF7 = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId7, 180, startY, colX1,
             rowY);
         customView.AddDisplayFieldInformation(cF7);
 
@@ -381,7 +381,7 @@ internal static class CustomItems
         long fieldId8 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LapsForTimeWindow);
         // Global parameters are narrowed to colX1 - 45 = 55 px, which leaves room for the unit
         // label at x 240.
-        var cF8 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId8, 180, startY,
+        var cF8 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId8, 180, startY,
             colX1 - 45, rowY);
         customView.AddDisplayFieldInformation(cF8);
 
@@ -394,7 +394,7 @@ internal static class CustomItems
         Lb = CreateLabel(customViewsProxy, "Delta of LapTimeRef", 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId9 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.DeltaOfLapTimeRef);
-        var cF9 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId9, 180, startY,
+        var cF9 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId9, 180, startY,
             colX1 - 45, rowY);
         customView.AddDisplayFieldInformation(cF9);
         customView.AddDisplayFieldInformation(cF9);
@@ -410,7 +410,7 @@ internal static class CustomItems
         Lb = CreateLabel(customViewsProxy, "Weight Effect", 10, startY = startY + rowY + 15, colX2, rowY);
         customView.AddDisplayLabelInformation(Lb);
         long fieldId10 = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.WeightEffect);
-        var cF10 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId10, 180, startY,
+        var cF10 = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId10, 180, startY,
             colX1 - 45, rowY);
         customView.AddDisplayFieldInformation(cF10);
         customView.AddDisplayFieldInformation(cF10);
@@ -476,7 +476,7 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LapTimeChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // The dashed label is a visual separator that takes up one full row.
@@ -488,22 +488,22 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelStintLapCountRef);
-        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelStintLapCountAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelStintLapCountManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "laps", 347, startY, 35, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelStintLapCountChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Fuel Stint Duration", 10, startY = startY + rowY, 125, rowY);
@@ -530,22 +530,22 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelPitStopRef);
-        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelPitStopAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelPitStopManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "(s)", 347, startY, 35, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.FuelPitStopChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "--------------------------------------------------------------------------", 10, startY = startY + rowY, 440, rowY);
@@ -558,37 +558,37 @@ internal static class CustomItems
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintsCountRef);
         // TyresStintsCountRef is an EngineProject-level parameter, so it gets the global-parameter
         // style. The same applies to TyresChangeTimeRef below.
-        cF = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintsCountAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintsCountManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "stints", 347, startY, 35, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintsCountChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Tyres Stint Lap Count", 10, startY = startY + rowY, 125, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintLapCountRef);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintLapCountAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresStintLapCountManual);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "laps", 347, startY, 35, rowY);
@@ -598,37 +598,37 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresChangeTimeRef);
-        cF = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldGlobalParam(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresChangeTimeAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresChangeTimeManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "(s)", 347, startY, 35, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresChangeTimeChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Pitstop Fuel + Tyres", 10, startY = startY + rowY, 125, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresPitStopRef);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresPitStopAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresPitStopManual);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "(s)", 347, startY, 35, rowY);
@@ -642,7 +642,7 @@ internal static class CustomItems
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LastStintLapCount);
         // The last-stint rows fill only the Auto column at x 210.
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "laps", 347, startY, 35, rowY);
@@ -662,22 +662,22 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LastPitStopRef);
-        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 140, startY, colX2, rowY);
+        cF = CreateFieldParamLorroRix(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 140, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LastPitStopAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 210, startY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 210, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LastPitStopManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 280, startY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 280, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "(s)", 347, startY, 35, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LastPitStopChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, 385, startY, colX2, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, 385, startY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "--------------------------------------------------------------------------", 10, startY = startY + rowY, 440, rowY);
@@ -693,21 +693,21 @@ internal static class CustomItems
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Sequence);
         // The Sequence, Laps and Duration rows are 200 px wide starting at x 70, so they end at x
         // 270. That is left of the End Lap block at x 285.
-        cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, 70, startY, 200, rowY);
+        cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, 70, startY, 200, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Laps", 10, startY = startY + rowY, colX1 - 50, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.LapsSummary);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, 70, startY, 200, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, 70, startY, 200, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Duration", 10, startY = startY + rowY, colX1 - 50, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.DurationSummary);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, 70, startY, 200, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, 70, startY, 200, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // This moves back three rows so that the End Lap block starts level with Sequence. For
@@ -724,7 +724,7 @@ internal static class CustomItems
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.EndLapCount);
         // The three value widths differ (50, 80, 70) to fit a lap count, an HH:mm:ss.fff time and
         // an mm:ss.fff time.
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, 370, startY, 50, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 370, startY, 50, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "End Race Time", 285, startY = startY + rowY, colX1 - 20, rowY);
@@ -773,19 +773,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         long fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1Name);
-        ISeDisplayFieldInformation cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        ISeDisplayFieldInformation cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // The top header line sits at a fixed y of 2, and the second header line at rowY (18),
@@ -799,19 +799,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1PaceAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2PaceAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3PaceAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4PaceAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c2 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Laps", c3 + 10, 2, colX2 + 10, rowY);
@@ -821,19 +821,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1Laps);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2Laps);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3Laps);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4Laps);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c3 + 10, startY = startY + rowY, colX2 + 10, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, manualComboboxValue, c4 + 10, 2, colX2, rowY);
@@ -843,19 +843,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1PaceManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2PaceManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3PaceManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4PaceManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY = startY + rowY, colX2, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // After the fourth manual row startY is 90. Subtracting 4 * rowY brings it back to 18, so
@@ -864,19 +864,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1PaceChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2PaceChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3PaceChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4PaceChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY = startY + rowY, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // The separator lands at y 108, one row below the fourth driver.
@@ -888,19 +888,19 @@ internal static class CustomItems
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4Name);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.String, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.StringSingle, fieldId, c1 + 10, startY = startY + rowY, 100, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         // Offsets are relative to the last name row, 216. Here 216 - 90 + 2 gives 128, and the "+
@@ -966,54 +966,54 @@ internal static class CustomItems
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1StintsAuto);
         // Stint counts are 30 px wide (colX2 - 30) so that Auto at 240 and Manual at 270 fit side
         // by side before Choice at 310.
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY - 5 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY - 5 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2StintsAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY - 4 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY - 4 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3StintsAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY - 3 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY - 3 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4StintsAuto);
-        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 10, startY - 2 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldAuto(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 10, startY - 2 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1StintsManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 40, startY - 5 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 40, startY - 5 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2StintsManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 40, startY - 4 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 40, startY - 4 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3StintsManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 40, startY - 3 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 40, startY - 3 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4StintsManual);
-        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Double, fieldId, c4 + 40, startY - 2 * rowY + 36, colX2 - 30, rowY);
+        cF = CreateFieldManual(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, c4 + 40, startY - 2 * rowY + 36, colX2 - 30, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         label = CreateLabel(customViewsProxy, "Choice", c4 + 80, startY - 5 * rowY + 18, colX2 + 20, rowY);
         customView.AddDisplayLabelInformation(label);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver1StintsChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY - 5 * rowY + 36, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY - 5 * rowY + 36, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver2StintsChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY - 4 * rowY + 36, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY - 4 * rowY + 36, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver3StintsChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY - 3 * rowY + 36, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY - 3 * rowY + 36, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
 
         fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.Driver4StintsChoice);
-        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Enum, fieldId, c4 + 80, startY - 2 * rowY + 36, colX2 + 5, rowY);
+        cF = CreateFieldChoice(customViewsProxy, ISeViewItemTypeEnum.Combobox, fieldId, c4 + 80, startY - 2 * rowY + 36, colX2 + 5, rowY);
         customView.AddDisplayFieldInformation(cF);
         return customView;
     }
@@ -1035,7 +1035,7 @@ internal static class CustomItems
         long fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresDegradation);
         // A single large cell at (10, 10) fills the view. The Track view uses the same layout with
         // a taller 350 px cell.
-        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Integer, fieldId, 10, 10, 200, 200);
+        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 10, 10, 200, 200);
         customView.AddDisplayFieldInformation(cF);
 
         return customView;
@@ -1054,7 +1054,7 @@ internal static class CustomItems
         customView.Name = CustomViewNames.TrackAnalysis;
 
         long fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TrackEvolution);
-        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Integer, fieldId, 10, 10, 200, 350);
+        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 10, 10, 200, 350);
         customView.AddDisplayFieldInformation(cF);
 
         return customView;

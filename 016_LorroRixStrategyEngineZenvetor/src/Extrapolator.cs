@@ -40,7 +40,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     double currentInRacetime = carCtx.Var.LastInRacetime;
                     bool containsLastOutLap = carCtx.Var.IsLastStintStarted;
                     bool hasCarRetired = carCtx.Var.LastLapRacetime >= globalCtx.RaceDuration || carCtx.Var.LastLapNumber >= globalCtx.Param.RaceLapCount;
-                    bool hasProcessedOutLap = carCtx.Param.PitPosition == ISePitPositionEnum.FixedTime ? carCtx.Var.CurrentStintLapDoneCount >= 0 : carCtx.Var.CurrentStintLapDoneCount > 0;
+                    bool hasProcessedOutLap = carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT ? carCtx.Var.CurrentStintLapDoneCount >= 0 : carCtx.Var.CurrentStintLapDoneCount > 0;
                     // The result is true only when no pit stop has been done yet.
                     bool hasPitted = currentNbPitstop == 0;
                     int lastTyresChangeStintNb = carCtx.Var.LastTyresPitStopStint;
@@ -149,7 +149,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                 {
                     lastTyresChangeStintNb = nbPitstop;
                 }
-                bool isFixedPitPosition = carCtx.Param.PitPosition == ISePitPositionEnum.FixedTime;
+                bool isFixedPitPosition = carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT;
                 bool containsLastOutLap2 = containsLastOutLap;
                 lapNumber++;
                 int k = lapNumber;
@@ -238,13 +238,13 @@ namespace LorroRix.StrategyEngine.Zenvetor
         {
             double pitInTime;
             double pitStopDuration = GetPitStop(carCtx, isLastStint, isTyresPitStop);
-            if (carCtx.Param.PitPosition == ISePitPositionEnum.FixedTime)
+            if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
             {
                 // For fixed-time pitting, the pit-in time is worked back from the lap end:
                 // track-out time, stop duration and pit-lane time are subtracted.
                 pitInTime = racetime - carCtx.Var.TrackOutTime - pitStopDuration - globalCtx.Param.PitlaneTime;
             }
-            else if (carCtx.Param.PitPosition == ISePitPositionEnum.PitWidening)
+            else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
             {
                 pitInTime = racetime - pitStopDuration - globalCtx.Param.PitLaneInTime;
             }
@@ -267,11 +267,11 @@ namespace LorroRix.StrategyEngine.Zenvetor
             double pitOutTime;
             double pitStopDuration = GetPitStop(carCtx, isLastStint, isTyresPitStop);
 
-            if (carCtx.Param.PitPosition == ISePitPositionEnum.FixedTime)
+            if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT)
             {
                 pitOutTime = racetime - carCtx.Var.TrackOutTime; // retrieve the track out time on the new tyres
             }
-            else if (carCtx.Param.PitPosition == ISePitPositionEnum.PitWidening)
+            else if (carCtx.Param.PitPosition == ISePitPositionEnum.PIT_IN)
             {
                 pitOutTime = racetime - laptime + globalCtx.Param.PitLaneOutTime; // Subtract inlap time and add pit lane out time
             }

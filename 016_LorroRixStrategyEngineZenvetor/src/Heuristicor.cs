@@ -251,7 +251,7 @@ internal static class Heuristicor
         {
             // A fresh full stint has both an out lap and an in lap. When the pit is not InAndOut
             // these are separate laps, so one fewer normal lap is counted than with InAndOut.
-            if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+            if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
             {
                 cs = (carCtx.Var.CurrentStintTotalLapCount - 1) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
             }
@@ -260,7 +260,7 @@ internal static class Heuristicor
                 cs = (carCtx.Var.CurrentStintTotalLapCount - 2) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
             }
         }
-        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             cs = (carCtx.Var.CurrentStintTotalLapCount - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
         }

@@ -200,7 +200,7 @@ internal static class ParamCalculator
         double ret;
         // With InAndOut the in and out laps are one lap, so one lap is removed. Otherwise two laps
         // are removed. The result is clamped at zero.
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = (carCtx.Var.FuelStintLapCountAuto - 1) * carCtx.Var.LapTime + pitLaneOut + pitLaneIn;
         }
@@ -217,7 +217,7 @@ internal static class ParamCalculator
         double pitLaneOut = globalCtx.Param.RatioOut * lapTimeMean - globalCtx.Param.PitLaneOutTime;
         double pitLaneIn = globalCtx.Param.RatioIn * lapTimeMean - globalCtx.Param.PitLaneInTime;
         double ret;
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = (carCtx.Param.FuelStintLapCountRef - 1) * lapTimeMean + pitLaneOut + pitLaneIn;
         }
@@ -234,7 +234,7 @@ internal static class ParamCalculator
         double pitLaneOut = globalCtx.Param.RatioOut * lapTimeMean - globalCtx.Param.PitLaneOutTime;
         double pitLaneIn = globalCtx.Param.RatioIn * lapTimeMean - globalCtx.Param.PitLaneInTime;
         double ret;
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = (carCtx.Param.FuelStintLapCountManual - 1) * lapTimeMean + pitLaneOut + pitLaneIn;
         }
@@ -323,7 +323,7 @@ internal static class ParamCalculator
     {
         double lapTimeMean = MeanLapTime(carCtx);
         double ret;
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = (carCtx.Var.FullStintLapCount - 1) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime;
         }
@@ -383,11 +383,11 @@ internal static class ParamCalculator
         // Pit time is placed by where the stop sits: in InAndOut the in and out laps are one lap
         // holding everything, in InOnly the stop is on the in lap, and otherwise it is on the out
         // lap.
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = carCtx.Var.TrackInTime + globalCtx.Param.PitlaneTime + carCtx.Var.TrackOutTime + pitTime;
         }
-        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InOnly)
+        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_IN)
         {
             ret = carCtx.Var.TrackInTime + globalCtx.Param.PitLaneInTime + pitTime;
         }
@@ -403,11 +403,11 @@ internal static class ParamCalculator
         double pitTime = GetPitTime(carCtx, pitType);
 
         double ret;
-        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InAndOut)
+        if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
             ret = carCtx.Var.TrackInTime + globalCtx.Param.PitlaneTime + carCtx.Var.TrackOutTime + pitTime;
         }
-        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.InOnly)
+        else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_IN)
         {
             ret = globalCtx.Param.PitLaneOutTime + carCtx.Var.TrackOutTime;
         }

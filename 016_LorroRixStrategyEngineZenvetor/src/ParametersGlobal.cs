@@ -29,7 +29,7 @@ internal class ParametersGlobal
         // A distance race has no duration, so a large fixed duration stands in; likewise a time
         // race gets 10000 laps, so neither limit binds before the real one.
         RaceDuration = (se.DurationType == ISeDurationTypeEnum.Distance) ? 600000 : se.SessionDuration;
-        RaceLapCount = (se.DurationType == ISeDurationTypeEnum.Time) ? 10000 : se.SessionDistance;
+        RaceLapCount = (se.DurationType == ISeDurationTypeEnum.Duration) ? 10000 : se.SessionDistance;
 
         // Throws if there is no track.
         TrackLenght = tr.Length;

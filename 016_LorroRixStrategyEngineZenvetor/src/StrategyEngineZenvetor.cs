@@ -923,7 +923,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
             // Laps only the lap count.
             if (ses.SessionDuration <= 0)
             {
-                if (durationMode == ISeDurationTypeEnum.Time || durationMode == ISeDurationTypeEnum.TimeOrLaps)
+                if (durationMode == ISeDurationTypeEnum.Duration || durationMode == ISeDurationTypeEnum.Both)
                 {
                     Logger.Warn("The race duration is not set in LorroRix");
                     return false;
@@ -932,7 +932,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
 
             if (ses.SessionDistance <= 0)
             {
-                if (durationMode == ISeDurationTypeEnum.Laps || durationMode == ISeDurationTypeEnum.TimeOrLaps)
+                if (durationMode == ISeDurationTypeEnum.Distance || durationMode == ISeDurationTypeEnum.Both)
                 {
                     Logger.Warn("The number of lap of the race is not set in LorroRix");
                     return false;

@@ -268,7 +268,7 @@ public abstract class StrategyEngineBase : IDisposable
 
     }
 
-    protected ISeDisplayFieldInformation CreateField(long fieldId = 0, int x = 0, int y = 0, int width = 100, int height = 22, ISeViewItemTypeEnum type = ISeViewItemTypeEnum.Field)
+    protected ISeDisplayFieldInformation CreateField(long fieldId = 0, int x = 0, int y = 0, int width = 100, int height = 22, ISeViewItemTypeEnum type = ISeViewItemTypeEnum.StringSingle)
     {
         var field = this.CustomViewsProxy.CreateDisplayFieldInformation();
         field.LocationX = x;

@@ -112,7 +112,7 @@ public class AtomMvpTests
         var manager = MvpMsgManager.Instance;
         manager.Subscribe(message, new Subscriber("after", log), MsgPriority.After);
         manager.Subscribe(message, new Subscriber("normal", log), MsgPriority.Normal);
-        manager.Subscribe(message, new Subscriber("high", log), MsgPriority.High);
+        manager.Subscribe(message, new Subscriber("high", log), MsgPriority.Before);
         manager.Subscribe(message, new Subscriber("major", log), MsgPriority.Major);
         manager.Subscribe("Other" + Guid.NewGuid(), new Subscriber("other", log), MsgPriority.Normal);
 

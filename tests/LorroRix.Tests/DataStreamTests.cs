@@ -49,7 +49,7 @@ public class DataStreamTests
 
         var items = fifos.TakeRaceItems().ToList();
         Assert.Equal(2, items.Count);
-        Assert.Equal((ItemType.Start, 1714557600000L, 0d), (items[0].ItemType, items[0].PassingTime, items[0].RaceTime));
+        Assert.Equal((ItemType.RaceStart, 1714557600000L, 0d), (items[0].ItemType, items[0].PassingTime, items[0].RaceTime));
         Assert.Equal((ItemType.FullCourseYellow, 60000d, "3"), (items[1].ItemType, items[1].RaceTime, items[1].SectorId));
         var message = Assert.Single(fifos.TakeRaceMessages());
         Assert.Equal(("CAR 7 PENALTY", 70000d), (message.Message, message.RaceTime));

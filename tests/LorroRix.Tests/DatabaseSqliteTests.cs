@@ -48,7 +48,7 @@ public class DatabaseSqliteTests : IDisposable
     private static LapTime Lap(long sessionId, int number, double time) => new()
     {
         SessionId = sessionId, CarId = 7, LapNumber = number, Laptime = time, IsUsed = true,
-        LapType = LapType.Normal, TimeType = TimeType.RegularLap, PassingTime = number * 100_000, RaceTime = number * 100,
+        LapType = LapType.Normal, TimeType = TimeType.FL, PassingTime = number * 100_000, RaceTime = number * 100,
     };
 
     [Fact]
@@ -74,7 +74,7 @@ public class DatabaseSqliteTests : IDisposable
         _times.SetLapTimes(new[] { Lap(session.Id, 4, 120), Lap(session.Id, 5, 95) }, fromDataStream: true);
 
         var laps = _times.GetAllLapTimeBySession(session.Id).OrderBy(l => l.LapNumber).ToArray();
-        Assert.Equal((false, LapType.In, TimeType.PitLap), (laps[0].IsUsed, laps[0].LapType, laps[0].TimeType));
+        Assert.Equal((false, LapType.In, TimeType.FLBox), (laps[0].IsUsed, laps[0].LapType, laps[0].TimeType));
         Assert.Equal((true, LapType.Normal), (laps[1].IsUsed, laps[1].LapType));
     }
 

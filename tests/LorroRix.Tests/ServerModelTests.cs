@@ -80,7 +80,7 @@ public class ServerModelTests
         Channel<IMessage> Subscribe(Guid id)
         {
             var ch = Channel.CreateUnbounded<IMessage>();
-            broadcaster.SubscribeClient(new BroadcastClientInfo<IMessage>(new ClientInfo(null, "1", id, "client", "pilot", DateTime.Now, "pilot", "host", ClientInfoCategory.Standard), ch.Writer));
+            broadcaster.SubscribeClient(new BroadcastClientInfo<IMessage>(new ClientInfo(null, "1", id, "client", "pilot", DateTime.Now, "pilot", "host", ClientInfoCategory.Client), ch.Writer));
             return ch;
         }
         var (idA, idB) = (Guid.NewGuid(), Guid.NewGuid());

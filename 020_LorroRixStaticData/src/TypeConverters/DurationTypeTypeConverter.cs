@@ -51,16 +51,15 @@ namespace LorroRix.StaticData.TypeConverters
                                     object value,
                                     Type destinationType)
         {
-            // Looks up the fields that hold this value; the enum gives some values several names,
-            // so the Display name is taken from the one that has it. An undefined value such as 3
-            // has no field.
+            // Looks up the field whose name matches value.ToString(). A combined or undefined
+            // value such as 3 has no such field.
             if (destinationType == typeof(string))
             {
                 // Get the name from the Display attribute.
 
-                DisplayAttribute[] attributes = value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static).
-                          Where(f => Equals(f.GetValue(null), value)).
-                          SelectMany(f => (DisplayAttribute[])f.GetCustomAttributes(typeof(DisplayAttribute), false)).ToArray();
+                DisplayAttribute[] attributes = (DisplayAttribute[])value.GetType().
+                          GetField(value.ToString()).
+                          GetCustomAttributes(typeof(DisplayAttribute), false);
 
                 // A member without a Display attribute falls back to its identifier, for example
                 // Not_Defined.

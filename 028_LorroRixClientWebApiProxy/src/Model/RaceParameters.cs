@@ -503,7 +503,7 @@ namespace LorroRix.Client.WebApiProxy.Model
             LapTimeRefSourceEnum.Car => ISeParameterSourceEnum.Car,
             LapTimeRefSourceEnum.Class => ISeParameterSourceEnum.Class,
             LapTimeRefSourceEnum.Track => ISeParameterSourceEnum.Track,
-            _ => ISeParameterSourceEnum.None
+            _ => ISeParameterSourceEnum.NotDefined
         };
 
         /// <summary>
