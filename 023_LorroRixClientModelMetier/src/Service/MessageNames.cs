@@ -122,8 +122,8 @@ public static class MessageLorroRixString
 	public const string MvpMsgCurrentFlagChanged = nameof(MvpMsgCurrentFlagChanged);
 	public const string WcfMsgDeleteAllRaceItems = nameof(WcfMsgDeleteAllRaceItems);
 	public const string WcfMsgDeleteAllRaceItemsBefore = nameof(WcfMsgDeleteAllRaceItemsBefore);
-	public const string WcfMsgDeleteRaceItems = nameof(WcfMsgDeleteRaceItems);
-	public const string WcfMsgSetRaceItems = nameof(WcfMsgSetRaceItems);
+	public const string WcfMsgDeleteRaceItems = LorroRixClientModel.EndOfDeleteRaceItems;
+	public const string WcfMsgSetRaceItems = ServiceMsg.MsgRaceItems;
 }
 public static class InstantSpeedMsg
 {

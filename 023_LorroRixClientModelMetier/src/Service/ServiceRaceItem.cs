@@ -35,6 +35,18 @@ namespace LorroRix.Client.ModelMetier.Service
 
 		#region Constructors
 
+		public ServiceRaceItem() : base()
+		{
+			// The item types that decide the current flag (see GetCurrentFlagRaceItem).
+			_flags = new[] { ItemType.ActiveSession, ItemType.RaceStart, ItemType.RaceRestart, ItemType.GreenFlag, ItemType.FullCourseYellow,
+				ItemType.Code60, ItemType.YellowFlag, ItemType.SlowZone, ItemType.White, ItemType.RedFlag, ItemType.SafetyCar };
+			_timToUpdateItem = new System.Timers.Timer(1000);
+			_timToUpdateItem.Elapsed += TimToUpdateItemElapsed;
+
+			SubscribeMvpMsg(MessageLorroRixString.WcfMsgSetRaceItems);
+			SubscribeMvpMsg(MessageLorroRixString.WcfMsgDeleteRaceItems);
+		}
+
 		#endregion
 
 		#region Properties
