@@ -128,7 +128,7 @@ public static class ModuleMessages
 {
 	public const string ShowAboutViewFromMainView = Atom.Mvp.MvpLabelView.About,
 		ShowConnectedClientsViewFromMainView = Atom.Mvp.MvpLabelView.ClientConnected,
-		ShowLicenseViewFromMainView = nameof(ShowLicenseViewFromMainView),
+		ShowLicenseViewFromMainView = Atom.Mvp.MvpLabelView.Security,
 		ShowServerConfigViewFromMainView = StaticData.LabelView.ViewEditServerConfig;
 }
 public static class MsgBroker
