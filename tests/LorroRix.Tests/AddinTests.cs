@@ -76,10 +76,7 @@ public class AddinTests
 
         public LocalWebApi(Func<string, string> answer)
         {
-            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            Port = TestPorts.Free();
             _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
             _listener.Prefixes.Add($"http://localhost:{Port}/");
             _listener.Start();

@@ -127,10 +127,7 @@ public class DataStreamTests
     [Fact]
     public async Task AlKamelV2_replay_through_tcp_timing_server_reaches_the_live_stream()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        int port = TestPorts.Free();
         var config = new AlKamelV2Config { ServerHostName = "127.0.0.1", ServerPortNumber = port, DisableSSL = true, LogPath = Path.Combine(Path.GetTempPath(), "lorrorix-tests") };
         var session = new Session { Id = 2, Name = "Race" };
         var replayer = new ReplayerFactory().CreateReplayerWithServer(EDataStream.AlKamelV2, config, Ev, session, null, Guid.NewGuid(), Model());

@@ -66,15 +66,6 @@ public class PilotClientAuthentication(IGrpcClientFactory factory) : ClientAuthe
 
 public class NetworkTests
 {
-    private static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
-
     public class PingStartup : WebApiStartupBase
     {
         public PingStartup() : base("Ping", null) { }
@@ -97,7 +88,7 @@ public class NetworkTests
         var host = new PingHost();
         var started = new TaskCompletionSource();
         host.AfterStarting = () => started.TrySetResult();
-        host.Start(FreePort(), "127.0.0.1");
+        host.Start(TestPorts.Free(), "127.0.0.1");
         try
         {
             await started.Task.WaitAsync(TimeSpan.FromSeconds(30));
@@ -116,7 +107,7 @@ public class NetworkTests
     [Fact]
     public async Task Grpc_ClientAuthenticatesToServerAndGetsToken_WrongPasswordRefused()
     {
-        int port = FreePort();
+        int port = TestPorts.Free();
         var authent = new PilotAuthentService();
         var container = new WindsorContainer();
         container.Register(Component.For<IAuthentService>().Instance(authent));

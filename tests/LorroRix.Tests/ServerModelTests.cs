@@ -44,7 +44,7 @@ public class ServerModelTests
         Assert.Contains("No valid licence", refused.ToString());
 
         // The gRPC host built as ServiceHostGrpcServer.StartRpcServer builds it, on the registered components.
-        int port = FreePort();
+        int port = TestPorts.Free();
         var serverContainer = new WindsorContainer();
         mvp.Container.AddChildContainer(serverContainer);
         var host = new GrpcAspNetHostBuilder(new RpcServerConfiguration { ConnectMode = RpcConnectMode.Grpc, UriServer = "127.0.0.1", Port = port },
@@ -97,12 +97,4 @@ public class ServerModelTests
         broadcaster.Dispose();
     }
 
-    private static int FreePort()
-    {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
-    }
 }

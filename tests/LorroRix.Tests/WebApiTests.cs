@@ -79,10 +79,7 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
             kernel.Register(Component.For<ILorroRixClientModel>().Instance(model).Named("Model"));
             kernel.Register(Component.For<IServiceExcelAddin>().Instance(Fake<IServiceExcelAddin>((name, _) => "1.4.2.0")));
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            var port = TestPorts.Free();
 
             using var started = new ManualResetEventSlim();
             _api.AfterStarting = started.Set;
