@@ -1618,7 +1618,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
             if (!_customValues.ContainsKey(value.ParentColumnId))
             {
                 _customValues.Add(value.ParentColumnId, value);
-                result = CustomValuesChangeType.NewValue;
+                result = CustomValuesChangeType.Added;
             }
             else
             {
@@ -1627,7 +1627,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     customValue.Id = value.Id;
                     customValue.Value = value.Value;
-                    result = CustomValuesChangeType.ValueUpdated;
+                    result = CustomValuesChangeType.Modified;
                 }
             }
 

@@ -39,16 +39,13 @@ namespace Atom.Mvp.Wpf.Controls.DataGrid
     }
 
     /// <summary>
-    /// What adding a custom value did to a row. NewValue and ValueUpdated are the same results
-    /// under their other names.
+    /// What adding a custom value did to a row.
     /// </summary>
     public enum CustomValuesChangeType
     {
         None,
         Added,
         Modified,
-        NewValue = Added,
-        ValueUpdated = Modified,
     }
 
     /// <summary>
