@@ -55,7 +55,7 @@ internal static class CustomItems
         #region Global
 
         // Positionally, "0" is the display format, the text lands in defaultStringValue and 10 in
-        // defaultNumberValue. Because the field is Double, AddField ignores the text, so the
+        // defaultNumberValue. Because the field is Number, AddField ignores the text, so the
         // default is 10 laps shown with no decimals.
         AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapsForTimeWindow, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", 10);
         // This default of 0.05 is shown with the "0.00" format. The Global view labels it as lying
@@ -257,15 +257,14 @@ internal static class CustomItems
         field.ParentType = parentType;
 
         // Only the properties that match the value type are set. A display format passed for a
-        // String or Enum field is dropped, and so is a string default passed for a Double or
-        // Timespan field. A value type with no case here, such as Integer, gets no default and no
-        // format.
+        // String or Enumeration field is dropped, and so is a string default passed for a Number or
+        // Timespan field.
         switch (field.ValueType)
         {
             case ISeCustomFieldValueTypeEnum.String: // String
                 field.DefaultStringValue = defaultStringValue;
                 break;
-            case ISeCustomFieldValueTypeEnum.Number: // Double
+            case ISeCustomFieldValueTypeEnum.Number: // Number
                 field.DefaultNumberValue = defaultNumberValue;
                 field.DisplayFormat = displayFormat;
                 break;
@@ -273,7 +272,7 @@ internal static class CustomItems
                 field.DefaultTimespanValue = defaultTimespanValue;
                 field.DisplayFormat = displayFormat;
                 break;
-            case ISeCustomFieldValueTypeEnum.Enumeration: // Enum
+            case ISeCustomFieldValueTypeEnum.Enumeration: // Enumeration
                 // The list is assigned as passed. Each call site builds a new list, so no two
                 // fields share one.
                 field.EnumValues = EnumValue;

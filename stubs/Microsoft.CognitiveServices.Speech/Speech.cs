@@ -1,6 +1,7 @@
 // Stand-in for the Microsoft.CognitiveServices.Speech SDK (cloud speech recognition). No service
-// is reached: recognition plays and hears nothing and reports no result (continuous recognition
-// just stops its session; a single recognition answers NoMatch with no text).
+// is reachable, so every recognition is cancelled with an error (continuous recognition raises
+// Canceled with CancellationReason.Error, then stops its session; a single recognition answers
+// Canceled with no text).
 using Microsoft.CognitiveServices.Speech.Audio;
 
 namespace Microsoft.CognitiveServices.Speech
@@ -50,6 +51,7 @@ namespace Microsoft.CognitiveServices.Speech
 
         public Task StartContinuousRecognitionAsync()
         {
+            Canceled?.Invoke(this, new SpeechRecognitionCanceledEventArgs { Reason = CancellationReason.Error, ErrorDetails = "no speech service reachable" });
             SessionStopped?.Invoke(this, new SessionEventArgs());
             return Task.CompletedTask;
         }
@@ -57,7 +59,7 @@ namespace Microsoft.CognitiveServices.Speech
         public Task StopContinuousRecognitionAsync() => Task.CompletedTask;
 
         public Task<SpeechRecognitionResult> RecognizeOnceAsync() =>
-            Task.FromResult(new SpeechRecognitionResult { Reason = ResultReason.NoMatch, Text = string.Empty });
+            Task.FromResult(new SpeechRecognitionResult { Reason = ResultReason.Canceled, Text = string.Empty });
 
         public void Dispose() { }
     }

@@ -9,9 +9,3 @@ namespace Microsoft.Maps.MapControl.WPF
         public bool Labels { get; }
     }
 }
-
-namespace Microsoft.Maps.MapControl.WPF.Design
-{
-    /// <summary>Converts map mode names from markup; no markup uses it yet.</summary>
-    public class MapModeConverter : System.ComponentModel.TypeConverter { }
-}

@@ -48,6 +48,7 @@ public class AtomNetworkTests
         counter.IncrementRetryCounter();
         Assert.Equal(2, counter.RetryCount);
 
-        Assert.ThrowsAny<Exception>(() => new ServiceFailRetry<UnlicensedModel>());
+        var refused = Assert.Throws<Exception>(() => new ServiceFailRetry<UnlicensedModel>());
+        Assert.Contains("Service instance allowed only from the same assembly or from trusted assembly", refused.Message);
     }
 }

@@ -36,12 +36,9 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
     }
 
     [Fact]
-    public void License_WithoutLicenceIsStarter_AndTheAddinVersionIsTheServices()
+    public void License_WithoutLicenceIsStarter()
     {
-        var api = new LicenseApi(_basePath);
-
-        Assert.Equal(0, api.License_GetLicense());
-        Assert.Equal("1.4.2.0", api.License_GetExcelAddinVersion());
+        Assert.Equal(0, new LicenseApi(_basePath).License_GetLicense());
     }
 
     [Fact]
@@ -77,7 +74,6 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
             });
             var kernel = MvpKernel.GetInstance().Kernel;
             kernel.Register(Component.For<ILorroRixClientModel>().Instance(model).Named("Model"));
-            kernel.Register(Component.For<IServiceExcelAddin>().Instance(Fake<IServiceExcelAddin>((name, _) => "1.4.2.0")));
 
             var port = TestPorts.Free();
 

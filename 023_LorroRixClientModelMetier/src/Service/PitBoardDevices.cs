@@ -1,7 +1,7 @@
-// Atom.IO.PitBoard (pit board device library, not in the first commit; its picture and settings
-// are in 024): the drivers of the two boards the client drives. No board is reachable from this
-// machine and the settings hold no address, so every command fails with LastError set; the
-// picture is still drawn into Image.
+// Stand-in for the pit board device library (Atom.IO.PitBoard, not among the sources; its picture
+// and settings are in 024): the drivers of the two boards the client drives. No board is reachable
+// from this machine and the settings hold no address, so every command fails with LastError set
+// ("no pit board connected"); the picture is still drawn into Image.
 namespace Atom.IO.PitBoard;
 
 public interface IPitBoard

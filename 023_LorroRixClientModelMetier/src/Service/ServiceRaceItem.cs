@@ -229,10 +229,10 @@ namespace LorroRix.Client.ModelMetier.Service
                                sectorIdYellow.Remove(ri.SectorId);
                            }
 
-                           // A Neutralized without SectorId clears every caution. One with a
+                           // A GreenFlag without SectorId clears every caution. One with a
                            // sector only becomes current once no sector is still yellow and
-                           // neither flag is raised, so clearing a sector cannot end a Red, White,
-                           // SafetyCarEnd or FCY period.
+                           // neither flag is raised, so clearing a sector cannot end a RedFlag,
+                           // White, SafetyCar or FCY period.
                            if (velo || (sectorIdYellow.Count == 0 && !flagYellow && !flagFCY))
                            {
                                flagFCY = false;
@@ -243,7 +243,7 @@ namespace LorroRix.Client.ModelMetier.Service
                        case ItemType.FullCourseYellow:
                        case ItemType.Code60:
                            
-                           // FCY items do not replace a Red, White or SafetyCarEnd that is still
+                           // FCY items do not replace a RedFlag, White or SafetyCar that is still
                            // active.
                            if (flagYellow)
                            {
@@ -261,7 +261,7 @@ namespace LorroRix.Client.ModelMetier.Service
                            }
 
                            // The sector is recorded before the item is skipped, so a later
-                           // sectored Neutralized still has to clear it even under FCY or Red.
+                           // sectored GreenFlag still has to clear it even under FCY or RedFlag.
                            if (flagFCY || flagYellow)
                            {
                                continue;
@@ -343,11 +343,11 @@ namespace LorroRix.Client.ModelMetier.Service
 									if (retour.IsYellow && dateTmpYellow > -1)
 									{
 										// A sectored yellow span closes only when its last sector
-										// clears, or on a Neutralized without sector.
+										// clears, or on a GreenFlag without sector.
 										if (velo || sectorIdYellow.Count == 0)
 										{
 											// Share of the window, in percent. Example: window 100
-											// to 300, yellow at 150 and global Neutralized at 200
+											// to 300, yellow at 150 and global GreenFlag at 200
 											// gives (200 - 150) / 200 * 100 = 25.
 											retour.PercentageYellow += (raceItem.PassingTime - dateTmpYellow) / duree * 100;
 											dateTmpYellow = -1;
@@ -363,7 +363,7 @@ namespace LorroRix.Client.ModelMetier.Service
 										}
 									}
 
-									// FCY and safety car spans close only on a Neutralized without
+									// FCY and safety car spans close only on a GreenFlag without
 									// sector.
 									if (retour.IsFCY && dateTmpFCY > -1 && velo)
 									{
@@ -378,7 +378,7 @@ namespace LorroRix.Client.ModelMetier.Service
 									}
 								}
 
-								// Only a Neutralized at or before the window start resets the Is
+								// Only a GreenFlag at or before the window start resets the Is
 								// flags. Inside the window they stay set, so the result reports
 								// any caution that held at some point.
 								if (startPassingTime >= raceItem.PassingTime)
@@ -600,7 +600,7 @@ namespace LorroRix.Client.ModelMetier.Service
 				var sectorIdYellow = new HashSet<string>();
 
 				var retour = new List<RaceItemViewModel>();
-				// The timeline always starts with a Neutralized entry at RaceTime 0 with Id 0,
+				// The timeline always starts with a GreenFlag entry at RaceTime 0 with Id 0,
 				// even when the session has no items.
 				RaceItemViewModel flag = new RaceItemViewModel();
 				flag.BeginUpdate();
@@ -643,9 +643,9 @@ namespace LorroRix.Client.ModelMetier.Service
                                     sectorIdYellow.Remove(raceItem.SectorId);
                                 }
 
-                                // A Neutralized is skipped when the current entry is already
-                                // Neutralized, or when it is sectored while sectors stay yellow or
-                                // a Red, White or SafetyCarEnd is active.
+                                // A GreenFlag is skipped when the current entry is already
+                                // GreenFlag, or when it is sectored while sectors stay yellow or
+                                // a RedFlag, White or SafetyCar is active.
                                 if ((!velo && (sectorIdYellow.Count != 0 || flagYellow)) || flag.ItemType == ItemType.GreenFlag)
                                 {
                                     continue;
@@ -683,14 +683,14 @@ namespace LorroRix.Client.ModelMetier.Service
                                     continue;
                                 }
 
-                                // Yellow and FCY entries never interrupt a Red, SafetyCarEnd or
+                                // Yellow and FCY entries never interrupt a RedFlag, SafetyCar or
                                 // White entry.
                                 if (flag.ItemType == ItemType.RedFlag || flag.ItemType == ItemType.SafetyCar || flag.ItemType == ItemType.White)
                                 {
                                     continue;
                                 }
 
-                                // A Yellow or LocalYellow is shown only while some sector is
+                                // A YellowFlag or SlowZone is shown only while some sector is
                                 // yellow. FCY items always pass.
                                 if ((raceItem.ItemType != ItemType.FullCourseYellow && raceItem.ItemType != ItemType.Code60) && sectorIdYellow.Count <= 0)
                                 {
@@ -717,7 +717,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 break;
                             case ItemType.White:
                             case ItemType.SafetyCar:
-                                // White and SafetyCarEnd do not replace a Red or each other.
+                                // White and SafetyCar do not replace a RedFlag or each other.
                                 if (flag.ItemType == ItemType.SafetyCar || flag.ItemType == ItemType.White ||
                                     flag.ItemType == ItemType.RedFlag)
                                 {

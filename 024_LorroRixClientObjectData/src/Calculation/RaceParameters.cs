@@ -20,7 +20,7 @@ namespace LorroRix.Client.ObjectData.Calculation
             LapStint = new RaceParametersValue<int>(lapStint, parametersSource.LapStintSource);
             LastPitStopTime = new RaceParametersValue<double>(lastPitStopTime, parametersSource.LastPitStopTimeSource);
             PitStopTime = new RaceParametersValue<double>(pitStopTime, parametersSource.PitStopTimeSource);
-            // EndRaceMode has no entry in RaceParametersSource, so its source is always Manually
+            // EndRaceMode has no entry in RaceParametersSource, so its source is always Car
             // here, whatever the caller passes.
             EndRaceMode = new RaceParametersValue<bool>(endRaceMode, ParameterSource.Car);
             StintDuration = new RaceParametersValue<int>(stintDuration, parametersSource.StintDurationSource);

@@ -1,4 +1,4 @@
-// Atom.IO.PitBoard (pit board device library, not in the first commit): the picture a pit board
+// Atom.IO.PitBoard (pit board device library, not among the sources): the picture a pit board
 // shows. Each added item is painted at once over what is already there.
 using System.Drawing;
 

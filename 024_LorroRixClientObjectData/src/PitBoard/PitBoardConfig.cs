@@ -1,4 +1,4 @@
-// Atom.IO.PitBoard (pit board device library, not in the first commit): the settings of the pit
+// Atom.IO.PitBoard (pit board device library, not among the sources): the settings of the pit
 // boards the client drives, held in LorroRixClientConfig.PitBoardConfig (XmlSerializer) and edited
 // in the client config property grid. The type chosen in PitBoardType picks the concrete class.
 namespace Atom.IO.PitBoard;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Microsoft.Maps.MapControl.WPF.Design;
 using Microsoft.Maps.MapControl.WPF;
 
 namespace LorroRix.Client.View.Converter

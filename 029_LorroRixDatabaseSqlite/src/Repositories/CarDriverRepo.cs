@@ -197,8 +197,8 @@ namespace LorroRix.DatabaseSqlite.Repositories
                         // identifies the car.
                         if (fromDataStream && car.IsSafetyCar == false)
                         {
-                            // An unknown stored pit position falls back to Middle instead of being
-                            // cast blindly.
+                            // An unknown stored pit position falls back to IN_PIT_FL_OUT instead of
+                            // being cast blindly.
                             CarPitStopPosition carPitPos = CarPitStopPosition.IN_PIT_FL_OUT;
                             if (Enum.IsDefined(typeof(CarPitStopPosition), carDB.PitPosition))
                             {

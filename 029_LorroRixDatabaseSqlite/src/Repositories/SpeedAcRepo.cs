@@ -427,9 +427,9 @@ namespace LorroRix.DatabaseSqlite.Repositories
                 {
                   LorroRix.StaticData.LapType newLaptype = LorroRix.StaticData.LapType.Not_Defined;
                   LorroRix.StaticData.TimeType newTimeType = LorroRix.StaticData.TimeType.Not_Defined;
-                  // This is a two-step state. The first passing gives Pit for OUT or In for IN.
-                  // Any later passing gives PitIn for OUT or InOut for IN. Example: IN then OUT
-                  // gives PitIn, and OUT then IN gives InOut. Passings of any other type leave the
+                  // This is a two-step state. The first passing gives Out for OUT or In for IN.
+                  // Any later passing gives In_Out for OUT or Out_In for IN. Example: IN then OUT
+                  // gives In_Out, and OUT then IN gives Out_In. Passings of any other type leave the
                   // lap type unchanged.
                   foreach (var inout in inouts)
                   {

@@ -21,8 +21,6 @@ namespace DevExpress.Xpf.Grid
         public ColumnSortMode SortMode { get; set; }
         public object Header { get; set; }
         public double Width { get; set; }
-        public bool AllowColumnFiltering { get; set; } = true;
-        public bool AllowSorting { get; set; } = true;
         public Type DataType { get; set; }
         public Style CellStyle { get; set; }
     }
