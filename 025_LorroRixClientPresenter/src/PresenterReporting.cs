@@ -131,7 +131,7 @@ namespace LorroRix.Client.Presenter
                                 //Ask report content
                                 Task.Run(() =>
                                 {
-                                    _srvReport.AskReportDatas(rpId);
+                                    View.OpenReport(_srvReport.AskGetReport(rpId)?.ReportContent, report);
                                 });
                             }
 

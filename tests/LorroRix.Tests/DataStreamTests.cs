@@ -3,6 +3,9 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using LorroRix.Client.IService.Service;
+using LorroRix.Client.ModelMetier;
+using LorroRix.Client.ModelMetier.Service;
 using LorroRix.DataStream.Impl;
 using LorroRix.DataStream.Impl.AlKamelV2;
 using LorroRix.DataStream.Impl.SwissTiming;
@@ -14,6 +17,7 @@ using LorroRix.ObjectData;
 using LorroRix.ObjectData.DataStream;
 using LorroRix.ObjectData.Serializer;
 using LorroRix.ObjectData.Types;
+using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
 using Xunit;
 
@@ -164,6 +168,63 @@ public class DataStreamTests
         await serverTask;
     }
 
+    /// <summary>
+    /// The client sends a session with the length of its type (the one the edit view asks for)
+    /// and clears the other. The client service begins behind the licence: a model with only its
+    /// message sender.
+    /// </summary>
+    [Fact]
+    public void AskSetSession_sends_the_length_of_the_session_type()
+    {
+        var model = (LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel));
+        var sender = DispatchProxy.Create<IServiceRpcClient, SentMessages>();
+        typeof(LorroRixClientModel).GetField("_srvWcfClient", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(model, sender);
+        var service = (ServiceEventSession)RuntimeHelpers.GetUninitializedObject(typeof(ServiceEventSession));
+        typeof(Atom.Mvp.Service<LorroRixClientModel>).GetField("mdl", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(service, model);
+
+        service.AskSetSession(new Session { DurationType = DurationType.Duration, SessionDuration = 360, SessionDistance = 50 });
+        service.AskSetSession(new Session { DurationType = DurationType.Distance, SessionDuration = 360, SessionDistance = 50 });
+
+        Assert.Equal([(360, 0), (0, 50)], ((SentMessages)(object)sender).Sent.Cast<WcfMsgSetSession>().Select(m => (m.Arg.Session.SessionDuration, m.Arg.Session.SessionDistance)));
+    }
+
+    /// <summary>
+    /// A TSL feed that answers its HTTP requests but has no SignalR hub: with one retry the stream
+    /// gives up with one stop, and never reports the connection lost (which restarts it at once).
+    /// </summary>
+    [Fact]
+    public void TslTiming_hub_that_cannot_start_ends_in_one_failure_not_a_lost_connection()
+    {
+        int port = TestPorts.Free();
+        using var feed = new HttpListener();
+        feed.Prefixes.Add($"http://127.0.0.1:{port}/");
+        feed.Start();
+        _ = Task.Run(async () =>
+        {
+            while (feed.IsListening)
+            {
+                var ctx = await feed.GetContextAsync();
+                string path = ctx.Request.Url!.AbsolutePath;
+                ctx.Response.StatusCode = path.Contains("/signalr/") ? 404 : 200;
+                await ctx.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes(path.EndsWith("/getSessionData") ? "{\"ID\":9,\"Name\":\"Race\",\"UTCOffset\":0,\"TrackSectors\":[]}" : ""));
+                ctx.Response.Close();
+            }
+        });
+        var config = new TslTimingDataStreamConfig { TimingUrl = $"http://127.0.0.1:{port}", TimingRetryGetSession = 1, LogPath = Path.Combine(Path.GetTempPath(), "lorrorix-tests") };
+        var stream = (IDataStream)new DataStreamFactory().CreateDataStream(config, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
+        var reports = new List<DataStreamStatusEventArgs>();
+        stream.ConnectionStatusChanged += (_, e) => { lock (reports) reports.Add(e); };
+
+        Assert.Null(stream.Connect(Fifos()));
+        Thread.Sleep(200);
+
+        lock (reports)
+        {
+            Assert.DoesNotContain(reports, e => e.ConnectionLost);
+            Assert.Single(reports, e => e.Status == DataStreamStatus.Stopped);
+        }
+    }
+
     private static void Replay(IReplayer replayer)
     {
         foreach (var msg in replayer.RawMessagesToReplay)
@@ -211,6 +272,18 @@ public class DataStreamTests
                 return Create(type, typeof(EmptyService));
             }
             return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
+        }
+    }
+
+    /// <summary>The client's message sender: keeps what is sent.</summary>
+    public class SentMessages : DispatchProxy
+    {
+        public List<object> Sent { get; } = [];
+
+        protected override object Invoke(MethodInfo method, object[] args)
+        {
+            Sent.Add(args[0]);
+            return true;
         }
     }
 

@@ -194,13 +194,13 @@ namespace LorroRix.Client.ModelMetier.Service
 
             try
             {
-                // Mutates the caller's session before it is sent. A Time session has
-                // SessionDuration zeroed and a Distance session has SessionDistance zeroed. Any
+                // Mutates the caller's session before it is sent. A Duration session has
+                // SessionDistance zeroed and a Distance session has SessionDuration zeroed. Any
                 // other DurationType is sent unchanged.
                 if (session.DurationType == LorroRix.StaticData.DurationType.Duration)
-                    session.SessionDuration = 0;
-                else if (session.DurationType == LorroRix.StaticData.DurationType.Distance)
                     session.SessionDistance = 0;
+                else if (session.DurationType == LorroRix.StaticData.DurationType.Distance)
+                    session.SessionDuration = 0;
 
                 if (sendSynchrone)
                     Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgSetSession(new Arguments(session, Mdl.InstanceID)));

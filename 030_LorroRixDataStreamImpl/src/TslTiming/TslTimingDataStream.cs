@@ -155,8 +155,8 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 {
                     hubProxy.Subscribe(msgType).Received += args => HandleMessage(msgType, args.Count > 0 ? args[0]?.ToString(Formatting.None) : null);
                 }
-                hubConnection.Closed += HubConnectionClosed;
                 hubConnection.Start().Wait();
+                hubConnection.Closed += HubConnectionClosed;
                 _hubConnection = hubConnection;
 
                 Get(conf, TslTimingMessageCodes.RegisterConnectionId, "&connectionId=" + Uri.EscapeDataString(hubConnection.ConnectionId ?? string.Empty));

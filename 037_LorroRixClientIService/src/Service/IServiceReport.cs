@@ -4,6 +4,7 @@ public interface IServiceReport
 {
     void AskDeleteReport(long reportId);
     IEnumerable<Report> AskGetAllReportWithoutContent();
+    Report AskGetReport(long reportId);
     void AskRenameReport(long reportId, string reportName);
     void AskReportDatas(long reportId);
     Result<ReportViewModel> AskSaveReport(long rpId, string reportName, byte[] reportContent);
