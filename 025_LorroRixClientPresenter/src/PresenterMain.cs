@@ -77,7 +77,11 @@ namespace LorroRix.Client.Presenter
 
     private ICommand cmdNewEvent;
 
+    private ICommand cmdEditSession;
+
     private ICommand cmdStartStopDataStream;
+
+    private ICommand cmdEditDataStreamConfig;
 
     private ICommand cmdStartStopVideoStream;
 
@@ -107,6 +111,8 @@ namespace LorroRix.Client.Presenter
 
     private ICommand cmdImportTimingReport;
 
+    private ICommand cmdImportEventFromFile;
+
     private ICommand cmdOpenStrategy;
 
     private ICommand cmdOpenLaptimeGraph;
@@ -122,6 +128,8 @@ namespace LorroRix.Client.Presenter
     private ICommand cmdOpenServerConfig;
 
     private ICommand cmdOpenInstantSpeedCompre;
+
+    private ICommand cmdOpenTrajectory;
 
     private ICommand cmdOpenLapDetail;
 
@@ -480,6 +488,18 @@ namespace LorroRix.Client.Presenter
 
     #endregion Command CmdNewEvent
 
+    #region Command CmdEditSession
+
+    public ICommand CmdEditSession
+    {
+      get
+      {
+        return this.cmdEditSession ?? (this.cmdEditSession = new RelayCommand(c => this.Exe_EditSession()));
+      }
+    }
+
+    #endregion Command CmdEditSession
+
     #region Command CmdEditCar
 
     public ICommand CmdEditCar
@@ -590,6 +610,18 @@ namespace LorroRix.Client.Presenter
 
     #endregion Command CmdImportTimingReport
 
+    #region Command CmdImportEventFromFile
+
+    public ICommand CmdImportEventFromFile
+    {
+      get
+      {
+        return this.cmdImportEventFromFile ?? (this.cmdImportEventFromFile = new RelayCommand(c => this.Exe_ImportEventFromFile()));
+      }
+    }
+
+    #endregion Command CmdImportEventFromFile
+
     #region Command CmdStartStopDataStream
 
     public ICommand CmdStartStopDataStream
@@ -601,6 +633,18 @@ namespace LorroRix.Client.Presenter
     }
 
     #endregion Command CmdStartStopDataStream
+
+    #region Command CmdEditDataStreamConfig
+
+    public ICommand CmdEditDataStreamConfig
+    {
+      get
+      {
+        return this.cmdEditDataStreamConfig ?? (this.cmdEditDataStreamConfig = new RelayCommand(c => this.Exe_EditDataStreamConfig()));
+      }
+    }
+
+    #endregion Command CmdEditDataStreamConfig
 
     #region Command CmdCancelStartDataStream
 
@@ -772,6 +816,18 @@ namespace LorroRix.Client.Presenter
     }
 
     #endregion Command CmdOpenInstantSpeedCompre
+
+    #region Command CmdOpenTrajectory
+
+    public ICommand CmdOpenTrajectory
+    {
+      get
+      {
+        return this.cmdOpenTrajectory ?? (this.cmdOpenTrajectory = new RelayCommand(c => this.Exe_OpenTrajectory()));
+      }
+    }
+
+    #endregion Command CmdOpenTrajectory
 
     #region Command CmdOpenLapDetail
 
@@ -1251,6 +1307,18 @@ namespace LorroRix.Client.Presenter
 
     #endregion Event Handler CmdOpenNewEvent
 
+    #region Event Handler Exe_EditSession
+
+    /// <summary>
+    /// The editor opens on the current session (a new session when none is selected).
+    /// </summary>
+    private void Exe_EditSession()
+    {
+      this.ViewManager.ShowDialog(LabelView.EditSession, this.serviceEventSession.SessionMng.GetValue(this.serviceCtxSelector.CurrentSessionId), this.View);
+    }
+
+    #endregion Event Handler Exe_EditSession
+
     #region Event Handler Exe_EditCar
 
     private void Exe_EditCar()
@@ -1331,6 +1399,28 @@ namespace LorroRix.Client.Presenter
     }
 
     #endregion Event Handler Exe_ImportTimingReport
+
+    #region Event Handler Exe_ImportEventFromFile
+
+    private void Exe_ImportEventFromFile()
+    {
+      this.ViewManager.ShowDialog(LabelView.ViewLoadEventsFromFile, this.View);
+    }
+
+    #endregion Event Handler Exe_ImportEventFromFile
+
+    #region Event Handler Exe_EditDataStreamConfig
+
+    /// <summary>
+    /// The editor opens on the current session's configuration, the one the start of the data
+    /// stream reads (a new configuration when the session has none).
+    /// </summary>
+    private void Exe_EditDataStreamConfig()
+    {
+      this.ViewManager.ShowDialog(LabelView.EditDataStreamConfig, this.serviceDataStream.GetDataStreamConfig(this.serviceCtxSelector.CurrentSessionId), this.View);
+    }
+
+    #endregion Event Handler Exe_EditDataStreamConfig
 
     #region Event Handler Exe_OpenNotifications
 
@@ -1442,6 +1532,15 @@ namespace LorroRix.Client.Presenter
     }
 
     #endregion Event Handler Exe_OpenInstantSpeedComparison
+
+    #region Event Handler Exe_OpenTrajectory
+
+    private void Exe_OpenTrajectory()
+    {
+      this.ViewManager.ShowDockContent(LabelView.ViewTrajectory);
+    }
+
+    #endregion Event Handler Exe_OpenTrajectory
 
     #region Event Handler Exe_OpenLapDetailView
 

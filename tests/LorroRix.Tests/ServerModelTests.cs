@@ -1,20 +1,33 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Atom.Mvp;
 using Atom.Network.Communication.Rpc;
 using Atom.Network.Grpc.Client;
 using Atom.Network.Grpc.Server.Broadcast;
 using Atom.Network.Rpc;
+using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Grpc.Core;
 using Grpc.Net.Client;
+using LorroRix.Client.IService.Service;
+using LorroRix.Client.ModelMetier;
+using LorroRix.Client.ModelMetier.DataManager;
+using LorroRix.Client.ModelMetier.ServerResultTask;
+using LorroRix.DatabaseSqlite;
+using LorroRix.DatabaseSqlite.Model;
+using LorroRix.DatabaseSqlite.Repositories;
 using LorroRix.Grpc.IService;
 using LorroRix.Initialization;
+using LorroRix.ModelMetier.ClientRequestTask;
+using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.ModelMetier;
 using LorroRix.ModelMetier.Service.Grpc;
 using LorroRix.StaticData;
 using ProtoBuf.Grpc;
+using SQLite;
 using System.Threading.Channels;
 using Xunit;
 
@@ -95,6 +108,72 @@ public class ServerModelTests
         await Task.Delay(200);
         Assert.False(b.Reader.TryRead(out _));
         broadcaster.Dispose();
+    }
+
+    /// <summary>
+    /// Saving a data stream configuration, from the client's service through the server's task and
+    /// SQLite and the server's broadcast back to the client's task and store, which the start of the
+    /// data stream reads. Left out: the gRPC hop (its login is refused by the licence) and the two
+    /// RmMessageHelper look-ups of the tasks (each loads every message type, the drivers' WPF colour
+    /// among them); the tasks are run as the two message handlers run them. Both models and services
+    /// sit behind the licence check: objects whose constructors did not run.
+    /// </summary>
+    [Fact]
+    public async Task DataStreamConfig_SavedByTheClient_IsStoredByTheServer_AndBecomesTheSessionConfig()
+    {
+        static T Set<T>(T obj, Type owner, string field, object value) { owner.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(obj, value); return obj; }
+        static T Blank<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+        var kernel = MvpKernel.GetInstance().Kernel;
+        string dir = Directory.CreateTempSubdirectory("lorrorix-ds").FullName;
+        using var db = new SQLiteConnection(Path.Combine(dir, "timing.db"));
+        db.CreateTable<DataStreamConfigDB>();
+
+        // Server: the data stream service on the SQLite repository, as DbManagerSqlite builds it. The
+        // task resolves the model by type: this one is the default over the refused one of the test above.
+        var dbManager = Set(new DbManagerSqlite(), typeof(DbManagerSqlite), "_dataStreamConfigRepo", new DataStreamConfigRepo(db));
+        var serverStreams = Set(Blank<LorroRix.ModelMetier.Service.ServiceDataStream>(), typeof(LorroRix.ModelMetier.Service.ServiceDataStreamBase), "_db", dbManager);
+        var server = Set(Blank<LorroRixModel>(), typeof(LorroRixModel), "_srvdataStream", serverStreams);
+        server.Logger = NLog.LogManager.CreateNullLogger();
+        kernel.Register(Component.For<LorroRixModel>().Instance(server).Named(Guid.NewGuid().ToString()).IsDefault());
+
+        // Client: the model's data stream service and store. The selected session is another one: for
+        // the selected session the service also deserializes the config, which loads every type of
+        // 033, the drivers' WPF colour among them. The kernel is shared: a client model another test
+        // registered is the one the task resolves, so it is taken; this one gives way to later ones.
+        if (!kernel.HasComponent(typeof(LorroRixClientModel)))
+            kernel.Register(Component.For<LorroRixClientModel>().Instance(Blank<LorroRixClientModel>()).Named(Guid.NewGuid().ToString()).IsFallback());
+        var client = kernel.Resolve<LorroRixClientModel>();
+        IMessage sent = null;
+        var rpc = DispatchProxy.Create<IServiceRpcClient, WebApiTests.FakeProxy>();
+        ((WebApiTests.FakeProxy)(object)rpc).Answer = (name, args) => (sent = (IMessage)args[0]) != null;
+        var context = DispatchProxy.Create<IServiceContextSelector, WebApiTests.FakeProxy>();
+        ((WebApiTests.FakeProxy)(object)context).Answer = (name, _) => 6L;
+        var clientStreams = Set(Blank<LorroRix.Client.ModelMetier.Service.ServiceDataStream>(), typeof(Service<LorroRixClientModel>), "mdl", client);
+        foreach (var (field, value) in new (string, object)[] { ("_dataStreamConfigMgr", new DataStreamConfigManager()),
+                     ("_srvDataStream", clientStreams), ("_srvWcfClient", rpc), ("_srvContextSelector", context) })
+            Set(client, typeof(LorroRixClientModel), field, value);
+
+        var config = new DataStreamConfig { SessionId = 5, EDataStreamType = (int)EDataStream.SwissTiming, Config = "{\"ServerHostName\":\"timing\"}" };
+        clientStreams.AskSetDataStreamConfig(config);
+
+        var broadcaster = new BroadcasterService(new AuthentificationService()) { UseRawMessages = false };
+        var toClient = Channel.CreateUnbounded<IMessage>();
+        var id = Guid.NewGuid();
+        broadcaster.SubscribeClient(new BroadcastClientInfo<IMessage>(new ClientInfo(null, "1", id, "client", "pilot", DateTime.Now, "pilot", "host", ClientInfoCategory.Client), toClient.Writer));
+        sent.Client = new ClientCredentials { IdClient = id };
+        var serverTask = new CrtSetDataStreamConfig((WcfMsgSetDataStreamConfig)sent);
+        serverTask.TaskFinished += new ServerMessageHandler(broadcaster).WorkCommandFinished;
+        serverTask.ExecuteAsync(null);
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        var reply = await toClient.Reader.ReadAsync(cts.Token);
+
+        new SrtSetDataStreamConfig((WcfMsgSetDataStreamConfig)reply).ExecuteTask();
+
+        Assert.Equal(config.Config, db.Find<DataStreamConfigDB>(5L)?.Config);
+        Assert.Equal(config.Config, client.SrvDataStream.GetDataStreamConfig(5)?.Config);
+        broadcaster.Dispose();
+        db.Close();
+        Directory.Delete(dir, true);
     }
 
 }
