@@ -112,19 +112,21 @@ namespace Atom.Network.Grpc.Server {
 
         /// <summary>
         /// Returns at once; build and run happen on a thread pool task, and a failure is only
-        /// logged, never rethrown.
+        /// logged, never rethrown. The task returned ends once the host listens, or has failed.
         /// </summary>
-        public void RunAsync<TStartup>(ILogger logger) where TStartup : class
+        public Task RunAsync<TStartup>(ILogger logger) where TStartup : class
         {
+            var started = new TaskCompletionSource();
             Task.Run(async () =>
             {
                 // _host stays null until Build returns, so a StopAsync called earlier does
                 // nothing.
                 _host = CreateHostBuilder<TStartup>(_args).Build();
-                
+                _host.Services.GetRequiredService<IHostApplicationLifetime>().ApplicationStarted.Register(() => started.TrySetResult());
                 await _host.RunAsync();
             }).ContinueWith((t) =>
             {
+                started.TrySetResult();
                 if (t.IsFaulted)
                 {
                     // Get inner exception messages
@@ -140,6 +142,7 @@ namespace Atom.Network.Grpc.Server {
                     logger.Warn(messages);
                 }
             }).ConfigureAwait(false);
+            return started.Task;
         }
 
 		/// <summary>

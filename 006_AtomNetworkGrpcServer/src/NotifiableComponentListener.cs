@@ -127,12 +127,7 @@ namespace Atom.Network.Grpc.Server
 
                         if (wcfMsgRes.IsSuccess)
                         {
-                            IMessage msg = null;
-
-                            using (MemoryStream ms = new(wcfMsgRes.Value.RawData))
-                            {
-                                msg = Serializer.Deserialize<IMessage>(ms);
-                            }
+                            IMessage msg = wcfMsgRes.Value.ToMessage();
 
                             if (msg != null)
                             {

@@ -100,6 +100,8 @@ namespace Atom.Network.Grpc.Client
                 // do not leave an old stream open.
                 if (GrpcClient is not null) await GrpcClient.DisposeAsync().ConfigureAwait(false);
                 CreateGrpcClientInstance();
+                // When this connection ends, the callers still waiting for an answer are released.
+                GrpcClient.Disconnected += (s, e) => ClientMessageHandler.ReleaseSynchroneWaits();
 
                 //connexion du client
                 try

@@ -289,10 +289,14 @@ public sealed partial class MainApplication : AppBaseWpf
             }
 
             // Only Connected needs both serverIp and serverPort. Simulated and LocalHost go ahead
-            // even when serverIp is empty.
+            // on localhost when serverIp is empty, as the connection dialog does.
             if (mode == EConnectionMode.Remote && (string.IsNullOrEmpty(serverIp) || string.IsNullOrEmpty(serverPort)))
             {
                 return false;
+            }
+            if (string.IsNullOrEmpty(serverIp))
+            {
+                serverIp = "localhost";
             }
 
             // Simulated and LocalHost always use 5598 and ignore serverPort. For example,
@@ -313,6 +317,8 @@ public sealed partial class MainApplication : AppBaseWpf
             var rpcClient = Kernel.Resolve<IServiceRpcClient>();
             if (initiAlizeServer != null && rpcClient != null)
             {
+                // The mode sets the user level and title, as in the connection dialog.
+                rpcClient.ConnectionMode = mode;
                 // The server components are set up for the chosen mode and port before the client
                 // connects.
                 initiAlizeServer.InitializeServerComponents(mode, port);

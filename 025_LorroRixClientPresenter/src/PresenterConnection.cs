@@ -262,7 +262,7 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
         if (ConnectionModeSelected == EConnectionMode.ClientServer)
         {
             LorroRixConfig? serverConfig = null;
-            string serverConfigPath = PathTools.GetApplicationLocalAppDataPath("LorroRix", false);
+            string serverConfigPath = PathTools.GetApplicationLocalAppDataPath("\\Server\\Config\\ServerConfig.xml", false);
 
             if (File.Exists(serverConfigPath))
             {

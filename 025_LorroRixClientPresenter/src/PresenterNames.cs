@@ -299,7 +299,7 @@ public static class ViewsNames
 		GRIDCUSTOMVIEW = StaticData.LabelView.ViewCustomView, GRIDLAPSVIEW = StaticData.LabelView.ViewGridLaps, GRIDSTINTSVIEW = StaticData.LabelView.ViewGridStints,
 		IMPORTTIMINGREPORTVIEW = StaticData.LabelView.ViewImportTimingReport, LAPDETAILVIEW = StaticData.LabelView.ViewLapDetail,
 		LAPTIMECOMPARISONVIEW = StaticData.LabelView.ViewLaptimeGraph, LEADERBOARDVIEW = StaticData.LabelView.ViewLeaderBoard,
-		LIVEGAPSVIEW = StaticData.LabelView.ViewLiveGaps, LIVETRACKVIEW = StaticData.LabelView.ViewLiveTrack, LOGINVIEW = "Connect",
+		LIVEGAPSVIEW = StaticData.LabelView.ViewLiveGaps, LIVETRACKVIEW = StaticData.LabelView.ViewLiveTrack, LOGINVIEW = StaticData.LabelView.ViewTryReconnect,
 		MEDIACONTROLVIEW = StaticData.LabelView.ViewMediaControl, MEDIAPLAYERVIEW = StaticData.LabelView.ViewVideoPlayer,
 		MESSAGEGRIDVIEW = StaticData.LabelView.ViewRaceMessages, NOTIFICATIONSVIEW = Atom.Mvp.MvpLabelView.Notifications,
 		PITBOARDVIEW = StaticData.LabelView.ViewPitBoard, RACEITEMVIEW = StaticData.LabelView.ViewRaceItems,

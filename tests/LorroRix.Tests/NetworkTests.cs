@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Threading.Channels;
 using Atom.Mvp;
 using Atom.Mvp.WebApi;
 using Atom.Mvp.WebApi.RateLimits;
@@ -7,17 +9,25 @@ using Atom.Network.Communication.Rpc;
 using Atom.Network.Grpc.Client;
 using Atom.Network.Grpc.Server;
 using Atom.Network.Grpc.Server.Authentification;
+using Atom.Network.Grpc.Server.Broadcast;
 using Atom.Network.Rpc;
 using Castle.MicroKernel.Registration;
 using Castle.Windsor;
 using Grpc.Core;
 using Grpc.Net.Client;
+using LorroRix.Client.ModelMetier;
+using LorroRix.Client.ModelMetier.DataManager;
+using LorroRix.Client.ModelMetier.ServerResultTask;
+using LorroRix.Client.ModelMetier.Service.Grpc;
 using LorroRix.Grpc.IService;
+using LorroRix.ObjectData;
+using LorroRix.ObjectData.WcfMessages;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
 using ProtoBuf.Grpc;
+using ProtoBuf.Meta;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
@@ -138,5 +148,68 @@ public class NetworkTests
         {
             server.StopAsync();
         }
+    }
+
+    /// <summary>The client's handler, with the task RmMessageHelper.GetTask gives this reply (the
+    /// helper loads every message type, the drivers' WPF colour among them).</summary>
+    private sealed class EventsClientHandler : LorroRixClientMessageHandler
+    {
+        protected override IServerResultTask CreateTask(IMessage msg) => new SrtGetAllEvents((WcfMsgGetAllEvents)msg);
+    }
+
+    [Fact]
+    public async Task SynchronousRequest_AnsweredRaw_ReturnsTheReplyAfterItsResultTaskFilledTheModel_AlsoWhenTheReplyCameFirst()
+    {
+        // The reply's place in the protobuf model, as KnownTypeListGenerated.InitializeProtobufTypes
+        // sets it (which registers every message, the drivers' WPF colour among them).
+        var root = RuntimeTypeModel.Default.Add(typeof(IMessage), true);
+        root.UseConstructor = false;
+        root.AddSubType(10096, typeof(Message<int, IEnumerable<Event>>));
+        RuntimeTypeModel.Default.Add(typeof(Message<int, IEnumerable<Event>>), true).AddSubType(10097, typeof(WcfMessageLorroRix<int, IEnumerable<Event>>)).UseConstructor = false;
+        RuntimeTypeModel.Default.Add(typeof(WcfMessageLorroRix<int, IEnumerable<Event>>), true).AddSubType(10098, typeof(WcfMsgGetAllEvents)).UseConstructor = false;
+        RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllEvents), true).UseConstructor = false;
+
+        // The client model behind the licence check (see ClientModelTests), as the result task resolves it.
+        var kernel = MvpKernel.GetInstance().Kernel;
+        kernel.Register(Component.For<LorroRixClientModel>().Instance((LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel))).Named(Guid.NewGuid().ToString()).IsFallback());
+        var events = new EventManager();
+        typeof(LorroRixClientModel).GetField("_eventManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(kernel.Resolve<LorroRixClientModel>(), events);
+
+        // The server answers its sender through the broadcaster, raw by default (LorroRixConfig.UseRawMessages).
+        var broadcaster = new BroadcasterService(new LorroRix.ModelMetier.Service.Grpc.AuthentificationService());
+        var server = new LorroRix.ModelMetier.Service.Grpc.ServerMessageHandler(broadcaster);
+        var toClient = Channel.CreateUnbounded<IMessage>();
+        var clientId = Guid.NewGuid();
+        broadcaster.SubscribeClient(new BroadcastClientInfo<IMessage>(new ClientInfo(null, "1", clientId, "client", "pilot", DateTime.Now, "pilot", "host", ClientInfoCategory.Client), toClient.Writer));
+        var client = new EventsClientHandler();
+        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(30));
+        async Task Answer(WcfMsgGetAllEvents request, Event evt)
+        {
+            request.Result = [evt];
+            server.WorkCommandFinished(request, null);
+            var raw = await toClient.Reader.ReadAsync(cts.Token);
+            Assert.IsType<MessageRaw>(raw);
+            client.EnqueueMessage(raw);
+        }
+
+        // The caller waits, then the reply comes.
+        var first = new WcfMsgGetAllEvents { Client = new ClientCredentials { IdClient = clientId } };
+        client.AddMessageSynchroneToWait(first.MsgId);
+        var waiting = Task.Run(() => (Reply: client.WaitMessageSynchrone(first.MsgId), InModel: events.GetAllEvents().ToList()));
+        await Answer(first, new Event { Id = 21, Name = "Spa" });
+        var (reply, inModel) = await waiting.WaitAsync(cts.Token);
+        Assert.Equal("Spa", Assert.IsType<WcfMsgGetAllEvents>(reply).Result.Single().Name);
+        Assert.Equal("Spa", inModel.Single().Name);
+
+        // The reply is handled before the caller starts waiting.
+        var second = new WcfMsgGetAllEvents { Client = new ClientCredentials { IdClient = clientId } };
+        var handled = new TaskCompletionSource();
+        client.MessageDone += (s, e) => { if (e.Message.MsgId == second.MsgId) handled.TrySetResult(); };
+        client.AddMessageSynchroneToWait(second.MsgId);
+        await Answer(second, new Event { Id = 22, Name = "Monza" });
+        await handled.Task.WaitAsync(cts.Token);
+        Assert.Equal("Monza", Assert.IsType<WcfMsgGetAllEvents>(client.WaitMessageSynchrone(second.MsgId)).Result.Single().Name);
+        Assert.Equal(2, events.GetAllEvents().Count());
+        broadcaster.Dispose();
     }
 }

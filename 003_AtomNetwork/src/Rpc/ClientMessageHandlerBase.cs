@@ -6,9 +6,9 @@ using System.Threading.Tasks;
 namespace Atom.Network.Rpc
 {
     /// <summary>
-    /// Client side handling of the messages the server sends: an awaited answer is handed to the
-    /// waiting caller, every other message is turned into a server result task and executed in
-    /// arrival order. MessageDone is raised for each message handled.
+    /// Client side handling of the messages the server sends: each message (unwrapped when it
+    /// comes raw) is turned into a server result task and executed in arrival order; an awaited
+    /// answer is then handed to the waiting caller. MessageDone is raised for each message handled.
     /// </summary>
     public abstract class ClientMessageHandlerBase
     {
@@ -44,23 +44,26 @@ namespace Atom.Network.Rpc
         {
             var old = Interlocked.Exchange(ref _queue, new BlockingCollection<IMessage>());
             old?.CompleteAdding();
+            ReleaseSynchroneWaits();
+            var queue = _queue;
+            Task.Factory.StartNew(() => ProcessQueue(queue), TaskCreationOptions.LongRunning);
+        }
+
+        /// <summary>
+        /// Releases every caller still waiting for an answer (they get null), as when the
+        /// connection ends.
+        /// </summary>
+        public void ReleaseSynchroneWaits()
+        {
             foreach (var wait in _synchroneWaits.Values)
                 wait.TrySetResult(null);
             _synchroneWaits.Clear();
-            var queue = _queue;
-            Task.Factory.StartNew(() => ProcessQueue(queue), TaskCreationOptions.LongRunning);
         }
 
         public void EnqueueMessage(IMessage msg)
         {
             if (msg == null)
                 return;
-            if (_synchroneWaits.TryRemove(msg.MsgId, out var wait))
-            {
-                wait.TrySetResult(msg);
-                OnMessageDone(msg);
-                return;
-            }
             try
             {
                 _queue.Add(msg);
@@ -83,25 +86,31 @@ namespace Atom.Network.Rpc
         }
 
         /// <summary>
-        /// Blocks until the answer to the message arrives; null after the timeout or a reset.
+        /// Blocks until the answer to the message arrives (or has arrived) and its task has run;
+        /// null after the timeout or a reset. The entry is removed here.
         /// </summary>
         public IMessage WaitMessageSynchrone(Guid msgId)
         {
             if (!_synchroneWaits.TryGetValue(msgId, out var wait))
                 return null;
-            if (wait.Task.Wait(SynchroneTimeout))
-                return wait.Task.Result;
+            var answered = wait.Task.Wait(SynchroneTimeout);
             RemoveMessageSynchroneToWait(msgId);
+            if (answered)
+                return wait.Task.Result;
             LogError($"No answer to message {msgId} within {SynchroneTimeout.TotalSeconds:0} s");
             return null;
         }
 
         private void ProcessQueue(BlockingCollection<IMessage> queue)
         {
-            foreach (var msg in queue.GetConsumingEnumerable())
+            foreach (var received in queue.GetConsumingEnumerable())
             {
+                var msg = received;
                 try
                 {
+                    // A raw message carries the message the server serialized (UseRawMessages).
+                    if (msg is MessageRaw raw)
+                        msg = raw.Result.ToMessage();
                     LogTrace($"{msg.GetFormattedMsgLogHeader()} Received");
                     var task = CreateTask(msg);
                     if (task == null)
@@ -118,6 +127,9 @@ namespace Atom.Network.Rpc
                 {
                     LogError($"{msg.GetType().Name} handling error: {ex.Message}");
                 }
+                // An awaited answer is released only once its task has run.
+                if (_synchroneWaits.TryGetValue(received.MsgId, out var wait))
+                    wait.TrySetResult(msg);
                 OnMessageDone(msg);
             }
         }

@@ -33,5 +33,16 @@ namespace Atom.Network.Rpc
 
         [DataMember(Order = 3)]
         public int DataOffset { get; private set; }
+
+        /// <summary>
+        /// The message serialized whole in RawData, as a raw message (MessageRaw) carries it.
+        /// </summary>
+        public IMessage ToMessage()
+        {
+            using (MemoryStream ms = new(RawData))
+            {
+                return ProtoBuf.Serializer.Deserialize<IMessage>(ms);
+            }
+        }
     }
 }

@@ -33,7 +33,8 @@ namespace LorroRix.ModelMetier.Service.Grpc
                 kernel.Container.AddChildContainer(_serverContainer);
                 WindsorServiceProviderFactoryCustom serviceProviderFactory = new(_serverContainer);
                 _host = new GrpcAspNetHostBuilder(rpcServerConfig, serviceProviderFactory,null);
-                _host.RunAsync<GrpcServerStartup>(Logger);
+                // Waits until the host listens, so a connect that follows finds it.
+                _host.RunAsync<GrpcServerStartup>(Logger).Wait();
             }
             catch (Exception ex)
             {
