@@ -38,7 +38,8 @@ namespace Atom.Network.Rpc
         protected abstract void LogTrace(string txt);
 
         /// <summary>
-        /// Drops the queued messages and releases every caller still waiting for an answer.
+        /// Starts a new queue (the old one ends once it has handled what it holds) and releases every
+        /// caller still waiting for an answer.
         /// </summary>
         public void Initialize()
         {
