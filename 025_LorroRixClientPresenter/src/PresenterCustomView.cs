@@ -53,13 +53,13 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
         SubscribeMvpMsg("mMsgGuiActiveLicenseChanged", MsgPriority.Before);
         SubscribeMvpMsg("mMsgGuiNewContextEvent", MsgPriority.Before);
         SubscribeMvpMsg("mMsgGuiNewContextSession", MsgPriority.Before);
-        SubscribeMvpMsg("mMsgGuiTimingNewLaptime", MsgPriority.Before);
+        SubscribeMvpMsg(ModelMetier.Service.ServiceMsg.MsgAddCustomValues, MsgPriority.Before);
         SubscribeMvpMsg("mMsgDbEvtSetCustomViews", MsgPriority.Before);
         SubscribeMvpMsg("mMsgDbEvtDeleteCustomViews", MsgPriority.Before);
         SubscribeMvpMsg("mMsgDbEvtDeleteCars", MsgPriority.Before);
         SubscribeMvpMsg("mMsgGuiLapHistorySelectionChanged", MsgPriority.Before);
-        SubscribeMvpMsg("mMsgGuiTimingDataInitialized", MsgPriority.Normal);
-        SubscribeMvpMsg("mMsgGuiAllCustomFieldValuesChanged", MsgPriority.Normal);
+        SubscribeMvpMsg(ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED, MsgPriority.Normal);
+        SubscribeMvpMsg(ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_UPDATED, MsgPriority.Normal);
         SubscribeMvpMsg("mMsgGuiAllCustomFieldValuesRGBChanged", MsgPriority.Normal);
         SubscribeMvpMsg("mMsgGuiTimingNewSetCarMessage", MsgPriority.Normal);
         SubscribeMvpMsg("mMsgGuiCarIdSelected", MsgPriority.Normal);
@@ -204,7 +204,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                     break;
                 case "mMsgGuiNewContextEvent":
                 case "mMsgGuiNewContextSession":
-                case "mMsgGuiTimingNewLaptime":
+                case ModelMetier.Service.ServiceMsg.MsgAddCustomValues:
                     StartRefreshValues();
                     break;
                 case "mMsgDbEvtSetCustomViews":
@@ -244,7 +244,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                 // While not following, this moves to the newest real lap above the current one.
                 // While following, it only reloads the chosen lap. A lap without custom values
                 // stops the scan.
-                case "mMsgGuiTimingDataInitialized":
+                case ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED:
                 {
                     if (SelectedCar <= 0L || SelectedCustomView <= 0L)
                         break;
@@ -270,7 +270,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
 
                     break;
                 }
-                case "mMsgGuiAllCustomFieldValuesChanged":
+                case ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_UPDATED:
                 {
                     if (SelectedCar <= 0L || SelectedCustomView <= 0L)
                         break;

@@ -330,6 +330,7 @@ namespace LorroRix.Client.Presenter
             if (close) return;
 
             base.CloseView();
+            SendMvpMsg(PresenterMsg.MsgObjLapEditorViewClosed, null);
         }
 
         private void LoadLap()

@@ -6,14 +6,14 @@ namespace LorroRix.Client.Presenter
 
 public static class AppMessageList
 {
-	public const string MsgCalculationIsReady = nameof(MsgCalculationIsReady),
+	public const string MsgCalculationIsReady = ModelMetier.Service.Consts.Mvp_CalculationResultsUpdated,
 		MsgClassDataModified = ModelMetier.rPresenter.Msg_M2V_UpdateClass, MsgDriverDataModified = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
 		MsgRefreshVisibleContent = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		MsgSettingModified = nameof(MsgSettingModified);
 }
 public static class AppMsg
 {
-	public const string RefreshData = nameof(RefreshData);
+	public const string RefreshData = StaticData.LabelMvpMsg.RefreshAfterReconnection;
 }
 public static class C
 {
@@ -51,7 +51,7 @@ public static class ConstantMessageMvp
 		UI_SET_RACETIME = ModelMetier.Service.Messages.General.ReloadClockMsg, UI_SET_SESSION = nameof(UI_SET_SESSION),
 		UI_SET_TIME = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES, UI_SET_TRACKTIME = nameof(UI_SET_TRACKTIME),
 		UI_TRACK_REFRESH = nameof(UI_TRACK_REFRESH),
-		UI_TRACK_REFRESH_DATASTREAM = nameof(UI_TRACK_REFRESH_DATASTREAM);
+		UI_TRACK_REFRESH_DATASTREAM = ModelMetier.LorroRixClientModel.DataStartStopDataStream;
 }
 public static class EMvpMessage
 {
@@ -67,7 +67,7 @@ public static class EMvpMessage
 public static class LorroRixMessageConstants
 {
 	public const string CarChanged = ModelMetier.rPresenter.Msg_M2V_UpdateCars, ScreenDeviceChanged = nameof(ScreenDeviceChanged),
-		ScreenUpdated = nameof(ScreenUpdated), VideoStreamChanged = nameof(VideoStreamChanged);
+		ScreenUpdated = nameof(ScreenUpdated), VideoStreamChanged = ModelMetier.LorroRixClientModel.SetEventResult;
 }
 public static class MSG
 {
@@ -87,7 +87,7 @@ public static class MVPMessages
 		EventSessionChangedUiRefresh = nameof(EventSessionChangedUiRefresh),
 		EventSessionsActivationChanged = nameof(EventSessionsActivationChanged),
 		EventSettingsChanged = nameof(EventSettingsChanged),
-		EventVideoStreamProcessEnded = nameof(EventVideoStreamProcessEnded),
+		EventVideoStreamProcessEnded = ModelMetier.LorroRixClientModel.DataStartStopVideoStream,
 		EventVideoStreamSequencesLoaded = ModelMetier.LorroRixMvpMessages.Action.OnGetVideoStreamSequences,
 		EventVideoStreamServiceInfosChanged = ModelMetier.LorroRixMvpMessages.Action.OnVideoStreamServiceInfo,
 		EventVideoStreamsChanged = nameof(EventVideoStreamsChanged);
@@ -96,7 +96,7 @@ public static class MainViewMessages
 {
 	public const string ApplicationMenuRequest = nameof(ApplicationMenuRequest),
 		ImportTimingReport = ModelMetier.Service.MVCMessagesName.TiminsReportSave, OnClose = Atom.Mvp.Msg.DisconnectServerAll,
-		RefreshData = nameof(RefreshData), SelectAndDisplayEvent = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
+		RefreshData = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration, SelectAndDisplayEvent = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
 		SelectAndDisplaySession = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED;
 }
 public static class MessageId
@@ -139,7 +139,7 @@ public static class MsgBroker
 }
 public static class MsgConsts
 {
-	public const string LAP_TIMES_CHANGED = nameof(LAP_TIMES_CHANGED);
+	public const string LAP_TIMES_CHANGED = PresenterMsg.LAP_TIMES_CHANGED;
 }
 public static class MvpMessages
 {
@@ -147,7 +147,7 @@ public static class MvpMessages
 		ModelMetier_RaceItemsChanged = ModelMetier.Service.ServiceMsg.MsgRaceItems,
 		ModelMetier_RaceItemsDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteRaceItems,
 		ModelMetier_RaceMessageAdded = ModelMetier.Service.MvpMsgs.LastRaceMessage,
-		MvpMessage_DataUpdateRequest = nameof(MvpMessage_DataUpdateRequest),
+		MvpMessage_DataUpdateRequest = StaticData.LabelMvpMsg.RefreshAfterReconnection,
 		RaceDataRequested = nameof(RaceDataRequested), SelectedContextChanged = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
 		msgMvpReceived = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED;
 }
@@ -156,7 +156,7 @@ public static class MvpMsgType
 	public const string InstantSpeedChartVisibilityChanged = nameof(InstantSpeedChartVisibilityChanged),
 		InstantSpeedRefresh = nameof(InstantSpeedRefresh),
 		LaptimeCollectionChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, LaptimeSearch = nameof(LaptimeSearch),
-		PerformReset = nameof(PerformReset), SelectedPointChanged = nameof(SelectedPointChanged),
+		PerformReset = WcfMessages.WcfMsgUpdateLapTimeInterval, SelectedPointChanged = nameof(SelectedPointChanged),
 		SessionDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteSession, TrackDelete = ModelMetier.LorroRixClientModel.EndOfDeleteTracks,
 		TrackSessionCarLaptimed = ModelMetier.LorroRixClientModel.DataTrack;
 }
@@ -172,7 +172,7 @@ public static class ServiceContextMessages
 }
 public static class ServiceRpcClientMessages
 {
-	public const string ConnectionModeChanged = nameof(ConnectionModeChanged), OnClose = Atom.Mvp.MvpLabelMsg.ClientDisconnected;
+	public const string ConnectionModeChanged = Atom.Mvp.MvpLabelMsg.ConnectionRemotingValidated, OnClose = Atom.Mvp.MvpLabelMsg.ClientDisconnected;
 }
 public static class ServiceTextMessageMessages
 {
@@ -217,7 +217,7 @@ public static class PresenterMsg
 		MSG_CARCLASSCHANGED = ModelMetier.rPresenter.Msg_M2V_UpdateClass, MSG_CARNUMBERCHANGED = nameof(MSG_CARNUMBERCHANGED),
 		MSG_CARSELECTIONCHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED,
 		MSG_CONNECTEDCLIENTS = ModelMetier.SdMessage.SD_ALL_CONNECTED_CLIENT_SET, MSG_DRIVERCHANGED = ModelMetier.CstRC.MPV_SET_DRIVERS,
-		MSG_DRIVERCURRENTDRIVERCHANGED = nameof(MSG_DRIVERCURRENTDRIVERCHANGED),
+		MSG_DRIVERCURRENTDRIVERCHANGED = ModelMetier.Service.Consts.Mvp_PrivateDriverUpdated,
 		MSG_DRIVERSELECTIONCHANGED = LorroRix.Client.IService.Constants.MessagesDriversCars.DRIVER_SELECTION_CHANGED,
 		MsgAddInterTimes = ModelMetier.CstRC.MPV_SET_MVP_LAP_SPEED_TIMES, MsgBeginSession = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
 		MsgBeginSessionMemento = nameof(MsgBeginSessionMemento), MsgCloseView = nameof(MsgCloseView),
@@ -231,7 +231,7 @@ public static class PresenterMsg
 		MsgLapUsedOrUnused = ModelMetier.Service.ServiceMsg.MsgUpdateLaptimeIsUsedFlag, MsgLoadExtrapolation = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_UPDATED,
 		MsgLoadSession = nameof(MsgLoadSession), MsgObjAskRetirementCar = nameof(MsgObjAskRetirementCar),
 		MsgObjAskSetCarActiveLap = nameof(MsgObjAskSetCarActiveLap),
-		MsgObjClientStatusChanged = nameof(MsgObjClientStatusChanged),
+		MsgObjClientStatusChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED,
 		MsgObjCommandStatusChanged = nameof(MsgObjCommandStatusChanged),
 		MsgObjDataGridLayoutUpdated = nameof(MsgObjDataGridLayoutUpdated),
 		MsgObjDataRowChanged = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED, MsgObjDataRowDeleted = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_REMOVED,
@@ -244,7 +244,7 @@ public static class PresenterMsg
 		MsgSetCarOnTrack = nameof(MsgSetCarOnTrack), MsgSetExtrapolation = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED,
 		MsgSetInterTimes = ModelMetier.CstRC.MPV_SET_MVP_SECTOR_TIMES, MsgSetLapTimes = ModelMetier.CstRC.MPV_SET_LAP_TIMES,
 		MsgSetSpeedAcs = ModelMetier.Service.ServiceMsg.MsgSpeedAcs, MsgTaskFetched = ModelMetier.Service.Consts.Mvp_CalculationResultsUpdated,
-		PUBLISH_DATASTREAM = nameof(PUBLISH_DATASTREAM),
+		PUBLISH_DATASTREAM = ModelMetier.LorroRixClientModel.DataStartStopDataStream,
 		RACE_CONNECTION_STATE_CHANGED = StaticData.LabelMvpMsg.RaceTimeStatusChanged,
 		RESTART_COUNTINUE_INITIALYZE_DATA = nameof(RESTART_COUNTINUE_INITIALYZE_DATA),
 		SET_LOOP_DEFINITIONS = ModelMetier.CstRC.MPV_SET_MVP_ACCEL_TIMES,
@@ -262,7 +262,7 @@ public static class WcfMsgNotifyTrackConditionsUpdate { public const string Id =
 public static class Messages
 {
 	public const string DisplayReplayDataContext = ModelMetier.LorroRixMvpMessages.Action.SetReplayerLogsResults, DisplayReportArea = nameof(DisplayReportArea),
-		MessageReloadData = nameof(MessageReloadData), MessageReloadedData = nameof(MessageReloadedData),
+		MessageReloadData = nameof(MessageReloadData), MessageReloadedData = "OnTextMsgsLoaded",
 		MsgChangedTab = nameof(MsgChangedTab), MsgEndLoad = ModelMetier.Service.MvpMsg.ProcessTextMessagesWhenContextSetted, MsgIsrIntercomTalking = ModelMetier.Service.MvpMsg.CurrentTextMessageChanged,
 		MsgIsrPlayTextMessage = nameof(MsgIsrPlayTextMessage), MsgStartLoad = ModelMetier.Service.MvpMsg.ProcessTextMessagesWhenContextCleared, ReportChanged = "SwmAsyncReportReceived",
 		WcfMsgDeleteInOutTimes_Results = ModelMetier.MessageDefaultIDs.MVP_MSG_INOUTTIMESDELETED, WcfMsgSetInOutTimes_Results = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
@@ -281,7 +281,7 @@ public static class Message
 		LorroRixConnectionEstablished = Atom.Mvp.MvpLabelMsg.ConnectionRemotingValidated, ProjectSelected = nameof(ProjectSelected),
 		RaceItemAdded = nameof(RaceItemAdded), RaceItemChanged = nameof(RaceItemChanged), RaceItemDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteRaceItems,
 		RaceItemRaceTimeChanged = nameof(RaceItemRaceTimeChanged), RaceItemViaNetworkSentFinish = nameof(RaceItemViaNetworkSentFinish),
-		RaceItemsLoadEnded = ModelMetier.Service.ServiceMsg.MsgRaceItems, RaceItemsPreloaded = nameof(RaceItemsPreloaded),
+		RaceItemsLoadEnded = ModelMetier.Service.ServiceMsg.MsgRaceItems, RaceItemsPreloaded = ModelMetier.SdMessage.SD_ALL_RACEITEMS_SET,
 		SessionSelected = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED, WriteConfigFile = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
 		ListEnded = "List ended", CallBanner = "Call", PresenterViewVideoPlayer = ViewsNames.MEDIAPLAYERVIEW,
 		AccessRefusedTitle = "Access refused", AudioMaxPlugged = "The maximum number of audio streams is already plugged.",

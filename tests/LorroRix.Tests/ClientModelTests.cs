@@ -4,6 +4,7 @@ using Castle.MicroKernel.Registration;
 using LorroRix.Client.ModelMetier;
 using LorroRix.Client.ModelMetier.DataManager;
 using LorroRix.Client.ModelMetier.ServerResultTask;
+using LorroRix.Client.ModelMetier.Service;
 using LorroRix.ObjectData;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
@@ -20,10 +21,9 @@ public class ClientModelTests
     [Fact]
     public void ServerReply_GoesThroughItsResultTask_IntoTheModelStore()
     {
-        var model = (LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel));
+        var model = Model();
         var events = new EventManager();
         typeof(LorroRixClientModel).GetField("_eventManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(model, events);
-        MvpKernel.GetInstance().Kernel.Register(Component.For<LorroRixClientModel>().Instance(model).Named(Guid.NewGuid().ToString()));
 
         // The task RmMessageHelper gives the client message handler for this reply (the helper
         // itself loads every message type, the drivers' WPF colour among them).
@@ -31,6 +31,36 @@ public class ClientModelTests
 
         Assert.Equal("Le Mans", model.EventManager.GetAllEvents().Single(e => e.Id == 7).Name);
         Assert.Equal(2, events.GetAllEvents().Count());
+    }
+
+    [Fact]
+    public void NewLap_StoredByTheLapReply_RaisesTheMessageTheLeaderboardAwaits()
+    {
+        var model = Model();
+        var context = (ServiceContextSelector)RuntimeHelpers.GetUninitializedObject(typeof(ServiceContextSelector));
+        typeof(ServiceContextSelector).GetField("_CurrentSessionId", Private)!.SetValue(context, 5L);
+        typeof(LorroRixClientModel).GetField("_srvContextSelector", Private)!.SetValue(model, context);
+        typeof(LorroRixClientModel).GetField("_lapTimeMgr", Private)!.SetValue(model, new LapTimeManager());
+        var heard = Listen(model, ServiceMsg.MsgLapTimes);
+        var reply = new WcfMsgSetLapTimes.Results([new LapTime { Id = 11, CarId = 3, SessionId = 5, LapNumber = 2 }], Guid.Empty);
+
+        new SrtSetLapTimes(new WcfMsgSetLapTimes(null) { Result = reply }).ExecuteTask();
+
+        Assert.Same(reply, Assert.Single(heard));
+        Assert.Equal(11, model.LapTimeManager.GetLapTimeBySession(5).Single().Id);
+    }
+
+    [Fact]
+    public void CustomValues_FromTheSetReply_RaiseTheMessageTheCustomViewRefreshesOn()
+    {
+        var service = (ServiceCustomFieldValue)RuntimeHelpers.GetUninitializedObject(typeof(ServiceCustomFieldValue));
+        var heard = Listen(service, ServiceMsg.MsgAddCustomValues);
+        var value = new CustomValue(1, 1, 5, 3, 2, 10, 1.5, null, null);
+
+        // The handler the service runs for a queued WcfMsgSetCustomValues reply.
+        typeof(ServiceCustomFieldValue).GetMethod("AfterSetCustomValues", Private)!.Invoke(service, [new List<object> { new WcfMsgSetCustomValues.Results([value], Guid.Empty, null) }]);
+
+        Assert.Equal([value], Assert.IsType<List<CustomValue>>(Assert.Single(heard)));
     }
 
     [Fact]
@@ -84,5 +114,31 @@ public class ClientModelTests
         Assert.False(values.AreMissing([1, 2]));
         Assert.Equal([3], values.GetAllCustomValuesByLap(5, 3).Keys);
         Assert.Single(values.GetAllCustomValuesByCarSession(6, 3));
+    }
+
+    private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
+    /// <summary>The model the result tasks take from the kernel: the first test to need it registers it.</summary>
+    private static LorroRixClientModel Model()
+    {
+        var kernel = MvpKernel.GetInstance().Kernel;
+        if (!kernel.HasComponent(typeof(LorroRixClientModel)))
+            kernel.Register(Component.For<LorroRixClientModel>().Instance((LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel))));
+        return kernel.Resolve<LorroRixClientModel>();
+    }
+
+    /// <summary>Gives the sender (built without its constructor) the message bus, and records what arrives under the name.</summary>
+    private static List<object> Listen(MvpObject sender, string message)
+    {
+        typeof(MvpObject).GetField("_msgMgr", Private)!.SetValue(sender, MvpMsgManager.Instance);
+        var heard = new List<object>();
+        MvpMsgManager.Instance.Subscribe(message, new Recorder(heard), MsgPriority.Normal);
+        return heard;
+    }
+
+    private sealed class Recorder(List<object> heard) : IMvpMsgObject
+    {
+        public void OnMvpMsgreceived(string message, object args) => heard.Add(args);
+        public void SendMvpMsg(string message, object args) { }
     }
 }

@@ -24,7 +24,7 @@ public static class MvpMsg
 	public const string CURRENT_SESSION_CHANGED = "mMsgGuiNewContextSession";
 	public const string CURRENT_TIMEZONE_CHANGED = nameof(CURRENT_TIMEZONE_CHANGED);
 	public const string CurrentTextMessageChanged = nameof(CurrentTextMessageChanged);
-	public const string DRIVER_DATA_ADDED = nameof(DRIVER_DATA_ADDED);
+	public const string DRIVER_DATA_ADDED = SdMessage.SD_ALL_DRIVERS_SET;
 	public const string DRIVER_DATA_DELETED = MessageDefaultIDs.MVP_MSG_DRIVERSDELETED;
 	public const string DRIVER_DATA_UPDATED = CstRC.MPV_SET_DRIVERS;
 	public const string EVENT_SELECTED_CHANGED = CURRENT_EVENT_CHANGED;
@@ -81,7 +81,7 @@ public static class MvpMsgs
 {
 	public const string SetRaceMessages = "SwmSetSrvResultsRaceMessagesReceived";
 	public const string DeleteRaceMessages = LorroRixClientModel.EndOfDeleteRaceMessages;
-	public const string ApplicationReady = nameof(ApplicationReady);
+	public const string ApplicationReady = MvpLabelMsg.MainFormLoad;
 	public const string CarManagerReady = SdMessage.SD_ALL_CARS_SET;
 	public const string ConfigEpcObliation = nameof(ConfigEpcObliation);
 	public const string CurrentSessionChanged = MvpMsg.CURRENT_SESSION_CHANGED;
@@ -137,7 +137,7 @@ public static class LaptimeViewModelMessages
 }
 public static class RctMsg
 {
-	public const string CLOSE_REQUEST = MvpLabelMsg.ApplicationClosing;
+	public const string CLOSE_REQUEST = Msg.DisconnectServerAll;
 }
 public static class MessageSubtitle
 {

@@ -24,7 +24,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // These subscriptions are routed through OnMvpMsgreceived. The server-connected
             // handler runs at low priority, after normal-priority handlers.
-            this.SubscribeMvpMsg(MvpLabelMsg.ClientConnected, MsgPriority.After);
+            this.SubscribeMvpMsg(MvpLabelMsg.ConnectionRemotingValidated, MsgPriority.After);
             this.SubscribeMvpMsg(MvpLabelMsg.AllLayoutLoaded, MsgPriority.Normal);
         }
 
@@ -62,7 +62,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         this.AskGetVideoStreamServiceInfo();
                         break;
 
-                    case MvpLabelMsg.ClientConnected:
+                    case MvpLabelMsg.ConnectionRemotingValidated:
                         // When CamBox is enabled and a server model is registered in the same
                         // Windsor kernel, that in-process video stream server is stopped each time
                         // the client connects.
