@@ -119,7 +119,7 @@ public class ClientModelTests
     private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 
     /// <summary>The model the result tasks take from the kernel: the first test to need it registers it.</summary>
-    private static LorroRixClientModel Model()
+    internal static LorroRixClientModel Model()
     {
         var kernel = MvpKernel.GetInstance().Kernel;
         if (!kernel.HasComponent(typeof(LorroRixClientModel)))

@@ -177,7 +177,8 @@ public class DataStreamTests
     public void AskSetSession_sends_the_length_of_the_session_type()
     {
         var model = (LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel));
-        var sender = DispatchProxy.Create<IServiceRpcClient, SentMessages>();
+        var sent = new List<object>();
+        var sender = WebApiTests.Fake<IServiceRpcClient>((name, args) => { sent.Add(args[0]); return true; });
         typeof(LorroRixClientModel).GetField("_srvWcfClient", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(model, sender);
         var service = (ServiceEventSession)RuntimeHelpers.GetUninitializedObject(typeof(ServiceEventSession));
         typeof(Atom.Mvp.Service<LorroRixClientModel>).GetField("mdl", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(service, model);
@@ -185,7 +186,7 @@ public class DataStreamTests
         service.AskSetSession(new Session { DurationType = DurationType.Duration, SessionDuration = 360, SessionDistance = 50 });
         service.AskSetSession(new Session { DurationType = DurationType.Distance, SessionDuration = 360, SessionDistance = 50 });
 
-        Assert.Equal([(360, 0), (0, 50)], ((SentMessages)(object)sender).Sent.Cast<WcfMsgSetSession>().Select(m => (m.Arg.Session.SessionDuration, m.Arg.Session.SessionDistance)));
+        Assert.Equal([(360, 0), (0, 50)], sent.Cast<WcfMsgSetSession>().Select(m => (m.Arg.Session.SessionDuration, m.Arg.Session.SessionDistance)));
     }
 
     /// <summary>
@@ -272,18 +273,6 @@ public class DataStreamTests
                 return Create(type, typeof(EmptyService));
             }
             return type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null;
-        }
-    }
-
-    /// <summary>The client's message sender: keeps what is sent.</summary>
-    public class SentMessages : DispatchProxy
-    {
-        public List<object> Sent { get; } = [];
-
-        protected override object Invoke(MethodInfo method, object[] args)
-        {
-            Sent.Add(args[0]);
-            return true;
         }
     }
 

@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Threading.Channels;
 using Atom.Mvp;
 using Atom.Mvp.WebApi;
@@ -170,10 +169,8 @@ public class NetworkTests
         RuntimeTypeModel.Default.Add(typeof(WcfMsgGetAllEvents), true).UseConstructor = false;
 
         // The client model behind the licence check (see ClientModelTests), as the result task resolves it.
-        var kernel = MvpKernel.GetInstance().Kernel;
-        kernel.Register(Component.For<LorroRixClientModel>().Instance((LorroRixClientModel)RuntimeHelpers.GetUninitializedObject(typeof(LorroRixClientModel))).Named(Guid.NewGuid().ToString()).IsFallback());
         var events = new EventManager();
-        typeof(LorroRixClientModel).GetField("_eventManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(kernel.Resolve<LorroRixClientModel>(), events);
+        typeof(LorroRixClientModel).GetField("_eventManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.SetValue(ClientModelTests.Model(), events);
 
         // The server answers its sender through the broadcaster, raw by default (LorroRixConfig.UseRawMessages).
         var broadcaster = new BroadcasterService(new LorroRix.ModelMetier.Service.Grpc.AuthentificationService());

@@ -138,16 +138,12 @@ public class ServerModelTests
 
         // Client: the model's data stream service and store. The selected session is another one: for
         // the selected session the service also deserializes the config, which loads every type of
-        // 033, the drivers' WPF colour among them. The kernel is shared: a client model another test
-        // registered is the one the task resolves, so it is taken; this one gives way to later ones.
-        if (!kernel.HasComponent(typeof(LorroRixClientModel)))
-            kernel.Register(Component.For<LorroRixClientModel>().Instance(Blank<LorroRixClientModel>()).Named(Guid.NewGuid().ToString()).IsFallback());
-        var client = kernel.Resolve<LorroRixClientModel>();
+        // 033, the drivers' WPF colour among them. The kernel is shared: the task resolves the one client
+        // model the tests register.
+        var client = ClientModelTests.Model();
         IMessage sent = null;
-        var rpc = DispatchProxy.Create<IServiceRpcClient, WebApiTests.FakeProxy>();
-        ((WebApiTests.FakeProxy)(object)rpc).Answer = (name, args) => (sent = (IMessage)args[0]) != null;
-        var context = DispatchProxy.Create<IServiceContextSelector, WebApiTests.FakeProxy>();
-        ((WebApiTests.FakeProxy)(object)context).Answer = (name, _) => 6L;
+        var rpc = WebApiTests.Fake<IServiceRpcClient>((name, args) => (sent = (IMessage)args[0]) != null);
+        var context = WebApiTests.Fake<IServiceContextSelector>((name, _) => 6L);
         var clientStreams = Set(Blank<LorroRix.Client.ModelMetier.Service.ServiceDataStream>(), typeof(Service<LorroRixClientModel>), "mdl", client);
         foreach (var (field, value) in new (string, object)[] { ("_dataStreamConfigMgr", new DataStreamConfigManager()),
                      ("_srvDataStream", clientStreams), ("_srvWcfClient", rpc), ("_srvContextSelector", context) })

@@ -88,7 +88,7 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
     }
 
     /// <summary>An implementation of <typeparamref name="T"/> whose members answer what the function gives for their name.</summary>
-    private static T Fake<T>(Func<string, object[], object> answer) where T : class
+    internal static T Fake<T>(Func<string, object[], object> answer) where T : class
     {
         var fake = DispatchProxy.Create<T, FakeProxy>();
         ((FakeProxy)(object)fake).Answer = answer;

@@ -6,6 +6,5 @@ public interface IServiceReport
     IEnumerable<Report> AskGetAllReportWithoutContent();
     Report AskGetReport(long reportId);
     void AskRenameReport(long reportId, string reportName);
-    void AskReportDatas(long reportId);
     Result<ReportViewModel> AskSaveReport(long rpId, string reportName, byte[] reportContent);
 }
