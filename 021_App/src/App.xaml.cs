@@ -322,8 +322,10 @@ public sealed partial class MainApplication : AppBaseWpf
                 // The server components are set up for the chosen mode and port before the client
                 // connects.
                 initiAlizeServer.InitializeServerComponents(mode, port);
-                // The connect mode is passed as the name of RpcConnectMode.Grpc.
-                rpcClient.ConnectToServer(serverIp, port, $"{RpcConnectMode.Grpc}", string.Empty, string.Empty);
+                // The connect mode is passed as the name of RpcConnectMode.Grpc. The login ends
+                // before the data load that follows; it is waited for off the dispatcher, where its
+                // awaits would otherwise resume.
+                Task.Run(() => rpcClient.ConnectToServer(serverIp, port, $"{RpcConnectMode.Grpc}", string.Empty, string.Empty)).Wait();
                 // True means both calls returned without throwing.
                 return true;
             }

@@ -644,6 +644,8 @@ namespace LorroRix.Client.Presenter
                     // order, so cars are drawn over the new track.
                     View.ViewDispatcher.Invoke(() =>
                     {
+                        // The sectors drawn are those of the fetched track.
+                        TrackViewModel.Track = bgTrack;
                         View.SetImageFond(bgTrack.Image);
                         AddSectors();
                         MoveCars(_srvRaceTime.CurrentRaceTimeFilter, isRawGpsFrame);

@@ -317,6 +317,8 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                 // dispatcher thread, because the view is touched from message handlers.
                 View.ViewDispatcher.Invoke(() =>
                 {
+                    // The sectors drawn are those of the fetched track.
+                    TrackViewModel.Track = eventTrack;
                     _srvDataStream.AskCarGpsCoordinates(eventTrack.TrackId);
                     PreparePainting(string.Empty, isPowerModeVisible);
                     // Sectors are added only when the event has a track. They are added after the

@@ -425,6 +425,9 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
                             SetFinishCrossingRaceItem(lastFinish);
                         }
                     }
+                    // A race item added or changed arrives under this same name, so the streams
+                    // are reloaded as for RaceItemAdded/RaceItemChanged.
+                    InitializeVideoStreams(false);
                     break;
             }
         }

@@ -86,7 +86,7 @@ public class ServerModelTests
     }
 
     [Fact]
-    public async Task ServerMessageHandler_SendsAToSenderResultOnlyToItsSender_AndAnAllResultToEveryClient()
+    public async Task ServerMessageHandler_SendsAToSenderResultOnlyToItsSender_EventsFromADbFileToo_AndAnAllResultToEveryClient()
     {
         var broadcaster = new BroadcasterService(new AuthentificationService()) { UseRawMessages = false };
         var handler = new ServerMessageHandler(broadcaster);
@@ -102,6 +102,8 @@ public class ServerModelTests
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         handler.WorkCommandFinished(new WcfMsgGetAllEvents { Client = new ClientCredentials { IdClient = idA } }, null);
         Assert.IsType<WcfMsgGetAllEvents>(await a.Reader.ReadAsync(cts.Token));
+        handler.WorkCommandFinished(new WcfMsgLoadEventsFromDbFile(new WcfMsgLoadEventsFromDbFile.Arguments("events.db", Guid.Empty)) { Client = new ClientCredentials { IdClient = idA } }, null);
+        Assert.IsType<WcfMsgLoadEventsFromDbFile>(await a.Reader.ReadAsync(cts.Token));
         handler.WorkCommandFinished(new WcfMsgDatabaseChanging(new WcfMsgDatabaseChanging.Arguments("other.db", Guid.Empty)) { Client = new ClientCredentials { IdClient = idA } }, null);
         Assert.IsType<WcfMsgDatabaseChanging>(await a.Reader.ReadAsync(cts.Token));
         Assert.IsType<WcfMsgDatabaseChanging>(await b.Reader.ReadAsync(cts.Token));

@@ -55,7 +55,7 @@ namespace LorroRix.ObjectData.WcfMessages
         /// </summary>
         public WcfMsgLoadEventsFromDbFile (WcfMsgLoadEventsFromDbFile.Arguments arg) : base(arg, true)
         {
-            base.Propagation=Atom.Network.PropagationType.None;
+            base.Propagation=Atom.Network.PropagationType.OnlyMe;
             base.AutorizationLevel=0;
         }
 

@@ -22,7 +22,7 @@ namespace LorroRix.ObjectData.WcfMessages
         }
         public WcfMsgRestartMediaRecordServer () : base(-1)
         {
-            base.Propagation=Atom.Network.PropagationType.None;
+            base.Propagation=Atom.Network.PropagationType.OnlyMe;
             // Restarting the media recording server needs level 2 and runs locally only.
             base.AutorizationLevel=2;
         }
