@@ -68,7 +68,7 @@ namespace LorroRix.Client.Presenter
 
         #region ----- Properties -----
 
-        public LorroRixConfig Config { get { return currentConfig; } set { currentConfig = value; } }
+        public LorroRixConfig Config { get { return currentConfig; } set { currentConfig = value; OnPropertyChanged("Config"); } }
 
         public Boolean IsReadOnly { get { return (mSrvWcfClient.UserLevel != MvpUserLevel.Admin); } }
 

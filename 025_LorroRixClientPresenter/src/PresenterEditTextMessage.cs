@@ -98,6 +98,10 @@ namespace LorroRix.Client.Presenter
                     }
 
                 }
+
+                // Refilled in place, so the reference does not change and the setter would not
+                // notify.
+                OnPropertyChanged("SelectedTags");
             }
         }
 

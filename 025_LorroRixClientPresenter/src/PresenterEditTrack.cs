@@ -125,6 +125,8 @@ namespace LorroRix.Client.Presenter
                 subscribeEventhandler();
 
                 OnPropertyChanged(nameof(CurrentTrack));
+                // The section initializer is made for the track being edited, so it changes with it.
+                OnPropertyChanged(nameof(TrackSectionItemInitializer));
             }
         }
 

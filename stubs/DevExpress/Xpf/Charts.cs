@@ -94,7 +94,8 @@ namespace DevExpress.Xpf.Charts
     {
         public ConstantLine() { }
         public ConstantLine(object value, string title) { Value = value; Title = new ConstantLineTitle { Content = title }; }
-        public object Value { get; set; }
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(object), typeof(ConstantLine));
+        public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
         public ConstantLineTitle Title { get; set; }
     }
     public class AxisX2D : Axis2D { }

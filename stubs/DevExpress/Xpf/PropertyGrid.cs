@@ -23,6 +23,9 @@ namespace DevExpress.Xpf.PropertyGrid
         public TypeMatchMode TypeMatchMode { get; set; }
         public DataTemplate ContentTemplate { get; set; }
         public BaseEditSettings EditSettings { get; set; }
+        public string Path { get; set; }
+        public static readonly DependencyProperty NewItemInitializerProperty = DependencyProperty.Register(nameof(NewItemInitializer), typeof(DevExpress.Mvvm.Native.IInstanceInitializer), typeof(PropertyDefinition));
+        public DevExpress.Mvvm.Native.IInstanceInitializer NewItemInitializer { get => (DevExpress.Mvvm.Native.IInstanceInitializer)GetValue(NewItemInitializerProperty); set => SetValue(NewItemInitializerProperty, value); }
         protected virtual void MergeDefaultProperties(RowData data) { }
     }
 
@@ -61,6 +64,10 @@ namespace DevExpress.Xpf.PropertyGrid
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGridControl));
 
         public object SelectedObject { get => GetValue(SelectedObjectProperty); set => SetValue(SelectedObjectProperty, value); }
+        public static readonly DependencyProperty SelectedPropertyPathProperty = DependencyProperty.Register(nameof(SelectedPropertyPath), typeof(string), typeof(PropertyGridControl));
+        public string SelectedPropertyPath { get => (string)GetValue(SelectedPropertyPathProperty); set => SetValue(SelectedPropertyPathProperty, value); }
+        public static readonly DependencyProperty ReadOnlyProperty = DependencyProperty.Register(nameof(ReadOnly), typeof(bool), typeof(PropertyGridControl));
+        public bool ReadOnly { get => (bool)GetValue(ReadOnlyProperty); set => SetValue(ReadOnlyProperty, value); }
         public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new();
         public event PropertyGridSortingEventHandler Sort;
         public event CustomExpandEventHandler CustomExpand;
