@@ -2516,6 +2516,8 @@ namespace LorroRix.Client.Presenter
       }
 
       this.mainViewModel?.SendPropertyChanged(nameof(MainViewModel.CurrentSessionFullName));
+      // The choice of ghost cars is read from the event's cars on each read, so it is announced here.
+      this.mainViewModel?.SendPropertyChanged(nameof(MainViewModel.CarWithGhostList));
 
       IEnumerable<CarSelection> schedules;
 

@@ -77,9 +77,9 @@ namespace LorroRix.Client.Presenter
       try
       {
         base.Refresh();
-        // The list comes from the service and is not copied. Only LastMessage raises a change, and
-        // Data does not.
+        // The list comes from the service and is not copied.
         mData = mSrvMsg.ViewModelMessages;
+        OnPropertyChanged(nameof(Data));
         if (mData != null)
         {
           mLastMessage = null;

@@ -64,7 +64,7 @@ namespace LorroRix.Client.Presenter
         public ReplayerLogViewModel ReplayerContext
         {
             get { return _replayerContext; }
-            set { _replayerContext = value; }
+            set { _replayerContext = value; OnPropertyChanged(nameof(ReplayerContext)); }
         }
         public string WorkingMessage
         {

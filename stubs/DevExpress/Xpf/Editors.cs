@@ -133,7 +133,10 @@ namespace DevExpress.Xpf.Editors.Settings
 
     public class ComboBoxEditSettings : ButtonEditSettings
     {
-        public object ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
         public bool IsTextEditable { get; set; } = true;
     }
 

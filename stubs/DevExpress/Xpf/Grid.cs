@@ -14,6 +14,7 @@ using DevExpress.Xpf.Editors;
 namespace DevExpress.Xpf.Grid
 {
     public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+    public enum MultiSelectMode { None, Row, MultipleRow, Cell }
 
     public class GridColumn : FrameworkContentElement
     {
@@ -161,6 +162,9 @@ namespace DevExpress.Xpf.Grid
 
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(System.Collections.IList), typeof(GridControl));
+        public System.Collections.IList SelectedItems { get => (System.Collections.IList)GetValue(SelectedItemsProperty); set => SetValue(SelectedItemsProperty, value); }
+        public MultiSelectMode SelectionMode { get; set; }
         public GridColumnCollection Columns { get; } = new();
         DataViewBase _view;
         public DataViewBase View { get => _view; set { _view = value; if (value != null) value.Grid = this; } }
