@@ -324,6 +324,11 @@ namespace LorroRix.Client.Presenter
                 _localCarSelection = data.SelectedLocalCars;
                 _globalCarSelection = data.SelectedGlobalCarsOrder;
                 LoadSelectedCars();
+                // The tool bar binds these, so it shows the restored values.
+                OnPropertyChanged(nameof(UseGlobalCarSelection));
+                OnPropertyChanged(nameof(TimeScale));
+                OnPropertyChanged(nameof(TimeScaleWidth));
+                OnPropertyChanged(nameof(OrderByRaceResult));
             }
             catch (Exception ex) { Logger.Warn(GetType().Name + " - Error applying persisted params : " + ex.Message); }
         }
