@@ -311,6 +311,11 @@ namespace LorroRix.Client.Presenter
                 mUnMutedStreams.AddRange(lData.UnMutedStreams);
                 mIsMuteAll = lData.IsMuteAll;
                 mSoloStream = lData.SoloStream;
+
+                // The bound axis and mute editors take the loaded values.
+                OnPropertyChanged("SelectedXAxisType");
+                OnPropertyChanged("XAxisTypeTitle");
+                OnPropertyChanged("IsMuteAll");
             }
         }
 

@@ -147,9 +147,25 @@ public class PresenterConnection : PresenterBaseWpf<IViewConnection>
 
     public string NumeroVersion { get => numeroVersion; set => numeroVersion = value; }
 
-    public bool IsServerModeAllowed { get => isServerModeAllowed; set => isServerModeAllowed = value; }
+    public bool IsServerModeAllowed
+    {
+        get => isServerModeAllowed;
+        set
+        {
+            isServerModeAllowed = value;
+            OnPropertyChanged(nameof(IsServerModeAllowed));
+        }
+    }
 
-    public bool IsRemoteModeAllowed { get => isRemoteModeAllowed; set => isRemoteModeAllowed = value; }
+    public bool IsRemoteModeAllowed
+    {
+        get => isRemoteModeAllowed;
+        set
+        {
+            isRemoteModeAllowed = value;
+            OnPropertyChanged(nameof(IsRemoteModeAllowed));
+        }
+    }
 
     /// <summary>
     /// When no folder is set, this falls back to the application's local data path named

@@ -155,6 +155,11 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             base.Refresh();
             OnPropertyChanged("CarList");
             OnPropertyChanged("CustomViewList");
+            // LoadOptions and the lap history sync write these fields without notice.
+            OnPropertyChanged("SelectedCustomView");
+            OnPropertyChanged("SelectedCar");
+            OnPropertyChanged("FollowLapHistorySelection");
+            OnPropertyChanged("LapNumber");
             if (!base.IsWorking)
                 Task.Run(RefreshAll);
         }

@@ -36,4 +36,7 @@ public partial class ViewConnection : ViewWpfDevExpress, IViewConnection
         // Subscribers receive the original sender and routed args, not this view.
         ViewLoaded?.Invoke(e, p);
     }
+
+    // Delete removes the selected address, Enter adds the typed one (the presenter's CmdAddRemoveValue, bound to Tag).
+    private void SelectionComboBox_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e) => ((sender as FrameworkElement)?.Tag as System.Windows.Input.ICommand)?.Execute(e);
 }

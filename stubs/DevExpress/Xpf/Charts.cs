@@ -94,7 +94,8 @@ namespace DevExpress.Xpf.Charts
     {
         public ConstantLine() { }
         public ConstantLine(object value, string title) { Value = value; Title = new ConstantLineTitle { Content = title }; }
-        public object Value { get; set; }
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(nameof(Value), typeof(object), typeof(ConstantLine));
+        public object Value { get => GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
         public ConstantLineTitle Title { get; set; }
     }
     public class AxisX2D : Axis2D { }
@@ -133,8 +134,10 @@ namespace DevExpress.Xpf.Charts
         public bool CheckableInLegend { get; set; } = true;
         public bool ShowInLegend { get; set; } = true;
         public bool Visible { get; set; } = true;
-        public object DataSource { get; set; }
-        public string DisplayName { get; set; }
+        public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register(nameof(DataSource), typeof(object), typeof(Series));
+        public object DataSource { get => GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
+        public static readonly DependencyProperty DisplayNameProperty = DependencyProperty.Register(nameof(DisplayName), typeof(string), typeof(Series));
+        public string DisplayName { get => (string)GetValue(DisplayNameProperty); set => SetValue(DisplayNameProperty, value); }
         public string CrosshairLabelPattern { get; set; }
         public string LegendTextPattern { get; set; }
         public bool LabelsVisibility { get; set; }
@@ -147,7 +150,8 @@ namespace DevExpress.Xpf.Charts
 
     public class XYSeries : Series
     {
-        public SolidColorBrush Brush { get; set; }
+        public static readonly DependencyProperty BrushProperty = DependencyProperty.Register(nameof(Brush), typeof(SolidColorBrush), typeof(XYSeries));
+        public SolidColorBrush Brush { get => (SolidColorBrush)GetValue(BrushProperty); set => SetValue(BrushProperty, value); }
     }
 
     public class XYSeries2D : XYSeries { }
@@ -168,6 +172,9 @@ namespace DevExpress.Xpf.Charts
     {
         public ObservableCollection<Series> Series { get; } = new();
         public ObservableCollection<Series> ActualSeries => Series;
+        public static readonly DependencyProperty SeriesItemsSourceProperty = DependencyProperty.Register(nameof(SeriesItemsSource), typeof(IEnumerable), typeof(Diagram));
+        public IEnumerable SeriesItemsSource { get => (IEnumerable)GetValue(SeriesItemsSourceProperty); set => SetValue(SeriesItemsSourceProperty, value); }
+        public DataTemplate SeriesItemTemplate { get; set; }
     }
 
     public class ScrollBarOptions

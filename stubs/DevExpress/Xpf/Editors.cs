@@ -99,7 +99,14 @@ namespace DevExpress.Xpf.Editors
     public class BaseEditStyleSettings : DependencyObject { }
     public class CheckedComboBoxStyleSettings : BaseEditStyleSettings { }
 
-    public class ListBoxEdit : BaseEdit { }
+    public class ListBoxEdit : BaseEdit
+    {
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ListBoxEdit));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
+        public SelectionMode SelectionMode { get; set; }
+    }
 
     public class CheckEdit : BaseEdit
     {
@@ -133,8 +140,11 @@ namespace DevExpress.Xpf.Editors.Settings
 
     public class ComboBoxEditSettings : ButtonEditSettings
     {
-        public object ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public bool IsTextEditable { get; set; } = true;
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
     }
 
     public class SpinEditSettings : ButtonEditSettings
