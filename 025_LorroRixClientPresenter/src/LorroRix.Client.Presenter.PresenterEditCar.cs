@@ -1081,6 +1081,7 @@ namespace LorroRix.Client.Presenter
         private void ClearCurrentCar()
         {
             _currentCar = null;
+            OnPropertyChanged("CurrentCar");
         }
 
         private Car GetCarOfDriver(Driver driver)

@@ -96,6 +96,7 @@ namespace LorroRix.Client.Presenter
 
                 BeginCheckClassProperties();
                 OnPropertyChanged(nameof(CurrentClass));
+                OnPropertyChanged(nameof(GhostItemInitializer));
             }
         }
 
@@ -555,6 +556,8 @@ namespace LorroRix.Client.Presenter
         private void ResetClassColor()
         {
             _currentClass = null;
+            OnPropertyChanged(nameof(CurrentClass));
+            OnPropertyChanged(nameof(GhostItemInitializer));
         }
 
         /// <summary>

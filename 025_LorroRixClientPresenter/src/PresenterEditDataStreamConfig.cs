@@ -244,6 +244,9 @@ namespace LorroRix.Client.Presenter
 			{
 				((INotifyPropertyChanged)currentConfig).PropertyChanged += OnConfigChanged;
 			}
+
+			OnPropertyChanged(nameof(CurrentDataStreamType));
+			OnPropertyChanged(nameof(CurrentConfig));
 		}
 
 

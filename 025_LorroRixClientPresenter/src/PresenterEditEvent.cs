@@ -84,6 +84,8 @@ namespace LorroRix.Client.Presenter
 			{
 				currentEvent= value;
 				OnPropertyChanged(nameof(CurrentEvent));
+				OnPropertyChanged(nameof(TrackList));
+				OnPropertyChanged(nameof(VideoStreamItemInitializer));
 			}
 		}
 

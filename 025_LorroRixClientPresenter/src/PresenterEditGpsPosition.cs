@@ -132,12 +132,15 @@ namespace LorroRix.Client.Presenter
 
 				if(session!= null)
 				{
-					// The fields are set directly, which bypasses the rounding and raises no
-					// change notification.
+					// The fields are set directly, which bypasses the rounding; the change is
+					// announced once the session is kept.
 					latitude= session.RefPointLatitudeLive;
 					longitude= session.RefPointLongitudeLive;
 
 					currentSession= session;
+
+					OnPropertyChanged(nameof(Latitude));
+					OnPropertyChanged(nameof(Longitude));
 				}
 			}
 			catch(Exception ex)

@@ -239,6 +239,8 @@ namespace LorroRix.Client.Presenter
             }
 
             LoadLap();
+            OnPropertyChanged(nameof(IsDriverEnabled));
+            OnPropertyChanged(nameof(TyreChangedText));
         }
 
         /// <summary>

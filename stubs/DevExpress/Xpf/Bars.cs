@@ -26,7 +26,10 @@ namespace DevExpress.Xpf.Bars
 
     public class BarItem : FrameworkContentElement
     {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(BarItem));
+
         public object Content { get; set; }
+        public System.Windows.Input.ICommand Command { get => (System.Windows.Input.ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public ObservableCollection<BarItemLink> Links { get; } = new();
         public event ItemClickEventHandler ItemClick;
     }

@@ -17,13 +17,22 @@ namespace DevExpress.Xpf.PropertyGrid
         public Type ValueType { get; set; }
     }
 
-    public class PropertyDefinition : DependencyObject
+    public class PropertyDefinition : FrameworkContentElement
     {
+        public string Path { get; set; }
         public Type Type { get; set; }
         public TypeMatchMode TypeMatchMode { get; set; }
         public DataTemplate ContentTemplate { get; set; }
         public BaseEditSettings EditSettings { get; set; }
         protected virtual void MergeDefaultProperties(RowData data) { }
+    }
+
+    /// <summary>A collection row; its initializer supplies the new items.</summary>
+    public class CollectionDefinition : PropertyDefinition
+    {
+        public static readonly DependencyProperty NewItemInitializerProperty = DependencyProperty.Register(nameof(NewItemInitializer), typeof(DevExpress.Mvvm.Native.IInstanceInitializer), typeof(CollectionDefinition));
+
+        public DevExpress.Mvvm.Native.IInstanceInitializer NewItemInitializer { get => (DevExpress.Mvvm.Native.IInstanceInitializer)GetValue(NewItemInitializerProperty); set => SetValue(NewItemInitializerProperty, value); }
     }
 
     public class RowInfo
@@ -59,9 +68,15 @@ namespace DevExpress.Xpf.PropertyGrid
     public class PropertyGridControl : Control
     {
         public static readonly DependencyProperty SelectedObjectProperty = DependencyProperty.Register(nameof(SelectedObject), typeof(object), typeof(PropertyGridControl));
+        public static readonly DependencyProperty SelectedPropertyValueProperty = DependencyProperty.Register(nameof(SelectedPropertyValue), typeof(object), typeof(PropertyGridControl));
+
+        /// <summary>The definitions are logical children, so their bindings get the data context.</summary>
+        public PropertyGridControl() { PropertyDefinitions.CollectionChanged += (s, e) => { foreach (var i in e.NewItems ?? Array.Empty<object>()) AddLogicalChild(i); }; }
 
         public object SelectedObject { get => GetValue(SelectedObjectProperty); set => SetValue(SelectedObjectProperty, value); }
+        public object SelectedPropertyValue { get => GetValue(SelectedPropertyValueProperty); set => SetValue(SelectedPropertyValueProperty, value); }
         public ObservableCollection<PropertyDefinition> PropertyDefinitions { get; } = new();
+        protected override System.Collections.IEnumerator LogicalChildren => PropertyDefinitions.GetEnumerator();
         public event PropertyGridSortingEventHandler Sort;
         public event CustomExpandEventHandler CustomExpand;
         public event CellValueChangedEventHandler CellValueChanged;
