@@ -103,10 +103,12 @@ namespace LorroRix.Client.Presenter
             ImportTimingReportPersistenceData p = persistenceData as ImportTimingReportPersistenceData;
             if (p != null)
             {
-                // The backing fields are set directly, so restoring options raises no
-                // PropertyChanged.
+                // The backing fields are set directly; PropertyChanged then shows the restored
+                // values in the bound editors.
                 m_TimingReportFilePath = p.TimingReportFilePath;
                 m_SelectedFileType = p.TimingReportFileType;
+                OnPropertyChanged(nameof(TimingReportFilePath));
+                OnPropertyChanged(nameof(SelectedFileType));
             }
         }
 

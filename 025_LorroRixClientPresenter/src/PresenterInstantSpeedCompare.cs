@@ -403,6 +403,15 @@ namespace LorroRix.Client.Presenter
                     this.showAllCarsForSpeedAverageEnabled = dta.ShowAllCarsForSpeedAverageEnabled && dta.IsSpeedAverageByCarsEnabled;
                     // The saved filter level bypasses the 0 to 10 clamp in the FilterLevel setter.
                     this.filterLevel = dta.FilterLevel;
+                    // The fields above raise no change themselves; the bound toolbar items are told here.
+                    OnPropertyChanged(nameof(SelectedRefCar));
+                    OnPropertyChanged(nameof(RefCarEnabled));
+                    OnPropertyChanged(nameof(PowerModesEnabled));
+                    OnPropertyChanged(nameof(DisSpeedEnabled));
+                    OnPropertyChanged(nameof(RawSpeedEnabled));
+                    OnPropertyChanged(nameof(SpeedAverageByCarsEnabled));
+                    OnPropertyChanged(nameof(ShowAllCarsForSpeedAverageEnabled));
+                    OnPropertyChanged(nameof(FilterLevel));
 
                     if (dta.InstantSpeedCarsToComapre != null)
                     {

@@ -591,6 +591,8 @@ namespace LorroRix.Client.View
 			tableViewGridLaps.FormatConditions.Add(condition);
 		}
 
+		private void DataGridGridLaps_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) => (Presenter as IPresenterGridLaps)?.CmdEditLap.Execute(e);
+
 		private void TableViewGridLaps_RowDoubleClick(object sender, RowDoubleClickEventArgs e)
 		{
 			// Double clicks on group rows, headers or other negative handles do not open the

@@ -126,6 +126,8 @@ namespace LorroRix.Client.IView.Presenter
     {
         ObservableCollection<LaptimeViewModel> SelectedRows { get; }
 
+        ICommand CmdEditLap { get; }
+
         string GetViewTitle();
 
         void OpenLapEditor();

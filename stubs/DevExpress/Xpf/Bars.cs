@@ -26,7 +26,10 @@ namespace DevExpress.Xpf.Bars
 
     public class BarItem : FrameworkContentElement
     {
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(BarItem));
+
         public object Content { get; set; }
+        public System.Windows.Input.ICommand Command { get => (System.Windows.Input.ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public ObservableCollection<BarItemLink> Links { get; } = new();
         public event ItemClickEventHandler ItemClick;
     }
@@ -35,13 +38,14 @@ namespace DevExpress.Xpf.Bars
 
     public class BarCheckItem : BarItem
     {
-        bool? _isChecked = false;
+        public static readonly DependencyProperty IsCheckedProperty = DependencyProperty.Register(nameof(IsChecked), typeof(bool?), typeof(BarCheckItem),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((BarCheckItem)d).CheckedChanged?.Invoke(d, new ItemClickEventArgs())));
 
         /// <summary>Setting a different value raises CheckedChanged.</summary>
         public bool? IsChecked
         {
-            get => _isChecked;
-            set { if (_isChecked == value) return; _isChecked = value; CheckedChanged?.Invoke(this, new ItemClickEventArgs()); }
+            get => (bool?)GetValue(IsCheckedProperty);
+            set => SetValue(IsCheckedProperty, value);
         }
 
         public event ItemClickEventHandler CheckedChanged;

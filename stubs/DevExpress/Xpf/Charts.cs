@@ -128,13 +128,15 @@ namespace DevExpress.Xpf.Charts
     public class Series : ChartElement
     {
         public static readonly DependencyProperty CheckedInLegendProperty = DependencyProperty.Register(nameof(CheckedInLegend), typeof(bool), typeof(Series), new PropertyMetadata(true));
+        public static readonly DependencyProperty DataSourceProperty = DependencyProperty.Register(nameof(DataSource), typeof(object), typeof(Series));
+        public static readonly DependencyProperty DisplayNameProperty = DependencyProperty.Register(nameof(DisplayName), typeof(string), typeof(Series));
 
         public bool CheckedInLegend { get => (bool)GetValue(CheckedInLegendProperty); set => SetValue(CheckedInLegendProperty, value); }
         public bool CheckableInLegend { get; set; } = true;
         public bool ShowInLegend { get; set; } = true;
         public bool Visible { get; set; } = true;
-        public object DataSource { get; set; }
-        public string DisplayName { get; set; }
+        public object DataSource { get => GetValue(DataSourceProperty); set => SetValue(DataSourceProperty, value); }
+        public string DisplayName { get => (string)GetValue(DisplayNameProperty); set => SetValue(DisplayNameProperty, value); }
         public string CrosshairLabelPattern { get; set; }
         public string LegendTextPattern { get; set; }
         public bool LabelsVisibility { get; set; }
@@ -166,7 +168,12 @@ namespace DevExpress.Xpf.Charts
     [ContentProperty(nameof(Series))]
     public class Diagram : ChartElement
     {
+        public static readonly DependencyProperty SeriesItemsSourceProperty = DependencyProperty.Register(nameof(SeriesItemsSource), typeof(IEnumerable), typeof(Diagram));
+
         public ObservableCollection<Series> Series { get; } = new();
+        /// <summary>One series per item, made from SeriesItemTemplate; the stand-in makes none.</summary>
+        public IEnumerable SeriesItemsSource { get => (IEnumerable)GetValue(SeriesItemsSourceProperty); set => SetValue(SeriesItemsSourceProperty, value); }
+        public DataTemplate SeriesItemTemplate { get; set; }
         public ObservableCollection<Series> ActualSeries => Series;
     }
 
@@ -266,11 +273,18 @@ namespace DevExpress.Xpf.Charts
     [ContentProperty(nameof(Diagram))]
     public class ChartControl : Control
     {
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(ChartControl),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IList), typeof(ChartControl));
+
+        public ChartControl() { SelectedItems = new ObservableCollection<object>(); }
+
         public Diagram Diagram { get; set; }
         public Legend Legend { get; set; }
         public object BoundData { get; set; }
-        public object SelectedItem { get; set; }
-        public IList SelectedItems { get; } = new ObservableCollection<object>();
+        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
+        /// <summary>Bound to a list, the selected items are kept in that list.</summary>
+        public IList SelectedItems { get => (IList)GetValue(SelectedItemsProperty); set => SetValue(SelectedItemsProperty, value); }
         public event RoutedEventHandler BoundDataChanged;
         public event CustomDrawCrosshairEventHandler CustomDrawCrosshair;
         public event CustomDrawSeriesPointEventHandler CustomDrawSeriesPoint;

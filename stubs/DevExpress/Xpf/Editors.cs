@@ -133,9 +133,14 @@ namespace DevExpress.Xpf.Editors.Settings
 
     public class ComboBoxEditSettings : ButtonEditSettings
     {
-        public object ItemsSource { get; set; }
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ComboBoxEditSettings));
+        public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public bool IsTextEditable { get; set; } = true;
+        public string DisplayMember { get; set; }
+        public string ValueMember { get; set; }
     }
+
+    public class CheckEditSettings : BaseEditSettings { }
 
     public class SpinEditSettings : ButtonEditSettings
     {

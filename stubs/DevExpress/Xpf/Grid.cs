@@ -14,12 +14,16 @@ using DevExpress.Xpf.Editors;
 namespace DevExpress.Xpf.Grid
 {
     public enum ColumnSortMode { Default, Value, DisplayText, Custom }
+    public enum MultiSelectMode { None, Row, Cell, MultipleRow }
 
     public class GridColumn : FrameworkContentElement
     {
+        public static readonly DependencyProperty HeaderProperty = DependencyProperty.Register(nameof(Header), typeof(object), typeof(GridColumn));
+
         public string FieldName { get; set; }
         public ColumnSortMode SortMode { get; set; }
-        public object Header { get; set; }
+        public object Header { get => GetValue(HeaderProperty); set => SetValue(HeaderProperty, value); }
+        public bool Visible { get; set; } = true;
         public double Width { get; set; }
         public Type DataType { get; set; }
         public Style CellStyle { get; set; }
@@ -156,11 +160,15 @@ namespace DevExpress.Xpf.Grid
             new PropertyMetadata(null, (d, e) => ((GridControl)d).ItemsSourceChanged?.Invoke(d, new ItemsSourceChangedEventArgs())));
         public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(nameof(CurrentItem), typeof(object), typeof(GridControl),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IList), typeof(GridControl));
 
         public GridControl() { DataController = new GridDataController(this); }
 
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         public object CurrentItem { get => GetValue(CurrentItemProperty); set => SetValue(CurrentItemProperty, value); }
+        /// <summary>Bound to a list, the selected rows are kept in that list.</summary>
+        public IList SelectedItems { get => (IList)GetValue(SelectedItemsProperty); set => SetValue(SelectedItemsProperty, value); }
+        public MultiSelectMode SelectionMode { get; set; }
         public GridColumnCollection Columns { get; } = new();
         DataViewBase _view;
         public DataViewBase View { get => _view; set { _view = value; if (value != null) value.Grid = this; } }
