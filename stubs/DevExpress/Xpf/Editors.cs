@@ -147,6 +147,8 @@ namespace DevExpress.Xpf.Editors.Settings
         public string ValueMember { get; set; }
     }
 
+    public class CheckEditSettings : BaseEditSettings { }
+
     public class SpinEditSettings : ButtonEditSettings
     {
         public string Mask { get; set; }
