@@ -562,8 +562,10 @@ namespace Atom.Mvp.Wpf
             // This must run before ViewName or TabText is set, because those setters call into the
             // presenter.
             _presenter = myPresenter;
-            // Bindings in the view resolve against the presenter.
-            base.DataContext = myPresenter;
+            // Bindings in the view resolve against the presenter once its constructor and first
+            // refresh have ended: a bound command asks its CanExecute at once, and that reads the
+            // fields the derived presenter sets.
+            base.Dispatcher.BeginInvoke(new Action(() => base.DataContext = myPresenter));
         }
 
         /// <summary>
