@@ -1,8 +1,10 @@
 // Stand-in for the third-party WPF editor controls: plain controls holding the edited value and
-// raising the value events; no templates, no masks applied.
+// raising the value events; no templates (except the list box's items in a scroll viewer), no
+// masks applied.
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -99,13 +101,31 @@ namespace DevExpress.Xpf.Editors
     public class BaseEditStyleSettings : DependencyObject { }
     public class CheckedComboBoxStyleSettings : BaseEditStyleSettings { }
 
+    /// <summary>Draws its items, each through ItemTemplate, in a ScrollViewer; no selection.</summary>
     public class ListBoxEdit : BaseEdit
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ListBoxEdit));
+        public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(nameof(ItemTemplate), typeof(DataTemplate), typeof(ListBoxEdit));
         public object ItemsSource { get => GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
+        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
         public string DisplayMember { get; set; }
         public string ValueMember { get; set; }
         public SelectionMode SelectionMode { get; set; }
+
+        public ListBoxEdit() { Template = ItemsTemplate; }
+
+        static readonly ControlTemplate ItemsTemplate = CreateItemsTemplate();
+
+        static ControlTemplate CreateItemsTemplate()
+        {
+            var items = new FrameworkElementFactory(typeof(ItemsControl));
+            items.SetBinding(ItemsControl.ItemsSourceProperty, new Binding(nameof(ItemsSource)) { RelativeSource = RelativeSource.TemplatedParent });
+            items.SetBinding(ItemsControl.ItemTemplateProperty, new Binding(nameof(ItemTemplate)) { RelativeSource = RelativeSource.TemplatedParent });
+            var scroll = new FrameworkElementFactory(typeof(ScrollViewer));
+            scroll.SetValue(ScrollViewer.HorizontalScrollBarVisibilityProperty, ScrollBarVisibility.Auto);
+            scroll.AppendChild(items);
+            return new ControlTemplate(typeof(ListBoxEdit)) { VisualTree = scroll };
+        }
     }
 
     public class CheckEdit : BaseEdit

@@ -1,5 +1,6 @@
 // Stand-in for the third-party WPF data grid: holds columns, view, format conditions and the
 // bound rows, and raises ItemsSourceChanged; no rendering, printing or export, empty layouts.
+// Also the list box drag-and-drop manager, attached and bindable, that never drags.
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.IO;
@@ -10,6 +11,7 @@ using System.Windows.Media;
 using DevExpress.Xpf.Editors;
 
 [assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/grid", "DevExpress.Xpf.Grid")]
+[assembly: XmlnsDefinition("http://schemas.devexpress.com/winfx/2008/xaml/grid", "DevExpress.Xpf.Grid.DragDrop")]
 
 namespace DevExpress.Xpf.Grid
 {
@@ -187,6 +189,29 @@ namespace DevExpress.Xpf.Grid
 namespace DevExpress.Xpf.Grid.DragDrop
 {
     public class ListBoxDroppedEventArgs : EventArgs { }
+
+    public delegate void ListBoxDroppedEventHandler(object sender, ListBoxDroppedEventArgs e);
+
+    /// <summary>
+    /// Attached to a control through DragDropManager. A Freezable, so its bindings reach the
+    /// control's names and data. The stand-in drags nothing and so never raises Dropped.
+    /// </summary>
+    public abstract class DragDropManagerBase : Freezable
+    {
+        public static readonly DependencyProperty DragDropManagerProperty = DependencyProperty.RegisterAttached("DragDropManager", typeof(DragDropManagerBase), typeof(DragDropManagerBase));
+        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.Register(nameof(AllowDrag), typeof(bool), typeof(DragDropManagerBase), new PropertyMetadata(true));
+        public static readonly DependencyProperty AllowDropProperty = DependencyProperty.Register(nameof(AllowDrop), typeof(bool), typeof(DragDropManagerBase), new PropertyMetadata(true));
+        public static DragDropManagerBase GetDragDropManager(DependencyObject d) => (DragDropManagerBase)d.GetValue(DragDropManagerProperty);
+        public static void SetDragDropManager(DependencyObject d, DragDropManagerBase value) => d.SetValue(DragDropManagerProperty, value);
+        public bool AllowDrag { get => (bool)GetValue(AllowDragProperty); set => SetValue(AllowDragProperty, value); }
+        public bool AllowDrop { get => (bool)GetValue(AllowDropProperty); set => SetValue(AllowDropProperty, value); }
+    }
+
+    public class ListBoxDragDropManager : DragDropManagerBase
+    {
+        public event ListBoxDroppedEventHandler Dropped;
+        protected override Freezable CreateInstanceCore() => new ListBoxDragDropManager();
+    }
 }
 
 namespace DevExpress.Xpf.Grid.Printing
