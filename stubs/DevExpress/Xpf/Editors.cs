@@ -145,6 +145,8 @@ namespace DevExpress.Xpf.Editors.Settings
         public bool IsTextEditable { get; set; } = true;
         public string DisplayMember { get; set; }
         public string ValueMember { get; set; }
+        /// <summary>With CheckedComboBoxStyleSettings the item's EditValue is a List&lt;object&gt; of the checked items' values.</summary>
+        public DevExpress.Xpf.Editors.BaseEditStyleSettings StyleSettings { get; set; }
     }
 
     public class CheckEditSettings : BaseEditSettings { }
