@@ -405,8 +405,10 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                     foreach (DisplayItemInformation item in items)
                     {
                         DisplayItemBase displayItemBase = DisplayItemFactory.CreateViewItem(item);
-                        if (displayItemBase != null)
-                            DisplayItems.Add(displayItemBase);
+                        if (displayItemBase == null)
+                            continue;
+                        displayItemBase.PropertyChanged += OnDisplayItemPropertyChanged;
+                        DisplayItems.Add(displayItemBase);
                     }
                 });
             }

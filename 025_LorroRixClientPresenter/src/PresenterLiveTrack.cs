@@ -849,10 +849,11 @@ namespace LorroRix.Client.Presenter
             || e.PropertyName == nameof(TrackViewModel.UseGps)
             || e.PropertyName == nameof(TrackViewModel.EnablePassAroundFilter)
             || e.PropertyName == nameof(TrackViewModel.ShowWatchedOnly)
-            || e.PropertyName == nameof(TrackViewModel.ShowGhosts))
+            || e.PropertyName == nameof(TrackViewModel.ShowGhosts)
+            || e.PropertyName == nameof(TrackViewModel.CarsToFollow))
             {
-                // A change in position source or filter rebuilds the list and redraws off the UI
-                // thread.
+                // A change in position source, filter or followed cars rebuilds the list and redraws
+                // off the UI thread.
                 Task.Run(UpdateCarPosActual);
             }
         }
