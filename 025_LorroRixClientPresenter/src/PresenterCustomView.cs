@@ -20,6 +20,7 @@ using LorroRix.ObjectData.Helpers;
 using LorroRix.ObjectData.WcfMessages;
 using LorroRix.StaticData;
 using System.Windows.Input;
+using Newtonsoft.Json;
 
 namespace LorroRix.Client.Presenter;
 
@@ -404,7 +405,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                     DisplayItems.Clear();
                     foreach (DisplayItemInformation item in items)
                     {
-                        DisplayItemBase displayItemBase = DisplayItemFactory.CreateViewItem(item);
+                        DisplayItemBase displayItemBase = DisplayItemFactory.CreateViewItem(item, GetEnumValues(item));
                         if (displayItemBase == null)
                             continue;
                         displayItemBase.PropertyChanged += OnDisplayItemPropertyChanged;
@@ -574,6 +575,23 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
         catch (Exception ex)
         {
             base.Logger.Error("PresenterCustomView.RefreshViewItems: " + ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// The values a combo field chooses from: its custom field's JsonEnumValues, a JSON array of
+    /// strings. A missing field, empty or malformed JSON gives an empty list.
+    /// </summary>
+    private IEnumerable<string> GetEnumValues(DisplayItemInformation aItem)
+    {
+        try
+        {
+            string? json = aItem is DisplayFieldInformation field ? _srvCustomFieldValue.FieldMng.GetCustomField(field.CustomFieldId)?.JsonEnumValues : null;
+            return string.IsNullOrEmpty(json) ? new string[0] : JsonConvert.DeserializeObject<List<string>>(json) ?? new List<string>();
+        }
+        catch (JsonException)
+        {
+            return new string[0];
         }
     }
 
