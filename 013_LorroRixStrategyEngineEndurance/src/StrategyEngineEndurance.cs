@@ -246,9 +246,8 @@ namespace LorroRix.StrategyEngine.Endurance
             AddIntValue(sb, globalCtx.Var.WinnerEndLapCount, nameof(VariablesGlobal.WinnerEndLapCount));
             String value = sb.ToString();
 
-            // No relation id is given here, so this value applies to the whole session rather than
-            // to one car.
-            ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, default, customSessionId, default, value, default, default);
+            // No car or session id is given here, so this value applies to the whole event.
+            ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, default, default, default, value, default, default);
             newCustomValues.Add(customValue);
         }
 

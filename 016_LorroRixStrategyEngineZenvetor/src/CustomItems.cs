@@ -1034,7 +1034,7 @@ internal static class CustomItems
         long fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TyresDegradation);
         // A single large cell at (10, 10) fills the view. The Track view uses the same layout with
         // a taller 350 px cell.
-        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 10, 10, 200, 200);
+        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.StringMulti, fieldId, 10, 10, 200, 200);
         customView.AddDisplayFieldInformation(cF);
 
         return customView;
@@ -1053,7 +1053,7 @@ internal static class CustomItems
         customView.Name = CustomViewNames.TrackAnalysis;
 
         long fieldId = ManagerCustomFields.GetCustomFieldId(CustomFieldNames.TrackEvolution);
-        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.Numeric, fieldId, 10, 10, 200, 350);
+        ISeDisplayFieldInformation cF = CreateFieldParamLabel(customViewsProxy, ISeViewItemTypeEnum.StringMulti, fieldId, 10, 10, 200, 350);
         customView.AddDisplayFieldInformation(cF);
 
         return customView;

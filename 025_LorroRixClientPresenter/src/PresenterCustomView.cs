@@ -829,9 +829,10 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                                 "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                         aStringValue = customFieldWithValueBase2.Value;
                         break;
+                    case CustomFieldValueType.Enumeration:
                     case CustomFieldValueType.String:
-                        // String and RGB fields share this path and store the display text
-                        // unchanged in StringValue.
+                        // String and Enumeration fields share this path and store the display text
+                        // (for a combo, the chosen text) unchanged in StringValue.
                         if (customFieldWithValueBase2 == null)
                             throw new Exception(
                                 "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");

@@ -161,7 +161,7 @@ namespace LorroRix.Client.ModelMetier.Service
 						break;
 					}
 
-					if (fields.Any(x => x.EventId == cf.EventId && x.Name == cf.Name))
+					if (fields.Any(x => x.Id != cf.Id && x.EventId == cf.EventId && x.Name == cf.Name))
 					{
 						errorMsg = $"The name \"{cf.Name}\" is already used for this event";
 						break;
@@ -177,7 +177,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 					if (cf.ValueType == CustomFieldValueType.Timespan)
 					{
-						if (cf.DefaultNumberValue != null || cf.DefaultTimespanValue != null)
+						if (cf.DefaultNumberValue != null || cf.DefaultStringValue != null)
 						{
 							errorMsg = $"On field \"{cf.Name}\", default value need to be empty because value is a Time value";
 							break;
@@ -185,7 +185,7 @@ namespace LorroRix.Client.ModelMetier.Service
 					}
 					else if (cf.ValueType == CustomFieldValueType.String)
 					{
-						if (cf.DefaultStringValue != null || cf.DefaultTimespanValue != null)
+						if (cf.DefaultNumberValue != null || cf.DefaultTimespanValue != null)
 						{
 							errorMsg = $"On field \"{cf.Name}\", default value can't be empty because value is a String value";
 							break;
@@ -193,12 +193,12 @@ namespace LorroRix.Client.ModelMetier.Service
 					}
 					else if (cf.ValueType == CustomFieldValueType.Number)
 					{
-						if (cf.DefaultStringValue != null || cf.DefaultNumberValue != null)
+						if (cf.DefaultStringValue != null || cf.DefaultTimespanValue != null)
 						{
 							errorMsg = $"On field \"{cf.Name}\", default value can't be empty because value is a Number value";
 							break;
 						}
-						else if (!string.IsNullOrEmpty(cf.DisplayFormat) && !new[] { "P1", "P", "C", "F", "N", "X", "E", "D", "G" }.Any(x => x[0] == cf.DisplayFormat[0]))
+						else if (!string.IsNullOrEmpty(cf.DisplayFormat) && !new[] { "P1", "P", "C", "F", "N", "X", "E", "D", "G", "0", "#" }.Any(x => x[0] == cf.DisplayFormat[0]))
 						{
 							errorMsg = $"On field \"{cf.Name}\", format isn't recognized";
 							break;
@@ -446,9 +446,9 @@ namespace LorroRix.Client.ModelMetier.Service
 					}
 
 					// Required ids per parent type. Event needs lap and session at zero. Session
-					// needs a session, with lap and car at zero. Car needs a session and a car,
-					// with lap at zero. Lap needs lap, session and car all above zero. Other
-					// parent types, such as EventCar, get no id check here.
+					// needs a session, with lap and car at zero. CarSession needs a session and a
+					// car, with lap at zero. Lap needs lap, session and car all above zero. Other
+					// parent types, such as Car, get no id check here.
 					switch (field.ParentType)
 					{
 						// Each break inside these cases leaves only the switch, not the foreach,
@@ -484,7 +484,7 @@ namespace LorroRix.Client.ModelMetier.Service
 							}
 							break;
 
-						case CustomFieldParentType.Car:
+						case CustomFieldParentType.CarSession:
 							if (cf.LapNumber > 0)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", lap number need to be set to zero because value is a Car custom value";
@@ -526,7 +526,7 @@ namespace LorroRix.Client.ModelMetier.Service
 					switch (field.ValueType)
 					{
 						case CustomFieldValueType.Timespan:
-							if (cf.TimespanValue != null || cf.NumberValue != null)
+							if (cf.StringValue != null || cf.NumberValue != null)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", time or number value need to be empty, it's a time custom value";
 								break;
@@ -534,7 +534,7 @@ namespace LorroRix.Client.ModelMetier.Service
 							break;
 
 						case CustomFieldValueType.String:
-							if (cf.TimespanValue != null || cf.StringValue != null)
+							if (cf.TimespanValue != null || cf.NumberValue != null)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", time need to be empty and string value can't be empty, it's a string field";
 								break;
@@ -542,7 +542,7 @@ namespace LorroRix.Client.ModelMetier.Service
 							break;
 
 						case CustomFieldValueType.Number:
-							if (cf.NumberValue != null || cf.StringValue != null)
+							if (cf.TimespanValue != null || cf.StringValue != null)
 							{
 								errorMsg = $"On value of field \"{field.Name}\", number value can't be empty and string need to be empty, it's a number field";
 								break;
@@ -795,7 +795,7 @@ namespace LorroRix.Client.ModelMetier.Service
 			{
 				var field = fields[i];
 
-				if (!listFieldId.Contains(field.Id) && field.ParentType == CustomFieldParentType.Car)
+				if (!listFieldId.Contains(field.Id) && field.ParentType == CustomFieldParentType.CarSession)
 				{
 					finalList.Add(new CustomValue(0, eventId, sessionId, carId, 0, field.Id, field.DefaultNumberValue, field.DefaultTimespanValue, field.DefaultStringValue));
 				}
