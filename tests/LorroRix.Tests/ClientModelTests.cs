@@ -116,6 +116,56 @@ public class ClientModelTests
         Assert.Single(values.GetAllCustomValuesByCarSession(6, 3));
     }
 
+    [Fact]
+    public void CustomFieldsAndValues_AsTheEnginesAndTheCustomViewBuildThem_PassTheChecks_MistakesDoNot()
+    {
+        var model = Model();
+        var context = (ServiceContextSelector)RuntimeHelpers.GetUninitializedObject(typeof(ServiceContextSelector));
+        typeof(ServiceContextSelector).GetField("_CurrentEventId", Private)!.SetValue(context, 1L);
+        var fields = new CustomFieldManager();
+        var sent = new List<object>();
+        typeof(LorroRixClientModel).GetField("_srvContextSelector", Private)!.SetValue(model, context);
+        typeof(LorroRixClientModel).GetField("_customFieldMgr", Private)!.SetValue(model, fields);
+        typeof(LorroRixClientModel).GetField("_srvWcfClient", Private)!.SetValue(model, WebApiTests.Fake<LorroRix.Client.IService.Service.IServiceRpcClient>((_, args) => { sent.Add(args[0]); return true; }));
+        var service = (ServiceCustomFieldValue)RuntimeHelpers.GetUninitializedObject(typeof(ServiceCustomFieldValue));
+        typeof(Atom.Mvp.Service<LorroRixClientModel>).GetField("mdl", Private)!.SetValue(service, model);
+        CustomField Field(long id, string name, CustomFieldValueType type, CustomFieldParentType parent) => new() { Id = id, EventId = 1, Name = name, ValueType = type, ParentType = parent };
+        var tyres = Field(4, "Tyres", CustomFieldValueType.Enumeration, CustomFieldParentType.CarSession);
+        tyres.JsonEnumValues = "[\"Soft\",\"Medium\",\"Hard\"]";
+        tyres.DefaultStringValue = "Medium";
+        CustomField[] stored = [Field(1, "Weather", CustomFieldValueType.String, CustomFieldParentType.Event), Field(2, "Fuel", CustomFieldValueType.Number, CustomFieldParentType.Car),
+            Field(3, "Stop", CustomFieldValueType.Timespan, CustomFieldParentType.Session), tyres, Field(5, "Note", CustomFieldValueType.String, CustomFieldParentType.Lap)];
+        foreach (var field in stored) fields.SetCustomField(field);
+
+        // Fields with a default of each type, a custom number format, and an edit that keeps its name.
+        var weather = Field(0, "Track", CustomFieldValueType.String, CustomFieldParentType.Event);
+        weather.DefaultStringValue = "dry";
+        var fuel = Field(0, "Litres", CustomFieldValueType.Number, CustomFieldParentType.Car);
+        fuel.DefaultNumberValue = 42;
+        fuel.DisplayFormat = "0.00";
+        var stop = Field(0, "Pit", CustomFieldValueType.Timespan, CustomFieldParentType.Session);
+        stop.DefaultTimespanValue = 90.5;
+        var editedFuel = Field(2, "Fuel", CustomFieldValueType.Number, CustomFieldParentType.Car);
+        editedFuel.DefaultNumberValue = 1;
+        Assert.Null(service.AskSetCustomFields([weather, fuel, stop, editedFuel], false));
+        Assert.Equal(4, Assert.IsType<WcfMsgSetCustomFields>(Assert.Single(sent)).Arg.CustomFields.Length);
+
+        fuel.DefaultStringValue = "full";
+        Assert.Contains("default value can't be empty because value is a Number value", service.AskSetCustomFields([fuel], false));
+        Assert.Contains("is already used for this event", service.AskSetCustomFields([Field(0, "Fuel", CustomFieldValueType.Number, CustomFieldParentType.Car)], false));
+        Assert.Equal("Name can't be empty", service.AskSetCustomFields([Field(0, "", CustomFieldValueType.String, CustomFieldParentType.Event)], false));
+
+        // Values as the custom view builds them: each parent type keeps only its own ids.
+        CustomValue[] values = [new(0, 1, 0, 0, 0, 1, null, null, "dry"), new(0, 1, 0, 7, 0, 2, 42, null, null), new(0, 1, 5, 0, 0, 3, null, 90.5, null),
+            new(0, 1, 5, 7, 0, 4, null, null, "Hard"), new(0, 1, 5, 7, 3, 5, null, null, "slow")];
+        Assert.Null(service.AskSetCustomValues(values, false));
+        Assert.Equal(5, Assert.IsType<WcfMsgSetCustomValues>(sent[^1]).Arg.CustomValues.Length);
+
+        Assert.Contains("\"Purple\" need to exist", service.AskSetCustomValues([new(0, 1, 5, 7, 0, 4, null, null, "Purple")], false));
+        Assert.Contains("car id need to be set", service.AskSetCustomValues([new(0, 1, 5, 0, 0, 4, null, null, "Hard")], false));
+        Assert.Equal(2, sent.Count);
+    }
+
     private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 
     /// <summary>The model the result tasks take from the kernel: the first test to need it registers it.</summary>
