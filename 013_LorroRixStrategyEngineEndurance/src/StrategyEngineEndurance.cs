@@ -222,7 +222,6 @@ namespace LorroRix.StrategyEngine.Endurance
         {
             Int64 customFieldId = ManagerCustomFields.GetCustomFieldId("CommonParametersInfo", default);
             Int64 customEventId = globalCtx.Param.EventId;
-            Int64 customSessionId = globalCtx.Param.SessionId;
 
             StringBuilder sb = new StringBuilder();
 
