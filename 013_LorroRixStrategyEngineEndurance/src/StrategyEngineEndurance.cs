@@ -136,7 +136,6 @@ namespace LorroRix.StrategyEngine.Endurance
             // written under a lookup that does not match any view.
             Int64 customFieldId = ManagerCustomFields.GetCustomFieldId("CarVariablesInfo", default);
             Int64 customEventId = globalCtx.Param.EventId;
-            Int64 customSessionId = globalCtx.Param.SessionId;
 
             foreach (ContextCar ctxCar in carsContext)
             {
@@ -187,7 +186,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
                 // relationId ties the text to the car, so each followed car gets its own value for
                 // the same field.
-                ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, customSessionId, default, value, default, default);
+                ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, default, default, value, default, default);
                 newCustomValues.Add(customValue);
             }
         }
@@ -196,7 +195,6 @@ namespace LorroRix.StrategyEngine.Endurance
         {
             Int64 customFieldId = ManagerCustomFields.GetCustomFieldId("CarParametersInfo", default);
             Int64 customEventId = globalCtx.Param.EventId;
-            Int64 customSessionId = globalCtx.Param.SessionId;
 
             foreach (ContextCar ctxCar in carsContext)
             {
@@ -213,7 +211,7 @@ namespace LorroRix.StrategyEngine.Endurance
                 AddTimeValue(sb, ctxCar.Param.LastPitstopTime, nameof(ParametersCar.LastPitstopTime));
                 String value = sb.ToString();
 
-                ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, customSessionId, default, value, default, default);
+                ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, default, default, value, default, default);
                 newCustomValues.Add(customValue);
             }
         }
@@ -254,7 +252,6 @@ namespace LorroRix.StrategyEngine.Endurance
         {
             Int64 customFieldId = ManagerCustomFields.GetCustomFieldId("CarStintAnalysis", default);
             Int64 customEventId = globalCtx.Param.EventId;
-            Int64 customSessionId = globalCtx.Param.SessionId;
 
             // The table has a fixed layout: an 8-character row title, "| ", an 11-character label,
             // "| ", a 10-character value and a 6-character unit. Separator lines are 39 dashes to
@@ -358,7 +355,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
                     Int64 relationId = context.CarObj.Id;
 
-                    ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, customSessionId, default, value, default, default);
+                    ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, default, default, value, default, default);
                     newCustomValues.Add(customValue);
                 }
                 catch (Exception e)
@@ -372,7 +369,6 @@ namespace LorroRix.StrategyEngine.Endurance
         {
             Int64 customFieldId = ManagerCustomFields.GetCustomFieldId("CarRaceSummary", default);
             Int64 customEventId = globalCtx.Param.EventId;
-            Int64 customSessionId = globalCtx.Param.SessionId;
 
             // Uses columns of 9, 4, 8 and 6 characters with 44-dash separators. The Sequence rows
             // line up as "current + n x Full + last", so the columns must stay in step with that
@@ -468,7 +464,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
                     Int64 relationId = context.CarObj.Id;
 
-                    ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, customSessionId, default, value, default, default);
+                    ISeCustomValue customValue = base.CreateCustomValue(customFieldId, customEventId, relationId, default, default, value, default, default);
                     newCustomValues.Add(customValue);
                 }
                 catch (Exception e)

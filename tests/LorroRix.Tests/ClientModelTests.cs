@@ -113,7 +113,7 @@ public class ClientModelTests
         Assert.True(values.AreMissing([1]));
         Assert.False(values.AreMissing([1, 2]));
         Assert.Equal([3], values.GetAllCustomValuesByLap(5, 3).Keys);
-        Assert.Single(values.GetAllCustomValuesByCarSession(6, 3));
+        Assert.Single(values.GetAllCustomValuesByLap(6, 3, 2));
     }
 
     [Fact]
@@ -164,6 +164,55 @@ public class ClientModelTests
         Assert.Contains("\"Purple\" need to exist", service.AskSetCustomValues([new(0, 1, 5, 7, 0, 4, null, null, "Purple")], false));
         Assert.Contains("car id need to be set", service.AskSetCustomValues([new(0, 1, 5, 0, 0, 4, null, null, "Hard")], false));
         Assert.Equal(2, sent.Count);
+    }
+
+    [Fact]
+    public void CustomValues_ReadAsTheCustomViewReadsThem_GiveOneValuePerFieldOfTheirOwnScope()
+    {
+        var model = Model();
+        var fields = new CustomFieldManager();
+        var values = new CustomValueManagerV2();
+        var cars = new CarManager();
+        var sessions = new SessionManager();
+        var carDriver = (ServiceCarDriver)RuntimeHelpers.GetUninitializedObject(typeof(ServiceCarDriver));
+        var service = (ServiceCustomFieldValue)RuntimeHelpers.GetUninitializedObject(typeof(ServiceCustomFieldValue));
+        foreach (var (name, store) in new (string, object)[] { ("_customFieldMgr", fields), ("_customValueMgr", values), ("_carManager", cars), ("_sessionManager", sessions), ("_srvCarDriver", carDriver) })
+            typeof(LorroRixClientModel).GetField(name, Private)!.SetValue(model, store);
+        foreach (var srv in new object[] { carDriver, service })
+            typeof(Atom.Mvp.Service<LorroRixClientModel>).GetField("mdl", Private)!.SetValue(srv, model);
+        CustomFieldParentType[] parents = [CustomFieldParentType.Event, CustomFieldParentType.Session, CustomFieldParentType.Car, CustomFieldParentType.CarSession, CustomFieldParentType.Lap, CustomFieldParentType.Car];
+        for (var i = 0; i < parents.Length; i++) fields.SetCustomField(new CustomField { Id = i + 1, EventId = 1, Name = $"F{i + 1}", ValueType = CustomFieldValueType.String, ParentType = parents[i] });
+
+        // Field 6 (Car) has no value; every other field has one per event, session, car, car in session, lap.
+        long id = 0;
+        void Value(long sessionId, long carId, int lap, long fieldId) => values.SetCustomValue(new CustomValue(++id, 1, sessionId, carId, lap, fieldId, null, null, "x"));
+        Value(0, 0, 0, 1);
+        foreach (var carOrSession in new long[] { 1, 2 })
+        {
+            var car = (Car)RuntimeHelpers.GetUninitializedObject(typeof(Car)); // its constructor loads the drivers' WPF colour
+            car.Id = carOrSession;
+            car.EventId = 1;
+            cars.SetCar(car);
+            sessions.SetSession(new Session { Id = carOrSession, EventId = 1 });
+            Value(carOrSession, 0, 0, 2);
+            Value(0, carOrSession, 0, 3);
+            foreach (var sessionId in new long[] { 1, 2 })
+            {
+                Value(sessionId, carOrSession, 0, 4);
+                Value(sessionId, carOrSession, 3, 5);
+            }
+        }
+
+        var all = service.GetAllCustomFields(1);
+        IList<CustomField> Of(CustomFieldParentType parent) => all.Where(f => f.ParentType == parent).ToList();
+        string Read(IList<CustomValue> read) => string.Join(" ", read.ToDictionary(v => v.CustomFieldId).Values.Select(v => $"{v.CustomFieldId}:{v.SessionId}/{v.CarId}/{v.LapNumber}"));
+        foreach (var carId in new long[] { 1, 2 })
+        {
+            Assert.Equal("1:0/0/0", Read(service.GetCustomValuesByEvent(1, Of(CustomFieldParentType.Event))));
+            Assert.Equal("2:1/0/0", Read(service.GetCustomValuesBySession(1, Of(CustomFieldParentType.Session))));
+            Assert.Equal($"3:0/{carId}/0 6:0/{carId}/0", Read(service.GetCustomValuesByCar(carId, Of(CustomFieldParentType.Car))));
+            Assert.Equal($"4:1/{carId}/0", Read(service.GetCustomValuesByCarSession(1, carId, Of(CustomFieldParentType.CarSession))));
+        }
     }
 
     private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;

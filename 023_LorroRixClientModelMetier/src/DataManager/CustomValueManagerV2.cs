@@ -16,20 +16,20 @@ public sealed class CustomValueManagerV2 : DataManagerHierarchicalConcurrentDict
 
     public CustomValue GetCustomValue(long id) => GetValue(id);
 
-    public IList<CustomValue> GetAllCustomValuesByCar(long carId) => GetValueByParent(carId) ?? [];
+    public IList<CustomValue> GetAllCustomValuesByCar(long carId) => GetValueByParent(carId, v => v.SessionId == 0 && v.LapNumber == 0) ?? [];
 
     /// <summary>
     /// CustomValue holds no field name, so insertCustomFieldName changes nothing here.
     /// </summary>
     public IList<CustomValue> GetAllCustomValuesByCarSession(long sessionId, long carId, bool insertCustomFieldName = false)
-        => GetValueByParent(carId, v => v.SessionId == sessionId) ?? [];
+        => GetValueByParent(carId, v => v.SessionId == sessionId && v.LapNumber == 0) ?? [];
 
     public IList<CustomValue> GetAllCustomValuesByCustomField(long fieldId) => Values.Where(v => v.CustomFieldId == fieldId).ToList();
 
-    public IList<CustomValue> GetAllCustomValuesByEvent(long eventId) => Values.Where(v => v.EventId == eventId).ToList();
+    public IList<CustomValue> GetAllCustomValuesByEvent(long eventId) => Values.Where(v => v.EventId == eventId && v.SessionId == 0 && v.CarId == 0).ToList();
 
     public IList<CustomValue> GetAllCustomValuesBySession(long sessionId, bool insertCustomFieldName = false)
-        => Values.Where(v => v.SessionId == sessionId).ToList();
+        => Values.Where(v => v.SessionId == sessionId && v.CarId == 0).ToList();
 
     public IList<CustomValue> GetAllCustomValuesByLap(long sessionId, long carId, int lapNumber)
         => GetValueByParent(carId, v => v.SessionId == sessionId && v.LapNumber == lapNumber) ?? [];
@@ -38,7 +38,7 @@ public sealed class CustomValueManagerV2 : DataManagerHierarchicalConcurrentDict
     /// The lap values of the car in the session, by lap number (values not tied to a lap left out).
     /// </summary>
     public Dictionary<int, List<CustomValue>> GetAllCustomValuesByLap(long sessionId, long carId)
-        => GetAllCustomValuesByCarSession(sessionId, carId).Where(v => v.LapNumber > 0)
+        => (GetValueByParent(carId, v => v.SessionId == sessionId && v.LapNumber > 0) ?? [])
             .GroupBy(v => v.LapNumber).ToDictionary(g => g.Key, g => g.ToList());
 
     public void SetCustomValue(CustomValue value)

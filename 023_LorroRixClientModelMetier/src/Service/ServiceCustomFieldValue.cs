@@ -677,17 +677,18 @@ namespace LorroRix.Client.ModelMetier.Service
 			return list;
 		}
 
-		/// <summary>Obtenir les Custom Values des voitures d'un event</summary>
-		public IList<CustomValue> GetCustomValuesByCar(long eventId, IList<CustomField> fields)
+		/// <summary>Obtenir les Custom Values d'une voiture</summary>
+		public IList<CustomValue> GetCustomValuesByCar(long carId, IList<CustomField> fields)
 		{
-			if (fields == null) fields = GetAllCustomFields(eventId);
+			var car = this.Mdl.SrvCarDriver.CarMng.GetValue(carId);
+			if (fields == null) fields = GetAllCustomFields(car?.EventId ?? 0);
 			if (fields.IsNullOrEmpty()) return new CustomValue[0];
 
 			var finalList = new List<CustomValue>();
 
 			var listFieldId = new List<long>();
 
-			var valuesFromDB = ValueMng.GetAllCustomValuesByCar(eventId);
+			var valuesFromDB = ValueMng.GetAllCustomValuesByCar(carId);
 
 			if (!valuesFromDB.IsNullOrEmpty())
 			{
@@ -698,24 +699,16 @@ namespace LorroRix.Client.ModelMetier.Service
 				}
 			}
 
-			var cars = this.Mdl.SrvCarDriver.GetAllCars(eventId, false);
-
-			// Without cars, only stored values are returned.
-			if (cars.IsNullOrEmpty()) return finalList;
+			// Without the car, only stored values are returned.
+			if (car == null) return finalList;
 
 			for (int i = 0; i < fields.Count; i++)
 			{
 				var field = fields[i];
 
-				// A field with a stored value for any car counts as present, so no car gets a
-				// default for it. With three cars and one value stored for car 1, cars 2 and 3 get
-				// nothing for that field.
 				if (!listFieldId.Contains(field.Id) && field.ParentType == CustomFieldParentType.Car)
 				{
-					foreach (var car in cars)
-					{
-						finalList.Add(new CustomValue(0, eventId, 0, car.Id, 0, field.Id, field.DefaultNumberValue, field.DefaultTimespanValue, field.DefaultStringValue));
-					}
+					finalList.Add(new CustomValue(0, car.EventId, 0, carId, 0, field.Id, field.DefaultNumberValue, field.DefaultTimespanValue, field.DefaultStringValue));
 				}
 			}
 

@@ -75,7 +75,7 @@ public abstract class ServiceWithCustomColumnBase<T> : ServiceAsync<LorroRixClie
 		{
 			ValuesByEvent = srv.GetCustomValuesByEvent(eventId, fields),
 			ValuesBySession = srv.GetCustomValuesBySession(sessionId, fields),
-			ValuesByCar = srv.GetCustomValuesByCar(eventId, fields)?.Where(v => v.CarId == carId).ToList(),
+			ValuesByCar = srv.GetCustomValuesByCar(carId, fields),
 			ValuesByCarSession = srv.GetCustomValuesByCarSession(sessionId, carId, fields),
 			ValuesByLap = srv.GetCustomValuesByLap(sessionId, carId, lapNumbers, fields),
 		};

@@ -13,7 +13,7 @@ public interface IServiceCustomFieldValue
     ICustomFieldManager FieldMng { get; }
     IList<CustomField> GetAllCustomFields(long eventId);
     SortedList<long, ICustomColumn> GetCustomColumns(long eventId);
-    IList<CustomValue> GetCustomValuesByCar(long eventId, IList<CustomField> fields);
+    IList<CustomValue> GetCustomValuesByCar(long carId, IList<CustomField> fields);
     IList<CustomValue> GetCustomValuesByCarSession(long sessionId, long carId, IList<CustomField> fields);
     IList<CustomValue> GetCustomValuesByEvent(long eventId, IList<CustomField> fields);
     Dictionary<int, List<CustomValue>> GetCustomValuesByLap(long sessionId, long carId, IList<int> lapNumbers, IList<CustomField> fields);
