@@ -48,8 +48,9 @@ namespace Atom.Mvp.Cache
 					return default(T);
 				}
 				// Throws InvalidCastException when the stored value is not a T; a missing key
-				// gives null, and unboxing null throws for value types.
-				return (T)CacheRunTime[key];
+				// gives the default value of T.
+				var value = CacheRunTime[key];
+				return value == null ? default(T) : (T)value;
 			}
 		}
 
