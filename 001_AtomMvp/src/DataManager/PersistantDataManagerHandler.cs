@@ -544,12 +544,11 @@ namespace Atom.Mvp.DataManager
                     return;
                 }
 
-                // Parallel.ForEach does not await async lambdas. It returns once each write has
-                // started, and exceptions after the first await are not caught by this try block.
-                // The limit of 2 applies only to starting the writes.
-                Parallel.ForEach(this.dataMgrsConfigTable.Values, new ParallelOptions() { MaxDegreeOfParallelism = 2 }, async (configPdm) =>
+                // Each write is waited for, so Parallel.ForEach returns only once all writes are
+                // done. At most 2 writes run at the same time.
+                Parallel.ForEach(this.dataMgrsConfigTable.Values, new ParallelOptions() { MaxDegreeOfParallelism = 2 }, (configPdm) =>
                 {
-                    var res = await this.WritePersistantDataManagerAsync(configPdm);
+                    var res = Task.Run(() => this.WritePersistantDataManagerAsync(configPdm)).Result;
                     if (res.IsFailure)
                     {
                         this.Logger.Warn(res.ErrorMsg);
@@ -625,14 +624,14 @@ namespace Atom.Mvp.DataManager
                     return;
                 }
 
-                // As in WriteAllPersistantDataManagerAsync, the async lambda is not awaited, so
-                // this method can return before the writes are done.
-                Parallel.ForEach(dataTypes, new ParallelOptions() { MaxDegreeOfParallelism = 2 }, async (dataType) =>
+                // As in WriteAllPersistantDataManagerAsync, each write is waited for, so this
+                // method returns only once the writes are done.
+                Parallel.ForEach(dataTypes, new ParallelOptions() { MaxDegreeOfParallelism = 2 }, (dataType) =>
                 {
                     // Types without a registered config are ignored.
                     if (this.dataMgrsConfigTable.TryGetValue(dataType, out PersistantDataManagerConfig configFound))
                     {
-                        var res = await this.WritePersistantDataManagerAsync(configFound);
+                        var res = Task.Run(() => this.WritePersistantDataManagerAsync(configFound)).Result;
                         if (res.IsFailure)
                         {
                             this.Logger.Warn(res.ErrorMsg);
