@@ -207,8 +207,8 @@ public class DataManagerDis : DataManager<DisData>
             int index;
             // Despite the names, maxSpeed holds the smallest speed and minSpeed the largest, so
             // speedRange is the largest minus the smallest.
-            double maxSpeed = double.MaxValue;
-            double minSpeed = double.MinValue;
+            double maxSpeed = ditances[0].Speed;
+            double minSpeed = ditances[0].Speed;
             var realDistanceMax = Value.Ditances[0].DistanceReal;
             for (var i = 1; i < ditances.Count; i++)
             {
@@ -222,12 +222,12 @@ public class DataManagerDis : DataManager<DisData>
             }
 
             var speedRange = minSpeed - maxSpeed;
-            // Point 0 keeps its stored speed, which was not included in the min/max scan. If all
-            // speeds are equal, speedRange is 0 and the division gives NaN.
+            // Point 0 keeps its stored speed, which is included in the min/max scan. If all
+            // speeds are equal, speedRange is 0 and every normalized speed is 0.
             for (index = 0; index < ditances.Count; index++)
             {
                 var item2 = ditances[index];
-                var normalizedSpeed = (item2.Speed - maxSpeed) / speedRange;
+                var normalizedSpeed = speedRange > 0 ? (item2.Speed - maxSpeed) / speedRange : 0;
                 item2.Speed = normalizedSpeed;
                 item2.DistanceNormalized = item2.DistanceReal / realDistanceMax;
                 item2.DistanceMap = item2.DistanceNormalized * trackLenght;
