@@ -52,7 +52,13 @@ public class
                             value.ItemId };
                 }
                 else
-                    _mapperColection.TryAdd(value.ParentId, new List<VK> { value.ItemId });
+                {
+                    items = _mapperColection.GetOrAdd(value.ParentId, _ => new List<VK>());
+                    lock (lockObject)
+                    {
+                        items.Add(value.ItemId);
+                    }
+                }
             }
             else
             {
