@@ -130,11 +130,11 @@ public class DataManagerKml : DataManager<KmlData>
 
                 // The order is by index, not by which argument came first, so a reversed start and
                 // end give the same span.
-                var minIndex = Math.Min(startIndex, endIndex);
+                var minIndex = endIndex < 0 ? startIndex : Math.Min(startIndex, endIndex);
                 var maxIndex = Math.Max(startIndex, endIndex);
                 var isMinExact = (minIndex == startIndex && startGap < 1.0) || (minIndex == endIndex && endGap < 1.0);
                 var isMaxExact = (maxIndex == startIndex && startGap < 1.0) || (maxIndex == endIndex && endGap < 1.0);
-                list.Add(isMinExact ? Value.DataGps[minIndex] : IGetCoordonneeGpsFromIndex(startDistance, minIndex));
+                list.Add(isMinExact ? Value.DataGps[minIndex] : IGetCoordonneeGpsFromIndex(minIndex == startIndex ? startDistance : endDistance, minIndex));
                 for (var j = minIndex + 1; j < maxIndex; j++)
                 {
                     if (j < Value.DataGps.Count)
@@ -145,7 +145,7 @@ public class DataManagerKml : DataManager<KmlData>
 
                 if (endDistance != 0.0 && minIndex != maxIndex)
                 {
-                    list.Add(isMaxExact ? Value.DataGps[maxIndex] : IGetCoordonneeGpsFromIndex(endDistance, maxIndex));
+                    list.Add(isMaxExact ? Value.DataGps[maxIndex] : IGetCoordonneeGpsFromIndex(maxIndex == endIndex ? endDistance : startDistance, maxIndex));
                 }
 
                 // With a single point, the next one is appended, wrapping to point 0 at the end of
