@@ -565,9 +565,8 @@ namespace Atom.Mvp.Factory
             var maListName = new List<IPresenter>();
             foreach (var key in _dictionaryOfPresenters.Keys)
             {
-                // Prefix match: "Map" also matches "MapEditor", not only "Map" and its suffixed
-                // copies.
-                if (key.StartsWith(keyName) && _dictionaryOfPresenters.TryGetValue(key, out IPresenter p))
+                // Matches "Map" and its suffixed copies such as "Map[Said]0", not "MapEditor".
+                if ((key == keyName || key.StartsWith(keyName + SuffixSeparator, StringComparison.Ordinal)) && _dictionaryOfPresenters.TryGetValue(key, out IPresenter p))
                 {
                     maListName.Add(p);
                 }
