@@ -69,12 +69,13 @@ namespace Atom.Mvp
 
         public static NotificationLevel ConvertToLevel(string levelString)
         {
-            // This throws on null. Matching ignores case, and any other text, including "INFO" or
-            // "FATAL", maps to Info.
+            // This throws on null. Matching ignores case, "FATAL" maps to Error, and any other text,
+            // including "INFO", maps to Info.
             levelString = levelString.ToUpperInvariant();
             switch (levelString)
             {
                 case "ERROR":
+                case "FATAL":
                     return NotificationLevel.Error;
                 case "WARN":
                     return NotificationLevel.Warn;
