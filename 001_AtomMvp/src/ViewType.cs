@@ -14,14 +14,14 @@ namespace Atom.Mvp
         private bool hasPresenter = true;
 
         /// <summary>
-        /// typeOfPresenter is not stored, so PresenterType stays null until set, even though
-        /// HasPresenter is true.
+        /// Stores the view, interface and presenter types; HasPresenter is true.
         /// </summary>
         public ViewType(string pathOfView, Type typeOfView, Type typeOfIView, Type typeOfPresenter)
         {
             this.path = pathOfView;
             this.typeOfView = typeOfView;
             this.typeOfIView = typeOfIView;
+            this.typeOfPresenter = typeOfPresenter;
             this.hasPresenter = true;
         }
 
