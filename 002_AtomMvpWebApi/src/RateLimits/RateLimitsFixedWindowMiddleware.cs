@@ -56,6 +56,19 @@ namespace Atom.Mvp.WebApi.RateLimits
                 return;
             }
 
+            // Once the window has passed, the stored count no longer applies and the next call
+            // starts again from 1.
+            if (clientCounter != null && DateTime.UtcNow >= clientCounter.LastCallTimeUtc.AddSeconds(decorator.TimeWindow))
+            {
+                try
+                {
+                    await _cache.RemoveAsync(key);
+                }
+                catch (Exception)
+                {
+                }
+            }
+
             // The read and the write are separate cache calls, so concurrent requests can each see
             // the same count.
             await SetClientCounterInStorage(key, decorator.MaxRequests);
