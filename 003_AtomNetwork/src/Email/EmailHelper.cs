@@ -62,8 +62,8 @@ namespace Atom.Network.Email
                     // Determiner la méthode d'authentification
                     SaslMechanism smechanism = null;
 
-                    // Authentication runs for every mode, including None, which uses anonymous
-                    // SASL.
+                    // Authentication runs for every mode except None, which sends without
+                    // authenticating.
                     switch (_smtpAuthMethod)
                     {
                         case SmtpAuthMethod.NormalPassword:
@@ -82,7 +82,8 @@ namespace Atom.Network.Email
                     }
 
                     // Authentification SMTP
-                    client.Authenticate(smechanism);
+                    if (_smtpAuthMethod != SmtpAuthMethod.None)
+                        client.Authenticate(smechanism);
 
                     // Préparation du email
                     var message = new MimeMessage();
