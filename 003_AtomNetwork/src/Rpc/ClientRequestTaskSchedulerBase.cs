@@ -17,6 +17,7 @@ namespace Atom.Network.Rpc
         private bool _disposed = false;
         private Timer _internalTimer;
         private List<IClientRequestTask> _clientRequestTasks;
+        private readonly object _tasksLock = new object();
 
         private Logger _logger = LogManager.CreateNullLogger();
 
@@ -67,7 +68,10 @@ namespace Atom.Network.Rpc
                 _clientRequestTasks = new List<IClientRequestTask>();
             }
 
-            _clientRequestTasks.Add(task);
+            lock (_tasksLock)
+            {
+                _clientRequestTasks.Add(task);
+            }
         }
 
         public void StartTaskTimer()
@@ -172,8 +176,8 @@ namespace Atom.Network.Rpc
         #region Private methods
 
         /// <summary>
-        /// Runs on a timer thread; the list is enumerated without a lock, so adding tasks while the
-        /// timer runs can break the enumeration.
+        /// Runs on a timer thread; a snapshot of the list taken under a lock is enumerated, so tasks
+        /// added while the timer runs are picked up on the next pass.
         /// </summary>
         private void InternalTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
@@ -188,7 +192,12 @@ namespace Atom.Network.Rpc
                     StopTaskTimer();
 
                     IMessage message;
-                    foreach (IClientRequestTask task in _clientRequestTasks)
+                    IClientRequestTask[] tasks;
+                    lock (_tasksLock)
+                    {
+                        tasks = _clientRequestTasks.ToArray();
+                    }
+                    foreach (IClientRequestTask task in tasks)
                     {
                         if (task != null)
                         {
@@ -208,14 +217,15 @@ namespace Atom.Network.Rpc
                         }
                     }
 
-                    // Skipped if an exception escapes a task, so one failing task leaves the
-                    // scheduler stopped until StartTaskTimer is called again.
+                    // Also called from the catch block, so one failing task does not leave the
+                    // scheduler stopped.
                     StartTaskTimer();
                 }
             }
             catch (Exception ex)
             {
                 _logger.Warn("ClientRequestTaskScheduler error : " + ex.Message);
+                StartTaskTimer();
             }
         }
 
