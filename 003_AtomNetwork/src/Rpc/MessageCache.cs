@@ -440,10 +440,14 @@ namespace Atom.Network.Rpc
 				// last read 10 s ago: max(-10, 30-10) = 20 s left.
 				get
 				{
+					if (Msg.CacheLifeTime == -1)
+					{
+						return double.MaxValue;
+					}
+
 					// Calcule du temps de vie restant depuis le temps de vie maxi
 					var currentTime = DateTime.UtcNow;
 					var elapsed = currentTime.Subtract(CacheDateUtc);
-					// With CacheLifeTime -1 (meant as no limit) this value is already negative.
 					var remainingLife = Msg.CacheLifeTime - elapsed.TotalSeconds;
 
 					if (CallCount == 0)
