@@ -220,9 +220,9 @@ internal sealed partial class PcrRecordSplitter
             // Stops at the first PCR packet without consuming it, so that packet is read again in
             // the copy loop and becomes the first packet of the first file.
             reader.AdvanceTo(result.Buffer.GetPosition((long)(skipped * PacketSize)));
-            if (result.IsCompleted)
+            if (result.IsCompleted && !found)
             {
-                // Reaching the end of the stream raises this, so the session is never started.
+                // Reaching the end of the stream without a PCR raises this, so the session is never started.
                 throw new NoFirstPcrFoundException();
             }
         }
