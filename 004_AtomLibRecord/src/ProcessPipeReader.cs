@@ -59,7 +59,18 @@ internal sealed partial class ProcessPipeReader : IRecordReader
                 process.EnableRaisingEvents = true;
                 // Any line on standard error is treated as fatal and kills the process, which ends
                 // the output copy.
-                process.ErrorDataReceived += (_, __) => process.Kill();
+                process.ErrorDataReceived += (_, e) =>
+                {
+                    if (e.Data == null)
+                        return;
+                    try
+                    {
+                        process.Kill();
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                };
                 process.Exited += (_, __) => process.Kill();
 
                 process.Start();
@@ -76,6 +87,7 @@ internal sealed partial class ProcessPipeReader : IRecordReader
             }
 
             await CopyToAsync(process, writer, cancellationToken).ConfigureAwait(false);
+            await writer.CompleteAsync().ConfigureAwait(false);
         }
         catch (Exception ex)
         {
