@@ -117,10 +117,10 @@ namespace Atom.Network.Grpc.Server.Broadcast
 
                             Stopwatch? watch = Stopwatch.StartNew();
                             int nbSent = 0;
-                            // The lambda is async, so Parallel.ForEach returns once each send
-                            // reaches its first await. The timing and nbSent therefore cover
-                            // dispatch only, and may not include the whole delivery.
-                            Parallel.ForEach(_clientChannels, new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParallelism }, async (c) =>
+                            // Parallel.ForEachAsync is awaited, so every send for this message
+                            // completes before the next queued message starts. The timing and
+                            // nbSent therefore cover the whole delivery.
+                            await Parallel.ForEachAsync(_clientChannels, new ParallelOptions { MaxDegreeOfParallelism = MaxDegreeOfParallelism }, async (c, ct) =>
                             {
                                 try
                                 {
