@@ -190,6 +190,10 @@ namespace Atom.Network.Grpc.Server
                             await _notifiableComponent.OnReceiveMessageAsync(msgToUse);
                     }
                 }
+                catch (Exception)
+                {
+
+                }
                 finally
                 {
                     _timerDequeueMessageSyncPoint = 0;
