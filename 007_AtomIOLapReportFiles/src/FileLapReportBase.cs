@@ -263,7 +263,8 @@ namespace Atom.IO.LapReportFiles
                     
                     // In single-lap mode only the last line of the file is kept as a data row.
                     // Every line before it is skipped, apart from header detection.
-                    if (!this._singleLap || this.CurrentReadLineNumber == lines.Count - 1)
+                    if (!this._singleLap ||
+                        string.IsNullOrWhiteSpace(this.GetNextNotEmptyLineFromIndex(lines, this.CurrentReadLineNumber + 1)))
                     {
                         // The row is mapped only when ReadLine accepted it. ReadLine refuses rows
                         // shorter than data[0], so such rows are dropped silently.
@@ -1108,16 +1109,16 @@ namespace Atom.IO.LapReportFiles
             headersMap.Clear();
             for (int h = 0; h < headers[0].Length; h++)
             {
-                // This cast throws if a header cell was parsed as a number or a date.
-                string name = (string)headers[0][h];
-                string channel = (string)headers[1][h];
+                // A header cell parsed as a number or a date is compared by its text.
+                string name = headers[0][h]?.ToString();
+                string channel = headers[1][h]?.ToString();
                 if (name != null && channel != null)
                 {
                     bool strFound = false;
                     int j;
                     for (j = 0; j < data[0].Length; j++)
                     {
-                        if (name.Equals((string)data[0][j]) && channel.Equals((string)data[1][j]))
+                        if (name.Equals(data[0][j]?.ToString()) && channel.Equals(data[1][j]?.ToString()))
                         {
                             strFound = true;
                             break;
