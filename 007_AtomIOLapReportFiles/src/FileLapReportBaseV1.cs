@@ -266,9 +266,9 @@ namespace Atom.IO.LapReportFiles
 
             AddSuffix(ref retVal);
 
-            // headersMap is filled only when a second header block is merged. A file with a single
-            // header block therefore also ends up with this message.
-            if (headersMap.IsNullOrEmpty())
+            // headersMap is filled only when a second header block is merged, so the result rows
+            // are checked instead. They stay empty only when no header block was read.
+            if (retVal.Count == 0)
             {
                 errorChannelDetected = true;
 
@@ -476,9 +476,9 @@ namespace Atom.IO.LapReportFiles
                         // Columns without an index get "None" plus a zero-padded position, e.g.
                         // column 7 gets "None007".
                         string suffix = "None" + i.ToString("000");
-                        if (data[1].Length > i && data[1][i] is string)
+                        if (data[1].Length > i && data[1][i] != null)
                         {
-                            suffix = (string)data[1][i];
+                            suffix = ToIndexText(data[1][i]);
                         }
 
                         string suffixToCompatre = suffix.ToUpperInvariant();
@@ -716,7 +716,10 @@ namespace Atom.IO.LapReportFiles
                     CheckLap(ref lineData, currentLap, previousLap, nextLap, ref toRemoveLines, i, lapIndex);
                 }
 
-                previousLap = currentLap;
+                if (!toRemoveLines.Contains(i))
+                {
+                    previousLap = (double)lineData[lapIndex];
+                }
             }
 
             // Remove lap lines that are ignored due to incoherence between the lap numbers.
@@ -846,7 +849,7 @@ namespace Atom.IO.LapReportFiles
             for (int i = 0; i < headers[0].Length; i++)
             {
                 string channelName = (string)headers[0][i];
-                string sufixName = (string)headers[1][i];
+                string sufixName = ToIndexText(headers[1][i]);
 
                 if (channelName == null || sufixName == null)
                 {
@@ -860,7 +863,7 @@ namespace Atom.IO.LapReportFiles
                 {
                     // Matching needs both the name and the plot index to be equal. An unmatched
                     // channel is added as a new column at the end.
-                    if (channelName.Equals((string)data[0][j]) && sufixName.Equals((string)data[1][j]))
+                    if (channelName.Equals((string)data[0][j]) && sufixName.Equals(ToIndexText(data[1][j])))
                     {
                         sucess = true;
                         break;
@@ -933,6 +936,11 @@ namespace Atom.IO.LapReportFiles
                     }
                 }
             }
+        }
+
+        private static string? ToIndexText(object? value)
+        {
+            return value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
