@@ -33,8 +33,8 @@ namespace LorroRix.Client.Report.Formats {
             return true;
         }
         public override object Evaluate(params object[] operands) {
-            // Only a boxed long or null can be cast here; a double or int operand throws.
-            long? ms = (long?)operands[0];
+            // A null operand stays null; any other numeric operand is converted to long.
+            long? ms = operands[0] == null ? (long?)null : Convert.ToInt64(operands[0]);
             if (ms.HasValue) {
                 var ms2 = ms.Value;
                 var date = AtomConverter.EpochDateTimeStart;
