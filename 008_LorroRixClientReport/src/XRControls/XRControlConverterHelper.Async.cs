@@ -648,8 +648,8 @@ namespace LorroRix.Client.Report.XRControls
                 }
             }
 
-            // Stays null for series that are neither line nor point.
-            return view;
+            // Series that are neither line nor point get a plain line view.
+            return view ?? new LineSeriesView();
         }
 
         private static Result<XtraGridReportLorroRix> FixWrongFieldsBinding(XtraGridReportLorroRix report)
