@@ -68,9 +68,9 @@ namespace LorroRix.Client.Report.XRControls
 
         protected override void DeserializeProperties(DevExpress.XtraReports.Serialization.XRSerializer serializer) {
             base.DeserializeProperties(serializer);
-            // The serializer assigns the stored string through the property setter, which in turn
+            // The stored string is assigned through the property setter, which in turn
             // rebuilds the object form.
-            serializer.DeserializeValue("DataContextLorroRixSerialized", typeof(string), null);
+            DataContextLorroRixSerialized = (string)serializer.DeserializeValue("DataContextLorroRixSerialized", typeof(string), null);
         }
 
         /// <summary>
