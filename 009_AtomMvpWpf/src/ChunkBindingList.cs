@@ -191,11 +191,13 @@ namespace Atom.Mvp.Wpf
         /// </summary>
         public void Update(TKey key, TValue value, Func<TValue, TValue, bool> searchCriteriaUpdate)
         {
-            // Replaces the first entry for which searchCriteriaUpdate(existing, value) is true.
-            // Only when nothing matches, or the criteria is null, is the value appended and also
-            // added to Data. Example: key A holds [x1, x2] and the criteria matches x2; the list
-            // becomes [x1, value] and Data gains nothing.
+            // Replaces the first entry for which searchCriteriaUpdate(existing, value) is true,
+            // in the key's list and in Data. When nothing matches, or the criteria is null, the
+            // value is appended and also added to Data. Example: key A holds [x1, x2] and the
+            // criteria matches x2; the list becomes [x1, value] and value takes x2's place in Data.
             bool dataChanged = false;
+            bool replaced = false;
+            TValue oldValue = default(TValue);
             lock (_dictionaryLock)
             {
                 if (_dataByKey.TryGetValue(key, out var valuesByKey))
@@ -211,6 +213,8 @@ namespace Atom.Mvp.Wpf
                                 if (searchCriteriaUpdate(val, value))
                                 {
                                     valuesByKey[i] = value;
+                                    oldValue = val;
+                                    replaced = true;
                                     updated = true;
                                     break;
                                 }
@@ -239,6 +243,17 @@ namespace Atom.Mvp.Wpf
                 lock (_collectionBindingLock)
                 {
                     _data.Add(value);
+                }
+            }
+            else if (replaced)
+            {
+                lock (_collectionBindingLock)
+                {
+                    int index = _data.IndexOf(oldValue);
+                    if (index >= 0)
+                    {
+                        _data[index] = value;
+                    }
                 }
             }
         }
