@@ -24,6 +24,7 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
       // and normalizing it leaves NaN components in the side corners.
       Vector3D delta = new Vector3D(-(b.Y - a.Y), b.X - a.X, 0);
       delta.Normalize();
+      Vector3D side = delta;
       // Half the width on each side gives a square cross-section of edge size, e.g. size 2 puts
       // the sides 1 unit off the line and the top 1 unit above it.
       delta *= size / 2;
@@ -44,9 +45,9 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
       // bottom
       CreateRectangle(bottomLeft, bottomRight, bottomLeft1, bottomRight1, new Vector3D(0, 0, -1));
       // left
-      CreateRectangle(bottomLeft, topLeft, bottomRight, topRight, new Vector3D(0, 0, -1));
+      CreateRectangle(bottomLeft, topLeft, bottomRight, topRight, side);
       // right
-      CreateRectangle(topLeft1, bottomLeft1, topRight1, bottomRight1, new Vector3D(0, 0, -1));
+      CreateRectangle(topLeft1, bottomLeft1, topRight1, bottomRight1, -side);
     }
 
     public void AddPath(IList<Point3D> path, double size) {
