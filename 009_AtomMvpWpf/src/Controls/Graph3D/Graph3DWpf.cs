@@ -178,12 +178,12 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
             // centre, so the tilt is sideways to the view.
             if (direction.Z != 1) //Rotate X et Y
             {
-                axix.X = -_camera.Position.Y - _center.Y;
+                axix.X = _center.Y - _camera.Position.Y;
                 axix.Y = _camera.Position.X - _center.X;
 
-                // Keeps axis.X non-negative, so the sign of value picks the same turn no matter
+                // Keeps the axis pointing to the view's right, so the sign of value picks the same turn no matter
                 // which side of the centre the camera is on.
-                if (axix.X < 0)
+                if (Vector3D.DotProduct(axix, Vector3D.CrossProduct(_camera.LookDirection, _camera.UpDirection)) < 0)
                 {
                     axix.X = axix.X * (-1);
                     axix.Y = axix.Y * (-1);
@@ -221,7 +221,7 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
             Vector3D axix = new Vector3D();
             if (direction.X == 1) //Translate X
             {
-                axix.X = -_camera.Position.Y - _center.Y;
+                axix.X = _center.Y - _camera.Position.Y;
                 axix.Y = _camera.Position.X - _center.X;
                 axix.Normalize();
                 axix = Vector3D.Multiply(value, axix);
