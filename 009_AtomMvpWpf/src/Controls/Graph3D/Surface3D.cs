@@ -172,7 +172,7 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
             {
                 // Getter returns null while no points were given, which CreateModel treats as an
                 // empty model.
-                return _map.RawPoints;
+                return _map?.RawPoints;
             }
 
             set
@@ -268,7 +268,7 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
 
                     // Texture coordinate for the gradient brush. For example, Z = 5 with limits 0
                     // to 10 gives 0.5.
-                    double val = (Points[i, j].Z - minZ) / (maxZ - minZ);
+                    double val = maxZ - minZ == 0 ? 0 : (Points[i, j].Z - minZ) / (maxZ - minZ);
                     surfaceBrushTexture[i, j] = new Point(val, val);
                 }
             }
