@@ -96,7 +96,7 @@ public partial class TimeSpanBarEditItem : BaseBarEditItem
                             int index = s.IndexOf('.');
                             if (index >= 0)
                             {
-                                s = s.Substring(0, index + 1 + _decimals);
+                                s = s.Substring(0, Math.Min(s.Length, index + 1 + _decimals));
                             }
                         }
 
@@ -224,7 +224,7 @@ public partial class TimeSpanBarEditItem : BaseBarEditItem
                     int index = s.IndexOf('.');
                     if (index >= 0)
                     {
-                        string tmp = s.Substring(0, index + 1 + _decimals);
+                        string tmp = s.Substring(0, Math.Min(s.Length, index + 1 + _decimals));
 
                         // When more fraction digits are typed than allowed, the truncated text is
                         // parsed and stored.
