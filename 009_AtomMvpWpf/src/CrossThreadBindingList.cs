@@ -128,11 +128,11 @@ namespace Atom.Mvp.Wpf
                 this.BaseAddingNew(e);
                 return;
             }
-            // Post returns before the handler runs on the target context. Send blocks until it has
-            // finished.
+            // The new object must be set before returning, so Send is used in both modes. Send
+            // blocks until the handler has finished.
             if (this._useAsyncMode)
             {
-                this._syncContext.Post(a => this.BaseAddingNew(e), null);
+                this._syncContext.Send(a => this.BaseAddingNew(e), null);
             }
             else
             {
