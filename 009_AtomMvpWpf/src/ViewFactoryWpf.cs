@@ -53,9 +53,13 @@ namespace Atom.Mvp.Wpf
         /// <param name="doWork"></param>
         protected override void DoInGuiThread(GuiThreadTask doWork)
         {
-            // The work runs synchronously on the calling thread with no dispatcher marshaling, so
-            // the caller must already be on the UI thread.
-            doWork();
+            // The work runs synchronously, marshaled to the UI thread through the dispatcher when
+            // the caller is on another thread.
+            var dispatcher = _mainWindow?.Dispatcher ?? Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+                doWork();
+            else
+                dispatcher.Invoke(() => doWork());
         }
     }
 }
