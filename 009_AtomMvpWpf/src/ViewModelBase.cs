@@ -97,9 +97,10 @@ namespace Atom.Mvp.Wpf
                 // finished, and runs inline when already on the dispatcher thread.
                 if (this.UseAsyncMode)
                 {
+                    var handler = PropertyChanged;
                     this.SyncContext.InvokeAsync(() =>
                     {
-                        PropertyChanged(this, new PropertyChangedEventArgs(prop));
+                        handler(this, new PropertyChangedEventArgs(prop));
                     });
                 }
                 else
