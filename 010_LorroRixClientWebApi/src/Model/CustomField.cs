@@ -118,10 +118,10 @@ namespace LorroRix.Client.WebApi.Model
         }
 
         /// <summary>
-        /// Assigning null through the interface throws, because ToList is called on the value
-        /// unchecked; a non-null sequence is copied into a new list.
+        /// Assigning null through the interface stores null; a non-null sequence is copied into a
+        /// new list.
         /// </summary>
-        IEnumerable<string>? ISeCustomField.EnumValues { get => this.EnumValues; set => this.EnumValues = value.ToList(); }
+        IEnumerable<string>? ISeCustomField.EnumValues { get => this.EnumValues; set => this.EnumValues = value?.ToList(); }
 
         #endregion
     }
