@@ -502,6 +502,11 @@ namespace Atom.IO.Gps
             {
                 this._timerSerialPort.Start();
             }
+            else
+            {
+                // A port opened by a rescan that overlapped Stop is closed here.
+                CloseSerial();
+            }
         }
 
         /// <summary>
