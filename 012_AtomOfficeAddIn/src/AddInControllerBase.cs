@@ -30,6 +30,7 @@ namespace Atom.Office.AddIn
         {
             _ioc.Reset();
             UnsubscribeExelAppEvents();
+            _autoOpenCompleted = false;
         }
 
         public void AutoOpen()
@@ -38,8 +39,8 @@ namespace Atom.Office.AddIn
             if (_autoOpenCompleted)
                 return;
             // Set before any work so a second AutoOpen call returns at once. The flag is static
-            // and is never cleared, so if a later step throws, AutoOpen will not run again in this
-            // process.
+            // and is cleared only by AutoClose, so if a later step throws, AutoOpen will not run
+            // again until the add-in is closed.
             _autoOpenCompleted = true;
 
             // The logger must exist before InitializeServices, which registers this instance as
