@@ -140,9 +140,8 @@ namespace Atom.Office.AddIn.AutoUpdate
                     // Stopped during the pass and restarted in finally, so the next interval
                     // counts from the end of this pass.
                     _timerAutoUpdate.Stop();
-                    // Held through the whole pass, including the wait below, so RefreshCallItems
-                    // waits until queued updates finish.
-                    lock(_autoUpdateLock)
+                    // The lock is taken by the queued macro while it runs the updaters, not held
+                    // during the wait below, so RefreshCallItems waits only while updates run.
                     {
                         var callItems = _callItemManager.GetAllItemWithAutoUpdate();
                         if (callItems == null || callItems.Count() == 0) return;
@@ -174,17 +173,20 @@ namespace Atom.Office.AddIn.AutoUpdate
                         // since the remaining unstarted tasks would never finish.
                         CancellationTokenSource cancelTokenSource = new CancellationTokenSource();
                         ExcelAsyncUtil.QueueAsMacro(delegate {
-                            foreach (var task in waitingTasks)
+                            lock (_autoUpdateLock)
                             {
-                                if (_autoUpdateEnabled)
+                                foreach (var task in waitingTasks)
                                 {
-                                    task.RunSynchronously();
-                                }
-                                else
-                                {
-                                    _logger.Info("Auto update disabled.");
-                                    cancelTokenSource.Cancel();
-                                    return;
+                                    if (_autoUpdateEnabled)
+                                    {
+                                        task.RunSynchronously();
+                                    }
+                                    else
+                                    {
+                                        _logger.Info("Auto update disabled.");
+                                        cancelTokenSource.Cancel();
+                                        return;
+                                    }
                                 }
                             }
                         });
