@@ -234,6 +234,8 @@ namespace Atom.Office.AddIn.DataManager
         public void AddOrReplace(string workbookId, CallItem call)
         {
             if (string.IsNullOrEmpty(workbookId) || call == null) return;
+            lock (_lock)
+            {
             if (!ContainsKey(workbookId) )
             {
                 this[workbookId] = new List<CallItem>();
@@ -259,6 +261,7 @@ namespace Atom.Office.AddIn.DataManager
 
             // Stores a clone, so later changes to call don't alter the stored item.
             this[workbookId].Add(call.Clone() as CallItem);
+            }
         }
     }
 
