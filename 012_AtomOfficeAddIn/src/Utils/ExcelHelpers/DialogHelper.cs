@@ -23,6 +23,7 @@ public static class DialogHelper
         mainForm.AssignHandle(new IntPtr(app.Hwnd));
         // Show a modal Yes/No dialog
         DialogResult result = MessageBox.Show(mainForm, message, caption, MessageBoxButtons.YesNo);
+        mainForm.ReleaseHandle();
 
         // Closing the box any way other than Yes returns false.
         if (result == DialogResult.Yes)
@@ -44,5 +45,6 @@ public static class DialogHelper
         mainForm.AssignHandle(new IntPtr(app.Hwnd));
         // Show a modal OK dialog
         DialogResult result = MessageBox.Show(mainForm, message, caption, MessageBoxButtons.OK);
+        mainForm.ReleaseHandle();
     }
 }
