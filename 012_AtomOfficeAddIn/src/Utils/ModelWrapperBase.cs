@@ -35,6 +35,8 @@ namespace Atom.Office.AddIn.Utils
         /// </summary>
         public IEnumerable<string> PropertiesNames => PropertiesMapping.Keys;
 
+        private readonly HashSet<Type> _typesBeingMapped = new HashSet<Type>();
+
         /// <summary>
         /// Gets the default properties names.
         /// </summary>
@@ -107,6 +109,9 @@ namespace Atom.Office.AddIn.Utils
         /// <param name="parentGetValue">The function to get the value of the parent property.</param>
         private void AutoBuildPropertyMappingRec(PropertyInfo parentProperty, Func<T, object> parentGetValue)
         {
+            if (parentProperty.PropertyType == typeof(T) || !_typesBeingMapped.Add(parentProperty.PropertyType))
+                return;
+
             //find all DataMember properties
             var dataMemberproperties = parentProperty.PropertyType.GetProperties().Where((p) =>
             {
@@ -140,6 +145,8 @@ namespace Atom.Office.AddIn.Utils
                         PropertiesMapping[parentProperty.Name + "." + prop.Name] = new(true, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
                     }
                 }
+
+            _typesBeingMapped.Remove(parentProperty.PropertyType);
         }
 
     }
