@@ -322,8 +322,8 @@ namespace LorroRix.StrategyEngine.Endurance
 
 			// A countdown race still runs one more lap once the time ends, hence +1.
 			int laps1 = (int)Math.Floor(carCtx.Var.RemainingTime / carCtx.Var.LapTime) + 1;
-			// Counted from the last in lap, not from the last finished lap.
-			int laps2 = globalCtx.Param.RaceLapCount - carCtx.Var.LastInLapNumber;
+			// Counted from the last finished lap.
+			int laps2 = globalCtx.Param.RaceLapCount - carCtx.Var.LastLapNumber;
 
 			switch (globalCtx.Param.RaceType)
 			{
