@@ -158,7 +158,7 @@ internal static class Extrapolator
                     // A pit stop is counted on the lap that ends a stint, so NbPitStop on that lap
                     // already includes it.
                     nbPitstop++;
-                    double pitInRacetime = GetPitInRacetime(carCtx, globalCtx, forceOutLap, racetime, laptime);
+                    double pitInRacetime = GetPitInRacetime(carCtx, globalCtx, containsLastInLap, racetime, laptime);
                     newLap.PitInRacetime = pitInRacetime;
                     lastInRacetime = pitInRacetime;
                 }
