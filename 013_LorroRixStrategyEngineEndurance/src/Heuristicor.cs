@@ -27,10 +27,10 @@ namespace LorroRix.StrategyEngine.Endurance
             // second pass.
             SetRaceLapCount(carsCtx, globalCtx);
 
-            // Second pass recomputes every car with the global winner values now set.
+            // Second pass adjusts every car with the global winner values now set.
             foreach (var c in carsCtx)
             {
-                Heuristic(c, globalCtx);
+                AdjustHeuristic(c, globalCtx);
             }
         }
 
@@ -355,7 +355,7 @@ namespace LorroRix.StrategyEngine.Endurance
             // Laps that fit in the race time after the last lap, plus laps already done and the
             // one under way. This is capped by the race lap count.
             var defaultLapCount = (int)Math.Floor((globalCtx.RaceDuration - carCtx.Var.LastLapRacetime - carCtx.Var.CurrentStintLostedTime) / carCtx.Var.LapTime) + carCtx.Var.CurrentStintLapDoneCount + 1;
-            var minLapCount = globalCtx.Param.RaceLapCount - carCtx.Var.CurrentStintEndLapNumber;
+            var minLapCount = globalCtx.Param.RaceLapCount - (carCtx.Var.LastLapNumber - carCtx.Var.CurrentStintLapDoneCount);
 
             return Math.Min(defaultLapCount, minLapCount);
         }
