@@ -238,6 +238,7 @@ namespace Atom.Network.Grpc.Client
             {
                 if (callCancellationToken)
                 {
+                    ResetConnection();
                     CancellationTokenSource?.Cancel();
                 }
             }
@@ -251,6 +252,7 @@ namespace Atom.Network.Grpc.Client
                 // Completing the writer ends the request sequence, letting the server close the
                 // call and the response loop finish.
                 DuplexRequestStream.Writer.Complete();
+                DuplexRequestStream = Channel.CreateUnbounded<MArg>();
 
                 if (DuplexTask != null)
                     await DuplexTask.ConfigureAwait(false);
