@@ -51,7 +51,7 @@ namespace Atom.Media
                     // Example: rms 0.1 gives 20 * log10(0.1) = -20 dB. An rms of 0 gives negative
                     // infinity, handled below.
                     double db = 20 * Math.Log10(rms);
-                    if (double.IsNegativeInfinity(db))
+                    if (double.IsNegativeInfinity(db) || db < -128)
                         result.Add(-0x80);
                     else
                         result.Add((sbyte)db);
