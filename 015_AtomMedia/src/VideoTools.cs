@@ -32,9 +32,12 @@ namespace Atom.Media
                     var html = task.Result;
                     // The lazy match stops at the first "};" after the config starts.
                     Regex regex = new Regex("ytplayer\\.config\\s*=\\s*(\\{.+?\\});", RegexOptions.Multiline);
-                    // Result("$1") on a failed match gives "$1" rather than the JSON. In that case
-                    // deserialisation throws, and the exception escapes this method.
-                    dynamic t1 = JsonConvert.DeserializeObject(regex.Match(html).Result("$1"));
+                    // Result("$1") on a failed match gives "$1" rather than the JSON, so a failed
+                    // match returns null before deserialisation.
+                    var match = regex.Match(html);
+                    if (!match.Success)
+                        return null;
+                    dynamic t1 = JsonConvert.DeserializeObject(match.Result("$1"));
                     string strFormart = t1?.args?.fmt_list?.ToString();
                     if (string.IsNullOrEmpty(strFormart))
                     {
