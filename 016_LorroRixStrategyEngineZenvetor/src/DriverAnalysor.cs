@@ -252,7 +252,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
             lstDrivingInfo.Add(nbLap);
             lstDrivingInfo.Add(nbStint);
 
-            int maxFreq_All = GetMaxFreq(carCtx.Var.StintsSequence);
+            int maxFreq_All = GetMaxFreq(new List<int>(carCtx.Var.StintsSequence));
 
             List<int> listFilteredStints = [];
 
