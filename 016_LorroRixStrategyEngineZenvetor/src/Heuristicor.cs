@@ -403,7 +403,7 @@ internal static class Heuristicor
     {
         double lapTimeMean = ParamCalculator.MeanLapTime(carCtx);
         // The first lap of the final stint is an out lap. An empty final stint costs nothing.
-        double ls = carCtx.Var.LastStintLapCount == 0 ? 0 : (carCtx.Var.LastStintLapCount-1) * lapTimeMean + carCtx.Var.TrackOutTime;
+        double ls = carCtx.Var.LastStintLapCount <= 0 ? 0 : (carCtx.Var.LastStintLapCount-1) * lapTimeMean + carCtx.Var.TrackOutTime;
         return ls;
     }
     /*******************************************************************************/
