@@ -202,11 +202,11 @@ internal static class ParamCalculator
         // are removed. The result is clamped at zero.
         if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
-            ret = (carCtx.Var.FuelStintLapCountAuto - 1) * carCtx.Var.LapTime + pitLaneOut + pitLaneIn;
+            ret = (carCtx.Var.FuelStintLapCountAuto - 1) * lapTimeMean + pitLaneOut + pitLaneIn;
         }
         else
         {
-            ret = (carCtx.Var.FuelStintLapCountAuto - 2) * carCtx.Var.LapTime + pitLaneOut + pitLaneIn;
+            ret = (carCtx.Var.FuelStintLapCountAuto - 2) * lapTimeMean + pitLaneOut + pitLaneIn;
         }
         return Math.Max(0, ret);
     }
@@ -450,7 +450,7 @@ internal static class ParamCalculator
             ret += carCtx.ExtendedDriversInfo[dr].Pace;
         }
 
-        ret = ret / count;
+        ret = count > 0 ? ret / count : carCtx.Var.LapTime;
 
         return ret;
     }
