@@ -291,7 +291,7 @@ internal static class StintAnalysor
     {
         var res = new Dictionary<int, double>();
         foreach (var key in pitTime.Keys)
-            if (Dist(pitTime[key], center) < Dist(pitTime[key], alter))
+            if (Dist(pitTime[key], center) <= Dist(pitTime[key], alter))
                 res[key] = pitTime[key];
 
         return res;
