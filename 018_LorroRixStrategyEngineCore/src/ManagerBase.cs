@@ -32,7 +32,7 @@ public abstract class ManagerBase<T>
 	}
 
 	/// <summary>
-	/// Returns the dictionary's own value collection, not a copy.
+	/// Returns a copy of the dictionary's values taken under the lock.
 	/// </summary>
 	public IEnumerable<T> Values
 	{
@@ -40,7 +40,7 @@ public abstract class ManagerBase<T>
 		{
 			lock (Padlock)
 			{
-				return Items.Values;
+				return Items.Values.ToList();
 			}
 		}
 	}
