@@ -31,7 +31,7 @@ public class ManagerCars : ManagerBase<ISeCar>
 		List<ISeCar>? list = null;
 		if (cars != null)
 		{
-			list = new List<ISeCar>(cars.Count() - 1);
+			list = new List<ISeCar>(Math.Max(0, cars.Count() - 1));
 			int num = 0;
 			foreach (ISeCar v in cars)
 			{
