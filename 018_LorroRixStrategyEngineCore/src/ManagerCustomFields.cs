@@ -23,12 +23,18 @@ public class ManagerCustomFields : ManagerBase<ISeCustomField>
 	}
 
 	/// <summary>
-	/// With no list given, it searches the shared registry directly, without taking Padlock.
+	/// With no list given, it searches a copy of the shared registry taken under Padlock.
 	/// </summary>
 	public static ISeCustomField? GetCustomField(string fieldName, IEnumerable<ISeCustomField>? fields = null)
 	{
 		ISeCustomField? field = null;
-		fields ??= ManagerBase<ISeCustomField>.Items.Values;
+		if (fields == null)
+		{
+			lock (ManagerBase<ISeCustomField>.Padlock)
+			{
+				fields = new List<ISeCustomField>(ManagerBase<ISeCustomField>.Items.Values);
+			}
+		}
 		if (fields != null && fieldName != null)
 		{
 			foreach (ISeCustomField c in fields)
