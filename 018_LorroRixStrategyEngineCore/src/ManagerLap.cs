@@ -92,9 +92,9 @@ namespace LorroRix.StrategyEngine.Core
             {
                 if (_itemsByCar.TryGetValue(carId, out SortedDictionary<int, ISeLap> collection))
                 {
-                    // This is the stored collection itself, not a copy. Enumerating it after the
-                    // lock is released can overlap with SetValue or Clear on another thread.
-                    return collection.Values;
+                    // This is a copy taken inside the lock, so later changes by SetValue or Clear
+                    // on another thread do not affect it.
+                    return new List<ISeLap>(collection.Values);
                 }
             }
 
@@ -138,8 +138,8 @@ namespace LorroRix.StrategyEngine.Core
             {
                 if (_itemsByLap.TryGetValue(lapNumber, out Dictionary<long, ISeLap> collection))
                 {
-                    // Like the per-car lookup, this returns the live collection and not a copy.
-                    return collection?.Values;
+                    // Like the per-car lookup, this returns a copy and not the live collection.
+                    return collection != null ? new List<ISeLap>(collection.Values) : null;
                 }
             }
 
