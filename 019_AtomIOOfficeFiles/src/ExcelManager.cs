@@ -223,6 +223,7 @@ namespace Atom.IO.OfficeFiles
                 // allows opens excel file in edit mode
                 if (!SetExcelAppByMoniker(filePath))
                 {
+                    Thread.CurrentThread.CurrentCulture = _culture;
                     return false;
                 }
             }
@@ -341,7 +342,7 @@ namespace Atom.IO.OfficeFiles
         public void WriteZone(string zoneName, object[,] values)
         {
             // get the last empty row of opened sheet
-            var row = _activeSheet.UsedRange.Rows.Count;
+            var row = _activeSheet.UsedRange.Row - 1 + _activeSheet.UsedRange.Rows.Count;
 
             WriteZone(zoneName, values, row, 0);
         }
