@@ -24,8 +24,8 @@ namespace Atom.IO.OfficeFiles
         private SharedStringTablePart _sharedStringTablePart;
         /// <summary>
         /// Maps a string key to its position in the shared string table. Both insert methods use
-        /// it, and positions are taken from its Count, so every item appended to the table must go
-        /// through those methods or the indexes drift.
+        /// it, and positions are taken from the table's item count, so an item already in the
+        /// table keeps its own position.
         /// </summary>
         private Dictionary<string, int> _dicoSharedStringIndexer;
         /// <summary>
@@ -101,7 +101,7 @@ namespace Atom.IO.OfficeFiles
                 }
                 else
                 {
-                    _sharedStringTablePart = _document.WorkbookPart.AddNewPart<SharedStringTablePart>();
+                    _sharedStringTablePart = _document.WorkbookPart.GetPartsOfType<SharedStringTablePart>().First();
                 }
 
                 if(_sharedStringTablePart.SharedStringTable == null)
@@ -371,9 +371,10 @@ namespace Atom.IO.OfficeFiles
 
                     foreach (Cell cell in row.Elements<Cell>())
                     {
-                        // References are compared only when they have the same length. Comparing
-                        // "B1" with "AA1" as plain strings would put AA1 before B1.
-                        if (cell.CellReference.Value.Length == cellReference.Length && string.Compare(cell.CellReference.Value, cellReference, true) > 0)
+                        // A longer reference in the same row is a later column. References of the
+                        // same length are compared as strings. Comparing "B1" with "AA1" as plain
+                        // strings would put AA1 before B1.
+                        if (cell.CellReference.Value.Length > cellReference.Length || (cell.CellReference.Value.Length == cellReference.Length && string.Compare(cell.CellReference.Value, cellReference, true) > 0))
                         {
                             refCell = cell;
                             break;
@@ -636,9 +637,8 @@ namespace Atom.IO.OfficeFiles
 
                 _sharedStringTablePart.SharedStringTable.Append(item);
 
-                // The new position equals the count before adding because items are only appended.
-                // This must be read before the dictionary entry is added.
-                i = _dicoSharedStringIndexer.Count;
+                // The new position is the last item of the table because items are only appended.
+                i = _sharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().Count() - 1;
                 _dicoSharedStringIndexer[tempKey] = i;
             }
 
@@ -678,7 +678,7 @@ namespace Atom.IO.OfficeFiles
             {
                 _sharedStringTablePart.SharedStringTable.AppendChild(new SharedStringItem(new Text(value)));
 
-                i = _dicoSharedStringIndexer.Count;
+                i = _sharedStringTablePart.SharedStringTable.Elements<SharedStringItem>().Count() - 1;
                 _dicoSharedStringIndexer[value] = i;
             }
 
@@ -755,7 +755,7 @@ namespace Atom.IO.OfficeFiles
 
             if (isNewColumns)
             {
-                sheet.Append(columns);
+                sheet.InsertBefore(columns, sheet.GetFirstChild<SheetData>());
             }
         }
 
