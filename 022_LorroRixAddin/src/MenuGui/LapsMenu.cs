@@ -317,7 +317,7 @@ namespace LorroRix.Addin.MenuGui
                         this.CurrentItemId = CallItem.CreateUniqueId();
                     }
 
-                    var car = (!String.IsNullOrEmpty(_menuParameters.CarNumber)) ? _serviceCars.GetCarByCarNumAndEventId(_menuParameters.CarNumber, session.EventId ?? 0, dataFromServer) : null;
+                    var car = (!String.IsNullOrEmpty(_menuParameters.CarNumber)) ? _serviceCars.GetCarByCarNumAndEventId(_menuParameters.CarNumber, session?.EventId ?? 0, dataFromServer) : null;
                     if (car != null)
                     {
                         this._serviceLaps.SetCarLapsInExcel(context, this.CurrentItemId, sessionId, car.Id, _menuParameters.SelectedFields, dataFromServer, false);
