@@ -60,7 +60,7 @@ internal sealed class BestTimesBlock : CalculationBlocBase
                 foreach (var v in carResult.BestSpeedsResult)
                 {
                     // A new speed type is stored as given; currentSpeedType stays null so the
-                    // comparison below is false and nothing is overwritten.
+                    // entry below is set to the same value again.
                     if (!_bestSpeed.TryGetValue(v.Key, out var currentSpeedType))
                     {
                         _bestSpeed.Add(v.Key, v.Value);
@@ -69,9 +69,9 @@ internal sealed class BestTimesBlock : CalculationBlocBase
                     float? value1 = currentSpeedType?.SpeedAcInfo;
                     float? value2 = v.Value?.SpeedAcInfo;
 
-                    // Lifted comparison: false when either value is null, so a null speed never
-                    // replaces or is replaced.
-                    if (value1 < value2)
+                    // A missing stored speed is always replaced; otherwise only a higher speed
+                    // replaces it.
+                    if (value1 == null || value1 < value2)
                     {
                         _bestSpeed[v.Key] = v.Value;
                     }
@@ -97,9 +97,9 @@ internal sealed class BestTimesBlock : CalculationBlocBase
                     double? value1 = v.Value?.IntermediaryTime;
                     double? value2 = currentSector?.IntermediaryTime;
 
-                    // Null times make the comparison false, so a null entry stays until it is
-                    // replaced by nothing.
-                    if (value1 < value2)
+                    // A missing stored time is always replaced; otherwise only a lower time
+                    // replaces it.
+                    if (value2 == null || value1 < value2)
                     {
                         _bestSectors[v.Key] = v.Value;
                     }
@@ -121,7 +121,7 @@ internal sealed class BestTimesBlock : CalculationBlocBase
                     double? value1 = v.Value?.IntermediaryTime;
                     double? value2 = currentXtraTimes?.IntermediaryTime;
 
-                    if (value1 < value2)
+                    if (value2 == null || value1 < value2)
                     {
                         _bestXtraTimes[v.Key] = v.Value;
                     }
@@ -147,7 +147,7 @@ internal sealed class BestTimesBlock : CalculationBlocBase
                     double? value1 = v.Value?.IntermediaryTime;
                     double? value2 = currentLoop?.IntermediaryTime;
 
-                    if (value1 < value2)
+                    if (value2 == null || value1 < value2)
                     {
                         _bestLoops[v.Key] = v.Value;
                     }
