@@ -402,9 +402,9 @@ namespace LorroRix.Client.ModelMetier.CalculationEngine
                     if (nbMissingTime > 1)
                     {
                         // Splits the time from the reference to the start of this sector by the
-                        // gap. Example: reference 0, RaceTime 4000 with IntermediaryTime 1000, gap
-                        // 3: 1000 each, at race times 1000 and 2000.
-                        double intermediaryTime = (interT.Value.RaceTime - interT.Value.IntermediaryTime - refRaceTime) / nbMissingTime;
+                        // number of missing sectors. Example: reference 0, RaceTime 4000 with
+                        // IntermediaryTime 1000, gap 3: 1500 each, at race times 1500 and 3000.
+                        double intermediaryTime = (interT.Value.RaceTime - interT.Value.IntermediaryTime - refRaceTime) / (nbMissingTime - 1);
                         double missingRaceTime = refRaceTime + intermediaryTime;
                         // Passing time advances by the truncated per-sector time at each step.
                         long missingPassingTime = refPassingTime + (long)intermediaryTime;
