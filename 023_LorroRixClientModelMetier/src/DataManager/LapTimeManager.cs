@@ -85,10 +85,9 @@ namespace LorroRix.Client.ModelMetier.DataManager
                 return null;
             }
 
-            // The lap number list only gates this call: when it has entries, every finished lap of
-            // the session up to and including the race time filter is returned, whatever its
-            // number.
-            return GetValueByParent(carId, ld => ld.SessionId == sessionId && !ld.IsInProgress && ld.RaceTime <= racetimeFilter);
+            // Only finished laps of the session whose number is in the list and whose race time is
+            // up to and including the race time filter are returned.
+            return GetValueByParent(carId, ld => ld.SessionId == sessionId && lapNumbers.Contains(ld.LapNumber) && !ld.IsInProgress && ld.RaceTime <= racetimeFilter);
         }
 
         public LapTime GetLapTime(long id)
