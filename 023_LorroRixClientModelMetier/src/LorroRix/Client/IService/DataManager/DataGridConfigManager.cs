@@ -30,14 +30,14 @@ namespace LorroRix.Client.IService.DataManager
         {
             lock (this.Lock)
             {
-                // Replacing an existing entry stores a clone, but adding a new one stores the
-                // caller's own instance, so later edits by the caller change the stored layout.
+                // Replacing an existing entry and adding a new one both store a clone, so
+                // later edits by the caller do not change the stored layout.
                 if (this.Value.DataGridLayouts != null && this.Value.DataGridLayouts.ContainsKey(dataGridName))
                     this.Value.DataGridLayouts[dataGridName] = (DataGridLayouts)dataGridLayouts.Clone();
                 else
                 {
                     if (this.Value.DataGridLayouts == null) this.Value.DataGridLayouts = new SerializableDictionary<string, DataGridLayouts>();
-                    this.Value.DataGridLayouts.Add(dataGridName, dataGridLayouts);
+                    this.Value.DataGridLayouts.Add(dataGridName, (DataGridLayouts)dataGridLayouts.Clone());
                 }
 
                 // Persists on every call, even when the layouts are unchanged.
