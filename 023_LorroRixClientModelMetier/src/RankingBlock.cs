@@ -56,7 +56,7 @@ internal sealed partial class RankingBlock : CalculationBlocBase
                 {
                     if (carResult?.LaptimeResult != null && carResult.LaptimeResult.BestLaptime > 0)
                     {
-                        _lstOverAllBestLaptime.Add((carResult.LaptimeResult.BestLaptime, carResult.LaptimeResult.BestLaptimeRacetime, carResult.CarId, carResult.LaptimeResult.CurrentDriverId, carClassStr));
+                        _lstOverAllBestLaptime.Add((carResult.LaptimeResult.BestLaptimeRacetime, carResult.LaptimeResult.BestLaptime, carResult.LaptimeResult.CurrentDriverId, carResult.CarId, carClassStr));
                     }
                 }
 
@@ -277,7 +277,7 @@ internal sealed partial class RankingBlock : CalculationBlocBase
                 rrCar.DrvId = driverId;
                 rrCar.Rank = rpt.Key;
                 var isInvalidGap = gapWithFirstCar.Value.lapDifference == 0 && gapWithFirstCar.Value.selectedCarTime > gapEntryLapMaxTimeTmp;
-                rrCar.IsValidGapWithFirstCar = gapWithFirstCar.IsFailure ? false : isInvalidGap;
+                rrCar.IsValidGapWithFirstCar = gapWithFirstCar.IsFailure ? false : !isInvalidGap;
                 rrCar.GapWithFirstCar = gapWithFirstCar.IsFailure || isInvalidGap ? Double.NaN : gapWithFirstCar.Value.selectedCarTime;
                 rrCar.GapWithFrontCar = gapWithPreviousCar.IsFailure ? Double.NaN : gapWithPreviousCar.Value.selectedCarTime;
                 rrCar.GapCalculationDetails = !gapWithVirtualCar.IsFailure
@@ -373,7 +373,7 @@ internal sealed partial class RankingBlock : CalculationBlocBase
                     rrCarForCat.DrvId = driverId;
                     rrCarForCat.Rank = rankCatResultpos;
                     var isInvalidGapForCat = gapWithFirstCarForCat.Value.lapDifference == 0 && gapWithFirstCarForCat.Value.selectedCarTime > gapEntryLapMaxTimeTmp;
-                    rrCarForCat.IsValidGapWithFirstCar = gapWithFirstCarForCat.IsFailure ? false : isInvalidGapForCat;
+                    rrCarForCat.IsValidGapWithFirstCar = gapWithFirstCarForCat.IsFailure ? false : !isInvalidGapForCat;
                     rrCarForCat.GapWithFirstCar = gapWithFirstCarForCat.IsFailure || isInvalidGapForCat ? Double.NaN : gapWithFirstCarForCat.Value.selectedCarTime;
                     rrCarForCat.GapWithFrontCar = gapWithPreviousCarForCat.IsFailure ? Double.NaN : gapWithPreviousCarForCat.Value.selectedCarTime;
                     rrCarForCat.GapCalculationDetails = !gapWithFirstCarForCat.IsFailure
