@@ -261,7 +261,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                         xMax -= diff;
                         // Keeps only the last XAxisLastScale ticks before the end: with an end of
                         // 42 and a scale of 10 the filter is "Tick>=32".
-                        rangeFilter = "Tick>=" + xMax;
+                        rangeFilter = "Tick>=" + xMax.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -389,11 +389,11 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
 
                 foreach (var carId in lstCarIds)
                 {
-                    // With ShowWatchedOnly, cars already in _carsOrDrivers are skipped.
+                    // With ShowWatchedOnly, cars not in _carsOrDrivers are skipped.
                     if (this.ShowWatchedOnly
-                        && _carsOrDrivers.Any(d => d.CarId == carId))
+                        && !_carsOrDrivers.Any(d => d.CarId == carId))
                     {
-                        // Skip drivers already in the list
+                        // Skip drivers not in the list
                         continue;
                     }
 
@@ -515,7 +515,8 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
 
             foreach (var kv in e.RankResults)
             {
-                RankLapResult rankLapResult = kv.Value.FirstOrDefault(r => r.CarId == driverId);
+                // The leader of the lap (smallest gap with first car) provides the real race time.
+                RankLapResult rankLapResult = kv.Value.OrderBy(r => r.GapWithFirstCar).FirstOrDefault();
                 if (rankLapResult != null)
                 {
                     double gap = 0;
