@@ -96,9 +96,9 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                     // Filtering
                     if (value != null)
                     {
-                        // Accepts commas or spaces as separators; non-numeric, zero and negative
+                        // Accepts commas, semicolons or spaces as separators; non-numeric, zero and negative
                         // entries are dropped, and duplicates are kept.
-                        String[] parts = value.Split(new[] { ',', ' ' });
+                        String[] parts = value.Split(new[] { ',', ' ', ';' });
                         foreach (String part in parts)
                         {
                             int intPart;
@@ -287,7 +287,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                             if (maxOther > double.MinValue)
                             {
                                 maxOther -= (axisTimeLastSelected * (int)multipler);
-                                filterExpression = ColumnNameArgument + " > " + maxOther;
+                                filterExpression = ColumnNameArgument + " > " + maxOther.ToString(CultureInfo.InvariantCulture);
                             }
                         }
                     }
