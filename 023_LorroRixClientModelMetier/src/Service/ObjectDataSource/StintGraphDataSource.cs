@@ -207,10 +207,11 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
          // Les stint ont été créé à partir d'une run.
          // On récupère le pilote associé au test
          Car car = _srvCar.CarMng.GetValue(carId);
+         if (car == null)
+            return null;
          Driver driver = stint.DriverId != null ? _srvCar.DriverMng.GetDriver(stint.DriverId.Value) : null;
          var color = _srvCar.GetCarLocalColor(car?.CarNumber) ?? car?.Color;
-         // Dereferences car directly, so a car id absent from the car manager throws here; SetData
-         // catches and logs it.
+         // A car id absent from the car manager has returned null above, so car is set here.
          var vm = new StintViewModel(_srvCtxSelector.CurrentSessionId, car, _srvCar.GetDisplayCarColor(car.Id, color, car.Category), driver, stint, null);
 
          return vm;
