@@ -479,6 +479,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // Per-car results keep flowing between overall runs.
             const int  waitMsEveryCar    = 450;
             const int  maxAskByLoop      = 150;
+            BlockingCollection<long> queue = _lapComputedIdsQueue;
 
             try
             {
@@ -490,11 +491,11 @@ namespace LorroRix.Client.ModelMetier.Service
                 do
                 {
                     long carId = 0;
-                    if (_lapComputedIdsQueue.Count > 0)
+                    if (queue.Count > 0)
                     {
                         // Waits up to 150 ms for an item. When another consumer empties the queue
                         // between Count and TryTake, nothing is calculated on this pass.
-                        if (_lapComputedIdsQueue.TryTake(out carId, maxAskByLoop))
+                        if (queue.TryTake(out carId, maxAskByLoop))
                         {
                             CalculationEngineFactory.CreateCalculationEngineLap(Mdl, carId, true, true).StartCalculation();
                             CalculationEngineFactory.CreateCompletedLapsForExtrapolationCalculationEngine(Mdl, carId).StartCalculation();
@@ -531,7 +532,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         await Task.Delay(TimeSpan.FromMilliseconds(waitMsBetweenLoop));
                     }
                 }
-                while (!_lapComputedIdsQueue.IsCompleted);
+                while (!queue.IsCompleted);
             }
             catch (Exception) {}
         }
