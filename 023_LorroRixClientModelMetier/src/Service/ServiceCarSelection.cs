@@ -123,12 +123,14 @@ namespace LorroRix.Client.ModelMetier.Service
 
                         if (selection == null)
                         {
-                            // Unlike LoadDriverSelections, this new entry sets neither CarNumber
-                            // nor CarId. It also does not fall back to Order when ShortName is
+                            // Like LoadDriverSelections, this new entry sets CarNumber and CarId.
+                            // Unlike it, it does not fall back to Order when ShortName is
                             // empty.
                             items.Add(new DriverSelection()
                             {
                                 DriverShortName = driver.ShortName,
+                                CarNumber = car.CarNumber,
+                                CarId = car.Id,
                                 DriverId = driver.Id,
                                 EventId = car.EventId,
                             });
