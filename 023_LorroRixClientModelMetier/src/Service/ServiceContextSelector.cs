@@ -213,6 +213,8 @@ namespace LorroRix.Client.ModelMetier.Service
                 // matches its own block.
                 Guid lGuid = Guid.NewGuid();
                 SendMvpMsg(MvpMsg.ASK_BLOCK_GUI, lGuid);
+                try
+                {
                 ApplyCurrentEventTimeZone();
 
                 SendMvpMsg(MvpMsg.UPDATE_MESSAGE_INFO, "MessageInfo_LoadingTracks");
@@ -246,7 +248,11 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 SendMvpMsg(MvpMsg.UPDATE_MESSAGE_INFO, "MessageInfo_LoadingCustomViews");
                 Mdl.SrvCustomView.AskGetAllViews(_CurrentEventId, false);
-                SendMvpMsg(MvpMsg.ASK_UNBLOCK_GUI, lGuid);
+                }
+                finally
+                {
+                    SendMvpMsg(MvpMsg.ASK_UNBLOCK_GUI, lGuid);
+                }
             }
         }
 
@@ -256,6 +262,8 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 Guid lGuid = Guid.NewGuid();
                 SendMvpMsg(MvpMsg.ASK_BLOCK_GUI, lGuid);
+                try
+                {
                 SendMvpMsg(MvpMsg.UPDATE_MESSAGE_INFO, "MessageInfo_LoadingDataStreamConfig");
                 Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgGetDataStreamConfig(_CurrentSessionId));
 
@@ -289,7 +297,11 @@ namespace LorroRix.Client.ModelMetier.Service
                 Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgGetAllTextMessages(_CurrentSessionId));
                 SendMvpMsg(MvpMsg.UPDATE_MESSAGE_INFO, "MessageInfo_LoadingMediaRecords");
                 Mdl.SrvWcfClient.SendWcfMsgSynchrone(new WcfMsgGetAllMediaRecordInfos(_CurrentSessionId));
-                SendMvpMsg(MvpMsg.ASK_UNBLOCK_GUI, lGuid);
+                }
+                finally
+                {
+                    SendMvpMsg(MvpMsg.ASK_UNBLOCK_GUI, lGuid);
+                }
             }
         }
 
@@ -363,6 +375,11 @@ namespace LorroRix.Client.ModelMetier.Service
         }
         private void OnLoadCurrentEventDataFinished(Task t)
         {
+            if (t.IsFaulted)
+            {
+                Logger.Error(t.Exception?.GetBaseException().Message);
+                return;
+            }
             SendMvpMsg(MvpMsg.CURRENT_EVENT_CHANGED, _CurrentEventId);
         }
         private void AskLoadCurrentSessionData()
@@ -372,6 +389,11 @@ namespace LorroRix.Client.ModelMetier.Service
         }
         private void OnLoadCurrentSessionDataFinished(Task t)
         {
+            if (t.IsFaulted)
+            {
+                Logger.Error(t.Exception?.GetBaseException().Message);
+                return;
+            }
             SendMvpMsg(MvpMsg.CURRENT_SESSION_CHANGED, _CurrentSessionId);
         }
         /// <summary>
