@@ -21,7 +21,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // With x64Version true this resolves to ExcelAddin\Installer64.exe under the
                 // application folder.
-                string finalpath = PathTools.GetFullPathFromApplication(@"ExcelAddin\Installer64.vbs".Replace("Installer64.vbs", x64Version ? "Installer64.exe" : string.Empty));
+                string finalpath = PathTools.GetFullPathFromApplication(@"ExcelAddin\Installer64.vbs".Replace("Installer64.vbs", x64Version ? "Installer64.exe" : "Installer64.vbs"));
                 if (!File.Exists(finalpath))
                 {
                     return Result.Fail("Excel addin isn't present in client.\r\nPlease restart client and retry.");
