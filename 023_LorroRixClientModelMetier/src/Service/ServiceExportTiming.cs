@@ -224,7 +224,10 @@ namespace LorroRix.Client.ModelMetier.Service
             headerRows.Add(new object[] { track?.TrackName, session?.Name, drivers.FirstOrDefault()?.Name, car.CarNumber, session?.DateSession.Date.ToString("dd/MM/yyyy") });
             // The empty row puts a blank line between the header block and the column titles.
             headerRows.Add(new object[] { });
-            reportFile.Write(headerRows, rows);
+            lock (syncRoot)
+            {
+                reportFile.Write(headerRows, rows);
+            }
         }
     }
 }
