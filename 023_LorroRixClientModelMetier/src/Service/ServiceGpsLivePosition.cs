@@ -148,6 +148,10 @@ namespace LorroRix.Client.ModelMetier.Service
             catch (Exception ex)
             {
                 Logger.Warn(GetType().Name + ": mGpsCheckTimer_Elapsed: Exception: " + ex.ToString());
+                if (!mIsDisposed)
+                {
+                    mGpsCheckTimer.Enabled = true;
+                }
             }
         }
     }
