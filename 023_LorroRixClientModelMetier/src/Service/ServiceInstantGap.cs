@@ -200,7 +200,7 @@ namespace LorroRix.Client.ModelMetier.Service
             if (enablePassAroundFilter)
                 filterCar = g => g.CummulatedGap > 0;
             else if (watchedCarOnly)
-                filterCar = kvp => kvp.Driver == refCarName;
+                filterCar = kvp => carsDictionary.Values.Any(c => c.Watch && c.CarNumber == kvp.CarNumber);
             else
                 filterCar = _ => true;
 
