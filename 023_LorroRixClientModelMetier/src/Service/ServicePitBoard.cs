@@ -787,8 +787,8 @@ public class ServicePitBoard : ServiceAsync<LorroRixClientModel>, IServicePitBoa
             case FixedField.CarNumber:
                 return PitPoardControlCarNumber;
             case FixedField.DrvShortName:
-                // Assumes OnTimerCheck has already loaded a car view model.
-                return _currentCarVm!.CurrentDriverShortName ?? string.Empty;
+                // Empty until OnTimerCheck has loaded a car view model.
+                return _currentCarVm?.CurrentDriverShortName ?? string.Empty;
             default:
                 // Timing fields render empty until a lap snapshot exists.
                 if (_lastLapTimeView != null)
