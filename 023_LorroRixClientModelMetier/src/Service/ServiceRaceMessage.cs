@@ -356,17 +356,17 @@ namespace LorroRix.Client.ModelMetier.Service
                 Message = e.Message,
                 PassingTime = AtomConverter.UnixTimeStampToDateTime(e.PassingTime / 1000).UtcToLocal(),
                 RaceTime = e.RaceTime < 0 ? null : AtomConverter.DoubleMsToTimeSpan(e.RaceTime),
-                IsGreen = greenKeywords?.Any(x => e.Message.Contains(x)) ?? false,
-                IsYellow = yellowKeywords?.Any(x => e.Message.Contains(x)) ?? false,
-                IsRed = redKeywords?.Any(x => e.Message.Contains(x)) ?? false,
-                IsCheckered = checkeredFlagKeywords?.Any(x => e.Message.Contains(x)) ?? false,
-                IsFcy = fcyKeywords?.Any(x => e.Message.Contains(x)) ?? false,
-                IsSafetyCar = safetyCarKeywords?.Any(x => e.Message.Contains(x)) ?? false,
+                IsGreen = greenKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
+                IsYellow = yellowKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
+                IsRed = redKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
+                IsCheckered = checkeredFlagKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
+                IsFcy = fcyKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
+                IsSafetyCar = safetyCarKeywords?.Any(x => e.Message.ToUpper().Contains(x)) ?? false,
             };
 
             // With no car keywords configured, every message is checked for car numbers.
             // Otherwise, only messages containing one of the car keywords are checked.
-            if (carKeywords.IsNullOrEmpty() || carKeywords.Any(e => vm.Message.Contains(e)))
+            if (carKeywords.IsNullOrEmpty() || carKeywords.Any(e => vm.Message.ToUpper().Contains(e)))
             {
                 // Special characters are first replaced by spaces, then the text is split on
                 // whitespace with empty pieces dropped. For example, "CAR 12! PENALTY" gives
