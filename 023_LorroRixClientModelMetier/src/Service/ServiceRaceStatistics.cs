@@ -61,9 +61,9 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 isWatchedCar = car.Watch && Mdl.ConfigMng.StrategyEngineInstanceType != StrategyEngineInstanceType.Not_Defined;
 
-                // ToDictionary throws on a repeated lap number, and the catch below then turns
-                // that into a null result.
-                Dictionary<int, LaptimeViewModel> sessionLaptimes = Mdl.SrvTimes.GetLaptimeViewModelsForCar(carId)?.ToDictionary(e => e.LapNumber);
+                // A car may hold several rows with the same lap number, for example laps from two
+                // sessions; the last row of each lap is kept, as FindLap does.
+                Dictionary<int, LaptimeViewModel> sessionLaptimes = Mdl.SrvTimes.GetLaptimeViewModelsForCar(carId)?.GroupBy(e => e.LapNumber).ToDictionary(g => g.Key, g => g.Last());
                 sessionLaptimes = sessionLaptimes ?? new Dictionary<int, LaptimeViewModel>();
 
                 IEnumerable<Driver> drivers = Mdl.SrvCarDriver.GetAllDrivers(carId);
@@ -787,7 +787,7 @@ namespace LorroRix.Client.ModelMetier.Service
             {
                 // With no hours, minutes or seconds, "f" gives the tenths digit, so 300 ms becomes
                 // "0.3".
-                return @"0." + time.ToString(@"f");
+                return @"0." + time.ToString(@"%f");
             }
             return @"0.0";
         }
