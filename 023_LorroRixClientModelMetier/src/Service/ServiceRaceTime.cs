@@ -694,7 +694,7 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // A running replay is torn down in order: complete the buffer so the receiver loop can
             // end, cancel both tokens, then wait up to 5 s for the task.
-            if (_taskForReplayer != null && _taskForReplayer.Status == TaskStatus.Running)
+            if (_taskForReplayer != null && !_taskForReplayer.IsCompleted)
             {
                 StopReplayerMsgBufferBlock();
 
@@ -763,7 +763,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 if (Math.Abs(raceTimeViewModel.ClockTimeMilliseconds - raceTimeViewModel.RaceTime) <= 1)
                 {
                     // We want to restart the clock from the beginning.
-                    LocalSetClockTime(0);
+                    raceTimeViewModel.ClockTime = TimeSpan.Zero;
                     this.SendMvpMsg(Messages.General.ReloadClockMsg, raceTimeViewModel?.RaceTime);
                 }
                 InitReplayerLogsMsgList();
