@@ -67,6 +67,8 @@ namespace LorroRix.Client.ModelMetier.Service
                 return null;
 
             Car? car = Mdl.SrvCarDriver.CarMng.GetValue(carId);
+            if (car is null)
+                return null;
             Driver? driver = stint.DriverId.HasValue ? Mdl.SrvCarDriver.DriverMng.GetDriver(stint.DriverId.Value) : null;
             // Track status is looked up over the stint's time window, for example from 1000 to
             // 1300 when the stint starts at 1000 and lasts 300.
