@@ -520,6 +520,14 @@ namespace LorroRix.Client.ModelMetier.Service
 
         private void OnRaceTimeChange(Object sender, PropertyChangedEventArgs e)
         {
+            // The race clock raises this on the UI thread, while the list is changed under
+            // syncRoot by threads that wait for the UI thread; so the work runs on a pool thread.
+            Task.Run(() => OnRaceTimeChangeCore(e));
+        }
+
+        private void OnRaceTimeChangeCore(PropertyChangedEventArgs e)
+        {
+            UpdateAllMessageColor();
             if (!Mdl.SrvRaceTime.RaceTimeViewModel.UserIsMoving)
             {
                 var raceTimeChange = e.PropertyName == nameof(RaceTimeViewModel.RaceTime);
@@ -539,7 +547,11 @@ namespace LorroRix.Client.ModelMetier.Service
             // Picks the first message whose window contains the race time; a null EndTime leaves
             // the window open. The list is kept in StartTime order, so among overlapping messages
             // the one that started earliest wins.
-            var msgToSelect = viewModelMessages.FirstOrDefault(t => raceTimeNow >= t.StartTime && (t.EndTime == null || raceTimeNow <= t.EndTime));
+            TextMessageViewModel msgToSelect;
+            lock (syncRoot)
+            {
+                msgToSelect = viewModelMessages.FirstOrDefault(t => raceTimeNow >= t.StartTime && (t.EndTime == null || raceTimeNow <= t.EndTime));
+            }
             // In video mode a reselection is attempted even when the candidate is unchanged, but
             // the setter only raises CurrentTextMessageChanged when the value really differs.
             if (msgToSelect != CurrentTextMessage || CurrentTextMessage == null || IsVideoMode())
