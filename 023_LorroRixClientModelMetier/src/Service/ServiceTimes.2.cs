@@ -78,14 +78,14 @@ namespace LorroRix.Client.ModelMetier.Service
                                 }
                             }
                             // Without a positive race time and passing time there is nothing to
-                            // mark the car with, so the method returns at once and the remaining
-                            // cars in carIds are not handled either.
+                            // mark the car with, so this car is skipped and the remaining cars in
+                            // carIds are still handled.
                             if(passingTime > 0 && raceTime > 0 )
                                 lapTimeDummy = new LapTime() { Id = id, CarId = carId, SessionId = currentSessionId, LapNumber = lastLapNumber
                                                                , LapType = LapType.Normal, TimeType = TimeType.FL, IsUsed = false
                                                                , RaceTime = raceTime, PassingTime = passingTime, Laptime = 0, IsRetired = value };
                             else
-                                return;
+                                continue;
                         }
                     }
 
