@@ -101,7 +101,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // Only a pit-in on the same lap as the pit-in last kept replaces it. The newer
                     // record takes the older one's slot and nothing is appended, so each lap keeps
                     // at most one pit-in at that position.
-                    if (indexPitIn > 0)
+                    if (indexPitIn >= 0)
                     {
                         InOutTime existing = retValue[indexPitIn];
                         if (existing != null && existing.LapNumber == value.LapNumber)
