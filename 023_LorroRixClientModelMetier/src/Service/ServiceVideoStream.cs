@@ -181,7 +181,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 return infinitStreamSequence;
             else
                 return sequences.OrderBy(s => s.StartTime)
-                    .FirstOrDefault();
+                    .FirstOrDefault(s => s.StartTime <= dateTimeUtc && s.EndTime >= dateTimeUtc);
         }
         /// <summary>
         /// 
