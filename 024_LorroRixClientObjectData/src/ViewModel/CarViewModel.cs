@@ -854,7 +854,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
         {
           // Drivers with Id 0 or less, which are not yet stored, are kept even when they are
           // missing from the input. Stored drivers that are missing are removed.
-          if( drv.Id > 0 && drivers.Any(x=>x.Id == drv.Id) == false)
+          if( drv.Id > 0 && drivers.Any(x=>null != x && x.Id == drv.Id) == false)
           {
             this.Drivers.Remove(drv);
           }
