@@ -559,22 +559,22 @@ public class InterTimeViewModel : ViewModelBase
         get { return _bestOverallSectorArray; }
         set
         {
-            // Only indexes 0 to 4 of value are read, so a non-null value needs at least five
-            // entries.
+            // Indexes 5 to 9 of value are read only when value holds them, so a non-null value
+            // needs at least five entries.
             if (value != null)
             {
                 bool newValue = false;
                 bool changed = false;
 
                 int i = 0;
-                // Each flag compares the overall best with this car's best for the same sector,
+                // Each flag compares the overall best with this lap's time for the same sector,
                 // for example 31.2 s against 31.2 s gives true. The flag is recomputed only when
                 // that overall entry changes.
                 if (_bestOverallSectorArray[i] != value[i])
                 {
                     _bestOverallSectorArray[i] = value[i];
                     changed = true;
-                    newValue = _bestOverallSectorArray[i] == _bestI1;
+                    newValue = _bestOverallSectorArray[i] == _i1;
                     if (_isBestOverallSectorArray[i] != newValue)
                     {
                         _isBestOverallSectorArray[i] = newValue;
@@ -586,7 +586,7 @@ public class InterTimeViewModel : ViewModelBase
                 {
                     _bestOverallSectorArray[i] = value[i];
                     changed = true;
-                    newValue = _bestOverallSectorArray[i] == _bestI2;
+                    newValue = _bestOverallSectorArray[i] == _i2;
                     if (_isBestOverallSectorArray[i] != newValue)
                     {
                         _isBestOverallSectorArray[i] = newValue;
@@ -598,7 +598,7 @@ public class InterTimeViewModel : ViewModelBase
                 {
                     _bestOverallSectorArray[i] = value[i];
                     changed = true;
-                    newValue = _bestOverallSectorArray[i] == _bestI3;
+                    newValue = _bestOverallSectorArray[i] == _i3;
                     if (_isBestOverallSectorArray[i] != newValue)
                     {
                         _isBestOverallSectorArray[i] = newValue;
@@ -610,7 +610,7 @@ public class InterTimeViewModel : ViewModelBase
                 {
                     _bestOverallSectorArray[i] = value[i];
                     changed = true;
-                    newValue = _bestOverallSectorArray[i] == _bestI4;
+                    newValue = _bestOverallSectorArray[i] == _i4;
                     if (_isBestOverallSectorArray[i] != newValue)
                     {
                         _isBestOverallSectorArray[i] = newValue;
@@ -622,7 +622,67 @@ public class InterTimeViewModel : ViewModelBase
                 {
                     _bestOverallSectorArray[i] = value[i];
                     changed = true;
-                    newValue = _bestOverallSectorArray[i] == _bestI5;
+                    newValue = _bestOverallSectorArray[i] == _i5;
+                    if (_isBestOverallSectorArray[i] != newValue)
+                    {
+                        _isBestOverallSectorArray[i] = newValue;
+                    }
+                }
+
+                i++;
+                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                {
+                    _bestOverallSectorArray[i] = value[i];
+                    changed = true;
+                    newValue = _bestOverallSectorArray[i] == _i6;
+                    if (_isBestOverallSectorArray[i] != newValue)
+                    {
+                        _isBestOverallSectorArray[i] = newValue;
+                    }
+                }
+
+                i++;
+                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                {
+                    _bestOverallSectorArray[i] = value[i];
+                    changed = true;
+                    newValue = _bestOverallSectorArray[i] == _i7;
+                    if (_isBestOverallSectorArray[i] != newValue)
+                    {
+                        _isBestOverallSectorArray[i] = newValue;
+                    }
+                }
+
+                i++;
+                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                {
+                    _bestOverallSectorArray[i] = value[i];
+                    changed = true;
+                    newValue = _bestOverallSectorArray[i] == _i8;
+                    if (_isBestOverallSectorArray[i] != newValue)
+                    {
+                        _isBestOverallSectorArray[i] = newValue;
+                    }
+                }
+
+                i++;
+                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                {
+                    _bestOverallSectorArray[i] = value[i];
+                    changed = true;
+                    newValue = _bestOverallSectorArray[i] == _i9;
+                    if (_isBestOverallSectorArray[i] != newValue)
+                    {
+                        _isBestOverallSectorArray[i] = newValue;
+                    }
+                }
+
+                i++;
+                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                {
+                    _bestOverallSectorArray[i] = value[i];
+                    changed = true;
+                    newValue = _bestOverallSectorArray[i] == _i10;
                     if (_isBestOverallSectorArray[i] != newValue)
                     {
                         _isBestOverallSectorArray[i] = newValue;
