@@ -539,6 +539,10 @@ namespace LorroRix.Client.ObjectData.ViewModel
 
                 _driverShortName = value;
                 OnPropertyChanged(nameof(DriverShortName));
+                if (UseShortNameDisplayOption)
+                {
+                    OnPropertyChanged(nameof(CarNameDisplay));
+                }
             }
         }
 
@@ -1392,6 +1396,9 @@ namespace LorroRix.Client.ObjectData.ViewModel
                     _pitTime = value;
                     OnPropertyChanged(nameof(PitTime));
                     OnPropertyChanged(nameof(PitTimeSeconds));
+                    OnPropertyChanged(nameof(OutTime));
+                    OnPropertyChanged(nameof(EstimatedLaptimeWithoutPitstop));
+                    OnPropertyChanged(nameof(PitlaneTime));
                 }
             }
         }
