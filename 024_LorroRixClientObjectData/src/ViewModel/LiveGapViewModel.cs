@@ -228,8 +228,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
             get
             {
                 // While the reference gap is marked invalid, this shows " - " instead of a time.
-                // Setting IsGapWithRefCarValid raises only its own name, so this text is re-read
-                // on the next CummulatedGap change.
+                // Setting IsGapWithRefCarValid also raises this text, so it is re-read when the
+                // flag changes.
                 return _isGapWithRefCarValid ? ConverterHelper.ConvertMillisecondToFormatedTimespan(_cummulatedGap) :  " - ";
             }
         }
@@ -277,6 +277,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     _isGapWithRefCarValid = value;
                     OnPropertyChanged(nameof(IsGapWithRefCarValid));
+                    OnPropertyChanged(nameof(CummulatedGapFormated));
+                    OnPropertyChanged(nameof(GapWithRefCarOnTrackFormatted));
                 }
             }
         }
