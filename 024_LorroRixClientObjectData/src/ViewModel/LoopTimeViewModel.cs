@@ -907,11 +907,11 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                     {
                         _bestOverallLoopArray[i] = value[i];
                         flag = true;
-                        // The best-overall flag compares the overall best with this car's best for
-                        // the loop, not with the current lap time. Both null counts as a match.
-                        // For example, an overall best of 1:23.4 and a car best of 1:23.4 set the
-                        // flag; a car best of 1:23.5 clears it.
-                        TimeSpan? val = GetBestLoopTime((TimeType)(151 + i));
+                        // The best-overall flag compares the overall best with this lap's current
+                        // time for the loop. Both null counts as a match.
+                        // For example, an overall best of 1:23.4 and a loop time of 1:23.4 set the
+                        // flag; a loop time of 1:23.5 clears it.
+                        TimeSpan? val = GetLoopTime((TimeType)(151 + i));
                         if (_isBestOverallLoopArray[i] != (value[i] == val))
                         {
                             _isBestOverallLoopArray[i] = value[i] == val;
