@@ -53,6 +53,8 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     _currentEventId = value;
                     OnPropertyChanged("CurrentEventId");
+                    OnPropertyChanged("CarList");
+                    OnPropertyChanged("CarWithGhostList");
                 }
             }
         }
