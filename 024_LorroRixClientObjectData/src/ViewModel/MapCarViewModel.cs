@@ -415,6 +415,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     _isRaceLeader = value;
                     OnPropertyChanged("IsRaceLeader");
+                    OnPropertyChanged("LeaderType");
                 }
             }
         }
@@ -428,6 +429,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                 {
                     _isClassLeader = value;
                     OnPropertyChanged("IsClassLeader");
+                    OnPropertyChanged("LeaderType");
                 }
             }
         }
