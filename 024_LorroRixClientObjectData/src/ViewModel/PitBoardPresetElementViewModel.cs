@@ -583,6 +583,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
             {
                 newViewModel._image = (Image)RcSerializer.Instance.ByteArrayDecompressedToObject(newViewModel._imageContent);
             }
+            newViewModel._image = (Image)_image?.Clone();
             return newViewModel;
         }
 
