@@ -111,6 +111,7 @@ namespace LorroRix.Client.ObjectData.ViewModel.Scheduler
                 {
                     _carNumber = value;
                     OnPropertyChanged();
+                    OnPropertyChanged(nameof(CarDisplayName));
                 }
             }
         }
