@@ -300,6 +300,11 @@ public class SpeedViewModel : ViewModelBase
         V3 = null;
         V4 = null;
         V5 = null;
+        V6 = null;
+        V7 = null;
+        V8 = null;
+        V9 = null;
+        V10 = null;
         Vmax = null;
     }
 
