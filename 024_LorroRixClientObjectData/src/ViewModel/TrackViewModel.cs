@@ -529,15 +529,15 @@ public class TrackViewModel : Atom.Mvp.Wpf.ViewModelBase
         {
             var start = distances[0];
             var startCoord = _dataManagerKml.GetCoordonneeGpsFromDistance(start.DistanceReal);
-            // FromScRgb takes floats in 0..1, but speed is scaled by 255 and alpha is 255. The
-            // ScRGB value is then converted to sRGB bytes for the hex string.
-            Color color = Color.FromScRgb(255, 0, (float)(start.Speed * 255), 0);
+            // Speed is scaled by 255 to an sRGB green byte with full alpha, then written as a hex
+            // string.
+            Color color = Color.FromArgb(255, 0, (byte)(start.Speed * 255), 0);
             string htmlColor1 = $"#{color.A:X2}{color.R:X2}{color.G:X2}{color.B:X2}";
             for (int i = 1; i < distances.Count; ++i)
             {
                 var end = distances[i];
                 var endCoord = _dataManagerKml.GetCoordonneeGpsFromDistance(end.DistanceReal);
-                color = Color.FromScRgb(255, 0, (float)(end.Speed * 255), 0);
+                color = Color.FromArgb(255, 0, (byte)(end.Speed * 255), 0);
                 string htmlColor2 = $"#{color.A:X2}{color.R:X2}{color.G:X2}{color.B:X2}";
                 res.Add(new MapSectorViewModel()
                 {
