@@ -756,7 +756,7 @@ namespace LorroRix.Client.Presenter
                     }
                     // Driver order must be unique within the car. For example, two drivers with
                     // order 1 are rejected.
-                    if (_currentCar.Drivers.Any((Driver d) => d.Order == driver.Order && d.Id != driver.Id))
+                    if (_currentCar.Drivers.Any((Driver d) => d.Order == driver.Order && !ReferenceEquals(d, driver)))
                     {
                         View.DisplayMessage("Error", Strings.EditCarPopup_CarWarningDriversOrderAlreadyUsed);
                         return false;
