@@ -548,11 +548,11 @@ namespace LorroRix.Client.Presenter
                     var lastLap = oldLaps.Item8.Item2 ? lapNumber : lapNumber + 1;
 
                     var curMaxLap = inOutTimes != null ? inOutTimes.FirstOrDefault(c => c.LapNumber > 0 && c.TimeType == TimeType.CurrentMaxLapNumber) : null;
-                    // Later laps start at the lap in the current-max-lap-number record; with none,
-                    // int.MaxValue makes the set empty.
-                    lastLap = curMaxLap == null ? int.MaxValue : curMaxLap.LapNumber;
+                    // Later laps run from lastLap up to the lap in the current-max-lap-number
+                    // record; with none, int.MaxValue leaves no upper limit.
+                    var maxLap = curMaxLap == null ? int.MaxValue : curMaxLap.LapNumber;
 
-                    var lapTimesAfter = this._srvTimes.GetAllLapTimesByCarAndSession(this._currentLap.CarId, this._currentLap.SessionId, false)?.Where(c => c.LapNumber >= lastLap).ToArray();
+                    var lapTimesAfter = this._srvTimes.GetAllLapTimesByCarAndSession(this._currentLap.CarId, this._currentLap.SessionId, false)?.Where(c => c.LapNumber >= lastLap && c.LapNumber <= maxLap).ToArray();
                     if (!lapTimesAfter.IsNullOrEmpty())
                     {
                         IsWorking = false;
