@@ -207,10 +207,10 @@ public class PresenterEditPitBoard
                 if (m_CurrentElement is not null)
                 {
                     WatchForPropertyChanged();
-                    // An element without Text is handled as an image or fixed-field element. With
-                    // Text, it is handled as a text element.
-                    var inScreen = m_CurrentElement.Text is null;
+                    // An element with Text that is not a fixed field is handled as a text element.
+                    // An image or fixed-field element is not.
                     var fixedField = m_CurrentElement.IsFixedField;
+                    var inScreen = m_CurrentElement.Text is not null && !fixedField;
                     // The Browsable attribute is changed on the type, not on the instance, so the
                     // property grid shows the same set of properties for every element until the
                     // next selection.
@@ -406,7 +406,7 @@ public class PresenterEditPitBoard
                 {
                     if (result)
                     {
-                        TryToSave();
+                        cancelCloseView = !TryToSave();
                     }
                     else
                     {
@@ -449,6 +449,7 @@ public class PresenterEditPitBoard
                 {
                     // Presets are added sorted by name. The master view is preferred as the
                     // selection, and otherwise the first preset returned by the service.
+                    Data?.Clear();
                     foreach (var pres in data.OrderBy(static pres => pres.Name))
                     {
                         Data?.Add(pres);
@@ -693,12 +694,14 @@ public class PresenterEditPitBoard
                 // The source is the master view, then the preset with the captured Id, then a
                 // blank preset. A blank preset is marked as the master view only when the list is
                 // empty.
-                var viewModel = Data?.FirstOrDefault(s => s.IsMasterView)
+                var source = Data?.FirstOrDefault(s => s.IsMasterView)
                           ?? Data?.FirstOrDefault(s => s.Id == id)
                           ?? new PitBoardPresetViewModel { IsMasterView = (Data is null || Data.Count == 0) };
-                // The view model is reloaded from its stored form, and then Id 0 and an empty name
-                // make it a new, unsaved preset.
-                viewModel.CopyValueFrom(m_SrvPitBoard.GetPresetFromViewModel(viewModel));
+                // A new view model is filled from the source's stored form, and then Id 0 and an
+                // empty name make it a new, unsaved preset. It is the master view only when the
+                // list is empty.
+                var viewModel = new PitBoardPresetViewModel { IsMasterView = (Data is null || Data.Count == 0) };
+                viewModel.CopyValueFrom(m_SrvPitBoard.GetPresetFromViewModel(source));
                 viewModel.Name = "";
                 viewModel.Id = 0;
                 InitializeNewPreset(viewModel);
@@ -830,10 +833,10 @@ public class PresenterEditPitBoard
             }
 
             var element = new PitBoardPresetElementViewModel();
-            // The element is copied through its stored form. Resetting the Id to Guid.Empty and
-            // the position to the top-left corner keeps the copy from matching the original by Id.
+            // The element is copied through its stored form. Giving it a new Id and moving it to
+            // the top-left corner keeps the copy from matching the original by Id.
             element.CopyValueFrom(m_SrvPitBoard.GetPresetItemsFromViewModel(new[] { CurrentElement }).First());
-            element.Id = Guid.Empty;
+            element.Id = Guid.NewGuid();
             element.Top = 0;
             element.Left = 0;
             AddElement(element);
