@@ -103,10 +103,11 @@ namespace LorroRix.Client.Presenter
             Boolean wRestart = false;
 
             Config.CheckUrlDatabase();
-            // A database change only shows a message and leaves wSaveConfig false, so other edits
-            // made in the same pass are not saved.
+            // A database change shows a message and saves the config, together with other edits
+            // made in the same pass.
             if (!Config.UrlDataBase.Equals(_ptSavedUrlDataBase, StringComparison.InvariantCultureIgnoreCase))
             {
+                wSaveConfig = true;
                 View.ShowConfirmationMessage("Vous venez de changer le nom du paramétrage DataBase (Utile si la Database considérée se situe sur un réseau LAN local)." + Environment.NewLine +"Ces changements ne seront effectifs qu'au redémarrage de l'application.",
                                                  delegate (Boolean yes)
                                                  {
@@ -120,7 +121,7 @@ namespace LorroRix.Client.Presenter
 
 
             // Traitement du path pour stocker la variable
-            String wOrgPath = GetConfFullPath(mOriginalConfig.RecordPath);
+            String wOrgPath = GetConfFullPath(mOriginalConfig != null ? mOriginalConfig.RecordPath : null);
             String wNewPath = GetConfFullPath(Config.RecordPath);
             // The comparison uses expanded paths, so an empty original and an explicit user
             // profile path count as the same folder.
