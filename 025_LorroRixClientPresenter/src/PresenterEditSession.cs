@@ -134,11 +134,14 @@ namespace LorroRix.Client.Presenter
                         // After a save request with pending edits, the form resets to a blank new
                         // session in the current event.
                         mNewSession = true;
+                        if (mCurrentSession != null)
+                            mCurrentSession.PropertyChanged -= OnSessionPropertyChanged;
                         CurrentSession = new Session { Name = "Nouvelle Session", DateSession = DateTime.UtcNow, EventId = mSrvContext.CurrentEventId };
                         HasChanges = false;
                         IsWorking = false;
 
                         UpdateAllProperty();
+                        mCurrentSession.PropertyChanged += OnSessionPropertyChanged;
                     }
                 }
             }
