@@ -310,10 +310,8 @@ namespace LorroRix.Client.Presenter
             {
                 View.ShowConfirmationMessage("Do you want to save the changes you made?", response =>
                 {
-                    if (response)
-                        cmdSaveExecuted(null);
-
-                    deleteAction = true;
+                    if (response && !saveFunction())
+                        deleteAction = true;
                 });
             }
 
