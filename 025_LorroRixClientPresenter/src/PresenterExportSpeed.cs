@@ -215,8 +215,11 @@ namespace LorroRix.Client.Presenter
                     {
                         IsWorking = false;
                         Progress = 0;
-                        // Reading Result rethrows an exception from the export task inside this
-                        // dispatcher call.
+                        if (task.IsFaulted)
+                        {
+                            OpenInformation($"Erreur lors de l'export : {task.Exception?.GetBaseException().Message}");
+                            return;
+                        }
                         if (task.Result == 0)
                         {
                             OpenInformation("Aucun fichier exporté !");
