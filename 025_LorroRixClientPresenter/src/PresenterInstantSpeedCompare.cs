@@ -525,6 +525,7 @@ namespace LorroRix.Client.Presenter
                         long currentEvId = ctxSelectorSrv.CurrentEventId;
                         if (currentEventId != currentEvId)
                         {
+                            currentEventId = currentEvId;
                             CmdRemoveAllLaps_Executed();
                         }
 
