@@ -54,10 +54,10 @@ namespace LorroRix.Client.Presenter
             _data.Clear();
             if (_selectedLaptimes.IsNullOrEmpty() == false)
             {
-                foreach (var o in _selectedLaptimes)
+                foreach (var o in _selectedLaptimes.GroupBy(_l => new { _l.CarId, _l.SessionId }).Select(_g => _g.First()))
                 {
-                    // One service call per selected lap, so two laps of the same car and session
-                    // load and list that car's times twice.
+                    // One service call per selected car and session, so that car's times are
+                    // loaded and listed once.
                     var _dur =  _serviceTimes.GetAllInOutTimesByCarAndSession(o.CarId, o.SessionId,true);
                     if (_dur.IsNullOrEmpty() == false)
                     {
