@@ -120,6 +120,7 @@ namespace LorroRix.Client.Presenter
                     case MSG.LapDel:
                     case MSG.SpeedAcsAdd:
                     case nameof(MsgLapAdded):
+                    case nameof(MsgLapDel):
                     case nameof(MsgInterAdded):
                     case nameof(MsgInterPassAdded):
                     case MsgLapUsedOrUnused:
