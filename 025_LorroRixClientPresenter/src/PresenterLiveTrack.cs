@@ -251,11 +251,6 @@ namespace LorroRix.Client.Presenter
                     case ConstantMessageMvp.UI_TRACK_REFRESH_DATASTREAM:
                         {
                             var eventId = _srvCtxSelector.CurrentEventId;
-                            // The datastream refresh adds the track only when the event has none
-                            // yet.
-                            if (_srvTrack.GetEventTrack(eventId) is not null)
-                                break;
-
                             AddEventTrackAndSector(eventId, true);
                             break;
                         }
