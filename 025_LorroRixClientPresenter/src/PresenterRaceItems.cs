@@ -169,6 +169,13 @@ namespace LorroRix.Client.Presenter
             HasChanges = false;
             IsWorking = false;
           }
+          if (results.InstanceId == mSrvClient.InstanceId)
+          {
+            foreach (RaceItemViewModel draft in Data.Where(x => x.Id <= 0).ToList())
+            {
+              Data.Remove(draft);
+            }
+          }
           if (results.RaceItems != null)
           {
             RaceItem_IncomingChange(results.RaceItems);
@@ -230,16 +237,16 @@ namespace LorroRix.Client.Presenter
     {
       try
       {
-        // An empty or null result leaves the list as it is. Rows that are already there are never
-        // removed here.
+        // The list is cleared first, so an empty or null result leaves it empty.
         IEnumerable<RaceItem> raceItems = mSrvRaceItem.GetAllRaceItems(mSrvContextSelector.CurrentSessionId);
-        if (!raceItems.IsNullOrEmpty())
+        View.ViewDispatcher.InvokeAsync(() =>
         {
-          View.ViewDispatcher.InvokeAsync(() =>
+          Data.Clear();
+          if (!raceItems.IsNullOrEmpty())
           {
             RaceItem_IncomingChange(raceItems.ToArray());
-          });
-        }
+          }
+        });
       }
       catch (Exception ex)
       {
@@ -312,9 +319,15 @@ namespace LorroRix.Client.Presenter
             }
             else
             {
-              // Only the name of an existing row is refreshed. The other fields keep their old
-              // values until the list is reloaded.
+              // The saved fields of an existing row are refreshed.
               foundItem.Name = raceItem.Name;
+              foundItem.ItemType = raceItem.ItemType;
+              foundItem.PassingTime = raceItem.PassingTime;
+              foundItem.RaceTime = raceItem.RaceTime;
+              foundItem.ReceivedTime = raceItem.ReceivedTime;
+              foundItem.SectorId = raceItem.SectorId;
+              foundItem.TotalStoppedTime = raceItem.TotalStoppedTime;
+              foundItem.ValueDouble = raceItem.ValueDouble;
             }
           }
         });
@@ -423,8 +436,8 @@ namespace LorroRix.Client.Presenter
       }
       finally
       {
-        // IsWorking is cleared here even after a successful send, so it does not stay set until
-        // the server result arrives.
+        // AskSetRaceItems waits for the server result, which is handled by then, so IsWorking is
+        // cleared here on every path.
         IsWorking = false;
       }
     }
@@ -538,6 +551,10 @@ namespace LorroRix.Client.Presenter
       if (CurrentItem.Id <= 0)
       {
         HasChanges = false;
+        foreach (RaceItemViewModel draft in Data.Where(x => x.Id <= 0).ToList())
+        {
+          Data.Remove(draft);
+        }
         CurrentItem = null;
         return;
       }
