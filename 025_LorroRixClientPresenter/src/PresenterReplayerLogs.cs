@@ -192,8 +192,8 @@ namespace LorroRix.Client.Presenter
             // this path.
             if (Path.GetExtension(filePath).Contains(".zip", StringComparison.InvariantCultureIgnoreCase))
             {
-                bZipTmpDelete = true;
                 var resultUnZip = FileHelper.UnzipFile(PathTools.GetApplicationLocalAppDataPath(), filePath, null);
+                bZipTmpDelete = !string.IsNullOrEmpty(resultUnZip.outFile);
                 // If unzipping gives no output file, the zip path itself is read as text.
                 if (!string.IsNullOrEmpty(resultUnZip.outFile))
                     filePath = resultUnZip.outFile;
