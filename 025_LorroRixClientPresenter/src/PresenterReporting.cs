@@ -151,13 +151,16 @@ namespace LorroRix.Client.Presenter
                         };
                         View.ViewDispatcher.InvokeAsync(() =>
                         {
-                            // Matched by id: a new report is added, while a known one only gets
-                            // its update time changed, not its name.
+                            // Matched by id: a new report is added, while a known one gets
+                            // its name and update time changed.
                             var rptExisting = ReportCollection.FirstOrDefault(fk => fk.ReportId == rptVm.ReportId);
                             if (rptExisting == null)
                                 ReportCollection.Add(rptVm);
                             else
+                            {
+                                rptExisting.ReportName = rptVm.ReportName;
                                 rptExisting.LastUpdateDateUtc = rptVm.LastUpdateDateUtc;
+                            }
                         });
 
                     }
