@@ -395,8 +395,8 @@ namespace LorroRix.Client.Presenter
                 // Persist the full current order
                 _selectedCarIds.Clear();
                 _selectedCarIds.AddRange(seen);
-                // Ids are appended to _selectedCars without clearing it first, so that list can
-                // carry repeats after a reorder.
+                // _selectedCars is emptied first, then refilled with the ids in the new order.
+                _selectedCars.Clear();
                 _selectedCars.AddRange(_selectedCarIds.Cast<object>());
                 StoreCurrentCarOrder();
             }
