@@ -676,7 +676,7 @@ namespace LorroRix.Client.Presenter
                 case ListChangedType.Reset:
                     lock (_lock)
                     {
-                        _textMessages.Clear();
+                        UpdateTextMessages();
                         // The break sits inside the lock block, which is still valid C# and leaves
                         // the switch after the lock is released.
                         break;
