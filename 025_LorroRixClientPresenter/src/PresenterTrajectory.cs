@@ -143,12 +143,6 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
                 case ModelMetier.LorroRixClientModel.SrvContextSelectorRefreshed:
                 {
                     var eventId = _srvCtxSelector.CurrentEventId;
-                    // The repaint is skipped when the event already has a track.
-                    if (_srvTrack.GetEventTrack(eventId) != null)
-                    {
-                        return;
-                    }
-
                     PreparePainting(eventId, false);
                     break;
                 }
