@@ -178,9 +178,13 @@ public class PresenterTryReconnect : PresenterBaseWpf<IViewTryReconnect>, IPrese
             return;
         }
 
+        if (Interlocked.CompareExchange(ref _isReconnecting, 1, 0) != 0)
+        {
+            return;
+        }
+
         try
         {
-            if (Interlocked.CompareExchange(ref _isReconnecting, 1, 0) == 0)
             {
                 ButtonEnabled = false;
                 // The timer stops during the attempt so that no tick lands while it is running.
