@@ -614,9 +614,9 @@ public partial class PresenterVideoPlayer : PresenterBaseWpf<IViewVideoPlayer>, 
         {
             try
             {
-                // Any name containing "avi" anywhere, not only as the extension, shows the format
+                // A name ending in the ".avi" extension shows the format
                 // warning and no video.
-                if (fileName.ToLowerInvariant().Contains("avi"))
+                if (fileName.ToLowerInvariant().EndsWith(".avi"))
                 {
                     CurrentUri = null;
                     View.SetVideoUri(null, Message.MediaFileFormatWarning);
