@@ -565,10 +565,9 @@ namespace LorroRix.Client.Presenter
                             //Car values
                             if (_data.TryGetValue(carId, out var datas))
                             {
-                                // ToDictionary throws if one car holds two rows with the same lap
-                                // number, for example laps from two sessions. The catch then skips
-                                // all remaining values in the batch.
-                                var dict = datas.ToDictionary(x => x.LapNumber);
+                                // One car may hold several rows with the same lap number, for
+                                // example laps from two sessions, so rows are grouped by lap.
+                                var dict = datas.ToLookup(x => x.LapNumber);
                                 for (int j = 0; j < vals.Count; j++)
                                 {
                                     var v = vals[j];
@@ -578,16 +577,19 @@ namespace LorroRix.Client.Presenter
                                     // pit values.
                                     if (lapNumber > 0)
                                     {
-                                        if (dict.TryGetValue(lapNumber, out var data))
+                                        foreach (var data in dict[lapNumber])
                                         {
                                             data.AddCustomValue(v);
                                         }
                                     }
                                     else
                                     {
-                                        foreach (var key in dict.Keys)
+                                        foreach (var group in dict)
                                         {
-                                            dict[key].AddCustomValue(v);
+                                            foreach (var data in group)
+                                            {
+                                                data.AddCustomValue(v);
+                                            }
                                         }
                                     }
                                 }
