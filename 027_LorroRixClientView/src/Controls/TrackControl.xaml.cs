@@ -364,6 +364,11 @@ namespace LorroRix.Client.View.Controls
                     TrajectoryTextAdapter.DataSource = trajectory;
                     TrajectoryTextAdapter.LoadData();
                 }
+                else
+                {
+                    TrajectoryAdapter.DataSource = trajectory;
+                    TrajectoryAdapter.LoadData();
+                }
             });
         }
 
@@ -465,6 +470,15 @@ namespace LorroRix.Client.View.Controls
         }
         private void GetSectors(MapControl m, GeoPoint firstPoint, GeoPoint middlePoint, out GeoPoint sector, out GeoPoint geoPoint2, out GeoPoint geoPoint3)
         {
+            // When both points share a longitude, the line is vertical and the steps run along
+            // the latitude.
+            if (middlePoint.Longitude == firstPoint.Longitude)
+            {
+                sector = new(firstPoint.Latitude + 0.00015d, firstPoint.Longitude);
+                geoPoint2 = new(firstPoint.Latitude - 0.00015d, firstPoint.Longitude);
+                geoPoint3 = new(firstPoint.Latitude - 1.2 * 0.00015d, firstPoint.Longitude);
+                return;
+            }
             // The line through both points is written as latitude = a·longitude + b.
             double a = (middlePoint.Latitude - firstPoint.Latitude) / (middlePoint.Longitude - firstPoint.Longitude);
             double b = firstPoint.Latitude - a * firstPoint.Longitude;
@@ -492,6 +506,7 @@ namespace LorroRix.Client.View.Controls
         private void EffaceSecteurs()
         {
             SectorAdapter.DataSource = null; // Effacer les données liées à SectorAdapter
+            SectorAdapterText.DataSource = null;
         }
 
         private void EffaceSpeedProfil()
