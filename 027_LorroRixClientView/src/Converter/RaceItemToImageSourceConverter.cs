@@ -25,7 +25,7 @@ namespace LorroRix.Client.View.Converter
             {
                 // A null value still goes through the same default icon as unlisted types.
                 if (value == null)
-                    return imgSrc;
+                    return imgSrc.ProvideValue(null);
                 else if (value is ItemType)
                 {
                     switch ((ItemType)value)
