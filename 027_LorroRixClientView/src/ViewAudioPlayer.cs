@@ -29,6 +29,7 @@ namespace LorroRix.Client.View
 	public partial class ViewAudioPlayer : ViewWpfDevExpress, IViewAudioPlayer
 	{
 		private readonly List<MediaPlayer> _MediaPlayers = new();
+		private readonly HashSet<MediaPlayer> _EndReportedPlayers = new();
 
 		public ViewAudioPlayer()
 		{
@@ -68,14 +69,22 @@ namespace LorroRix.Client.View
 						{
 							if (!player.IsPlaying)
 							{
+								lock (_EndReportedPlayers)
+									_EndReportedPlayers.Remove(player);
+								bool stopped = false;
+								EventHandler<EventArgs> onStopped = (s, e) => stopped = true;
+								player.Stopped += onStopped;
 								player.Play();
 								// Play is asynchronous in libVLC, so this waits for the Playing
 								// state before seeking; setting Time on a player that is not yet
-								// playing may not take effect. The wait has no timeout, so a
-								// stream that never reaches Playing keeps this pool thread
-								// spinning.
-								while (player.State != VLCState.Playing)
+								// playing may not take effect. The wait ends early if the player
+								// is stopped; otherwise it has no timeout, so a stream that never
+								// reaches Playing keeps this pool thread spinning.
+								while (player.State != VLCState.Playing && !Volatile.Read(ref stopped))
 									Thread.Sleep(1);
+								player.Stopped -= onStopped;
+								if (Volatile.Read(ref stopped))
+									return;
 							}
 							// The presenter passes seconds and libVLC takes milliseconds: 12.5
 							// becomes 12500.
@@ -130,10 +139,11 @@ namespace LorroRix.Client.View
 					var current = _MediaPlayers[index].Media?.Mrl;
 					if (current is null || current != uri)
 					{
-						// The current stream is stopped before its media is swapped. Stop only
-						// queues a task, so the new media can be assigned before that task
-						// finishes.
-						Stop(index);
+						// The current stream is stopped on this thread before its media is
+						// swapped, so the stop completes before the new media is assigned.
+						MediaPlayer playing = _MediaPlayers[index];
+						if (playing.IsPlaying)
+							playing.Stop();
 						ViewDispatcher.Invoke(() =>
 						{
 							MediaPlayer player = _MediaPlayers[index];
@@ -211,13 +221,14 @@ namespace LorroRix.Client.View
 						ViewDispatcher.InvokeAsync(() =>
 						{
 							ClearPlayer(player);
+							player.Dispose();
 						});
 					}
 				}
 				catch (Exception e) { }
 			}
-			// The clearing is queued on the dispatcher while the list is emptied now; the queued
-			// lambdas already hold the player references they need.
+			// The clearing and disposing are queued on the dispatcher while the list is emptied now;
+			// the queued lambdas already hold the player references they need.
 			_MediaPlayers.Clear();
 			RemoveAxisYEvents();
 
@@ -278,6 +289,11 @@ namespace LorroRix.Client.View
 				{
 					if (player.State == VLCState.Ended)
 					{
+						lock (_EndReportedPlayers)
+						{
+							if (!_EndReportedPlayers.Add(player))
+								continue;
+						}
 						// The handler is removed from the finished player so the end is reported
 						// only once for each stream.
 						player.EndReached -= EndReached;
