@@ -81,10 +81,11 @@ namespace LorroRix.Client.View
             if (this.Presenter is IPresenterEditPitBoard presenter)
             {
                 presenter.HasChanges = true;
-                // Edits in any column except Activate are committed at once so the change reaches
-                // the bound preset straight away; the presenter is flagged as changed before that
-                // either way.
-                if (e.Column.FieldName != "Activate")
+                // Edits in the checkbox columns are committed at once so the change reaches the
+                // bound preset straight away; the Name text column commits when its editor
+                // closes, since a commit on each keystroke would close the editor. The presenter is
+                // flagged as changed before that either way.
+                if (e.Column.FieldName != "Name")
                 {
                     this.tableViewPresets.CommitEditing();
                 }
