@@ -42,7 +42,7 @@ namespace LorroRix.Client.View {
                             if (Presenter.IsClosingView)
                                 return null;
                             count++;
-                            Task.Delay(20);
+                            Task.Delay(20).Wait();
                         }
                         if (Presenter.IsClosingView)
                             return null;
