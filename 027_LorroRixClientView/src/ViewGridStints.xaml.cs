@@ -314,9 +314,8 @@ namespace LorroRix.Client.View
                 dlg.RestoreDirectory = true;
                 dlg.CheckFileExists = false;
                 dlg.Title = "Select Export File";
-                // The time of day uses colons, which Windows does not allow in file names, so the
-                // suggested name may need editing.
-                dlg.FileName = "Stints-" + DateTime.Now.ToString("d.MM.yyyy HH:mm:ss");
+                // The time of day uses dashes, since Windows does not allow colons in file names.
+                dlg.FileName = "Stints-" + DateTime.Now.ToString("d.MM.yyyy HH-mm-ss");
                 dlg.DefaultExt = ".xlsx";
 
                 bool? correct = dlg.ShowDialog(this.ViewWindow);
