@@ -55,10 +55,10 @@ namespace LorroRix.Client.View
 			{
 				bool hasFocus = false;
 				// Marshalled to the UI thread because the presenter may call from a worker thread.
-				// It tests what lies under the mouse, not the real keyboard focus.
+				// It tests whether keyboard focus lies within the grid.
 				this.Dispatcher.Invoke(() =>
 				{
-					hasFocus = this.DataGrid.InputHitTest(System.Windows.Input.Mouse.GetPosition(this.DataGrid)) is TableView;
+					hasFocus = this.DataGrid.IsKeyboardFocusWithin;
 				});
 
 				return hasFocus;
