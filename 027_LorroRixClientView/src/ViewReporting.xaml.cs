@@ -173,11 +173,11 @@ namespace LorroRix.Client.View
             {
                 if (this.ReportDesigner.IsDocumentOpen(vm))
                 {
-                    if (!ReportDesigner.ActiveDocument.HasChanges)
+                    // IsDocumentOpen returned true, so First is expected to find the tab whose
+                    // Tag has the same ReportId.
+                    var existingReport = ReportDesigner.Documents.Where(x => x.Report != null && x.Report.Tag is ReportViewModel tmp && tmp.ReportId == vm.ReportId).First();
+                    if (!existingReport.HasChanges)
                     {
-                        // IsDocumentOpen returned true, so First is expected to find the tab whose
-                        // Tag has the same ReportId.
-                        var existingReport = ReportDesigner.Documents.Where(x => x.Report != null && x.Report.Tag is ReportViewModel tmp && tmp.ReportId == vm.ReportId).First();
                         // With new content, the tab is replaced by a freshly opened document.
                         // Without content, the layout is reloaded from the temp file, and then the
                         // data sources are attached again.
@@ -205,8 +205,12 @@ namespace LorroRix.Client.View
                             existingReport.RestoreLayoutFromXml(TempFileManager.GetReportTempFilePath(vm));
                             if (item2Restore.Count > 0)
                             {
-                                foreach (var ctrl in item2Restore)
+                                foreach (var ctrl in existingReport.Report.AllControls<IXRControlLorroRix>())
                                 {
+                                    if (ctrl.DataContextLorroRix == null)
+                                    {
+                                        continue;
+                                    }
                                     var dataCTX = await (this.Presenter as IPresenterReporting).GetDataSourceAsync(ctrl.DataContextLorroRix);
                                     if (dataCTX != null)
                                     {
@@ -726,7 +730,7 @@ namespace LorroRix.Client.View
                                         // Quotes and any leftover "In (" prefix are stripped so
                                         // the token can be compared directly with CarNumber; a
                                         // token matching no car is dropped.
-                                        var cNum = v.Replace("'", string.Empty).Replace("In (",string.Empty);
+                                        var cNum = v.Replace("'", string.Empty).Replace("In (",string.Empty).Trim();
                                         var car = allCars.FirstOrDefault(x => x.CarNumber == cNum);
                                         if (car != null && !extractedCars.Any(x => x == car))
                                         {
