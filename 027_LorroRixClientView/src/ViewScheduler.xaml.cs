@@ -29,8 +29,8 @@ namespace LorroRix.Client.View
         {
             InitializeComponent();
 
-            // The title is set to the resource key name, not to a looked-up text.
-            Title = nameof(StringResource.Title_Window_Scheduler);
+            // The title is set to the localised text of the resource.
+            Title = StringResource.Title_Window_Scheduler;
 
             Loaded += OnViewScheduler_Loaded;
         }
