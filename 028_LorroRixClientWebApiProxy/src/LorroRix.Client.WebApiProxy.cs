@@ -206,7 +206,7 @@ namespace LorroRix.Client.WebApiProxy
         
         protected int NbPitStop
         {
-            get => this.InOuts?.NbPitStop ?? 0;
+            get => this.InOuts?.NbPitStop ?? this.NbPitstop ?? 0;
             set
             {
                 this.NbPitstop = value;
