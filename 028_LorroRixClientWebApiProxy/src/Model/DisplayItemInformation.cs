@@ -602,18 +602,18 @@ namespace LorroRix.Client.WebApiProxy.Model
 
         /// <summary>
         /// The engine sees this colour as a string: the getter turns the stored ARGB int into
-        /// Color.ToString() text and falls back to black when unset, and the setter parses the
+        /// "#AARRGGBB" text and falls back to black when unset, and the setter parses the
         /// incoming text with ColorTranslator.FromHtml. A null string is ignored, so assigning null
         /// keeps the previous colour rather than clearing it.
         /// </summary>
-        string ISeDisplayItemInformation.BackColorArgb { get { return Color.FromArgb(BackColorArgb ?? Color.Black.ToArgb()).ToString(); } set { if (value != null) BackColorArgb = ColorTranslator.FromHtml(value).ToArgb(); } }
+        string ISeDisplayItemInformation.BackColorArgb { get { return "#" + (BackColorArgb ?? Color.Black.ToArgb()).ToString("X8"); } set { if (value != null) BackColorArgb = ColorTranslator.FromHtml(value).ToArgb(); } }
 
         /// <summary>
         /// This works the same way as the back colour, except an unset fore colour reads as white.
-        /// The getter's output is Color.ToString() text and the setter reads HTML colour text, so
-        /// the two formats need not match on a round trip.
+        /// The getter's output is "#AARRGGBB" text, which the setter reads back as HTML colour text
+        /// on a round trip.
         /// </summary>
-        string ISeDisplayItemInformation.ForeColorArgb { get { return Color.FromArgb(ForeColorArgb ?? Color.White.ToArgb()).ToString(); } set { if (value != null) ForeColorArgb = ColorTranslator.FromHtml(value).ToArgb(); } }
+        string ISeDisplayItemInformation.ForeColorArgb { get { return "#" + (ForeColorArgb ?? Color.White.ToArgb()).ToString("X8"); } set { if (value != null) ForeColorArgb = ColorTranslator.FromHtml(value).ToArgb(); } }
 
         /// <summary>
         /// An unset font size reads as 0.0 here and is not rejected; the same nullable-to-default
