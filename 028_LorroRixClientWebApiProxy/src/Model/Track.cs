@@ -343,7 +343,8 @@ namespace LorroRix.Client.WebApiProxy.Model {
                 if (this.TrackLaptime != null)
                     hashCode = hashCode * 59 + this.TrackLaptime.GetHashCode();
                     if (this.TrackSections != null)
-                    hashCode = hashCode * 59 + this.TrackSections.GetHashCode();
+                    foreach (var section in this.TrackSections)
+                        hashCode = hashCode * 59 + EqualityComparer<TrackSection>.Default.GetHashCode(section);
                 if (this.TrackWidth != null)
                     hashCode = hashCode * 59 + this.TrackWidth.GetHashCode();
                 if (this.DriveThroughLostTime != null)
