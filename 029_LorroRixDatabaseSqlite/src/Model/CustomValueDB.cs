@@ -64,11 +64,11 @@ namespace LorroRix.DatabaseSqlite.Model
         public bool IsNewEntity => Id <= 0;
 
         /// <summary>
-        /// Under SQL rules a comparison with null is never true, so when CarId, SessionId or
-        /// LapNumber is null only the Id clause can match.
+        /// CarId, SessionId and LapNumber are compared with IS, so a null scope column matches a
+        /// null parameter.
         /// </summary>
         [Ignore]
-        public string SqlExist => $"select * from {Table.CustomValue} where Id = ? or (eventId = ? and customfieldId = ? and carId = ? and sessionId = ? and lapNumber = ?)";
+        public string SqlExist => $"select * from {Table.CustomValue} where Id = ? or (eventId = ? and customfieldId = ? and carId is ? and sessionId is ? and lapNumber is ?)";
 
         /// <summary>
         /// Order follows the placeholders in SqlExist: Id, EventId, CustomFieldId, CarId,
