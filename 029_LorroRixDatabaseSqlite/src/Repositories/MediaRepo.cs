@@ -119,8 +119,13 @@ public class MediaRepo(SQLiteConnection dbConnection) : BaseRepoSqlite(dbConnect
             return false;
 
         // File rows are found through the records of the session, so they must go before the
-        // records; the log rows of these records are not touched here.
+        // records; the log rows of these records are removed the same way.
         if (Db.Execute("Delete from MediaRecordFile where RecordId in " +
+                       "(Select Id from MediaRecordInfo where SessionId = ?)",
+                       sessionId) < 0)
+            return false;
+
+        if (Db.Execute("Delete from MediaRecordLog where RecordId in " +
                        "(Select Id from MediaRecordInfo where SessionId = ?)",
                        sessionId) < 0)
             return false;
