@@ -124,9 +124,9 @@ public static class AlKamelV2Helper
     {
         if (string.IsNullOrWhiteSpace(message)) { return (null, null); }
         string[] split = message.Split(':');
-        // A message needs at least four ':'-separated fields, e.g. "CODE:a:b:{...}"; anything
-        // shorter yields no code.
-        if (split is null || split.Length < 4) { return (null, null); }
+        // A message needs at least four ':'-separated fields, e.g. "CODE:a:b:{...}", or three for
+        // JOIN; anything shorter yields no code.
+        if (split is null || split.Length < 3 || (split.Length < 4 && !split[0].Equals("JOIN", StringComparison.InvariantCultureIgnoreCase))) { return (null, null); }
         string? code = split[0];
         string? primitiveValue = split.Length >= 3 ? split[2] : null;
         // JOIN messages carry a plain value in the third field instead of JSON.
