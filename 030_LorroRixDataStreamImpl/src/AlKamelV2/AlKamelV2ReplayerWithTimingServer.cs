@@ -196,9 +196,10 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
                         {
                             cursor = 0;
                         }
-                        if (cursor < result.Count)
+                        List<RawReplayerMessage> landingMessages = this._rawMessagesToReplay.ElementAt(cursor).Value;
+                        if (landingMessages != null)
                         {
-                            result.RemoveAt(cursor);
+                            result.RemoveAll(m => landingMessages.Contains(m));
                         }
                         break;
                     }
