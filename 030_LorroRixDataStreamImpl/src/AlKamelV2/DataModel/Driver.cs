@@ -5,10 +5,10 @@ namespace LorroRix.DataStream.Impl.AlKamelV2.DataModel;
 public class Driver
 {
 	/// <summary>
-	/// The JSON name "reason" is read into Country, so a "reason" value in the payload fills this
+	/// The JSON name "country" is read into Country, so a "country" value in the payload fills this
 	/// property.
 	/// </summary>
-	[JsonProperty(PropertyName = "reason")]
+	[JsonProperty(PropertyName = "country")]
 	public string? Country
 	{
 		get;
