@@ -36,7 +36,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
         public bool IsConnected => _ftpClient?.IsConnected??false;
 
-        public void Connect() => _ftpClient.Connect();
+        public void Connect() => _ftpClient.Connect().GetAwaiter().GetResult();
 
         public Result DisconnectStream()       
         {
