@@ -636,7 +636,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                     // When the message has no usable time, the receive time is used without the
                     // event-offset correction, since it is already UTC.
                     if (passingTime <= 0)
-                        passingTime = ConvertPassing(receivedMs, false, false);
+                        passingTime = receivedMs;
 
                     var raceMessage = new RaceMessage()
                     {
@@ -688,7 +688,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                         }
 
                         if (passingTime <= 0)
-                            passingTime = ConvertPassing(receivedMs, false, false);
+                            passingTime = receivedMs;
 
                         string rcFlagName = string.IsNullOrWhiteSpace(flag.FlagType) ? rcFlag.ToString() : flag.FlagType;
                         if (string.IsNullOrWhiteSpace(flag.FlagLevel) == false)
