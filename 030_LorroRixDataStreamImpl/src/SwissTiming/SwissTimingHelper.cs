@@ -277,11 +277,11 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                                 {
                                     if (entry.FullName.EndsWith(".xml", StringComparison.InvariantCultureIgnoreCase))
                                     {
-                                        // The legacy Changes folder only adds zips whose path is
-                                        // not already queued, so a file that is also listed from
-                                        // ChangesArchive is not replayed twice. The check compares
-                                        // against the message object's ToString().
-                                        if (!msgList.Any(x => x.Message.ToString().Equals(changeFile.FullName, StringComparison.InvariantCultureIgnoreCase)))
+                                        // The legacy Changes folder only adds zips whose file name
+                                        // is not already queued from ChangesArchive, so a file that
+                                        // is also listed from ChangesArchive is not replayed twice.
+                                        // The check compares against the zip path in the message tuple.
+                                        if (!msgList.Any(x => x.Message is Tuple<string, string> t && t.Item1.Equals(Path.Combine(changeFd.FullName, changeFile.Name), StringComparison.InvariantCultureIgnoreCase)))
                                             msgList.Add(new RawReplayerMessage(entry.LastWriteTime.DateTime, "Changes", new Tuple<string, string>(changeFile.FullName, destFolderPath), changeFile.FullName));
                                     }
                                 }
