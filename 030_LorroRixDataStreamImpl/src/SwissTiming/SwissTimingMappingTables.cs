@@ -110,14 +110,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
             if (string.IsNullOrEmpty(item)) return ItemType.Not_Defined;
 
             var res = ItemType.Not_Defined;
-            // An exact match on the trimmed text wins first. After that comes a substring scan in
-            // dictionary enumeration order, so text containing several keys matches whichever key
-            // comes first. For example, "FULL YELLOW" would be caught exactly, but "YELLOW FLAG"
+            // An exact match on the trimmed text wins first. After that comes a substring scan with
+            // the longest keys first, so text containing several keys matches the longest one it
+            // contains. For example, "FULL YELLOW" would be caught exactly, but "YELLOW FLAG"
             // falls through to the scan.
             if (MapRaceItem.TryGetValue(item.Trim(), out res))
                 return res;
 
-            foreach (var keyValuePair in MapRaceItem)
+            foreach (var keyValuePair in MapRaceItem.OrderByDescending(kv => kv.Key.Length))
             {
                 if (item.Contains(keyValuePair.Key, StringComparison.InvariantCultureIgnoreCase))
                 {
