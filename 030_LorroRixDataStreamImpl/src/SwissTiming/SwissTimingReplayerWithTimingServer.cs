@@ -48,6 +48,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
             LorroRixSession = session;
             LorroRixEvent = ev;
             LorroRixRaceStart = raceStart;
+            InstanceId = instanceId;
 
             this.Config = config as ObjectData.DataStream.SwissTimingConfig;
 
@@ -111,10 +112,6 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
             if (_rawMessagesToReplay.IsNullOrEmpty()) { return null; }
 
-            // The destination folder is emptied first so files written by the earlier replay
-            // position do not mix with the state rebuilt here.
-            this.CleanFolder(this._destFolder);
-
             var ret = new List<RawReplayerMessage>();
 
             int initialCursor = this._cursor;
@@ -135,6 +132,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 var racetimeMilisec = (int)racetime;
 
                 int cursor = 0;
+                int lastSlotStart = 0;
 
                 // This walk relies on the dictionary giving back its keys in the order they were
                 // added, which is ascending race time as PrepareDataToReplay fills it. The cursor
@@ -143,21 +141,20 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 {
                     if (item.Key == racetimeMilisec) { break; }
 
-                    // On overshoot the cursor steps back one slot, and the message at that same
-                    // index in ret is dropped. Indexes in ret count messages, not slots, so they
-                    // only line up when each slot added exactly one message.
+                    // On overshoot the cursor steps back one slot, and the messages that slot
+                    // added to ret are dropped.
                     if (item.Key > racetimeMilisec)
                     {
                         cursor -= 1;
 
                         if (cursor < 0) { cursor = 0; }
 
-                        if (cursor >= ret.Count) { break; }
-
-                        ret.RemoveAt(cursor);
+                        ret.RemoveRange(lastSlotStart, ret.Count - lastSlotStart);
 
                         break;
                     }
+
+                    lastSlotStart = ret.Count;
 
                     if (!item.Value.IsNullOrEmpty())
                     {
@@ -195,6 +192,10 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 // Landing on the starting slot returns null, not an empty list, so the caller has
                 // nothing to replay.
                 if (cursor == initialCursor) { return null; }
+
+                // The destination folder is emptied once the cursor moves so files written by the
+                // earlier replay position do not mix with the state rebuilt here.
+                this.CleanFolder(this._destFolder);
 
                 this.ReplayerPreviousRaceTime = 0;
 
