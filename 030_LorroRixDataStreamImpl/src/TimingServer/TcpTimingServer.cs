@@ -39,10 +39,6 @@ namespace LorroRix.DataStream.Impl.TimingServer
 
         private X509Certificate2? _certificate;
 
-        private byte[] _readBuffer = new byte[4096];
-        private Decoder _readDecoder = Encoding.UTF8.GetDecoder();
-        private StringBuilder _readMessageData = new StringBuilder();
-
         public TcpTimingServer(ITimingClient timingClient, int serverPort, bool useSSL, string eofChar, int clientTimeout, bool usePing, EndOfFileSearch endOfFileSearch, Logger logger)
         {
             _logger = logger;
@@ -77,6 +73,8 @@ namespace LorroRix.DataStream.Impl.TimingServer
             {
                 if (IsStarted)
                     Stop();
+
+                _stopListeningLoop = false;
 
                 int port = _port;
 
@@ -123,7 +121,7 @@ namespace LorroRix.DataStream.Impl.TimingServer
                 }
 
                 _connectedClient.Clear();
-                _clientsPing.Clear();
+                lock (_clientsPing) _clientsPing.Clear();
                 _server?.Stop();
 
                 return true;
@@ -238,11 +236,13 @@ namespace LorroRix.DataStream.Impl.TimingServer
                             break;
 
                         if (msgs != null && msgs.Length > 0)
-                            _clientsPing[id] = DateTime.UtcNow;
+                            lock (_clientsPing) _clientsPing[id] = DateTime.UtcNow;
 
                         if (_usePing)
                         {
-                            bool hasTimeDefined = _clientsPing.TryGetValue(id, out var dt);
+                            bool hasTimeDefined;
+                            DateTime dt;
+                            lock (_clientsPing) hasTimeDefined = _clientsPing.TryGetValue(id, out dt);
                             if ((hasTimeDefined && (DateTime.UtcNow - dt).TotalMilliseconds >= _clientTimeOut) ||
                                 client?.Client == null || !client.Connected)
                                 break;
@@ -258,6 +258,9 @@ namespace LorroRix.DataStream.Impl.TimingServer
                         }
                         else
                             await Task.Delay(10);
+
+                        if (c.EndOfStream)
+                            break;
                     }
 
                     c = null;
@@ -279,7 +282,7 @@ namespace LorroRix.DataStream.Impl.TimingServer
             try
             {
                 _connectedClient.TryRemove(clientId, out var tcpClient);
-                _clientsPing.Remove(clientId);
+                lock (_clientsPing) _clientsPing.Remove(clientId);
 
                 if (tcpClient?.Client != null)
                 {
@@ -300,6 +303,10 @@ namespace LorroRix.DataStream.Impl.TimingServer
             if (stream == null)
                 return null;
 
+            var _readBuffer = client.ReadBuffer;
+            var _readDecoder = client.ReadDecoder;
+            var _readMessageData = client.ReadMessageData;
+
             int nbRead = -1;
             int lastEOFIndex = -1;
             int nbCharsRead = _readMessageData.Length;
@@ -310,7 +317,10 @@ namespace LorroRix.DataStream.Impl.TimingServer
                 nbRead = await stream.ReadAsync(_readBuffer, 0, _readBuffer.Length);
 
                 if (nbRead <= 0)
+                {
+                    client.EndOfStream = true;
                     break;
+                }
 
                 char[] charsRead = new char[_readDecoder.GetCharCount(_readBuffer, 0, nbRead)];
                 _readDecoder.GetChars(_readBuffer, 0, nbRead, charsRead, 0);
@@ -383,7 +393,7 @@ namespace LorroRix.DataStream.Impl.TimingServer
                 var start = DateTimeOffset.Now;
                 var end = DateTimeOffset.Now;
                 var cert = req.CreateSelfSigned(start, end.AddYears(1));
-                return X509CertificateLoader.LoadCertificate(cert.Export(X509ContentType.Pfx));
+                return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
             }
             catch (Exception ex)
             {
@@ -402,5 +412,9 @@ namespace LorroRix.DataStream.Impl.TimingServer
     {
         public TcpClient Client { get; set; }
         public Stream ClientStream { get; set; }
+        public byte[] ReadBuffer { get; } = new byte[4096];
+        public Decoder ReadDecoder { get; } = Encoding.UTF8.GetDecoder();
+        public StringBuilder ReadMessageData { get; } = new StringBuilder();
+        public bool EndOfStream { get; set; }
     }
 }
