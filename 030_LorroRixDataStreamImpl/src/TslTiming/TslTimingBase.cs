@@ -232,6 +232,10 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         return null;
                     }
                 }
+                if (compPitInOut.PitStopTime == null && lastInfoByCar.InPitsTimeStamp == null)
+                {
+                    return null;
+                }
 
                 CarPitStopPosition pitPosition = lorroRixCar.PitPosition;
                 // For None and BatLap the car leaves on the lap after the one it entered; for
@@ -283,8 +287,8 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 if (compPitInOut.PitStopTime == null)
                 {
                     // Without a provider pit-stop duration, the duration is the wall-clock time
-                    // since the pit entry; this reads InPitsTimeStamp, which the check above
-                    // confirms only when PassingTime is null.
+                    // since the pit entry; this reads InPitsTimeStamp, which the checks above
+                    // confirm is set.
                     inPitsTime = TimeSpan.FromTicks(currentTimestamp - lastInfoByCar.InPitsTimeStamp.Value).TotalMilliseconds;
                 }else
                 {
