@@ -165,6 +165,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                 var racetimeBySecond = (int)racetime;
                 var index = 0;
                 var result = new List<RawReplayerMessage>();
+                var slotStart = 0;
                 foreach (var messagePair in _rawMessagesToReplay)
                 {
                     if (messagePair.Key == racetimeBySecond)
@@ -176,12 +177,12 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                         index--;
                         if (index < 0)
                             index = 0;
-                        if (index < result.Count)
-                            result.RemoveAt(index);
+                        result.RemoveRange(slotStart, result.Count - slotStart);
 
                         break;
                     }
 
+                    slotStart = result.Count;
                     if (!messagePair.Value.IsNullOrEmpty())
                     {
                         foreach (var rawmessage in messagePair.Value)
@@ -456,7 +457,10 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                 foreach (var timingMessage in listOfMessages)
                 {
                     if (timingMessage?.Message == null)
+                    {
+                        index++;
                         continue;
+                    }
                     var msg = (TslMessage)timingMessage.Message;
                     if (string.IsNullOrEmpty(msg.MsgType) ||
                         string.IsNullOrEmpty(msg.Json) ||
@@ -535,11 +539,14 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                                 activeSessionTimestamp = (long?)start;
                                 startRaceDatetime = timingMessage.MessageDateTime;
                                 lastWelcomeIndex = index;
-                                // This assumes that this ActiveSession was the last message pushed
-                                // as a connect reply; it takes it back out so it is replayed
-                                // instead of sent on connect.
-                                _connectResponse.RemoveAt(_connectResponse.Count - 1);
-                                indexesToRemove.Pop();
+                                // When this ActiveSession was the last message pushed as a connect
+                                // reply, it is taken back out so it is replayed instead of sent on
+                                // connect.
+                                if (Equals(_connectResponse.LastOrDefault(), msg))
+                                {
+                                    _connectResponse.RemoveAt(_connectResponse.Count - 1);
+                                    indexesToRemove.Pop();
+                                }
 
                                 if (recordFlag == true && activeEventTimestamp != null)
                                     break;
