@@ -14,34 +14,29 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             try
             {
                 string? errors = string.Empty;
+                string? stepErrors;
 
-                // Each setter overwrites errors through its out parameter, so only the last
-                // setter's text, or the fallback line for the last empty step, reaches the reply.
-                var lapTimes = Mdl.SrvTimes.SetLapTimes(Msg.Arg.LapTimes, out errors);
-                // The fallback line is added only when a setter gives back null without giving a
-                // reason.
-                if (lapTimes is null && string.IsNullOrEmpty(errors))
-                {
-                    errors += "Unable to set the laptimes(s)." + Environment.NewLine;
-                }
+                // Each setter gives back its own text through its out parameter, and every
+                // step's text is added to the reply. A setter gives null with no reason for an
+                // empty list, which the client takes as optional, so only the last step, the
+                // speeds, adds its fallback line.
+                var lapTimes = Mdl.SrvTimes.SetLapTimes(Msg.Arg.LapTimes, out stepErrors);
+                errors += stepErrors;
 
-                var interTimes = Mdl.SrvTimes.SetInterTimes(Msg.Arg.InterTimes, out errors);
-                if (interTimes is null && string.IsNullOrEmpty(errors))
-                {
-                    errors += "Unable to set the interTimes(s)." + Environment.NewLine;
-                }
+                var interTimes = Mdl.SrvTimes.SetInterTimes(Msg.Arg.InterTimes, out stepErrors);
+                errors += stepErrors;
 
-                var inOutTimes = Mdl.SrvTimes.SetInOutTimes(Msg.Arg.InOutTimes, out errors);
-                if (inOutTimes is null && string.IsNullOrEmpty(errors))
-                {
-                    errors += "Unable to set the inOutTimes(s)." + Environment.NewLine;
-                }
+                var inOutTimes = Mdl.SrvTimes.SetInOutTimes(Msg.Arg.InOutTimes, out stepErrors);
+                errors += stepErrors;
 
-                var speedAcs = Mdl.SrvTimes.SetSpeedAcs(Msg.Arg.SpeedAcs, out errors);
-                if (speedAcs is null && string.IsNullOrEmpty(errors))
+                var speedAcs = Mdl.SrvTimes.SetSpeedAcs(Msg.Arg.SpeedAcs, out stepErrors);
+                // The fallback line is added only when the setter gives back null without giving
+                // a reason.
+                if (speedAcs is null && string.IsNullOrEmpty(stepErrors))
                 {
-                    errors += "Unable to set the speed(s)." + Environment.NewLine;
+                    stepErrors += "Unable to set the speed(s)." + Environment.NewLine;
                 }
+                errors += stepErrors;
 
                 // A null list stays null in the reply, so the client can tell a failed step from
                 // an empty one.
