@@ -99,11 +99,11 @@ namespace LorroRix.ModelMetier.Service
                 // create a source, FIFO and listener task.
                 lock (_syncLock)
                 {
-                    // A start is refused only while the listener task is running and the source is
+                    // A start is refused only while the listener task has not completed and the source is
                     // Connected or Connecting; any other leftover state is torn down below and
                     // replaced.
                     if (_dataStreamListenerTask is not null &&
-                        _dataStreamListenerTask.Status == TaskStatus.Running &&
+                        !_dataStreamListenerTask.IsCompleted &&
                         _dataStreamSource != null)
                     {
                         if (_dataStreamSource.Status is DataStreamStatus.Started or DataStreamStatus.Starting)
