@@ -214,9 +214,13 @@ namespace LorroRix.ModelMetier.Service
                             car.Id = 0;
                             car.EventId = newEvent.Id;
                         }
-                        // An error from saving cars is written to err but not checked, and the
-                        // next SetClass call overwrites it.
+                        // An error from saving cars stops the copy with nulls.
                         Mdl.SrvCarDriver.SetCars(cars, out err);
+                        if (!string.IsNullOrEmpty(err))
+                        {
+                            err = $"Unable to copy the cars associated to the event {eventId}. {err}";
+                            return (null, null);
+                        }
                     }
 
                     // duplique classes
