@@ -22,6 +22,8 @@ namespace LorroRix.ModelMetier.Service
 
         public Result<IEnumerable<Event>> LoadEventsFromDbFile(string dbFilePath)
         {
+            DbManagerSqlite? dbImport = null;
+
             try
             {
                 if (string.IsNullOrEmpty(dbFilePath))
@@ -42,14 +44,14 @@ namespace LorroRix.ModelMetier.Service
                     return Result.Fail<IEnumerable<Event>>("You can't import event from the same database.");
                 }
 
-                DbManagerSqlite dbImport = new DbManagerSqlite();
+                dbImport = new DbManagerSqlite();
 
                 if(!dbImport.InitConnection(dbFilePath))
                 {
                     return Result.Fail<IEnumerable<Event>>($"Unable to connect to the database file at path {dbFilePath}.");
                 }
 
-                IEnumerable<Event> events = dbImport.EventSessionRepo.GetAllEvents();
+                IEnumerable<Event> events = dbImport.EventSessionRepo.GetAllEvents()?.ToList();
 
                 return Result.Ok(events);
 
@@ -57,6 +59,14 @@ namespace LorroRix.ModelMetier.Service
             catch (Exception ex)
             {
                 return Result.Fail<IEnumerable<Event>>($"Unable to read the events from a db file. {ex.Message}");
+            }
+            finally
+            {
+                if (dbImport != null)
+                {
+                    dbImport.Close();
+                    dbImport.Dispose();
+                }
             }
         }
 
