@@ -163,6 +163,7 @@ namespace LorroRix.ModelMetier.Service
                     //
                     // NO nee to checkData length... restart of the same log even if nothing to replay at all
                     if (rawData.IsNullOrEmpty() &&
+                        _isReplayRunning &&
                         _replayerSource!= null &&
                         _replayerSource.LorroRixSession!=null &&
                         _replayerSource.LorroRixSession.Id == sessionId)
@@ -387,6 +388,7 @@ namespace LorroRix.ModelMetier.Service
                     _dataStreamProviderTask = null;
                     _dataStreamListenerTaskCancellationSource = null;
                     _isReplayRunning = false;
+                    _pauseReplay = false;
                 }
             }
         }
@@ -641,12 +643,19 @@ namespace LorroRix.ModelMetier.Service
 
                     if (waitingMs > 0)
                     {
-                        // This delay does not observe the token. A stop during a long gap waits
-                        // for the gap to end, or for StopReplayer's 5 s wait to time out.
-                        await Task.Delay(TimeSpan.FromMilliseconds(waitingMs));
+                        // This delay observes the token, so a stop during a long gap ends the
+                        // replay without waiting for the gap to end.
+                        try
+                        {
+                            await Task.Delay(TimeSpan.FromMilliseconds(waitingMs), dataStreamListenerTaskCancellationToken);
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            break;
+                        }
                     }
 
-                    if (_dataStreamListenerTaskCancellationSource == null || _dataStreamListenerTaskCancellationSource.IsCancellationRequested)
+                    if (dataStreamListenerTaskCancellationToken.IsCancellationRequested || _dataStreamListenerTaskCancellationSource == null || _dataStreamListenerTaskCancellationSource.IsCancellationRequested)
                     {
                         break;
                     }
@@ -766,9 +775,10 @@ namespace LorroRix.ModelMetier.Service
                     finally
                     {
                         // The sync point is freed before the restart check, so the next tick can
-                        // run. The timer is restarted only while _isReplayCompleted is still 0.
+                        // run. The timer is restarted while _isReplayCompleted is still 0 or
+                        // messages are still queued.
                         _timerDequeueMessageSyncPoint = 0;
-                        if (Interlocked.Read(ref _isReplayCompleted) == 0)
+                        if (Interlocked.Read(ref _isReplayCompleted) == 0 || !_receivedMsgQueue.IsEmpty)
                         {
                             _receivedMsgDequeueTimer.Start();
                         }
