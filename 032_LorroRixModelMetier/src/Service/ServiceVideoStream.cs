@@ -83,6 +83,7 @@ namespace LorroRix.ModelMetier.Service
 
         private readonly List<Guid> _audioAnalysisSequenceIds = new List<Guid>();
         private readonly List<(Guid sequenceId, DateTime start)> _audioAnalysisTextMessages = new();
+        private readonly Dictionary<Guid, bool> _lastRunningStates = new Dictionary<Guid, bool>();
         
         #endregion
 
@@ -287,7 +288,11 @@ namespace LorroRix.ModelMetier.Service
                     if (differentUrl)
                     {
                         sm.Stream.StreamUrl = streamUrl;
+                        if (vs.StreamType == MediaStreamType.Audio && !sm.Stream.Tags.Contains(TagAnalyseAudiodetection))
+                            sm.Stream.Tags.Add(TagAnalyseAudiodetection);
                         sm.UpdateAsync(sm.Stream);
+                        if (!sm.IsRunning && !sm.IsStarting)
+                            sm.StartAsync();
                     }
                     else
                     {
@@ -757,11 +762,13 @@ namespace LorroRix.ModelMetier.Service
 
         private void KillVlc()
         {
-            foreach (var process in Process.GetProcessesByName("vlc").Where(x => x.MainModule?.FileName == VlcPath))
+            var vlcFullPath = Path.GetFullPath(PathTools.GetFullPathFromApplication(VlcPath));
+            foreach (var process in Process.GetProcessesByName("vlc"))
             {
                 try
                 {
-                    process.Kill();
+                    if (string.Equals(process.MainModule?.FileName, vlcFullPath, StringComparison.OrdinalIgnoreCase))
+                        process.Kill();
                 }
                 catch { }
             }
@@ -1205,15 +1212,19 @@ namespace LorroRix.ModelMetier.Service
             }
 
             Tuple<StreamManager, List<string>> previous;
+            bool wasRunning;
+            var isRunningNow = streamManager.IsRunning;
             lock (CurrentStreamsSyncLock)
             {
                 previous = _currentStreams.ContainsKey(streamId) ? _currentStreams[streamId] : null;
+                wasRunning = _lastRunningStates.TryGetValue(streamId, out var lastRunning) && lastRunning;
+                _lastRunningStates[streamId] = isRunningNow;
             }
 
             var stopping = false;
-            // The stored manager is the same object as streamManager for a known stream. So this
-            // flag is set only if IsRunning reads true at one moment and false at the next.
-            if (!streamManager.IsRunning && previous != null && previous.Item1.IsRunning)
+            // The running state seen on the previous pass is compared with the current one, so
+            // this flag is set when the stream was running before and is stopped now.
+            if (!isRunningNow && previous != null && wasRunning)
             {
                 // streaming just stopped
                 stopping = true;
