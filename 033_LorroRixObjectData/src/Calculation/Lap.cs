@@ -178,7 +178,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _sessionId; }
             set
             {
-                _sessionId = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
@@ -201,7 +200,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _nbPitstop; }
             set
             {
-                _nbPitstop = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
@@ -215,7 +213,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _isCurrentRunningLap; }
             set
             {
-                _isCurrentRunningLap = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
@@ -229,7 +226,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _isSpecialLap; }
             set
             {
-                _isSpecialLap = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
@@ -243,7 +239,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _isUsed; }
             set
             {
-                _isUsed = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
@@ -257,7 +252,6 @@ namespace LorroRix.ObjectData.Calculation
             get { return _isRetired; }
             set
             {
-                _isRetired = value;
                 if (IsReadOnly)
                     throw GetNoEditableException();
 
