@@ -193,7 +193,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                         nbPitstop++;
                         // The in-lap pit time is computed before the out-lap time below, because
                         // the pit duration depends on lastInRacetime.
-                        double pitInTime = GetPitInRacetime(carCtx, globalCtx, containsLastOutLap2, racetime, laptime, hasChangedTyres);
+                        double pitInTime = GetPitInRacetime(carCtx, globalCtx, isFixedPitPosition ? containsLastOutLap2 : containsLastInLap, racetime, laptime, hasChangedTyres);
                         iLap.PitInRacetime = pitInTime;
                         lastInRacetime = pitInTime;
                         iLap.IsUsed = false;
