@@ -139,12 +139,12 @@ public class Lap : ISeLap
     }
 
     /// <summary>
-    /// The getter reads InOuts, not NbPitstop, so with no InOuts it returns 0 even after a write;
-    /// the setter still stores into NbPitstop.
+    /// The getter reads InOuts and, with no InOuts, this lap's NbPitstop, which the setter also
+    /// stores.
     /// </summary>
     Int32 ISeLap.NbPitStop
     {
-        get => InOuts?.NbPitStop ?? 0;
+        get => InOuts?.NbPitStop ?? NbPitstop;
         set
         {
             NbPitstop = value;

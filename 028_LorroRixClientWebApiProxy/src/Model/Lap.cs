@@ -545,11 +545,13 @@ namespace LorroRix.Client.WebApiProxy
                 }
                 if (this.Sectors != null)
                 {
-                    hashCode = (hashCode * 59) + this.Sectors.GetHashCode();
+                    foreach (var item in this.Sectors)
+                        hashCode = (hashCode * 59) + EqualityComparer<Model.SectorTime>.Default.GetHashCode(item);
                 }
                 if (this.Speeds != null)
                 {
-                    hashCode = (hashCode * 59) + this.Speeds.GetHashCode();
+                    foreach (var item in this.Speeds)
+                        hashCode = (hashCode * 59) + EqualityComparer<Speed>.Default.GetHashCode(item);
                 }
                 if (this.InOuts != null)
                 {
@@ -758,9 +760,9 @@ namespace LorroRix.Client.WebApiProxy
             set { NbPitStop = value; }
         }
         protected int NbPitStop {
-            // Reads the pit stop count from InOuts, not from this lap's NbPitstop member, so the
-            // two can differ. Without InOuts it reads as 0.
-            get => InOuts?.NbPitStop ?? ((int?)0) ?? 0;
+            // Reads the pit stop count from InOuts and, without InOuts, from this lap's NbPitstop
+            // member.
+            get => InOuts?.NbPitStop ?? NbPitstop ?? 0;
             set {
                 // The setter writes both this lap's NbPitstop and InOuts, so after a set through
                 // the engine both hold the same count.
