@@ -669,9 +669,11 @@ namespace LorroRix.Client.WebApiProxy
                 if (this.IsCurrentRunningLap != null)
                     hashCode = hashCode * 59 + this.IsCurrentRunningLap.GetHashCode();
                 if (this.Sectors != null)
-                    hashCode = hashCode * 59 + this.Sectors.GetHashCode();
+                    foreach (var item in this.Sectors)
+                        hashCode = hashCode * 59 + EqualityComparer<Model.SectorTime>.Default.GetHashCode(item);
                 if (this.Speeds != null)
-                    hashCode = hashCode * 59 + this.Speeds.GetHashCode();
+                    foreach (var item in this.Speeds)
+                        hashCode = hashCode * 59 + EqualityComparer<Speed>.Default.GetHashCode(item);
                 if (this.InOuts != null)
                     hashCode = hashCode * 59 + this.InOuts.GetHashCode();
                 if (this.IsUsed != null)
@@ -687,13 +689,17 @@ namespace LorroRix.Client.WebApiProxy
                 if (this.BestOverallLaptime != null)
                     hashCode = hashCode * 59 + this.BestOverallLaptime.GetHashCode();
                 if (this.BestCarSpeedArray != null)
-                    hashCode = hashCode * 59 + this.BestCarSpeedArray.GetHashCode();
+                    foreach (var item in this.BestCarSpeedArray)
+                        hashCode = hashCode * 59 + EqualityComparer<float?>.Default.GetHashCode(item);
                 if (this.BestOverallSpeedArray != null)
-                    hashCode = hashCode * 59 + this.BestOverallSpeedArray.GetHashCode();
+                    foreach (var item in this.BestOverallSpeedArray)
+                        hashCode = hashCode * 59 + EqualityComparer<float?>.Default.GetHashCode(item);
                 if (this.BestCarSectorArray != null)
-                    hashCode = hashCode * 59 + this.BestCarSectorArray.GetHashCode();
+                    foreach (var item in this.BestCarSectorArray)
+                        hashCode = hashCode * 59 + EqualityComparer<double?>.Default.GetHashCode(item);
                 if (this.BestOverallSectorArray != null)
-                    hashCode = hashCode * 59 + this.BestOverallSectorArray.GetHashCode();
+                    foreach (var item in this.BestOverallSectorArray)
+                        hashCode = hashCode * 59 + EqualityComparer<double?>.Default.GetHashCode(item);
                 if (this.Diff != null)
                     hashCode = hashCode * 59 + this.Diff.GetHashCode();
                 if (this.Gap != null)
