@@ -120,4 +120,34 @@ public class AtomMvpTests
 
         Assert.Equal(new[] { "major:7", "high:7", "normal:7", "after:7" }, log);
     }
+
+    [Fact]
+    public void DisProfile_NormalizesSpeedsIncludingPointZero()
+    {
+        double[] Speeds(params double[] distances)
+        {
+            var dis = new DataManagerDis();
+            dis.SetValue(new DisData(distances.Select(d => new DistanceData { DistanceReal = d }).ToList()));
+            dis.ComputeNormalizedValues(100);
+            return dis.GetValue().Ditances.Select(d => d.Speed).ToArray();
+        }
+
+        // Smoothed speeds 0, 5, 7.5 scale to 0..1; a two-point profile gives 0 and 1, not NaN.
+        Assert.Equal([0.0, 5 / 7.5, 1.0], Speeds(0, 10, 20));
+        Assert.Equal([0.0, 1.0], Speeds(0, 10));
+    }
+
+    [Fact]
+    public void ChunkBindingList_Update_ReplacesTheMatchInDataToo()
+    {
+        var list = new Atom.Mvp.Wpf.ChunkBindingList<long, Note>(10, false, null);
+        list.Add(7, new Note { Text = "lap 1" });
+        list.Add(7, new Note { Text = "lap 2" });
+
+        // The lap 2 row arrives again with a new value; it replaces the held row in both stores.
+        list.Update(7, new Note { Text = "lap 2 again" }, (held, update) => held.Text == "lap 2");
+
+        Assert.Equal(new[] { "lap 1", "lap 2 again" }, list.Data.Select(n => n.Text));
+        Assert.Equal(new[] { "lap 1", "lap 2 again" }, list.DataByKey[7].Select(n => n.Text));
+    }
 }

@@ -215,6 +215,58 @@ public class ClientModelTests
         }
     }
 
+    [Fact]
+    public void LapsByNumbers_KeepOnlyTheListedFinishedLaps()
+    {
+        var laps = new LapTimeManager();
+        for (int n = 1; n <= 3; n++)
+            laps.SetLapTime(new LapTime { Id = n, CarId = 3, SessionId = 5, LapNumber = n, Laptime = 90000, RaceTime = n * 90000 });
+
+        Assert.Equal([1L, 3L], laps.GetAllLapTimeByCarSessionLapNumbers(3, 5, [1, 3], double.MaxValue).Select(l => l.Id).OrderBy(i => i));
+    }
+
+    [Fact]
+    public void RaceStatistics_ATimeUnderOneSecond_ShowsItsTenths()
+    {
+        var statistics = RuntimeHelpers.GetUninitializedObject(typeof(ServiceRaceStatistics));
+        Assert.Equal("0.3", typeof(ServiceRaceStatistics).GetMethod("ConvertTimeSpanToString", Private)!.Invoke(statistics, [TimeSpan.FromMilliseconds(300)]));
+    }
+
+    [Fact]
+    public void RecordedSequence_IsTheOneCoveringTheTime_OrNone()
+    {
+        var model = Model();
+        var sequences = new VideoStreamSequenceManager();
+        typeof(LorroRixClientModel).GetField("_videoStreamSeqMgr", Private)!.SetValue(model, sequences);
+        var stream = Guid.NewGuid();
+        var start = new DateTime(2026, 6, 13, 14, 0, 0, DateTimeKind.Utc);
+        foreach (var (from, to) in new[] { (0, 30), (60, 120) })
+            sequences.SetVideoStreamSequence(new LorroRix.ObjectData.VideoStreamSequence { VideoStreamId = stream, SequenceId = Guid.NewGuid(), StartTime = start.AddMinutes(from), EndTime = start.AddMinutes(to) });
+        var service = (ServiceVideoStream)RuntimeHelpers.GetUninitializedObject(typeof(ServiceVideoStream));
+        typeof(Atom.Mvp.Service<LorroRixClientModel>).GetField("mdl", Private)!.SetValue(service, model);
+
+        Assert.Equal(start.AddMinutes(60), service.GetCurrentVideoStreamSequence(stream, start.AddMinutes(75), false, DateTime.MinValue, DateTime.MaxValue)?.StartTime);
+        Assert.Null(service.GetCurrentVideoStreamSequence(stream, start.AddMinutes(45), false, DateTime.MinValue, DateTime.MaxValue));
+    }
+
+    [Fact]
+    public void ReplayerLog_ChosenAsAZipThatDoesNotUnzip_IsReadAsText_AndStaysOnDisk()
+    {
+        // The replayer screen (025) reads the log the user chose; its constructor does not run.
+        // The log goes out serialized, with the serializer the stream tests enable.
+        RuntimeHelpers.RunClassConstructor(typeof(DataStreamTests).TypeHandle);
+        var presenter = RuntimeHelpers.GetUninitializedObject(typeof(LorroRix.Client.Presenter.PresenterReplayerLogs));
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var log = Path.Combine(folder, "race.zip");
+        File.WriteAllText(log, "not a zip");
+
+        var content = typeof(LorroRix.Client.Presenter.PresenterReplayerLogs).GetMethod("ReadFileContent", Private)!.Invoke(presenter, [log]);
+
+        Assert.NotEmpty(Assert.IsType<byte[]>(content));
+        Assert.True(File.Exists(log));
+        Directory.Delete(folder, true);
+    }
+
     private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 
     /// <summary>The model the result tasks take from the kernel: the first test to need it registers it.</summary>

@@ -124,6 +124,46 @@ public class DataStreamTests
     }
 
     /// <summary>
+    /// A seek between two time slots lands on the earlier one, where playback resumes, and
+    /// returns the messages of the slots before it, also when the landing slot holds several.
+    /// </summary>
+    [Fact]
+    public void Seeking_a_replay_with_timing_server_returns_the_slots_before_the_landing_one()
+    {
+        static byte[] At(params (int Second, string Message)[] lines) => RcSerializer.Instance.ObjectToByteArrayCompressed(string.Concat(
+            lines.Select(l => new DateTime(2024, 5, 1, 10, 0, l.Second).ToString("yyyy-MM-dd HH:mm:ss.ffff") + ";" + l.Message + "\r\n")));
+        static IEnumerable<RawReplayerMessage> Seek(IReplayerWithTimingServer replayer)
+        {
+            var keys = replayer.RawMessagesToReplay.Keys.ToList();
+            return replayer.SetCursorAtRacetime((keys[1] + keys[2]) / 2d, null);
+        }
+
+        var alKamel = new ReplayerFactory().CreateReplayerWithServer(EDataStream.AlKamelV2, null, Ev, new Session { Id = 2 }, null, Guid.NewGuid(), Model());
+        const string status = "{\"timing\":{\"session\":{\"status\":{\"isSessionRunning\":true,\"sessionStartTime\":1714557600000}}}}";
+        Assert.True(alKamel.PrepareDataToReplay(At((1, "JSON:::" + status),
+            (2, "JSON:::{\"raceControl\":{\"messages\":{\"1\":{\"text\":\"A\"}}}}"),
+            (2, "JSON:::{\"raceControl\":{\"messages\":{\"2\":{\"text\":\"B\"}}}}"),
+            (3, "JSON:::{\"raceControl\":{\"messages\":{\"3\":{\"text\":\"C\"}}}}")), out string err), err);
+        Assert.Equal([status], Seek(alKamel).Select(m => (string)m.Message));
+
+        var tsl = new ReplayerFactory().CreateReplayerWithServer(EDataStream.Tsl_Timing_Official, null, Ev, new Session { Id = 2 }, null, Guid.NewGuid(), Model());
+        Assert.True(tsl.PrepareDataToReplay(At((1, "\u000fDATA ActiveEvent {\"ID\":1,\"UTCOffset\":0}"),
+            (2, "\u000fDATA ActiveSession {\"ID\":42,\"Name\":\"Race\",\"State\":\"Running\",\"ActualStart\":1714557600000000}"),
+            (3, "\u000fLIVEBEGINSECTION Begin {}"),
+            (4, "\u000fDATA RCMsg {\"Message\":\"A\"}"),
+            (4, "\u000fDATA RCMsg {\"Message\":\"B\"}"),
+            (5, "\u000fDATA RCMsg {\"Message\":\"C\"}")), out err), err);
+        Assert.Equal(["ActiveSession"], Seek(tsl).Select(m => ((TslMessage)m.Message).MsgIdentifier));
+    }
+
+    [Fact]
+    public void SwissTiming_flag_text_maps_to_the_longest_key_it_holds()
+    {
+        var tables = new SwissTimingMappingTables();
+        Assert.Equal([ItemType.CheckeredFlag, ItemType.FullCourseYellow], new[] { "CHEQUERED FLAG", "FULL YELLOW FLAG" }.Select(tables.GetRaceItem));
+    }
+
+    /// <summary>
     /// A recorded AlKamelV2 log served by the replayer through the TCP timing server (on this
     /// machine, the port from the config) to the live stream, which logs in, joins and reads the
     /// flags the log held before the start.

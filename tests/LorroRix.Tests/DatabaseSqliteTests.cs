@@ -118,6 +118,32 @@ public class DatabaseSqliteTests : IDisposable
     }
 
     [Fact]
+    public void DeletingTheMediaRecordsOfASessionAlsoDeletesTheirLogs()
+    {
+        var media = new MediaRepo(_db);
+        var stream = Guid.NewGuid();
+        var record = media.SetMediaRecordInfo(new MediaRecordInfo { SessionId = 4, StreamId = stream, SequenceId = Guid.NewGuid(), StartTime = DateTime.UtcNow });
+        media.SetMediaRecordLog(new MediaRecordLog { StreamId = stream, RecordId = record.Id, Logs = "recording" });
+
+        Assert.True(media.DeleteAllMediaRecordBySession(4));
+
+        Assert.Equal(0, _db.ExecuteScalar<int>("select count(*) from MediaRecordLog"));
+    }
+
+    [Fact]
+    public void AnEventValueSavedAgainAfterARestartReplacesTheStoredOne()
+    {
+        // No car, session or lap: the value belongs to the event. The cache is emptied between
+        // the saves, as by a restart.
+        var values = new CustomFieldValueRepo(_db);
+        values.SetCustomValue(new CustomValue(0, 1, 0, 0, 0, 9, 1.5, null, null));
+        values.CustomValueCacheManager.Clear();
+        values.SetCustomValue(new CustomValue(0, 1, 0, 0, 0, 9, 2.5, null, null));
+
+        Assert.Equal(2.5, _db.Query<CustomValueDB>("select * from CustomValue").Single().NumberValue);
+    }
+
+    [Fact]
     public void MigrationToVersion5SetsTheClassDrivingTimes()
     {
         _db.CreateTable<ClassDB>();

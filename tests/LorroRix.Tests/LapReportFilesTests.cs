@@ -51,6 +51,23 @@ public class LapReportFilesTests : IDisposable
     }
 
     [Fact]
+    public void OpenXml_KeepsCellsAndColumnsInTheOrderExcelNeeds()
+    {
+        var xl = new OpenXmlHelper();
+        xl.CreateExcelDocument(Path.Combine(_folder, "order.xlsx"), true);
+        var sheet = xl.AddSheetToExcelDoc("Laps");
+        xl.InsertCellInWorksheet(27, 1, sheet);
+        xl.InsertCellInWorksheet(2, 1, sheet);
+        Assert.Equal(["B1", "AA1"], xl.GetCells(xl.GetRows(sheet).Single()).Select(c => c.CellReference!.Value));
+        xl.CloseDocument();
+
+        // A sheet without column widths gets them before its data.
+        var worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(new DocumentFormat.OpenXml.Spreadsheet.SheetData());
+        xl.SetColumnsWidth([12], worksheet);
+        Assert.IsType<DocumentFormat.OpenXml.Spreadsheet.Columns>(worksheet.FirstChild);
+    }
+
+    [Fact]
     public void Wtx_ExportedFile_ReadsBackItsLaps()
     {
         var wtx = new FileLapReportWtx { FilePath = Path.Combine(_folder, "export.csv") };
@@ -78,6 +95,19 @@ public class LapReportFilesTests : IDisposable
         Assert.Equal(["Out Lap", null], Column(res, "Lap_Lap(0)"));
         Assert.Equal([TimeSpan.FromSeconds(110.5), TimeSpan.FromSeconds(100)], Column(res, "Lap Time_Lap Time(0)"));
         Assert.Equal([250.0, 260.0], Column(res, "vCar_MAX"));
+    }
+
+    [Fact]
+    public void Base_SingleLapBeforeTrailingBlankLine_AndRepeatedHeaderWithNumericIndex()
+    {
+        var single = new FileLapReportWtx { FilePath = Path.Combine(_folder, "single.csv") };
+        File.WriteAllLines(single.FilePath, ["tracklap;laptime", "INFO;INFO", "1;90.5", "2;91", ""]);
+        Assert.Equal([2.0], Column(single.Read(), "tracklap_INFO"));
+
+        var res = Read(new FileLapReportWtx(), "repeated.csv",
+            "tracklap;Speed", "INFO;2", "1;250", "tracklap;Speed", "INFO;2", "2;251");
+        Assert.Equal([1.0, 2.0], Column(res, "tracklap_INFO"));
+        Assert.Equal([250.0, 251.0], Column(res, "Speed_None001"));
     }
 
     [Fact]

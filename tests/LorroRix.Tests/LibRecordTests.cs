@@ -47,6 +47,17 @@ public class LibRecordTests : IDisposable
         }
     }
 
+    /// <summary>Writes the whole recording, then ends it.</summary>
+    private sealed class ShortReader(byte[] data) : IRecordReader, IRecordReaderFactory
+    {
+        public IRecordReader Create(StreamEntity stream) => this;
+        public async Task ExecuteAsync(PipeWriter writer, CancellationToken token)
+        {
+            await writer.WriteAsync(data, token);
+            await writer.CompleteAsync();
+        }
+    }
+
     private StreamManager NewManager(IRecordReaderFactory readers, long maxFileSeconds = 1) =>
         new(new RecordOptions { MaxFileDuration = maxFileSeconds }, readers, new FileRecordStoreFactory(_folder).GetStorage(_streamId),
             new SystemTimeProvider(), NullLoggerFactory.Instance);
@@ -81,6 +92,21 @@ public class LibRecordTests : IDisposable
         Assert.Equal(TimeSpan.FromSeconds(2), sequence.LastDateTime - sequence.FirstDateTime);
         Assert.Null(manager.GetCurrentSequenceId());
         Assert.Equal(2 * 188, new FileInfo(Path.Combine(_folder, _streamId.ToString(), "00000000003.ts")).Length);
+    }
+
+    [Fact]
+    public async Task ShortRecording_EndedBeforeItIsRead_IsStillWritten()
+    {
+        var manager = NewManager(new ShortReader(Stream(0, 45000)), 15);
+        await manager.InitNewAsync(new StreamEntity { Id = _streamId, StreamUrl = "udp://127.0.0.1:1234" });
+        await manager.StartAsync();
+        var file = new FileInfo(Path.Combine(_folder, _streamId.ToString(), "00000000001.ts"));
+        for (var i = 0; i < 40 && !(file.Exists && file.Length == 4 * 188); i++, file.Refresh())
+            await Task.Delay(50);
+        await manager.StopAsync();
+
+        file.Refresh();
+        Assert.Equal(4 * 188, file.Exists ? file.Length : 0);
     }
 
     [Fact]

@@ -32,9 +32,12 @@ public class StrategyEngineTests
         private readonly List<ISeCustomView> _views = [];
         private readonly long _eventId = Interlocked.Increment(ref StrategyEngineTests._eventId);
         private long _nextId = 1;
+        private readonly int? _raceLaps;
 
-        public Race(CarPitStopPosition pitPosition, int lapsDone)
+        /// <param name="raceLaps">When given, the race is run over this many laps instead of one hour.</param>
+        public Race(CarPitStopPosition pitPosition, int lapsDone, int? raceLaps = null)
         {
+            _raceLaps = raceLaps;
             Car = new Car
             {
                 Id = 1, CarNumber = "7", Class = "LMP2", Watch = true, PitPosition = pitPosition,
@@ -49,7 +52,7 @@ public class StrategyEngineTests
         }
 
         ISeEvent ISeEventProxy.GetCurrentEvent() => new Event { Id = _eventId, Name = "Test", DateEvent = DateTime.Today };
-        ISeSession ISeSessionProxy.GetCurrentSession() => new Session { Id = 2, SessionType = SessionSessionType.Race, DurationType = SessionDurationType.Duration, SessionDuration = 60 };
+        ISeSession ISeSessionProxy.GetCurrentSession() => new Session { Id = 2, SessionType = SessionSessionType.Race, DurationType = _raceLaps == null ? SessionDurationType.Duration : SessionDurationType.Distance, SessionDuration = 60, SessionDistance = _raceLaps };
         ISeTrack ISeTrackProxy.GetCurrentTrack() => new Track(3, "Ring", 5000, 100, ratioIN: 0.9, ratioOUT: 0.3, pitlaneSpeed: 60, timePitlane: 30, timeInPitlane: 10, timeOutPitlane: 20);
         IEnumerable<ISeCar> ISeCarsProxy.GetCars() => [Car];
 
@@ -130,6 +133,18 @@ public class StrategyEngineTests
         Assert.Equal(5, race.Values.Count(v => v.CustomFieldId > 0 && v.StringValue?.Length > 0));
     }
 
+    [Fact]
+    public void Endurance_DistanceRace_CountsTheRemainingLapsFromTheLastFinishedLap()
+    {
+        // 15 of 30 laps done, last stop on lap 8: 15 laps remain, not 30 - 8.
+        var race = new Race(CarPitStopPosition.IN_CH_PIT_OUT, 15, raceLaps: 30);
+        Assert.Empty(race.Run(StrategyEngineEndurance.Instance));
+
+        var carVariables = race.Values.Single(v => v.CustomFieldId == race.FieldId("CarVariablesInfo")).StringValue;
+        Assert.Matches(@"(?m)^RemainingLaps: +15\r?$", carVariables);
+        Assert.Equal(30, Projected(race)[^1].LapNumber);
+    }
+
     [Theory]
     [InlineData(CarPitStopPosition.IN_PIT_CH_OUT, 10 + 60)] // box before the line: the stop is on the in lap
     [InlineData(CarPitStopPosition.IN_CH_PIT_OUT, 10)]      // line before the box: the stop is on the out lap
@@ -140,6 +155,18 @@ public class StrategyEngineTests
 
         var inLap = Projected(race).First(l => l.PitInRacetime > 0);
         Assert.Equal(inLapTimeAfterPitIn, inLap.RaceTime - inLap.PitInRacetime, 6);
+    }
+
+    [Fact]
+    public void Endurance_TheLastStopIsEnteredWithItsOwnStopTime()
+    {
+        var race = new Race(CarPitStopPosition.IN_PIT_CH_OUT, 15);
+        race.Run(StrategyEngineEndurance.Instance);
+
+        // The stop on lap 32 is the last one: 10 s of pit lane and its 30 s stop (not the usual 60 s) end that lap.
+        var lastInLap = Projected(race).Last(l => l.PitInRacetime > 0);
+        Assert.Equal(32, lastInLap.LapNumber);
+        Assert.Equal(10 + 30, lastInLap.RaceTime - lastInLap.PitInRacetime, 6);
     }
 
     [Fact]
@@ -165,5 +192,14 @@ public class StrategyEngineTests
         var pitLap = Projected(race).First(l => l.PitInRacetime > 0);
         Assert.True(pitLap.PitOutRacetime > pitLap.PitInRacetime);
         Assert.Equal(80 + 30 + 10 + 60, pitLap.Laptime, 6); // track to the pit entry, pit lane, pit exit to the line, and the stop
+    }
+
+    [Fact]
+    public void ProxyDisplayItem_ColoursReadBackAsHtmlTextTheEngineCanWriteAgain()
+    {
+        ISeDisplayItemInformation item = new LorroRix.Client.WebApiProxy.Model.DisplayItemInformation();
+        item.BackColorArgb = "#FF161616";
+        item.BackColorArgb = item.BackColorArgb;
+        Assert.Equal(("#FF161616", "#FFFFFFFF"), (item.BackColorArgb, item.ForeColorArgb));
     }
 }
