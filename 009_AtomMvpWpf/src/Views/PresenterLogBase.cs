@@ -39,8 +39,8 @@ namespace Atom.Mvp.Wpf.Views
         }
 
         /// <summary>
-        /// Matching ignores case. TRACE maps to Debug, CRITICAL to Error, and any other text,
-        /// including INFO, maps to Info. A null string throws.
+        /// Matching ignores case. TRACE maps to Debug, CRITICAL and FATAL to Error, and any other
+        /// text, including INFO, maps to Info. A null string throws.
         /// </summary>
         public static LogLevel ConvertToLevel(string levelString)
         {
@@ -57,6 +57,7 @@ namespace Atom.Mvp.Wpf.Views
 
                 case "ERROR":
                 case "CRITICAL":
+                case "FATAL":
                     return LogLevel.Error;
 
                 default:
