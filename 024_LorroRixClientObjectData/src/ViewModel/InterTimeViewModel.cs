@@ -629,63 +629,19 @@ public class InterTimeViewModel : ViewModelBase
                     }
                 }
 
-                i++;
-                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
+                // Sectors 6 to 10, the same way, for the entries value holds.
+                TimeSpan?[] laterSectors = [_i6, _i7, _i8, _i9, _i10];
+                for (i++; i < value.Length && i < _bestOverallSectorArray.Length; i++)
                 {
-                    _bestOverallSectorArray[i] = value[i];
-                    changed = true;
-                    newValue = _bestOverallSectorArray[i] == _i6;
-                    if (_isBestOverallSectorArray[i] != newValue)
+                    if (_bestOverallSectorArray[i] != value[i])
                     {
-                        _isBestOverallSectorArray[i] = newValue;
-                    }
-                }
-
-                i++;
-                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
-                {
-                    _bestOverallSectorArray[i] = value[i];
-                    changed = true;
-                    newValue = _bestOverallSectorArray[i] == _i7;
-                    if (_isBestOverallSectorArray[i] != newValue)
-                    {
-                        _isBestOverallSectorArray[i] = newValue;
-                    }
-                }
-
-                i++;
-                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
-                {
-                    _bestOverallSectorArray[i] = value[i];
-                    changed = true;
-                    newValue = _bestOverallSectorArray[i] == _i8;
-                    if (_isBestOverallSectorArray[i] != newValue)
-                    {
-                        _isBestOverallSectorArray[i] = newValue;
-                    }
-                }
-
-                i++;
-                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
-                {
-                    _bestOverallSectorArray[i] = value[i];
-                    changed = true;
-                    newValue = _bestOverallSectorArray[i] == _i9;
-                    if (_isBestOverallSectorArray[i] != newValue)
-                    {
-                        _isBestOverallSectorArray[i] = newValue;
-                    }
-                }
-
-                i++;
-                if (i < value.Length && _bestOverallSectorArray[i] != value[i])
-                {
-                    _bestOverallSectorArray[i] = value[i];
-                    changed = true;
-                    newValue = _bestOverallSectorArray[i] == _i10;
-                    if (_isBestOverallSectorArray[i] != newValue)
-                    {
-                        _isBestOverallSectorArray[i] = newValue;
+                        _bestOverallSectorArray[i] = value[i];
+                        changed = true;
+                        newValue = _bestOverallSectorArray[i] == laterSectors[i - 5];
+                        if (_isBestOverallSectorArray[i] != newValue)
+                        {
+                            _isBestOverallSectorArray[i] = newValue;
+                        }
                     }
                 }
                 //If there is a change trigger OnPropertyChanged
