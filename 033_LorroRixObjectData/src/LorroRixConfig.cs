@@ -349,10 +349,10 @@ namespace LorroRix.ObjectData
 		public const string DefaultMediaRecordPath = @"%LocalAppData%\Trackside\LorroRix\Media\Record";
 
 		/// <summary>
-		/// Computed per instance when the object is built; it is marked readonly and not
-		/// serialized, so a deserialized config recomputes it on the receiving machine.
+		/// Computed once per process when the type is initialized; it is static and not
+		/// serialized, so a deserialized config uses the value of the receiving machine.
 		/// </summary>
-		private readonly string _defaultDatabasePath = PathTools.GetApplicationLocalAppDataPath("Database", false) + @"\LorroRix.db";
+		private static readonly string _defaultDatabasePath = PathTools.GetApplicationLocalAppDataPath("Database", false) + @"\LorroRix.db";
 		private string _minimumVersion = "1.0.0";
 		private ushort _wcfPortServer = 6000;
 		private string _wcfUriServer = "LorroRixRemote";
