@@ -40,7 +40,8 @@ namespace LorroRix.ObjectData.ObjectValueWrapper
                 //Deserialize the image into memory as a MemoryStream
                 if (TypedValue != null && _value == null)
                 {
-                    using MemoryStream ms = new MemoryStream(TypedValue);
+                    // The stream must stay open for the lifetime of the image created from it.
+                    MemoryStream ms = new MemoryStream(TypedValue);
                     _value = Image.FromStream(ms);
                 }
                 return _value;
