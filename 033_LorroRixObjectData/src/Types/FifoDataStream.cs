@@ -326,11 +326,11 @@ namespace LorroRix.ObjectData.Types
                             lst.AddRange(car);
                         }
                         // The loop stops when the queue is empty or completed, on cancellation, or
-                        // when the item count is exactly maxTake. Because whole batches are added,
+                        // when the item count reaches maxTake. Because whole batches are added,
                         // the count can jump past maxTake. For example, with maxTake 100 and
-                        // batches of 30, the count goes 30, 60, 90, 120, and 120 never equals 100,
-                        // so the loop continues until the queue drains.
-                        loop = Cars.IsCompleted || Cars.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        // batches of 30, the count goes 30, 60, 90, 120, and the loop stops at
+                        // 120.
+                        loop = Cars.IsCompleted || Cars.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -381,7 +381,7 @@ namespace LorroRix.ObjectData.Types
                         {
                             lst.AddRange(driver);
                         }
-                        loop = Drivers.IsCompleted || Drivers.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = Drivers.IsCompleted || Drivers.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -433,7 +433,7 @@ namespace LorroRix.ObjectData.Types
                         {
                             lst.AddRange(inout);
                         }
-                        loop = InOutTimes.IsCompleted || InOutTimes.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = InOutTimes.IsCompleted || InOutTimes.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -453,11 +453,9 @@ namespace LorroRix.ObjectData.Types
             List<InOutTime> lst = new List<InOutTime>();
             if (InOutTimes.Count > 0)
             {
-                // The array is sized from one Count reading and filled by a separate CopyTo. If a
-                // producer adds a batch between the two calls, CopyTo throws because the array is
-                // too small.
-                var arrInoutTime = new IEnumerable<InOutTime>[InOutTimes.Count];
-                InOutTimes.CopyTo(arrInoutTime, 0);
+                // The array is taken from a single snapshot of the queue, so batches added
+                // meanwhile cannot make it too small.
+                var arrInoutTime = InOutTimes.ToArray();
                 if(!arrInoutTime.IsNullOrEmpty())
                 {
                     foreach(var inout in arrInoutTime)
@@ -515,7 +513,7 @@ namespace LorroRix.ObjectData.Types
                             lst.AddRange(inter);
 
                         }
-                        loop = InterTimes.IsCompleted || InterTimes.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = InterTimes.IsCompleted || InterTimes.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -535,8 +533,7 @@ namespace LorroRix.ObjectData.Types
             List<InterTime> lst = new List<InterTime>();
             if (InterTimes.Count > 0)
             {
-                var arrInterTime = new IEnumerable<InterTime>[InterTimes.Count];
-                InterTimes.CopyTo(arrInterTime, 0);
+                var arrInterTime = InterTimes.ToArray();
                 if (!arrInterTime.IsNullOrEmpty())
                 {
                     foreach (var inter in arrInterTime)
@@ -600,7 +597,7 @@ namespace LorroRix.ObjectData.Types
                         }
                         // Because duplicates are dropped, lst.Count can stay below maxTake even
                         // though more items were dequeued.
-                        loop = LapTimes.IsCompleted || LapTimes.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = LapTimes.IsCompleted || LapTimes.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -620,8 +617,7 @@ namespace LorroRix.ObjectData.Types
             List<LapTime> lst = new List<LapTime>();
             if (LapTimes.Count > 0)
             {
-                var arrLapTime = new IEnumerable<LapTime>[LapTimes.Count];
-                LapTimes.CopyTo(arrLapTime, 0);
+                var arrLapTime = LapTimes.ToArray();
                 if (!arrLapTime.IsNullOrEmpty())
                 {
                     foreach (var lap in arrLapTime)
@@ -676,7 +672,7 @@ namespace LorroRix.ObjectData.Types
                         {
                             lst.AddRange(racemgrItem);
                         }
-                        loop = RaceItems.IsCompleted || RaceItems.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = RaceItems.IsCompleted || RaceItems.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -696,8 +692,7 @@ namespace LorroRix.ObjectData.Types
             List<RaceItem> lst = new List<RaceItem>();
             if (RaceItems.Count > 0)
             {
-                var arrRaceItem = new IEnumerable<RaceItem>[RaceItems.Count];
-                RaceItems.CopyTo(arrRaceItem, 0);
+                var arrRaceItem = RaceItems.ToArray();
                 if (!arrRaceItem.IsNullOrEmpty())
                 {
                     foreach (var race in arrRaceItem)
@@ -752,7 +747,7 @@ namespace LorroRix.ObjectData.Types
                         {
                             lst.AddRange(racemsg);
                         }
-                        loop = RaceMessages.IsCompleted || RaceMessages.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = RaceMessages.IsCompleted || RaceMessages.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -772,8 +767,7 @@ namespace LorroRix.ObjectData.Types
             List<RaceMessage> lst = new List<RaceMessage>();
             if (RaceMessages.Count > 0)
             {
-                var arrRaceMsg = new IEnumerable<RaceMessage>[RaceMessages.Count];
-                RaceMessages.CopyTo(arrRaceMsg, 0);
+                var arrRaceMsg = RaceMessages.ToArray();
                 if (!arrRaceMsg.IsNullOrEmpty())
                 {
                     foreach (var msg in arrRaceMsg)
@@ -828,7 +822,7 @@ namespace LorroRix.ObjectData.Types
                         {
                             lst.AddRange(speedacItem);
                         }
-                        loop = SpeedAcs.IsCompleted || SpeedAcs.Count == 0 || lst.Count == maxTake || _cancellationToken.IsCancellationRequested;
+                        loop = SpeedAcs.IsCompleted || SpeedAcs.Count == 0 || lst.Count >= maxTake || _cancellationToken.IsCancellationRequested;
                     } while (!loop);
                 }
                 catch (Exception)
@@ -848,8 +842,7 @@ namespace LorroRix.ObjectData.Types
             List<SpeedAc> lst = new List<SpeedAc>();
             if (SpeedAcs.Count > 0)
             {
-                var arrSpeed = new IEnumerable<SpeedAc>[SpeedAcs.Count];
-                SpeedAcs.CopyTo(arrSpeed, 0);
+                var arrSpeed = SpeedAcs.ToArray();
                 if (!arrSpeed.IsNullOrEmpty())
                 {
                     foreach (var speed in arrSpeed)
@@ -927,8 +920,7 @@ namespace LorroRix.ObjectData.Types
             List<Gps> lst = new List<Gps>();
             if (Gps.Count > 0)
             {
-                var arrGps = new IEnumerable<Gps>[Gps.Count];
-                Gps.CopyTo(arrGps, 0);
+                var arrGps = Gps.ToArray();
                 if (!arrGps.IsNullOrEmpty())
                 {
                     foreach (var g in arrGps)
