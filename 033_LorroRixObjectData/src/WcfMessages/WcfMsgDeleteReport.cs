@@ -18,7 +18,7 @@ public class WcfMsgDeleteReport : WcfMessageLorroRix<WcfMsgDeleteReport.Argument
         : base( arg, true )
     {
         Propagation = PropagationType.All;
-        AutorizationLevel = 0;
+        AutorizationLevel = 2;
     }
 
     /// <summary>
