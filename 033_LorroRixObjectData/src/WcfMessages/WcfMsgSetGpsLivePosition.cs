@@ -31,13 +31,13 @@ namespace LorroRix.ObjectData.WcfMessages
         public class Results
         {
             /// <summary>
-            /// Get-only auto-properties have compiler backing fields, which DataContract
+            /// Auto-properties with a private setter, which DataContract
             /// serialization can still fill.
             /// </summary>
             [DataMember(Order=1)]
-            public double Latitude { get; }
+            public double Latitude { get; private set; }
             [DataMember(Order=2)]
-            public double Longitude { get; }
+            public double Longitude { get; private set; }
             public Results (double latitude, double longitude)
             {
                 Latitude=latitude;
