@@ -59,6 +59,20 @@ public class DataStreamTests
         Assert.Equal(("CAR 7 PENALTY", 70000d), (message.Message, message.RaceTime));
     }
 
+    // The server drains each fifo in whole batches until maxTake is reached, even when a batch
+    // carries the count past it; the rest waits for the next take.
+    [Fact]
+    public void Fifo_take_stops_once_whole_batches_reach_max_take()
+    {
+        var fifos = Fifos();
+        for (int i = 0; i < 5; i++)
+        {
+            fifos.AddRaceMessage(Enumerable.Range(0, 30).Select(_ => new RaceMessage()).ToList());
+        }
+        Assert.Equal(120, fifos.TakeRaceMessages(100).Count());
+        Assert.Equal(30, fifos.TakeRaceMessages(100).Count());
+    }
+
     [Fact]
     public void SwissTiming_replay_orders_changes_and_converts_flags_and_messages()
     {
