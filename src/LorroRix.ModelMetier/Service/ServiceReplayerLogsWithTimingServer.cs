@@ -250,20 +250,20 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 
 	public ReplayerLogsStatus PlayReplayer(double racetime, out string? err)
 	{
-		IEnumerable<RawReplayerMessage> enumerable = null;
+		IEnumerable<RawReplayerMessage> messages = null;
 		err = null;
 		lock (_syncLock)
 		{
 			_pauseReplay = true;
 			// Seeking can require catch-up messages. They are queued before playback resumes, and
 			// the callback cuts short any delay the loop is currently awaiting.
-			enumerable = _replayerSource.SetCursorAtRacetime(racetime, delegate
+			messages = _replayerSource.SetCursorAtRacetime(racetime, delegate
 			{
 				CancelWaitForNextLog();
 			});
-			if (!enumerable.IsNullOrEmpty())
+			if (!messages.IsNullOrEmpty())
 			{
-				foreach (RawReplayerMessage item in enumerable)
+				foreach (RawReplayerMessage item in messages)
 				{
 					SendLogToClient(item);
 				}
@@ -282,10 +282,10 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		{
 			if (clientId != Guid.Empty && !string.IsNullOrEmpty(message))
 			{
-				IEnumerable<RawReplayerMessage> enumerable = _replayerSource?.HandleClientRequest(clientId, message);
-				if (!enumerable.IsNullOrEmpty())
+				IEnumerable<RawReplayerMessage> messages = _replayerSource?.HandleClientRequest(clientId, message);
+				if (!messages.IsNullOrEmpty())
 				{
-					foreach (RawReplayerMessage item in enumerable)
+					foreach (RawReplayerMessage item in messages)
 					{
 						_timingServer?.SendMessage(clientId, item);
 					}
@@ -304,10 +304,10 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		{
 			if (clientId != Guid.Empty)
 			{
-				IEnumerable<RawReplayerMessage> enumerable = _replayerSource?.WelcomeClient(clientId);
-				if (!enumerable.IsNullOrEmpty())
+				IEnumerable<RawReplayerMessage> messages = _replayerSource?.WelcomeClient(clientId);
+				if (!messages.IsNullOrEmpty())
 				{
-					foreach (RawReplayerMessage item in enumerable)
+					foreach (RawReplayerMessage item in messages)
 					{
 						_timingServer?.SendMessage(clientId, item);
 					}
@@ -382,8 +382,8 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 			Dictionary<long, List<RawReplayerMessage>> replayerMsgList = _replayerSource.RawMessagesToReplay;
 			if (_replayerSource.RawMessagesToReplay.Count > _replayerSource.Cursor)
 			{
-				var item = _replayerSource.RawMessagesToReplay.ElementAt(_replayerSource.Cursor);
-				_replayerSource.ReplayerPreviousRaceTime = item.Key;
+				var startGroup = _replayerSource.RawMessagesToReplay.ElementAt(_replayerSource.Cursor);
+				_replayerSource.ReplayerPreviousRaceTime = startGroup.Key;
 			}
 			_isReplayRunning = true;
 			_logReplayerReady!.Set();
@@ -405,19 +405,19 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				{
 					break;
 				}
-				var item2 = new KeyValuePair<long, List<RawReplayerMessage>?>(-1L, null);
+				var group = new KeyValuePair<long, List<RawReplayerMessage>?>(-1L, null);
 				if (replayerMsgList.Count > _replayerSource.Cursor)
 				{
-					item2 = replayerMsgList.ElementAt(_replayerSource.Cursor);
+					group = replayerMsgList.ElementAt(_replayerSource.Cursor);
 				}
 				if (_replayLogsTaskCancellationSource == null || _replayLogsTaskCancellationSource.IsCancellationRequested)
 				{
 					break;
 				}
-				if (item2.Key > -1 && item2.Value != null)
+				if (group.Key > -1 && group.Value != null)
 				{
 					long millisecondsDelay = 0L;
-					RawReplayerMessage rawReplayerMessage = item2.Value?.FirstOrDefault();
+					RawReplayerMessage rawReplayerMessage = group.Value?.FirstOrDefault();
 					if (rawReplayerMessage != null)
 					{
 						TimeSpan timeSpan = DateTime.UtcNow - _replayerSource.StartReplayLogDatetime;
@@ -431,7 +431,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 					{
 						// With no first message to take a timestamp from, the delay is the
 						// race-time gap from the previous group.
-						millisecondsDelay = item2.Key - _replayerSource.ReplayerPreviousRaceTime;
+						millisecondsDelay = group.Key - _replayerSource.ReplayerPreviousRaceTime;
 					}
 					if (millisecondsDelay < 0)
 					{
@@ -457,20 +457,20 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				{
 					if (replayerMsgList.Count > _replayerSource.Cursor)
 					{
-						item2 = replayerMsgList.ElementAt(_replayerSource.Cursor);
+						group = replayerMsgList.ElementAt(_replayerSource.Cursor);
 					}
-					if (item2.Value != null)
+					if (group.Value != null)
 					{
-						foreach (RawReplayerMessage item3 in item2.Value)
+						foreach (RawReplayerMessage message in group.Value)
 						{
 							if (_replayLogsTaskCancellationSource == null || _replayLogsTaskCancellationSource.IsCancellationRequested)
 							{
 								break;
 							}
-							SendLogToClient(item3);
+							SendLogToClient(message);
 						}
 					}
-					_replayerSource.ReplayerPreviousRaceTime = item2.Key;
+					_replayerSource.ReplayerPreviousRaceTime = group.Key;
 					_replayerSource.Cursor++;
 					// At the end of the log the replay pauses on the last group instead of
 					// stopping, so a later seek or play can still resume.
@@ -597,9 +597,9 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		{
 			_sendMsgTimer!.Stop();
 			List<RawReplayerMessage> list = new List<RawReplayerMessage>();
-			while (_sendMsgQueue!.TryDequeue(out var result2))
+			while (_sendMsgQueue!.TryDequeue(out var queuedMessage))
 			{
-				list.Add(result2);
+				list.Add(queuedMessage);
 			}
 			foreach (RawReplayerMessage item in list)
 			{
@@ -607,9 +607,9 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				IEnumerable<Guid> clientListToSendMessage = _replayerSource.GetClientListToSendMessage(item);
 				if (!clientListToSendMessage.IsNullOrEmpty())
 				{
-					foreach (Guid item2 in clientListToSendMessage)
+					foreach (Guid clientId in clientListToSendMessage)
 					{
-						_timingServer?.SendMessage(item2, item);
+						_timingServer?.SendMessage(clientId, item);
 					}
 				}
 			}
