@@ -186,7 +186,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 					if (_replayerSource != null)
 					{
 						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stopped, -1, _replayerSource.LorroRixSession.Id, false, false, 0.0));
-						((global::Atom.Network.Rpc.Message<WcfMsgSetReplayerLogs.Arguments, WcfMsgSetReplayerLogs.Results>)(object)wcfMsgSetReplayerLogs).Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, true);
+						wcfMsgSetReplayerLogs.Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, true);
 						_replayerSource = null;
 						base.Mdl.WcfServer.SendToAllClient(wcfMsgSetReplayerLogs);
 					}
@@ -294,7 +294,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		}
 		catch (Exception ex)
 		{
-			base.Logger.Error(((object)this).GetType().Name + ".ReceiveClientRequest error : " + ex.Message);
+			base.Logger.Error(GetType().Name + ".ReceiveClientRequest error : " + ex.Message);
 		}
 	}
 
@@ -316,7 +316,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		}
 		catch (Exception ex)
 		{
-			base.Logger.Error(((object)this).GetType().Name + ".WelcomeClient error : " + ex.Message);
+			base.Logger.Error(GetType().Name + ".WelcomeClient error : " + ex.Message);
 		}
 	}
 
@@ -563,8 +563,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 	private void InitSendMsgTimer()
 	{
 		ResetSendMsgTimer();
-		int num = 10;
-		_sendMsgTimer = new System.Timers.Timer(num);
+		_sendMsgTimer = new System.Timers.Timer(10);
 		_sendMsgTimer.AutoReset = true;
 		_sendMsgTimer.Elapsed += SendMsgTimerElapsed;
 		_sendMsgTimer.Start();

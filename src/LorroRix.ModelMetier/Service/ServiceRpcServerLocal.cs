@@ -37,7 +37,7 @@ public class ServiceRpcServerLocal : global::Atom.Mvp.Service<LorroRixModel>, gl
 		}
 		catch (Exception ex)
 		{
-			base.Logger.Warn("Error in method " + ((global::System.Object)(object)this).GetType().Name + ".OnMvpMsgreceived. Message: " + ex.Message);
+			base.Logger.Warn("Error in method " + GetType().Name + ".OnMvpMsgreceived. Message: " + ex.Message);
 		}
 	}
 }
