@@ -33,13 +33,13 @@ namespace LorroRix.ModelMetier.Service
 
         public DataStreamStatus Status => _dataStreamSource?.Status ?? DataStreamStatus.Stopped;
 
-        public long DataSourceCurrentSessionId => (_dataStreamSource as IDataStreamContext)?.LorroRixSession == null ? -1 : (_dataStreamSource as IDataStreamContext).LorroRixSession.Id;
+        public long DataSourceCurrentSessionId => _dataStreamSource?.LorroRixSession == null ? -1 : _dataStreamSource.LorroRixSession.Id;
 
         public override Session CurrentSession
         {
             get
             {
-                return (_dataStreamSource as IDataStreamContext)?.LorroRixSession;
+                return _dataStreamSource?.LorroRixSession;
             }
         }
 
@@ -47,7 +47,7 @@ namespace LorroRix.ModelMetier.Service
         {
             get
             {
-                return (_dataStreamSource as IDataStreamContext)?.LorroRixEvent;
+                return _dataStreamSource?.LorroRixEvent;
             }
         }
 
@@ -240,9 +240,9 @@ namespace LorroRix.ModelMetier.Service
         {
             if (!cars.IsNullOrEmpty() && _fifos is not null && !_fifos.MapCars.IsNullOrEmpty())
             {
-                if ((_dataStreamSource as IDataStreamContext)?.LorroRixEvent != null)
+                if (_dataStreamSource?.LorroRixEvent != null)
                 {
-                    long eventId = (_dataStreamSource as IDataStreamContext).LorroRixEvent.Id;
+                    long eventId = _dataStreamSource.LorroRixEvent.Id;
                     Car[] carToAdd = [.. cars.Where(x => x.EventId == eventId)];
                     _fifos.UpdateMapCarsInfo(carToAdd);
                 }
@@ -347,15 +347,15 @@ namespace LorroRix.ModelMetier.Service
         #region Event Handler
 
         /// <summary>
-        /// This runs on the source's thread, not under _syncLock. It reads LorroRixSession through
-        /// a direct cast, which assumes the source implements IDataStreamContext.
+        /// This runs on the source's thread, not under _syncLock. It reads LorroRixSession
+        /// without a null check, which assumes a source is set.
         /// </summary>
         private void DataStreamSource_ConnectionStatusChanged(object sender, DataStreamStatusEventArgs e)
         {
             Logger.Info("DataStream  " + e.ToString());
 
             //Send back the notification to client
-            var msg = new WcfMsgStartStopDataStream() { Result = new WcfMsgStartStopDataStream.Results(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, e.ErrMsg, e.Status) };
+            var msg = new WcfMsgStartStopDataStream() { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, e.ErrMsg, e.Status) };
             Mdl.WcfServer.SendToAllClient(msg);
 
             //Get instanceId for the automaton
@@ -365,11 +365,11 @@ namespace LorroRix.ModelMetier.Service
             if (e.StopStreaming && _dataStreamSource is not null)
             {
                 string errorMessage = null;
-                Stop(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, out errorMessage);
+                Stop(_dataStreamSource.LorroRixSession.Id, out errorMessage);
 
                 // Status is read after Stop, so clients receive the state the source reports after
                 // disconnecting.
-                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, errorMessage, Status) };
+                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
                 Mdl.WcfServer.SendToAllClient(msg2);
             }
 
@@ -381,9 +381,9 @@ namespace LorroRix.ModelMetier.Service
                 long sessionId = DataSourceCurrentSessionId;
 
                 string errorMessage = null;
-                Stop(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, out errorMessage);
+                Stop(_dataStreamSource.LorroRixSession.Id, out errorMessage);
 
-                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(((IDataStreamContext)_dataStreamSource).LorroRixSession.Id, errorMessage, Status) };
+                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
                 Mdl.WcfServer.SendToAllClient(msg2);
 
                 //try to auto reconnect
