@@ -35,17 +35,17 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                 // A missing, zero or negative TrackId leaves the event's track untouched.
                 if (evt != null && this.Msg.Arg.TrackId.HasValue && this.Msg.Arg.TrackId.Value > 0)
                 {
-                    var ut = this.Mdl.SrvTrack.GetEventTrack(evt.Id); // an event always has only 1 track
+                    var eventTrack = this.Mdl.SrvTrack.GetEventTrack(evt.Id); // an event always has only 1 track
                     // The old track is deleted before the new copy is made, so the event never
                     // ends up with two tracks.
-                    if (ut != null && ut.TrackId != this.Msg.Arg.TrackId.Value)
+                    if (eventTrack != null && eventTrack.TrackId != this.Msg.Arg.TrackId.Value)
                     {
-                        deletedTrackId = ut.TrackId; // keep to send the a TrackRemoved event
+                        deletedTrackId = eventTrack.TrackId; // keep to send the a TrackRemoved event
                         this.Mdl.SrvTrack.DeleteTracks(new long[] { deletedTrackId });
                     }
                     // When the event already holds this track nothing is copied, so copiedTrack
                     // stays null and deletedTrackId stays 0.
-                    if (ut == null || ut.TrackId != this.Msg.Arg.TrackId.Value)
+                    if (eventTrack == null || eventTrack.TrackId != this.Msg.Arg.TrackId.Value)
                     {
                         copiedTrack = this.Mdl.SrvTrack.DuplicateTrack(this.Msg.Arg.TrackId.Value, evt.Id);
                     }

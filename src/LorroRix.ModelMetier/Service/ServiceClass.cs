@@ -66,8 +66,8 @@ namespace LorroRix.ModelMetier.Service
         List<long> idsToDelete = new();
         foreach (var classId in classIds)
         {
-          var classes = _db.ClassRepo.GetClass(classId);
-          if (classes != null && classes.Name.Equals("Default", StringComparison.InvariantCultureIgnoreCase))
+          var existingClass = _db.ClassRepo.GetClass(classId);
+          if (existingClass != null && existingClass.Name.Equals("Default", StringComparison.InvariantCultureIgnoreCase))
           {
             // Only the message is set here; the remaining ids are still deleted, so the caller may
             // see both a result and errMsg.

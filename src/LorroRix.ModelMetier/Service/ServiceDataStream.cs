@@ -369,8 +369,8 @@ namespace LorroRix.ModelMetier.Service
 
                 // Status is read after Stop, so clients receive the state the source reports after
                 // disconnecting.
-                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
-                Mdl.WcfServer.SendToAllClient(msg2);
+                var stopMsg = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
+                Mdl.WcfServer.SendToAllClient(stopMsg);
             }
 
             // The connection is lost
@@ -383,8 +383,8 @@ namespace LorroRix.ModelMetier.Service
                 string errorMessage = null;
                 Stop(_dataStreamSource.LorroRixSession.Id, out errorMessage);
 
-                var msg2 = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
-                Mdl.WcfServer.SendToAllClient(msg2);
+                var stopMsg = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
+                Mdl.WcfServer.SendToAllClient(stopMsg);
 
                 //try to auto reconnect
                 errorMessage = string.Empty;

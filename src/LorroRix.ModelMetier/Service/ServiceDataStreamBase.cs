@@ -487,7 +487,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     Mdl.WcfServer.SendToAllClient(msg);
 
 
-                    List<GpsInfo> _geolocations = new List<GpsInfo>();
+                    List<GpsInfo> geolocations = new List<GpsInfo>();
                     List<(long CarId, int Lap)> lapNumbers = new();
                     foreach (var lapTime in updatedLaptimes)
                     {
@@ -517,7 +517,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                                 };
                                 g.Positions.AddRange(positions);
 
-                                _geolocations.Add(g);
+                                geolocations.Add(g);
 
                                 if (!lapNumbers.Contains((lapTime.CarId, lapTime.LapNumber)))
                                 {
@@ -527,7 +527,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                         }
                     }
 
-                    if (!_geolocations.IsNullOrEmpty() && !_db.GpsRepo.SetGpsInfos(_geolocations).IsNullOrEmpty())
+                    if (!geolocations.IsNullOrEmpty() && !_db.GpsRepo.SetGpsInfos(geolocations).IsNullOrEmpty())
                     {
                         foreach (var carId in lapNumbers.Select(x => x.CarId).Distinct())
                         {
@@ -780,14 +780,14 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
     /// Drivers are mapped before cars, and every car gets its driver list before the car mappings
     /// are added. Entries with an empty provider id are skipped.
     /// </summary>
-    protected void InitializeMappingTables(long evenId)
+    protected void InitializeMappingTables(long eventId)
     {
         if (_fifos is null)
         {
             return;
         }
 
-        var driversByEvent = _db.CarDriverRepo.GetAllDriverByEvent(evenId);
+        var driversByEvent = _db.CarDriverRepo.GetAllDriverByEvent(eventId);
 
         if (!driversByEvent.IsNullOrEmpty())
         {
@@ -795,7 +795,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 driversByEvent.Where(d => !string.IsNullOrEmpty(d.ProviderId)).Select(d => (d.ProviderId, d.Id)), false);
         }
 
-        var carsByEvent = _db.CarDriverRepo.GetAllCarByEvent(evenId);
+        var carsByEvent = _db.CarDriverRepo.GetAllCarByEvent(eventId);
 
         if (!carsByEvent.IsNullOrEmpty())
         {

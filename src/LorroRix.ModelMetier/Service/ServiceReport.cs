@@ -51,13 +51,13 @@ public class ServiceReport : global::Atom.Mvp.Service<LorroRixModel>, global::Lo
 		errMsg = null;
 		try
 		{
-			string text = report.Name;
-			int num = 1;
-			while (this._db.ReportRepo.IsReportNameExist(report.Id, text))
+			string uniqueName = report.Name;
+			int suffix = 1;
+			while (this._db.ReportRepo.IsReportNameExist(report.Id, uniqueName))
 			{
-				text = $"{report.Name}_{num++}";
+				uniqueName = $"{report.Name}_{suffix++}";
 			}
-			report.Name = text;
+			report.Name = uniqueName;
 			report.LastUpdateDateUtc = DateTime.UtcNow;
 			return this._db.ReportRepo.SetReport(report);
 		}
@@ -88,13 +88,13 @@ public class ServiceReport : global::Atom.Mvp.Service<LorroRixModel>, global::Lo
 		}
 		try
 		{
-			string text = reportName;
-			int num = 1;
-			while (_db.ReportRepo.IsReportNameExist(reportId, text))
+			string uniqueName = reportName;
+			int suffix = 1;
+			while (_db.ReportRepo.IsReportNameExist(reportId, uniqueName))
 			{
-				text = $"{reportName}_{num++}";
+				uniqueName = $"{reportName}_{suffix++}";
 			}
-			reportName = text;
+			reportName = uniqueName;
 			Report report = _db.ReportRepo.UpdateReportName(reportId, reportName, DateTime.UtcNow);
 			if (report == null)
 			{

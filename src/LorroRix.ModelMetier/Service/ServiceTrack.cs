@@ -134,7 +134,7 @@ namespace LorroRix.ModelMetier.Service
         {
             // Filled before the save, so the stored value is compared with the incoming one before
             // it is overwritten.
-            List<long> temp = new List<long>();
+            List<long> changedTrackIds = new List<long>();
 
             try
             {
@@ -155,16 +155,16 @@ namespace LorroRix.ModelMetier.Service
                         {
                             // A track id that is not stored yet gives null and is left out, since
                             // a new track has no earlier pit position.
-                            Track trkTest = _db.TrackRepo.GetTrack(trk.TrackId);
-                            if (trkTest is not null && trkTest.IsFLoutsideINOUT != trk.IsFLoutsideINOUT)
-                                temp.Add(trkTest.TrackId);
+                            Track storedTrack = _db.TrackRepo.GetTrack(trk.TrackId);
+                            if (storedTrack is not null && storedTrack.IsFLoutsideINOUT != trk.IsFLoutsideINOUT)
+                                changedTrackIds.Add(storedTrack.TrackId);
                         }
                     }
                 }
 
                 // Set before the save, so if SetTracks throws the catch replaces it with null;
                 // callers never get a list for a failed save.
-                trackIdsWithNewPitPosition = temp;
+                trackIdsWithNewPitPosition = changedTrackIds;
                 return _db.TrackRepo.SetTracks(tracks);
             }
             catch (Exception e)
