@@ -230,8 +230,8 @@ namespace LorroRix.ModelMetier.Service
                         (x => x.Value.Item1.IsRunning && x.Value.Item1.Stream.Tags.IsNullOrEmpty());
                 }
                 
-                var L = videoStreams.ToList();
-                foreach (var vs in L)
+                var streams = videoStreams.ToList();
+                foreach (var vs in streams)
                 {
                     // This lookup resets err. A GetStreamManager failure message is kept only for
                     // the last stream in the list, and a null err means no limit was hit.
@@ -261,7 +261,7 @@ namespace LorroRix.ModelMetier.Service
                     return false;
                 }
 
-                foreach (var vs in L)
+                foreach (var vs in streams)
                 {
                     var streamUrl = vs.VideoStreamUri;
                     // Stream URLs that mention YouTube are resolved to a playable URL before
@@ -334,8 +334,8 @@ namespace LorroRix.ModelMetier.Service
 
             try
             {
-                var L = videoStreams.ToList();
-                foreach (var vs in L)
+                var streams = videoStreams.ToList();
+                foreach (var vs in streams)
                 {
                     var sm = GetStreamManager(vs, out err);
 
@@ -370,10 +370,10 @@ namespace LorroRix.ModelMetier.Service
             {
                 lock(CurrentStreamsSyncLock)
                 {
-                    List<VideoStream> l = exceptStreams?.ToList();
+                    List<VideoStream> exceptList = exceptStreams?.ToList();
                     foreach (var kvp in _currentStreams)
                     {
-                        if (l != null && l.Exists(x => x.VideoStreamId == kvp.Key))
+                        if (exceptList != null && exceptList.Exists(x => x.VideoStreamId == kvp.Key))
                             continue;
 
                         kvp.Value.Item1.StopAsync();
@@ -444,17 +444,17 @@ namespace LorroRix.ModelMetier.Service
             {
                 var list = new List<VideoStreamSequence>();
 
-                var L = videoStreams.ToList();
-                foreach (var vs in L)
+                var streams = videoStreams.ToList();
+                foreach (var vs in streams)
                 {
-                    var srr = GetStreamManager(vs.VideoStreamId);
+                    var sm = GetStreamManager(vs.VideoStreamId);
 
-                    if (srr != null)
+                    if (sm != null)
                     {
-                        SequenceResult[] l = srr.GetRecordSequences();
-                        if (!l.IsNullOrEmpty())
+                        SequenceResult[] recordSequences = sm.GetRecordSequences();
+                        if (!recordSequences.IsNullOrEmpty())
                         {
-                            foreach (var item in l)
+                            foreach (var item in recordSequences)
                             {
                                 var info = _db.MediaRepo.GetMediaRecordInfo(vs.VideoStreamId, item.Id);
                                 if (info != null)
@@ -621,7 +621,7 @@ namespace LorroRix.ModelMetier.Service
                 var allRecordLogs = _currentSessionId > 0 ? (_db.MediaRepo.GetAllMediaRecordLogsBySession(_currentSessionId)?.ToArray() ?? Array.Empty<MediaRecordLog>()) : Array.Empty<MediaRecordLog>();
                 foreach (var streamId in streamIds.ToArray())
                 {
-                    var srr = GetStreamManager(streamId);
+                    var sm = GetStreamManager(streamId);
                     var logsInfo = allRecordLogs.Where(x => x.StreamId == streamId).Aggregate(string.Empty, (current, mediaRecordLog) => current + mediaRecordLog.Logs);
                     (AudioAnalysisStatus analysisStatus, double detectedSeconds, double transcribedSeconds) analysisInfos;
                     lock (_audioAnalysisSyncLock)
@@ -641,11 +641,11 @@ namespace LorroRix.ModelMetier.Service
                     // The sum runs over every record in the session, not only this stream's. It
                     // relies on GetSequenceFilesCount giving nothing for other streams' sequence
                     // ids.
-                    var nbFiles = srr != null ? allRecords.Sum(x => srr.GetSequenceFilesCount(x.SequenceId)) : 0;
+                    var nbFiles = sm != null ? allRecords.Sum(x => sm.GetSequenceFilesCount(x.SequenceId)) : 0;
                     var info = new VideoStreamStatusInfo
                     {
                         StreamId = streamId,
-                        Status = GetStreamStatus(srr),
+                        Status = GetStreamStatus(sm),
                         NbSequences = recordedSequencesCount,
                         NbFiles = nbFiles,
                         Logs = logsInfo,
