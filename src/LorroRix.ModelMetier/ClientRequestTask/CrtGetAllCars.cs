@@ -20,8 +20,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             try
             {
                 // Whatever the service returns, null included, becomes the result.
-                var result = Mdl.SrvCarDriver.GetAllCars(Msg.Arg);
-                Msg.Result = result;
+                Msg.Result = Mdl.SrvCarDriver.GetAllCars(Msg.Arg);
             }
             catch (Exception ex)
             {

@@ -19,8 +19,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             try
             {
                 // The service result is passed through without any null or empty handling.
-                var result = Mdl.SrvCustomFieldValue.GetAllCustomFields(Msg.Arg);
-                Msg.Result = result;
+                Msg.Result = Mdl.SrvCustomFieldValue.GetAllCustomFields(Msg.Arg);
             }
             catch (Exception ex)
             {

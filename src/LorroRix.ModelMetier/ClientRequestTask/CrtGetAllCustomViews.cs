@@ -18,8 +18,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             try
             {
                 // The service result goes to the client as is, null included.
-                var result = Mdl.SrvCustomView.GetAllCustomViews(Msg.Arg);
-                Msg.Result = result;
+                Msg.Result = Mdl.SrvCustomView.GetAllCustomViews(Msg.Arg);
             }
             catch (Exception ex)
             {

@@ -20,8 +20,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             {
                 // Null or empty results are not replaced here; the client sees exactly what the
                 // service returns.
-                var result = Mdl.SrvCarDriver.GetAllDrivers(Msg.Arg);
-                Msg.Result = result;
+                Msg.Result = Mdl.SrvCarDriver.GetAllDrivers(Msg.Arg);
             }
             catch (Exception ex)
             {

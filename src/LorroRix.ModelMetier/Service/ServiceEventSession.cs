@@ -321,8 +321,7 @@ namespace LorroRix.ModelMetier.Service
         {
             try
             {
-                var sess = _db.EventSessionRepo.GetSession(sessionId);
-                return sess;
+                return _db.EventSessionRepo.GetSession(sessionId);
             }
             catch (Exception ex)
             {
@@ -335,8 +334,7 @@ namespace LorroRix.ModelMetier.Service
         {
             try
             {
-                var sess = _db.EventSessionRepo.GetAllSessions();
-                return sess;
+                return _db.EventSessionRepo.GetAllSessions();
             }
             catch (Exception ex)
             {

@@ -64,8 +64,7 @@ public class ServiceMediaRecord(IDbManager db) : Atom.Mvp.Service<LorroRixModel>
 		{
 			// An empty id list returns false with no message.
 			if (mediaRecordInfos.IsNullOrEmpty()) return false;
-			var result = db.MediaRepo.DeleteAllMediaRecord(mediaRecordInfos);
-			return result;
+			return db.MediaRepo.DeleteAllMediaRecord(mediaRecordInfos);
 		}
 		catch (Exception ex)
 		{

@@ -19,8 +19,7 @@ public class ServicePitBoard(IDbManager db) : Atom.Mvp.Service<LorroRixModel>, I
         try
         {
             // Presets are not tied to a session, so no id check comes first.
-            var result = db.PitBoardRepo.GetAllPresets();
-            return result;
+            return db.PitBoardRepo.GetAllPresets();
         }
         catch (Exception ex)
         {
@@ -39,8 +38,7 @@ public class ServicePitBoard(IDbManager db) : Atom.Mvp.Service<LorroRixModel>, I
             if (presets.IsNullOrEmpty()) return null;
             // All presets go to the repository in one call, unlike media records, which are saved
             // one at a time.
-            var result = db.PitBoardRepo.SetPresets(presets);
-            return result;
+            return db.PitBoardRepo.SetPresets(presets);
         }
         catch (Exception ex)
         {
@@ -57,8 +55,7 @@ public class ServicePitBoard(IDbManager db) : Atom.Mvp.Service<LorroRixModel>, I
         {
             // No ids returns false with no message, so check errMsg to tell a skip from a failure.
             if (presetIds.IsNullOrEmpty()) return false;
-            var result = db.PitBoardRepo.DeletePresets(presetIds);
-            return result;
+            return db.PitBoardRepo.DeletePresets(presetIds);
         }
         catch (Exception ex)
         {

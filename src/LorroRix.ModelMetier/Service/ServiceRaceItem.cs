@@ -36,8 +36,7 @@ namespace LorroRix.ModelMetier.Service
 			{
 				if (raceItems.IsNullOrEmpty()) return null;
 				// The whole collection goes in one call with the second argument fixed to false.
-				var result = db.RaceItemRepo.SetRaceItems(raceItems, false);
-				return result;
+				return db.RaceItemRepo.SetRaceItems(raceItems, false);
 			}
 			catch (Exception ex)
 			{
@@ -55,8 +54,7 @@ namespace LorroRix.ModelMetier.Service
 				// False with errMsg null means nothing was sent; false with a message means the
 				// repository threw.
 				if (raceItems.IsNullOrEmpty()) return false;
-				var result = db.RaceItemRepo.DeleteAllRaceItem(raceItems);
-				return result;
+				return db.RaceItemRepo.DeleteAllRaceItem(raceItems);
 			}
 			catch (Exception ex)
 			{

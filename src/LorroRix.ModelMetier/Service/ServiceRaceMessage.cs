@@ -37,8 +37,7 @@ namespace LorroRix.ModelMetier.Service
 			{
 				// Empty input returns null and leaves errMsg null.
 				if (raceMessages.IsNullOrEmpty()) return null;
-				var result = db.RaceMsgRepo.SetRaceMessages(raceMessages);
-				return result;
+				return db.RaceMsgRepo.SetRaceMessages(raceMessages);
 			}
 			catch (Exception ex)
 			{
@@ -55,8 +54,7 @@ namespace LorroRix.ModelMetier.Service
 			{
 				// An empty id array returns false without calling the repository.
 				if (raceMessages.IsNullOrEmpty()) return false;
-				var result = db.RaceMsgRepo.DeleteAllRaceMessage(raceMessages);
-				return result;
+				return db.RaceMsgRepo.DeleteAllRaceMessage(raceMessages);
 			}
 			catch (Exception ex)
 			{

@@ -24,8 +24,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
 
         protected override IClientRequestTask CreateTask(IMessage msg)
         {
-            IClientRequestTask task = RmMessageHelper.GetTask(msg);
-            return task;
+            return RmMessageHelper.GetTask(msg);
         }
 
         protected override void ReceiveMessageSyncCompleted(IMessage msg, ClientInfo clientInfo)

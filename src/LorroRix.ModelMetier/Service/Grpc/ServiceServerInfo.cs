@@ -8,8 +8,7 @@ namespace LorroRix.ModelMetier.Service.Grpc
     {
         public GetServerVersionResult GetServerVersion(CallContext context = default)
         {
-            GetServerVersionResult result = new(AtomAssemblyInfo.AssemblyVersion);
-            return result;
+            return new(AtomAssemblyInfo.AssemblyVersion);
         }
     }
 }
