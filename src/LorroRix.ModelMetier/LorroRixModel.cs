@@ -391,7 +391,7 @@ namespace LorroRix.ModelMetier
             var cfgServer = new Atom.Network.Communication.Rpc.RpcServerConfiguration()
             {
                 ConnectMode = RpcConnectMode.Grpc,
-                Port = (int)cfg.WcfPortServer,
+                Port = cfg.WcfPortServer,
                 UriServer = cfg.WcfUriServer,
                 MaxBufferPoolSize = cfg.MaxBufferPoolSize,
                 UseRawMessages = cfg.UseRawMessages,

@@ -503,9 +503,9 @@ namespace LorroRix.ObjectData
 				// lies between IN and OUT, the lap length is added: on a 5000 m lap with IN at
 				// 4800 m and OUT at 200 m, the distance is 400 m.
 				if (this.IsFLoutsideINOUT)
-					return (double)(DistanceOut - DistanceIn) / (PitlaneSpeed / 3.6);
+					return (DistanceOut - DistanceIn) / (PitlaneSpeed / 3.6);
 				else
-					return (double)(DistanceOut + TrackLength - DistanceIn) / (PitlaneSpeed / 3.6);
+					return (DistanceOut + TrackLength - DistanceIn) / (PitlaneSpeed / 3.6);
 			}
 		}
 
