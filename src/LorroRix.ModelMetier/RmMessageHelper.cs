@@ -6,7 +6,6 @@ using LorroRix.ObjectData.WcfMessages;
 
 namespace LorroRix.ModelMetier
 {
-	// Token: 0x0200026F RID: 623
 	public static class RmMessageHelper
 	{
 		/// <summary>
@@ -125,7 +124,6 @@ namespace LorroRix.ModelMetier
 			RmMessageHelper._messageDictionary.Add(typeof(WcfMsgStartStopVideoStream), (IMessage msg) => new CrtStartStopVideoStream((WcfMsgStartStopVideoStream)msg));
 		}
 
-		// Token: 0x06001791 RID: 6033 RVA: 0x0003C9E4 File Offset: 0x0003ABE4
 		public static IClientRequestTask GetTask(IMessage msg)
 		{
 			Func<IMessage, IClientRequestTask> func;
@@ -155,7 +153,6 @@ namespace LorroRix.ModelMetier
 			return result;
 		}
 
-		// Token: 0x040009B9 RID: 2489
 		private static Dictionary<Type, Func<IMessage, IClientRequestTask>> _messageDictionary;
 	}
 }
