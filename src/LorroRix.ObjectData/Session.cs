@@ -350,9 +350,9 @@ public class Session : ReadOnlyViewModelBase, IEntity, IValuesProviderForTypeCon
         if (sessionCarList is null) return null;
         try
         {
-            using MemoryStream stream1 = new MemoryStream();
-            new DataContractJsonSerializer(typeof(List<long>)).WriteObject(stream1, sessionCarList);
-            var json = stream1.ToArray();
+            using MemoryStream stream = new MemoryStream();
+            new DataContractJsonSerializer(typeof(List<long>)).WriteObject(stream, sessionCarList);
+            var json = stream.ToArray();
             return Encoding.UTF8.GetString(json, 0, json.Length);
         }
         catch (Exception)

@@ -58,13 +58,13 @@ namespace LorroRix.ObjectData.DataStream
 			if (obj == null)
 				return null;
 
-			using (MemoryStream stream2 = new MemoryStream())
+			using (MemoryStream stream = new MemoryStream())
 			{
 				// Uses the runtime type rather than object, so every member of the concrete config
 				// is written.
-				DataContractJsonSerializer ser2 = new DataContractJsonSerializer(obj.GetType(), KnownTypeList.KnownTypes);
-				ser2.WriteObject(stream2, obj);
-				byte[] json = stream2.ToArray();
+				DataContractJsonSerializer ser = new DataContractJsonSerializer(obj.GetType(), KnownTypeList.KnownTypes);
+				ser.WriteObject(stream, obj);
+				byte[] json = stream.ToArray();
 				return Encoding.UTF8.GetString(json, 0, json.Length);
 			}
 		}
@@ -90,11 +90,11 @@ namespace LorroRix.ObjectData.DataStream
 			if (typeObject == null)
 				return null;
 
-			using (MemoryStream stream1 = new MemoryStream(Encoding.UTF8.GetBytes(json)))
+			using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(json)))
 			{
 				DataContractJsonSerializer ser = new DataContractJsonSerializer(typeObject, KnownTypeList.KnownTypes);
 				// Malformed JSON makes ReadObject throw instead of returning null.
-				return ser.ReadObject(stream1);
+				return ser.ReadObject(stream);
 			}
 		}
 	}

@@ -26,8 +26,8 @@ namespace LorroRix.ObjectData.ObjectValueWrapper
             // Any value that is not a ListCloneable of GpsLight becomes null.
             set
             {
-                if (value is ListCloneable<GpsLight> lstbool)
-                    TypedValue = lstbool;
+                if (value is ListCloneable<GpsLight> gpsLights)
+                    TypedValue = gpsLights;
                 else
                     TypedValue = null;
             }
