@@ -42,9 +42,6 @@ namespace LorroRix.IService
         public IServiceVideoStream SrvVideoStream { get; }
         public IServiceHostRpcServer SrvHostRpcServer { get; }
 
-        /// <summary>
-        /// Despite its name, this property returns the gRPC server manager.
-        /// </summary>
-        public IGrpcServerManager WcfServer { get; }
+        public IGrpcServerManager GrpcServer { get; }
     }
 }

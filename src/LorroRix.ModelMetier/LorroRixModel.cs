@@ -28,7 +28,7 @@ namespace LorroRix.ModelMetier
     {
         #region Members
 
-        protected IGrpcServerManager _wcfServer;
+        protected IGrpcServerManager _grpcServer;
         protected IDbManager _dbManager;
 
         protected bool _isLocal;
@@ -68,14 +68,14 @@ namespace LorroRix.ModelMetier
         /// The configuration file path and the lap extrapolation manager are set here, so they
         /// exist before Init. The services themselves are resolved only later, in Init.
         /// </summary>
-        public LorroRixModel(IGrpcServerManager wcfServer, IDbManager dbManager)
+        public LorroRixModel(IGrpcServerManager grpcServer, IDbManager dbManager)
         {
             _configMng = new LorroRixConfigManager { FilePath = PathTools.GetApplicationLocalAppDataPath("\\Server\\Config\\ServerConfig.xml", false) };
 
             _lapExtrapolatedManager = new LapExtrapolatedManager();
 
             _dbManager = dbManager;
-            _wcfServer = wcfServer;
+            _grpcServer = grpcServer;
         }
         #endregion
 
@@ -119,11 +119,11 @@ namespace LorroRix.ModelMetier
             }
         }
 
-        public IGrpcServerManager WcfServer
+        public IGrpcServerManager GrpcServer
         {
             get
             {
-                return _wcfServer;
+                return _grpcServer;
             }
         }
 

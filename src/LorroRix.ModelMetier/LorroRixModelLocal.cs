@@ -11,7 +11,7 @@ namespace LorroRix.ModelMetier
     /// </summary>
     public class LorroRixModelLocal : LorroRixModel
     {
-        public LorroRixModelLocal(IGrpcServerManager wcfServer, IDbManager dbManager) : base(wcfServer, dbManager)
+        public LorroRixModelLocal(IGrpcServerManager grpcServer, IDbManager dbManager) : base(grpcServer, dbManager)
         {
             _isLocal = true;
         }

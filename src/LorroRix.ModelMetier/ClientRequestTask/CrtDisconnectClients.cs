@@ -20,16 +20,16 @@ namespace LorroRix.ModelMetier.ClientRequestTask
                     {
                         // The token is removed before unsubscribing from broadcasts, for each
                         // client id in turn.
-                        Mdl.WcfServer.AuthentService.RemoveTokenByClientId(clientId);
+                        Mdl.GrpcServer.AuthentService.RemoveTokenByClientId(clientId);
 
-                        Mdl.WcfServer.BroadcasterService.UnsubscribeClient(clientId);
+                        Mdl.GrpcServer.BroadcasterService.UnsubscribeClient(clientId);
                     }
                 }
 
                 var result = new ObjectData.ClientInfoList();
                 // Passes false to GetClients, unlike the connected-client listing, which passes
                 // true.
-                foreach (var info in Mdl.WcfServer.AuthentService.GetClients(false))
+                foreach (var info in Mdl.GrpcServer.AuthentService.GetClients(false))
                 {
                     result.Add(new ObjectData.LorroRixClientInfo(info));
                 }

@@ -19,7 +19,7 @@ namespace LorroRix.ModelMetier.ClientRequestTask
             {
                 var result = new ObjectData.ClientInfoList();
                 // Passes true to GetClients, whereas the disconnect handler passes false.
-                foreach (var info in Mdl.WcfServer.AuthentService.GetClients(true))
+                foreach (var info in Mdl.GrpcServer.AuthentService.GetClients(true))
                 {
                     result.Add(new ObjectData.LorroRixClientInfo(info));
                 }

@@ -332,7 +332,7 @@ namespace LorroRix.ModelMetier.Service
 
                     //Apply settings on the cleared session (by sending a wcf message to all clients)
                     var msg = new WcfMsgSetAutoSession() { Result = new WcfMsgSetAutoSession.Results(sessionCloned, dataStreamClone, track, instanceId, false, errMsg) };
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                     // The flag is reset only after the broadcast, and true is returned even when
                     // the copy failed, so the same detection is not handled twice.
                     _fifos.AutoSessionObject.IsNewDataStreamSessionDetected = false;
@@ -356,7 +356,7 @@ namespace LorroRix.ModelMetier.Service
 
             //Send back the notification to client
             var msg = new WcfMsgStartStopDataStream() { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, e.ErrMsg, e.Status) };
-            Mdl.WcfServer.SendToAllClient(msg);
+            Mdl.GrpcServer.SendToAllClient(msg);
 
             //Get instanceId for the automaton
             Guid instanceId = _dataStreamSource as IAutoSessionSupported is { } autoSessionSrc ? autoSessionSrc.InstanceId : Guid.Empty;
@@ -370,7 +370,7 @@ namespace LorroRix.ModelMetier.Service
                 // Status is read after Stop, so clients receive the state the source reports after
                 // disconnecting.
                 var stopMsg = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
-                Mdl.WcfServer.SendToAllClient(stopMsg);
+                Mdl.GrpcServer.SendToAllClient(stopMsg);
             }
 
             // The connection is lost
@@ -384,7 +384,7 @@ namespace LorroRix.ModelMetier.Service
                 Stop(_dataStreamSource.LorroRixSession.Id, out errorMessage);
 
                 var stopMsg = new WcfMsgStartStopDataStream(new WcfMsgStartStopDataStream.Arguments(_dataStreamSource.LorroRixSession.Id, instanceId, false)) { Result = new WcfMsgStartStopDataStream.Results(_dataStreamSource.LorroRixSession.Id, errorMessage, Status) };
-                Mdl.WcfServer.SendToAllClient(stopMsg);
+                Mdl.GrpcServer.SendToAllClient(stopMsg);
 
                 //try to auto reconnect
                 errorMessage = string.Empty;

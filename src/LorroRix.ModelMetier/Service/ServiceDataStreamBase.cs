@@ -127,20 +127,20 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     {
                         var msg = new WcfMsgSetCars(new WcfMsgSetCars.Arguments(Array.Empty<Car>(), Guid.Empty));
                         msg.Result = new WcfMsgSetCars.Results(updatedCars.ToArray(), Guid.Empty);
-                        Mdl.WcfServer.SendToAllClient(msg);
+                        Mdl.GrpcServer.SendToAllClient(msg);
 
                         if (!updatedDrivers.IsNullOrEmpty())
                         {
                             var msgDriver = new WcfMsgSetDrivers(new WcfMsgSetDrivers.Arguments(Array.Empty<Driver>(), Guid.Empty));
                             msgDriver.Result = new WcfMsgSetDrivers.Results(updatedDrivers.ToArray(), Guid.Empty);
-                            Mdl.WcfServer.SendToAllClient(msgDriver);
+                            Mdl.GrpcServer.SendToAllClient(msgDriver);
                         }
 
                         if (sendSessionUpdated)
                         {
                             var msgSession = new WcfMsgSetSession(new WcfMsgSetSession.Arguments(CurrentSession, Guid.Empty));
                             msgSession.Result = new WcfMsgSetSession.Results(CurrentSession, Guid.Empty);
-                            Mdl.WcfServer.SendToAllClient(msgSession);
+                            Mdl.GrpcServer.SendToAllClient(msgSession);
                         }
                     }
 
@@ -362,13 +362,13 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
 
                     var msg = new WcfMsgSetCars(new WcfMsgSetCars.Arguments(Array.Empty<Car>(), Guid.Empty));
                     msg.Result = new WcfMsgSetCars.Results(updatedCars.ToArray(), Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
 
                     if (!updatedDrivers.IsNullOrEmpty())
                     {
                         var msgDriver = new WcfMsgSetDrivers(new WcfMsgSetDrivers.Arguments(Array.Empty<Driver>(), Guid.Empty));
                         msgDriver.Result = new WcfMsgSetDrivers.Results(updatedDrivers.ToArray(), Guid.Empty);
-                        Mdl.WcfServer.SendToAllClient(msgDriver);
+                        Mdl.GrpcServer.SendToAllClient(msgDriver);
                     }
                 }
             }
@@ -393,7 +393,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 {
                     var msg = new WcfMsgSetInOutTimes(new WcfMsgSetInOutTimes.Arguments(Array.Empty<InOutTime>(), Guid.Empty));
                     msg.Result = new WcfMsgSetInOutTimes.Results(updatedInOuts.ToArray(), Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
 
                     var lapTimeToDelete = new List<LapTime>();
 
@@ -429,7 +429,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                             // Il faudra également informer les clients des temps de tours à supprimer.
                             var msgLaptimes = new WcfMsgSetLapTimes(new WcfMsgSetLapTimes.Arguments(Array.Empty<LapTime>(), Guid.Empty));
                             msgLaptimes.Result = new WcfMsgSetLapTimes.Results(savedLapTimeToDelete.ToArray(), Guid.Empty);
-                            Mdl.WcfServer.SendToAllClient(msgLaptimes);
+                            Mdl.GrpcServer.SendToAllClient(msgLaptimes);
                         }
                     }
                 }
@@ -455,7 +455,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 {
                     var msg = new WcfMsgSetInterTimes(new WcfMsgSetInterTimes.Arguments(Array.Empty<InterTime>(), Guid.Empty));
                     msg.Result = new WcfMsgSetInterTimes.Results(updatedInters.ToArray(), Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
             }
         }
@@ -484,7 +484,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     // The lap times are sent before GPS matching because the saved lap times carry
                     // the database ids that the GpsInfo records link to.
                     msg.Result = new WcfMsgSetLapTimes.Results(updatedLaptimes, Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
 
 
                     List<GpsInfo> geolocations = new List<GpsInfo>();
@@ -559,7 +559,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 {
                     var msg = new WcfMsgSetSpeedAcs(new WcfMsgSetSpeedAcs.Arguments(Array.Empty<SpeedAc>(), Guid.Empty));
                     msg.Result = new WcfMsgSetSpeedAcs.Results(updatedSpeedAcs.ToArray(), Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
             }
         }
@@ -608,7 +608,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 // Always send GPS messages to feed the clients with position.
                 var msg = new WcfMsgSendGps(-1);
                 msg.Result = new WcfMsgSendGps.Results(gpsList);
-                Mdl.WcfServer.SendToAllClient(msg);
+                Mdl.GrpcServer.SendToAllClient(msg);
             }
 
             // Below is for safety cars
@@ -706,7 +706,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                 // on envoi une fois pour nouvelle démarche (avoir lapid)
                 var msg = new WcfMsgSetLapTimes(new WcfMsgSetLapTimes.Arguments(Array.Empty<LapTime>(), Guid.Empty));
                 msg.Result = new WcfMsgSetLapTimes.Results(savedLapTimes.ToArray(), Guid.Empty);
-                Mdl.WcfServer.SendToAllClient(msg);
+                Mdl.GrpcServer.SendToAllClient(msg);
 
             }
 
@@ -739,7 +739,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     //on envois à tous les clients 
                     var msg = new WcfMsgSetRaceMessages(new WcfMsgSetRaceMessages.Arguments(Array.Empty<RaceMessage>(), Guid.Empty));
                     msg.Result = new WcfMsgSetRaceMessages.Results(updatedRaceMessages.ToArray(), Guid.Empty);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
             }
         }
@@ -766,7 +766,7 @@ public abstract class ServiceDataStreamBase : Atom.Mvp.Service<LorroRixModel>, I
                     // _canUseRaceItemUpdateRaceTime tells clients whether race items may update
                     // race time.
                     msg.Result = new WcfMsgSetRaceItems.Results(updatedRaceItems.ToArray(), Guid.Empty, null, _canUseRaceItemUpdateRaceTime);
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
             }
         }

@@ -303,7 +303,7 @@ namespace LorroRix.ModelMetier.Service
                         // ended.
                         WcfMsgSetReplayerLogs wcfEvtModeNotif = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stopped, -1, _replayerSource.LorroRixSession.Id, _replayerSource.ConvertPassingTimeToTimeOfTheDay, false, 0d));
                         wcfEvtModeNotif.Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, msg, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, false);
-                        Mdl.WcfServer.SendToAllClient(wcfEvtModeNotif);
+                        Mdl.GrpcServer.SendToAllClient(wcfEvtModeNotif);
                     });
 
                     // The flag is set after the continuation is attached. If the provider ends at
@@ -546,7 +546,7 @@ namespace LorroRix.ModelMetier.Service
 
                     // when err is not null, newSession/newDsConfig/track are null
                     wcfEvtModeNotif.Result = new WcfMsgSetAutoSession.Results(newSession, dsConfig, track, instanceId, true, err);
-                    Mdl.WcfServer.SendToAllClient(wcfEvtModeNotif);
+                    Mdl.GrpcServer.SendToAllClient(wcfEvtModeNotif);
 
                     // Session been created, reset NewSessionDetected flag
                     _fifos.AutoSessionObject.IsNewDataStreamSessionDetected = false;

@@ -188,7 +188,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 						WcfMsgSetReplayerLogs wcfMsgSetReplayerLogs = new WcfMsgSetReplayerLogs(new WcfMsgSetReplayerLogs.Arguments(null, Guid.Empty, ReplayerLogsStatus.Stopped, -1, _replayerSource.LorroRixSession.Id, false, false, 0.0));
 						wcfMsgSetReplayerLogs.Result = new WcfMsgSetReplayerLogs.Results(Guid.Empty, serverStartErr, ReplayerLogsStatus.Stopped, _replayerSource.LorroRixSession.Id, true);
 						_replayerSource = null;
-						base.Mdl.WcfServer.SendToAllClient(wcfMsgSetReplayerLogs);
+						base.Mdl.GrpcServer.SendToAllClient(wcfMsgSetReplayerLogs);
 					}
 				});
 				// The replay loop sets this in its finally block as well as on entry, so this wait

@@ -117,7 +117,7 @@ namespace LorroRix.ModelMetier.Service
                     WcfMsgSetTracks notifyMessage = new WcfMsgSetTracks(new WcfMsgSetTracks.Arguments(tracksSet.ToArray(), Guid.Empty));
                     notifyMessage.Result = new WcfMsgSetTracks.Results(tracksSet.ToArray(), Guid.Empty, null);
 
-                    Mdl.WcfServer.SendToAllClient(notifyMessage);
+                    Mdl.GrpcServer.SendToAllClient(notifyMessage);
                 }
             }
             catch (Exception e)

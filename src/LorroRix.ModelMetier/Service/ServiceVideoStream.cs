@@ -520,7 +520,7 @@ namespace LorroRix.ModelMetier.Service
                     {
                         Result = new WcfMsgDeleteTextMessages.Results(ids.ToArray(), Guid.Empty, null)
                     };
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
 
                 List <StreamManager> list;
@@ -1052,7 +1052,7 @@ namespace LorroRix.ModelMetier.Service
                     {
                         Result = new WcfMsgGetVideoStreamSequences.Results(sequences, null)
                     };
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
 
                 var streamIds = new List<Guid>();
@@ -1121,7 +1121,7 @@ namespace LorroRix.ModelMetier.Service
                     {
                         Result = new WcfMsgGetVideoStreamUpdatedStatus.Results(streamIds, null)
                     };
-                    Mdl.WcfServer.SendToAllClient(msg);
+                    Mdl.GrpcServer.SendToAllClient(msg);
                 }
 
                 // Copies the timeout from configuration (seconds) into the shared options
@@ -1148,7 +1148,7 @@ namespace LorroRix.ModelMetier.Service
                 Result = new WcfMsgGetVideoStreamServiceInfo.Results(
                     GetServiceInfo(out var err), err)
             };
-            Mdl.WcfServer.SendToAllClient(msg);
+            Mdl.GrpcServer.SendToAllClient(msg);
         }
 
         private void StreamManager_NewRecordFileAvailable(object sender, EventArgs e)
@@ -1479,7 +1479,7 @@ namespace LorroRix.ModelMetier.Service
                 {
                     Result = new WcfMsgSetMediaRecordInfos.Results(new[] { recordInfo }, Guid.Empty, null)
                 };
-                Mdl.WcfServer.SendToAllClient(msg);
+                Mdl.GrpcServer.SendToAllClient(msg);
             }
 
             return recordInfo;
@@ -1728,7 +1728,7 @@ namespace LorroRix.ModelMetier.Service
                             {
                                 Result = new WcfMsgSetTextMessages.Results(new[] { message }, Guid.Empty, null)
                             };
-                            Mdl.WcfServer.SendToAllClient(msg);
+                            Mdl.GrpcServer.SendToAllClient(msg);
                         }
                     }
                     finally
