@@ -21,7 +21,7 @@ public static class CstRC
 	public const string MPV_SET_MVP_CAR_RETIRED = nameof(MPV_SET_MVP_CAR_RETIRED);
 	public const string MPV_SET_MVP_CAR_NOT_RETIRED = nameof(MPV_SET_MVP_CAR_NOT_RETIRED);
 	public const string MPV_SET_GPS_LIVE_POSITION = nameof(MPV_SET_GPS_LIVE_POSITION);
-	public const string MPV_SET_DRIVERS = LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_EVENT;
+	public const string MPV_SET_DRIVERS = LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_UPDATED;
 	public const string MPV_DELETE_TRACK = LorroRixClientModel.EndOfDeleteTracks;
 	public const string MPV_SET_TRACK = LorroRixClientModel.DataTrack;
 	public const string MPV_SET_SESSION = LorroRixMsgType.WcfMsgSetSessionResult;
@@ -35,7 +35,7 @@ public static class LorroRixMsgType
 	public const string WcfMsgSetSessionResult = "SwmSetSrvResultsSessionReceived";
 	public const string WcfMsgSetDataStreamConfigResult = rPresenter.Msg_M2VRefreshDataStreamConfig;
 	public const string WcfMsgSetCarsResult = rPresenter.Msg_M2V_UpdateCars;
-	public const string WcfMsgDeleteCarsResult = LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_CAR;
+	public const string WcfMsgDeleteCarsResult = LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_DELETED;
 	public const string WcfMsgDeleteCustomViewsResult = "mMsgDbEvtDeleteCustomViews";
 	public const string WcfMsgDeleteCustomValuesResult = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCustomValues);
 	public const string WcfMsgDeleteCustomFieldsResult = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCustomFields);
@@ -48,7 +48,7 @@ public static class LorroRixMsgType
 public static class rPresenter
 {
 	public const string Msg_ShowNotification = MvpLabelMsg.NotificationMessage;
-	public const string Msg_M2V_UpdateCars = LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_CARS_BY_EVENT;
+	public const string Msg_M2V_UpdateCars = LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_UPDATED;
 	public const string Msg_M2V_UpdateClass = nameof(Msg_M2V_UpdateClass);
 	public const string Msg_M2V_UpdateCustomFields = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgSetCustomFields);
 	public const string Msg_M2V_UpdateCustomValues = nameof(LorroRix.ObjectData.WcfMessages.WcfMsgSetCustomValues);
@@ -60,7 +60,7 @@ public static class rPresenter
 public static class MessageDefaultIDs
 {
 	public const string MVP_MSG_SHOWNEWNOTIFICATIONINGUI = MvpLabelMsg.NotificationMessage;
-	public const string MVP_MSG_DRIVERSDELETED = LorroRix.Client.IService.Constants.MessagesCarSelection.GET_DRIVERS_BY_EVENT_CAR;
+	public const string MVP_MSG_DRIVERSDELETED = LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_DELETED;
 	public const string MVP_MSG_EVENTDELETED = nameof(MVP_MSG_EVENTDELETED);
 	public const string MVP_MSG_INOUTTIMESDELETED = nameof(MVP_MSG_INOUTTIMESDELETED);
 	public const string MVP_MSG_INTERTIMESDELETED = nameof(MVP_MSG_INTERTIMESDELETED);

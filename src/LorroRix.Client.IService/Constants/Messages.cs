@@ -8,10 +8,10 @@ namespace LorroRix.Client.IService.Constants;
 // selector's event change (under the name the custom view awaits) or the view labels of LabelMvpMsg.
 public static class MessagesCarSelection
 {
-	public const string COUNT_CARS_BY_EVENT = "Msg_M2V_UpdateCars";
-	public const string COUNT_DRIVES_BY_EVENT = "MPV_SET_DRIVERS";
-	public const string COUNT_DRIVES_BY_CAR = "mMsgDbEvtDeleteCars";
-	public const string GET_DRIVERS_BY_EVENT_CAR = "MVP_MSG_DRIVERSDELETED";
+	public const string CARS_UPDATED = "Msg_M2V_UpdateCars";
+	public const string DRIVERS_UPDATED = "MPV_SET_DRIVERS";
+	public const string CARS_DELETED = "mMsgDbEvtDeleteCars";
+	public const string DRIVERS_DELETED = "MVP_MSG_DRIVERSDELETED";
 	public const string EVENT_SELECTION_CHANGED = "mMsgGuiNewContextEvent";
 	public const string CAR_SELECTION_CHANGED = LabelMvpMsg.CarSelectionChanged;
 }

@@ -28,10 +28,10 @@ namespace LorroRix.Client.ModelMetier.Service
         {
             // These five subscriptions are the only messages OnMvpMsgreceived handles. A key added
             // here also needs its own branch below, or it is silently ignored.
-            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_CARS_BY_EVENT, Atom.Mvp.MsgPriority.Normal);
-            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_EVENT, Atom.Mvp.MsgPriority.Normal);
-            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_CAR, Atom.Mvp.MsgPriority.Normal);
-            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.GET_DRIVERS_BY_EVENT_CAR, Atom.Mvp.MsgPriority.Normal);
+            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_UPDATED, Atom.Mvp.MsgPriority.Normal);
+            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_UPDATED, Atom.Mvp.MsgPriority.Normal);
+            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_DELETED, Atom.Mvp.MsgPriority.Normal);
+            this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_DELETED, Atom.Mvp.MsgPriority.Normal);
             this.SubscribeMvpMsg(LorroRix.Client.IService.Constants.MessagesCarSelection.EVENT_SELECTION_CHANGED, Atom.Mvp.MsgPriority.Normal);
         }
 
@@ -58,7 +58,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     LoadCarSelections();
                     LoadDriverSelections();
                 }
-                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_CARS_BY_EVENT)
+                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_UPDATED)
                 {
                     // The payload is matched by type, not by message name. A payload of any other
                     // type is dropped without a log entry.
@@ -102,7 +102,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     if (items.Count <= 0) return;
                     SetCarSelection(items);
                 }
-                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_EVENT)
+                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_UPDATED)
                 {
                     LorroRix.ObjectData.WcfMessages.WcfMsgSetDrivers.Results res = args as LorroRix.ObjectData.WcfMessages.WcfMsgSetDrivers.Results;
 
@@ -146,7 +146,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     if (items.Count <= 0) return;
                     SetDriverSelection(items);
                 }
-                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.COUNT_DRIVES_BY_CAR)
+                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.CARS_DELETED)
                 {
                     LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCars.Results res = args as LorroRix.ObjectData.WcfMessages.WcfMsgDeleteCars.Results;
 
@@ -162,7 +162,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         this.DeleteCarSelection(selection.CarNumber);
                     }
                 }
-                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.GET_DRIVERS_BY_EVENT_CAR)
+                else if (message == LorroRix.Client.IService.Constants.MessagesCarSelection.DRIVERS_DELETED)
                 {
                     LorroRix.ObjectData.WcfMessages.WcfMsgDeleteDrivers.Results res = args as LorroRix.ObjectData.WcfMessages.WcfMsgDeleteDrivers.Results;
 
