@@ -788,7 +788,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                 // IsBestCarLoopArray is then raised once for the whole array rather than 49 times.
                 // The individual BestLn notifications are still raised inside SetBestLoopTime for
                 // each changed slot.
-                bool flag = false;
+                bool changed = false;
                 // Indexing value[i] up to 48 requires the array to hold at least 49 elements. A
                 // shorter array throws IndexOutOfRangeException after the earlier slots have
                 // already been written. Elements past 48 are ignored.
@@ -808,7 +808,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                         if (_isBestCarLoopArray[i] != true)
                         {
                             _isBestCarLoopArray[i] = true;
-                            flag = true;
+                            changed = true;
                         }
                     }
                     else
@@ -816,11 +816,11 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                         if (_isBestCarLoopArray[i] != false)
                         {
                             _isBestCarLoopArray[i] = false;
-                            flag = true;
+                            changed = true;
                         }
                     }
                 }
-                if (flag)
+                if (changed)
                 {
                     OnPropertyChanged(nameof(IsBestCarLoopArray));
                 }
@@ -892,7 +892,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
         {
             if (value != null)
             {
-                bool flag = false;
+                bool changed = false;
                 // As in BestCarLoopArray, value must hold at least 49 elements, and a shorter
                 // array throws part-way through. The incoming values are copied into the existing
                 // array, so the caller's array is not kept and later edits to it have no effect
@@ -906,7 +906,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                     if (_bestOverallLoopArray[i] != value[i])
                     {
                         _bestOverallLoopArray[i] = value[i];
-                        flag = true;
+                        changed = true;
                         // The best-overall flag compares the overall best with this lap's current
                         // time for the loop. Both null counts as a match.
                         // For example, an overall best of 1:23.4 and a loop time of 1:23.4 set the
@@ -920,7 +920,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                 }
                 // Both notifications go out together only when at least one slot changed, so an
                 // identical array raises nothing.
-                if (flag)
+                if (changed)
                 {
                     OnPropertyChanged(nameof(IsBestOverallLoopArray));
                     OnPropertyChanged(nameof(BestOverallLoopArray));

@@ -472,7 +472,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
           _cmdMoveToTime = new RelayCommand(
              (o) =>
              {
-               bool mvlis = false;
+               bool clockTargeted = false;
                try
                {
                  UserIsMoving = true;
@@ -492,7 +492,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                    {
                      // A message is sent only if the clock was actually targeted. An unchanged
                      // time or an unparsable input sends nothing.
-                     mvlis = true;
+                     clockTargeted = true;
                      // A time beyond RaceTime is clamped to RaceTime.
                      if (newTime.TotalMilliseconds <= _raceTime)
                      {
@@ -510,7 +510,7 @@ namespace LorroRix.Client.ObjectData.ViewModel
                }
                finally
                {
-                 if(mvlis)
+                 if(clockTargeted)
                  {
                    Task.Run(() =>
                    {
