@@ -794,16 +794,16 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                 // already been written. Elements past 48 are ignored.
                 for (int i = 0; i < 49; i++)
                 {
-                    // Index i runs from 0 to 48, so the cast covers the values 151 to 199. A value
+                    // Index i runs from 0 to 48, so TimeType.L1 + i covers the values 151 to 199. A value
                     // there that is not a LoopN case in the switch makes SetBestLoopTime write
                     // nothing and GetLoopTime return null. The order of steps matters: the best is
                     // stored first, then the current time for the same slot is read back for the
                     // comparison.
-                    SetBestLoopTime((TimeType)(151 + i), value[i]);
+                    SetBestLoopTime(TimeType.L1 + i, value[i]);
                     // The comparison uses lifted nullable equality, so two nulls count as equal. A
                     // loop with no current time and no best is flagged as best. For example, null
                     // == null gives true, while 1:23.4 == null gives false.
-                    if (value[i] == GetLoopTime((TimeType)(151 + i)))
+                    if (value[i] == GetLoopTime(TimeType.L1 + i))
                     {
                         if (_isBestCarLoopArray[i] != true)
                         {
@@ -911,7 +911,7 @@ public class LoopTimeViewModel : ViewModelBase, IObjectWithContext
                         // time for the loop. Both null counts as a match.
                         // For example, an overall best of 1:23.4 and a loop time of 1:23.4 set the
                         // flag; a loop time of 1:23.5 clears it.
-                        TimeSpan? val = GetLoopTime((TimeType)(151 + i));
+                        TimeSpan? val = GetLoopTime(TimeType.L1 + i);
                         if (_isBestOverallLoopArray[i] != (value[i] == val))
                         {
                             _isBestOverallLoopArray[i] = value[i] == val;
