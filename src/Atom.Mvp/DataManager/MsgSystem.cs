@@ -8,6 +8,6 @@ namespace Atom.Mvp.DataManager
         /// <summary>
         /// Asks the handler to write the persistent data managers.
         /// </summary>
-        public const string g = "WritePersistantDataManagers";
+        public const string WritePersistantDataManagers = "WritePersistantDataManagers";
     }
 }

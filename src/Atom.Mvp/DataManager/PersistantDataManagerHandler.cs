@@ -53,9 +53,9 @@ namespace Atom.Mvp.DataManager
             // Registering the group, the handler and the subscription together ties the
             // write-on-request path to the message: OnMvpMsgreceived queues it and
             // TryWritePersistantEntityManagers later processes it.
-            this.GroupMessageList.Add(MsgSystem.g);
-            this.ProcessActions.Add(MsgSystem.g, this.TryWritePersistantEntityManagers);
-            this.SubscribeMvpMsg(MsgSystem.g, MsgPriority.Normal);
+            this.GroupMessageList.Add(MsgSystem.WritePersistantDataManagers);
+            this.ProcessActions.Add(MsgSystem.WritePersistantDataManagers, this.TryWritePersistantEntityManagers);
+            this.SubscribeMvpMsg(MsgSystem.WritePersistantDataManagers, MsgPriority.Normal);
         }
         #region properties
 
@@ -102,7 +102,7 @@ namespace Atom.Mvp.DataManager
             try
             {
                 // Any other message is ignored; only this one leads to a write of data managers.
-                if (message == MsgSystem.g)
+                if (message == MsgSystem.WritePersistantDataManagers)
                 {
                     this.TryAddToMsQueue(new KeyValuePair<string, object>(message, args));
                 }
