@@ -134,7 +134,7 @@ public class DataManagerKml : DataManager<KmlData>
                 var maxIndex = Math.Max(startIndex, endIndex);
                 var isMinExact = (minIndex == startIndex && startGap < 1.0) || (minIndex == endIndex && endGap < 1.0);
                 var isMaxExact = (maxIndex == startIndex && startGap < 1.0) || (maxIndex == endIndex && endGap < 1.0);
-                list.Add(isMinExact ? Value.DataGps[minIndex] : IGetCoordonneeGpsFromIndex(minIndex == startIndex ? startDistance : endDistance, minIndex));
+                list.Add(isMinExact ? Value.DataGps[minIndex] : GetCoordonneeGpsFromIndex(minIndex == startIndex ? startDistance : endDistance, minIndex));
                 for (var j = minIndex + 1; j < maxIndex; j++)
                 {
                     if (j < Value.DataGps.Count)
@@ -145,7 +145,7 @@ public class DataManagerKml : DataManager<KmlData>
 
                 if (endDistance != 0.0 && minIndex != maxIndex)
                 {
-                    list.Add(isMaxExact ? Value.DataGps[maxIndex] : IGetCoordonneeGpsFromIndex(maxIndex == endIndex ? endDistance : startDistance, maxIndex));
+                    list.Add(isMaxExact ? Value.DataGps[maxIndex] : GetCoordonneeGpsFromIndex(maxIndex == endIndex ? endDistance : startDistance, maxIndex));
                 }
 
                 // With a single point, the next one is appended, wrapping to point 0 at the end of
@@ -191,13 +191,13 @@ public class DataManagerKml : DataManager<KmlData>
             {
                 // An index within 1.0 of the distance returns the stored point directly; otherwise
                 // the position is interpolated toward the previous point.
-                var (index, isEqual) = IGetIndexFromDistance(distance);
+                var (index, isEqual) = GetIndexFromDistance(distance);
                 if (isEqual)
                 {
                     return Value.DataGps[index];
                 }
 
-                return IGetCoordonneeGpsFromIndex(distance, index);
+                return GetCoordonneeGpsFromIndex(distance, index);
             }
             catch (Exception)
             {
@@ -320,7 +320,7 @@ public class DataManagerKml : DataManager<KmlData>
             lock (Lock)
             {
                 // Obtenir l'index le plus proche du point GPS
-                var nearestIndex = IGetIndexFromGps(gpsPoint, previousDistance);
+                var nearestIndex = GetIndexFromGps(gpsPoint, previousDistance);
                 var count = Count;
                 if (Value.DataGps.Count <= nearestIndex)
                     return double.NaN;
@@ -406,7 +406,7 @@ public class DataManagerKml : DataManager<KmlData>
         }
     }
 
-    private int IGetIndexFromGps(CoordonneeGps currentCoord, double previousDistance)
+    private int GetIndexFromGps(CoordonneeGps currentCoord, double previousDistance)
     {
         int i;
         var distance = 0.0;
@@ -441,7 +441,7 @@ public class DataManagerKml : DataManager<KmlData>
         return result;
     }
 
-    private (int index, bool isEqual) IGetIndexFromDistance(double distance)
+    private (int index, bool isEqual) GetIndexFromDistance(double distance)
     {
         var index = 0;
         var bestGap = double.MaxValue;
@@ -468,7 +468,7 @@ public class DataManagerKml : DataManager<KmlData>
         return (index: index, isEqual: bestGap <= 1.0);
     }
 
-    private CoordonneeGps IGetCoordonneeGpsFromIndex(double distance, int idx)
+    private CoordonneeGps GetCoordonneeGpsFromIndex(double distance, int idx)
     {
         // Index 0 uses the last point as its previous one, so the loop closes. Equal distances on
         // both sides divide by zero.
