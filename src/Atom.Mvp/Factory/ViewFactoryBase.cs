@@ -44,7 +44,7 @@ namespace Atom.Mvp.Factory
         /// <summary>
         /// Represents a Logger object for logging purposes.
         /// </summary>
-        Logger iLogger;
+        Logger _logger;
 
         #endregion
 
@@ -58,7 +58,7 @@ namespace Atom.Mvp.Factory
             // The kernel comes from a process-wide singleton, so every factory registers into and
             // resolves from the same container.
             _kernel = MvpKernel.GetInstance().Kernel;
-            iLogger = LogManager.GetCurrentClassLogger();
+            _logger = LogManager.GetCurrentClassLogger();
         }
 
         #endregion
@@ -69,7 +69,7 @@ namespace Atom.Mvp.Factory
         /// Gets or sets the logger for the class.
         /// </summary>
         /// <returns>The logger for the class.</returns>
-        public Logger Logger { get => iLogger is not null ? iLogger : LogManager.CreateNullLogger(); set => iLogger = value; }
+        public Logger Logger { get => _logger is not null ? _logger : LogManager.CreateNullLogger(); set => _logger = value; }
 
         #endregion
 
