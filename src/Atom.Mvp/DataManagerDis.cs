@@ -205,10 +205,9 @@ public class DataManagerDis : DataManager<DisData>
         {
             var ditances = Value.Ditances;
             int index;
-            // Despite the names, maxSpeed holds the smallest speed and minSpeed the largest, so
-            // speedRange is the largest minus the smallest.
-            double maxSpeed = ditances[0].Speed;
+            // speedRange is the largest speed minus the smallest.
             double minSpeed = ditances[0].Speed;
+            double maxSpeed = ditances[0].Speed;
             var realDistanceMax = Value.Ditances[0].DistanceReal;
             for (var i = 1; i < ditances.Count; i++)
             {
@@ -216,22 +215,22 @@ public class DataManagerDis : DataManager<DisData>
                 var delta = item.DistanceReal - ditances[i - 1].DistanceReal;
                 item.Speed = delta * 0.5 + ditances[i - 1].Speed * 0.5;
                 ditances[i] = item;
-                if (item.Speed > minSpeed) minSpeed = item.Speed;
-                if (item.Speed < maxSpeed) maxSpeed = item.Speed;
+                if (item.Speed > maxSpeed) maxSpeed = item.Speed;
+                if (item.Speed < minSpeed) minSpeed = item.Speed;
                 if (item.DistanceReal > realDistanceMax) realDistanceMax = item.DistanceReal;
             }
 
-            var speedRange = minSpeed - maxSpeed;
+            var speedRange = maxSpeed - minSpeed;
             // Point 0 keeps its stored speed, which is included in the min/max scan. If all
             // speeds are equal, speedRange is 0 and every normalized speed is 0.
             for (index = 0; index < ditances.Count; index++)
             {
-                var item2 = ditances[index];
-                var normalizedSpeed = speedRange > 0 ? (item2.Speed - maxSpeed) / speedRange : 0;
-                item2.Speed = normalizedSpeed;
-                item2.DistanceNormalized = item2.DistanceReal / realDistanceMax;
-                item2.DistanceMap = item2.DistanceNormalized * trackLenght;
-                ditances[index] = item2;
+                var item = ditances[index];
+                var normalizedSpeed = speedRange > 0 ? (item.Speed - minSpeed) / speedRange : 0;
+                item.Speed = normalizedSpeed;
+                item.DistanceNormalized = item.DistanceReal / realDistanceMax;
+                item.DistanceMap = item.DistanceNormalized * trackLenght;
+                ditances[index] = item;
             }
 
             SetValue(new DisData(ditances));
