@@ -86,10 +86,10 @@ namespace Atom.Mvp
         {
             // Cloning happens before taking the lock to keep the critical section short; a null
             // value throws here before anything changes.
-            T valueFromDispatcher = (T)value.Clone();
+            T clone = (T)value.Clone();
             lock (Lock)
             {
-                Value = valueFromDispatcher;
+                Value = clone;
             }
         }
 

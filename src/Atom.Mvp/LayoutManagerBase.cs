@@ -900,12 +900,12 @@ public abstract class LayoutManagerBase
     // starting at 0.
     if (string.IsNullOrEmpty(result) || layoutNameUsed.Contains(result))
     {
-      var num = 0;
-      result       = Strings.LayoutSetInGroups + num;
+      var number = 0;
+      result       = Strings.LayoutSetInGroups + number;
       while (layoutNameUsed.Contains(result))
       {
-        num++;
-        result = Strings.LayoutSetInGroups + num;
+        number++;
+        result = Strings.LayoutSetInGroups + number;
       }
     }
 

@@ -127,21 +127,21 @@ namespace Atom.Mvp
             }
         }
 
-        private void Send(string flag, SubscriberList workList, MsgPriority subscriberLevel, object args)
+        private void Send(string message, SubscriberList workList, MsgPriority subscriberLevel, object args)
         {
             if (workList != null && workList.ContainsKey(subscriberLevel) && workList[subscriberLevel] != null)
             {
-                List<IMvpMsgObject> workList2 = new List<IMvpMsgObject>();
+                List<IMvpMsgObject> snapshot = new List<IMvpMsgObject>();
                 // Handlers receive a snapshot of the list, so a handler can subscribe or
                 // unsubscribe while the message is being delivered without breaking this loop.
-                workList2.AddRange(workList[subscriberLevel].ToArray());
-                foreach (IMvpMsgObject presenter in workList2)
+                snapshot.AddRange(workList[subscriberLevel].ToArray());
+                foreach (IMvpMsgObject presenter in snapshot)
                 {
                     if (presenter != null)
                     {
                         // Delivery is synchronous on the calling thread; an exception from one
                         // handler stops delivery to the handlers after it.
-                        presenter.OnMvpMsgreceived(flag, args);
+                        presenter.OnMvpMsgreceived(message, args);
                     }
                 }
             }

@@ -149,10 +149,10 @@ namespace Atom.Mvp
                             // always creates a list.
                             continue;
                         }
-                        if (this.subscribersList.TryGetValue(action.Key, out Action<List<object>> key))
+                        if (this.subscribersList.TryGetValue(action.Key, out Action<List<object>> handler))
                         {
                             // Handlers run on the timer thread, not the UI thread.
-                            key(action.Value);
+                            handler(action.Value);
                         }
                     }
                 }
@@ -192,7 +192,7 @@ namespace Atom.Mvp
                 {
                     while (this.actionQueue.Count > 0)
                     {
-                        this.actionQueue.TryDequeue(out KeyValuePair<string, List<object>> actio);
+                        this.actionQueue.TryDequeue(out _);
                     }
                 }
             }

@@ -349,12 +349,12 @@ namespace Atom.Mvp.Factory
             // Finds the first free numeric suffix, e.g. with "Map[Said]0" and "Map[Said]1" taken
             // it picks 1→ indice 2, key "Map[Said]2".
             int indice = 0;
-            var randomKeyname = keyName + SuffixSeparator + indice;
+            var freeKeyName = keyName + SuffixSeparator + indice;
             // A key mapped to a null presenter counts as free.
-            while (_dictionaryOfPresenters.TryGetValue(randomKeyname, out IPresenter p) && p is not null)
+            while (_dictionaryOfPresenters.TryGetValue(freeKeyName, out IPresenter p) && p is not null)
             {
                 indice++;
-                randomKeyname = keyName + SuffixSeparator + indice;
+                freeKeyName = keyName + SuffixSeparator + indice;
             }
 
             // The suffix is passed on, and CreatePresenter rebuilds the same key from it; a
@@ -400,17 +400,17 @@ namespace Atom.Mvp.Factory
         public IView? GetExistingView(string keyName, string? suffix)
         {
             // Key building must match CreatePresenter, otherwise existing views are not found.
-            var chekName = keyName;
+            var checkName = keyName;
             if (!string.IsNullOrEmpty(suffix))
             {
-                chekName = keyName + SuffixSeparator + suffix;
+                checkName = keyName + SuffixSeparator + suffix;
             }
 
             IPresenter? presenter = null;
             try
             {
                 // Looks up only; unlike GetView this never creates a presenter.
-                if (_dictionaryOfPresenters.TryGetValue(chekName, out presenter) && presenter is not null)
+                if (_dictionaryOfPresenters.TryGetValue(checkName, out presenter) && presenter is not null)
                 {
                     return presenter.ViewInterface;
                 }
@@ -562,17 +562,17 @@ namespace Atom.Mvp.Factory
         /// <returns>A list of presenters with the specified key name.</returns>
         public IList<IPresenter> GetAllPresenter(string keyName)
         {
-            var maListName = new List<IPresenter>();
+            var result = new List<IPresenter>();
             foreach (var key in _dictionaryOfPresenters.Keys)
             {
                 // Matches "Map" and its suffixed copies such as "Map[Said]0", not "MapEditor".
                 if ((key == keyName || key.StartsWith(keyName + SuffixSeparator, StringComparison.Ordinal)) && _dictionaryOfPresenters.TryGetValue(key, out IPresenter p))
                 {
-                    maListName.Add(p);
+                    result.Add(p);
                 }
             }
 
-            return maListName;
+            return result;
         }
 
         /// <summary>
@@ -581,14 +581,14 @@ namespace Atom.Mvp.Factory
         /// <returns>A list of all the presenters.</returns>
         public IList<IPresenter> GetAllPresenter()
         {
-            var maListName = new List<IPresenter>();
+            var result = new List<IPresenter>();
             var presenters = _dictionaryOfPresenters.Values;
             foreach (var p in presenters)
             {
-                maListName.Add(p);
+                result.Add(p);
             }
 
-            return maListName;
+            return result;
         }
 
         /// <summary>
