@@ -60,8 +60,7 @@ namespace Atom.Mvp
         {
             // Clone rebuilds from the coordinates, recomputing distances and track length rather
             // than copying them.
-            var value = new KmlData(_dataGps);
-            return value;
+            return new KmlData(_dataGps);
         }
 
         private void ComputeDistances()

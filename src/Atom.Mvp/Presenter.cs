@@ -486,11 +486,11 @@ namespace Atom.Mvp
                     UnsubscribeForAllMvpMsg();
                     if (View != null)
                     {
-                        IView _view = View as IView;
+                        IView view = View;
                         // The field is cleared before the release, so View is null from then on.
                         _viewInterface = null;
 
-                        Kernel.ReleaseComponent(_view);
+                        Kernel.ReleaseComponent(view);
                     }                    
                 }
             }

@@ -94,8 +94,7 @@ namespace Atom.Mvp
         public Exception GetNoEditableException()
         {
             // Callers throw this exception themselves; it is only returned here.
-            Exception ex = new Exception("Objet en lecture seul ne peux etre modifie");
-            return ex;
+            return new Exception("Objet en lecture seul ne peux etre modifie");
         }
     }
 }
