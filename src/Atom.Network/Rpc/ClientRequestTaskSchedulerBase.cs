@@ -123,7 +123,7 @@ namespace Atom.Network.Rpc
             // timer as it is.
             if (_internalTimer != null && _internalTimer.Interval != value)
             {
-                _internalTimer.Interval = (double)value;
+                _internalTimer.Interval = value;
             }
         }
 
