@@ -123,11 +123,11 @@ namespace Atom.Network.Grpc.Server
                         // Only successful results are deserialized; failures and malformed
                         // payloads are skipped silently so one bad message does not end the
                         // stream.
-                        var wcfMsgRes = responseMessage.GetStreamingMessageResult();
+                        var streamingResult = responseMessage.GetStreamingMessageResult();
 
-                        if (wcfMsgRes.IsSuccess)
+                        if (streamingResult.IsSuccess)
                         {
-                            IMessage msg = wcfMsgRes.Value.ToMessage();
+                            IMessage msg = streamingResult.Value.ToMessage();
 
                             if (msg != null)
                             {

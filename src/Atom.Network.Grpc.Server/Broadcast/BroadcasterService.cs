@@ -310,7 +310,7 @@ namespace Atom.Network.Grpc.Server.Broadcast
         {
             try
             {
-                // Messages with UpToDownOnly propagation are never queued, and neither are
+                // Messages with PropagationType.None are never queued, and neither are
                 // messages with no payload. After Dispose, writes are refused.
                 if (msg.IsValid && msg.Message.Propagation != PropagationType.None)
                 {
