@@ -45,7 +45,7 @@ namespace Atom.Mvp.WebApi.Attributes
             if (!actionContext.ModelState.IsValid)
             {
                 // ToString on ModelState gives its type name, not the individual errors.
-                throw new HttpResponseException(400, actionContext.ModelState.ToString());
+                throw new HttpResponseException(StatusCodes.Status400BadRequest, actionContext.ModelState.ToString());
             }
         }
     }

@@ -52,7 +52,7 @@ namespace Atom.Mvp.WebApi.RateLimits
             // forward.
             if (clientCounter != null && (DateTime.UtcNow < clientCounter.LastCallTimeUtc.AddSeconds(decorator.TimeWindow) && clientCounter.Counter == decorator.MaxRequests))
             {
-                context.Response.StatusCode = 429;
+                context.Response.StatusCode = StatusCodes.Status429TooManyRequests;
                 return;
             }
 
