@@ -26,7 +26,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpGet]
         [Microsoft.AspNetCore.Mvc.Route("cars")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("STARTER")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
         public LorroRix.Client.WebApi.Model.Car[] GetCars()
         {
             // A null result from the service means no cars, and the caller gets an empty array
@@ -81,7 +81,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpGet]
         [Microsoft.AspNetCore.Mvc.Route("car/CarNumber/{carNumber}")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("STANDARD")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.Car))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.Car))]
         public LorroRix.Client.WebApi.Model.Car GetCarByCarNumber([System.ComponentModel.DataAnnotations.Required] string carNumber)
         {
             // Car numbers are strings and are matched only within the current event, so the same
@@ -113,7 +113,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [Microsoft.AspNetCore.Mvc.Route("CreateCars")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("ADVANCED")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
         public LorroRix.Client.WebApi.Model.Car[] CreateCars([Microsoft.AspNetCore.Mvc.FromBody][System.ComponentModel.DataAnnotations.Required] System.Collections.Generic.IEnumerable<LorroRix.Client.WebApi.Model.Car> cars)
         {
             // Writes are accepted only from a local call made at the WebApi user level; either
@@ -166,7 +166,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPut]
         [Microsoft.AspNetCore.Mvc.Route("UpdateCars")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("ADVANCED")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.Car[]))]
         public LorroRix.Client.WebApi.Model.Car[] UpdateCars([Microsoft.AspNetCore.Mvc.FromBody][System.ComponentModel.DataAnnotations.Required] System.Collections.Generic.IEnumerable<LorroRix.Client.WebApi.Model.Car> cars)
         {
             if (!IsLocalCall() || Mdl.CurrentUserLevelPriority != Atom.Mvp.MvpUserLevel.Admin)
@@ -209,7 +209,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [Microsoft.AspNetCore.Mvc.Route("DrivingTimes/Driver/{driverId}")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("STANDARD")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.DrivingTime[]))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.DrivingTime[]))]
         public LorroRix.Client.WebApi.Model.DrivingTime[] GetDrivingTimeByDriverId([System.ComponentModel.DataAnnotations.Required] long driverId)
         {
             // Get Driver
@@ -238,7 +238,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [Microsoft.AspNetCore.Mvc.Route("DrivingTimes/Car/{carId}")]
         [Atom.Mvp.WebApi.CustomAttributes.LicenseLevel("STANDARD")]
-        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(200, Type = typeof(LorroRix.Client.WebApi.Model.DrivingTime[]))]
+        [Swashbuckle.AspNetCore.Annotations.SwaggerResponse(StatusCodes.Status200OK, Type = typeof(LorroRix.Client.WebApi.Model.DrivingTime[]))]
         public LorroRix.Client.WebApi.Model.DrivingTime[] GetDrivingTimeByCarId([System.ComponentModel.DataAnnotations.Required] long carId)
         {
             System.Collections.Generic.List<LorroRix.Client.WebApi.Model.DrivingTime> drivingTimes = new System.Collections.Generic.List<LorroRix.Client.WebApi.Model.DrivingTime>();

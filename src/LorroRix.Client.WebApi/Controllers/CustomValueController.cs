@@ -96,7 +96,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/Event")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesEvent()
     {
@@ -136,7 +136,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/Car/{carId}")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesCar(long carId)
     {
@@ -177,7 +177,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/Session")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesSession()
     {
@@ -214,7 +214,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/CarSession/{carId}")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesCarSession([Required] long carId)
     {
@@ -256,7 +256,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/Car/{carId}/Lap/{lapNumber}")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesLap([Required] long carId,
                                                                                     [Required] int lapNumber)
@@ -305,7 +305,7 @@ namespace LorroRix.Client.WebApi.Controllers
     [HttpGet]
     [Route("CustomValues/Car/{carId}/Laps")]
     [LicenseLevel(nameof(ApiLicenseLevel.ADVANCED))]
-    [SwaggerResponse(200,
+    [SwaggerResponse(StatusCodes.Status200OK,
                    Type = typeof(IEnumerable<LorroRix.Client.WebApi.Model.CustomValue>))]
     public IEnumerable<LorroRix.Client.WebApi.Model.CustomValue> GetCustomValuesLap([Required] long carId)
     {

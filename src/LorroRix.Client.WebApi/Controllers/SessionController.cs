@@ -37,7 +37,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpGet]
         [Route("Session")]
         [LicenseLevel("STARTER")]
-        [SwaggerResponse(200, null, typeof(Session))]
+        [SwaggerResponse(StatusCodes.Status200OK, null, typeof(Session))]
         public Session GetSession()
         {
             // Returns null when no session matches the currently selected session id.
@@ -66,7 +66,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpGet]
         [Route("SessionId")]
         [LicenseLevel("STARTER")]
-        [SwaggerResponse(200, null, typeof(long))]
+        [SwaggerResponse(StatusCodes.Status200OK, null, typeof(long))]
         public long GetSessionId()
         {
             var source = Mdl.SrvEventSession.SessionMng.GetValue(Mdl.SrvContextSelector.CurrentSessionId);
@@ -82,7 +82,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpPut]
         [Route("UpdateSession")]
         [LicenseLevel("ADVANCED")]
-        [SwaggerResponse(200, null, typeof(Session))]
+        [SwaggerResponse(StatusCodes.Status200OK, null, typeof(Session))]
         public Session UpdateSession([Required] Session session)
         {
             // Rejects the call unless it comes from the local machine and the current user level
@@ -132,7 +132,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [Route("session/{sessionId}/sendraceitem")]
         [LicenseLevel("STARTER")]
         [SwaggerResponse(204)]
-        [ProducesResponseType(404, Type = typeof(object))]
+        [ProducesResponseType(StatusCodes.Status404NotFound, Type = typeof(object))]
         public IActionResult SendRaceItem([Required] long sessionId, [Required, FromBody] RaceItem raceItem)
         {
             // Looks the session up by id among all sessions, not only the current one. Sends 404

@@ -27,7 +27,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpGet]
         [Route("stints")]
         [LicenseLevel("STANDARD")]
-        [SwaggerResponse(200, null, typeof(Stint[]))]
+        [SwaggerResponse(StatusCodes.Status200OK, null, typeof(Stint[]))]
         public Stint[] GetStints()
         {
             var carIds = Mdl.CalculByCarResultManager.GetCarIds();
@@ -66,7 +66,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpGet]
         [Route("stints/Car/{carId}")]
         [LicenseLevel("STANDARD")]
-        [SwaggerResponse(200, null, typeof(Stint[]))]
+        [SwaggerResponse(StatusCodes.Status200OK, null, typeof(Stint[]))]
         public Stint[] GetStints([Required] long carId)
         {
             List<Stint> result = new();
