@@ -58,8 +58,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [NonAction]
         public ISeCustomField CreateObject()
         {
-            var field = new LorroRix.Client.WebApi.Model.CustomField();
-            return field;
+            return new LorroRix.Client.WebApi.Model.CustomField();
         }
 
         #endregion ISeCustomFieldsProxy implementation
@@ -107,10 +106,10 @@ namespace LorroRix.Client.WebApi.Controllers
 
             // A non-empty string is treated as an error message and returned as 400; null or empty
             // means the set was accepted.
-            var tmp = Mdl.SrvCustomFieldValue.AskSetCustomFields(cfList, true);
-            if (!string.IsNullOrEmpty(tmp))
+            var error = Mdl.SrvCustomFieldValue.AskSetCustomFields(cfList, true);
+            if (!string.IsNullOrEmpty(error))
             {
-                throw CreateHttpResponseException(HttpStatusCode.BadRequest, tmp);
+                throw CreateHttpResponseException(HttpStatusCode.BadRequest, error);
             }
 
             // The response is re-read from the service, so it reflects stored fields including

@@ -164,10 +164,10 @@ namespace LorroRix.Client.WebApi.Controllers
 
             // A non-empty string from the service is treated as an error message and returned as
             // 400.
-            var retS = Mdl.SrvCustomView.AskSetViews(objs, false);
+            var error = Mdl.SrvCustomView.AskSetViews(objs, false);
 
-            if (!string.IsNullOrEmpty(retS))
-                throw CreateHttpResponseException(HttpStatusCode.BadRequest, retS);
+            if (!string.IsNullOrEmpty(error))
+                throw CreateHttpResponseException(HttpStatusCode.BadRequest, error);
 
             // The response holds every view of the current event after saving, not only the ones
             // just posted.
