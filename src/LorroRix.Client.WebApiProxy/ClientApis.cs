@@ -1,7 +1,7 @@
 using LorroRix.Client.WebApiProxy.Client;
 using Newtonsoft.Json;
 
-// The accessors of the client's Web API (010, routes lorrorix/v1.0/...) that the Excel add-in calls,
+// The accessors of the client's Web API (routes lorrorix/v1.0/...) that the Excel add-in calls,
 // one per controller, their methods named after the operation ids the API declares (Controller_Action).
 namespace LorroRix.Client.WebApiProxy
 {
