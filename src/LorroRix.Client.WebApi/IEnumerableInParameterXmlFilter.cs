@@ -20,13 +20,13 @@ public class IEnumerableInParameterXmlFilter : ISchemaFilter
             // Strings, value types and schemas that already have Xml settings are left unchanged.
             if (schema.Xml == null && subType.IsClass && !subType.Name.Equals("string", StringComparison.InvariantCultureIgnoreCase))
             {
-                var oapischema = schema as OpenApiSchema;
+                var openApiSchema = schema as OpenApiSchema;
 
                 // Schemas that are not concrete OpenApiSchema instances are skipped.
-                if (oapischema is not null)
+                if (openApiSchema is not null)
                 {
 #pragma warning disable CS8601 // Possible null reference assignment.
-                    oapischema.Xml = new OpenApiXml()
+                    openApiSchema.Xml = new OpenApiXml()
                     {
                         Name = type.GenericTypeArguments[0].Name,
                         Wrapped = true

@@ -93,10 +93,10 @@ public class StartupWebApi : WebApiStartupBase
     {
         var xmlFolderPath = AppDomain.CurrentDomain.BaseDirectory;
         var xmlFileName = Assembly.GetExecutingAssembly().GetName().Name + ".XML";
-        var d = XElement.Load(Path.Combine(xmlFolderPath, xmlFileName));
+        var documentation = XElement.Load(Path.Combine(xmlFolderPath, xmlFileName));
 
         // Add constant documentations in doc: 'inheritdoc'
-        foreach (var response in d.XPathSelectElements("/members/member/response[inheritdoc[@cref]]"))
+        foreach (var response in documentation.XPathSelectElements("/members/member/response[inheritdoc[@cref]]"))
         {
             var marker = response.Element("inheritdoc");
             var fieldReference = marker.Attribute("cref").Value;
@@ -108,6 +108,6 @@ public class StartupWebApi : WebApiStartupBase
             marker.Parent.ReplaceNodes(typeof(ControllerBase).GetField(fieldName).GetRawConstantValue());
         }
 
-        return d;
+        return documentation;
     }
 }
