@@ -14,11 +14,10 @@ namespace Atom.LibRecord.Utils
         public static IEnumerable<ReadOnlySequence<byte>> SplitPackets(ReadOnlySequence<byte> buffer)
         {
             ReadOnlySequence<byte> remaining = buffer;
-            // Uses literal 188 while slicing uses PacketSize; both must agree.
-            while (remaining.Length >= 188)
+            while (remaining.Length >= PacketSize)
             {
                 yield return remaining.Slice(0, PacketSize);
-                remaining = remaining.Slice(188);
+                remaining = remaining.Slice(PacketSize);
             }
         }
 

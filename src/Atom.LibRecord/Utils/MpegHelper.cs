@@ -85,7 +85,7 @@ namespace Atom.LibRecord.Utils
       while (data.Length >= PacketSize)
       {
         yield return data.Slice(0, PacketSize);
-        data = data.Slice(188);
+        data = data.Slice(PacketSize);
       }
     }
 
