@@ -376,7 +376,7 @@ namespace Atom.LibRecord
                 // Maps wall-clock time to the file's PCR clock: ticks are 100 ns, so dividing by
                 // 10 gives microseconds. Example: 2.5 s after file Begin adds 25,000,000 ticks /
                 // 10 = 2,500,000 µs to BeginPcrMicroSec.
-                var firstFileOffset = firstFile.BeginPcrMicroSec + (beginTime!.Value - firstFile.Begin).Ticks / 10;
+                var firstFileOffset = firstFile.BeginPcrMicroSec + (beginTime!.Value - firstFile.Begin).Ticks / DateTimeExtensions.TicksPerMicrosecond;
                 var beginFileOffset = await MpegHelper.FindOffsetOfPcrMicrosecondAsync(beginInputStream, firstFileOffset, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
                 // Only the start moves; the end stays at the full file size here and is cut by the end
                 // step when this is also the last file.
@@ -389,7 +389,7 @@ namespace Atom.LibRecord
                 using var endInputStream = sequenceSlice.OpenFile(lastFile);
                 // Same mapping for the end bound; the offset found becomes the byte length kept
                 // from the last file.
-                var lastFileOffset = lastFile.BeginPcrMicroSec + (endTime!.Value - lastFile.Begin).Ticks / 10;
+                var lastFileOffset = lastFile.BeginPcrMicroSec + (endTime!.Value - lastFile.Begin).Ticks / DateTimeExtensions.TicksPerMicrosecond;
                 var endFileOffset = await MpegHelper.FindOffsetOfPcrMicrosecondAsync(endInputStream, lastFileOffset, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
                 var lastIndex = perFileTrimOffsets.Count - 1;
                 // Keeps Beginning from the first-file trim, so when the slice holds a single file

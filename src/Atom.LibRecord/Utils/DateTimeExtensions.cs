@@ -13,7 +13,7 @@ namespace Atom.LibRecord.Utils
     /// </summary>
     public static DateTime AddPcrRollovers(this DateTime date, int rolloverCount)
     {
-      return date.AddMicroseconds(95443717688L * rolloverCount);
+      return date.AddMicroseconds(MpegHelper.PcrRolloverIntervalMicroseconds * rolloverCount);
     }
 
     public static DateTime AddMicroseconds(this DateTime date, long microseconds)
