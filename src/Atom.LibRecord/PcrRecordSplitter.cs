@@ -136,7 +136,7 @@ internal sealed partial class PcrRecordSplitter
                     // Only whole packets are consumed. A trailing partial packet stays in the
                     // pipe, and marking the whole buffer examined makes the next ReadAsync wait
                     // for more data instead of returning the same bytes.
-                    reader.AdvanceTo(buffer.GetPosition((long)(written * PacketSize)), buffer.End);
+                    reader.AdvanceTo(buffer.GetPosition(written * PacketSize), buffer.End);
                     if (result.IsCompleted)
                     {
                         logger.LogTrace(ResourceStrings.Get(2145563480));
@@ -219,7 +219,7 @@ internal sealed partial class PcrRecordSplitter
             }
             // Stops at the first PCR packet without consuming it, so that packet is read again in
             // the copy loop and becomes the first packet of the first file.
-            reader.AdvanceTo(result.Buffer.GetPosition((long)(skipped * PacketSize)));
+            reader.AdvanceTo(result.Buffer.GetPosition(skipped * PacketSize));
             if (result.IsCompleted && !found)
             {
                 // Reaching the end of the stream without a PCR raises this, so the session is never started.
