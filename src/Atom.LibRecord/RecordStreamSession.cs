@@ -560,8 +560,7 @@ internal sealed partial class RecordStreamSession : IDisposable
         await _readWriteSemaphore.WaitAsync().ConfigureAwait(false);
         try
         {
-            var entity = _storeItem?.Stream ?? throw new InvalidOperationException("Stream configuration not found.");
-            return entity;
+            return _storeItem?.Stream ?? throw new InvalidOperationException("Stream configuration not found.");
         }
         finally { _readWriteSemaphore.Release(); }
     }

@@ -24,9 +24,7 @@ namespace Atom.LibRecord.RecordReader
         public IRecordReader Create(StreamEntity stream)
         {
             var logger = _loggerFactory.CreateLogger<ProcessPipeReader>();
-            var processRecordReader 
-                = new ProcessPipeReader(stream, _vlcExecutablePath, logger);
-            return processRecordReader;
+            return new ProcessPipeReader(stream, _vlcExecutablePath, logger);
         }
     }
 }
