@@ -356,7 +356,7 @@ internal sealed partial class RecordStreamSession : IDisposable
             var rollovers = sequence.RolloverFiles.Count(x => x <= fileIndex);
             var referenceTime = sequence.FirstPcrReference.AddPcrRollovers(rollovers);
 
-            var currArr = sequence.Files[seqIndex];
+            var currentFile = sequence.Files[seqIndex];
             // The last file ends at the sequence's final PCR; any other file ends where the next
             // one begins. The ! is only reached when the sequence is not recording.
             var nextFirstPcr = isLast ? sequence.LastPcrMicroSec!.Value : sequence.Files[seqIndex + 1].FirstPcrMicroSec;
@@ -364,7 +364,7 @@ internal sealed partial class RecordStreamSession : IDisposable
             var readLock = new RecordLock(
                 requestId,
                 null,
-                referenceTime.AddMicroseconds(currArr.FirstPcrMicroSec),
+                referenceTime.AddMicroseconds(currentFile.FirstPcrMicroSec),
                 referenceTime.AddMicroseconds(nextFirstPcr),
                 _timeProvider.GetUtcNow().AddHours(1.0),
                 UnlockHandler);

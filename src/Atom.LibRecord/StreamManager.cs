@@ -338,17 +338,17 @@ namespace Atom.LibRecord
                         sourceStream.Seek(getSequenceOffsetsTrimResult[item].Beginning, SeekOrigin.Begin);
                     }
 
-                    var bytesToRead = 0L;
+                    var bytesCopied = 0L;
 
                     // Loops until Length bytes are copied; a zero-byte read before that point
                     // would keep this loop from ending.
-                    while (bytesToRead < getSequenceOffsetsTrimResult[item].Length)
+                    while (bytesCopied < getSequenceOffsetsTrimResult[item].Length)
                     {
                         // Caps each read at the bytes still owed so the trimmed end is not
                         // overrun; the cast is safe because the value never exceeds the 81920-byte
                         // buffer.
-                        var read = await sourceStream.ReadAsync(buffer, 0, (int)Math.Min(buffer.Length, getSequenceOffsetsTrimResult[item].Length - bytesToRead), cancellationToken);
-                        bytesToRead += read;
+                        var read = await sourceStream.ReadAsync(buffer, 0, (int)Math.Min(buffer.Length, getSequenceOffsetsTrimResult[item].Length - bytesCopied), cancellationToken);
+                        bytesCopied += read;
                         await outputStream.WriteAsync(buffer, 0, read, cancellationToken);
                     }
 

@@ -8,7 +8,7 @@ namespace Atom.LibRecord.Time
     /// Starts at construction time and only changes through SetUtcNow, so tests get a fixed,
     /// repeatable clock.
     /// </summary>
-    private DateTime tx = DateTime.UtcNow;
+    private DateTime _utcNow = DateTime.UtcNow;
 
     public TestingTimeProvider()
     {
@@ -16,12 +16,12 @@ namespace Atom.LibRecord.Time
 
     public DateTime GetUtcNow()
     {
-      return tx;
+      return _utcNow;
     }
 
     public void SetUtcNow(DateTime value)
     {
-      tx = value;
+      _utcNow = value;
     }
   }
 }
