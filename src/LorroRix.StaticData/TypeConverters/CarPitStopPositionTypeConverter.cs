@@ -31,8 +31,7 @@ namespace LorroRix.StaticData.TypeConverters
             // If the instance is not a provider, or it returns null, values is null and the
             // collection is built from null.
             CarPitStopPosition[]? values = (context.Instance as IValuesProviderForTypeConverter<CarPitStopPosition>)?.GetValues()?.ToArray();
-            var collection = new StandardValuesCollection(values);
-            return collection;
+            return new StandardValuesCollection(values);
         }
     }
 }

@@ -31,8 +31,7 @@ namespace LorroRix.StaticData.TypeConverters
         {
             // Null values come through when the instance is not a provider or returns null.
             DurationType[]? values = (context.Instance as IValuesProviderForTypeConverter<DurationType>)?.GetValues()?.ToArray();
-            var collection = new StandardValuesCollection(values);
-            return collection;
+            return new StandardValuesCollection(values);
         }
 
         public override bool CanConvertTo(ITypeDescriptorContext? context, Type? destinationType)

@@ -27,8 +27,7 @@ namespace LorroRix.StaticData.TypeConverters
         {
             // Values are null when the instance does not implement the provider interface.
             TrackSectionType[]? values = (context.Instance as IValuesProviderForTypeConverter<TrackSectionType>)?.GetValues()?.ToArray();
-            var collection = new StandardValuesCollection(values);
-            return collection;
+            return new StandardValuesCollection(values);
         }
     }
 }
