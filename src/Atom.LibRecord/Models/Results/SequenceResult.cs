@@ -8,7 +8,7 @@ namespace Atom.LibRecord.Models.Results
     public class SequenceResult
     {
         private Guid _id;
-        private DateTime _first;
+        private DateTime _firstDateTime;
         private DateTime? _lastDateTime;
 
         public Guid Id
@@ -19,8 +19,8 @@ namespace Atom.LibRecord.Models.Results
 
         public DateTime FirstDateTime
         {
-            get => _first;
-            set => _first = value;
+            get => _firstDateTime;
+            set => _firstDateTime = value;
         }
 
         public DateTime? LastDateTime
