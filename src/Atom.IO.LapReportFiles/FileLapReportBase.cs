@@ -949,7 +949,7 @@ namespace Atom.IO.LapReportFiles
                 return Result.Fail("Unable to check the lap number consistency.");
             }
 
-            var currentLap = double.NaN;
+            var previousLap = double.NaN;
             var toRemoveData = new List<int>();
             // The loop starts at 1 because data[0] is the header, while data[1] may still be the
             // suffix header row. That row is skipped because its lap cell is not a double.
@@ -961,7 +961,7 @@ namespace Atom.IO.LapReportFiles
                     continue;
                 }
                 // read current lap number
-                var currentLine = (double)lineData[lapIndex];
+                var currentLap = (double)lineData[lapIndex];
                 
                 // read next lap number
                 var nextLap = double.NaN;
@@ -975,11 +975,11 @@ namespace Atom.IO.LapReportFiles
                 }
 
                 // validate the previous one if previous line as lap number
-                if (!double.IsNaN(currentLap))
-                    CheckLap(ref lineData, currentLine, currentLap, nextLap, ref toRemoveData, i, lapIndex);
+                if (!double.IsNaN(previousLap))
+                    CheckLap(ref lineData, currentLap, previousLap, nextLap, ref toRemoveData, i, lapIndex);
 
                 // memorize last line's lap number
-                currentLap = (double)lineData[lapIndex];
+                previousLap = (double)lineData[lapIndex];
             }
 
             // remove lines pointed as wrong
