@@ -303,13 +303,12 @@ namespace Atom.IO.LapReportFiles
                 reportMessages.Add(LastReadErrorMsg.Clone() as string);
             }
 
-            var readResult = new LapReportReadResult
+            return new LapReportReadResult
             {
                 Data = data,
                 ReportMessages = reportMessages,
                 ErrorChannelHeaderDetected = errorChannelHeaderDetected
             };
-            return readResult;
         }
 
         /// <summary>
