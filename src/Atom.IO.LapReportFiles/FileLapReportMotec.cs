@@ -92,7 +92,7 @@ namespace Atom.IO.LapReportFiles
 			// Rewrites quoted cells so that embedded commas no longer split the line; quotes
 			// themselves are dropped.
 			var sb = new StringBuilder();
-			var temtStr = new StringBuilder();
+			var cellText = new StringBuilder();
 			bool delim = false;
 
 			foreach (var c in line)
@@ -109,17 +109,17 @@ namespace Atom.IO.LapReportFiles
 
 						var digitCount = 0;
 
-						for (int i = 0; i < temtStr.Length; i++)
+						for (int i = 0; i < cellText.Length; i++)
 						{
 							// Any character other than digits, comma, dot, minus or space means
 							// the cell is text, and its commas become spaces.
-							if (!char.IsDigit(temtStr[i]) && (temtStr[i] != ',') && (temtStr[i] != '.') && (temtStr[i] != '-') && (temtStr[i] != ' '))
+							if (!char.IsDigit(cellText[i]) && (cellText[i] != ',') && (cellText[i] != '.') && (cellText[i] != '-') && (cellText[i] != ' '))
 							{
 								digitCount = 0;
 								break;
 							}
 
-							if (temtStr[i] == ',')
+							if (cellText[i] == ',')
 							{
 								digitCount++;
 							}
@@ -127,22 +127,22 @@ namespace Atom.IO.LapReportFiles
 
 						// A single comma is read as a decimal separator ("1,5" becomes "1.5");
 						// several commas are treated as thousands separators and become spaces.
-						temtStr.Replace(',', digitCount == 1 ? '.' : ' ');
+						cellText.Replace(',', digitCount == 1 ? '.' : ' ');
 					}
 				}
 				else if ((c is ',') && !delim)
 				{
-					sb.Append(temtStr);
+					sb.Append(cellText);
 					sb.Append(c);
-					temtStr.Clear();
+					cellText.Clear();
 				}
 				else
 				{
-					temtStr.Append(c);
+					cellText.Append(c);
 				}
 			}
 
-			sb.Append(temtStr);
+			sb.Append(cellText);
 
 			return sb.ToString();
 		}
@@ -204,12 +204,12 @@ namespace Atom.IO.LapReportFiles
 		
 		protected override void PostProcessData(ref List<object[]> data)
 		{
-			string lastLapIndex = string.Empty;
+			string lastRunKey = string.Empty;
 
 			int lapCount = 0;
 			int runCount = 0;
 			int currentRunlapCount = 0;
-			int lapInRunColumn = -1;
+			int sessionTimeOfDayColumn = -1;
 
 			for (int i = 0; i < data.Count; i++)
 			{
@@ -217,11 +217,9 @@ namespace Atom.IO.LapReportFiles
 				{
 					for (int c = 0; c < data[0].Length; c++)
 					{
-						// Despite the variable name, this finds the session time of day column in
-						// seconds.
 						if (string.Equals(SessionTimeOfDay, data[0][c] as string, StringComparison.InvariantCultureIgnoreCase))
 						{
-							lapInRunColumn = c;
+							sessionTimeOfDayColumn = c;
 							break;
 						}
 					}
@@ -238,11 +236,11 @@ namespace Atom.IO.LapReportFiles
 
 				// A new run starts whenever event, session or run name changes from the previous
 				// row; the names are then replaced by the running count.
-				string currentLapIndex = (lapLine[_columnOffset] as string ?? string.Empty) + (lapLine[_columnOffset + 1] as string ?? string.Empty) + (lapLine[_columnOffset + 2] as string ?? string.Empty);
+				string currentRunKey = (lapLine[_columnOffset] as string ?? string.Empty) + (lapLine[_columnOffset + 1] as string ?? string.Empty) + (lapLine[_columnOffset + 2] as string ?? string.Empty);
 
-				if (lastLapIndex != currentLapIndex)
+				if (lastRunKey != currentRunKey)
 				{
-					lastLapIndex = currentLapIndex;
+					lastRunKey = currentRunKey;
 					runCount++;
 				}
 
@@ -277,15 +275,15 @@ namespace Atom.IO.LapReportFiles
 					}
 				}
 
-				if (lapInRunColumn >= 0)
+				if (sessionTimeOfDayColumn >= 0)
 				{
 					try
 					{
-						var lapInRunValue = Convert.ToDouble(lapLine[lapInRunColumn]);
+						var sessionTimeOfDayValue = Convert.ToDouble(lapLine[sessionTimeOfDayColumn]);
 
 						// Seconds divided by 86400 give a fraction of a day, e.g. 43200 s gives
 						// 0.5; rows that cannot be converted are left empty.
-						lapLine[lapLine.Length - 1] = lapInRunValue / 86400;
+						lapLine[lapLine.Length - 1] = sessionTimeOfDayValue / 86400;
 					}
 					catch
 					{
