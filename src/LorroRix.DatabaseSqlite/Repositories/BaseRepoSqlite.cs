@@ -78,13 +78,13 @@ namespace LorroRix.DatabaseSqlite.Repositories
             if (entity is null)
                 return null;
 
-            TDB driverDB = new TDB();
+            TDB converter = new TDB();
             TDB? dbEntity = null;
             bool isInsert = false;
 
             // The lookup uses the converted row, because SqlExist and MemoryCacheKey live on the
             // DB type.
-            dbEntity = driverDB.ConvertToDb(entity);
+            dbEntity = converter.ConvertToDb(entity);
             TDB? queryDb = null;
 
             // The lookup runs before the write lock is taken. With a cache, a miss falls through
@@ -189,9 +189,9 @@ namespace LorroRix.DatabaseSqlite.Repositories
             if (entities.IsNullOrEmpty())
                 return null;
 
-            List<T> resultCarsList = new List<T>() ;
+            List<T> resultList = new List<T>() ;
             List<TDB?> dbEntityList = new List<TDB?>();
-            TDB driverDB = new TDB();
+            TDB converter = new TDB();
             try
             {
                 System.Diagnostics.Debug.Assert(SyncLock.RecursiveReadCount == 0, "Sync de write lock");
@@ -204,7 +204,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
                     TDB? dbEntity = null;
                     bool isInsert = false;
 
-                    dbEntity = driverDB.ConvertToDb(entity);
+                    dbEntity = converter.ConvertToDb(entity);
                     TDB? queryDb = null;
 
                     if (cacheManager != null)
@@ -235,27 +235,27 @@ namespace LorroRix.DatabaseSqlite.Repositories
                     {
                         if (Db.Insert(dbEntity) <= 0)
                         {
-                            resultCarsList = null;
+                            resultList = null;
                             dbEntityList = null;
                             break;
                         }
 
                         entity.Key = dbEntity.Key;
-                        resultCarsList.Add(entity);
+                        resultList.Add(entity);
                         dbEntityList.Add(dbEntity);
                     }
                     else
                     {
                         if (Db.Update(dbEntity) <= 0)
                         {
-                            resultCarsList = null;
+                            resultList = null;
                             dbEntityList = null;
                             break;
                         }
 
                         // An update returns a model rebuilt from the DB row, so user fields
                         // preserved above show up in the result.
-                        resultCarsList.Add(dbEntity.ConvertToModel());
+                        resultList.Add(dbEntity.ConvertToModel());
                         dbEntityList.Add(dbEntity);
                     }
                 }
@@ -263,7 +263,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             }
             catch (Exception)
             {
-                resultCarsList = null;
+                resultList = null;
                 dbEntityList = null;
 
                 throw;
@@ -272,7 +272,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
             {
                 if (useTransaction)
                 {
-                    if (resultCarsList == null)
+                    if (resultList == null)
                         Db.Rollback();
                     else
                         Db.Commit();
@@ -288,7 +288,7 @@ namespace LorroRix.DatabaseSqlite.Repositories
                     cacheManager.Set(ed.MemoryCacheKey, ed);
             }
 
-            return resultCarsList;
+            return resultList;
         }
 
         /// <summary>
