@@ -68,7 +68,7 @@ namespace LorroRix.DatabaseSqlite.Model
         {
             if (ev == null) return null!;
 
-            ObjectData.Event result = new ObjectData.Event
+            return new ObjectData.Event
             {
                 Id = ev.Id,
                 DateEvent = ev.DateEvent,
@@ -77,7 +77,6 @@ namespace LorroRix.DatabaseSqlite.Model
                 VideoStreams = new System.Collections.ObjectModel.ObservableCollection<VideoStream>(ObjectData.Event.DeSerializeVideoStreamsToJSON(ev.VideoStreams) ?? new List<VideoStream>()),
                 LocalTimeOffset = ev.LocalTimeOffset,
             };
-            return result;
         }
 
         /// <summary>
@@ -88,7 +87,7 @@ namespace LorroRix.DatabaseSqlite.Model
         {
             if (ev == null) return null!;
 
-            EventDB result = new EventDB
+            return new EventDB
             {
                 Id = ev.Id,
                 DateEvent = ev.DateEvent,
@@ -97,7 +96,6 @@ namespace LorroRix.DatabaseSqlite.Model
                 VideoStreams = ObjectData.Event.SerializeVideoStreamsToJSON(ev.VideoStreams),
                 LocalTimeOffset = ev.LocalTimeOffset,
             };
-            return result;
         }
 
         public ObjectData.Event ConvertToModel() => this;

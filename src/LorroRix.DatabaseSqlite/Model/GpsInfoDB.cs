@@ -57,13 +57,11 @@ namespace LorroRix.DatabaseSqlite.Model
         {
             if (gl == null) return null!;
 
-            ObjectData.GpsInfo result = new ObjectData.GpsInfo
+            return new ObjectData.GpsInfo
             {
                 LapId = gl.LapId,
                 Positions = (Atom.Core.ListCloneable<ObjectData.GpsLight>)RcSerializer.Instance.ByteArrayDecompressedToObject(gl.Positions),
             };
-
-            return result;
         }
 
         /// <summary>
@@ -74,13 +72,11 @@ namespace LorroRix.DatabaseSqlite.Model
         {
             if (gl == null) return null!;
 
-            GpsInfoDB result = new GpsInfoDB
+            return new GpsInfoDB
             {
                 LapId = gl.LapId,
                 Positions = RcSerializer.Instance.ObjectToByteArrayCompressed(gl.Positions),
             };
-
-            return result;
         }
 
         public ObjectData.GpsInfo ConvertToModel() => this;

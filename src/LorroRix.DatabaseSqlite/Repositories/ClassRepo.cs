@@ -23,9 +23,7 @@ public class ClassRepo : BaseRepoSqlite, IClassRepo
             return null;
         }
 
-        var classDb = Db.Find<ClassDB>(id);
-
-        return classDb;
+        return Db.Find<ClassDB>(id);
     }
 
     public IEnumerable<Class>? GetAllClassByEvent(long eventId)
@@ -35,9 +33,7 @@ public class ClassRepo : BaseRepoSqlite, IClassRepo
             return null;
         }
 
-        var classList = GetAllByQuery<Class, ClassDB>("Select * from Class where EventId = ?", eventId);
-
-        return classList;
+        return GetAllByQuery<Class, ClassDB>("Select * from Class where EventId = ?", eventId);
     }
 
     public Class? SetClass(Class aClass)
@@ -47,9 +43,7 @@ public class ClassRepo : BaseRepoSqlite, IClassRepo
             return null;
         }
 
-        var res = SetEntity<Class, ClassDB>(aClass);
-
-        return res;
+        return SetEntity<Class, ClassDB>(aClass);
     }
 
     /// <summary>
@@ -63,9 +57,7 @@ public class ClassRepo : BaseRepoSqlite, IClassRepo
             return null;
         }
         
-        var res = SetEntities<Class, ClassDB>(classList);
-
-        return res;
+        return SetEntities<Class, ClassDB>(classList);
     }
 
     public bool DeleteClass(long classId)

@@ -46,9 +46,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             return null;
         }
       
-        var cfList = GetAllByQuery<CustomField, CustomFieldDB>("Select * from CustomField where EventId = ?", eventId);
-
-        return cfList;
+        return GetAllByQuery<CustomField, CustomFieldDB>("Select * from CustomField where EventId = ?", eventId);
     }
 
     public CustomField? SetCustomField(CustomField cf)
@@ -58,9 +56,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             return null;
         }
 
-        var res = SetEntity<CustomField, CustomFieldDB>(cf);
-
-        return res;
+        return SetEntity<CustomField, CustomFieldDB>(cf);
     }
 
     public IEnumerable<CustomField>? SetCustomFields(IEnumerable<CustomField>? cfs)
@@ -70,9 +66,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             return null;
         }
 
-        var res = SetEntities<CustomField, CustomFieldDB>(cfs);
-
-        return res;
+        return SetEntities<CustomField, CustomFieldDB>(cfs);
     }
 
     public bool DeleteCustomField(long id)
@@ -84,7 +78,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
         // Values are removed before their field so no value is left pointing at a deleted field,
         // and both deletes commit or roll back together.
-        var res = ExecuteSqlInTransaction(() =>
+        return ExecuteSqlInTransaction(() =>
         {
             if (Db.Execute("Delete from CustomValue where CustomFieldId = ?", id) < 0)
             {
@@ -93,8 +87,6 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
             return Db.Delete<CustomFieldDB>(id) >= 0;
         });
-
-        return res;
     }
 
     public bool DeleteAllCustomFields(IEnumerable<long> ids)
@@ -106,7 +98,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
         // One transaction covers all ids; the first failing delete returns false and undoes every
         // earlier id.
-        var res = ExecuteSqlInTransaction(() =>
+        return ExecuteSqlInTransaction(() =>
         {
             foreach (var id in ids)
             {
@@ -123,8 +115,6 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
             return true;
         });
-
-        return res;
     }
 
     public bool DeleteAllCustomFieldByEvent(long eventId)
@@ -160,10 +150,8 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
         // Only fields with ParentType 0 or 1 are returned; values of fields with any other parent
         // type are left out.
-        var cvList = GetAllByQuery<CustomValue, CustomValueDB>(
+        return GetAllByQuery<CustomValue, CustomValueDB>(
             "Select c.* from CustomValue c, CustomField f where c.EventId = ? and c.CustomFieldId = f.Id and (f.ParentType = 0 or f.ParentType = 1)", eventId);
-
-        return cvList;
     }
     
     public IEnumerable<CustomValue>? GetAllCustomValuesBySession(long sessionId)
@@ -173,10 +161,8 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             return null;
         }
 
-        var cvList = GetAllByQuery<CustomValue, CustomValueDB>(
+        return GetAllByQuery<CustomValue, CustomValueDB>(
             "Select c.* from CustomValue c where c.SessionId = ?", sessionId);
-
-        return cvList;
     }
 
     public CustomValue? SetCustomValue(CustomValue? cv)
@@ -188,9 +174,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
 
         // The timestamp is stamped here, so callers never need to set it themselves.
         cv.LastUpdateDateUtc = DateTime.UtcNow;
-        var res = SetEntity<CustomValue, CustomValueDB>(cv, _customValueCacheManager);
-
-        return res;
+        return SetEntity<CustomValue, CustomValueDB>(cv, _customValueCacheManager);
     }
 
     public IEnumerable<CustomValue>? SetCustomValues(IEnumerable<CustomValue>? cvs)
@@ -207,9 +191,7 @@ public class CustomFieldValueRepo : BaseRepoSqlite, ICustomFieldValueRepo
             cv.LastUpdateDateUtc = DateTime.UtcNow;
         }
 
-        var res = SetEntities<CustomValue, CustomValueDB>(cvs, cacheManager: _customValueCacheManager);
-
-        return res;
+        return SetEntities<CustomValue, CustomValueDB>(cvs, cacheManager: _customValueCacheManager);
     }
 
     public bool DeleteCustomValue(long id)

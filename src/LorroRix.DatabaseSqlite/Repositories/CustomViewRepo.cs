@@ -26,9 +26,7 @@ public class CustomViewRepo : BaseRepoSqlite, ICustomViewRepo
     /// </summary>
     public IEnumerable<CustomView>? GetViews(long eventId)
     {
-        var list = GetAllByQuery<CustomView, CustomViewDB>("Select * from CustomView where EventId = ?", eventId);
-
-        return list;
+        return GetAllByQuery<CustomView, CustomViewDB>("Select * from CustomView where EventId = ?", eventId);
     }
 
     public CustomView? GetView(long id)
@@ -38,9 +36,7 @@ public class CustomViewRepo : BaseRepoSqlite, ICustomViewRepo
             return null;
         }
 
-        var viewDB = Db.Find<CustomViewDB>(id);
-
-        return viewDB;
+        return Db.Find<CustomViewDB>(id);
     }
 
     public CustomView? SetView(CustomView? view)

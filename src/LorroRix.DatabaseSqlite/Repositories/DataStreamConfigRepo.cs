@@ -17,9 +17,7 @@ public class DataStreamConfigRepo : BaseRepoSqlite, IDataStreamConfigRepo
 
     public DataStreamConfig? GetDataStreamConfig(long sessionId)
     {
-        var res = Db.Find<DataStreamConfigDB>(sessionId);
-
-        return res;
+        return Db.Find<DataStreamConfigDB>(sessionId);
     }
 
     public DataStreamConfig? SetDataStreamConfig(DataStreamConfig conf)

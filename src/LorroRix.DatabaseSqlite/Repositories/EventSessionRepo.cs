@@ -24,9 +24,7 @@ public class EventSessionRepo : BaseRepoSqlite, IEventSessionRepo
 
     public Event? GetEvent(long eventId)
     {
-        var res = Db.Find<EventDB>(eventId);
-
-        return res;
+        return Db.Find<EventDB>(eventId);
     }
 
     public IEnumerable<Event>? GetAllEvents()
@@ -143,9 +141,7 @@ public class EventSessionRepo : BaseRepoSqlite, IEventSessionRepo
 
     public Session? GetSession(long sessionId)
     {
-        var res = Db.Find<SessionDB>(sessionId);
-
-        return res;
+        return Db.Find<SessionDB>(sessionId);
     }
 
     public IEnumerable<Session>? GetAllSessions()
@@ -168,9 +164,7 @@ public class EventSessionRepo : BaseRepoSqlite, IEventSessionRepo
 
     public IEnumerable<Session>? GetAllSessionsByEvent(long eventId)
     {
-        var sessions = GetAllByQuery<Session, SessionDB>("Select * from Session where EventId = ?", eventId);
-
-        return sessions;
+        return GetAllByQuery<Session, SessionDB>("Select * from Session where EventId = ?", eventId);
     }
 
     public Session? SetSession(Session? session)

@@ -26,10 +26,8 @@ public class GpsRepo : BaseRepoSqlite, IGpsRepo
         // and minus signs. Example: 3, 7, 12 gives "in (3,7,12)".
         string idsStr = string.Join(",", lapIds);
         
-        var result = GetAllByQuery<GpsInfo, GpsInfoDB>(
+        return GetAllByQuery<GpsInfo, GpsInfoDB>(
             "Select * from Gps where LapId in (" + idsStr + ")");
-
-        return result;
     }
 
     public GpsInfo? SetGpsInfo(GpsInfo gpsInfo)
@@ -39,9 +37,7 @@ public class GpsRepo : BaseRepoSqlite, IGpsRepo
             return null;
         }
 
-        var result = SetEntity<GpsInfo, GpsInfoDB>(gpsInfo);
-
-        return result;
+        return SetEntity<GpsInfo, GpsInfoDB>(gpsInfo);
     }
 
     public IEnumerable<GpsInfo>? SetGpsInfos(IEnumerable<GpsInfo>? gpsInfos)
@@ -51,9 +47,7 @@ public class GpsRepo : BaseRepoSqlite, IGpsRepo
             return null;
         }
         
-        var result = SetEntities<GpsInfo, GpsInfoDB>(gpsInfos);
-
-        return result;
+        return SetEntities<GpsInfo, GpsInfoDB>(gpsInfos);
     }
 
     public bool DeleteAllGpsInfoByLap(long lapId)
