@@ -87,7 +87,7 @@ public class ClassRepo : BaseRepoSqlite, IClassRepo
     /// Removes every class row of the event; zero matching rows still counts as success because
     /// Execute returns a count of at least 0.
     /// </summary>
-    public bool DeleteAllRaceMessageByEvent(long eventId)
+    public bool DeleteAllClassByEvent(long eventId)
     {
         if (eventId <= 0)
         {

@@ -107,7 +107,7 @@ public class EventSessionRepo : BaseRepoSqlite, IEventSessionRepo
 
             // delete class
             var clRepo = new ClassRepo(Db);
-            result &= clRepo.DeleteAllRaceMessageByEvent(eventId);
+            result &= clRepo.DeleteAllClassByEvent(eventId);
 
             // The event row goes last and only if every dependent delete succeeded.
             if (result)
