@@ -590,8 +590,8 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public bool ExistTrackByName(string trackName)
     {
       if (string.IsNullOrWhiteSpace(trackName)) return false;
-      LorroRix.DatabaseSqlite.Model.TrackDB callSign = Db.FindWithQuery<LorroRix.DatabaseSqlite.Model.TrackDB>("Select * from Track where TrackName = ?", trackName);
-      return callSign != null;
+      LorroRix.DatabaseSqlite.Model.TrackDB existingTrack = Db.FindWithQuery<LorroRix.DatabaseSqlite.Model.TrackDB>("Select * from Track where TrackName = ?", trackName);
+      return existingTrack != null;
     }
 
     /// <summary>
@@ -601,8 +601,8 @@ namespace LorroRix.DatabaseSqlite.Repositories
     public bool ExistDefaultTrackByName(string trackName, long currentTrackId)
     {
       if (string.IsNullOrWhiteSpace(trackName)) return false;
-      LorroRix.DatabaseSqlite.Model.TrackDB callSign = Db.FindWithQuery<LorroRix.DatabaseSqlite.Model.TrackDB>("Select * from Track where TrackName = ? and Id <> ? and IsDefault = 1", trackName,currentTrackId);
-      return callSign != null;
+      LorroRix.DatabaseSqlite.Model.TrackDB existingTrack = Db.FindWithQuery<LorroRix.DatabaseSqlite.Model.TrackDB>("Select * from Track where TrackName = ? and Id <> ? and IsDefault = 1", trackName,currentTrackId);
+      return existingTrack != null;
     }
 
     /// <summary>
@@ -614,11 +614,11 @@ namespace LorroRix.DatabaseSqlite.Repositories
       Track track = null;
 
       if (id <= 0) return null;
-      TrackDB sessionDB = Db.Find<LorroRix.DatabaseSqlite.Model.TrackDB>(id);
-      if (sessionDB == null) return null;
+      TrackDB sourceTrack = Db.Find<LorroRix.DatabaseSqlite.Model.TrackDB>(id);
+      if (sourceTrack == null) return null;
 
       bool isDefault = parentId <= 0;
-      string name = sessionDB.TrackName;
+      string name = sourceTrack.TrackName;
       if (parentId > 0 && !name.EndsWith(" (Event)"))
         name += " (Event)";
       else if (parentId <= 0)
@@ -639,22 +639,22 @@ namespace LorroRix.DatabaseSqlite.Repositories
       // All track definition fields are copied. Id is left unset, so the insert creates a new row.
       TrackDB copiedTrackDB = new TrackDB()
       {
-        DisFile = sessionDB.DisFile,
-        DisFileOffset = sessionDB.DisFileOffset,
+        DisFile = sourceTrack.DisFile,
+        DisFileOffset = sourceTrack.DisFileOffset,
         IsDefault = isDefault,
-        KmlFile = sessionDB.KmlFile,
-        TrackLaptime = sessionDB.TrackLaptime,
-        TrackLength = sessionDB.TrackLength,
+        KmlFile = sourceTrack.KmlFile,
+        TrackLaptime = sourceTrack.TrackLaptime,
+        TrackLength = sourceTrack.TrackLength,
         TrackName = name,
-        TrackSections = sessionDB.TrackSections,
+        TrackSections = sourceTrack.TrackSections,
         ParentId = parentId <= 0 ? null : parentId,
-        TrackWidth = sessionDB.TrackWidth,
-        DistanceIn = sessionDB.DistanceIn,
-        DistanceOut = sessionDB.DistanceOut,
-        PitlaneSpeed = sessionDB.PitlaneSpeed,
-        RatioIN = sessionDB.RatioIN,
-        RatioOUT = sessionDB.RatioOUT,
-        LoopsMapping = sessionDB.LoopsMapping,
+        TrackWidth = sourceTrack.TrackWidth,
+        DistanceIn = sourceTrack.DistanceIn,
+        DistanceOut = sourceTrack.DistanceOut,
+        PitlaneSpeed = sourceTrack.PitlaneSpeed,
+        RatioIN = sourceTrack.RatioIN,
+        RatioOUT = sourceTrack.RatioOUT,
+        LoopsMapping = sourceTrack.LoopsMapping,
       };
       try
       {
