@@ -9,7 +9,7 @@ namespace LorroRix.DatabaseSqlite.Model
     /// One value of a custom field, scoped by event, car, session and lap; a missing car, session
     /// or lap is stored as null.
     /// </summary>
-    [Table("CustomValue")]
+    [Table(Table.CustomValue)]
     public class CustomValueDB : EntityDbBase<CustomValueDB>, IEntity, IEntityDbExist, IEntityDbConvertible<CustomValue, CustomValueDB>
     {
         #region Properties

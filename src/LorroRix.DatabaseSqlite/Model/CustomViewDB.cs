@@ -9,7 +9,7 @@ namespace LorroRix.DatabaseSqlite.Model
     /// Saved view for an event, holding its items as JSON text; matched by Id or by the pair of
     /// event and name.
     /// </summary>
-    [Table("CustomView")]
+    [Table(Table.CustomView)]
     public class CustomViewDB : EntityDbBase<CustomViewDB>,
         IEntity, IEntityDbExist, IEntityDbConvertible<CustomView, CustomViewDB>
     {
