@@ -143,11 +143,11 @@ internal static class MigrateToVersion4
                     // convert sessions
                     if (sessionTmp.DurationType == oldDurationType)
                     {
-                        sessionTmp.DurationType = 1;
+                        sessionTmp.DurationType = (int)DurationType.Distance;
                         sessionTmp.SessionDuration = 0;
                         toUpdate.Add(sessionTmp);
                     }
-                    else if (sessionTmp.DurationType == 1)
+                    else if (sessionTmp.DurationType == (int)DurationType.Distance)
                     {
                         if (tracks != null)
                         {
@@ -169,7 +169,7 @@ internal static class MigrateToVersion4
                             toUpdate.Add(sessionTmp);
                         }
                     }
-                    else if (sessionTmp.DurationType == 2)
+                    else if (sessionTmp.DurationType == (int)DurationType.Duration)
                     {
                         if (sessionTmp.SessionDistance != 0)
                         {
