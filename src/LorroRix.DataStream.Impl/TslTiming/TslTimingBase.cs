@@ -26,7 +26,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
 {
     public class TslTimingBase : IAutoSessionSupported
     {
-        protected readonly bool _isWrwStream;
+        protected readonly bool _isWrxStream;
         protected readonly ILorroRixModel _mdl;
 
 
@@ -54,7 +54,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
         public TslTimingBase(ObjectData.Event ev, ObjectData.Session session, RaceItem raceStart, bool isWrxStream, bool convertPassingTimeToTimeOfTheDay, Guid instanceId, ILorroRixModel mdl)
         {
             _mdl = mdl;
-            _isWrwStream = isWrxStream;
+            _isWrxStream = isWrxStream;
             _lorroRixEvent = ev;
             _lorroRixSession = session;
             LorroRixRaceStart = raceStart;
@@ -522,7 +522,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     EventId = LorroRixEvent.Id,
                     ProviderId = classification.ID.ToString(),
                     TeamName = classification.Vehicle,
-                    PitPosition = _isWrwStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
+                    PitPosition = _isWrxStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
                     Drivers = string.IsNullOrEmpty(classification.Name) ? null : new List<Driver>()
                     {
                         new Driver()
@@ -582,7 +582,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     EventId = LorroRixEvent.Id,
                     ProviderId = competitor.ID.ToString(),
                     TeamName = competitor.TeamName,
-                    PitPosition = _isWrwStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
+                    PitPosition = _isWrxStream ? CarPitStopPosition.IN_FL_PIT_OUT : CarPitStopPosition.None,
                 };
                 if (!competitor.Drivers.IsNullOrEmpty())
                 {
@@ -779,7 +779,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                         // Lap 0 is reported as lap 1, so the record always has a positive lap
                         // number.
                         int calculateLap = classification.Laps == 0 ? 1 : classification.Laps;
-                        InOutTime carOnTrap = new InOutTime()
+                        InOutTime carOnTrack = new InOutTime()
                         {
                             CarId = raceCrtlCarID,
                             SessionId = LorroRixSession.Id,
@@ -789,9 +789,9 @@ namespace LorroRix.DataStream.Impl.TslTiming
                             TimeType = TimeType.CarOnTrack,
                         };
 
-                        if (carOnTrap.RaceTime > 0 && carOnTrap.PassingTime > 0)
+                        if (carOnTrack.RaceTime > 0 && carOnTrack.PassingTime > 0)
                         {
-                            _fifos.AddInOutTime(new InOutTime[] { carOnTrap });
+                            _fifos.AddInOutTime(new InOutTime[] { carOnTrack });
 
                             if (linfo == null)
                             {
@@ -805,19 +805,19 @@ namespace LorroRix.DataStream.Impl.TslTiming
 
                             _lastInfosByCar[raceCrtlCarID] = linfo;
 
-                            if (carOnTrap.PassingTime > _lastPassingTime && carOnTrap.RaceTime > _lastRaceTime)
+                            if (carOnTrack.PassingTime > _lastPassingTime && carOnTrack.RaceTime > _lastRaceTime)
                             {
-                                _lastPassingTime = carOnTrap.PassingTime;
-                                _lastRaceTime = carOnTrap.RaceTime;
+                                _lastPassingTime = carOnTrack.PassingTime;
+                                _lastRaceTime = carOnTrack.RaceTime;
                             }
 
-                            return carOnTrap;
+                            return carOnTrack;
                         }
                         else
                         {
                             if(addFifoMissingStart)
                             {
-                                _tempFifo.AddMissingActualStartObject(carOnTrap);
+                                _tempFifo.AddMissingActualStartObject(carOnTrack);
                             }
                             return null;
                         }
@@ -1035,7 +1035,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
         protected IEnumerable<RaceItem> ConvertToRaceItem(Session ses)
         {
             List<RaceItem> items = new List<RaceItem>();
-            RaceItem racteItemArg = null;
+            RaceItem stateRaceItem = null;
             if (ses != null && _tslSession != null && _tslSession.ID == ses.ID)
             {
                 ItemType rit = _mappingTables.GetRaceItem(_tslSession.State);
@@ -1044,7 +1044,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
                     // Without any timing, the race time falls back to the wall-clock ms since
                     // _timeOffset. If no offset has been set, it falls back to the full epoch ms.
                     double curTime = _lastRaceTime > 0 ? _lastRaceTime : AtomConverter.ConvertDateTimeToLongUnixEpochMilliseconde(DateTime.UtcNow) - _timeOffset.GetValueOrDefault();
-                    racteItemArg = new RaceItem()
+                    stateRaceItem = new RaceItem()
                     {
                         ItemType = rit,
                         Name = ses.Name,
@@ -1061,10 +1061,10 @@ namespace LorroRix.DataStream.Impl.TslTiming
                                 long sActStart = ses.ActualStart.Value;
                                 // For USE_SessionStart, the state item becomes the race start
                                 // itself instead of adding a second item.
-                                racteItemArg.ItemType = ItemType.RaceStart;
-                                racteItemArg.PassingTime = ConvertUnixTimestampToMillisecond(sActStart);
-                                racteItemArg.RaceTime = ComputeRaceTime(sActStart);
-                                LorroRixRaceStart = racteItemArg;
+                                stateRaceItem.ItemType = ItemType.RaceStart;
+                                stateRaceItem.PassingTime = ConvertUnixTimestampToMillisecond(sActStart);
+                                stateRaceItem.RaceTime = ComputeRaceTime(sActStart);
+                                LorroRixRaceStart = stateRaceItem;
                             }
                             else
                             {
@@ -1124,9 +1124,9 @@ namespace LorroRix.DataStream.Impl.TslTiming
 
                     // The state item is emitted only with a valid passing time; a -1 from an
                     // unknown start drops it.
-                    if (racteItemArg.PassingTime > 0 && racteItemArg.RaceTime >= 0)
+                    if (stateRaceItem.PassingTime > 0 && stateRaceItem.RaceTime >= 0)
                     {
-                        items.Add(racteItemArg);
+                        items.Add(stateRaceItem);
                     }
                 }
             }
