@@ -133,13 +133,13 @@ public static class AlKamelV2Helper
         if (!string.IsNullOrEmpty(code) && code.Equals("JOIN", StringComparison.InvariantCultureIgnoreCase) && !string.IsNullOrEmpty(primitiveValue)) { return (code, primitiveValue); }
         string? json = null;
         // The JSON spans from the first '{' to the last '}', so colons inside it do not matter.
-        int ind = message.IndexOf('{');
-        int lind = message.LastIndexOf('}');
-        if (ind > -1 && lind > -1)
+        int jsonStartPos = message.IndexOf('{');
+        int jsonEndPos = message.LastIndexOf('}');
+        if (jsonStartPos > -1 && jsonEndPos > -1)
         {
-            int jsonLength = lind - ind + 1;
+            int jsonLength = jsonEndPos - jsonStartPos + 1;
 // If the last '}' comes before the first '{', the length is zero or negative and json stays null.
-if (jsonLength > 0){json = message.Substring(ind, jsonLength);}
+if (jsonLength > 0){json = message.Substring(jsonStartPos, jsonLength);}
         }
         return (code, json);
     }

@@ -442,14 +442,14 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
                 int messageIndexToStartReplaying = -1;
                 Stack<int> indexToRemoveFromList = new Stack<int>();
                 int index = 0;
-                foreach (var replaeyMessage in rawData2Replay)
+                foreach (var replayMessage in rawData2Replay)
                 {
-                    string message = replaeyMessage.Message?.ToString();
+                    string message = replayMessage.Message?.ToString();
 
-                    if (!string.IsNullOrEmpty(replaeyMessage.MessageCode) && !string.IsNullOrEmpty(message))
+                    if (!string.IsNullOrEmpty(replayMessage.MessageCode) && !string.IsNullOrEmpty(message))
                     {
                         // Register JOIN channels and remove JOIN messages
-                        if (replaeyMessage.MessageCode.Equals("JOIN", StringComparison.InvariantCultureIgnoreCase))
+                        if (replayMessage.MessageCode.Equals("JOIN", StringComparison.InvariantCultureIgnoreCase))
                         {
                             // For JOIN log lines the message text is the channel name. Its index
                             // is pushed so the line can be dropped later.
@@ -471,15 +471,15 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
                             }
                         }
                         // Remove ACK and ERROR messages
-                        else if (replaeyMessage.MessageCode.Equals("ACK", StringComparison.InvariantCultureIgnoreCase)
-                            || replaeyMessage.MessageCode.Equals("ERROR", StringComparison.InvariantCultureIgnoreCase))
+                        else if (replayMessage.MessageCode.Equals("ACK", StringComparison.InvariantCultureIgnoreCase)
+                            || replayMessage.MessageCode.Equals("ERROR", StringComparison.InvariantCultureIgnoreCase))
                         {
                             indexToRemoveFromList.Push(index);
                         }
 
                         // Looking for sessionStartTime parameter datetime into races status messages
                         if (!mainTimestamp.HasValue
-                            && replaeyMessage.MessageCode.Equals("JSON", StringComparison.InvariantCultureIgnoreCase)
+                            && replayMessage.MessageCode.Equals("JSON", StringComparison.InvariantCultureIgnoreCase)
                             && message.Contains("\"isSessionRunning\":true"))
                         {
                             TimingSessionStatus tmp = this.ParseJsonStatus(message);
@@ -487,7 +487,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
                             {
                                 messageIndexToStartReplaying = index;
                                 sessionStartTimestamp = tmp.SessionStartTime.Value;
-                                mainTimestamp = replaeyMessage.MessageDateTime;
+                                mainTimestamp = replayMessage.MessageDateTime;
                             }
                         }
                     }
@@ -515,79 +515,79 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
 
                 // Keep latest JSON JOIN response message
                 index = 0;
-                foreach (var replaeyMessage in rawData2Replay)
+                foreach (var replayMessage in rawData2Replay)
                 {
-                    string message = replaeyMessage.Message?.ToString();
+                    string message = replayMessage.Message?.ToString();
 
-                    if (!string.IsNullOrEmpty(replaeyMessage.MessageCode) && !string.IsNullOrEmpty(message))
+                    if (!string.IsNullOrEmpty(replayMessage.MessageCode) && !string.IsNullOrEmpty(message))
                     {
                         // Only messages before the session start message are used as snapshots.
                         // The null check keeps the first match per channel, and only for channels
                         // the log joined.
-                        if (replaeyMessage.MessageCode.Equals("JSON", StringComparison.InvariantCultureIgnoreCase) && index < messageIndexToStartReplaying)
+                        if (replayMessage.MessageCode.Equals("JSON", StringComparison.InvariantCultureIgnoreCase) && index < messageIndexToStartReplaying)
                         {
                             // timing.session.info
                             if (message.StartsWith("{\"timing\":{\"session\":{\"info\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.info", out RawReplayerMessage resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.info"] = replaeyMessage;
+                                this._joinResponse["timing.session.info"] = replayMessage;
                             }
                             // timing.session.entry
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"entry\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.entry", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.entry"] = replaeyMessage;
+                                this._joinResponse["timing.session.entry"] = replayMessage;
                             }
                             // timing.session.classes
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"classes\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.classes", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.classes"] = replaeyMessage;
+                                this._joinResponse["timing.session.classes"] = replayMessage;
                             }
                             // timing.session.track.info
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"track\":{\"info\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.track.info", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.track.info"] = replaeyMessage;
+                                this._joinResponse["timing.session.track.info"] = replayMessage;
                             }
                             // timing.session.status
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"status\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.status", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.status"] = replaeyMessage;
+                                this._joinResponse["timing.session.status"] = replayMessage;
                             }
                             // timing.session.flags
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"flags\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.flags", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.flags"] = replaeyMessage;
+                                this._joinResponse["timing.session.flags"] = replayMessage;
                             }
                             // timing.session.trackLimits
                             else if (message.StartsWith("{\"timing\":{\"session\":{\"trackLimits\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.session.trackLimits", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.session.trackLimits"] = replaeyMessage;
+                                this._joinResponse["timing.session.trackLimits"] = replayMessage;
                             }
                             // raceControl.messages
                             else if (message.StartsWith("{\"raceControl\":{\"messages\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("raceControl.messages", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["raceControl.messages"] = replaeyMessage;
+                                this._joinResponse["raceControl.messages"] = replayMessage;
                             }
                             // timing.analysis.laps
                             else if (message.StartsWith("{\"timing\":{\"analysis\":{\"laps\":", true, System.Globalization.CultureInfo.InvariantCulture)
                                 && this._joinResponse.TryGetValue("timing.analysis.laps", out resultJoin)
                                 && resultJoin == null)
                             {
-                                this._joinResponse["timing.analysis.laps"] = replaeyMessage;
+                                this._joinResponse["timing.analysis.laps"] = replayMessage;
                             }
                         }
                     }
@@ -652,9 +652,9 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
                     else
                     {
                         // Complete existant list
-                        List<RawReplayerMessage> messaagesTmp = this._rawMessagesToReplay[key] ?? new List<RawReplayerMessage>();
-                        messaagesTmp.AddRange(messages);
-                        this._rawMessagesToReplay[key] = messaagesTmp;
+                        List<RawReplayerMessage> storedMessages = this._rawMessagesToReplay[key] ?? new List<RawReplayerMessage>();
+                        storedMessages.AddRange(messages);
+                        this._rawMessagesToReplay[key] = storedMessages;
                     }
                 }
 

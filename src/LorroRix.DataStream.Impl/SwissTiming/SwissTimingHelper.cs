@@ -195,10 +195,10 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 }
 
                 // Entry list
-                DirectoryInfo belmeasureFd = new DirectoryInfo(sourceFolderPath);
+                DirectoryInfo sourceFd = new DirectoryInfo(sourceFolderPath);
                 // Entry lists are looked for first at the top level and then in an Entry
                 // subfolder; finding none in either place is fatal.
-                var entryFiles = belmeasureFd.GetFiles("ENTRY_LIST_V_*.ZIP", SearchOption.TopDirectoryOnly);
+                var entryFiles = sourceFd.GetFiles("ENTRY_LIST_V_*.ZIP", SearchOption.TopDirectoryOnly);
                 if (entryFiles.IsNullOrEmpty())
                 {
                     var entryFd = new DirectoryInfo(Path.Combine(sourceFolderPath, "Entry"));
@@ -235,14 +235,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 var changeFd = new DirectoryInfo(Path.Combine(sourceFolderPath, "ChangesArchive"));
                 if (changeFd.Exists)
                 {
-                    var changeesFiles = changeFd.GetFiles("EVENT_LIST_UPDATE_V_*.ZIP", SearchOption.TopDirectoryOnly);
-                    if (changeesFiles.IsNullOrEmpty())
+                    var changeFiles = changeFd.GetFiles("EVENT_LIST_UPDATE_V_*.ZIP", SearchOption.TopDirectoryOnly);
+                    if (changeFiles.IsNullOrEmpty())
                     {
                         err = $"Unable to find the Changes files in {changeFd}";
                     }
                     else
                     {
-                        foreach (var changeFile in changeesFiles)
+                        foreach (var changeFile in changeFiles)
                         {
                             using (ZipArchive archive = ZipFile.OpenRead(changeFile.FullName))
                             {
@@ -262,14 +262,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 var changeFdDeprecated = new DirectoryInfo(Path.Combine(sourceFolderPath, "Changes"));
                 if (changeFdDeprecated.Exists)
                 {
-                    var changeesFiles = changeFdDeprecated.GetFiles("EVENT_LIST_UPDATE_V_*.ZIP", SearchOption.TopDirectoryOnly);
-                    if (changeesFiles.IsNullOrEmpty())
+                    var changeFiles = changeFdDeprecated.GetFiles("EVENT_LIST_UPDATE_V_*.ZIP", SearchOption.TopDirectoryOnly);
+                    if (changeFiles.IsNullOrEmpty())
                     {
                         err = $"Unable to find the Changes files in {changeFdDeprecated}";
                     }
                     else
                     {
-                        foreach (var changeFile in changeesFiles)
+                        foreach (var changeFile in changeFiles)
                         {
                             using (ZipArchive archive = ZipFile.OpenRead(changeFile.FullName))
                             {

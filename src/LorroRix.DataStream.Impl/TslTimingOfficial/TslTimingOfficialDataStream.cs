@@ -70,11 +70,11 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 			{
 				logFilePath = PathTools.GetApplicationLocalAppDataPath("DataStreamLogs");
 			}
-			string streanLogDirPath = Path.Combine(logFilePath, this.LorroRixEvent.Name);
+			string streamLogDirPath = Path.Combine(logFilePath, this.LorroRixEvent.Name);
 			// One file per session start, named after the session plus a 14-digit local timestamp,
 			// inside a folder per event.
 			_logger = new FileDataStreamLogger(
-				Path.Combine(streanLogDirPath, LorroRixSession.Name + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".log"),
+				Path.Combine(streamLogDirPath, LorroRixSession.Name + "_" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".log"),
 				typeof(TslTimingOfficialDataStream).Namespace + "." + typeof(TslTimingOfficialDataStream).Name);
 		}
 
@@ -298,8 +298,8 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 					if (!string.IsNullOrEmpty(tslMsg.MsgType) && !string.IsNullOrEmpty(tslMsg.MsgIdentifier) && !string.IsNullOrEmpty(tslMsg.Json) && tslMsg.MsgIdentifier.Equals("AuthChallenge", StringComparison.InvariantCultureIgnoreCase))
 					{
 						string computedString = string.Empty;
-						var authChallege = JsonConvert.DeserializeObject<AuthChallenge>(tslMsg.Json);
-						if(authChallege == null || string.IsNullOrEmpty(authChallege.ChallengeString))
+						var authChallenge = JsonConvert.DeserializeObject<AuthChallenge>(tslMsg.Json);
+						if(authChallenge == null || string.IsNullOrEmpty(authChallenge.ChallengeString))
 						{
 							_errorMsg = $"AuthChallenge error. Unable to perform the authentification.";
 							_hasError = true;
@@ -307,7 +307,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 						}
 						using (HMACSHA256 sha256Hmac = new HMACSHA256(Convert.FromBase64String(conf.SharedSecretKey)))
 						{
-							byte[] computedHMACSHA256 = sha256Hmac.ComputeHash(Convert.FromBase64String(authChallege.ChallengeString));
+							byte[] computedHMACSHA256 = sha256Hmac.ComputeHash(Convert.FromBase64String(authChallenge.ChallengeString));
 							if(computedHMACSHA256 == null)
 							{
 								_errorMsg = $"AuthChallenge error. Unable to compute the HMACSHA256 code.";

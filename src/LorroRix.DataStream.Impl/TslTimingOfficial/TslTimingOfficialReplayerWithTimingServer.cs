@@ -629,9 +629,9 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     }
                     else
                     {
-                        var messames = _rawMessagesToReplay[racetimeBySecond] ?? new List<RawReplayerMessage>();
-                        messames.AddRange(grpList);
-                        _rawMessagesToReplay[racetimeBySecond] = messames;
+                        var storedMessages = _rawMessagesToReplay[racetimeBySecond] ?? new List<RawReplayerMessage>();
+                        storedMessages.AddRange(grpList);
+                        _rawMessagesToReplay[racetimeBySecond] = storedMessages;
                     }
                 }
 
