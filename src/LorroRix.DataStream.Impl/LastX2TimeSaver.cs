@@ -105,7 +105,7 @@ internal class LastX2TimeSaver
 		lock (_lock)
 		{
 
-			// Relies on TimeType values being consecutive, with LAP_END as the last one.
+			// Relies on TimeType values being consecutive, with L49 as the last one.
 			TimeType nextType = timeType + 1;
 			if (nextType > TimeType.L49)
 			{

@@ -1276,8 +1276,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                         }
                     }
 
-                    // Finished is added while the session is finished, unless the current flag
-                    // already maps to Finished.
+                    // CheckeredFlag is added while the session is finished, unless the current flag
+                    // already maps to CheckeredFlag.
                     if (sessionStatusVal.IsFinished && defaultRaceItem.ItemType != ItemType.CheckeredFlag)
                     {
                         RaceItem ri = new RaceItem()
@@ -1293,7 +1293,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                         _fifos.AddRaceItem(new List<RaceItem>() { ri });
                     }
 
-                    // Closing the session reuses the flag item and turns it into End at the flag
+                    // Closing the session reuses the flag item and turns it into RaceFinished at the flag
                     // time.
                     if (sessionStatusVal.IsClosed)
                     {
@@ -1477,8 +1477,8 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                 }
                             }
 
-                            // Plain laps are OutLap/Lap. Laps with pit in or pit out become InLap
-                            // or OutLap, marked not to be displayed.
+                            // Plain laps are Out. Laps with pit in or pit out become In
+                            // or Out, marked not to be displayed.
                             LapType lapType = LapType.Out;
                             TimeType timeType = TimeType.FL;
                             if (analysisLapLap.PitIn != null)

@@ -338,7 +338,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
         /// <summary>
         /// Timers stop first so that no ping or dequeue runs against a closing stream. The token is
         /// cancelled before the stream closes to end ProcessLoop. The log is flushed before
-        /// DISCONNECTED is raised.
+        /// Stopped is raised.
         /// </summary>
         public void Disconnect() {
             lock (this._syncLock) {

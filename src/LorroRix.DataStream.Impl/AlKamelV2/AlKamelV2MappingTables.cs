@@ -26,7 +26,7 @@ public class AlKamelV2MappingTables
             { "SLOW", ItemType.SlowZone },
             { "CHK", ItemType.CheckeredFlag }, { "CHEQUERED", ItemType.CheckeredFlag }, { "FINISH", ItemType.CheckeredFlag },
         };
-        // X2 loops are numbered from the lap line: "1" is X2, "2" the next type, up to LAP_END.
+        // X2 loops are numbered from the lap line: "1" is L1, "2" the next type, up to L49.
         X2Time = new Dictionary<string, TimeType>(StringComparer.InvariantCultureIgnoreCase);
         for (TimeType t = TimeType.L1; t <= TimeType.L49; t++)
         {

@@ -671,7 +671,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 foreach (var flag in flags)
                 {
                     var rcFlag = _mappingTables.GetRaceItem(flag.FlagType);
-                    // Flag types the mapping table does not know, which map to NO_FLAG, are
+                    // Flag types the mapping table does not know, which map to Not_Defined, are
                     // dropped.
                     if (rcFlag != ItemType.Not_Defined)
                     {

@@ -238,8 +238,8 @@ namespace LorroRix.DataStream.Impl.TslTiming
                 }
 
                 CarPitStopPosition pitPosition = lorroRixCar.PitPosition;
-                // For None and BatLap the car leaves on the lap after the one it entered; for
-                // Before, the entry and exit share a lap number.
+                // For None and IN_PIT_FL_OUT the car leaves on the lap after the one it entered; for
+                // IN_FL_PIT_OUT, the entry and exit share a lap number.
                 if (pitPosition == CarPitStopPosition.None || pitPosition == CarPitStopPosition.IN_PIT_FL_OUT)
                 {
                     if (lastInfoByCar.InPitsLapNum > 0)

@@ -680,7 +680,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 					catch (IOException)
 					{
 						// Only the async reader reports a lost connection. It cancels the process
-						// loop and raises DISCONNECTED.
+						// loop and raises Stopped.
 						ConnectionLost();
 						return null;	// Filter about some exceptions that should be hidden
 					}

@@ -44,7 +44,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                 { "Qual", StaticData.SessionType.Qualification },
                 { "Race", StaticData.SessionType.Race },
             };
-            // The "...Down" entries map to NotSpecified, so a withdrawn flag is recognised but
+            // The "...Down" entries map to Not_Defined, so a withdrawn flag is recognised but
             // gives no status.
             FlagType = new Dictionary<string, ItemType>(StringComparer.InvariantCultureIgnoreCase) {
                 { "Green", ItemType.GreenFlag },
