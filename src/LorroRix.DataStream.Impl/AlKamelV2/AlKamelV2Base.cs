@@ -1264,7 +1264,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                                         ItemType = flag,
                                         Name = flag.ToString(),
                                         SessionId = LorroRixSession.Id,
-                                        TotalStoppedTime = (double)sessionStatusVal.StoppedSeconds.Value,
+                                        TotalStoppedTime = sessionStatusVal.StoppedSeconds.Value,
                                         PassingTime = passingTime,
                                         RaceTime = ComputeRaceTime(passingTime),
                                         ReceivedTime = receivedTimeI64

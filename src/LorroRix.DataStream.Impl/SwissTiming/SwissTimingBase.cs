@@ -1209,7 +1209,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
                 foreach (var interTime in indermediateTimes.Values)
                 {
-                    if ((int)lastTimeType < (int)interTime.TimeType)
+                    if (lastTimeType < interTime.TimeType)
                         lastTimeType = interTime.TimeType;
 
                     allInterTimeSum += interTime.IntermediaryTime;
