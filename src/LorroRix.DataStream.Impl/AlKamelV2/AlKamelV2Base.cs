@@ -2701,7 +2701,7 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     return null;
                 }
 
-                InOutTime inOutTime = new InOutTime()
+                return new InOutTime()
                 {
                     CarId = carId,
                     LapNumber = lapNumber,
@@ -2712,7 +2712,6 @@ public abstract class AlKamelV2Base : IAutoSessionSupported
                     RaceTime = ComputeRaceTime(passingTime),
                     ReceivedTime = AtomConverter.ConvertDateTimeToLongUnixEpochMilliseconde(receivedTimeUtc)
                 };
-                return inOutTime;
             }
             else
             {
