@@ -164,14 +164,14 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                         // not retried.
                         _lastChangesFileNumberRead = fileNumber;
 
-                        SwEventList? eventList2 = null;
+                        SwEventList? changesEventList = null;
                         using (TextReader reader = new StringReader(xml))
                         {
-                            eventList2 = _eventListSerializer.Deserialize(reader) as SwEventList;
+                            changesEventList = _eventListSerializer.Deserialize(reader) as SwEventList;
                         }
 
-                        if (eventList2 != null)
-                            ConvertEventList(receivedTimeUtc, eventList2);
+                        if (changesEventList != null)
+                            ConvertEventList(receivedTimeUtc, changesEventList);
                         break;
 
                     default:
@@ -803,36 +803,36 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                                     // with the sectors converted so far in this batch. This lets
                                     // the closing-sector calculation see sectors from the same
                                     // file without adding them to the shared existingIntertimes.
-                                    var existingIntertimes_t = new Dictionary<long, List<InterTime>>();
+                                    var mergedIntertimes = new Dictionary<long, List<InterTime>>();
                                     foreach (var kv in existingIntertimes)
                                     {
-                                        existingIntertimes_t[kv.Key] = new List<InterTime>(kv.Value);
+                                        mergedIntertimes[kv.Key] = new List<InterTime>(kv.Value);
                                     }
 
                                     if (!intertimesLst.IsNullOrEmpty())
                                     {
                                         foreach (var itm in intertimesLst)
                                         {
-                                            if (existingIntertimes_t.TryGetValue(itm.CarId, out var list))
+                                            if (mergedIntertimes.TryGetValue(itm.CarId, out var list))
                                                 list.Add(itm);
                                             else
-                                                existingIntertimes_t[itm.CarId] = new List<InterTime>() { itm };
+                                                mergedIntertimes[itm.CarId] = new List<InterTime>() { itm };
                                         }
                                     }
 
-                                    var llResult = ConvertLaptime(receivedTimeUtc, car, passing, TimeType.FL, passingTime, isFullVersion, existingLaptimes, existingIntertimes_t);
-                                    if (llResult.Item1 != null)
-                                        laptimesLst.Add(llResult.Item1);
+                                    var lapResult = ConvertLaptime(receivedTimeUtc, car, passing, TimeType.FL, passingTime, isFullVersion, existingLaptimes, mergedIntertimes);
+                                    if (lapResult.Item1 != null)
+                                        laptimesLst.Add(lapResult.Item1);
 
-                                    if (llResult.Item2 != null)
+                                    if (lapResult.Item2 != null)
                                     {
                                         // Each ExternalId is kept once per batch, and a later
                                         // conversion replaces an earlier one.
-                                        var existingSameInterTime = intertimesLst.FirstOrDefault(x => x.ExternalId == llResult.Item2.ExternalId);
+                                        var existingSameInterTime = intertimesLst.FirstOrDefault(x => x.ExternalId == lapResult.Item2.ExternalId);
                                         if (existingSameInterTime != null)
                                             intertimesLst.Remove(existingSameInterTime);
 
-                                        intertimesLst.Add(llResult.Item2);
+                                        intertimesLst.Add(lapResult.Item2);
                                     }
 
                                     break;
@@ -1190,10 +1190,10 @@ namespace LorroRix.DataStream.Impl.SwissTiming
                 // A Changes file carries only the new passings, so sectors of this lap that were
                 // stored earlier are read from the database. A FullVersion file relies only on the
                 // dictionary built by the caller.
-                var interTReadInDb = _mdl.SrvTimes.GetInterTimesByCarSessionAndLapNumber(carId, sessionId, lapNumber);
-                if (!interTReadInDb.IsNullOrEmpty())
+                var storedInterTimes = _mdl.SrvTimes.GetInterTimesByCarSessionAndLapNumber(carId, sessionId, lapNumber);
+                if (!storedInterTimes.IsNullOrEmpty())
                 {
-                    foreach (var item in interTReadInDb)
+                    foreach (var item in storedInterTimes)
                     {
                         if (!indermediateTimes.Any(x => x.Value.TimeType == item.TimeType) && !indermediateTimes.ContainsKey(item.PassingTime))
                             indermediateTimes.Add(item.PassingTime, item);
