@@ -162,17 +162,17 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
             {
                 // The cast truncates toward zero, so 12.9 becomes 12, and it is compared with keys
                 // built from milliseconds in PrepareDataToReplay.
-                var racetimeBySecond = (int)racetime;
+                var racetimeMs = (int)racetime;
                 var index = 0;
                 var result = new List<RawReplayerMessage>();
                 var slotStart = 0;
                 foreach (var messagePair in _rawMessagesToReplay)
                 {
-                    if (messagePair.Key == racetimeBySecond)
+                    if (messagePair.Key == racetimeMs)
                     {
                         break;
                     }
-                    else if (messagePair.Key > racetimeBySecond)
+                    else if (messagePair.Key > racetimeMs)
                     {
                         index--;
                         if (index < 0)
@@ -614,24 +614,24 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                         continue;
                     }
 
-                    // Despite the name, the key is in milliseconds: a message 2.5 s after the
+                    // The key is in milliseconds: a message 2.5 s after the
                     // start gets key 2500.
-                    var racetimeBySecond = (int)(grp.Key - startRaceDatetime.Value).TotalMilliseconds;
+                    var racetimeMs = (int)(grp.Key - startRaceDatetime.Value).TotalMilliseconds;
 
 
-                    if (_rawMessagesToReplay.ContainsKey(racetimeBySecond) == false)
+                    if (_rawMessagesToReplay.ContainsKey(racetimeMs) == false)
                     {
                         if (_rawMessagesToReplay.Count == 0)
                         {
                             StartLogDatetime = grp.Key;
                         }
-                        _rawMessagesToReplay.Add(racetimeBySecond, grpList);
+                        _rawMessagesToReplay.Add(racetimeMs, grpList);
                     }
                     else
                     {
-                        var storedMessages = _rawMessagesToReplay[racetimeBySecond] ?? new List<RawReplayerMessage>();
+                        var storedMessages = _rawMessagesToReplay[racetimeMs] ?? new List<RawReplayerMessage>();
                         storedMessages.AddRange(grpList);
-                        _rawMessagesToReplay[racetimeBySecond] = storedMessages;
+                        _rawMessagesToReplay[racetimeMs] = storedMessages;
                     }
                 }
 
