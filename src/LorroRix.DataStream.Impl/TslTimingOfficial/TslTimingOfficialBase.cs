@@ -1187,14 +1187,14 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
                     }
                 }
 
-                // Despite its name, isTeam is true only when IsTeam is explicitly false. In that
+                // isSingleDriver is true only when IsTeam is explicitly false. In that
                 // branch the competitor itself acts as the driver, and the team name is built from
                 // vehicle and sponsor.
-                var isTeam = competitor.IsTeam.HasValue && !competitor.IsTeam.Value;
+                var isSingleDriver = competitor.IsTeam.HasValue && !competitor.IsTeam.Value;
 
                 var teamName = competitor.TeamName;
 
-                if (!isTeam)
+                if (!isSingleDriver)
                 {
                     if (competitor.CurrentDriver.HasValue)
                     {
