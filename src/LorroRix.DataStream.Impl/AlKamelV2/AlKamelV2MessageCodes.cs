@@ -60,9 +60,6 @@ namespace LorroRix.DataStream.Impl.AlKamelV2
         public const string ChannelGps = "gps";
         public const string ChannelTelemEvent = "telemEvent";
 
-        /// <summary>
-        /// The constant name says speed and acceleration, but the channel it names is x2.passing.
-        /// </summary>
-        public const string ChannelX2SpeedAndAcc = "x2.passing";
+        public const string ChannelX2Passing = "x2.passing";
     }
 }
