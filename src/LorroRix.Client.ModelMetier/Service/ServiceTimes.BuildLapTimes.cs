@@ -546,7 +546,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 
                     extrapolatedViewModel.IsExtrapolatedLap = true;
                     // The data source is chosen from the row's intermediate times as they stand
-                    // before ApplyExtrapolatedTimes runs.
+                    // before ApplyExtrapolatedLap runs.
                     extrapolatedViewModel.LapDataSource = extrapolatedViewModel.InterTime != null && extrapolatedViewModel.InterTime.HasIntertimeValue
                         ? LapDataSource.ByIntermediateTimeAndExtrapolatedLapTime
                         : LapDataSource.ByExtrapolatedLapTime;

@@ -53,8 +53,8 @@ namespace LorroRix.Client.ModelMetier.Service
         if (laps.Count == 0 && retiredLaps.Count == 0) return;
         // Normal lap times are merged before retirement updates, so a lap created in this batch
         // exists when its retirement is applied.
-        if (laps.Count > 0) ApplyExtrapolatedLaps(laps);
-        if (retiredLaps.Count > 0) ApplyInterTimes(retiredLaps);
+        if (laps.Count > 0) ApplyLapTimes(laps);
+        if (retiredLaps.Count > 0) ApplyRetiredLaps(retiredLaps);
       }
       catch (Exception ex)
       {
@@ -116,7 +116,7 @@ namespace LorroRix.Client.ModelMetier.Service
                   // lap number equals this lap number.
                   bool isRetirementLap = IsCarRetired(item.CarId, item.SessionId, true) == item.LapNumber;
                   // creation
-                  lt = CreateLaptimeViewModel2(currentSessionId, item.CarId, item.LapNumber, false, isRetirementLap);
+                  lt = CreateEmptyLaptimeViewModel(currentSessionId, item.CarId, item.LapNumber, false, isRetirementLap);
                   // Creation can decline a lap; it is then neither stored nor notified.
                   if (lt == null) continue;
 
@@ -171,9 +171,9 @@ namespace LorroRix.Client.ModelMetier.Service
                 // the value from the lap time message stands.
                 if (!lt.LastLaptime.HasValue)
                 {
-                  var pc = GetCurrentLapIsUsedFlag(lt.CarId);
+                  var isUsedFlag = GetCurrentLapIsUsedFlag(lt.CarId);
 
-                  if (!pc.HasValue)
+                  if (!isUsedFlag.HasValue)
                   {
                     // With no per-car current flag, a lap without pit-in or pit-out times counts
                     // as used.
@@ -181,7 +181,7 @@ namespace LorroRix.Client.ModelMetier.Service
                   }
                   else
                   {
-                    lt.IsUsed = pc.Value;
+                    lt.IsUsed = isUsedFlag.Value;
                   }
                 }
                 SetDataToCollection(lt);
@@ -580,11 +580,11 @@ namespace LorroRix.Client.ModelMetier.Service
       }
     }
 
-    private void ApplyExtrapolatedLaps(List<LapTime> e)
+    private void ApplyLapTimes(List<LapTime> e)
     {
       List<LaptimeViewModel> newLaps = new List<LaptimeViewModel>();
       List<LaptimeViewModel> updatedLaps = new List<LaptimeViewModel>();
-      List<(long CarId, Driver Driver)> updatdedDrivers = new List<(long CarId, Driver Driver)>();
+      List<(long CarId, Driver Driver)> updatedDrivers = new List<(long CarId, Driver Driver)>();
 
       long currentSessionId = Mdl.SrvContextSelector.CurrentSessionId;
 
@@ -626,7 +626,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 var driver = SetDriver(lt, item.DriverId ?? 0);
                 if (driver != null)
                 {
-                  updatdedDrivers.Add((lt.CarId, driver));
+                  updatedDrivers.Add((lt.CarId, driver));
                 }
               }
             }
@@ -675,14 +675,14 @@ namespace LorroRix.Client.ModelMetier.Service
         // Notifications
         this.SendMvpMsg(Consts.Mvp_PrivateDataUpdated, updatedLaps);
       }
-      if (updatdedDrivers.Count > 0)
+      if (updatedDrivers.Count > 0)
       {
         // Notifications
-        this.SendMvpMsg(Consts.Mvp_PrivateDriverUpdated, updatdedDrivers);
+        this.SendMvpMsg(Consts.Mvp_PrivateDriverUpdated, updatedDrivers);
       }
     }
 
-    private void ApplyInterTimes(List<LapTime> e)
+    private void ApplyRetiredLaps(List<LapTime> e)
     {
       //Propagate retired lap
       List<LaptimeViewModel> updatedLaps = new List<LaptimeViewModel>();

@@ -155,7 +155,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 // Lap times are looked up by lap number. lastLap holds the highest lap number
                 // seen.
-                Dictionary<int, LapTime> specialFirstLapTimeByLapNumber = new Dictionary<int, LapTime>();
+                Dictionary<int, LapTime> lapTimeByLapNumber = new Dictionary<int, LapTime>();
                 LapTime? lastLap = null;
                 int lapNumberRetired = -1;
                 var laptimes = GetAllLapTimesByCarAndSession(carId, sessionId, useRaceTimeFilter);
@@ -167,7 +167,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             lastLap = laptime;
                         // Add throws on a duplicate lap number. The outer catch logs that, and the
                         // dictionary is returned empty because no lap has been stored yet.
-                        specialFirstLapTimeByLapNumber.Add(laptime.LapNumber, laptime);
+                        lapTimeByLapNumber.Add(laptime.LapNumber, laptime);
                         // If several laps are flagged retired, the retired lap number of the last
                         // one enumerated is kept.
                         if (laptime.IsRetired)
@@ -175,7 +175,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
                 }
 
-                CalculationResult? calvisLastResult = Mdl.CalculByCarResultManager.GetCalculationResult(carId);
+                CalculationResult? calculationResult = Mdl.CalculByCarResultManager.GetCalculationResult(carId);
 
                 Car? car = Mdl.CarManager.GetValue(carId);
 
@@ -196,7 +196,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                     // This uses currentLapNumber before it is updated for this record. The first
                     // record of the retired lap is therefore judged against the previous lap.
-                    bool packetOutpitActive = lapNumberRetired > 0 && currentLapNumber >= lapNumberRetired;
+                    bool isRetired = lapNumberRetired > 0 && currentLapNumber >= lapNumberRetired;
 
                     // A record on a later lap opens a new InOutInfo. Pit stop count, special lap
                     // count, status and last pit stop lap carry over from the previously closed
@@ -208,9 +208,9 @@ namespace LorroRix.Client.ModelMetier.Service
                         currentLapNumber = ioTime.LapNumber;
                         int nbPitStop = previousInfo != null ? previousInfo.NbPitStop : 0;
                         int nbSpecialLap = previousInfo != null ? previousInfo.NbSpecialLap : 0;
-                        // With no previous lap, the status starts as OutAtEnd once retired,
-                        // otherwise Track.
-                        CarStatus carStatus = previousInfo != null ? previousInfo.CarStatus : packetOutpitActive ? CarStatus.Retired : CarStatus.InPits;
+                        // With no previous lap, the status starts as Retired once retired,
+                        // otherwise InPits.
+                        CarStatus carStatus = previousInfo != null ? previousInfo.CarStatus : isRetired ? CarStatus.Retired : CarStatus.InPits;
                         int lastPitStopLapNumber = previousInfo != null ? previousInfo.LastPitStopLapNumber : 0;
 
                         //LastInterToInTime
@@ -218,19 +218,19 @@ namespace LorroRix.Client.ModelMetier.Service
                         // TryGetValue sets the out value to 0 when the lap is missing. Zero and
                         // negative times are stored as null just below, so "missing" and "not
                         // positive" look the same.
-                        calvisLastResult?.InOutResult?.LastInterToInTimeByLap?.TryGetValue(currentLapNumber, out lastInterToInTime);
+                        calculationResult?.InOutResult?.LastInterToInTimeByLap?.TryGetValue(currentLapNumber, out lastInterToInTime);
 
                         //LastLoopToInTime
                         double lastLoopToInTime = 0.0;
-                        calvisLastResult?.InOutResult?.LastLoopToInTimeByLap?.TryGetValue(currentLapNumber, out lastLoopToInTime);
+                        calculationResult?.InOutResult?.LastLoopToInTimeByLap?.TryGetValue(currentLapNumber, out lastLoopToInTime);
 
                         //OutToFirstInter
                         double outToFirstInterTime = 0.0;
-                        calvisLastResult?.InOutResult?.OutToFirstInterTimeByLap?.TryGetValue(currentLapNumber, out outToFirstInterTime);
+                        calculationResult?.InOutResult?.OutToFirstInterTimeByLap?.TryGetValue(currentLapNumber, out outToFirstInterTime);
 
                         //OutToFirstLoop
                         double outToFirstLoopTime = 0.0;
-                        calvisLastResult?.InOutResult?.OutToFirstLoopTimeByLap?.TryGetValue(currentLapNumber, out outToFirstLoopTime);
+                        calculationResult?.InOutResult?.OutToFirstLoopTimeByLap?.TryGetValue(currentLapNumber, out outToFirstLoopTime);
 
                         currentInfo = new InOutInfo()
                         {
@@ -251,7 +251,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         // The lap's own race time and lap time bound how long a boost mode can
                         // last. When no lap time exists, both stay 0, and a boost that is the last
                         // record on its lap gets no duration.
-                        if (specialFirstLapTimeByLapNumber.TryGetValue(currentLapNumber, out currentLapTime))
+                        if (lapTimeByLapNumber.TryGetValue(currentLapNumber, out currentLapTime))
                         {
                             lastRaceTime = currentLapTime.RaceTime;
                             lastLaptime = currentLapTime.Laptime;
@@ -269,7 +269,7 @@ namespace LorroRix.Client.ModelMetier.Service
                         ioTime.TimeType == TimeType.PowerModeAttack ||
                         ioTime.TimeType == TimeType.PowerModeStandard)
                     {
-                        // Finish, Toe, Cooling and FCY set the status to Out. A pit-in or pit-out
+                        // Car on track and the power modes set the status to Running. A pit-in or pit-out
                         // later on the same lap overrides it.
                         currentInfo.CarStatus = CarStatus.Running;
                     }
@@ -288,8 +288,8 @@ namespace LorroRix.Client.ModelMetier.Service
                         currentInfo.LastPitStopLapNumber = ioTime.LapNumber;
                     }
 
-                    // Once retired, OutAtEnd wins over any status set above for this record.
-                    if (packetOutpitActive)
+                    // Once retired, Retired wins over any status set above for this record.
+                    if (isRetired)
                         currentInfo.CarStatus = CarStatus.Retired;
 
                     if (ioTime.TimeType == TimeType.PowerModeAttack || ioTime.TimeType == TimeType.PowerModeFanboost)
@@ -321,7 +321,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 durationMs = nextInoutTime.RaceTime - ioTime.RaceTime;
                             }
                         }
-                        // Cooling counts as attack mode and Toe counts as fanboost. Durations add
+                        // Attack and fanboost durations are kept apart. Durations add
                         // up over the lap when the mode is used more than once.
                         if (ioTime.TimeType == TimeType.PowerModeAttack)
                         {
@@ -336,7 +336,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     }
                     else if (ioTime.TimeType == TimeType.PowerModeStandard)
                     {
-                        // FCY turns both modes off but keeps the durations already added.
+                        // The standard power mode turns both modes off but keeps the durations already added.
                         currentInfo.PowerModeFanboostOn = false;
                         currentInfo.PowerModeAttackOn = false;
                     }
@@ -395,7 +395,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 // If the requested lap has no records, a summary is built from the last lap
                 // processed. With createDefaultWhenEmpty and no lap at all, that summary starts
-                // from a bare Out status.
+                // from a bare Running status.
                 if (lapNum > 0 && !retValue.ContainsKey(lapNum))
                 {
                     if (createDefaultWhenEmpty && previousInfo == null)
@@ -404,29 +404,29 @@ namespace LorroRix.Client.ModelMetier.Service
                     {
                         //LastInterToInTime
                         double lastInterToInTime = 0.0;
-                        calvisLastResult?.InOutResult?.LastInterToInTimeByLap?.TryGetValue(lapNum, out lastInterToInTime);
+                        calculationResult?.InOutResult?.LastInterToInTimeByLap?.TryGetValue(lapNum, out lastInterToInTime);
 
                         //LastLoopToInTime
                         double lastLoopToInTime = 0.0;
-                        calvisLastResult?.InOutResult?.LastLoopToInTimeByLap?.TryGetValue(lapNum, out lastLoopToInTime);
+                        calculationResult?.InOutResult?.LastLoopToInTimeByLap?.TryGetValue(lapNum, out lastLoopToInTime);
 
                         //OutToFirstInter
                         double outToFirstInterTime = 0.0;
-                        calvisLastResult?.InOutResult?.OutToFirstInterTimeByLap?.TryGetValue(lapNum, out outToFirstInterTime);
+                        calculationResult?.InOutResult?.OutToFirstInterTimeByLap?.TryGetValue(lapNum, out outToFirstInterTime);
 
                         //OutToFirstLoop
                         double outToFirstLoopTime = 0.0;
-                        calvisLastResult?.InOutResult?.OutToFirstLoopTimeByLap?.TryGetValue(lapNum, out outToFirstLoopTime);
+                        calculationResult?.InOutResult?.OutToFirstLoopTimeByLap?.TryGetValue(lapNum, out outToFirstLoopTime);
 
                         // Here the retired check uses the requested lap number itself.
-                        bool packetOutpitActive = lapNumberRetired > 0 && lapNum >= lapNumberRetired;
+                        bool isRetired = lapNumberRetired > 0 && lapNum >= lapNumberRetired;
 
                         // Boost flags carry over from the last lap, but durations and percentages
                         // are left unset.
                         InOutInfo info = new InOutInfo()
                         {
                             CarId = carId,
-                            CarStatus = packetOutpitActive ? CarStatus.Retired : previousInfo.CarStatus,
+                            CarStatus = isRetired ? CarStatus.Retired : previousInfo.CarStatus,
                             LapNumber = lapNum,
                             NbPitStop = previousInfo.NbPitStop,
                             NbSpecialLap = previousInfo.NbSpecialLap,

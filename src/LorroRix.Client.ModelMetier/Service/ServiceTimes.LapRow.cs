@@ -41,7 +41,7 @@ namespace LorroRix.Client.ModelMetier.Service
         /// or the car is a safety car. Section, loop and extra-section times are added only when
         /// withSectionTimes is set, speeds only when withSpeeds is set.
         /// </summary>
-        private LaptimeViewModel CreateLapTimeViewModel(long sessionId, long carId, ObjLapTime lapTime, bool isExtrapolated, bool isPending, bool withSectionTimes, bool withSpeeds)
+        private LaptimeViewModel CreateLapTimeViewModel(long sessionId, long carId, ObjLapTime lapTime, bool isUsed, bool isRetired, bool withSectionTimes, bool withSpeeds)
 
         {
         ObjCar car;
@@ -72,7 +72,7 @@ namespace LorroRix.Client.ModelMetier.Service
             IEnumerable<ObjSpeedAc> speedAcs;
             IEnumerable<ObjInterTime> loopTimes, speedAccLoopTimes, xtraSectionTimes;
             string displayColor;
-        int lapIndicator;
+        int nbPitStop;
         InOutInfo inOutInfo;
             long? lapDriverId; TimeSpan? laptime, bestLaptime, movingAverageLaptime, idealLaptime, gapWithFrontCar, categoryGapWithFirstCar, gapWithFollowingCar, gapWithFirstCar, categoryGapWithFrontCar, categoryGapWithFollowingCar; 
 
@@ -110,8 +110,8 @@ namespace LorroRix.Client.ModelMetier.Service
             // empty local value falls back to car.Color.
             var carColor = !string.IsNullOrEmpty(localColor) ? localColor : car.Color;
             displayColor =  base.Mdl.SrvCarDriver.GetDisplayCarColor(car.Id, carColor, car.Category);
-            // The lap indicator is always 0 here.
-            lapIndicator = 0;
+            // The pit stop count is always 0 here.
+            nbPitStop = 0;
             // Only the first in/out entry for this lap is used. When the lookup returns null,
             // inOutInfo is null and SetInOutTime receives null.
             inOutInfo = this.GetInOutInfosLapByLap(car.Id, sessionId, lapNumber, true, false, false)?.FirstOrDefault().Value;
@@ -250,7 +250,7 @@ namespace LorroRix.Client.ModelMetier.Service
             }
 
             var laptimeViewModel = new LaptimeViewModel(sessionId, car.Id, car.CarNumber, car.PitPosition,
-                isExtrapolated, isPending, car.TeamName, lapNumber, car.Category, car.TyreManufacturer, driverId, driverName, driverShortName, laptime, lapIndicator, bestLaptime, bestLaptimePowerMode,
+                isUsed, isRetired, car.TeamName, lapNumber, car.Category, car.TyreManufacturer, driverId, driverName, driverShortName, laptime, nbPitStop, bestLaptime, bestLaptimePowerMode,
                 rank, gapWithFrontCar, gapWithFollowingCar, gapWithFirstCar,
                 displayColor, raceTime, passingTime, movingAverageLaptime, idealLaptime, car.IsInMyTeam, car.IsEnemyToFollow, categoryRank, categoryGapWithFrontCar, categoryGapWithFollowingCar, categoryGapWithFirstCar,
                 lapTime?.Comment);

@@ -31,14 +31,14 @@ namespace LorroRix.Client.ModelMetier.Service
                 WcfMsgDeleteRaceItems.Results results = e[index] as WcfMsgDeleteRaceItems.Results;
                 if (results != null && !results.RaceitemIds.IsNullOrEmpty<long>())
                 {
-                    bool flag;
+                    bool hasLaps;
                     lock (lockObject)
                     {
                         // Laps carry no race item id: any deletion may change the track statuses,
                         // so they are refreshed whenever laps are displayed.
-                        flag = _dataByCar.SafeDataCopy.Any();
+                        hasLaps = _dataByCar.SafeDataCopy.Any();
                     }
-                    if (flag)
+                    if (hasLaps)
                     {
                         RefreshTrackStatuses();
                     }
@@ -79,9 +79,9 @@ namespace LorroRix.Client.ModelMetier.Service
                 if (vm.CarId != e.CarId)
                 {
                     vm.CarId = e.CarId;
-                    Car value = base.Mdl.SrvCarDriver.CarMng.GetValue(e.CarId);
-                    vm.CarNumber = ((value != null) ? value.CarNumber : null) ?? string.Empty;
-                    vm.PitPosition = ((value != null) ? value.PitPosition : CarPitStopPosition.IN_PIT_FL_OUT);
+                    Car car = base.Mdl.SrvCarDriver.CarMng.GetValue(e.CarId);
+                    vm.CarNumber = ((car != null) ? car.CarNumber : null) ?? string.Empty;
+                    vm.PitPosition = ((car != null) ? car.PitPosition : CarPitStopPosition.IN_PIT_FL_OUT);
                 }
                 if (vm.LapNumber != e.LapNumber)
                 {
@@ -98,15 +98,15 @@ namespace LorroRix.Client.ModelMetier.Service
                     {
                         vm.LastLaptime = timeSpan;
                     }
-                    double? num = vm.Racetime;
+                    double? currentRaceTime = vm.Racetime;
                     double raceTime = e.RaceTime;
-                    if (!(num.GetValueOrDefault() == raceTime & num.HasValue))
+                    if (!(currentRaceTime.GetValueOrDefault() == raceTime & currentRaceTime.HasValue))
                     {
                         vm.Racetime = new double?(e.RaceTime);
                     }
-                    long? num2 = vm.PassingTime;
+                    long? currentPassingTime = vm.PassingTime;
                     long passingTime = e.PassingTime;
-                    if (!(num2.GetValueOrDefault() == passingTime & num2.HasValue))
+                    if (!(currentPassingTime.GetValueOrDefault() == passingTime & currentPassingTime.HasValue))
                     {
                         vm.PassingTime = new long?(e.PassingTime);
                     }
@@ -126,7 +126,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     vm.IsExtrapolatedLap = true;
                 }
                 // "[EBT] " marks laps that carry intermediate times; all others get "[PBT] ".
-                vm.LapDataSource = ((vm.InterTime != null && vm.InterTime.HasIntertimeValue) ? "[EBT] " : "[PBT] ");
+                vm.LapDataSource = ((vm.InterTime != null && vm.InterTime.HasIntertimeValue) ? LapDataSource.ByIntermediateTimeAndExtrapolatedLapTime : LapDataSource.ByExtrapolatedLapTime);
             }
         }
 
@@ -137,30 +137,30 @@ namespace LorroRix.Client.ModelMetier.Service
                 // The last pit stop lap is this lap when the car left the pits on it. Otherwise it
                 // is inherited from the car's previous lap. It stays 0 on lap 1 or when the
                 // previous lap is not found.
-                int num = 0;
+                int lastPitStopLapNumber = 0;
                 if (e != null && e.PitInfos != null && e.PitInfos.PitOutRacetime != null)
                 {
-                    num = e.LapNumber;
+                    lastPitStopLapNumber = e.LapNumber;
                 }
                 else if (e.LapNumber > 1)
                 {
                     LaptimeViewModel laptimeViewModel = FindLap(e.CarId, e.LapNumber - 1);
                     if (laptimeViewModel != null)
                     {
-                        num = laptimeViewModel.LastPitStopLapNumber;
+                        lastPitStopLapNumber = laptimeViewModel.LastPitStopLapNumber;
                     }
                 }
                 if (e.PitInfos == null)
                 {
-                    vm.LastPitStopLapNumber = num;
+                    vm.LastPitStopLapNumber = lastPitStopLapNumber;
                     return;
                 }
-                double? num2 = e.PitInfos.PitTime;
+                double? pitTime = e.PitInfos.PitTime;
                 // The pit time is derived when it is absent, e.g. in at 3600.0 and out at 3625.5
                 // gives 25.5.
-                if (num2 == null && e.PitInfos.PitInRacetime != null && e.PitInfos.PitOutRacetime != null)
+                if (pitTime == null && e.PitInfos.PitInRacetime != null && e.PitInfos.PitOutRacetime != null)
                 {
-                    num2 = new double?(e.PitInfos.PitOutRacetime.Value - e.PitInfos.PitInRacetime.Value);
+                    pitTime = new double?(e.PitInfos.PitOutRacetime.Value - e.PitInfos.PitInRacetime.Value);
                 }
                 int nbPitstop = e.NbPitstop;
                 // A pit-in with a zero count becomes one stop, and the count is written back into
@@ -177,10 +177,10 @@ namespace LorroRix.Client.ModelMetier.Service
                     LapNumber = e.LapNumber,
                     PitInRacetime = e.PitInfos.PitInRacetime,
                     PitOutRacetime = e.PitInfos.PitOutRacetime,
-                    PitTime = num2,
+                    PitTime = pitTime,
                     SessionId = e.SessionId,
                     NbPitStop = nbPitstop,
-                    LastPitStopLapNumber = num
+                    LastPitStopLapNumber = lastPitStopLapNumber
                 };
                 vm.SetInOutTime(inOutInfo);
             }
@@ -200,7 +200,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 e.IsImprovedCarLapTime = true;
                 carSectorBest = e.LastLaptime;
             }
-            bool flag3 = false;
+            bool improved = false;
             bool[] carSectorImproved = new bool[10];
             for (int i = 0; i < 10; i++)
             {
@@ -209,15 +209,15 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     carSectorImproved[i] = true;
                     calcSectorRacetimeBest[i] = interTime;
-                    flag3 = true;
+                    improved = true;
                 }
             }
-            if (flag3)
+            if (improved)
             {
                 e.InterTime.IsImprovedCarSectorArray = carSectorImproved;
             }
             bool[] loopImproved = new bool[49];
-            flag3 = false;
+            improved = false;
             for (int i = 0; i < 49; i++)
             {
                 TimeSpan? loopTime = e.LoopTime.GetLoopTime(TimeType.L1 + i);
@@ -225,15 +225,15 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     loopImproved[i] = true;
                     calcLoopTime[i] = loopTime;
-                    flag3 = true;
+                    improved = true;
                 }
             }
-            if (flag3)
+            if (improved)
             {
                 e.LoopTime.IsImprovedCarLoopArray = loopImproved;
             }
             bool[] bestXtraSectionImproved = new bool[10];
-            flag3 = false;
+            improved = false;
             for (int i = 0; i < 10; i++)
             {
                 TimeSpan? interTime2 = e.XtraSectionTime.GetInterTime(TimeType.XTRAFEED_I1 + i);
@@ -241,10 +241,10 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     bestXtraSectionImproved[i] = true;
                     calcXtraSectorBest[i] = interTime2;
-                    flag3 = true;
+                    improved = true;
                 }
             }
-            if (flag3)
+            if (improved)
             {
                 e.XtraSectionTime.IsImprovedCarSectorArray = bestXtraSectionImproved;
             }
@@ -252,7 +252,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
         private void RefreshTrackStatuses()
         {
-            // Runs under beh so the lap set cannot change while statuses are applied.
+            // Runs under lockObject so the lap set cannot change while statuses are applied.
             lock (lockObject)
             {
                 foreach (LaptimeViewModel current in _dataByCar.SafeDataCopy)
@@ -271,38 +271,34 @@ namespace LorroRix.Client.ModelMetier.Service
         private void UpdateTrackStatus(LaptimeViewModel e)
         {
             long? passingTime = e.PassingTime;
-            long num = 0L;
-            double num2;
-            if (!(passingTime.GetValueOrDefault() > num & passingTime.HasValue))
+            double toPassingTime;
+            if (!(passingTime.GetValueOrDefault() > 0L & passingTime.HasValue))
             {
-                num2 = double.MaxValue;
+                toPassingTime = double.MaxValue;
             }
             else
             {
                 passingTime = e.PassingTime;
-                num2 = (double)passingTime.Value;
+                toPassingTime = passingTime.Value;
             }
-            double num3 = num2;
             passingTime = e.PassingTime;
-            num = 0L;
-            double num4;
-            if (passingTime.GetValueOrDefault() > num & passingTime.HasValue && e.LastLaptime != null && (e.LastLaptime ?? throw new InvalidOperationException()).TotalMilliseconds > 0.0)
+            double fromPassingTime;
+            if (passingTime.GetValueOrDefault() > 0L & passingTime.HasValue && e.LastLaptime != null && (e.LastLaptime ?? throw new InvalidOperationException()).TotalMilliseconds > 0.0)
             {
-                double? num5 = e.PassingTime.HasValue ? new double?((double)e.PassingTime.GetValueOrDefault()) : default(double?);
+                double? lapEndTime = e.PassingTime.HasValue ? new double?((double)e.PassingTime.GetValueOrDefault()) : default(double?);
                 double totalMilliseconds = (e.LastLaptime ?? throw new InvalidOperationException()).TotalMilliseconds;
-                double? num6 = default(double?);
-                if (num5.HasValue)
+                double? lapStartTime = default(double?);
+                if (lapEndTime.HasValue)
                 {
-                    num6 = new double?(num5.GetValueOrDefault() - totalMilliseconds);
+                    lapStartTime = new double?(lapEndTime.GetValueOrDefault() - totalMilliseconds);
                 }
-                num4 = num6 ?? default(double);
+                fromPassingTime = lapStartTime ?? default(double);
             }
             else
             {
-                num4 = 0.0;
+                fromPassingTime = 0.0;
             }
-            double num7 = num4;
-            TrackStatus trackStatus = base.Mdl.SrvRaceItem.GetTrackStatus(e.SessionId, num7, num3, false);
+            TrackStatus trackStatus = base.Mdl.SrvRaceItem.GetTrackStatus(e.SessionId, fromPassingTime, toPassingTime, false);
             if (trackStatus != null)
             {
                 e.TrackCondition = trackStatus.TrackCondition;
@@ -327,21 +323,19 @@ namespace LorroRix.Client.ModelMetier.Service
                 {
                     return string.Format("{0}", i);
                 }
-                double num = Math.Round(Math.Abs((t ?? throw new InvalidOperationException()).TotalSeconds));
-                int num2 = (int)Math.Truncate(num / 60.0);
-                int num3 = (int)(num - (double)(num2 * 60));
-                return string.Format("{0}:{1:00}", num2, num3);
+                double totalSeconds = Math.Round(Math.Abs((t ?? throw new InvalidOperationException()).TotalSeconds));
+                int minutes = (int)Math.Truncate(totalSeconds / 60.0);
+                int seconds = (int)(totalSeconds - minutes * 60);
+                return string.Format("{0}:{1:00}", minutes, seconds);
             }
             else
             {
-                double num4 = Math.Round(Math.Abs((t ?? throw new InvalidOperationException()).TotalSeconds), 1);
-                if (num4 < 10.0)
+                double seconds = Math.Round(Math.Abs((t ?? throw new InvalidOperationException()).TotalSeconds), 1);
+                if (seconds < 10.0)
                 {
-                    CultureInfo invariantCulture = CultureInfo.InvariantCulture;
-                    IFormatProvider provider = invariantCulture;
-                    return string.Create(provider, $"{num4:00.0} s");
+                    return string.Create(CultureInfo.InvariantCulture, $"{seconds:00.0} s");
                 }
-                return string.Format("{0:00} s", Math.Round(Math.Min(num4, 99.0)));
+                return string.Format("{0:00} s", Math.Round(Math.Min(seconds, 99.0)));
             }
         }
 
@@ -354,18 +348,18 @@ namespace LorroRix.Client.ModelMetier.Service
             if (driverId > 0L && e.DriverId != driverId)
             {
                 e.DriverId = driverId;
-                Driver value = base.Mdl.SrvCarDriver.DriverMng.GetValue(driverId);
-                if (value != null)
+                Driver driver = base.Mdl.SrvCarDriver.DriverMng.GetValue(driverId);
+                if (driver != null)
                 {
-                    e.DriverName = (value.Name ?? string.Empty);
-                    e.DriverShortName = (value.ShortName ?? string.Empty);
+                    e.DriverName = (driver.Name ?? string.Empty);
+                    e.DriverShortName = (driver.ShortName ?? string.Empty);
                 }
                 else
                 {
                     e.DriverName = string.Empty;
                     e.DriverShortName = string.Empty;
                 }
-                return value;
+                return driver;
             }
             return null;
         }

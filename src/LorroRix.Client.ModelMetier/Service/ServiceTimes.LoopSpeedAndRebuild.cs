@@ -343,7 +343,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 ClearData();
 
-                carDataLoaded.Clear();
+                currentLapIsUsedFlags.Clear();
 
                 var eventId = Mdl.SrvContextSelector.CurrentEventId;
                 var sessionId = Mdl.SrvContextSelector.CurrentSessionId;
@@ -386,7 +386,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     TimeSpan? current;
 
                     // <= Improved Overall Laptime
-                    TimeSpan? bestOverullLaptime = null;
+                    TimeSpan? bestOverallLaptime = null;
                     // Laps are walked in start order so each flagged lap was the fastest of the
                     // session at the moment it was set; a later slower lap never clears an earlier
                     // flag, so several laps can carry the improved-overall mark.
@@ -403,7 +403,7 @@ namespace LorroRix.Client.ModelMetier.Service
                             // The first valid lap always becomes the best and is flagged; after
                             // that only a strictly smaller time is flagged, so a tie with the
                             // current best is not marked as improved.
-                            if (!bestOverullLaptime.HasValue || (current.HasValue && current.Value < bestOverullLaptime.Value))
+                            if (!bestOverallLaptime.HasValue || (current.HasValue && current.Value < bestOverallLaptime.Value))
                             {
                                 // The flag is only set on a row already built for that car; the
                                 // best time still advances when the car or row is absent, so later
@@ -415,7 +415,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                     if (ltViewModel is not null) ltViewModel.IsImprovedOverallLapTime = true;
                                 }
 
-                                bestOverullLaptime = current;
+                                bestOverallLaptime = current;
                             }
                         }
 
@@ -524,13 +524,13 @@ namespace LorroRix.Client.ModelMetier.Service
             Task.Run(InitCarBestTimes);
         }
 
-        private LaptimeViewModel CreateLaptimeViewModel2(long eventId, long sessionId, int carNumber, bool isPitIn, bool isPitOut)
+        private LaptimeViewModel CreateEmptyLaptimeViewModel(long sessionId, long carId, int lapNumber, bool isUsed, bool isRetired)
         {
-            // The car is looked up by the sessionId argument; a missing car, a carNumber of zero
+            // A missing car, a lapNumber of zero
             // or a safety car yields no row.
-            var currentCar = Mdl.CarManager.GetValue(sessionId);
+            var currentCar = Mdl.CarManager.GetValue(carId);
             if (currentCar == null
-                || carNumber == 0
+                || lapNumber == 0
                 || currentCar.IsSafetyCar)
                 return null;
             
@@ -540,8 +540,7 @@ namespace LorroRix.Client.ModelMetier.Service
             // display colour.
             var displayColor = Mdl.SrvCarDriver.GetDisplayCarColor(currentCar.Id, !string.IsNullOrEmpty(localColor) ? localColor : currentCar.Color, currentCar.Category);
             
-            var laptimeVm = new LaptimeViewModel(eventId, currentCar.Id, currentCar.CarNumber, currentCar.PitPosition, isPitIn, isPitOut, currentCar.TeamName, carNumber, displayColor, currentCar.Category, currentCar.TyreManufacturer);
-            return laptimeVm;
+            return new LaptimeViewModel(sessionId, currentCar.Id, currentCar.CarNumber, currentCar.PitPosition, isUsed, isRetired, currentCar.TeamName, lapNumber, displayColor, currentCar.Category, currentCar.TyreManufacturer);
         }
 
         #endregion

@@ -146,13 +146,13 @@ namespace LorroRix.Client.ModelMetier.Service
                             // The retirement is recorded as starting on the lap after the last one
                             // seen; for example, last lap 13 gives IsRetiredLapNumber 14. Putting
                             // a car back in the race resets it to 0.
-                            laptime.IsRetiredLapNumber = (value ? (int)lastLapNumber + 1 : 0);
+                            laptime.IsRetiredLapNumber = (value ? lastLapNumber + 1 : 0);
                         }
                         else
                         {
                             var laptime2 = lapTimeDummy.CreateWritableCopy<LapTime>();
                             laptime2.IsRetired = value;
-                            laptime2.IsRetiredLapNumber = (value ? (int)lastLapNumber + 1 : 0); ;
+                            laptime2.IsRetiredLapNumber = (value ? lastLapNumber + 1 : 0); ;
                             lstLapTimesToSave.Add(laptime2);
                         }
                     }

@@ -16,9 +16,9 @@ namespace LorroRix.Client.ModelMetier.Service
 {
     public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel>, IServiceTimes
     {
-        private void ApplyExtrapolatedLaps(List<object> messageDataZListe)
+        private void ApplyExtrapolatedLaps(List<object> messages)
         {
-            if (messageDataZListe.IsNullOrEmpty())
+            if (messages.IsNullOrEmpty())
             {
                 return;
             }
@@ -29,9 +29,9 @@ namespace LorroRix.Client.ModelMetier.Service
             // on recup le plus grand numero de tour deja recu pour chaque voiture dont laps supp sont envoyees
             Dictionary<long, int> biggestLapByCarId = new Dictionary<long, int>();
 
-            for (int indexMessage = 0; indexMessage < messageDataZListe.Count; indexMessage++)
+            for (int indexMessage = 0; indexMessage < messages.Count; indexMessage++)
             {
-                var result = messageDataZListe[indexMessage] as WcfMsgSendExtrapolationToAll.Results;
+                var result = messages[indexMessage] as WcfMsgSendExtrapolationToAll.Results;
                 if (result != null)
                 {
                     // Starts at -1 so that any lap number of 0 or more is larger.
@@ -311,19 +311,19 @@ namespace LorroRix.Client.ModelMetier.Service
             }
         }
 
-        private void ApplyInterTimes(List<object> messageDataZListe)
+        private void ApplyInterTimes(List<object> messages)
         {
             try
             {
-                if (messageDataZListe.IsNullOrEmpty())
+                if (messages.IsNullOrEmpty())
                 {
                     return;
                 }
 
                 List<InterTime> allMessageinterTimes = new List<InterTime>();
-                for (int i = 0; i < messageDataZListe.Count; i++)
+                for (int i = 0; i < messages.Count; i++)
                 {
-                    WcfMsgSetInterTimes.Results result = messageDataZListe[i] as WcfMsgSetInterTimes.Results;
+                    WcfMsgSetInterTimes.Results result = messages[i] as WcfMsgSetInterTimes.Results;
                     if (result is not null && !result.InterTimes.IsNullOrEmpty())
                     {
                         allMessageinterTimes.AddRange(result.InterTimes);
@@ -431,7 +431,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // number.
                 bool isLatestLap = IsCarRetired(carId, sessionId) == lapNumber;
 
-                lap = CreateLaptimeViewModel2(sessionId, carId, lapNumber, true, isLatestLap);
+                lap = CreateEmptyLaptimeViewModel(sessionId, carId, lapNumber, true, isLatestLap);
                 if (lap is null)
                 {
                     return (null, false, false);
@@ -476,19 +476,19 @@ namespace LorroRix.Client.ModelMetier.Service
             return (lap, added, updated);
         }
 
-        private void ApplyLoopTimes(List<object> messageDataZListe)
+        private void ApplyLoopTimes(List<object> messages)
         {
             try
             {
-                if (messageDataZListe.IsNullOrEmpty())
+                if (messages.IsNullOrEmpty())
                 {
                     return;
                 }
 
                 List<InterTime> allMessageinterTimes = new List<InterTime>();
-                for (int i = 0; i < messageDataZListe.Count; i++)
+                for (int i = 0; i < messages.Count; i++)
                 {
-                    WcfMsgSetInterTimes.Results result = messageDataZListe[i] as WcfMsgSetInterTimes.Results;
+                    WcfMsgSetInterTimes.Results result = messages[i] as WcfMsgSetInterTimes.Results;
                     if (result is not null && !result.InterTimes.IsNullOrEmpty())
                     {
                         allMessageinterTimes.AddRange(result.InterTimes);
@@ -551,19 +551,19 @@ namespace LorroRix.Client.ModelMetier.Service
             }
         }
 
-        private void ApplySpeedAccLoopTimes(List<object> messageDataZListe)
+        private void ApplySpeedAccLoopTimes(List<object> messages)
         {
             try
             {
-                if (messageDataZListe.IsNullOrEmpty())
+                if (messages.IsNullOrEmpty())
                 {
                     return;
                 }
 
                 List<InterTime> allMessageinterTimes = new List<InterTime>();
-                for (int i = 0; i < messageDataZListe.Count; i++)
+                for (int i = 0; i < messages.Count; i++)
                 {
-                    WcfMsgSetInterTimes.Results result = messageDataZListe[i] as WcfMsgSetInterTimes.Results;
+                    WcfMsgSetInterTimes.Results result = messages[i] as WcfMsgSetInterTimes.Results;
                     if (result is not null && !result.InterTimes.IsNullOrEmpty())
                     {
                         allMessageinterTimes.AddRange(result.InterTimes);

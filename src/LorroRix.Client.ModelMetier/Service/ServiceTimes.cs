@@ -19,7 +19,7 @@ namespace LorroRix.Client.ModelMetier.Service;
 public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel>, IServiceTimes
 {
 	private readonly object lockObject = new();
-	private readonly ConcurrentDictionary<long, bool> carDataLoaded;
+	private readonly ConcurrentDictionary<long, bool> currentLapIsUsedFlags;
 	private readonly ConcurrentDictionary<long, int> retiredLapNumbers;
 	private readonly BestCalculationResultHelper bestCalculationHelper;
 	public ServiceTimes()
@@ -28,7 +28,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		// started at the end drives the loop.
 		SuspendProcessLoop = true;
 		bestCalculationHelper = new BestCalculationResultHelper(LapTimeMng, InterMng, Logger);
-		carDataLoaded = new ConcurrentDictionary<long, bool>();
+		currentLapIsUsedFlags = new ConcurrentDictionary<long, bool>();
 		retiredLapNumbers = new ConcurrentDictionary<long, int>();
 		// These two message types are in the group list, which sets them apart from the other
 		// queued messages in how the base class processes them.
@@ -185,7 +185,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 
 		// The flag is stored before the message is sent, so a listener that reads it back through
 		// GetCurrentLapIsUsedFlag sees the new value.
-		carDataLoaded[carId] = isUsed;
+		currentLapIsUsedFlags[carId] = isUsed;
 		SendMvpMsg(MsgUpdateLaptimeIsUsedFlag, (carId, isUsed));
 	}
 
@@ -196,7 +196,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		if (carId <= 0)
 			return false;
 
-		if (carDataLoaded.TryGetValue(carId, out var isUsed))
+		if (currentLapIsUsedFlags.TryGetValue(carId, out var isUsed))
 			return isUsed;
 
 		return null;
@@ -390,8 +390,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 
 		try
 		{
-			var lap = FindLap(carId, lapNumber);
-			return lap;
+			return FindLap(carId, lapNumber);
 		}
 		catch (Exception e)
 		{
