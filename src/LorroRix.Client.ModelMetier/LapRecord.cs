@@ -5,17 +5,17 @@ using Atom.Core;
 /// </summary>
 internal partial struct LapRecord
 {
-    private long pn;
+    private long carId;
   
-    private string po;
+    private string carNumber;
 
-    private string pp;
+    private string carColor;
 
-    private string pq;
+    private string driverShortName;
 
-    private double pr;
+    private double cummulatedGap;
 
-    private int ps;
+    private int carRank;
 
-    private double pt;
+    private double deltaLaptime;
 }

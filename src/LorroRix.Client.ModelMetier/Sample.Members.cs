@@ -1,7 +1,7 @@
 internal partial struct Sample
 {
     /// <summary>Race time of the passing.</summary>
-    public double TimeIn { get => pi; set => pi = value; }
+    public double TimeIn { get => timeIn; set => timeIn = value; }
     /// <summary>Time spent in the pits, for a pit exit.</summary>
-    public double InOutTime { get => pk; set => pk = value; }
+    public double InOutTime { get => inOutTime; set => inOutTime = value; }
 }

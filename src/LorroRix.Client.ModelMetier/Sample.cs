@@ -5,9 +5,9 @@ using Atom.Core;
 /// </summary>
 internal partial struct Sample
 {
-    private double pi;
+    private double timeIn;
 
     private long pj;
 
-    private double pk;
+    private double inOutTime;
 }
