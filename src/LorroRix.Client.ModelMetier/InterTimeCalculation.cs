@@ -52,8 +52,8 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
             if (context.CurrentLap != null)
             {
                 List<InOutTime> inOut;
-                InOutTime lastInOut=null;
-                InOutTime lastCarIn = null;
+                InOutTime lapPitIn=null;
+                InOutTime lapPitOut = null;
 
                 // InOutsByLap is used without a null check here; a null map throws and is logged
                 // by the catch below.
@@ -61,17 +61,17 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                 inOut != null)
                 {
                     // If a lap holds several pit-ins or pit-outs, the last in list order wins.
-                    foreach (InOutTime ioc in inOut)
+                    foreach (InOutTime inOutTime in inOut)
                     {
-                        if (ioc.TimeType == TimeType.IN)
+                        if (inOutTime.TimeType == TimeType.IN)
                         {
-                            this.lastIn = ioc;
-                            lastInOut = ioc;
+                            this.lastIn = inOutTime;
+                            lapPitIn = inOutTime;
                         }
-                        if (ioc.TimeType == TimeType.OUT)
+                        if (inOutTime.TimeType == TimeType.OUT)
                         {
-                            this.lastOut = ioc;
-                            lastCarIn = ioc;
+                            this.lastOut = inOutTime;
+                            lapPitOut = inOutTime;
                         }
                     }
                 }
@@ -80,31 +80,31 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                 //Best inter : gestion d'une liste d'inter pour chacun des inters
                 if (!context.CurrentLap.InterTimes.IsNullOrEmpty())
                 {                        
-                    foreach (InterTime tpsIt in context.CurrentLap.InterTimes)
+                    foreach (InterTime interTime in context.CurrentLap.InterTimes)
                     {
-                        if (tpsIt != null)
+                        if (interTime != null)
                         {
                             if (context.CurrentLap.IsCurrentRunningLap)
                             {
-                                lastintertimeId = tpsIt.Id;
+                                lastintertimeId = interTime.Id;
                                 this.currentDriverId = context.CurrentLap.DrvId.GetValueOrDefault();
                             }
 
-                            InterTime tpsIt1;
+                            InterTime bestInterTime;
                             // The first time of each type is stored as best; a later one replaces
                             // it only when strictly faster.
-                            if (!bestIntertimes.TryGetValue(tpsIt.TimeType, out tpsIt1))
-                                bestIntertimes.Add(tpsIt.TimeType, tpsIt);
-                            if (tpsIt1 != null && tpsIt.IntermediaryTime < tpsIt1.IntermediaryTime)
-                                bestIntertimes[tpsIt.TimeType] = tpsIt;
+                            if (!bestIntertimes.TryGetValue(interTime.TimeType, out bestInterTime))
+                                bestIntertimes.Add(interTime.TimeType, interTime);
+                            if (bestInterTime != null && interTime.IntermediaryTime < bestInterTime.IntermediaryTime)
+                                bestIntertimes[interTime.TimeType] = interTime;
 
                             // Pit-ins on lap 1 are ignored, so no time from a previous timing
                             // point is stored for the start lap.
-                            if (lastInOut != null && lastInOut.LapNumber > 1 && tpsIt.RaceTime < lastInOut.RaceTime)
-                                lastInterTimeToInTime[lastInOut.LapNumber] = lastInOut.RaceTime - tpsIt.RaceTime;
+                            if (lapPitIn != null && lapPitIn.LapNumber > 1 && interTime.RaceTime < lapPitIn.RaceTime)
+                                lastInterTimeToInTime[lapPitIn.LapNumber] = lapPitIn.RaceTime - interTime.RaceTime;
 
-                                if (lastCarIn != null && lastCarIn.LapNumber > 0 && !lastOutToInterTime.ContainsKey(lastCarIn.LapNumber) && tpsIt.RaceTime > lastCarIn.RaceTime)
-                                    lastOutToInterTime.Add(lastCarIn.LapNumber, tpsIt.RaceTime - lastCarIn.RaceTime);
+                                if (lapPitOut != null && lapPitOut.LapNumber > 0 && !lastOutToInterTime.ContainsKey(lapPitOut.LapNumber) && interTime.RaceTime > lapPitOut.RaceTime)
+                                    lastOutToInterTime.Add(lapPitOut.LapNumber, interTime.RaceTime - lapPitOut.RaceTime);
                         }
                     }
                 }
@@ -112,12 +112,12 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                 {
                     // Without inter times the end of the previous lap stands in as the last timing
                     // point before the pit-in.
-                    if (lastInOut != null && lastInOut.LapNumber > 1 && laptimeRaceTime < lastInOut.RaceTime)
-                        lastInterTimeToInTime[lastInOut.LapNumber] = lastInOut.RaceTime - laptimeRaceTime;
+                    if (lapPitIn != null && lapPitIn.LapNumber > 1 && laptimeRaceTime < lapPitIn.RaceTime)
+                        lastInterTimeToInTime[lapPitIn.LapNumber] = lapPitIn.RaceTime - laptimeRaceTime;
                     // Without inter times the end of this lap stands in as the first timing point
                     // after the pit-out, and it overwrites any earlier value for that lap.
-                    if (lastCarIn != null && lastCarIn.LapNumber > 0 && context.CurrentLap.Laptime > 0 && context.CurrentLap.RaceTime > lastCarIn.RaceTime)
-                        lastOutToInterTime[lastCarIn.LapNumber] = context.CurrentLap.RaceTime - lastCarIn.RaceTime;
+                    if (lapPitOut != null && lapPitOut.LapNumber > 0 && context.CurrentLap.Laptime > 0 && context.CurrentLap.RaceTime > lapPitOut.RaceTime)
+                        lastOutToInterTime[lapPitOut.LapNumber] = context.CurrentLap.RaceTime - lapPitOut.RaceTime;
                 }
                 #endregion
 
@@ -133,12 +133,12 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                                 lastxtrasectionId = intertime.Id;
                             }
 
-                            InterTime inTimeLock;
-                            if (!bestXtrasectiontimes.TryGetValue(intertime.TimeType, out inTimeLock))
+                            InterTime bestXtraSectionTime;
+                            if (!bestXtrasectiontimes.TryGetValue(intertime.TimeType, out bestXtraSectionTime))
                             {
                                 bestXtrasectiontimes.Add(intertime.TimeType, intertime);
                             }
-                            if (inTimeLock != null && intertime.IntermediaryTime < inTimeLock.IntermediaryTime)
+                            if (bestXtraSectionTime != null && intertime.IntermediaryTime < bestXtraSectionTime.IntermediaryTime)
                             {
                                 bestXtrasectiontimes[intertime.TimeType] = intertime;
                             }
@@ -152,36 +152,36 @@ internal sealed class InterTimeCalculation : CalculationBlocBase
                 #region [Gestion des LOOP]
                 if (!context.CurrentLap.LoopTimes.IsNullOrEmpty())
                 {
-                    foreach (InterTime intertimeLocker in context.CurrentLap.LoopTimes)
+                    foreach (InterTime loopTime in context.CurrentLap.LoopTimes)
                     {
-                        if (intertimeLocker != null)
+                        if (loopTime != null)
                         {
                             if (context.CurrentLap.IsCurrentRunningLap)
                             {
-                                lastloopId = intertimeLocker.Id;
+                                lastloopId = loopTime.Id;
                             }
 
-                            InterTime inTimeLocker;
-                            if (!bestLoopstimes.TryGetValue(intertimeLocker.TimeType, out inTimeLocker))
-                                bestLoopstimes.Add(intertimeLocker.TimeType, intertimeLocker);
-                            if (inTimeLocker != null && intertimeLocker.IntermediaryTime < inTimeLocker.IntermediaryTime)
-                                bestLoopstimes[intertimeLocker.TimeType] = intertimeLocker;
+                            InterTime bestLoopTime;
+                            if (!bestLoopstimes.TryGetValue(loopTime.TimeType, out bestLoopTime))
+                                bestLoopstimes.Add(loopTime.TimeType, loopTime);
+                            if (bestLoopTime != null && loopTime.IntermediaryTime < bestLoopTime.IntermediaryTime)
+                                bestLoopstimes[loopTime.TimeType] = loopTime;
 
-                            if (lastInOut != null && lastInOut.LapNumber > 1 && intertimeLocker.RaceTime < lastInOut.RaceTime)
-                                lastLoopTimeToInTime[lastInOut.LapNumber] = lastInOut.RaceTime - intertimeLocker.RaceTime;
+                            if (lapPitIn != null && lapPitIn.LapNumber > 1 && loopTime.RaceTime < lapPitIn.RaceTime)
+                                lastLoopTimeToInTime[lapPitIn.LapNumber] = lapPitIn.RaceTime - loopTime.RaceTime;
 
-                            if (lastCarIn != null && lastCarIn.LapNumber > 0 && !lastOutToLoopTime.ContainsKey(lastCarIn.LapNumber) && intertimeLocker.RaceTime>lastCarIn.RaceTime)
-                                lastOutToLoopTime.Add(lastCarIn.LapNumber, intertimeLocker.RaceTime - lastCarIn.RaceTime);
+                            if (lapPitOut != null && lapPitOut.LapNumber > 0 && !lastOutToLoopTime.ContainsKey(lapPitOut.LapNumber) && loopTime.RaceTime>lapPitOut.RaceTime)
+                                lastOutToLoopTime.Add(lapPitOut.LapNumber, loopTime.RaceTime - lapPitOut.RaceTime);
                         }
                     }
                 }
                 else
                 {
-                    if (lastInOut != null && lastInOut.LapNumber > 1 && laptimeRaceTime < lastInOut.RaceTime)
-                        lastLoopTimeToInTime[lastInOut.LapNumber] = lastInOut.RaceTime - laptimeRaceTime;
+                    if (lapPitIn != null && lapPitIn.LapNumber > 1 && laptimeRaceTime < lapPitIn.RaceTime)
+                        lastLoopTimeToInTime[lapPitIn.LapNumber] = lapPitIn.RaceTime - laptimeRaceTime;
 
-                    if (lastCarIn != null && lastCarIn.LapNumber > 0 && context.CurrentLap.Laptime > 0 && context.CurrentLap.RaceTime > lastCarIn.RaceTime)
-                        lastOutToLoopTime[lastCarIn.LapNumber] = context.CurrentLap.RaceTime - lastCarIn.RaceTime;
+                    if (lapPitOut != null && lapPitOut.LapNumber > 0 && context.CurrentLap.Laptime > 0 && context.CurrentLap.RaceTime > lapPitOut.RaceTime)
+                        lastOutToLoopTime[lapPitOut.LapNumber] = context.CurrentLap.RaceTime - lapPitOut.RaceTime;
                 }
                 #endregion
                 // Saved after both fallbacks have used it, so they still see the previous lap's

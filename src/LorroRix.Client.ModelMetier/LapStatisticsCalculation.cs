@@ -21,7 +21,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
     /// Counts every finished lap, whatever its laptime; it is the divisor of the average and the
     /// reported LapCount, and FinalizeCalculation writes no LaptimeResult while it is 0.
     /// </summary>
-    private Int32 firstLapWithDataCmp = 0;
+    private Int32 finishedLapCount = 0;
     /// <summary>
     /// 0 means no best lap yet, so a lap only becomes best when it is used and has a positive
     /// laptime.
@@ -30,7 +30,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
     private long bestLaptimeId = 0;
     private Int32 bestLapNumber = 0;
     private double bestLaptimeRacetime = 0;
-    private TimeType mLastCalculatedBLimeTimeType = TimeType.PowerModeStandard;
+    private TimeType bestLaptimePowerMode = TimeType.PowerModeStandard;
     private double currentSumLaptimes = 0;
     private Int32 nbSpecialLap = 0;
     /// <summary>
@@ -66,7 +66,7 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
 
             if (context.CurrentLap != null && !context.CurrentLap.IsCurrentRunningLap)
             {
-                this.firstLapWithDataCmp++;
+                this.finishedLapCount++;
 
                 // A finished lap with no laptime resets the last race time to 0 instead of keeping
                 // the previous lap's value.
@@ -127,32 +127,32 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                 context.Result.CarId = context.CarId;
             }
 
-            if (firstLapWithDataCmp > 0)
+            if (finishedLapCount > 0)
             {
                 //Calcul du Moving Average Laptime, c'est à dire la moyenne sur les n derniers tours            
                 int tmpForMovingAverageLapCount = 0;
-                double forLocker = 0;
-                int forLockerCount = this.Model.ConfigMng.MovingAverageLapCount;
+                double movingAverageSum = 0;
+                int movingAverageCount = this.Model.ConfigMng.MovingAverageLapCount;
 
-                double doubleForLocker = context.MovingAverageLaptimeDelta;
-                double doubleForLocker2 = context.ReferenceLaptime;
+                double movingAverageDelta = context.MovingAverageLaptimeDelta;
+                double referenceLaptime = context.ReferenceLaptime;
                 // Stops after MovingAverageLapCount kept laps or when the stack is empty; rejected
                 // laps are popped without counting, so older laps can fill their place.
-                while (tmpForMovingAverageLapCount < forLockerCount && laptimesLastN.Count > 0)
+                while (tmpForMovingAverageLapCount < movingAverageCount && laptimesLastN.Count > 0)
                 {
                     double laptime = laptimesLastN.Pop();
 
                     // A lap is kept when it is at most ReferenceLaptime +
                     // MovingAverageLaptimeDelta; the negated test also keeps a NaN bound from
                     // rejecting every lap.
-                    if (!(laptime > doubleForLocker2 + doubleForLocker)) // on n'avg ne prend pas en compte les temps > avgReferenceLaptime +marge
+                    if (!(laptime > referenceLaptime + movingAverageDelta)) // on n'avg ne prend pas en compte les temps > avgReferenceLaptime +marge
                     {
-                        forLocker += laptime;
+                        movingAverageSum += laptime;
                         tmpForMovingAverageLapCount++;
                     }
                 }
                 //Permet de savoir si on cherche à minorer par 0.
-                forLockerCount = tmpForMovingAverageLapCount == 0 ? 1 : tmpForMovingAverageLapCount;
+                movingAverageCount = tmpForMovingAverageLapCount == 0 ? 1 : tmpForMovingAverageLapCount;
 
                 //Récupération du mode power pour le meilleur LapTiming
                 //Seulement si bonne Config
@@ -169,13 +169,13 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
 
                     // Only the best lap's passes are scanned, so the power mode describes the best
                     // lap, not the last one.
-                    if (context.InOutsByLap != null && context.InOutsByLap.TryGetValue(this.bestLapNumber, out List<InOutTime> inOutsLock) && inOutsLock != null)
+                    if (context.InOutsByLap != null && context.InOutsByLap.TryGetValue(this.bestLapNumber, out List<InOutTime> bestLapInOuts) && bestLapInOuts != null)
                     {
-                        double raceTimeLock = this.bestLaptimeRacetime;
+                        double bestLapRaceTime = this.bestLaptimeRacetime;
 
                         // Sorting by race time is needed because each pass lasts until the next
                         // pass in time.
-                        InOutTime[] inAndOutsTimeForStatsTriee = inOutsLock.OrderBy(x => x.RaceTime).ToArray();
+                        InOutTime[] inAndOutsTimeForStatsTriee = bestLapInOuts.OrderBy(x => x.RaceTime).ToArray();
                         Int32 v = 0;
                         InOutTime tminOut;
                         InOutTime tminOut2;
@@ -202,9 +202,9 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                                 // race time.
                                 if (tminOut2 == null)// dernier out ou seul In de la voiture dans le lap (Lap en cours)
                                 {
-                                    if (raceTimeLock > 0)
+                                    if (bestLapRaceTime > 0)
                                     {
-                                        curPowerModeFl = raceTimeLock - tminOut.RaceTime;
+                                        curPowerModeFl = bestLapRaceTime - tminOut.RaceTime;
                                     }
                                 }
                                 else
@@ -212,9 +212,9 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                                     // A next pass that falls after the lap end is cut at the lap
                                     // end; e.g. pass at 100000, next at 130000, lap end at 120000
                                     // gives 20000 ms.
-                                    if (raceTimeLock > 0 && tminOut2.RaceTime > raceTimeLock)
+                                    if (bestLapRaceTime > 0 && tminOut2.RaceTime > bestLapRaceTime)
                                     {
-                                        curPowerModeFl = raceTimeLock - tminOut.RaceTime;
+                                        curPowerModeFl = bestLapRaceTime - tminOut.RaceTime;
                                     }
                                     else
                                     {
@@ -260,20 +260,20 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                         }
 
                         // Power mode wins only when strictly higher; equal non-zero ratios give
-                        // FullLoadPass.
+                        // PowerModeFanboost.
                         if(ratioPowerModeFL==0 && ratioPowerModePW== 0)
                         {
-                            this.mLastCalculatedBLimeTimeType = TimeType.PowerModeStandard;
+                            this.bestLaptimePowerMode = TimeType.PowerModeStandard;
                         }
                         else
                         {
                             if (ratioPowerModePW > ratioPowerModeFL)
                             {
-                                this.mLastCalculatedBLimeTimeType = TimeType.PowerModeAttack;
+                                this.bestLaptimePowerMode = TimeType.PowerModeAttack;
                             }
                             else
                             {
-                                this.mLastCalculatedBLimeTimeType = TimeType.PowerModeFanboost;
+                                this.bestLaptimePowerMode = TimeType.PowerModeFanboost;
                             }
                         }                            
                     }
@@ -283,16 +283,16 @@ internal sealed partial class LapStatisticsCalculation : CalculationBlocBase
                 //Calcul Avg =(Somme des temps au tour) / (Nb de tours)
                 context.Result.LaptimeResult = new LorroRix.Client.ObjectData.Calculation.LaptimeResult()
                 {
-                    AverageLaptime = currentSumLaptimes / (firstLapWithDataCmp == 0 ? 1 : firstLapWithDataCmp), //Cast implicit en double obligatoire pour avoir le résultat en double et pas int
+                    AverageLaptime = currentSumLaptimes / (finishedLapCount == 0 ? 1 : finishedLapCount), //Cast implicit en double obligatoire pour avoir le résultat en double et pas int
                     BestLaptime = this.bestLaptime,
                     BestLaptimeId = this.bestLaptimeId,
                     BestLaptimeRacetime = this.bestLaptimeRacetime,
-                    BestLaptimePowerMode = mLastCalculatedBLimeTimeType,
+                    BestLaptimePowerMode = bestLaptimePowerMode,
                     SumAllLaptimes = currentSumLaptimes,
-                    LapCount = firstLapWithDataCmp,
+                    LapCount = finishedLapCount,
                     LastLapRaceTime = this.lastLaptimeRaceTime,
-                    NbSpecialLap = (Int32)this.nbSpecialLap,
-                    MovingAverageLaptime = forLocker / forLockerCount,
+                    NbSpecialLap = this.nbSpecialLap,
+                    MovingAverageLaptime = movingAverageSum / movingAverageCount,
                     CurrentDriverId = this.currentDriverId
                 };
             }

@@ -23,12 +23,12 @@ internal sealed class StintCalculation : CalculationBlocBase
     /// Keyed and sorted by stint number, so Keys.Last() is always the highest stint number seen so
     /// far and new stints are numbered from it.
     /// </summary>
-    private SortedList<int, StintAccumulator> _strintResultsWorkingList = null;
+    private SortedList<int, StintAccumulator> _stintResultsWorkingList = null;
     private StintAccumulator _currentStint = null;
 
     public StintCalculation(LorroRixClientModel model) : base(model)
     {
-        _strintResultsWorkingList = new SortedList<int, StintAccumulator>();
+        _stintResultsWorkingList = new SortedList<int, StintAccumulator>();
     }
 
     public override void CalculateIteration(CalculationContext context)
@@ -111,7 +111,7 @@ internal sealed class StintCalculation : CalculationBlocBase
                     _currentStint.SetStintStartPassingTime((Int64)(context.CurrentLap.PassingTime - context.CurrentLap.Laptime));
                     // Continues after the highest stint number in the working list, or after the
                     // last completed stint when the list is empty.
-                    _currentStint.SetStintNumber((_strintResultsWorkingList.Count > 0 ? _strintResultsWorkingList.Keys.Last() : currentStintNumber) + 1);
+                    _currentStint.SetStintNumber((_stintResultsWorkingList.Count > 0 ? _stintResultsWorkingList.Keys.Last() : currentStintNumber) + 1);
                 }
                 else
                 {
@@ -146,7 +146,7 @@ internal sealed class StintCalculation : CalculationBlocBase
 
                 // Add throws on a duplicate stint number; the exception is caught and logged by
                 // the handler below.
-                _strintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
+                _stintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
             }
 
 
@@ -166,12 +166,12 @@ internal sealed class StintCalculation : CalculationBlocBase
 
                         // The stint may have been renumbered by an earlier pit event on this lap,
                         // so it is registered again under its current number.
-                        if (!_strintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
+                        if (!_stintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
                         {
-                            _strintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
+                            _stintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
                         }
 
-                        StintAccumulator stintResult = _strintResultsWorkingList[_currentStint.GetStintNumber()];
+                        StintAccumulator stintResult = _stintResultsWorkingList[_currentStint.GetStintNumber()];
                         // The pit-in race time is added as a whole, not as a difference from the
                         // stint start.
                         stintResult.AddDuration(lap.PitInfos.PitInRacetime);
@@ -180,7 +180,7 @@ internal sealed class StintCalculation : CalculationBlocBase
                         _currentStint.SetStintStartPassingTime((Int64)(lap.PassingTime - lap.Laptime));
                         // The same accumulator object is renumbered and reused, so the entry
                         // already in the list and the new stint share one instance.
-                        _currentStint.SetStintNumber(_strintResultsWorkingList.Keys.Last() + 1);
+                        _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                     }
                 };
 
@@ -192,15 +192,15 @@ internal sealed class StintCalculation : CalculationBlocBase
                     {
                         lapPitOutTime = pitOutTime;
 
-                        if (!_strintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
+                        if (!_stintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
                         {
-                            _strintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
+                            _stintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
                         }
 
-                        StintAccumulator stintResult = _strintResultsWorkingList[_currentStint.GetStintNumber()];
+                        StintAccumulator stintResult = _stintResultsWorkingList[_currentStint.GetStintNumber()];
                         stintResult.AddDuration(lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime());
 
-                        _currentStint.SetStintNumber(_strintResultsWorkingList.Keys.Last() + 1);
+                        _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitOutRacetime);
                         // This runs after the start time has been set to the pit-out time, so the
                         // added difference is always zero.
@@ -295,7 +295,7 @@ internal sealed class StintCalculation : CalculationBlocBase
     {
         try
         {
-            if (context == null || _strintResultsWorkingList == null)
+            if (context == null || _stintResultsWorkingList == null)
             {
                 return;
             }
@@ -320,7 +320,7 @@ internal sealed class StintCalculation : CalculationBlocBase
             Dictionary<Int64, SortedDictionary<int, DrivingTimeRange>> drivertimesnew = new Dictionary<Int64, SortedDictionary<int, DrivingTimeRange>>();
             Dictionary<Int64, Double> drivertimesnewVal = new Dictionary<Int64, Double>();
 
-            foreach (var stintResultsKvp in _strintResultsWorkingList.Values)
+            foreach (var stintResultsKvp in _stintResultsWorkingList.Values)
             {
                 // Only extrapolated stints are reported; completed stints are assumed to already
                 // be in the result.
@@ -441,7 +441,7 @@ internal sealed class StintCalculation : CalculationBlocBase
             _currentStint = null;
             // Set to null, so a later iteration on this instance fails and gets logged, and a
             // later finalize returns early.
-            _strintResultsWorkingList = null;
+            _stintResultsWorkingList = null;
         }
     }
 }
