@@ -20,7 +20,7 @@ namespace LorroRix.Client.ModelMetier.Service
     /// </summary>
     public class ServiceCarDriver : Service<LorroRixClientModel>, IServiceCarDriver, Atom.Mvp.IService
     {
-        private AlphanumComparator amy = new AlphanumComparator();
+        private AlphanumComparator carNumberComparer = new AlphanumComparator();
 
         /// <summary>
         /// Ctor
@@ -160,7 +160,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 // Sorted with the alphanumeric comparer, so a car number such as "9" comes before
                 // "10", which plain string ordering would not do.
-                return list.OrderBy(car => car.CarNumber, amy).ToArray();
+                return list.OrderBy(car => car.CarNumber, carNumberComparer).ToArray();
             }
             catch (Exception ex)
             {
@@ -607,7 +607,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 }
                 // Entries are sorted by car number only, so in driver mode the order of one car's
                 // drivers is not set here.
-                return list.OrderBy(car => car.CarNumber, amy).ToArray();
+                return list.OrderBy(car => car.CarNumber, carNumberComparer).ToArray();
             }
             catch (Exception ex)
             {

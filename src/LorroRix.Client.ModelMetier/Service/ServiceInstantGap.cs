@@ -176,16 +176,16 @@ namespace LorroRix.Client.ModelMetier.Service
             var output = new List<LiveGapViewModel>();
             // CarRank starts at int.MaxValue so that, with no reference car, the first ranked car
             // always replaces it.
-            var leaber = new LapRecord { CarRank = int.MaxValue }; // Pour stocker les valeurs de la voiture leader
+            var leader = new LapRecord { CarRank = int.MaxValue }; // Pour stocker les valeurs de la voiture leader
             var refCar = refCarEnabled ? Mdl.SrvCarDriver.CarMng.GetCarByEventAndCarNumber(eventId, refCarName) : null;
             if (refCar != null)
             {
-                leaber.CarId = refCar.Id;
-                leaber.CarNumber = refCar.CarNumber;
+                leader.CarId = refCar.Id;
+                leader.CarNumber = refCar.CarNumber;
                 var localColor = Mdl.SrvCarDriver.GetCarLocalColor(refCar.CarNumber) ?? refCar.Color;
-                leaber.CarColor = Mdl.SrvCarDriver.GetDisplayCarColor(refCar.Id, localColor, refCar.Category);
+                leader.CarColor = Mdl.SrvCarDriver.GetDisplayCarColor(refCar.Id, localColor, refCar.Category);
                 // Deltalaptime stays NaN until the reference car's own row is met below.
-                leaber.Deltalaptime = double.NaN;
+                leader.Deltalaptime = double.NaN;
             }
 
             var isRefCarNull = refCar == null;
@@ -302,23 +302,23 @@ namespace LorroRix.Client.ModelMetier.Service
 
                 // With no reference car, the lowest rank seen so far becomes the reference. The
                 // block below runs straight after, so a newly chosen leader records its own gap.
-                if (isRefCarNull && (carCalculResult.RankResult.Rank < leaber.CarRank))
+                if (isRefCarNull && (carCalculResult.RankResult.Rank < leader.CarRank))
                 {
-                    leaber.CarId = item.CarId;
-                    leaber.CarNumber = item.CarNumber;
-                    leaber.CarColor = item.CarColor.ToString();
-                    leaber.CarRank = carCalculResult.RankResult.Rank;
+                    leader.CarId = item.CarId;
+                    leader.CarNumber = item.CarNumber;
+                    leader.CarColor = item.CarColor.ToString();
+                    leader.CarRank = carCalculResult.RankResult.Rank;
                 }
 
                 // On stocke les valeurs de la voiture leader
-                if (item.CarNumber == leaber.CarNumber)
+                if (item.CarNumber == leader.CarNumber)
                 {
-                    leaber.DriverShortName = item.DriverShortName; 
+                    leader.DriverShortName = item.DriverShortName; 
                     // The reference car's gap is stored negated, so adding it to every row below
                     // puts the reference at 0. Example: reference 12000 and car 15000 give 3000,
                     // with XAxis 3.0.
-                    leaber.CummulatedGap = -item.CummulatedGap;
-                    leaber.Deltalaptime = (carCalculResult.LaptimeResult != null) ? carCalculResult.LaptimeResult.MovingAverageLaptime / 1000 : double.NaN;
+                    leader.CummulatedGap = -item.CummulatedGap;
+                    leader.Deltalaptime = (carCalculResult.LaptimeResult != null) ? carCalculResult.LaptimeResult.MovingAverageLaptime / 1000 : double.NaN;
                 }
 
                 // Ghosts are added only for real cars that pass the row filter.
@@ -370,14 +370,14 @@ namespace LorroRix.Client.ModelMetier.Service
             //The ref car is not the leader
             foreach (var liveClassGap in output)
             {
-                liveClassGap.CummulatedGap = liveClassGap.CummulatedGap + leaber.CummulatedGap;
-                liveClassGap.XAxis = liveClassGap.XAxis + leaber.CummulatedGap / 1000;
+                liveClassGap.CummulatedGap = liveClassGap.CummulatedGap + leader.CummulatedGap;
+                liveClassGap.XAxis = liveClassGap.XAxis + leader.CummulatedGap / 1000;
 
                 // A row more than half a lap away is shifted by one lap to the other side, so the
                 // chart wraps around the circuit. Example: Circuit 90 and XAxis 50 give -40. The
                 // reference row is never shifted, and a NaN Circuit disables the wrap.
-                if (liveClassGap.CarId != leaber.CarId && !double.IsNaN(leaber.Circuit) && Math.Abs(liveClassGap.XAxis) > leaber.Circuit / 2)
-                    liveClassGap.XAxis = liveClassGap.XAxis < 0 ? liveClassGap.XAxis + leaber.Circuit : liveClassGap.XAxis - leaber.Circuit;
+                if (liveClassGap.CarId != leader.CarId && !double.IsNaN(leader.Circuit) && Math.Abs(liveClassGap.XAxis) > leader.Circuit / 2)
+                    liveClassGap.XAxis = liveClassGap.XAxis < 0 ? liveClassGap.XAxis + leader.Circuit : liveClassGap.XAxis - leader.Circuit;
             }
 
             //Sort the models by timing
@@ -397,11 +397,11 @@ namespace LorroRix.Client.ModelMetier.Service
                 else
                     next = ordered[0];
 
-                if (current.CarNumber != leaber.CarNumber)
+                if (current.CarNumber != leader.CarNumber)
                 {
-                    current.RefCarNumber = leaber.CarNumber;
-                    current.RefCarDriverShortName = leaber.DriverShortName;
-                    current.RefCarColor = leaber.CarColor;
+                    current.RefCarNumber = leader.CarNumber;
+                    current.RefCarDriverShortName = leader.DriverShortName;
+                    current.RefCarColor = leader.CarColor;
                 }
 
                 if (previous != null)

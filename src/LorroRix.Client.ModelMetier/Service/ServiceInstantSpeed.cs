@@ -1523,13 +1523,13 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
     {
         var ret = new List<InstantSpeedValue>();
 
-        var thro = Mdl.SrvDataStream.CurrentDeserializedDataStreamConfig;
+        var dataStreamConfig = Mdl.SrvDataStream.CurrentDeserializedDataStreamConfig;
 
         int PowerModeStandard = 0;
 
-        if (thro != null && thro is AlKamelV2Config)
+        if (dataStreamConfig != null && dataStreamConfig is AlKamelV2Config)
         {
-            PowerModeStandard = (thro as AlKamelV2Config).PowerModeStandard;
+            PowerModeStandard = (dataStreamConfig as AlKamelV2Config).PowerModeStandard;
         }
 
         var inOuts = Mdl.SrvTimes.GetAllInOutTimesByCarAndSession(carId, sessionId, false)?.Where(t => t != null);

@@ -193,13 +193,13 @@ namespace LorroRix.Client.ModelMetier.Service
 
 				if (maxRacetime > 0)
 				{
-					double moisneuf = maxRacetime - Mdl.SrvRaceTime.CurrentRaceTimeFilter;
-					if (moisneuf > 0)
+					double raceTimeGap = maxRacetime - Mdl.SrvRaceTime.CurrentRaceTimeFilter;
+					if (raceTimeGap > 0)
 					{
 						// Widens the race-time filter to cover up to maxRacetime. Example:
-						// maxRacetime 125.3 with a current filter of 100 gives moisneuf 25.3 and
+						// maxRacetime 125.3 with a current filter of 100 gives raceTimeGap 25.3 and
 						// temps 26 + 10 = 36. Without a positive gap, temps stays 1.
-						temps = (int) Math.Ceiling( moisneuf ) + 10;
+						temps = (int) Math.Ceiling( raceTimeGap ) + 10;
 					}
 				}
 				
@@ -223,8 +223,8 @@ namespace LorroRix.Client.ModelMetier.Service
                            retour = ri;
                            break;
                        case ItemType.GreenFlag:
-                           bool velo = string.IsNullOrEmpty(ri.SectorId);
-                           if (!velo)
+                           bool isTrackWide = string.IsNullOrEmpty(ri.SectorId);
+                           if (!isTrackWide)
                            {
                                sectorIdYellow.Remove(ri.SectorId);
                            }
@@ -233,7 +233,7 @@ namespace LorroRix.Client.ModelMetier.Service
                            // sector only becomes current once no sector is still yellow and
                            // neither flag is raised, so clearing a sector cannot end a RedFlag,
                            // White, SafetyCar or FCY period.
-                           if (velo || (sectorIdYellow.Count == 0 && !flagYellow && !flagFCY))
+                           if (isTrackWide || (sectorIdYellow.Count == 0 && !flagYellow && !flagFCY))
                            {
                                flagFCY = false;
                                flagYellow = false;
@@ -330,8 +330,8 @@ namespace LorroRix.Client.ModelMetier.Service
                         switch (raceItem.ItemType)
                         {
                             case ItemType.GreenFlag:
-                                bool velo = string.IsNullOrEmpty(raceItem.SectorId);
-                                if (!velo)
+                                bool isTrackWide = string.IsNullOrEmpty(raceItem.SectorId);
+                                if (!isTrackWide)
                                 {
                                     sectorIdYellow.Remove(raceItem.SectorId);
                                     sectorIdSlowZone.Remove(raceItem.SectorId);
@@ -344,7 +344,7 @@ namespace LorroRix.Client.ModelMetier.Service
 									{
 										// A sectored yellow span closes only when its last sector
 										// clears, or on a GreenFlag without sector.
-										if (velo || sectorIdYellow.Count == 0)
+										if (isTrackWide || sectorIdYellow.Count == 0)
 										{
 											// Share of the window, in percent. Example: window 100
 											// to 300, yellow at 150 and global GreenFlag at 200
@@ -356,7 +356,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 									if (retour.IsSlowZone && dateTmpSlowZone > -1)
 									{
-										if (velo || sectorIdSlowZone.Count == 0)
+										if (isTrackWide || sectorIdSlowZone.Count == 0)
 										{
 											retour.PercentageSlowZone += (raceItem.PassingTime - dateTmpSlowZone) / duree * 100;
 											dateTmpSlowZone = -1;
@@ -365,13 +365,13 @@ namespace LorroRix.Client.ModelMetier.Service
 
 									// FCY and safety car spans close only on a GreenFlag without
 									// sector.
-									if (retour.IsFCY && dateTmpFCY > -1 && velo)
+									if (retour.IsFCY && dateTmpFCY > -1 && isTrackWide)
 									{
 										retour.PercentageFCY += (raceItem.PassingTime - dateTmpFCY) / duree * 100;
 										dateTmpFCY = -1;
 									}
 
-									if (retour.IsSafetyCar && dateTmpSafetyCar > -1 && velo)
+									if (retour.IsSafetyCar && dateTmpSafetyCar > -1 && isTrackWide)
 									{
 										retour.PercentageSafetyCar += (raceItem.PassingTime - dateTmpSafetyCar) / duree * 100;
 										dateTmpSafetyCar = -1;
@@ -397,7 +397,7 @@ namespace LorroRix.Client.ModelMetier.Service
 
 									// After SetGreen, all open spans and sector sets are dropped,
 									// so earlier cautions do not leak into the window.
-									if (velo || (!velo && !retour.IsRed && !retour.IsSafetyCar && !retour.IsYellow && !retour.IsSlowZone))
+									if (isTrackWide || (!isTrackWide && !retour.IsRed && !retour.IsSafetyCar && !retour.IsYellow && !retour.IsSlowZone))
 									{
 										retour.SetGreen();
 
@@ -617,10 +617,10 @@ namespace LorroRix.Client.ModelMetier.Service
 
                     if (maxRacetime > 0)
                     {
-                        double moisneuf = maxRacetime - Mdl.SrvRaceTime.CurrentRaceTimeFilter;
-                        if (moisneuf > 0)
+                        double raceTimeGap = maxRacetime - Mdl.SrvRaceTime.CurrentRaceTimeFilter;
+                        if (raceTimeGap > 0)
                         {
-                            temps = (int) Math.Ceiling(moisneuf) + 10;
+                            temps = (int) Math.Ceiling(raceTimeGap) + 10;
                         }
                     }
 
@@ -637,8 +637,8 @@ namespace LorroRix.Client.ModelMetier.Service
                         switch (raceItem.ItemType)
                         {
                             case ItemType.GreenFlag:
-                                bool velo = string.IsNullOrEmpty(raceItem.SectorId);
-                                if (!velo)
+                                bool isTrackWide = string.IsNullOrEmpty(raceItem.SectorId);
+                                if (!isTrackWide)
                                 {
                                     sectorIdYellow.Remove(raceItem.SectorId);
                                 }
@@ -646,7 +646,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                 // A GreenFlag is skipped when the current entry is already
                                 // GreenFlag, or when it is sectored while sectors stay yellow or
                                 // a RedFlag, White or SafetyCar is active.
-                                if ((!velo && (sectorIdYellow.Count != 0 || flagYellow)) || flag.ItemType == ItemType.GreenFlag)
+                                if ((!isTrackWide && (sectorIdYellow.Count != 0 || flagYellow)) || flag.ItemType == ItemType.GreenFlag)
                                 {
                                     continue;
                                 }

@@ -74,7 +74,7 @@ namespace LorroRix.Client.ModelMetier.Service
                 // Both values are turned from seconds to milliseconds to match the track times
                 // they are compared with.
                 double reflaptime = Mdl.SrvRaceParameters.CarLaptimeRef(carId) * 1000d;
-                double allowdelask = Mdl.ConfigMng.MovingAverageDeltaLaptime * 1000d;
+                double allowedDeltaLaptime = Mdl.ConfigMng.MovingAverageDeltaLaptime * 1000d;
 
                 ValueTuple<string, string, string, string, string, string, string, ValueTuple<string>> carColors = Mdl.SrvCarDriver.GetViewModelCarColors(carViewModel);
                 string driverRowColor = carColors.Item1;
@@ -514,7 +514,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                         // reference lap plus the allowed delta, both in
                                         // milliseconds. For example, a 100 s reference with a 5 s
                                         // delta accepts up to 105000.
-                                        if (currentStint.TrackTimeIN > 0 && currentStint.TrackTimeIN <= (reflaptime + allowdelask))
+                                        if (currentStint.TrackTimeIN > 0 && currentStint.TrackTimeIN <= (reflaptime + allowedDeltaLaptime))
                                         {
                                             avgTrackTimeIn.Add(currentStint.TrackTimeIN);
                                         }
@@ -524,7 +524,7 @@ namespace LorroRix.Client.ModelMetier.Service
                                     {
                                         currentStint.TrackTimeOUT = (sessionLap.EstimatedLaptimeWithoutPitstop ?? 0) * 1000d;
 
-                                        if (currentStint.TrackTimeOUT > 0 && currentStint.TrackTimeOUT <= (reflaptime + allowdelask))
+                                        if (currentStint.TrackTimeOUT > 0 && currentStint.TrackTimeOUT <= (reflaptime + allowedDeltaLaptime))
                                         {
                                             avgTrackTimeOut.Add(currentStint.TrackTimeOUT);
                                         }

@@ -41,19 +41,19 @@ namespace LorroRix.Client.ModelMetier.Service
                     this.StartStrategyEngine(this.Mdl.ConfigMng.StrategyEngineInstanceType);
                     return;
                 case Messages.STC_LoadSessionCompleted:
-                    var stdsq = args as WcfMsgSetSession.Results;
+                    var sessionResult = args as WcfMsgSetSession.Results;
                     // A loaded session is accepted only if it is the one the engine already runs
                     // on, or if no engine is running (id 0).
-                    if (stdsq != null && stdsq.Session != null &&
-                        (stdsq.Session.Id == this._currentSessionId || this._currentSessionId == 0))
+                    if (sessionResult != null && sessionResult.Session != null &&
+                        (sessionResult.Session.Id == this._currentSessionId || this._currentSessionId == 0))
                     {
                         this.StartStrategyEngine(this.Mdl.ConfigMng.StrategyEngineInstanceType);
                         return;
                     }
                     return;
                 case Messages.LTC_ConfigChanged:
-                    var stdq = args as LorroRixClientConfigArg;
-                    if(stdq == null || stdq.StrategyEngineHasChanged == false) return;
+                    var configArg = args as LorroRixClientConfigArg;
+                    if(configArg == null || configArg.StrategyEngineHasChanged == false) return;
 
                     var cfg = this.Mdl.ConfigMng as IConfigClientManager;
                     this.StartStrategyEngine(cfg.StrategyEngineInstanceType);
