@@ -220,7 +220,7 @@ public static class ServiceMsg
 	public const string MsgCalculationResults = nameof(CalculationResultArgs);
 	public const string MsgCalculationRefresh = nameof(MsgCalculationRefresh);
 	public const string MsgTmSimulation = nameof(MsgTmSimulation);
-	public const string MsgDataCmpCars = LorroRixClientModel.EndOfDeleteRaceItems;
+	public const string MsgRaceItemsDeleted = LorroRixClientModel.EndOfDeleteRaceItems;
 	public const string MsgStopWorkingMode = nameof(MsgStopWorkingMode);
 	public const string MsgReStartWorkingMode = nameof(MsgReStartWorkingMode);
 	public const string MsgMasterSelectionChanged = nameof(MsgMasterSelectionChanged);

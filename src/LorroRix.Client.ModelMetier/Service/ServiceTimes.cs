@@ -48,7 +48,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		ProcessActions.Add(MsgRaceItems, HandleRaceItems);
 		ProcessActions.Add(MsgSessionChanged, OnRebuildLaptimes);
 		ProcessActions.Add(MsgTmSimulation, OnReadyStartManualChanged);
-		ProcessActions.Add(MsgDataCmpCars, OnRaceItemsDeleted);
+		ProcessActions.Add(MsgRaceItemsDeleted, OnRaceItemsDeleted);
 
 		SubscribeMvpMsg(MsgStopWorkingMode, MsgPriority.Major);
 		SubscribeMvpMsg(MsgReStartWorkingMode, MsgPriority.Major);
@@ -57,7 +57,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 		SubscribeMvpMsg(MsgContextSelectDriverChanged, MsgPriority.Major);
 
 		SubscribeMvpMsg(MsgInOutTimes);
-		SubscribeMvpMsg(MsgDataCmpCars);
+		SubscribeMvpMsg(MsgRaceItemsDeleted);
 		SubscribeMvpMsg(MsgInterTimes);
 		SubscribeMvpMsg(MsgLoopTimes);
 		SubscribeMvpMsg(MsgSpeedAcLoopTimes);
@@ -123,7 +123,7 @@ public partial class ServiceTimes : ServiceWithCustomColumnBase<LaptimeViewModel
 				case MsgRaceItems:
 				case MsgSessionChanged:
 				case MsgTmSimulation:
-				case MsgDataCmpCars:
+				case MsgRaceItemsDeleted:
 					// Timing and calculation messages are only queued here. They are applied later
 					// by the process loop through ProcessActions, not on the thread that delivered
 					// them.
