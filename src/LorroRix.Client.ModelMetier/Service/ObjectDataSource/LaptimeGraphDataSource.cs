@@ -265,7 +265,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                                             maxTime = date_value;
                                     }
                                 }
-                        double axisTimeLastSelected = (double)XAxisLastScale.Value;
+                        double axisTimeLastSelected = XAxisLastScale.Value;
                         if (_selectedXAxisType == AxisType.TimeOfTheDay)
                         {
                             // MinValue means no table had rows, and the filter is then cleared.
@@ -483,7 +483,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
                     // record is looked up by car, session and lap number for the selected type.
                     if (vm.Racetime.HasValue && vm.PassingTime != null)
                     {
-                        timeValueRace = (double)vm.Racetime.Value;
+                        timeValueRace = vm.Racetime.Value;
                         timeValueTime = vm.PassingTime.Value;
                     }
                     else if (Equals(_selectedTimeType, TimeType.FL)) // lap time

@@ -174,7 +174,7 @@ namespace LorroRix.Client.ModelMetier.Service.ObjectDataSource
             }
 
             // Au temps max on retire le scale en X
-            var scale = (double)XAxisLastScale.Value;
+            var scale = XAxisLastScale.Value;
             // Stays at double.MinValue only when every table is empty; then no filter is set and
             // all rows show.
             if (valMax > double.MinValue)
