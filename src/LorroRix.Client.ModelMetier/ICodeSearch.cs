@@ -5,5 +5,5 @@ internal interface ICodeSearch
     /// <summary>
     /// The result is a sequence, so callers must handle no match or several matches.
     /// </summary>
-    IEnumerable<KeyValueList> FindByCode(string msg);
+    IEnumerable<KeyValueList> ReadRows(string filePath);
 }

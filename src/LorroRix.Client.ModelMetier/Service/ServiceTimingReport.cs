@@ -63,7 +63,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
             {
             });
 
-            IEnumerable<KeyValueList>? reportContent = parsingManager.FindByCode(filePath);
+            IEnumerable<KeyValueList>? reportContent = parsingManager.ReadRows(filePath);
 
             if (reportContent.IsNullOrEmpty())
             {
@@ -81,8 +81,8 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                 // lap and total times, and a positive driver id. Any other line is dropped and
                 // never reaches timesByFile.
                 if (!string.IsNullOrEmpty(line.NumberCar)
-                    && line.IntermediaryTime >= 1
-                    && !(line.BestLapTime <= 0)
+                    && line.LapNumber >= 1
+                    && !(line.Laptime <= 0)
                     && !(line.TotalRaceTime <= 0)
                     && line.IdDriver > 0)
                 {
@@ -159,7 +159,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                 long driverId = -1;
                 // If the driver is not found, driverId stays at 0, and the lap is stored with no
                 // driver because of the <= 0 check below.
-                driverProviderIdToDriverId.TryGetValue(data.ProvidePilots, out driverId);
+                driverProviderIdToDriverId.TryGetValue(data.DriverProviderId, out driverId);
 
                 double raceTime = data.TotalRaceTime - delayStart;
 
@@ -177,8 +177,8 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                         {
                             CarId = carId,
                             LapNumber = 1,
-                            PassingTime = CalcPassingTime(startTimeStamp, raceTime - data.BestLapTime),
-                            RaceTime = raceTime - data.BestLapTime,
+                            PassingTime = CalcPassingTime(startTimeStamp, raceTime - data.Laptime),
+                            RaceTime = raceTime - data.Laptime,
                             SessionId = sessionId,
                             TimeType = TimeType.CarOnTrack
                         });
@@ -212,8 +212,8 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                     CarId = carId,
                     DriverId = driverId <= 0 ? null : driverId,
                     IsUsed = data.IsUsed,
-                    LapNumber = data.IntermediaryTime,
-                    Laptime = data.BestLapTime,
+                    LapNumber = data.LapNumber,
+                    Laptime = data.Laptime,
                     PassingTime = CalcPassingTime(startTimeStamp, raceTime),
                     RaceTime = raceTime,
                     SessionId = sessionId,
@@ -339,13 +339,13 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                     // For an existing car, a new driver is queued only if the car already has
                     // drivers and none has this provider id. A car with no drivers gets none added
                     // here.
-                    if (!driversInDb.IsNullOrEmpty() && !driversInDb.Any(u => u.ProviderId == data.ProvidePilots))
+                    if (!driversInDb.IsNullOrEmpty() && !driversInDb.Any(u => u.ProviderId == data.DriverProviderId))
                     {
                         var driver = new Driver()
                         {
                             CarId = car.Id,
                             Name = data.PilotName,
-                            ProviderId = data.ProvidePilots,
+                            ProviderId = data.DriverProviderId,
                             IsUsed = true
                         };
 
@@ -370,7 +370,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                             CarNumber = data.NumberCar,
                             Category = data.Category,
                             EventId = idEvent,
-                            ProviderId = data.ProvidePilots2,
+                            ProviderId = data.CarProviderId,
                             TeamName = data.TeamName,
                         };
 
@@ -381,10 +381,10 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                         carToUpsert = carsToAdd[data.NumberCar];
                     }
 
-                    if (!carToUpsert.Drivers.Any(u => u.ProviderId == data.ProvidePilots))
+                    if (!carToUpsert.Drivers.Any(u => u.ProviderId == data.DriverProviderId))
                     {
                         ((List<Driver>)carToUpsert.Drivers).Add(
-                            new Driver() { Name = data.PilotName, ProviderId = data.ProvidePilots, IsUsed = true });
+                            new Driver() { Name = data.PilotName, ProviderId = data.DriverProviderId, IsUsed = true });
                     }
                 }
             }
@@ -415,7 +415,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
         // below are shifted back by this so the first lap begins at zero. Example: a total of
         // 95000 with a lap of 90000 gives 5000, so a line with a total of 185000 gets a race time
         // of 180000.
-        double delayStart = first.TotalRaceTime - first.BestLapTime;
+        double delayStart = first.TotalRaceTime - first.Laptime;
 
         var startRaceItem = new RaceItem()
         {
@@ -452,7 +452,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
         // Sector passing times start at the beginning of the lap (race time minus lap time) and
         // add each sector in key order. Example: a lap starting at 180000 with sectors of 30000
         // and 31000 gives 210000 and 241000.
-        double delayEndTimings = dataline.TotalRaceTime - delayStart - dataline.BestLapTime;
+        double delayEndTimings = dataline.TotalRaceTime - delayStart - dataline.Laptime;
 
         foreach (KeyValuePair<TimeType, double> times in dataline.IntermediatesTimes.OrderBy(i => i.Key))
         {
@@ -462,7 +462,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
             {
                 CarId = carId,
                 IntermediaryTime = times.Value,
-                LapNumber = dataline.IntermediaryTime,
+                LapNumber = dataline.LapNumber,
                 PassingTime = CalcPassingTime(startTimeStamp, delayEndTimings),
                 RaceTime = delayEndTimings,
                 SessionId = sessionId,
@@ -482,11 +482,11 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
             return intermediateTimes.ToArray();
         }
 
-        double delayEndTimings = dataline.TotalRaceTime - delayStart - dataline.BestLapTime;
+        double delayEndTimings = dataline.TotalRaceTime - delayStart - dataline.Laptime;
         // The lap time is split evenly into one more slice than there are speed traps, and trap k
         // is placed k slices into the lap. Example: a lap of 90000 with 2 traps gives slices of
         // 30000, so the traps sit at +30000 and +60000.
-        double timeCutted = dataline.BestLapTime / (dataline.SpeedAcsTime.Count() + 1);
+        double timeCutted = dataline.Laptime / (dataline.SpeedAcsTime.Count() + 1);
 
         foreach (KeyValuePair<SpeedType, double> times in dataline.SpeedAcsTime.OrderBy(i => i.Key))
         {
@@ -497,7 +497,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                 CarId = carId,
                 SpeedAcInfo = (float)times.Value,
                 SpeedAcType = times.Key,
-                LapNumber = dataline.IntermediaryTime,
+                LapNumber = dataline.LapNumber,
                 PassingTime = CalcPassingTime(startTimeStamp, delayEndTimings),
                 RaceTime = delayEndTimings,
                 SessionId = sessionId,
@@ -531,7 +531,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                     {
                         CarId = carId,
                         SessionId = sessionId,
-                        LapNumber = dataline.IntermediaryTime,
+                        LapNumber = dataline.LapNumber,
                         TimeType = TimeType.IN,
                         PassingTime = CalcPassingTime(startTimeStamp, timingIn),
                         RaceTime = timingIn,
@@ -551,7 +551,7 @@ public class ServiceTimingReport : Service<LorroRixClientModel>, IServiceTimingR
                     {
                         CarId = carId,
                         SessionId = sessionId,
-                        LapNumber = dataline.IntermediaryTime,
+                        LapNumber = dataline.LapNumber,
                         TimeType = TimeType.OUT,
                         PassingTime = CalcPassingTime(startTimeStamp, timingOut),
                         RaceTime = timingOut,

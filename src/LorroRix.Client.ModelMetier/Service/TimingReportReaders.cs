@@ -22,9 +22,9 @@ public class KeyValueList : Dictionary<string, string>
 /// <summary>Reads a ';' separated file whose first line names the columns.</summary>
 internal sealed class CsvReportReader : ICodeSearch
 {
-    public IEnumerable<KeyValueList> FindByCode(string msg)
+    public IEnumerable<KeyValueList> ReadRows(string filePath)
     {
-        var lines = File.ReadAllLines(msg).Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
+        var lines = File.ReadAllLines(filePath).Where(l => !string.IsNullOrWhiteSpace(l)).ToList();
         if (lines.Count == 0) yield break;
         var header = lines[0].Split(';').Select(h => h.Trim()).ToArray();
         foreach (var line in lines.Skip(1))
@@ -50,18 +50,18 @@ internal class TimingDataReader
         var line = new SessionStatistics
         {
             NumberCar = row.Get("NUMBER"),
-            IntermediaryTime = int.TryParse(row.Get("LAP_NUMBER"), out int lap) ? lap : 0,
-            BestLapTime = ParseTime(row.Get("LAP_TIME")),
+            LapNumber = int.TryParse(row.Get("LAP_NUMBER"), out int lap) ? lap : 0,
+            Laptime = ParseTime(row.Get("LAP_TIME")),
             IdDriver = long.TryParse(row.Get("DRIVER_NUMBER"), out long drv) ? drv : 0,
             PilotName = row.Get("DRIVER_NAME"),
             Category = row.Get("CLASS"),
             TeamName = row.Get("TEAM"),
         };
-        line.ProvidePilots = $"{line.NumberCar}-{line.IdDriver}";
-        line.ProvidePilots2 = line.NumberCar;
+        line.DriverProviderId = $"{line.NumberCar}-{line.IdDriver}";
+        line.CarProviderId = line.NumberCar;
         double elapsed = ParseTime(row.Get("ELAPSED"));
         line.TotalRaceTime = elapsed > 0 ? elapsed
-            : line.NumberCar != null && previousByCar.TryGetValue(line.NumberCar, out var prev) ? prev.TotalRaceTime + line.BestLapTime : line.BestLapTime;
+            : line.NumberCar != null && previousByCar.TryGetValue(line.NumberCar, out var prev) ? prev.TotalRaceTime + line.Laptime : line.Laptime;
         bool inPit = string.Equals(row.Get("CROSSING_FINISH_LINE_IN_PIT"), "B", StringComparison.OrdinalIgnoreCase);
         double pitTime = ParseTime(row.Get("PIT_TIME"));
         line.IsUsed = !inPit && pitTime <= 0;
@@ -74,7 +74,7 @@ internal class TimingDataReader
         double kph = double.TryParse(row.Get("TOP_SPEED") ?? row.Get("KPH"), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : 0;
         if (kph > 0) line.SpeedAcsTime[SpeedType.V1] = kph;
         if (inPit) line.InAndOutTimes[TimeType.IN] = new Sample { TimeIn = line.TotalRaceTime };
-        if (pitTime > 0) line.InAndOutTimes[TimeType.OUT] = new Sample { TimeIn = line.TotalRaceTime - line.BestLapTime + pitTime, InOutTime = pitTime };
+        if (pitTime > 0) line.InAndOutTimes[TimeType.OUT] = new Sample { TimeIn = line.TotalRaceTime - line.Laptime + pitTime, InOutTime = pitTime };
         return line;
     }
 
@@ -99,17 +99,17 @@ namespace LorroRix.Client.ModelMetier.Service
     {
         public string NumberCar { get; set; }
         /// <summary>The lap number.</summary>
-        public int IntermediaryTime { get; set; }
+        public int LapNumber { get; set; }
         /// <summary>The lap time (ms).</summary>
-        public double BestLapTime { get; set; }
+        public double Laptime { get; set; }
         /// <summary>The race time at the end of the lap (ms).</summary>
         public double TotalRaceTime { get; set; }
         public long IdDriver { get; set; }
         public string PilotName { get; set; }
         /// <summary>Provider id of the driver.</summary>
-        public string ProvidePilots { get; set; }
+        public string DriverProviderId { get; set; }
         /// <summary>Provider id of the car.</summary>
-        public string ProvidePilots2 { get; set; }
+        public string CarProviderId { get; set; }
         public string Category { get; set; }
         public string TeamName { get; set; }
         public bool IsUsed { get; set; }
