@@ -61,7 +61,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
     public InterTime GetInterTime(long id) => GetValue(id);
 
     /// <summary>
-    /// LoopSTartingTime is the highest loop type, so this covers intermediates and loops but no
+    /// L49 is the highest loop type, so this covers intermediates and loops but no
     /// extra sections.
     /// </summary>
     public IEnumerable<InterTime> GetAllInterAndLoopTimesByCarAndSession(long carId, long sessionId) => GetValueByParent(
@@ -179,7 +179,7 @@ namespace LorroRix.Client.ModelMetier.DataManager
 
 
           var stopLoop = false;
-          // The walk starts at UnknowTimeType and goes one type at a time up to LoopSTartingTime.
+          // The walk starts at Not_Defined and goes one type at a time up to L49.
           // It stops once past the highest known type.
           while (!stopLoop && currentType <= TimeType.L49)
           {

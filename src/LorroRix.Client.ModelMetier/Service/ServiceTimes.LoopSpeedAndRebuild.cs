@@ -422,7 +422,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // <= Improved Overall Intertimes
                     TimeSpan?[] bestOverallIntertimes = new TimeSpan?[10];
                     // Each of the ten intermediaries keeps its own running best, indexed by the
-                    // time type's offset from Intermediary_001.
+                    // time type's offset from I1.
                     var intertimes = GetAllInterTimesBySession(sessionId);
                     // Rows whose sector flags change are collected once each, so every row raises
                     // a single change notification after the whole pass rather than one per
@@ -431,7 +431,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     if (intertimes is not null)
                         foreach (var it in intertimes.OrderBy(i => i.RaceTime).ToList())
                         {
-                            // Time types outside the ten slots after Intermediary_001 give an
+                            // Time types outside the ten slots after I1 give an
                             // index outside 0..9 and are ignored, which keeps the array access in
                             // range.
                             index = it.TimeType - TimeType.I1;
@@ -473,7 +473,7 @@ namespace LorroRix.Client.ModelMetier.Service
                     // is skipped instead of failing.
                     foreach (var xst in xtraSectionTimes?.OrderBy(x => x.RaceTime).ToList() ?? Enumerable.Empty<InterTime>())
                     {
-                        // Same ten-slot rule as the intermediaries, offset from XtraSection_001.
+                        // Same ten-slot rule as the intermediaries, offset from XTRAFEED_I1.
                         index = xst.TimeType - TimeType.XTRAFEED_I1;
 
                         if (index >= 0 && index < 10)
