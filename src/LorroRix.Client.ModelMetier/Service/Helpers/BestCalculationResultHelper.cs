@@ -327,13 +327,13 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
                                 int lapNumber = bestXtraSection.LapNumber;
 
                                 // Field-wide extra-section flags go through
-                                // SetBestCarXtraSectionFlag. That method writes
-                                // IsBestOverallSectorArray, the overall array, despite its name.
-                                SetBestCarXtraSectionFlag(list, kvp.Key, carId, sessionId, lapNumber, false);
+                                // SetBestOverallXtraSectionFlag. That method writes
+                                // IsBestOverallSectorArray, the overall array.
+                                SetBestOverallXtraSectionFlag(list, kvp.Key, carId, sessionId, lapNumber, false);
                                 carId = kvp.Value.CarId;
                                 sessionId = kvp.Value.SessionId;
                                 lapNumber = kvp.Value.LapNumber;
-                                SetBestCarXtraSectionFlag(list, kvp.Key, carId, sessionId, lapNumber, true);
+                                SetBestOverallXtraSectionFlag(list, kvp.Key, carId, sessionId, lapNumber, true);
 
                                 bestXtraSection.CarId = kvp.Value.CarId;
                                 bestXtraSection.IntertimeId = kvp.Value.Id;
@@ -355,7 +355,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
                             long bestCarId = bestXtraSection.CarId;
                             long bestSessionId = bestXtraSection.SessionId;
                             int bestLapNumber = bestXtraSection.LapNumber;
-                            SetBestCarXtraSectionFlag(list, kvp.Key, bestCarId, bestSessionId, bestLapNumber, true);
+                            SetBestOverallXtraSectionFlag(list, kvp.Key, bestCarId, bestSessionId, bestLapNumber, true);
                         }
                     }
                 }
@@ -792,7 +792,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
 
         /// <summary>
         /// Sets or clears one field-wide sector flag on a lap row. The slot is the offset of
-        /// timeType from InterTimeSector1. For example, InterTimeSector1 + 2 goes to slot 2. Time
+        /// timeType from I1. For example, I1 + 2 goes to slot 2. Time
         /// types outside the ten slots match nothing and are ignored.
         /// </summary>
         private void SetBestOverallSectorFlag(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, bool value)
@@ -807,7 +807,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
             if (item.InterTime?.IsBestOverallSectorArray is null)
             {
                 // The array is created on first use with ten slots, one for each sector type from
-                // InterTimeSector1 upward.
+                // I1 upward.
                 item.InterTime.IsBestOverallSectorArray = new bool[10];
             }
 
@@ -869,9 +869,9 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
 
         /// <summary>
         /// Sets or clears one extra-section overall flag. The slots are offsets from
-        /// XtraInterTimeSector1, with ten of them.
+        /// XTRAFEED_I1, with ten of them.
         /// </summary>
-        private void SetBestCarXtraSectionFlag(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, bool value)
+        private void SetBestOverallXtraSectionFlag(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, bool value)
         {
             // Get lap
             LaptimeViewModel item = GetLaptime(laps, carId, sessionId, lapNumber);
@@ -903,7 +903,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
         }
 
         /// <summary>
-        /// Writes one per-car extra-section time. The slots are offsets from XtraInterTimeSector1,
+        /// Writes one per-car extra-section time. The slots are offsets from XTRAFEED_I1,
         /// and null clears a slot.
         /// </summary>
         private void SetBestCarXtraSection(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, TimeSpan? value)
@@ -936,7 +936,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
 
         /// <summary>
         /// Sets or clears one field-wide loop flag. There are 49 slots, which are offsets from
-        /// LoopTime0_20. For example, LoopTime0_20 + 5 goes to slot 5.
+        /// L1. For example, L1 + 5 goes to slot 5.
         /// </summary>
         private void SetBestOverallLoopFlag(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, bool value)
         {
@@ -972,7 +972,7 @@ namespace LorroRix.Client.ModelMetier.Service.Helpers
         }
 
         /// <summary>
-        /// Writes one per-car loop time into its slot, using offsets from LoopTime0_20 over 49
+        /// Writes one per-car loop time into its slot, using offsets from L1 over 49
         /// slots. Null clears the slot.
         /// </summary>
         private void SetBestCarLoopTime(ChunkBindingList<long, LaptimeViewModel> laps, LorroRix.StaticData.TimeType timeType, long carId, long sessionId, int lapNumber, TimeSpan? value)
