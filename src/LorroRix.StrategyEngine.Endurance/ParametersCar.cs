@@ -28,7 +28,7 @@ namespace LorroRix.StrategyEngine.Endurance
             this._parent = carCtx;
 
             // Throws when LapTimeRef has no value.
-            LapTimeRef = (double)CarObj.CarParameters.LapTimeRef.Value;
+            LapTimeRef = CarObj.CarParameters.LapTimeRef.Value;
             StintLapCount = CarObj.CarParameters.LapStint;
             StintDuration = CarObj.CarParameters.StintDuration;
             EndRaceMode = CarObj.CarParameters.EndRaceMode;

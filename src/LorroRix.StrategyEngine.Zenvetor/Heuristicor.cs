@@ -349,7 +349,7 @@ internal static class Heuristicor
         if (carCtx.Var.IsLastStintStarted || carCtx.Var.RemainingFullStintCount == 0)
             return 0;
 
-        int t = (int)Math.Floor((double)(carCtx.Var.PitstopDoneCount - carCtx.Var.LastTyresPitStopStint + carCtx.Var.RemainingFullStintCount) / (double)carCtx.Var.TyresStintsCount);
+        int t = (int)Math.Floor((double)(carCtx.Var.PitstopDoneCount - carCtx.Var.LastTyresPitStopStint + carCtx.Var.RemainingFullStintCount) / carCtx.Var.TyresStintsCount);
         int ret = Math.Min(t, carCtx.Var.RemainingFullStintCount);
 
         return Math.Max(ret, 0);

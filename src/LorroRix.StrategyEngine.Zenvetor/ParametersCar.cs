@@ -24,7 +24,7 @@ internal class ParametersCar
 
         PitPosition = CarObj.PitPosition;
         // Throws if the car has no LapTimeRef, so cars without one cannot get parameters.
-        LapTimeRef = (double)CarObj.CarParameters.LapTimeRef!.Value;
+        LapTimeRef = CarObj.CarParameters.LapTimeRef!.Value;
         // A missing manual value gives 0 and a missing choice gives "Auto", so an unset car
         // behaves as if set to automatic.
         LapTimeManual = Core.ManagerCustomValues.Instance.GetCustomValue("LapTimeManual", CarObj.Id)?.TimespanValue ?? 0;

@@ -55,13 +55,13 @@ internal class ParametersGlobal
 
         // Only a value in (0, 1] is used; anything else, including missing, gives 0.05, i.e. 5% of
         // the reference lap time.
-        DeltaOfLapTimeRef = (double)(Core.ManagerCustomValues.Instance.GetCustomValue("DeltaOfLapTimeRef")?.NumberValue > 0
+        DeltaOfLapTimeRef = (Core.ManagerCustomValues.Instance.GetCustomValue("DeltaOfLapTimeRef")?.NumberValue > 0
             && Core.ManagerCustomValues.Instance.GetCustomValue("DeltaOfLapTimeRef")?.NumberValue <= 1
         ? Core.ManagerCustomValues.Instance.GetCustomValue("DeltaOfLapTimeRef")?.NumberValue ?? defaultPercentOfLapTimeRef
         : defaultPercentOfLapTimeRef);
 
         // Missing gives 0, so lap times get no fuel-weight correction.
-        WeightEffect = (double)(Core.ManagerCustomValues.Instance.GetCustomValue("WeightEffect")?.NumberValue ?? 0);
+        WeightEffect = Core.ManagerCustomValues.Instance.GetCustomValue("WeightEffect")?.NumberValue ?? 0;
     }
 
     public long EventId { get; private set; }
