@@ -209,9 +209,7 @@ namespace LorroRix.StrategyEngine.Endurance
 			// Expected race time of the car's next crossing; any time beyond it at the current
 			// race time counts as lost.
 			double carEstimatedCurrentRacetime = carCtx.Var.LastLapRacetime + carCtx.Var.LapTime;
-			double currentStintLostedTime = Math.Max(0, (globalCtx.Var.CurrentRacetime - carEstimatedCurrentRacetime));
-
-			return currentStintLostedTime;
+			return Math.Max(0, (globalCtx.Var.CurrentRacetime - carEstimatedCurrentRacetime));
 		}
 
 		private static double GetTrackInTime(ContextCar carCtx, ContextGlobal globalCtx)

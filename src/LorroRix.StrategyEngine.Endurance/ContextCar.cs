@@ -56,14 +56,12 @@ namespace LorroRix.StrategyEngine.Endurance
 
 		private void GenerateParameters(ContextGlobal globalCtx)
 		{
-			ParametersCar ctx = new(this, globalCtx);
-			Param = ctx;
+			Param = new(this, globalCtx);
 		}
 
 		private void GenerateVariables(ContextGlobal globalCtx)
 		{
-			VariablesCar ctx = new(this, globalCtx);
-			Var = ctx;
+			Var = new(this, globalCtx);
 		}
 
 		public void SetLap(ISeLap l)

@@ -416,13 +416,11 @@ namespace LorroRix.StrategyEngine.Endurance
         {
             if (!carCtx.Var.IsFinalStintStarted)
             {
-                var ret = carCtx.Var.CurrentStintEndRacetime +
+                return carCtx.Var.CurrentStintEndRacetime +
                      carCtx.Var.RemainingFullStintCount *
                       (carCtx.Param.PitstopTime + globalCtx.Param.PitlaneTime + carCtx.Var.FullStintTime)
                      + carCtx.Param.LastPitstopTime + globalCtx.Param.PitlaneTime
                      + carCtx.Var.FinalStintTime;
-
-                return ret;
             }
             //The [Final Stint Time] contains the track out time
 

@@ -112,13 +112,11 @@ namespace LorroRix.StrategyEngine.Zenvetor
         }
 
         private void GenerateParameters(ContextGlobal globalCtx) {
-            ParametersCar param = new ParametersCar(this, globalCtx);
-            Param = param;
+            Param = new ParametersCar(this, globalCtx);
         }
 
         private void GenerateVariables(ContextGlobal globalCtx) {
-            VariablesCar var = new VariablesCar(this, globalCtx);
-            Var = var;
+            Var = new VariablesCar(this, globalCtx);
         }
 
         /// <summary>

@@ -150,7 +150,6 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     lastTyresChangeStintNb = nbPitstop;
                 }
                 bool isFixedPitPosition = carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT;
-                bool containsLastOutLap2 = containsLastOutLap;
                 lapNumber++;
                 int k = lapNumber;
 
@@ -162,7 +161,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     bool isOutLap = PitOnFirstLap && lapNumber == k;
                     // With fixed-time pitting the stop is placed on the out-lap, so the same lap
                     // is both the in-lap and the out-lap.
-                    bool isInLap = isFixedPitPosition ? isOutLap : laptimeRef == l && !containsLastOutLap2;
+                    bool isInLap = isFixedPitPosition ? isOutLap : laptimeRef == l && !containsLastOutLap;
                     bool isFirstLap = isFirstExtrapolatedStint && firstLapOfStint;
                     double laptime = GetLaptime(carCtx, isInLap, isOutLap, containsLastInLap, containsLastOutLap, hasChangedTyres, driverId);
 
@@ -193,7 +192,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                         nbPitstop++;
                         // The in-lap pit time is computed before the out-lap time below, because
                         // the pit duration depends on lastInRacetime.
-                        double pitInTime = GetPitInRacetime(carCtx, globalCtx, isFixedPitPosition ? containsLastOutLap2 : containsLastInLap, racetime, laptime, hasChangedTyres);
+                        double pitInTime = GetPitInRacetime(carCtx, globalCtx, isFixedPitPosition ? containsLastOutLap : containsLastInLap, racetime, laptime, hasChangedTyres);
                         iLap.PitInRacetime = pitInTime;
                         lastInRacetime = pitInTime;
                         iLap.IsUsed = false;
@@ -202,10 +201,9 @@ namespace LorroRix.StrategyEngine.Zenvetor
 
                     if (PitOnFirstLap && lapNumber == k) // out lap in case of position fixed time control
                     {
-                        double pitOutTime = GetPitOutRacetime(carCtx, globalCtx, containsLastOutLap2, racetime, laptime, hasChangedTyres);
-                        double pitTime2 = Math.Abs(pitOutTime - lastInRacetime);
+                        double pitOutTime = GetPitOutRacetime(carCtx, globalCtx, containsLastOutLap, racetime, laptime, hasChangedTyres);
                         iLap.PitOutRacetime = pitOutTime;
-                        iLap.PitTime = pitTime2;
+                        iLap.PitTime = Math.Abs(pitOutTime - lastInRacetime);
                         iLap.IsUsed = false;
                     }
 

@@ -268,8 +268,7 @@ internal static class Heuristicor
         {
             cs = (carCtx.Var.CurrentStintTotalLapCount - 1 - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
         }
-        double currentStintDuration = cs + carCtx.Var.CurrentStintTimeElapsed;
-        return currentStintDuration;
+        return cs + carCtx.Var.CurrentStintTimeElapsed;
     }
     /*******************************************************************************/
     /// <summary>
@@ -403,8 +402,7 @@ internal static class Heuristicor
     {
         double lapTimeMean = ParamCalculator.MeanLapTime(carCtx);
         // The first lap of the final stint is an out lap. An empty final stint costs nothing.
-        double ls = carCtx.Var.LastStintLapCount <= 0 ? 0 : (carCtx.Var.LastStintLapCount-1) * lapTimeMean + carCtx.Var.TrackOutTime;
-        return ls;
+        return carCtx.Var.LastStintLapCount <= 0 ? 0 : (carCtx.Var.LastStintLapCount-1) * lapTimeMean + carCtx.Var.TrackOutTime;
     }
     /*******************************************************************************/
     private static double GetSlackTime(ContextCar carCtx)

@@ -147,8 +147,7 @@ internal static class ParamCalculator
                 // Keep only last minutes laps for the Laptime evolution estimation
                 if (lap.RaceTime >= globalCtx.Var.CurrentRacetime - window)
                 {
-                    bool ret = Analysor.FilterLaps(car, globalCtx, lap);
-                    if (ret)
+                    if (Analysor.FilterLaps(car, globalCtx, lap))
                     {
                         if (car.ExtendedDriversInfo.ContainsKey(lap.DriverId))
                         {

@@ -685,8 +685,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                             // Item1 is a race time in seconds, shown as hours:minutes:seconds.
                             // Item2 is the reference lap time, shown as m:ss.fff.
                             textInfo.Append(DoubleToHHMMSS(cat.Var.TrackEvolution[i].Item1).PadRight(15));
-                            var item2 = cat.Var.TrackEvolution[i].Item2;
-                            textInfo.Append(DoubleToMSSfff(item2).PadRight(10));
+                            textInfo.Append(DoubleToMSSfff(cat.Var.TrackEvolution[i].Item2).PadRight(10));
                             textInfo.AppendLine();
                         }
                     }

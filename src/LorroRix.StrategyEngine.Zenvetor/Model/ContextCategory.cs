@@ -43,14 +43,12 @@ namespace LorroRix.StrategyEngine.Zenvetor.Model
 
         private void GenerateParameters(string cat, IEnumerable<ContextCar> carsCtx)
         {
-            var paramCat = new ParametersCategory(cat, carsCtx);
-            this.Param = paramCat;
+            this.Param = new ParametersCategory(cat, carsCtx);
         }
 
         private void GenerateVariables()
         {
-            var varCat = new VariablesCategory();
-            this.Var = varCat;
+            this.Var = new VariablesCategory();
         }
 
     }
