@@ -72,12 +72,12 @@ namespace LorroRix.StrategyEngine.Zenvetor
 
                         for (int j = 1; j <= carCtx.Var.RemainingFullStintCount; j++)
                         {
-                            bool containsLastOutLap2 = j == carCtx.Var.RemainingFullStintCount;
+                            bool isLastFullStint = j == carCtx.Var.RemainingFullStintCount;
 
                             AddStint(carCtx, globalCtx, mergedLaps, lapsProxy,
                             carCtx.Var.FullStintLapCount, ref currentLapNumber, ref currentPassingtimeMs, ref currentRacetime,
                             ref currentNbPitstop, ref currentInRacetime, ref lastTyresChangeStintNb, ref lastDriverSwapStintNb, ref previousDriver, ref driversSequence,
-                            true, containsLastOutLap2, false, isFirstExtrapolatedStint);
+                            true, isLastFullStint, false, isFirstExtrapolatedStint);
                             isFirstExtrapolatedStint = false;
                         }
                     }
@@ -87,15 +87,15 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     {
                         // The final stint goes up to the race end. The lap loop in AddStint stops
                         // once both the winner's end time and the race duration are passed.
-                        int lapCount2 = carCtx.Var.LastStintLapCount; // Stint length of the last stint extrapolated
+                        int lastStintLapCount = carCtx.Var.LastStintLapCount; // Stint length of the last stint extrapolated
                         bool containsLastInLap = true;
 
                         if (containsLastOutLap) // Change the stint length == number of lap left if the car has done more lap in this stint than the average stint length
                         {
-                            lapCount2 = Math.Max(0, carCtx.Var.LastStintLapCount - carCtx.Var.CurrentStintLapDoneCount);
+                            lastStintLapCount = Math.Max(0, carCtx.Var.LastStintLapCount - carCtx.Var.CurrentStintLapDoneCount);
                             // If the laps left are fewer than the current stint's total, the stint
                             // is treated as not ending with an in-lap.
-                            if (lapCount2 < carCtx.Var.CurrentStintTotalLapCount) // if it's not the last lap in this stint the car needs an inlap, cars can make pitstop on the first lap on the track, lap with count 0 would be possible
+                            if (lastStintLapCount < carCtx.Var.CurrentStintTotalLapCount) // if it's not the last lap in this stint the car needs an inlap, cars can make pitstop on the first lap on the track, lap with count 0 would be possible
                             {
                                 containsLastInLap = false;
                             }
@@ -103,7 +103,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
 
                         // Extrapolates the last lap until the race end
                         AddStint(carCtx, globalCtx, mergedLaps, lapsProxy,
-                        lapCount2, ref currentLapNumber, ref currentPassingtimeMs, ref currentRacetime,
+                        lastStintLapCount, ref currentLapNumber, ref currentPassingtimeMs, ref currentRacetime,
                         ref currentNbPitstop, ref currentInRacetime, ref lastTyresChangeStintNb, ref lastDriverSwapStintNb, ref previousDriver, ref driversSequence,
                         containsLastInLap, false, true, isFirstExtrapolatedStint);
                     }
@@ -151,17 +151,17 @@ namespace LorroRix.StrategyEngine.Zenvetor
                 }
                 bool isFixedPitPosition = carCtx.Param.PitPosition == ISePitPositionEnum.PIT_OUT;
                 lapNumber++;
-                int k = lapNumber;
+                int firstLapNumber = lapNumber;
 
-                // Covers lap numbers k through k + lapCount - 1. For example, with a last lap of
+                // Covers lap numbers firstLapNumber through firstLapNumber + lapCount - 1. For example, with a last lap of
                 // 50 and lapCount 3, laps 51, 52 and 53 are produced.
-                for (int l = k + lapCount - 1, laptimeRef = k; laptimeRef <= l; laptimeRef++)
+                for (int lastLapNumber = firstLapNumber + lapCount - 1, newLapNumber = firstLapNumber; newLapNumber <= lastLapNumber; newLapNumber++)
                 {
-                    lapNumber = laptimeRef;
-                    bool isOutLap = PitOnFirstLap && lapNumber == k;
+                    lapNumber = newLapNumber;
+                    bool isOutLap = PitOnFirstLap && lapNumber == firstLapNumber;
                     // With fixed-time pitting the stop is placed on the out-lap, so the same lap
                     // is both the in-lap and the out-lap.
-                    bool isInLap = isFixedPitPosition ? isOutLap : laptimeRef == l && !containsLastOutLap;
+                    bool isInLap = isFixedPitPosition ? isOutLap : newLapNumber == lastLapNumber && !containsLastOutLap;
                     bool isFirstLap = isFirstExtrapolatedStint && firstLapOfStint;
                     double laptime = GetLaptime(carCtx, isInLap, isOutLap, containsLastInLap, containsLastOutLap, hasChangedTyres, driverId);
 
@@ -199,7 +199,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     }
                     iLap.NbPitStop = nbPitstop;
 
-                    if (PitOnFirstLap && lapNumber == k) // out lap in case of position fixed time control
+                    if (PitOnFirstLap && lapNumber == firstLapNumber) // out lap in case of position fixed time control
                     {
                         double pitOutTime = GetPitOutRacetime(carCtx, globalCtx, containsLastOutLap, racetime, laptime, hasChangedTyres);
                         iLap.PitOutRacetime = pitOutTime;
@@ -470,7 +470,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
         {
             foreach (long iDrv in carCtx.ExtendedDriversInfo.Keys)
             {
-                double urvTotalDrivingTime = 0;
+                double extrapolatedDrivingTime = 0;
                 double startStintRt = globalCtx.Var.CurrentRacetime;
                 double endStintRt = 0;
                 double lastRt = globalCtx.Var.CurrentRacetime;
@@ -491,7 +491,7 @@ namespace LorroRix.StrategyEngine.Zenvetor
                             if (iL.PitInRacetime != 0) // Pit-in
                             {
                                 endStintRt = iL.PitInRacetime;
-                                urvTotalDrivingTime += endStintRt - startStintRt;
+                                extrapolatedDrivingTime += endStintRt - startStintRt;
                             }
                         }
                     }
@@ -500,11 +500,11 @@ namespace LorroRix.StrategyEngine.Zenvetor
                     // equals startStintRt and nothing is added.
                     if (endStintRt == 0)
                     {
-                        urvTotalDrivingTime += lastRt - startStintRt; // driver is still pilotting the car
+                        extrapolatedDrivingTime += lastRt - startStintRt; // driver is still pilotting the car
                     }
                 }
 
-                carCtx.ExtendedDriversInfo[iDrv].TotalDrivingTime += urvTotalDrivingTime;
+                carCtx.ExtendedDriversInfo[iDrv].TotalDrivingTime += extrapolatedDrivingTime;
             }
         }
     }

@@ -108,10 +108,10 @@ internal static class Heuristicor
         {
             // The added lap is costed at the mean lap time, which includes driver pace, rather
             // than the plain lap time.
-            double totalLapDone = ParamCalculator.MeanLapTime(carCtx);
+            double lapTimeMean = ParamCalculator.MeanLapTime(carCtx);
             carCtx.Var.EndLapCount++;
-            carCtx.Var.MinFinalInRacetime += totalLapDone;
-            carCtx.Var.MinFinalOutRacetime += totalLapDone;
+            carCtx.Var.MinFinalInRacetime += lapTimeMean;
+            carCtx.Var.MinFinalOutRacetime += lapTimeMean;
 
             // Once the final stint has started, the extra lap also lengthens the current stint.
             // Otherwise it goes into the planned final stint.
@@ -121,9 +121,9 @@ internal static class Heuristicor
                 carCtx.Var.CurrentStintTotalLapCount++;
                 carCtx.Var.CurrentStintRemainingLaps++;
                 carCtx.Var.CurrentStintEndLapNumber++;
-                carCtx.Var.CurrentStintDuration += totalLapDone;
+                carCtx.Var.CurrentStintDuration += lapTimeMean;
                 carCtx.Var.CurrentStintRemainingTime = GetCurrentStintRemainingTime(carCtx);
-                carCtx.Var.CurrentStintEndRacetime += totalLapDone;
+                carCtx.Var.CurrentStintEndRacetime += lapTimeMean;
             }
             else
             {

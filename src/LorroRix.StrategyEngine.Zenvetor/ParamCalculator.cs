@@ -133,12 +133,12 @@ internal static class ParamCalculator
     /*******************************************************************************/
     private static double GetMovingAverage(ContextCar car, ContextGlobal globalCtx)
     {
-        List<double> tmps = [];
+        List<double> windowLapTimes = [];
 
-        long nr = car.CarObj.Id;
+        long carId = car.CarObj.Id;
 
         // Search in the API call Laps list
-        var laps = StrategyEngineZenvetor.Instance.MngLaps.GetValues(nr);
+        var laps = StrategyEngineZenvetor.Instance.MngLaps.GetValues(carId);
         double window = car.Param.LapTimeRef * globalCtx.Param.LapsForTimeWindow;
         if (laps != null)
         {
@@ -154,35 +154,35 @@ internal static class ParamCalculator
                             // Driver pace is subtracted so that laps by different drivers are
                             // compared on one car baseline.
                             double pace = car.ExtendedDriversInfo[lap.DriverId].Pace;
-                            tmps.Add(lap.Laptime - pace);
+                            windowLapTimes.Add(lap.Laptime - pace);
                         }
                         else
                         {
-                            tmps.Add(lap.Laptime);
+                            windowLapTimes.Add(lap.Laptime);
                         }
                     }
                     else
                     {
                         // A lap rejected by the filter still counts, as the reference lap time, so
                         // it pulls the average toward the reference instead of being dropped.
-                        tmps.Add(car.Param.LapTimeRef);
+                        windowLapTimes.Add(car.Param.LapTimeRef);
                     }
                 }
             }
         }
 
         // With no laps in the window, the reference lap time is used.
-        if (!tmps.Any())
+        if (!windowLapTimes.Any())
             return car.Param.LapTimeRef;
-        return tmps.Average();
+        return windowLapTimes.Average();
     }
     /*******************************************************************************/
     private static double GetLaptimeAuto(ContextCar carCtx)
     {
-        var d = carCtx.Param.LapTimeRef;
-        var m = carCtx.Var.MovingAvg;
+        var lapTimeRef = carCtx.Param.LapTimeRef;
+        var movingAvg = carCtx.Var.MovingAvg;
         // A non-positive average falls back to the reference lap time.
-        return m > 0 ? m : d;
+        return movingAvg > 0 ? movingAvg : lapTimeRef;
     }
     /*******************************************************************************/
     /// <summary>
@@ -266,8 +266,8 @@ internal static class ParamCalculator
         // Time since the last lap should have been completed. For example, a last crossing at 1000
         // s, a 100 s mean lap and a current time of 1130 s give 30 s, while a current time of 1080
         // s gives 0.
-        double ret = carCtx.Var.LastLapRacetime + lapTimeMean;
-        return Math.Max(0, globalCtx.Var.CurrentRacetime - ret);
+        double expectedCrossingRacetime = carCtx.Var.LastLapRacetime + lapTimeMean;
+        return Math.Max(0, globalCtx.Var.CurrentRacetime - expectedCrossingRacetime);
     }
     /*******************************************************************************/
     private static int GetRemainingLaps(ContextCar carCtx)

@@ -209,12 +209,12 @@ internal static class StintAnalysor
     /// </summary>
     private static double GetRefuelTime(Dictionary<int, int> StintsLapCount, Dictionary<int, double> FuelPitTime)
     {
-        var radioTimeLapCount = new List<double>();
+        var refuelTimesPerLap = new List<double>();
         foreach (var key in FuelPitTime)
             if (StintsLapCount.ContainsKey(key.Key))
-                radioTimeLapCount.Add(key.Value / StintsLapCount[key.Key]);
+                refuelTimesPerLap.Add(key.Value / StintsLapCount[key.Key]);
 
-        return radioTimeLapCount.Count != 0 ? radioTimeLapCount.Average() : -1;
+        return refuelTimesPerLap.Count != 0 ? refuelTimesPerLap.Average() : -1;
     }
 
     private static double GetTyreChangeTime(ContextCar carCtx, Dictionary<int, int> StintsLapCount, Dictionary<int, double> TyresPitTime, double RefuelTime)
