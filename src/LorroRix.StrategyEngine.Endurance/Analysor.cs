@@ -319,21 +319,21 @@ namespace LorroRix.StrategyEngine.Endurance
 			int remainingLaps = 0;
 
 			// A countdown race still runs one more lap once the time ends, hence +1.
-			int laps1 = (int)Math.Floor(carCtx.Var.RemainingTime / carCtx.Var.LapTime) + 1;
+			int lapsByTime = (int)Math.Floor(carCtx.Var.RemainingTime / carCtx.Var.LapTime) + 1;
 			// Counted from the last finished lap.
-			int laps2 = globalCtx.Param.RaceLapCount - carCtx.Var.LastLapNumber;
+			int lapsByDistance = globalCtx.Param.RaceLapCount - carCtx.Var.LastLapNumber;
 
 			switch (globalCtx.Param.RaceType)
 			{
 				case ISeDurationTypeEnum.Duration:
-					remainingLaps = laps1;
+					remainingLaps = lapsByTime;
 					break;
 				case ISeDurationTypeEnum.Distance:
-					remainingLaps = laps2;
+					remainingLaps = lapsByDistance;
 					break;
 				case ISeDurationTypeEnum.Both:
 				default:
-					remainingLaps = Math.Min(laps1, laps2);
+					remainingLaps = Math.Min(lapsByTime, lapsByDistance);
 					break;
 			}
 

@@ -378,7 +378,7 @@ namespace LorroRix.StrategyEngine.Endurance
                 try
                 {
                     // The Position row below is always left blank; no value is written into it.
-                    VariablesCar var = context.Var;
+                    VariablesCar carVar = context.Var;
 
                     StringBuilder sb = new StringBuilder();
                     sb.Append("Car".PadRight(9));
@@ -408,7 +408,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
                     sb.Append("Laps".PadRight(9));
                     sb.Append("| ");
-                    sb.Append(var.EndLapCount.ToString().PadRight(9));
+                    sb.Append(carVar.EndLapCount.ToString().PadRight(9));
                     sb.Append("  ");
                     sb.Append(String.Empty.PadLeft(4));
                     sb.Append("  ");
@@ -419,7 +419,7 @@ namespace LorroRix.StrategyEngine.Endurance
 
                     sb.Append("End race".PadRight(9));
                     sb.Append("| ");
-                    sb.Append(this.DoubleToHHMMSS(var.EndRacetime).PadRight(9));
+                    sb.Append(this.DoubleToHHMMSS(carVar.EndRacetime).PadRight(9));
                     sb.Append("  ");
                     sb.Append(String.Empty.PadLeft(4));
                     sb.Append("  ");
@@ -443,22 +443,22 @@ namespace LorroRix.StrategyEngine.Endurance
 
                     sb.Append("Laps".PadRight(9));
                     sb.Append("| ");
-                    sb.Append(var.CurrentStintLapDoneCount.ToString().PadRight(9));
+                    sb.Append(carVar.CurrentStintLapDoneCount.ToString().PadRight(9));
                     sb.Append("+  ");
-                    sb.Append(var.RemainingFullStintCount.ToString().PadRight(4));
-                    sb.Append(String.Concat("x ", var.FullStintLapCount.ToString()).PadRight(8));
+                    sb.Append(carVar.RemainingFullStintCount.ToString().PadRight(4));
+                    sb.Append(String.Concat("x ", carVar.FullStintLapCount.ToString()).PadRight(8));
                     sb.Append("+ ");
-                    sb.Append(var.FinalStintLapCount.ToString().PadRight(6));
+                    sb.Append(carVar.FinalStintLapCount.ToString().PadRight(6));
                     sb.AppendLine();
 
                     sb.Append("Duration".PadRight(9));
                     sb.Append("| ");
-                    sb.Append(this.DoubleToMMSS(var.CurrentStintTimeElapsed).PadRight(9));
+                    sb.Append(this.DoubleToMMSS(carVar.CurrentStintTimeElapsed).PadRight(9));
                     sb.Append("+  ");
-                    sb.Append(var.RemainingFullStintCount.ToString().PadRight(4));
-                    sb.Append(String.Concat("x ", this.DoubleToMMSS(var.FullStintTime)).PadRight(8));
+                    sb.Append(carVar.RemainingFullStintCount.ToString().PadRight(4));
+                    sb.Append(String.Concat("x ", this.DoubleToMMSS(carVar.FullStintTime)).PadRight(8));
                     sb.Append("+ ");
-                    sb.Append(this.DoubleToMMSS(var.FinalStintTime).PadRight(6));
+                    sb.Append(this.DoubleToMMSS(carVar.FinalStintTime).PadRight(6));
 
                     String value = sb.ToString();
 
