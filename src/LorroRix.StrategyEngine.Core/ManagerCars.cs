@@ -32,14 +32,14 @@ public class ManagerCars : ManagerBase<ISeCar>
 		if (cars != null)
 		{
 			list = new List<ISeCar>(Math.Max(0, cars.Count() - 1));
-			int num = 0;
+			int position = 0;
 			foreach (ISeCar v in cars)
 			{
-				if (num != index)
+				if (position != index)
 				{
 					list.Add(v);
 				}
-				num++;
+				position++;
 			}
 		}
 		return list;

@@ -139,9 +139,9 @@ public abstract class StrategyEngineBase : IDisposable
 
     protected abstract void ComputeStrategy();
 
-    protected abstract IEnumerable<ISeCustomField> CreateCustomFields(long evendId);
+    protected abstract IEnumerable<ISeCustomField> CreateCustomFields(long eventId);
 
-    protected abstract IEnumerable<ISeCustomView> CreateCustomViews(long evendId);
+    protected abstract IEnumerable<ISeCustomView> CreateCustomViews(long eventId);
 
     protected abstract bool CheckEventDataBeforeComputing(ISeEvent eve);
 

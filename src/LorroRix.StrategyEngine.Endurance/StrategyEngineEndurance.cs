@@ -713,22 +713,22 @@ namespace LorroRix.StrategyEngine.Endurance
             return true;
         }
 
-        protected override IEnumerable<ISeCustomField> CreateCustomFields(Int64 evendId)
+        protected override IEnumerable<ISeCustomField> CreateCustomFields(Int64 eventId)
         {
-            return CustomItems.CreateCustomFields(evendId, base.CustomFieldsProxy);
+            return CustomItems.CreateCustomFields(eventId, base.CustomFieldsProxy);
         }
 
         /// <summary>
         /// There are five views, one for each SetView method called in ComputeStrategy.
         /// </summary>
-        protected override IEnumerable<ISeCustomView> CreateCustomViews(Int64 evendId)
+        protected override IEnumerable<ISeCustomView> CreateCustomViews(Int64 eventId)
         {
             return new List<ISeCustomView>(){
-                CustomItems.CreateViewGlobal(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewCarParameters(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewCarVariables(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewStintAnalysis(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewRaceSummary(evendId, base.CustomViewsProxy)
+                CustomItems.CreateViewGlobal(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewCarParameters(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewCarVariables(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewStintAnalysis(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewRaceSummary(eventId, base.CustomViewsProxy)
             };
         }
         #endregion

@@ -947,22 +947,22 @@ namespace LorroRix.StrategyEngine.Zenvetor
             return true;
         }
 
-        protected override IEnumerable<ISeCustomField> CreateCustomFields(long evendId)
+        protected override IEnumerable<ISeCustomField> CreateCustomFields(long eventId)
         {
-            return CustomItems.CreateCustomFields(evendId, base.CustomFieldsProxy);
+            return CustomItems.CreateCustomFields(eventId, base.CustomFieldsProxy);
         }
 
-        protected override IEnumerable<ISeCustomView> CreateCustomViews(long evendId)
+        protected override IEnumerable<ISeCustomView> CreateCustomViews(long eventId)
         {
             // The order matches the view builders in ComputeStrategy: global, car, driver, tyres,
             // then track.
             return new List<ISeCustomView>()
             {
-                CustomItems.CreateViewGlobal(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewCarAnalysis(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewDriverAnalysis(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewTyresAnalysis(evendId, base.CustomViewsProxy),
-                CustomItems.CreateViewTrackAnalysis(evendId, base.CustomViewsProxy)
+                CustomItems.CreateViewGlobal(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewCarAnalysis(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewDriverAnalysis(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewTyresAnalysis(eventId, base.CustomViewsProxy),
+                CustomItems.CreateViewTrackAnalysis(eventId, base.CustomViewsProxy)
             };
         }
 
