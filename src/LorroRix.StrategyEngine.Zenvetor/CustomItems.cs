@@ -57,14 +57,14 @@ internal static class CustomItems
         // Positionally, "0" is the display format, the text lands in defaultStringValue and 10 in
         // defaultNumberValue. Because the field is Number, AddField ignores the text, so the
         // default is 10 laps shown with no decimals.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapsForTimeWindow, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", 10);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.LapsForTimeWindow, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", ParametersGlobal.defaultLapsForTimeWindow);
         // This default of 0.05 is shown with the "0.00" format. The Global view labels it as lying
         // in ]0;1] and as a percentage of LapTimeRef.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.DeltaOfLapTimeRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.00", "Parameters not defined", 0.05);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.DeltaOfLapTimeRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.00", "Parameters not defined", ParametersGlobal.defaultPercentOfLapTimeRef);
         AddField(eventId, customFieldsProxy, fields, CustomFieldNames.WeightEffect, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.000", "Parameters not defined", 0.0);
         // This is a global default of 2 stints. Each car's Auto and Manual counterparts are
         // created further down as CarCustom fields with a default of 0.
-        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", 2.0);
+        AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresStintsCountRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0", "Parameters not defined", ParametersCar.defaultTyresStintsCount);
         AddField(eventId, customFieldsProxy, fields, CustomFieldNames.TyresChangeTimeRef, ISeCustomFieldValueTypeEnum.Number, ISeCustomFieldParentTypeEnum.Event, "0.00", "Parameters not defined", 0.0);
 
         // In the C# string "\\:" becomes "\:", which escapes the separator so the format engine
