@@ -136,11 +136,11 @@ namespace LorroRix.Addin
             ribbon_Controller.IsValidLicense = IsValidLicense;
             ribbonAddIns.Add(ribbon_Controller);
 
-            var serviceAutoUpdatet = serviceProvider.GetRequiredService<ServiceAutoUpdate>();
+            var serviceAutoUpdate = serviceProvider.GetRequiredService<ServiceAutoUpdate>();
             // The dictionary keys are the menu identifiers used to find each auto-update object,
             // so renaming one breaks the link to existing menu ids. All of them share the same
             // session-based condition.
-            serviceAutoUpdatet.RegisterAutoUpdateObjects(new Dictionary<string, IAutoUpdate>
+            serviceAutoUpdate.RegisterAutoUpdateObjects(new Dictionary<string, IAutoUpdate>
             {
                {"LapsMenu", serviceProvider.GetRequiredService<AutoUpdateLapsMenu>() },
                {"StintsMenu", serviceProvider.GetRequiredService<AutoUpdateStintsMenu>() },

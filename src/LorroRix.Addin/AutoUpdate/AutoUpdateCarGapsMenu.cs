@@ -45,19 +45,18 @@ namespace LorroRix.Addin.AutoUpdate
                 {
                     return;
                 }
-                LorroRixCallItem ccallItem = callItem as LorroRixCallItem;
-                if (ccallItem == null)
+                LorroRixCallItem lorroRixCallItem = callItem as LorroRixCallItem;
+                if (lorroRixCallItem == null)
                 {
                     return;
                 }
 
-                var eventId = this._sessionDataManager.SessionId;
-                if (ccallItem.SessionId != _sessionDataManager.SessionId) return;
+                if (lorroRixCallItem.SessionId != _sessionDataManager.SessionId) return;
                 
                 // The context is disposed after the write, whether or not the write succeeds.
                 using (var excelContext = OfficeInteropHelper.FindContext(_addInService.App, callItem.WorkbookId, callItem.WorksheetId))
                 {
-                    this._serviceLaps.SetCarGapsInExcel(excelContext, ccallItem.ItemId, ccallItem.SessionId, parameters.SelectedFields, true, true);
+                    this._serviceLaps.SetCarGapsInExcel(excelContext, lorroRixCallItem.ItemId, lorroRixCallItem.SessionId, parameters.SelectedFields, true, true);
                 }
            
             }

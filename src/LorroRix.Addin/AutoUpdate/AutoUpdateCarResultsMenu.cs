@@ -45,20 +45,19 @@ namespace LorroRix.Addin.AutoUpdate
                 {
                     return;
                 }
-                LorroRixCallItem ccallItem = callItem as LorroRixCallItem;
-                if (ccallItem == null)
+                LorroRixCallItem lorroRixCallItem = callItem as LorroRixCallItem;
+                if (lorroRixCallItem == null)
                 {
                     return;
                 }
 
-                var eventId = this._sessionDataManager.SessionId;
-                if (ccallItem.SessionId != _sessionDataManager.SessionId) return;
+                if (lorroRixCallItem.SessionId != _sessionDataManager.SessionId) return;
                 
                 // The context is disposed after the results are written, whether or not the write
                 // succeeds.
                 using (var excelContext = OfficeInteropHelper.FindContext(_addInService.App, callItem.WorkbookId, callItem.WorksheetId))
                 {
-                    this._serviceLaps.SetCarResultsInExcel(excelContext, ccallItem.ItemId, ccallItem.SessionId, parameters.SelectedFields, true, true);
+                    this._serviceLaps.SetCarResultsInExcel(excelContext, lorroRixCallItem.ItemId, lorroRixCallItem.SessionId, parameters.SelectedFields, true, true);
                 }
            
             }

@@ -46,13 +46,13 @@ namespace LorroRix.Addin.DataManager
 
             lock (Lock)
             {
-                foreach (var obj in Values)
+                foreach (var entry in Values)
                 {
-                    var car = obj.Value;
+                    var car = entry.Value;
                     if (car.CarNumber == carNumber)
                     {
                         if (car.EventId == eventId)
-                            return obj.Value;
+                            return entry.Value;
                     }
                 }
             }

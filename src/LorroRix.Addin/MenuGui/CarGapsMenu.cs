@@ -243,10 +243,10 @@ namespace LorroRix.Addin.MenuGui
                     }
 
                     // check parameters
-                    var callItem_params = JsonConvert.DeserializeObject<CarGapsMenuParameters>(callItem.JsonParameters);
+                    var callItemParams = JsonConvert.DeserializeObject<CarGapsMenuParameters>(callItem.JsonParameters);
                     // When the fields differ from the ones the table was built with, the table
                     // rows are reset so that old columns do not remain.
-                    if (!_menuParameters.Equals(callItem_params))
+                    if (!_menuParameters.Equals(callItemParams))
                     {
                         OfficeInteropHelper.ResetTableRows(context.Range.ListObject);
                     }

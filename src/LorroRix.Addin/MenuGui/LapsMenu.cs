@@ -290,11 +290,11 @@ namespace LorroRix.Addin.MenuGui
                         if (currentSessionCallItem.SessionId != sessionId)
                         {
                             var app = AddInService.App;
-                            String hederText = $"Confirm data update";
+                            String headerText = $"Confirm data update";
                             String message = $"The current workbook session changed to {session?.Name ?? "none"}." + Environment.NewLine
                                            + "Do you want to update the data to match the new session ?";
 
-                            if (!DialogHelper.ShowModalYesNoDialog(app, hederText, message))
+                            if (!DialogHelper.ShowModalYesNoDialog(app, headerText, message))
                             {
                                 return -1;
                             }

@@ -292,9 +292,9 @@ namespace LorroRix.Addin.MenuGui
         private void GenerateFieldsCollection()
         {
             var fieldsCollectionStr = new StringBuilder();
-            var teamWrapper = new StintWrapper();
+            var stintWrapper = new StintWrapper();
             var i = 0;
-            foreach (var propName in teamWrapper.PropertiesNames)
+            foreach (var propName in stintWrapper.PropertiesNames)
             {
                 i++;
                 var elementId = $"mnuCk{nameof(StintsMenu)}{i}";

@@ -73,7 +73,7 @@ public class ServiceLaps(
 
         IEnumerable<Lap> laps = GetCarLaps(carId, sessionId, dataFromServer) ?? [];
 
-        TableDataObject<Lap> obj = new TableDataObject<Lap>(itemId, laps, new LapWrapper().PropertiesMapping, selectedFields);
+        TableDataObject<Lap> tableData = new TableDataObject<Lap>(itemId, laps, new LapWrapper().PropertiesMapping, selectedFields);
 
         var lo = OfficeInteropHelper.FindTableByItemId(ctx.Worksheet, itemId);
         if (lo == null)
@@ -84,11 +84,11 @@ public class ServiceLaps(
                 return;
             }
 
-            lo = OfficeInteropHelper.CreateTable<Lap>(ctx.Worksheet, ctx.Range, obj);
+            lo = OfficeInteropHelper.CreateTable<Lap>(ctx.Worksheet, ctx.Range, tableData);
         }
         else
         {
-            OfficeInteropHelper.UpdataData(lo, obj);
+            OfficeInteropHelper.UpdataData(lo, tableData);
         }
     }
 
@@ -144,7 +144,7 @@ public class ServiceLaps(
 
         IEnumerable<CarResult> carResults = GetCarResults(sessionId, dataFromServer) ?? [];
 
-        TableDataObject<CarResult> obj = new TableDataObject<CarResult>(itemId, carResults, new CarResultWrapper().PropertiesMapping, selectedFields);
+        TableDataObject<CarResult> tableData = new TableDataObject<CarResult>(itemId, carResults, new CarResultWrapper().PropertiesMapping, selectedFields);
 
         var lo = OfficeInteropHelper.FindTableByItemId(ctx.Worksheet, itemId);
         if (lo == null)
@@ -154,11 +154,11 @@ public class ServiceLaps(
                 return;
             }
 
-            lo = OfficeInteropHelper.CreateTable<CarResult>(ctx.Worksheet, ctx.Range, obj);
+            lo = OfficeInteropHelper.CreateTable<CarResult>(ctx.Worksheet, ctx.Range, tableData);
         }
         else
         {
-            OfficeInteropHelper.UpdataData(lo, obj);
+            OfficeInteropHelper.UpdataData(lo, tableData);
         }
     }
 
@@ -209,7 +209,7 @@ public class ServiceLaps(
 
         IEnumerable<CarGap> carGaps = GetCarGaps(sessionId, dataFromServer) ?? [];
 
-        TableDataObject<CarGap> obj = new TableDataObject<CarGap>(itemId, carGaps, new CarGapWrapper().PropertiesMapping, selectedFields);
+        TableDataObject<CarGap> tableData = new TableDataObject<CarGap>(itemId, carGaps, new CarGapWrapper().PropertiesMapping, selectedFields);
 
         var lo = OfficeInteropHelper.FindTableByItemId(ctx.Worksheet, itemId);
         if (lo == null)
@@ -219,11 +219,11 @@ public class ServiceLaps(
                 return;
             }
 
-            lo = OfficeInteropHelper.CreateTable<CarGap>(ctx.Worksheet, ctx.Range, obj);
+            lo = OfficeInteropHelper.CreateTable<CarGap>(ctx.Worksheet, ctx.Range, tableData);
         }
         else
         {
-            OfficeInteropHelper.UpdataData(lo, obj);
+            OfficeInteropHelper.UpdataData(lo, tableData);
         }
     }
 }

@@ -9,11 +9,11 @@ namespace LorroRix.Addin.Services;
 
 public class ServiceStints(
     ILogger logger,
-    StintDataManager lapDataManager,
+    StintDataManager stintDataManager,
     ServiceApiProxy serviceApiProxy)
 {
     private readonly ILogger _logger = logger;
-    private readonly StintDataManager _stintDataManager = lapDataManager;
+    private readonly StintDataManager _stintDataManager = stintDataManager;
     private readonly ServiceApiProxy _serviceApiProxy = serviceApiProxy;
 
     /// <summary>
@@ -66,7 +66,7 @@ public class ServiceStints(
 
         IEnumerable<Stint> stints = GetCarStints(carId, sessionId, dataFromServer) ?? [];
 
-        TableDataObject<Stint> obj = new TableDataObject<Stint>(itemId, stints, new StintWrapper().PropertiesMapping, selectedFields);
+        TableDataObject<Stint> tableData = new TableDataObject<Stint>(itemId, stints, new StintWrapper().PropertiesMapping, selectedFields);
 
         var lo = OfficeInteropHelper.FindTableByItemId(ctx.Worksheet, itemId);
         if (lo == null)
@@ -76,11 +76,11 @@ public class ServiceStints(
                 return;
             }
 
-            lo = OfficeInteropHelper.CreateTable<Stint>(ctx.Worksheet, ctx.Range, obj);
+            lo = OfficeInteropHelper.CreateTable<Stint>(ctx.Worksheet, ctx.Range, tableData);
         }
         else
         {
-            OfficeInteropHelper.UpdataData(lo, obj);
+            OfficeInteropHelper.UpdataData(lo, tableData);
         }
     }
 }
