@@ -247,11 +247,11 @@ namespace Atom.Office.AddIn
         {
             try
             {
-                var workbookeId = workbook != null ? OfficeInteropHelper.GetWorkbookUniqueId(workbook, false) : null;
+                var workbookId = workbook != null ? OfficeInteropHelper.GetWorkbookUniqueId(workbook, false) : null;
                 // A workbook with no id (null or empty) produces no message.
-                if (!String.IsNullOrEmpty(workbookeId))
+                if (!String.IsNullOrEmpty(workbookId))
                 {
-                    MvpMsgManager.Instance.Send("WorkbookOpenArg", new WorkbookOpenArg(workbookeId));
+                    MvpMsgManager.Instance.Send("WorkbookOpenArg", new WorkbookOpenArg(workbookId));
                 }
             }
             catch (Exception e)
@@ -264,10 +264,10 @@ namespace Atom.Office.AddIn
         {
             try
             {
-                var workbookeId = wb != null ? OfficeInteropHelper.GetWorkbookUniqueId(wb, false) : null;
-                if (!String.IsNullOrEmpty(workbookeId))
+                var workbookId = wb != null ? OfficeInteropHelper.GetWorkbookUniqueId(wb, false) : null;
+                if (!String.IsNullOrEmpty(workbookId))
                 {
-                    MvpMsgManager.Instance.Send("WorkbookSavingArg", new WorkbookSavingArg(workbookeId));
+                    MvpMsgManager.Instance.Send("WorkbookSavingArg", new WorkbookSavingArg(workbookId));
                 }
             }
             catch (Exception e)

@@ -118,9 +118,9 @@ namespace Atom.Office.AddIn
                 {
                     if (callItems != null)
                     {
-                        // Despite its name, this list collects the calls whose sheet or table is
-                        // gone; those are the ones deleted below.
-                        var stayAliveCalls = new List<CallItem>();
+                        // Collects the calls whose sheet or table is gone; those are the ones
+                        // deleted below.
+                        var staleCalls = new List<CallItem>();
                         // Deletion is deferred to a second loop so the collection is not changed
                         // while it is being enumerated.
                         foreach (var item in callItems)
@@ -133,11 +133,11 @@ namespace Atom.Office.AddIn
                             {
                                 isActive = true;
                             }
-                            if (!isActive) stayAliveCalls.Add(item);
+                            if (!isActive) staleCalls.Add(item);
                         }
-                        if (stayAliveCalls.Count > 0)
+                        if (staleCalls.Count > 0)
                         {
-                            foreach (var call in stayAliveCalls)
+                            foreach (var call in staleCalls)
                             {
                                 _callItemManager.Delete(workbookId,call);
                             }
@@ -209,10 +209,10 @@ namespace Atom.Office.AddIn
                         // After release the field is null, so any later use of App or a handler
                         // touching _app fails and is caught by the surrounding handler.
                         _app = null!;
-                        var eventBufferListener = SimpleDependencyInjection.Instance.ServiceProvider.GetService<AddInControllerBase>();
-                        if (eventBufferListener != null)
+                        var addInController = SimpleDependencyInjection.Instance.ServiceProvider.GetService<AddInControllerBase>();
+                        if (addInController != null)
                         {
-                            eventBufferListener.Dispose();
+                            addInController.Dispose();
                         }
                         _logger.Info("Released App COM object.");
                         break;

@@ -80,8 +80,7 @@ namespace Atom.Office.AddIn
             BuildRibbonMenu();
             // The onLoad name must match RibbonLoaded, and tab id and label are inserted unescaped
             // into single-quoted attributes, so they must not contain quotes.
-            var strXML = $"<customUI onLoad='RibbonLoaded' xmlns='http://schemas.microsoft.com/office/2009/07/customui' >\r\n                   <ribbon>\r\n                     <tabs>\r\n                      <tab id='{_ribbonTabId}' label='{_ribbonLabel ?? "Custom Menu"}'>\r\n                        {BuildMenusUI()}\r\n                      </tab>\r\n                    </tabs>\r\n                  </ribbon>\r\n                </customUI>";
-            return strXML;
+            return $"<customUI onLoad='RibbonLoaded' xmlns='http://schemas.microsoft.com/office/2009/07/customui' >\r\n                   <ribbon>\r\n                     <tabs>\r\n                      <tab id='{_ribbonTabId}' label='{_ribbonLabel ?? "Custom Menu"}'>\r\n                        {BuildMenusUI()}\r\n                      </tab>\r\n                    </tabs>\r\n                  </ribbon>\r\n                </customUI>";
         }
 
         /// <summary>

@@ -195,8 +195,7 @@ namespace Atom.Office.AddIn.DataManager
                     // the last match.
                     for (int i = menus.Count - 1; i >= 0; i--)
                     {
-                        var check = ci.ItemId == menus[i].ItemId;
-                        if (check)
+                        if (ci.ItemId == menus[i].ItemId)
                         {
                             menus.Remove(menus[i]);
                             return;

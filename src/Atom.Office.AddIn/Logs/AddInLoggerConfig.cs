@@ -16,7 +16,6 @@ namespace Atom.Office.AddIn.Logs
         public AddInLoggerConfig(string logPath, string typeName)
         {
             _logFilePath = logPath;
-            string registerName = typeName;
             var loggingConfiguration = LogManager.Configuration ?? new LoggingConfiguration();
             // Targets are found by name, so a second instance with the same typeName reuses the
             // target and only changes its file path.
@@ -24,7 +23,7 @@ namespace Atom.Office.AddIn.Logs
             if (existingTarget == null)
             {
                 // The file stays open between writes; open handles are closed after 30 seconds.
-                var f = new NLog.Targets.FileTarget()
+                var fileTarget = new NLog.Targets.FileTarget()
                 {
                     CreateDirs = true,
                     FileName = _logFilePath,
@@ -35,11 +34,11 @@ namespace Atom.Office.AddIn.Logs
                 };
                 // Writes go through a background queue, so entries reach the file after the log
                 // call has returned.
-                var wrapper = new NLog.Targets.Wrappers.AsyncTargetWrapper(f) { Name = typeName };
+                var wrapper = new NLog.Targets.Wrappers.AsyncTargetWrapper(fileTarget) { Name = typeName };
                 loggingConfiguration.AddTarget(wrapper);
                 // Matches the logger named typeName at Info and above; Debug and Trace are
                 // dropped.
-                var loggingRule = new LoggingRule(registerName, LogLevel.Info, wrapper);
+                var loggingRule = new LoggingRule(typeName, LogLevel.Info, wrapper);
                 loggingConfiguration.LoggingRules.Add(loggingRule);
                 // Reassigning Configuration makes NLog apply the new target and rule to existing
                 // loggers.
@@ -59,7 +58,7 @@ namespace Atom.Office.AddIn.Logs
                     }
                 }
             }
-            _logger = LogManager.GetLogger(registerName);
+            _logger = LogManager.GetLogger(typeName);
         }
         
         public Logger Logger => _logger;

@@ -44,7 +44,7 @@ public static class DialogHelper
         var mainForm = new NativeWindow();
         mainForm.AssignHandle(new IntPtr(app.Hwnd));
         // Show a modal OK dialog
-        DialogResult result = MessageBox.Show(mainForm, message, caption, MessageBoxButtons.OK);
+        MessageBox.Show(mainForm, message, caption, MessageBoxButtons.OK);
         mainForm.ReleaseHandle();
     }
 }

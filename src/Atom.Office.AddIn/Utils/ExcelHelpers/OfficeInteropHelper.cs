@@ -192,12 +192,12 @@ public static class OfficeInteropHelper
         // 3 columns and headers, zero rows gives a 2 x 3 range.
         int rowCount = data.RowCount == 0 ? 1 : data.RowCount;
         int colCount = data.ColCount;
-        bool useSingleCol = false;
+        bool useSelectedColumns = false;
         // A non-empty SelectedColumns narrows the table to those keys, kept in the order of
         // Columns, not the order of the selection.
         if (data.SelectedColumns != null && data.SelectedColumns.Count() > 0)
         {
-            useSingleCol = true;
+            useSelectedColumns = true;
             colCount = data.SelectedColumns.Count();
         }
 
@@ -225,7 +225,7 @@ public static class OfficeInteropHelper
                     object[] titles = new object[colCount];
                     foreach (var column in data.Columns)
                     {
-                        if (!useSingleCol || data.SelectedColumns.Contains(column.Key))
+                        if (!useSelectedColumns || data.SelectedColumns.Contains(column.Key))
                         {
                             titles[iCol++] = column.Key;
                         }
@@ -246,7 +246,7 @@ public static class OfficeInteropHelper
                     int iCol = 0;
                     foreach (var column in data.Columns)
                     {
-                        if (!useSingleCol || data.SelectedColumns.Contains(column.Key))
+                        if (!useSelectedColumns || data.SelectedColumns.Contains(column.Key))
                         {
                             objectData[iRow, iCol++] = column.Value.valFunc(item);
                         }
@@ -285,10 +285,10 @@ public static class OfficeInteropHelper
         int headerCount = table.HeaderRowRange != null ? 1 : 0;
         int rowCount = data.RowCount == 0 ? 1 : data.RowCount;
         int colCount = data.ColCount;
-        bool useSingleCol = false;
+        bool useSelectedColumns = false;
         if (data.SelectedColumns != null && data.SelectedColumns.Count() > 0)
         {
-            useSingleCol = true;
+            useSelectedColumns = true;
             colCount = data.SelectedColumns.Count();
         }
 
@@ -331,7 +331,7 @@ public static class OfficeInteropHelper
                 object[] titles = new object[colCount];
                 foreach (var column in data.Columns)
                 {
-                    if (!useSingleCol || data.SelectedColumns.Contains(column.Key))
+                    if (!useSelectedColumns || data.SelectedColumns.Contains(column.Key))
                     {
                         titles[iCol++] = column.Key;
                     }
@@ -349,7 +349,7 @@ public static class OfficeInteropHelper
                 int iCol = 0;
                 foreach (var column in data.Columns)
                 {
-                    if (!useSingleCol || data.SelectedColumns.Contains(column.Key))
+                    if (!useSelectedColumns || data.SelectedColumns.Contains(column.Key))
                     {
                         objectData[iRow, iCol++] = column.Value.valFunc(item);
                     }
@@ -373,10 +373,10 @@ public static class OfficeInteropHelper
         }
 
 
-        bool useSingleCol = false;
+        bool useSelectedColumns = false;
         if (data.SelectedColumns != null && data.SelectedColumns.Count() > 0)
         {
-            useSingleCol = true;
+            useSelectedColumns = true;
         }
 
         foreach (var item in data.Data)
@@ -387,7 +387,7 @@ public static class OfficeInteropHelper
             int iCol = 1;
             foreach (var column in data.Columns)
             {
-                if (!useSingleCol || data.SelectedColumns.Contains(column.Key))
+                if (!useSelectedColumns || data.SelectedColumns.Contains(column.Key))
                 {
                     listRow.Range.Cells[1, iCol++].Value = column.Value.valFunc(item);
                 }

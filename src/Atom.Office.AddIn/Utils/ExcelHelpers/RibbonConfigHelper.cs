@@ -44,8 +44,8 @@ namespace Atom.Office.AddIn.Utils.ExcelHelpers
                                 // Known types must list every derived type present in the saved
                                 // data, or ReadObject throws and the load fails.
                                 var ser = new DataContractSerializer(typeof(T), typeof(T).Name, keyNamespaceURI, KnowTypesRegister.Instance.KnownTypes);
-                                var callItemManager = (T)ser.ReadObject(xReader);
-                                if (callItemManager != null) return Result.Ok(callItemManager);
+                                var config = (T)ser.ReadObject(xReader);
+                                if (config != null) return Result.Ok(config);
                             }
                             break;
                         }
