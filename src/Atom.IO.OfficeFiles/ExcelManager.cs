@@ -521,10 +521,10 @@ namespace Atom.IO.OfficeFiles
                 {
                     // Alerts are silenced so the save on close does not prompt, then set back to
                     // their previous value.
-                    var b = _excelApp.DisplayAlerts;
+                    var displayAlerts = _excelApp.DisplayAlerts;
                     _excelApp.DisplayAlerts = false;
                     CloseWorkBook(true);
-                    _excelApp.DisplayAlerts = b;
+                    _excelApp.DisplayAlerts = displayAlerts;
                 }
 
                 // Excel is quit only when this manager hid it and it was hidden before Open, so an
@@ -597,8 +597,7 @@ namespace Atom.IO.OfficeFiles
                 // workbooks in that instance are seen. The match is an exact, case-sensitive
                 // string compare of the full path.
                 var excelType = Type.GetTypeFromProgID("Excel.Application");
-                object obj = Activator.CreateInstance(excelType);
-                _excelApp = (Microsoft.Office.Interop.Excel.Application)obj;
+                _excelApp = (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(excelType);
             }
 
 
@@ -629,8 +628,7 @@ namespace Atom.IO.OfficeFiles
             }
 
             // create new sheet
-            var obj = _activeWorkbook.Worksheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            _activeSheet = (_Worksheet)obj;
+            _activeSheet = (_Worksheet)_activeWorkbook.Worksheets.Add(Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             _activeSheet.Name = workSheetName;
 
             // set the active sheet name for the next file opening
@@ -910,8 +908,7 @@ namespace Atom.IO.OfficeFiles
                 for (var j = 0; j < columnNb; j++)
                 {
                     // The source array is 1-based in both dimensions, as Excel returns it.
-                    var val = cells.GetValue(i + 1, j + 1);
-                    tabObj[i, j] = val;
+                    tabObj[i, j] = cells.GetValue(i + 1, j + 1);
                 }
             }
 
