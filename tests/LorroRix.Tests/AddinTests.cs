@@ -15,7 +15,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace LorroRix.Tests;
 
 /// <summary>
-/// The Excel add-in (022) over the Excel stand-in, its Web API answered by a local HttpListener on
+/// The Excel add-in (LorroRix.Addin) over the Excel stand-in, its Web API answered by a local HttpListener on
 /// this machine.
 /// </summary>
 public class AddinTests

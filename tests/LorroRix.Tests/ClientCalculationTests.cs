@@ -10,7 +10,7 @@ using Xunit;
 namespace LorroRix.Tests;
 
 /// <summary>
-/// The client calculations (023) over laps made here, run by the engines' own passes as the model
+/// The client calculations (LorroRix.Client.ModelMetier) over laps made here, run by the engines' own passes as the model
 /// chains them. The services above them are refused without a licence, and so is the model.
 /// </summary>
 public class ClientCalculationTests

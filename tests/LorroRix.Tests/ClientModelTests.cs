@@ -13,7 +13,7 @@ using Xunit;
 namespace LorroRix.Tests;
 
 /// <summary>
-/// The client model (023) sits behind the licence check, which no test passes: these tests begin
+/// The client model (LorroRix.Client.ModelMetier) sits behind the licence check, which no test passes: these tests begin
 /// behind it, with a model object whose constructor did not run and only the stores they need.
 /// </summary>
 public class ClientModelTests
@@ -252,7 +252,7 @@ public class ClientModelTests
     [Fact]
     public void ReplayerLog_ChosenAsAZipThatDoesNotUnzip_IsReadAsText_AndStaysOnDisk()
     {
-        // The replayer screen (025) reads the log the user chose; its constructor does not run.
+        // The replayer screen (LorroRix.Client.Presenter) reads the log the user chose; its constructor does not run.
         // The log goes out serialized, with the serializer the stream tests enable.
         RuntimeHelpers.RunClassConstructor(typeof(DataStreamTests).TypeHandle);
         var presenter = RuntimeHelpers.GetUninitializedObject(typeof(LorroRix.Client.Presenter.PresenterReplayerLogs));

@@ -140,7 +140,7 @@ public class ServerModelTests
 
         // Client: the model's data stream service and store. The selected session is another one: for
         // the selected session the service also deserializes the config, which loads every type of
-        // 033, the drivers' WPF colour among them. The kernel is shared: the task resolves the one client
+        // LorroRix.ObjectData, the drivers' WPF colour among them. The kernel is shared: the task resolves the one client
         // model the tests register.
         var client = ClientModelTests.Model();
         IMessage sent = null;

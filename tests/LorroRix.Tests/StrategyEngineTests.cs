@@ -19,7 +19,7 @@ public class StrategyEngineTests
     private static long _eventId = 100;
 
     /// <summary>
-    /// A one-hour race of 100 s laps seen through 028's models, answered as the Web API controllers
+    /// A one-hour race of 100 s laps seen through the Web API proxy's models, answered as the Web API controllers
     /// would (laps in ms, stint duration in minutes), with an in-memory store for fields and values.
     /// </summary>
     private sealed class Race : ISeEventProxy, ISeSessionProxy, ISeTrackProxy, ISeCarsProxy, ISeLapsProxy, ISeCustomFieldsProxy, ISeCustomValuesProxy, ISeCustomViewsProxy

@@ -13,7 +13,7 @@ using Xunit;
 namespace LorroRix.Tests;
 
 /// <summary>
-/// The client's Web API (010) hosted on 127.0.0.1 and read through the add-in's proxy (028). Behind
+/// The client's Web API (LorroRix.Client.WebApi) hosted on 127.0.0.1 and read through the add-in's proxy (LorroRix.Client.WebApiProxy). Behind
 /// the controllers stands the smallest client model the called actions use, registered in the
 /// kernel under the name the controllers resolve ("Model").
 /// </summary>
