@@ -226,12 +226,12 @@ internal static class Heuristicor
     private static double GetCurrentStintDuration(ContextCar carCtx, ContextGlobal globalCtx)
     {
         double lapTimeMean = ParamCalculator.MeanLapTime(carCtx);
-        double cs;
+        double timeToStintEnd;
         if (carCtx.Var.CurrentStintRemainingLaps == 0)
         {
             // With no laps left, only the time lost since the last expected lap crossing is
             // counted.
-            cs = carCtx.Var.CurrentStintLostedTime;
+            timeToStintEnd = carCtx.Var.CurrentStintLostedTime;
         }
         else if (carCtx.Var.IsLastStintStarted)
         {
@@ -240,11 +240,11 @@ internal static class Heuristicor
             if (carCtx.Var.CurrentStintLapDoneCount == 0)
             {
                 // The final stint uses the plain lap time, not the mean lap time with driver pace.
-                cs = (carCtx.Var.CurrentStintTotalLapCount - 1) * carCtx.Var.LapTime + carCtx.Var.TrackOutTime + carCtx.Var.CurrentStintLostedTime;
+                timeToStintEnd = (carCtx.Var.CurrentStintTotalLapCount - 1) * carCtx.Var.LapTime + carCtx.Var.TrackOutTime + carCtx.Var.CurrentStintLostedTime;
             }
             else
             {
-                cs = (carCtx.Var.CurrentStintRemainingLaps) * carCtx.Var.LapTime + carCtx.Var.CurrentStintLostedTime;
+                timeToStintEnd = (carCtx.Var.CurrentStintRemainingLaps) * carCtx.Var.LapTime + carCtx.Var.CurrentStintLostedTime;
             }
         }
         else if (carCtx.Var.CurrentStintRemainingLaps == carCtx.Var.FullStintLapCount)
@@ -253,22 +253,22 @@ internal static class Heuristicor
             // these are separate laps, so one fewer normal lap is counted than with InAndOut.
             if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
             {
-                cs = (carCtx.Var.CurrentStintTotalLapCount - 1) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
+                timeToStintEnd = (carCtx.Var.CurrentStintTotalLapCount - 1) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
             }
             else
             {
-                cs = (carCtx.Var.CurrentStintTotalLapCount - 2) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
+                timeToStintEnd = (carCtx.Var.CurrentStintTotalLapCount - 2) * lapTimeMean + carCtx.Var.TrackOutTime + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
             }
         }
         else if (carCtx.Param.PitPosition == ISe.Model.ISePitPositionEnum.PIT_OUT)
         {
-            cs = (carCtx.Var.CurrentStintTotalLapCount - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
+            timeToStintEnd = (carCtx.Var.CurrentStintTotalLapCount - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
         }
         else
         {
-            cs = (carCtx.Var.CurrentStintTotalLapCount - 1 - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
+            timeToStintEnd = (carCtx.Var.CurrentStintTotalLapCount - 1 - carCtx.Var.CurrentStintLapDoneCount) * lapTimeMean + carCtx.Var.TrackInTime + carCtx.Var.CurrentStintLostedTime;
         }
-        return cs + carCtx.Var.CurrentStintTimeElapsed;
+        return timeToStintEnd + carCtx.Var.CurrentStintTimeElapsed;
     }
     /*******************************************************************************/
     /// <summary>
