@@ -7,7 +7,7 @@ namespace Atom.Office.AddIn
     /// calls GetCustomUI for the ribbon XML.
     /// </summary>
     [ComImport]
-    [Guid("000C0396-0000-0000-C000-000000000046")]
+    [Guid(ComAPI.GstrIRibbonExtensibility)]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IRibbonExtensibility
     {
