@@ -103,8 +103,8 @@ internal static class Heuristicor
         // Both conditions are strict. A car exactly level with the winner on laps or time, or
         // exactly on the race duration or race lap count, gets no extra lap.
         bool behindWinner = carCtx.Var.EndLapCount < globalCtx.Var.WinnerEndLapCount && carCtx.Var.EndRacetime < globalCtx.Var.WinnerEndRacetime;
-        bool include = globalCtx.Param.RaceDuration > carCtx.Var.EndRacetime && globalCtx.Param.RaceLapCount > carCtx.Var.EndLapCount;
-        if (behindWinner || include)
+        bool endsBeforeRaceLimits = globalCtx.Param.RaceDuration > carCtx.Var.EndRacetime && globalCtx.Param.RaceLapCount > carCtx.Var.EndLapCount;
+        if (behindWinner || endsBeforeRaceLimits)
         {
             // The added lap is costed at the mean lap time, which includes driver pace, rather
             // than the plain lap time.
