@@ -52,7 +52,7 @@ namespace Atom.Media
                     // infinity, handled below.
                     double db = 20 * Math.Log10(rms);
                     if (double.IsNegativeInfinity(db) || db < -128)
-                        result.Add(-0x80);
+                        result.Add(sbyte.MinValue);
                     else
                         result.Add((sbyte)db);
                 }
@@ -139,30 +139,30 @@ namespace Atom.Media
                 foreach (string file in sourceFiles)
                 {
                     using var reader = new AudioFileReader(file);
-                    var reader1 = new NAudio.Wave.SampleProviders.WdlResamplingSampleProvider(reader, sampleRate);
+                    var resampler = new NAudio.Wave.SampleProviders.WdlResamplingSampleProvider(reader, sampleRate);
                     // Averages left and right at half gain each, so the sum cannot exceed full
                     // scale.
-                    var reader4 = reader1.ToMono(0.5f, 0.5f);
-                    var reader3 = reader4.ToWaveProvider16();
-                    byte[] buffer = new byte[reader3.WaveFormat.BlockAlign * 1024];
+                    var monoProvider = resampler.ToMono(0.5f, 0.5f);
+                    var pcmProvider = monoProvider.ToWaveProvider16();
+                    byte[] buffer = new byte[pcmProvider.WaveFormat.BlockAlign * 1024];
                     // Integer bytes per millisecond. Example: 16 kHz mono 16-bit is 32000 B/s, so
                     // 32 bytes per ms.
-                    int nBytesPerMS = reader3.WaveFormat.AverageBytesPerSecond / 1000;
+                    int nBytesPerMS = pcmProvider.WaveFormat.AverageBytesPerSecond / 1000;
                     if (writer == null)
                     {
-                        writer = new WaveFileWriter(outputFile, reader3.WaveFormat);
+                        writer = new WaveFileWriter(outputFile, pcmProvider.WaveFormat);
                         var nBytesToSkip = (int)cutFromStart.TotalMilliseconds * nBytesPerMS;
                         // Rounding down to BlockAlign keeps the skip on a sample boundary;
                         // otherwise every later sample would be byte-shifted.
-                        nBytesToSkip = nBytesToSkip - (nBytesToSkip % reader3.WaveFormat.BlockAlign);
+                        nBytesToSkip = nBytesToSkip - (nBytesToSkip % pcmProvider.WaveFormat.BlockAlign);
                         if (nBytesToSkip > 0)
                         {
                             var bufferToSkip = new byte[nBytesToSkip];
-                            reader3.Read(bufferToSkip.AsSpan(0, nBytesToSkip));
+                            pcmProvider.Read(bufferToSkip.AsSpan(0, nBytesToSkip));
                         }
                     }
                     int read;
-                    while ((read = reader3.Read(buffer)) > 0)
+                    while ((read = pcmProvider.Read(buffer)) > 0)
                     {
                         writer.Write(buffer, 0, read);
                         // Length is counted in whole milliseconds, so writing stops on the first

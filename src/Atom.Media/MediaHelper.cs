@@ -24,9 +24,9 @@ namespace Atom.Media
                 return false;
             // A name with no extension gives an empty string, which matches no member.
             var strExtension = Path.GetExtension(fileName).Replace(".", null);
-            foreach (var psExtension in EnumTools.EnumToList<MediaEnums.MediaFileExtension>())
+            foreach (var extension in EnumTools.EnumToList<MediaEnums.MediaFileExtension>())
             {
-                if (psExtension.Key.ToString().Replace("_", null).Equals(strExtension, StringComparison.InvariantCultureIgnoreCase))
+                if (extension.Key.ToString().Replace("_", null).Equals(strExtension, StringComparison.InvariantCultureIgnoreCase))
                     return true;
             }
             return false;

@@ -37,11 +37,11 @@ namespace Atom.Media
                     var match = regex.Match(html);
                     if (!match.Success)
                         return null;
-                    dynamic t1 = JsonConvert.DeserializeObject(match.Result("$1"));
-                    string strFormart = t1?.args?.fmt_list?.ToString();
+                    dynamic config = JsonConvert.DeserializeObject(match.Result("$1"));
+                    string strFormart = config?.args?.fmt_list?.ToString();
                     if (string.IsNullOrEmpty(strFormart))
                     {
-                        string strHls = t1?.args?.hlsvp?.ToString();
+                        string strHls = config?.args?.hlsvp?.ToString();
                         if (string.IsNullOrEmpty(strHls))
                             return null;
                         else
@@ -91,7 +91,7 @@ namespace Atom.Media
                         }
                     }
 
-                    string strFormatStreamMap = (string)(t1?.args?.url_encoded_fmt_stream_map?.ToString());
+                    string strFormatStreamMap = config?.args?.url_encoded_fmt_stream_map?.ToString();
                     if (string.IsNullOrEmpty(strFormatStreamMap))
                         return null;
                     var streams = strFormatStreamMap.Split(',');
