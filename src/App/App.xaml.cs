@@ -79,10 +79,10 @@ public sealed partial class MainApplication : AppBaseWpf
         _ = Kernel;
 
         // The property pattern skips the filter setup when the lookup returns null.
-        if (MvpKernel.GetInstance().Kernel.Resolve<IServiceListening>(MvpLabelComponent.Listener) is { } handlerParse)
+        if (MvpKernel.GetInstance().Kernel.Resolve<IServiceListening>(MvpLabelComponent.Listener) is { } serviceListening)
         {
             // The filter accepts every name, so no message is filtered out by name.
-            handlerParse.ShouldFilter = (name) => true;
+            serviceListening.ShouldFilter = (name) => true;
         };
 
         // Initialize protobuf types
@@ -313,15 +313,15 @@ public sealed partial class MainApplication : AppBaseWpf
             }
 
             // If resolving either service throws, the catch below turns it into false.
-            var initiAlizeServer = Kernel.Resolve<IServiceInitalizeServer>();
+            var initializeServer = Kernel.Resolve<IServiceInitalizeServer>();
             var rpcClient = Kernel.Resolve<IServiceRpcClient>();
-            if (initiAlizeServer != null && rpcClient != null)
+            if (initializeServer != null && rpcClient != null)
             {
                 // The mode sets the user level and title, as in the connection dialog.
                 rpcClient.ConnectionMode = mode;
                 // The server components are set up for the chosen mode and port before the client
                 // connects.
-                initiAlizeServer.InitializeServerComponents(mode, port);
+                initializeServer.InitializeServerComponents(mode, port);
                 // The connect mode is passed as the name of RpcConnectMode.Grpc. The login ends
                 // before the data load that follows; it is waited for off the dispatcher, where its
                 // awaits would otherwise resume.
