@@ -25,16 +25,16 @@ public partial class ViewConnection : ViewWpfDevExpress, IViewConnection
 
     public event EventHandler ViewLoaded;
 
-    private void ViewConnection_Loaded(object? e, RoutedEventArgs p)
+    private void ViewConnection_Loaded(object? sender, RoutedEventArgs e)
     {
         // Zero padding is set only when the view is hosted in a window, so the content fills the
         // window edge to edge.
         if (base.ViewWindow is not null)
         {
-            ((Control)base.ViewWindow).Padding = new Thickness(0);
+            base.ViewWindow.Padding = new Thickness(0);
         }
         // Subscribers receive the original sender and routed args, not this view.
-        ViewLoaded?.Invoke(e, p);
+        ViewLoaded?.Invoke(sender, e);
     }
 
     // Delete removes the selected address, Enter adds the typed one (the presenter's CmdAddRemoveValue, bound to Tag).

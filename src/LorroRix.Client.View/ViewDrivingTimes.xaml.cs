@@ -60,13 +60,13 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
 
     public IEnumerable<Result<XRControl>> GetReportControls()
     {
-        Result<XRControl>[] array = null;
+        Result<XRControl>[] controls = null;
         base.Dispatcher.Invoke(delegate
         {
             // The grid builds its report part on the UI thread.
-            array = [new(this.ExportToXRControl(this.DrivingTimesGrid), this.DrivingTimesGrid.Name)];
+            controls = [new(this.ExportToXRControl(this.DrivingTimesGrid), this.DrivingTimesGrid.Name)];
         });
-        return array;
+        return controls;
     }
 
     public DataContextPersistenceDataBase? GetViewDataContext()
@@ -82,13 +82,13 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
             {
                 // A stored layout is applied first, then the presenter's selected layout id is
                 // restored.
-                if (((ViewGridDrivingTimesPersistenceData)viewGridDrivingTimesPersistenceData).DataGridLayout is not null)
+                if (viewGridDrivingTimesPersistenceData.DataGridLayout is not null)
                 {
-                    ApplyGridLayout(((ViewGridDrivingTimesPersistenceData)viewGridDrivingTimesPersistenceData).DataGridLayout);
+                    ApplyGridLayout(viewGridDrivingTimesPersistenceData.DataGridLayout);
                 }
                 if (base.Presenter is IPresenterDrivingTimes presenterDrivingTimes)
                 {
-                    presenterDrivingTimes.SelectedGridConfig = ((ViewGridDrivingTimesPersistenceData)viewGridDrivingTimesPersistenceData).SelectedGridLayout;
+                    presenterDrivingTimes.SelectedGridConfig = viewGridDrivingTimesPersistenceData.SelectedGridLayout;
                 }
             }
         }
@@ -196,24 +196,24 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
         return new DocumentPanel();
     }
 
-    private void PrintPreview_ItemClick(object? e, ItemClickEventArgs p)
+    private void PrintPreview_ItemClick(object? sender, ItemClickEventArgs e)
     {
         this.DrivingTimesGrid.View.ShowPrintPreviewDialog(base.ViewWindow);
     }
 
-    private void DrivingTimesTableView_ShowFilterPopup(object? e, FilterPopupEventArgs p)
+    private void DrivingTimesTableView_ShowFilterPopup(object? sender, FilterPopupEventArgs e)
     {
         try
         {
             // Only the alphanumeric column gets its filter list reordered; other columns keep the
             // grid's default order.
-            if (p.Column != this.AlphanumColumn)
+            if (e.Column != this.AlphanumColumn)
             {
                 return;
             }
-            if (p.ComboBoxEdit?.ItemsSource == null) return;
+            if (e.ComboBoxEdit?.ItemsSource == null) return;
 
-            List<object>? source = p.ComboBoxEdit.ItemsSource as List<object>;
+            List<object>? source = e.ComboBoxEdit.ItemsSource as List<object>;
             // Zero or one entry needs no sorting.
             if (source == null || source.Count <= 1)
             {
@@ -222,24 +222,24 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
             // Entries that are not CustomComboBoxItem are dropped from the reordered list.
             var filterList = source.OfType<CustomComboBoxItem>().ToList().AsQueryable();
             // Sorts by display text in natural order, so "2" comes before "10".
-            p.ComboBoxEdit.ItemsSource = filterList.OrderBy(x => x.DisplayValue as string, alphanumComparator).ToList();
+            e.ComboBoxEdit.ItemsSource = filterList.OrderBy(x => x.DisplayValue as string, alphanumComparator).ToList();
         }
         catch (Exception)
         {
         }
     }
 
-    private void DrivingTimesGrid_CustomColumnSort(object? e, CustomColumnSortEventArgs p)
+    private void DrivingTimesGrid_CustomColumnSort(object? sender, CustomColumnSortEventArgs e)
     {
         try
         {
-            if (p.Column != null && p.Column == this.AlphanumColumn)
+            if (e.Column != null && e.Column == this.AlphanumColumn)
             {
                 // Handled must be set or the grid ignores Result and applies its own sort.
-                p.Handled = true;
+                e.Handled = true;
                 // A comparer exception is swallowed, leaving the grid's default comparison for
                 // that pair.
-                p.Result = alphanumComparator.Compare(p.Value1, p.Value2);
+                e.Result = alphanumComparator.Compare(e.Value1, e.Value2);
             }
         }
         catch (Exception)
@@ -247,20 +247,20 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
         }
     }
 
-    private void Export_ItemClick(object e, ItemClickEventArgs p)
+    private void Export_ItemClick(object sender, ItemClickEventArgs e)
     {
-        DXSaveFileDialog dXSaveFileDialog = new DXSaveFileDialog();
+        DXSaveFileDialog saveFileDialog = new DXSaveFileDialog();
         try
         {
-            ((DXFileDialog)dXSaveFileDialog).AddExtension = true;
-            ((DXFileDialog)dXSaveFileDialog).RestoreDirectory = true;
-            ((DXFileDialog)dXSaveFileDialog).CheckFileExists = false;
-            ((DXFileDialog)dXSaveFileDialog).Title = "Choose where to save Driving Times";
-            ((DXFileDialog)dXSaveFileDialog).FileName = "Driving_Times_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff");
-            ((DXFileDialog)dXSaveFileDialog).DefaultExt = ".xlsx";
-            bool? num = ((CommonDialog)dXSaveFileDialog).ShowDialog(base.ViewWindow);
+            saveFileDialog.AddExtension = true;
+            saveFileDialog.RestoreDirectory = true;
+            saveFileDialog.CheckFileExists = false;
+            saveFileDialog.Title = "Choose where to save Driving Times";
+            saveFileDialog.FileName = "Driving_Times_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff");
+            saveFileDialog.DefaultExt = ".xlsx";
+            bool? dialogResult = saveFileDialog.ShowDialog(base.ViewWindow);
             // ShowDialog returns null or false when cancelled; both skip the export.
-            if (num == true && !string.IsNullOrWhiteSpace(((DXFileDialog)dXSaveFileDialog).FileName))
+            if (dialogResult == true && !string.IsNullOrWhiteSpace(saveFileDialog.FileName))
             {
                 // WYSIWYG with raw data writes cell values as typed values rather than display
                 // text, into one file with a single named sheet.
@@ -268,17 +268,16 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
                 {
                     ExportType = ExportType.WYSIWYG
                 };
-                ((XlExportOptionsBase)xlsxExportOptions).TextExportMode = TextExportMode.Value;
-                ((XlsxExportOptions)xlsxExportOptions).ExportMode = XlsxExportMode.SingleFile;
-                ((XlExportOptionsBase)xlsxExportOptions).SheetName = "Driving Times";
-                ((XlExportOptionsBase)xlsxExportOptions).RawDataMode = true;
-                XlsxExportOptionsEx xlsxExportOptions2 = xlsxExportOptions;
-                this.DrivingTimesGrid.View.ExportToXlsx(((DXFileDialog)dXSaveFileDialog).FileName, (XlsxExportOptions)(object)xlsxExportOptions2);
+                xlsxExportOptions.TextExportMode = TextExportMode.Value;
+                xlsxExportOptions.ExportMode = XlsxExportMode.SingleFile;
+                xlsxExportOptions.SheetName = "Driving Times";
+                xlsxExportOptions.RawDataMode = true;
+                this.DrivingTimesGrid.View.ExportToXlsx(saveFileDialog.FileName, xlsxExportOptions);
             }
         }
         finally
         {
-            ((IDisposable)dXSaveFileDialog)?.Dispose();
+            saveFileDialog?.Dispose();
         }
     }
 }
