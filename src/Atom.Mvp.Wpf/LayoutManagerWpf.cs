@@ -56,8 +56,6 @@ namespace Atom.Mvp.Wpf
 
         protected override void SaveLayoutToXml(Stream st)
         {
-            var mainDock = (Controls.AtomDockDx)DockManager;
-            var ele = mainDock.DockPanel;
             ((Controls.AtomDockDx)DockManager).MainDock.SaveLayoutToStream(st);
         }
 
@@ -176,12 +174,12 @@ namespace Atom.Mvp.Wpf
         /// </summary>
         private void DockManager_OnWarningClicked(object sender, EventArgs e)
         {
-                var _closeMessage = "The layout is not loaded completely, some displays may not be shown. " +
+                var closeMessage = "The layout is not loaded completely, some displays may not be shown. " +
                                      "Do you want to keep the layout as-is without the missing displays?\n\n" +
                                      "If you choose 'No', the layout changes won't be saved.";
 
                 var result = MessageBox.Show(
-                                _closeMessage,
+                                closeMessage,
                                 "Incomplete layout",
                                 MessageBoxButton.YesNo,
                                 MessageBoxImage.Warning,

@@ -518,29 +518,29 @@ namespace Atom.Mvp.Wpf
             base.Dispatcher.BeginInvoke(new Action(() =>
             {
                 // Message types not mapped below show no icon.
-                MessageBoxImage msgType2 = MessageBoxImage.None;
+                MessageBoxImage messageImage = MessageBoxImage.None;
                 switch (msgType)
                 {
                     case ViewMessageType.Info:
-                        msgType2 = MessageBoxImage.Information;
+                        messageImage = MessageBoxImage.Information;
                         break;
                     case ViewMessageType.Warning:
-                        msgType2 = MessageBoxImage.Warning;
+                        messageImage = MessageBoxImage.Warning;
                         break;
                     case ViewMessageType.Error:
-                        msgType2 = MessageBoxImage.Error;
+                        messageImage = MessageBoxImage.Error;
                         break;
                 }
                 Window parent = this._viewWindow;
                 // The owner parameter only counts when it is a Window. Otherwise the view's own
                 // window is used, and with neither the box has no owner.
-                Window owner2 = owner as Window;
-                if (owner2 is not null)
-                    parent = owner2;
+                Window ownerWindow = owner as Window;
+                if (ownerWindow is not null)
+                    parent = ownerWindow;
                 if (parent != null)
-                    MessageBox.Show(parent, message, title, MessageBoxButton.OK, msgType2);
+                    MessageBox.Show(parent, message, title, MessageBoxButton.OK, messageImage);
                 else
-                    MessageBox.Show(message, title, MessageBoxButton.OK, msgType2);
+                    MessageBox.Show(message, title, MessageBoxButton.OK, messageImage);
             }));
         }
 
