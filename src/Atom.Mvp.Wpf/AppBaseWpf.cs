@@ -107,8 +107,8 @@ namespace Atom.Mvp.Wpf
         {
             // Both services are registered under fixed names as singletons. Castle Windsor rejects
             // a second component with the same name, so this should run only once per kernel.
-            this.Kernel.Register(Component.For(typeof(IServiceListening)).ImplementedBy(typeof(QueueTraceListener)).Named("Listener").LifeStyle.Is(LifestyleType.Singleton));
-            this.Kernel.Register(Component.For(typeof(IViewFactory)).ImplementedBy(typeof(ViewFactoryWpf)).Named("ViewFactory").LifeStyle.Is(LifestyleType.Singleton));
+            this.Kernel.Register(Component.For(typeof(IServiceListening)).ImplementedBy(typeof(QueueTraceListener)).Named(MvpLabelComponent.Listener).LifeStyle.Is(LifestyleType.Singleton));
+            this.Kernel.Register(Component.For(typeof(IViewFactory)).ImplementedBy(typeof(ViewFactoryWpf)).Named(MvpLabelComponent.ViewFactory).LifeStyle.Is(LifestyleType.Singleton));
             // The security view is registered only outside unit test mode.
             if (!this.IsUnitTestMode)
             {
@@ -196,8 +196,8 @@ namespace Atom.Mvp.Wpf
             // ViewMainBaseWpf, or they throw InvalidCastException. The dock manager is attached
             // and the main window set before the view is shown.
             var viewManager = (ViewFactoryWpf)this.Infos.ViewManager;
-            viewManager.SetPresenter("Main");
-            var viewMain = (ViewMainBaseWpf)viewManager.GetView("Main");
+            viewManager.SetPresenter(MvpLabelView.Main);
+            var viewMain = (ViewMainBaseWpf)viewManager.GetView(MvpLabelView.Main);
             this.Infos.ViewManager.DockPanel = (ILayoutControl)((IViewMainBaseWpf)viewMain).AtomDockManager;
             viewManager.SetMainWindow(viewMain.GetWindow());            
             viewMain.Show(ViewMode.Normal, null);
@@ -262,7 +262,7 @@ namespace Atom.Mvp.Wpf
             {
                 try
                 {
-                    var model = Infos.Kernel.Resolve<Model>("Model");
+                    var model = Infos.Kernel.Resolve<Model>(MvpLabelComponent.Model);
                     this.Infos.Kernel.ReleaseComponent(model);
                     this.Infos.Kernel.Dispose();
                 }

@@ -467,7 +467,7 @@ namespace Atom.Mvp.Wpf
                     {
                         // The target is found by its name, so the layout must contain an item
                         // called MAIN_DOC_GROUP.
-                        dlm.DockController.Dock(_dockableContent, dlm.GetItem("MAIN_DOC_GROUP"), dt);
+                        dlm.DockController.Dock(_dockableContent, dlm.GetItem(LayoutManagerWpf.MAINDOCGROUP), dt);
                     }
                 }
         }

@@ -29,7 +29,7 @@ namespace Atom.Mvp.Wpf
         /// Separator between the viewName and the identifier, useful if you use the
         /// template 'menuId_viewName'.
         /// </summary>
-        public override string SuffixSeparator => "_";
+        public override string SuffixSeparator => SuffixSeparatorConstWpf;
 
         /// <summary>
         /// Allow to override LayoutManager
