@@ -24,7 +24,7 @@ namespace LorroRix.Client.View
 
         private double m_Arg;
 
-        private readonly DoUpdateWork vis = new DoUpdateWork();
+        private readonly DoUpdateWork _visibilityUpdate = new DoUpdateWork();
 
         private static readonly DependencyPropertyDescriptor seriesCheckInLegend = DependencyPropertyDescriptor.FromProperty(DevExpress.Xpf.Charts.Series.CheckedInLegendProperty, typeof(DevExpress.Xpf.Charts.Series));
 
@@ -81,7 +81,7 @@ namespace LorroRix.Client.View
 
                 // Builds the data context from the presenter's current state; returns null without
                 // a presenter or when building fails.
-                InstantSpeedsDataContextPersistenceData persistenceContext = new InstantSpeedsDataContextPersistenceData
+                return new InstantSpeedsDataContextPersistenceData
                 {
                     RefCarName = presenter.SelectedRefCar,
                     InstantSpeedCarsToComapre = presenter.SelectedInstantSpeedCars?.Select(item => item.CreatePersistenceData())?.ToList() ?? null,
@@ -91,8 +91,6 @@ namespace LorroRix.Client.View
                     DisAlgorithmEnabled = presenter.DisAlgorithmEnabled,
                     IsSpeedAverageByCarsEnabled = presenter.SpeedAverageByCarsEnabled,
                 };
-
-                return persistenceContext;
             }
             catch (Exception exc)
             {
@@ -114,7 +112,7 @@ namespace LorroRix.Client.View
                 // While average by car is on, the reference car name and the reference-car and
                 // power-mode switches are saved as cleared, and the show-all-cars switch is saved
                 // only in that mode.
-                var persistenceData = new InstantSpeedComparePersistenceData
+                return new InstantSpeedComparePersistenceData
                 {
                     InstantSpeedCarsToComapre = presenter.SelectedInstantSpeedCars?.Select(item => item.CreatePersistenceData())?.ToList(),
 
@@ -136,8 +134,6 @@ namespace LorroRix.Client.View
 
                     ShowAllCarsForSpeedAverageEnabled = presenter.ShowAllCarsForSpeedAverageEnabled && speedAverageByCarsEnabled
                 };
-
-                return persistenceData;
             }
             catch (Exception exc)
             {
@@ -410,9 +406,9 @@ namespace LorroRix.Client.View
         {
             try
             {
-                // Run under vis so the visibility changes made here are not each reported by the
+                // Run under _visibilityUpdate so the visibility changes made here are not each reported by the
                 // legend handler; the presenter is told once afterwards.
-                vis.DoWorkIfNotUpdating(() =>
+                _visibilityUpdate.DoWorkIfNotUpdating(() =>
                 {
                     foreach (var series in ((DevExpress.Xpf.Charts.Diagram)this.chart).Series)
                     {
@@ -434,7 +430,7 @@ namespace LorroRix.Client.View
         {
             try
             {
-                vis.DoWorkIfNotUpdating(() =>
+                _visibilityUpdate.DoWorkIfNotUpdating(() =>
                 {
                     foreach (var series in ((DevExpress.Xpf.Charts.Diagram)this.chart).Series)
                     {
@@ -627,7 +623,7 @@ namespace LorroRix.Client.View
         }
 
         /// <summary>
-        /// Legend-check handler. Work is skipped while vis is already updating, so changes made by
+        /// Legend-check handler. Work is skipped while _visibilityUpdate is already updating, so changes made by
         /// this view's own loops do not reach the presenter. The presenter is told only when the
         /// change did not come from a presenter update.
         /// </summary>
@@ -635,7 +631,7 @@ namespace LorroRix.Client.View
         {
             bool comingFromOutside = false;
 
-            vis.DoWorkIfNotUpdating(() =>
+            _visibilityUpdate.DoWorkIfNotUpdating(() =>
             {
                 if (!this.IsFromPresenterUpdate(this.GetType().Name))
                 {
@@ -648,7 +644,7 @@ namespace LorroRix.Client.View
             });
 
             // Called outside the guarded block, so anything the presenter does in turn does not
-            // run while vis is marked as updating.
+            // run while _visibilityUpdate is marked as updating.
             if (comingFromOutside)
             {
                 if (this.Presenter is IPresenterInstantSpeedCompare presenter)
@@ -666,13 +662,13 @@ namespace LorroRix.Client.View
                 // left out, and the presenter may receive an empty list.
                 if (e.Data.GetDataPresent(typeof(DevExpress.Xpf.Core.RecordDragDropData)))
                 {
-                    DevExpress.Xpf.Core.RecordDragDropData ddd = e.Data.GetData(typeof(DevExpress.Xpf.Core.RecordDragDropData)) as DevExpress.Xpf.Core.RecordDragDropData;
-                    if (ddd?.Records != null && ddd.Records.Length > 0)
+                    DevExpress.Xpf.Core.RecordDragDropData dragDropData = e.Data.GetData(typeof(DevExpress.Xpf.Core.RecordDragDropData)) as DevExpress.Xpf.Core.RecordDragDropData;
+                    if (dragDropData?.Records != null && dragDropData.Records.Length > 0)
                     {
                         if (this.Presenter is IPresenterInstantSpeedCompare presenter)
                         {
                             List<LaptimeViewModel> viewModels = new List<LaptimeViewModel>();
-                            foreach (var record in ddd.Records)
+                            foreach (var record in dragDropData.Records)
                             {
                                 if (record is LaptimeViewModel vm)
                                 {
