@@ -38,11 +38,11 @@ namespace LorroRix.Client.View
             {
                 if (e.Cloned != null)
                 {
-                    var vm = Presenter as IPresenterReporting;
+                    var presenter = Presenter as IPresenterReporting;
                     if (e.Cloned is MainXtraReport mCloned)
                     {
 
-                        var genInfos = vm.GetGeneralInfos();
+                        var genInfos = presenter.GetGeneralInfos();
                         mCloned.SetGeneralInfos(genInfos.EventName, genInfos.SessionName, genInfos.SessionDateLocale);
                     }
                     // Each control is awaited in turn, so data sources are restored one after
@@ -53,11 +53,11 @@ namespace LorroRix.Client.View
                         foreach (var datasource in datasourceObjs)
                         {
                             var datasourceObj = datasource as IXRControlLorroRix;
-                            var obj = await vm.GetDataSourceAsync(datasourceObj.DataContextLorroRix);
+                            var obj = await presenter.GetDataSourceAsync(datasourceObj.DataContextLorroRix);
                             datasourceObj.RestoreDataSource(obj);
                         }
                     }
-                    vm = null;
+                    presenter = null;
                 }
             }
             catch (Exception exc)
@@ -190,20 +190,20 @@ namespace LorroRix.Client.View
                         {
                             // Controls are collected before RestoreLayoutFromXml so that their
                             // data contexts are read from the layout before it is reloaded.
-                            var item2Restore = new List<IXRControlLorroRix>();
+                            var itemsToRestore = new List<IXRControlLorroRix>();
                             foreach (var ctrl in existingReport.Report.AllControls<IXRControlLorroRix>())
                             {
                                 if (ctrl.DataContextLorroRix != null)
                                 {
-                                    var dataCTX = await (this.Presenter as IPresenterReporting).GetDataSourceAsync(ctrl.DataContextLorroRix);
-                                    if (dataCTX != null)
+                                    var dataSource = await (this.Presenter as IPresenterReporting).GetDataSourceAsync(ctrl.DataContextLorroRix);
+                                    if (dataSource != null)
                                     {
-                                        item2Restore.Add(ctrl);
+                                        itemsToRestore.Add(ctrl);
                                     }
                                 }
                             }
                             existingReport.RestoreLayoutFromXml(TempFileManager.GetReportTempFilePath(vm));
-                            if (item2Restore.Count > 0)
+                            if (itemsToRestore.Count > 0)
                             {
                                 foreach (var ctrl in existingReport.Report.AllControls<IXRControlLorroRix>())
                                 {
@@ -211,10 +211,10 @@ namespace LorroRix.Client.View
                                     {
                                         continue;
                                     }
-                                    var dataCTX = await (this.Presenter as IPresenterReporting).GetDataSourceAsync(ctrl.DataContextLorroRix);
-                                    if (dataCTX != null)
+                                    var dataSource = await (this.Presenter as IPresenterReporting).GetDataSourceAsync(ctrl.DataContextLorroRix);
+                                    if (dataSource != null)
                                     {
-                                        ctrl.RestoreDataSource(dataCTX);
+                                        ctrl.RestoreDataSource(dataSource);
                                     }
                                 }
                             }
@@ -268,7 +268,7 @@ namespace LorroRix.Client.View
             string newName = vm.ReportName;
             this.Dispatcher.Invoke(() =>
             {
-                bool render = this.ReportDesigner.RenameActiveReport(newName, callback: (callbackRes, name) =>
+                this.ReportDesigner.RenameActiveReport(newName, callback: (callbackRes, name) =>
             {
                 if (callbackRes)
                 {
@@ -541,7 +541,7 @@ namespace LorroRix.Client.View
                         this.ShowConfirmationMessage(e.Document.Report.DisplayName + Strings.MessageReportChanged, (bool result) =>
                         {
                             askForSave = result;
-                        }, 32);
+                        }, (int)MessageBoxImage.Question);
                     }
                     else
                     {
@@ -555,7 +555,7 @@ namespace LorroRix.Client.View
                             {
                                 cancelSaveActiveDocument = true;
                             }
-                        }, 32);
+                        }, (int)MessageBoxImage.Question);
                     }
                     if (askForSave)
                     {
@@ -709,14 +709,14 @@ namespace LorroRix.Client.View
         {
             var extractedCars = new List<CarViewModel>();
             var matchColl = this._carFilterReg.Matches(xGrid.FilterString);
-            var matchCount = false;
+            var hasCarClause = false;
             if (matchColl != null)
             {
                 foreach (Match match in matchColl)
                 {
                     if (match.Success && match.Value != null)
                     {
-                        matchCount = true;
+                        hasCarClause = true;
                         var numberMatch = this._carNumberReg.Match(match.Value);
                         if (numberMatch.Success && numberMatch.Value != null)
                         {
@@ -745,7 +745,7 @@ namespace LorroRix.Client.View
             }
             // When the filter holds no car clause and no car was found, every car counts as shown,
             // so the selection dialog opens with all cars ticked.
-            if (!matchCount && extractedCars.Count == 0)
+            if (!hasCarClause && extractedCars.Count == 0)
             {
                 extractedCars.AddRange(allCars);
             }
