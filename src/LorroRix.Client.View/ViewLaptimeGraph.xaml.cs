@@ -26,7 +26,7 @@ namespace LorroRix.Client.View
     public partial class ViewLaptimeGraph : ViewBaseCarGraph, IViewLaptimeGraph
     {
         private IAxisLabelFormatter _xAxisFormatter = new TimeSpan24AxisLabelFormatter();
-        private bool _laps, _raceTime, _timeOfTheDay, _raisingAverage, _manualScale;
+        private bool _laps, _raceTime, _timeOfTheDay, _raisingAverage, _isYAxisSpeed;
         private string _crosshairPattern;
 
         public ViewLaptimeGraph()
@@ -84,25 +84,25 @@ namespace LorroRix.Client.View
         }
 
         /// <summary>
-        /// _manualScale is true for a speed Y axis, where the bound is a plain number. Otherwise it
+        /// _isYAxisSpeed is true for a speed Y axis, where the bound is a plain number. Otherwise it
         /// is a lap time, read from the TimeSpan editor in seconds.
         /// </summary>
         public double? YAxisMinScale
         {
-            get => _manualScale ? AtomConverter.ToDoubleNullable(NumericEditYAxisMinSpeed.EditValue) : AtomConverter.ToTimeSpanNullable(NumericEditYAxisMinTime.EditValue)?.TotalSeconds;
+            get => _isYAxisSpeed ? AtomConverter.ToDoubleNullable(NumericEditYAxisMinSpeed.EditValue) : AtomConverter.ToTimeSpanNullable(NumericEditYAxisMinTime.EditValue)?.TotalSeconds;
             set => Dispatcher.Invoke(() =>
             {
-                if (_manualScale) NumericEditYAxisMinSpeed.EditValue = value;
+                if (_isYAxisSpeed) NumericEditYAxisMinSpeed.EditValue = value;
                 else NumericEditYAxisMinTime.EditValue = value == null ? null : TimeSpan.FromSeconds(value.Value);
             });
         }
 
         public double? YAxisMaxScale
         {
-            get => _manualScale ? AtomConverter.ToDoubleNullable(NumericEditYAxisMaxSpeed.EditValue) : AtomConverter.ToTimeSpanNullable(NumericEditYAxisMaxTime.EditValue)?.TotalSeconds;
+            get => _isYAxisSpeed ? AtomConverter.ToDoubleNullable(NumericEditYAxisMaxSpeed.EditValue) : AtomConverter.ToTimeSpanNullable(NumericEditYAxisMaxTime.EditValue)?.TotalSeconds;
             set => Dispatcher.Invoke(() =>
             {
-                if (_manualScale) NumericEditYAxisMaxSpeed.EditValue = value;
+                if (_isYAxisSpeed) NumericEditYAxisMaxSpeed.EditValue = value;
                 else NumericEditYAxisMaxTime.EditValue = value == null ? null : TimeSpan.FromSeconds(value.Value);
             });
         }
@@ -215,7 +215,7 @@ namespace LorroRix.Client.View
                     }
                     else if (Enum.TryParse(timeType, out SpeedType speedResult))
                     {
-                        presenter.SelectedTimeType = (SpeedType)speedResult + 1000;
+                        presenter.SelectedTimeType = speedResult + 1000;
                     }
                     presenter.SelectedXAxisType = options.SelectedXAxisType;
 
@@ -298,7 +298,7 @@ namespace LorroRix.Client.View
         }
 
         /// <summary>
-        /// Only the Y-speed flag is kept, as _manualScale; a false value means lap time. These
+        /// Only the Y-speed flag is kept, as _isYAxisSpeed; a false value means lap time. These
         /// flags decide which editors the scale properties and SetScalesMinMax read.
         /// </summary>
         public void SetScales(bool isXAxisRaceTime, bool isXAxisTimeOfTheDay, bool isXAxisLaps, bool isXAxisRaisingAverage, bool isYAxisSpeed, bool isYAxisLapTime)
@@ -309,7 +309,7 @@ namespace LorroRix.Client.View
                 _timeOfTheDay = isXAxisTimeOfTheDay;
                 _laps = isXAxisLaps;
                 _raisingAverage = isXAxisRaisingAverage;
-                _manualScale = isYAxisSpeed;
+                _isYAxisSpeed = isYAxisSpeed;
             });
         }
 
@@ -357,8 +357,8 @@ namespace LorroRix.Client.View
                 // The automatic range is used when manual range is off, or when both bounds of the
                 // active unit (speed or time) are empty.
                 if (!presenter.RangeManualEnabled
-                    || (_manualScale && NumericEditYAxisMinSpeed.EditValue == null && NumericEditYAxisMaxSpeed.EditValue == null)
-                    || (!_manualScale && NumericEditYAxisMinTime.EditValue == null && NumericEditYAxisMaxTime.EditValue == null))
+                    || (_isYAxisSpeed && NumericEditYAxisMinSpeed.EditValue == null && NumericEditYAxisMaxSpeed.EditValue == null)
+                    || (!_isYAxisSpeed && NumericEditYAxisMinTime.EditValue == null && NumericEditYAxisMaxTime.EditValue == null))
                 {
                     if (axisY?.WholeRange != null)
                     {
@@ -369,8 +369,8 @@ namespace LorroRix.Client.View
                 }
                 else
                 {
-                    if ((_manualScale && (NumericEditYAxisMinSpeed.EditValue == null || NumericEditYAxisMaxSpeed.EditValue == null))
-                        || (!_manualScale && (NumericEditYAxisMinTime.EditValue == null || NumericEditYAxisMaxTime.EditValue == null)))
+                    if ((_isYAxisSpeed && (NumericEditYAxisMinSpeed.EditValue == null || NumericEditYAxisMaxSpeed.EditValue == null))
+                        || (!_isYAxisSpeed && (NumericEditYAxisMinTime.EditValue == null || NumericEditYAxisMaxTime.EditValue == null)))
                     {
                         // When only one bound is typed, the range is reset to auto first. The
                         // missing side stays null in the new Range and so follows the data.
@@ -382,7 +382,7 @@ namespace LorroRix.Client.View
                     if (axisY?.ActualWholeRange?.ActualMaxValue != null)
                     {
                         Range wholeRangeY = new();
-                        if (_manualScale)
+                        if (_isYAxisSpeed)
                         {
                             double? yMin = AtomConverter.ToDoubleNullable(NumericEditYAxisMinSpeed.EditValue);
                             double? yMax = AtomConverter.ToDoubleNullable(NumericEditYAxisMaxSpeed.EditValue);
@@ -415,7 +415,7 @@ namespace LorroRix.Client.View
                             ts = AtomConverter.ToTimeSpanNullable(NumericEditYAxisMaxTime.EditValue);
                             if (ts != null)
                             {
-                                DateTime newMaxValue = (DateTime)DateTime.UtcNow.Date.Add((TimeSpan)ts);
+                                DateTime newMaxValue = DateTime.UtcNow.Date.Add((TimeSpan)ts);
                                 DateTime? currentMaxValue = axisY?.ActualWholeRange?.MinValue as DateTime?;
 
                                 // When the new bound equals the current range's MinValue, it is
@@ -449,7 +449,7 @@ namespace LorroRix.Client.View
             // Lap-time values use DateTime to match the date-anchored Y ranges built in
             // SetScalesMinMax.
             series.ArgumentScaleType = _timeOfTheDay ? ScaleType.DateTime : ScaleType.Numerical;
-            series.ValueScaleType = _manualScale ? ScaleType.Numerical : ScaleType.DateTime;
+            series.ValueScaleType = _isYAxisSpeed ? ScaleType.Numerical : ScaleType.DateTime;
         }
 
         private void DisableButtonResetZoom()

@@ -219,7 +219,7 @@ namespace LorroRix.Client.View
 		{
 			// Negative handles are group or special rows, so only data rows with the flag set get
 			// the indicator.
-			return flag && (int)rowHandle.Value >= 0;
+			return flag && rowHandle.Value >= 0;
 		}
 
 		protected override ContentItem DockContentFactory()
