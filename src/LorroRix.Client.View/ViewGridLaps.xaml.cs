@@ -70,9 +70,9 @@ namespace LorroRix.Client.View
 		public IReadOnlyCollection<ICustomColumn> CustomColumns => Dispatcher.Invoke(() =>
 		{
 			List<ICustomColumn> customColumns = [];
-			ICustomColumn[] array = dataGridGridLaps.Columns.Select(c => c.Tag).OfType<ICustomColumn>().ToArray();
+			ICustomColumn[] taggedColumns = dataGridGridLaps.Columns.Select(c => c.Tag).OfType<ICustomColumn>().ToArray();
 
-			customColumns.AddRange(array);
+			customColumns.AddRange(taggedColumns);
 			return customColumns;
 		});
 
@@ -391,9 +391,9 @@ namespace LorroRix.Client.View
 
 						foreach (object item in listSource)
 						{
-							if (item is CustomComboBoxItem item2)
+							if (item is CustomComboBoxItem comboItem)
 							{
-								comboListItems.Add(item2);
+								comboListItems.Add(comboItem);
 							}
 						}
 

@@ -96,7 +96,7 @@ namespace LorroRix.Client.View
                 if (data is not ViewGridStintsPersistenceData viewOptions)
                     return;
 
-                // The raw bytes are kept before they are applied so that SetLayout returns the
+                // The raw bytes are kept before they are applied so that GetDefaultGridLayout returns the
                 // persisted layout instead of capturing the current one.
                 if (viewOptions.DataGridLayout != null)
                 {
@@ -295,7 +295,7 @@ namespace LorroRix.Client.View
         }
 
 
-        private byte[] SetLayout()
+        private byte[] GetDefaultGridLayout()
         {
             // The layout is captured once on first use and then reused on later calls.
             if (this.initialDataGridLayout == null)

@@ -211,24 +211,22 @@ public partial class ViewStintGraph : ViewBaseCarGraph, IViewStintGraph, IExport
     {
         try
         {
-            var persistence = base.Presenter as IPresenterStintGraph;
+            var presenter = base.Presenter as IPresenterStintGraph;
 
-            var options = new ViewStintGraphPersistenceData
+            return new ViewStintGraphPersistenceData
             {
                 SelectedCars = _selectedCars?.ToArray(),
-                SelectedValueType = persistence.SelectedValueType.ToString(),
+                SelectedValueType = presenter.SelectedValueType.ToString(),
                 XLastScaleTime = AtomConverter.ToTimeSpanNullable(barEditItemXLastScale.EditValue)?.TotalSeconds,
                 MinYScale = AtomConverter.ToDoubleNullable(barEditItemYMin.EditValue),
                 MaxYScale = AtomConverter.ToDoubleNullable(barEditItemYMax.EditValue),
                 MinYScaleTime = AtomConverter.ToTimeSpanNullable(timespanBarItemYMin.EditValue)?.TotalSeconds,
                 MaxYScaleTime = AtomConverter.ToTimeSpanNullable(timespanBarItemYMax.EditValue)?.TotalSeconds,
                 ShowLegend = legend.Visible.GetValueOrDefault(true),
-                ShowGlobalCarSelection = persistence.ShowGlobalSelection,
-                RangeManualEnabled = persistence.RangeManualEnabled,
-                ShowWatchedOnly = persistence.ShowWatchedOnly
+                ShowGlobalCarSelection = presenter.ShowGlobalSelection,
+                RangeManualEnabled = presenter.RangeManualEnabled,
+                ShowWatchedOnly = presenter.ShowWatchedOnly
             };
-
-            return options;
         }
         catch (Exception)
         {
