@@ -72,7 +72,7 @@ public partial class ViewClientConfig : ViewWpfDevExpress, IViewClientConfig
           break;
       }
     }
-    else // RQ-0002734-RQ-0003775
+    else
     if (e.NewValue is PitBoardType)
     {
       PitBoardType _value = (PitBoardType)e.NewValue;
@@ -80,7 +80,6 @@ public partial class ViewClientConfig : ViewWpfDevExpress, IViewClientConfig
       PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748091527), _value != PitBoardType.None);
     }
 
-    // RQ-0003288
     // update property browser
     object _selectedObject = PropertyGridHBoxColumns.SelectedObject;
     // Setting null first makes the grid see a change even though the object is the same, so it
