@@ -75,17 +75,17 @@ public partial class ViewClientConfig : ViewWpfDevExpress, IViewClientConfig
     else
     if (e.NewValue is PitBoardType)
     {
-      PitBoardType _value = (PitBoardType)e.NewValue;
+      PitBoardType pitBoardType = (PitBoardType)e.NewValue;
       // The dependent property is shown for any pit board except None.
-      PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748091527), _value != PitBoardType.None);
+      PropertyTools.SetBrowsableAttributeProperty(typeof(LorroRixClientConfig), Obfuscar.hc(-748091527), pitBoardType != PitBoardType.None);
     }
 
     // update property browser
-    object _selectedObject = PropertyGridHBoxColumns.SelectedObject;
+    object selectedObject = PropertyGridHBoxColumns.SelectedObject;
     // Setting null first makes the grid see a change even though the object is the same, so it
     // rebuilds its rows and the new browsable flags take effect.
     PropertyGridHBoxColumns.SelectedObject = null;
-    PropertyGridHBoxColumns.SelectedObject = _selectedObject;
+    PropertyGridHBoxColumns.SelectedObject = selectedObject;
   }
 
   private void PropertyGridHBoxColumns_CustomExpand(object sender, CustomExpandEventArgs e)

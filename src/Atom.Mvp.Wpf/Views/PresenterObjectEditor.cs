@@ -9,7 +9,7 @@ namespace Atom.Mvp.Wpf.Views
     public abstract class PresenterObjectEditor : PresenterBaseWpf<IViewObjectEditor>
     {
         private string _title;
-        private object _myObject;
+        private object _editedObjectInstance;
 
         public string Title
         {
@@ -23,10 +23,10 @@ namespace Atom.Mvp.Wpf.Views
 
         public virtual object EditedObjectInstance
         {
-            get { return _myObject; }
+            get { return _editedObjectInstance; }
             set
             {
-                _myObject = value;
+                _editedObjectInstance = value;
 
                 OnPropertyChanged("EditedObjectInstance");
             }

@@ -33,8 +33,8 @@ namespace Atom.Mvp.Wpf.Views
         void UpdateGUI()
         {
             // Hidden rather than Collapsed keeps the dialog's size fixed when switching modes.
-            bool viz = rdManual.IsChecked == true;
-            if(viz)
+            bool isManual = rdManual.IsChecked == true;
+            if(isManual)
             {
                 ctrlProxyString.Visibility = Visibility.Visible;
                 lblEnterProxy.Visibility = Visibility.Visible;

@@ -104,7 +104,7 @@ namespace LorroRix.Client.View.Controls
                     {
                         CoordPointCollection coordPoints = [];
                         GeoPoint? q = null;
-                        double p = 11f;
+                        double thickness = 11f;
                         CoordonneeGps first = item.CoordGps.First();
                         CoordonneeGps last = item.CoordGps.Last();
                         // A sector with no end distance, or with equal start and end, is drawn as
@@ -132,20 +132,20 @@ namespace LorroRix.Client.View.Controls
 
 
                             // A tick is drawn thinner (3) than a full sector line (11).
-                            p = 3f;
+                            thickness = 3f;
                         }
                         else
                         {
                             int iMiddle = 0;
                             GeoPoint[] coords = [.. item.CoordGps.Select(p => new GeoPoint() { Latitude = p.Latitude, Longitude = p.Longitude })];
                             // The label goes on the point at or after the middle. For 10 points,
-                            // _middle is 5 and the fifth point (index 4) is used. For one point,
-                            // _middle is 0 and the first point is used.
-                            int _middle = coords.Length / 2;
+                            // middle is 5 and the fifth point (index 4) is used. For one point,
+                            // middle is 0 and the first point is used.
+                            int middle = coords.Length / 2;
                             foreach (var gp in coords)
                             {
                                 coordPoints.Add(gp);
-                                if (++iMiddle >= _middle && q == null)
+                                if (++iMiddle >= middle && q == null)
                                 {
                                     // The label is shifted 0.0003 degrees of longitude away from
                                     // the zero meridian, so it sits beside the line rather than on
@@ -167,7 +167,7 @@ namespace LorroRix.Client.View.Controls
                         {
                             Points = coordPoints,
                             Stroke = colorbrush,
-                            StrokeStyle = new StrokeStyle { Thickness = p },
+                            StrokeStyle = new StrokeStyle { Thickness = thickness },
                             IsGeodesic = true,
                             EnableHighlighting = false,
                             Tag = item
@@ -244,16 +244,16 @@ namespace LorroRix.Client.View.Controls
                     {
                         CoordPointCollection coordPoints = [];
                         GeoPoint? q = null;
-                        double p = 5f;
+                        double thickness = 5f;
                         CoordonneeGps first = item.CoordGps.First();
                         CoordonneeGps last = item.CoordGps.Last();
                         int iMiddle = 0;
                         GeoPoint[] coords = [.. item.CoordGps.Select(p => new GeoPoint() { Latitude = p.Latitude, Longitude = p.Longitude })];
-                        int _middle = coords.Length / 2;
+                        int middle = coords.Length / 2;
                         foreach (var gp in coords)
                         {
                             coordPoints.Add(gp);
-                            if (++iMiddle >= _middle && q == null)
+                            if (++iMiddle >= middle && q == null)
                             {
                                 double sign = gp.Longitude > 0 ? 1 : -1;
                                 q = new GeoPoint(gp.Latitude, (gp.Longitude + sign * 0.0003));
@@ -271,7 +271,7 @@ namespace LorroRix.Client.View.Controls
                             Points = coordPoints,
                             Fill = lightningbrush,
                             Stroke = lightningbrush,
-                            StrokeStyle = new StrokeStyle { Thickness = p },
+                            StrokeStyle = new StrokeStyle { Thickness = thickness },
                             IsGeodesic = true,
                             EnableHighlighting = false,
                             Tag = item

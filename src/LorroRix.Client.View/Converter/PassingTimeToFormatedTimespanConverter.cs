@@ -31,8 +31,8 @@ namespace LorroRix.Client.View.Converter
                         d = d.AddMilliseconds(rtc);
                     // Any non-null parameter switches the output to local time. The parameter's
                     // value is ignored.
-                    var d2 = parameter == null ? d : d.UtcToLocal();
-                    return d2.ToString("yy-MM-dd HH:mm:ss,fff");
+                    var shownTime = parameter == null ? d : d.UtcToLocal();
+                    return shownTime.ToString("yy-MM-dd HH:mm:ss,fff");
                 }
                 return null;
             }
