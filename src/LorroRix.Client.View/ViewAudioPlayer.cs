@@ -186,14 +186,13 @@ namespace LorroRix.Client.View
 				if (Presenter is not IPresenterAudioPlayer presenter)
 					return null;
 
-				ViewAudioPlayerPersistenceData options = new()
+				return new ViewAudioPlayerPersistenceData()
 				{
 					SelectedXAxisType = presenter.SelectedXAxisType,
 					UnMutedStreams = [.. presenter.UnMutedStreams],
 					IsMuteAll = mute.IsChecked ?? false,
 					SoloStream = presenter.SoloStream
 				};
-				return options;
 			}
 			catch (Exception ex) { }
 			return null;

@@ -53,9 +53,7 @@ namespace LorroRix.Client.View
             {
                 // An empty persistence object is saved, so this window keeps no layout between
                 // sessions.
-                ViewPitBoardPersistenceData options = new ViewPitBoardPersistenceData();
-
-                return options;
+                return new ViewPitBoardPersistenceData();
             }
             catch (Exception ex)
             {

@@ -80,7 +80,7 @@ namespace LorroRix.Client.View
                 // With no width entered yet, the saved width falls back to 200.
                 var tmpTimeScaleWidth = barEditItem_TimeScaleFactor.EditValue != null ? (double)barEditItem_TimeScaleFactor.EditValue : 200;
 
-                var data = new ViewSchedulerPersistenceData()
+                return new ViewSchedulerPersistenceData()
                 {
                     ShowCarSelector = barItem_ShowCarSelector.IsChecked.Value,
                     UseGlobalCarSelection = barItem_UseGlobalCarSelection.IsChecked.Value,
@@ -94,8 +94,6 @@ namespace LorroRix.Client.View
                     SelectedLocalCars = p.LocalCarSelection,
                     SelectedGlobalCarsOrder = p.GlobalCarSelection
                 };
-
-                return data;
 
             }
             catch (Exception)

@@ -41,8 +41,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             get
             {
-                var ver = AtomAssemblyInfo.AssemblyProduct;
-                return ver;
+                return AtomAssemblyInfo.AssemblyProduct;
             }
         }
 
@@ -50,8 +49,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             get
             {
-                var ver = "Version " + AtomAssemblyInfo.AssemblyVersion;
-                return ver;
+                return "Version " + AtomAssemblyInfo.AssemblyVersion;
             }
         }
 
@@ -59,8 +57,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             get
             {
-                var ver = AtomAssemblyInfo.AssemblyCopyright;
-                return ver;
+                return AtomAssemblyInfo.AssemblyCopyright;
             }
         }
 
@@ -68,8 +65,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             get
             {
-                var ver = AtomAssemblyInfo.AssemblyCompany;
-                return ver;
+                return AtomAssemblyInfo.AssemblyCompany;
             }
         }
 
@@ -77,8 +73,7 @@ namespace Atom.Mvp.Wpf.Views
         {
             get
             {
-                var ver = AtomAssemblyInfo.AssemblyDescription;
-                return ver;
+                return AtomAssemblyInfo.AssemblyDescription;
             }
         }
 
