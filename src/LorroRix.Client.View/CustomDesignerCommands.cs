@@ -19,9 +19,9 @@ namespace LorroRix.Client.View
         private readonly IPresenter presenter;
         private readonly IViewBaseWpf view;
 
-        public CustomDesignerCommands(IPresenter p, IViewBaseWpf view)
+        public CustomDesignerCommands(IPresenter presenter, IViewBaseWpf view)
         {
-            this.presenter = p;
+            this.presenter = presenter;
             this.view = view;
         }
 

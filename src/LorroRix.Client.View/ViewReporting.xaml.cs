@@ -53,8 +53,8 @@ namespace LorroRix.Client.View
                         foreach (var datasource in datasourceObjs)
                         {
                             var datasourceObj = datasource as IXRControlLorroRix;
-                            var obj = await presenter.GetDataSourceAsync(datasourceObj.DataContextLorroRix);
-                            datasourceObj.RestoreDataSource(obj);
+                            var data = await presenter.GetDataSourceAsync(datasourceObj.DataContextLorroRix);
+                            datasourceObj.RestoreDataSource(data);
                         }
                     }
                     presenter = null;
@@ -604,10 +604,10 @@ namespace LorroRix.Client.View
         }
         private void StatusbarReadReport_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            IPresenterReporting p = this.Presenter as IPresenterReporting;
-            if (p.CmdOpenReport.CanExecute(null))
+            IPresenterReporting presenter = this.Presenter as IPresenterReporting;
+            if (presenter.CmdOpenReport.CanExecute(null))
             {
-                p.CmdOpenReport.Execute(null);
+                presenter.CmdOpenReport.Execute(null);
             }
         }
         #endregion

@@ -72,7 +72,7 @@ namespace LorroRix.Client.View
         {
             try
             {
-                var p = Presenter as IPresenterScheduler;
+                var presenter = Presenter as IPresenterScheduler;
 
                 // With no time scale chosen yet, the saved value falls back to minutes.
                 var tmpTimeScale = barEditItem_TimeScale.EditValue != null ? (TimeScale)barEditItem_TimeScale.EditValue : TimeScale.Minutes1;
@@ -90,9 +90,9 @@ namespace LorroRix.Client.View
                     TimeScale = tmpTimeScale,
                     TimeScaleWidth = tmpTimeScaleWidth,
 
-                    SchedulerOptions = p!.SchedulerOptions,
-                    SelectedLocalCars = p.LocalCarSelection,
-                    SelectedGlobalCarsOrder = p.GlobalCarSelection
+                    SchedulerOptions = presenter!.SchedulerOptions,
+                    SelectedLocalCars = presenter.LocalCarSelection,
+                    SelectedGlobalCarsOrder = presenter.GlobalCarSelection
                 };
 
             }

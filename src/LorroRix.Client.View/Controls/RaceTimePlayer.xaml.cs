@@ -20,9 +20,9 @@ namespace LorroRix.Client.View.Controls
         public static readonly DependencyProperty BarControlVisibleProperty = DependencyProperty.Register("BarControlVisible", typeof(bool), typeof(RaceTimePlayer), new PropertyMetadata(true, Callback));
         public static readonly DependencyProperty EditClockVisibilityProperty = DependencyProperty.Register("EditClockVisibility", typeof(bool), typeof(RaceTimePlayer), new PropertyMetadata(true, CallbackBtn));
 
-        private static void Callback(DependencyObject Object, DependencyPropertyChangedEventArgs e)
+        private static void Callback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            RaceTimePlayer clock = Object as RaceTimePlayer;
+            RaceTimePlayer clock = d as RaceTimePlayer;
             if (clock != null)
             {
                 // These sizes match the XAML: 27 is the first row height and 82 the first column
@@ -32,9 +32,9 @@ namespace LorroRix.Client.View.Controls
                 clock.GridClock.Width = clock.BarControlVisible ? 124 : 82;
             }
         }
-        private static void CallbackBtn(DependencyObject Object, DependencyPropertyChangedEventArgs e)
+        private static void CallbackBtn(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            RaceTimePlayer clock = Object as RaceTimePlayer;
+            RaceTimePlayer clock = d as RaceTimePlayer;
             if (clock != null)
             {
                 var val = e.NewValue;

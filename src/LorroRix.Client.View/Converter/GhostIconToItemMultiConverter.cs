@@ -26,11 +26,11 @@ namespace LorroRix.Client.View.Converter
             if (source.IsNullOrEmpty())
                 return null;
 
-            object obj = value[0];
+            object iconValue = value[0];
 
             GhostIcon enumValue;
-            if (obj is GhostIcon)
-                enumValue = (GhostIcon)obj;
+            if (iconValue is GhostIcon)
+                enumValue = (GhostIcon)iconValue;
             else
                 return source[0];
 
@@ -43,9 +43,9 @@ namespace LorroRix.Client.View.Converter
 
         public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
         {
-            var obj = value as GhostIconItem;
+            var item = value as GhostIconItem;
             // Clearing the selection writes GhostIcon.None back to the source.
-            return new object[] { obj?.Value ?? GhostIcon.None };
+            return new object[] { item?.Value ?? GhostIcon.None };
 
         }
     }

@@ -54,10 +54,10 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
       // A null path or one with fewer than two points adds no geometry.
       if (path == null || path.Count < 2)
         return;
-      Point3D bP = path[0];
+      Point3D previous = path[0];
       for (int i = 1; i < path.Count; i++) {
-        AddLine(bP, path[i], size);
-        bP = path[i];
+        AddLine(previous, path[i], size);
+        previous = path[i];
       }
     }
 

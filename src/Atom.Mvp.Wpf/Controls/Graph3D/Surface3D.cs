@@ -435,22 +435,22 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
 
             // Always 100 stops at positions 0 to 0.99, whatever the limits are.
             int stepsFallBack = Convert.ToInt32(1 / Convert.ToSingle(0.01));
-            List<System.Drawing.Color> colors2 = new(stepsFallBack + 1);
+            List<System.Drawing.Color> blendColors = new(stepsFallBack + 1);
             List<float> positions = new(stepsFallBack + 1);
             for (int i = 0; i < stepsFallBack; i++)
             {
                 float tone = 1.0f - ((i * Convert.ToSingle(0.01)) * 0.75f + 0.25f);
                 System.Drawing.Color c = GdiHelper.AHSL2ARGB(255, tone, 1.0f, 0.50f);
                 positions.Add(Convert.ToSingle(i) * Convert.ToSingle(0.01));
-                colors2.Add(c);
+                blendColors.Add(c);
             }
 
             // GDI+ ColorBlend positions must end at 1, so the last colour is repeated there.
             positions.Add(1);
-            colors2.Add(colors2[stepsFallBack - 1]);
+            blendColors.Add(blendColors[stepsFallBack - 1]);
 
             ColorBlend.Positions = positions.ToArray();
-            ColorBlend.Colors = colors2.ToArray();
+            ColorBlend.Colors = blendColors.ToArray();
 
             return Materials.CreateGradientBrush(gradientStops);
         }
