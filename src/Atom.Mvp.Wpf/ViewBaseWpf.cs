@@ -920,10 +920,10 @@ namespace Atom.Mvp.Wpf
                 {
                     this._viewWindow.Close();
                 }
-                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager((_dockableContent as BaseLayoutItem));
+                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager(_dockableContent);
                 if (dlm != null && dlm.DockController != null)
                 {
-                    dlm.DockController.Close((_dockableContent as BaseLayoutItem));
+                    dlm.DockController.Close(_dockableContent);
                     // Nulling it makes the second dock check below skip.
                     _dockableContent = null;
                 }
@@ -942,10 +942,10 @@ namespace Atom.Mvp.Wpf
             // dock item.
             if (_dockableContent != null && _dockableContent.Content != null)
             {
-                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager((_dockableContent as BaseLayoutItem));
+                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager(_dockableContent);
                 if (dlm != null && dlm.DockController != null)
                 {
-                    dlm.DockController.Close((_dockableContent as BaseLayoutItem));
+                    dlm.DockController.Close(_dockableContent);
                     _dockableContent = null;
                 }
             }
