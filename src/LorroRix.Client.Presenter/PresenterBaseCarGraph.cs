@@ -23,7 +23,7 @@ namespace LorroRix.Client.Presenter
     /// Base for chart tabs that compare cars or drivers; D holds the chart state and data, and most
     /// properties here read and write through it.
     /// </summary>
-    public abstract class PresenterBaseCarGraph<T, D> : PresenterAsyncWpf<T>, IPresenterBaseCarGraph
+    public abstract partial class PresenterBaseCarGraph<T, D> : PresenterAsyncWpf<T>, IPresenterBaseCarGraph
         where T : class, IViewBaseCarGraph
         where D : CarGraphDataSourceBase, new()
     {

@@ -20,7 +20,7 @@ using System.Windows.Input;
 
 namespace LorroRix.Client.Presenter
 {
-    public abstract class PresenterBaseCarGraph<T> : PresenterAsyncWpf<T>, IPresenterBaseCarGraph where T : class, IViewBaseCarGraph
+    public abstract partial class PresenterBaseCarGraph<T> : PresenterAsyncWpf<T>, IPresenterBaseCarGraph where T : class, IViewBaseCarGraph
     {
         #region Protected fields
 
