@@ -26,8 +26,8 @@ namespace LorroRix.Client.Presenter
     public class PresenterLaptimeGraphV2 : PresenterBaseCarGraph<IViewLaptimeGraph, PresenterLaptimeGraphDataSource>
         , IPresenterLaptimeGraph
     {
-        private readonly IServiceTrack bdt;
-        private readonly IServiceClass bdu;
+        private readonly IServiceTrack _srvTrack;
+        private readonly IServiceClass _srvClass;
 
         public PresenterLaptimeGraphV2(IViewLaptimeGraph aView, IServiceTrack srvTrack,
             IServiceContextSelector srvCtx, IServiceTimes srvTimes,
@@ -36,8 +36,8 @@ namespace LorroRix.Client.Presenter
                 aView, srvCtx, srvTimes, srvCar,
                 srvEventSession, srvCarSelection)
         {
-            bdt = srvTrack;
-            bdu = srvClass;
+            _srvTrack = srvTrack;
+            _srvClass = srvClass;
 
             _dataSourceBuilder.InitServices(aView, srvCtx, srvTimes, srvCar, 
                 srvEventSession, srvCarSelection, srvTrack, srvClass);
@@ -139,11 +139,11 @@ namespace LorroRix.Client.Presenter
 
         public void SetDefaultScale()
         {
-            var lstClasses = bdu.GetAllclass(_srvCtxSelector.CurrentEventId);
+            var lstClasses = _srvClass.GetAllclass(_srvCtxSelector.CurrentEventId);
             var limitsBest = lstClasses?.Min(x => x.LapTimeRef);
             var limitsWorst = lstClasses?.Max(x => x.LapTimeRef);
 
-            var eventTrack = bdt.GetEventTrack(_srvCtxSelector.CurrentEventId);
+            var eventTrack = _srvTrack.GetEventTrack(_srvCtxSelector.CurrentEventId);
 
             // When the class list is null, its best and worst are missing, so the track laptime
             // stands in for both limits and the scale is centred on that one value.
@@ -175,7 +175,7 @@ namespace LorroRix.Client.Presenter
             // Extra lines from the previous session are removed first, so sectors, loops and
             // segments added below are never drawn twice.
             View.ViewDispatcher.Invoke(() => View.DestroyingExtraLines());
-            var eventTrack = bdt.GetEventTrack(_srvCtxSelector.CurrentEventId);
+            var eventTrack = _srvTrack.GetEventTrack(_srvCtxSelector.CurrentEventId);
             counterSectors = eventTrack?.TrackSections.Count(x => x.IsUsed == true) ?? 0;
             // At least four sections are drawn, plus one more: three used sections still give five
             // sector lines, and six used sections give seven.
