@@ -69,13 +69,13 @@ namespace LorroRix.Client.Presenter
             _srvEventSession = srvEventSession;
             _srvCarSelection = srvCarSelection;
 
-            SubscribeMvpMsg(C.MsgMVP_YEAR_CHANGED, MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_RACE_CHANGED, MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_EVENT_CHANGED, MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_SELECTED_SESSION_EVT_CHANGED,MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_CARS_CHANGED, MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_DRIVERS_CHANGED, MsgPriority.Normal);
-            SubscribeMvpMsg(C.MsgMVP_DATA_SESSION_INITIALIZED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_YEAR_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_RACE_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_EVENT_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_SELECTED_SESSION_EVT_CHANGED,MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_CARS_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_DRIVERS_CHANGED, MsgPriority.Normal);
+            SubscribeMvpMsg(CarGraphMessages.MsgMVP_DATA_SESSION_INITIALIZED, MsgPriority.Normal);
         }
         #endregion
 
@@ -245,14 +245,14 @@ namespace LorroRix.Client.Presenter
             {
                 switch (message)
                 {
-                    case C.MsgMVP_YEAR_CHANGED:
-                    case C.MsgMVP_RACE_CHANGED:
-                    case C.MsgMVP_EVENT_CHANGED:
-                    case C.MsgMVP_SELECTED_SESSION_EVT_CHANGED:
+                    case CarGraphMessages.MsgMVP_YEAR_CHANGED:
+                    case CarGraphMessages.MsgMVP_RACE_CHANGED:
+                    case CarGraphMessages.MsgMVP_EVENT_CHANGED:
+                    case CarGraphMessages.MsgMVP_SELECTED_SESSION_EVT_CHANGED:
                         //Require to reload all data
                         Task.Run(() => Initialize());
                         break;
-                    case C.MsgMVP_CARS_CHANGED:
+                    case CarGraphMessages.MsgMVP_CARS_CHANGED:
                         // Global car changes only matter in car mode, and driver changes only in
                         // driver mode.
                         if (ShowGlobalSelection && !_driversMode)
@@ -261,14 +261,14 @@ namespace LorroRix.Client.Presenter
                             LoadSelectedData();
                         }
                         break;
-                    case C.MsgMVP_DRIVERS_CHANGED:
+                    case CarGraphMessages.MsgMVP_DRIVERS_CHANGED:
                         if (ShowGlobalSelection && _driversMode)
                         {
                             SelectCarsOrDrivers();
                             LoadSelectedData();
                         }
                         break;
-                    case C.MsgMVP_DATA_SESSION_INITIALIZED:
+                    case CarGraphMessages.MsgMVP_DATA_SESSION_INITIALIZED:
                         Task.Run(() => Initialize());
                         break;
                 }

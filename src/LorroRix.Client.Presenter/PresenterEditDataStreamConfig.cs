@@ -497,7 +497,7 @@ namespace LorroRix.Client.Presenter
 
 			if (conf != null)
 			{
-				ViewManager.ShowDialog(Presenters.PPrsr_ModalSwissTimingFtpBrowser, conf, View);
+				ViewManager.ShowDialog(Presenters.ModalSwissTimingFtpBrowser, conf, View);
 			}
 		}
 

@@ -41,11 +41,11 @@ public class PresenterEditPitBoard
         UpdateSize();
 
         // Server results arrive through these messages. A result of a preset save comes as
-        // DisconnectClient and a result of a delete comes as DlgCancel, and both are handled in
-        // OnMvpMsgreceived.
-        SubscribeMvpMsg(MsgBroker.DlgSave, MsgPriority.Before);
-        SubscribeMvpMsg(MsgBroker.DisconnectClient, MsgPriority.Before);
-        SubscribeMvpMsg(MsgBroker.DlgCancel, MsgPriority.Before);
+        // SetPitBoardPresetsResults and a result of a delete comes as
+        // DeletePitBoardPresetsResults, and both are handled in OnMvpMsgreceived.
+        SubscribeMvpMsg(MsgBroker.AllPitBoardPresetsSet, MsgPriority.Before);
+        SubscribeMvpMsg(MsgBroker.SetPitBoardPresetsResults, MsgPriority.Before);
+        SubscribeMvpMsg(MsgBroker.DeletePitBoardPresetsResults, MsgPriority.Before);
         SubscribeMvpMsg(MsgBroker.UpdateData, MsgPriority.Normal);
         SubscribeMvpMsg(MsgBroker.ClientConfigChanged, MsgPriority.Normal);
     }
@@ -333,7 +333,7 @@ public class PresenterEditPitBoard
         {
             switch (message)
             {
-                case MsgBroker.DlgSave:
+                case MsgBroker.AllPitBoardPresetsSet:
                 case MsgBroker.UpdateData:
                     LoadPitBoardPresets();
                     break;
@@ -342,7 +342,7 @@ public class PresenterEditPitBoard
                     UpdateSize();
                     break;
                 }
-                case MsgBroker.DisconnectClient:
+                case MsgBroker.SetPitBoardPresetsResults:
                     if (args is WcfMsgSetPitBoardPresets.Results resultsSetPresets)
                     {
                         // Only the result of this client's own request, and only while a request
@@ -370,7 +370,7 @@ public class PresenterEditPitBoard
                         }
                     }
                     break;
-                case MsgBroker.DlgCancel:
+                case MsgBroker.DeletePitBoardPresetsResults:
                     if (args is WcfMsgDeletePitBoardPresets.Results resultsDeletePresets)
                     {
                         // Deletion results follow the same rule: only this client's pending

@@ -54,7 +54,7 @@ namespace LorroRix.Client.Presenter
             m_tracks = new ObservableCollection<Track>();
             // Context changes are handled at high priority, so the editor is reset before ordinary
             // track updates are processed.
-            this.SubscribeMvpMsg(MvpMessages.msgMvpReceived, MsgPriority.Before);
+            this.SubscribeMvpMsg(MvpMessages.CurrentEventChanged, MsgPriority.Before);
             this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.DataTrack, MsgPriority.Normal);
             this.SubscribeMvpMsg(ModelMetier.LorroRixClientModel.EndOfDeleteTracks, MsgPriority.Normal);
         }
@@ -217,7 +217,7 @@ namespace LorroRix.Client.Presenter
             {
                 switch (message)
                 {
-                    case MvpMessages.msgMvpReceived:
+                    case MvpMessages.CurrentEventChanged:
                     {
                         if (HasChanges)
                         {

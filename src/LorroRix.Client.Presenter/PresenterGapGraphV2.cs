@@ -63,7 +63,7 @@ namespace LorroRix.Client.Presenter
             this.ProcessActions.Add(CconstantMsg.ResultCalcBroadcastEvent, DoRefresh);
             // Calculation results are not refreshed straight away. They are merged first, and the
             // redraw is deferred through the timer.
-            this.ProcessActions.Add(CconstantMsg.CalculationResultA, this.OnDoCalcResult);
+            this.ProcessActions.Add(CconstantMsg.CalculationResults, this.OnDoCalcResult);
 
             SubscribeMvpMsg(CconstantMsg.RefreshRefCarList, MsgPriority.After);
             SubscribeMvpMsg(CconstantMsg.RefLapChanged, MsgPriority.After);
@@ -71,7 +71,7 @@ namespace LorroRix.Client.Presenter
             SubscribeMvpMsg(CconstantMsg.ResultCalcBroadcastEvent, MsgPriority.After);
             SubscribeMvpMsg(CconstantMsg.TimesChanged, MsgPriority.After);
             SubscribeMvpMsg(CconstantMsg.CarDriverTimesUpdated, MsgPriority.After);
-            SubscribeMvpMsg(CconstantMsg.CalculationResultA, MsgPriority.After);
+            SubscribeMvpMsg(CconstantMsg.CalculationResults, MsgPriority.After);
         }
 
         #endregion
@@ -160,7 +160,7 @@ namespace LorroRix.Client.Presenter
                 // This list has to match the messages subscribed in the constructor. A subscribed
                 // message missing here would go to the base handler instead of the queue, and its
                 // ProcessActions entry would never run.
-                if (message == CconstantMsg.TimesChanged || message == CconstantMsg.CarDriverTimesUpdated || message == CconstantMsg.CalculationResultA || message == CconstantMsg.RefreshRefCarList || message == CconstantMsg.RefLapChanged || message == CconstantMsg.RefreshLiveTimingData || message == CconstantMsg.ResultCalcBroadcastEvent)
+                if (message == CconstantMsg.TimesChanged || message == CconstantMsg.CarDriverTimesUpdated || message == CconstantMsg.CalculationResults || message == CconstantMsg.RefreshRefCarList || message == CconstantMsg.RefLapChanged || message == CconstantMsg.RefreshLiveTimingData || message == CconstantMsg.ResultCalcBroadcastEvent)
                 {
                     this.TryAddToMsQueue(new KeyValuePair<string, object>(message, args));
                 }

@@ -936,7 +936,7 @@ namespace LorroRix.Client.Presenter
             if (!this.IsClosingView && !this.IsInitializing)
             {
                 // Each change pushes the one-shot 100 ms further out. Selecting 20 rows in a burst
-                // therefore sends one MsgObjRaceItemChanged message 100 ms after the last change,
+                // therefore sends one MsgLapHistorySelectionChanged message 100 ms after the last change,
                 // not 20 messages.
                 _ = this._tmrSetConfigChanged?.Change(100, Timeout.Infinite);
             }
@@ -951,7 +951,7 @@ namespace LorroRix.Client.Presenter
 
         private void SendSelectedRows()
         {
-            this.SendMvpMsg(MsgObjRaceItemChanged, this._selectedLaps);
+            this.SendMvpMsg(MsgLapHistorySelectionChanged, this._selectedLaps);
         }
 
         private void ProcessKeyDown(object? param)

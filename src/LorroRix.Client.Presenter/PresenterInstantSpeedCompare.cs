@@ -79,10 +79,10 @@ namespace LorroRix.Client.Presenter
             timesSrv = srvTime;
             currentEventId = ctxSelectorSrv.CurrentEventId;
             SubscribeMvpMsg(MvpMsgType.PerformReset, MsgPriority.Before);
-            SubscribeMvpMsg(MvpMsgType.LaptimeCollectionChanged, MsgPriority.Normal);
+            SubscribeMvpMsg(MvpMsgType.CurrentEventChanged, MsgPriority.Normal);
             SubscribeMvpMsg(MvpMsgType.SessionDeleted, MsgPriority.Normal);
             SubscribeMvpMsg(MvpMsgType.TrackDelete, MsgPriority.Before);
-            SubscribeMvpMsg(MvpMsgType.TrackSessionCarLaptimed, MsgPriority.Normal);
+            SubscribeMvpMsg(MvpMsgType.TracksSet, MsgPriority.Normal);
         }
 
         #endregion === Constructors & Destructor ================================================
@@ -490,7 +490,7 @@ namespace LorroRix.Client.Presenter
                         // Otherwise only laps missing a speed are computed.
                         Task.Run(() => CmdConfiguration_Executed(speedAverageByCarsEnabled));
                         break;
-                    case MvpMsgType.LaptimeCollectionChanged:
+                    case MvpMsgType.CurrentEventChanged:
                         // A changed event id means the selected laps belong to another event, so
                         // everything is dropped.
                         if (args is long id)
@@ -518,7 +518,7 @@ namespace LorroRix.Client.Presenter
                         SendInstantSpeedRefresh();
                         break;
                     // New lap
-                    case MvpMsgType.TrackSessionCarLaptimed:
+                    case MvpMsgType.TracksSet:
                         if(args is not WcfMsgSetTracks.Results result2 || result2.Tracks.IsNullOrEmpty())
                             return;
 

@@ -65,7 +65,7 @@ namespace LorroRix.Client.Presenter
             SubscribeMvpMsg(EMvpMessage.Calculation_ResultReceived, MsgPriority.Normal);
             SubscribeMvpMsg(EMvpMessage.LiveGap_RefCarChanged, MsgPriority.Normal);
             SubscribeMvpMsg(EMvpMessage.Calculation_LapReceived, MsgPriority.Normal);
-            SubscribeMvpMsg(EMvpMessage.PitBoardLinked, MsgPriority.Normal);
+            SubscribeMvpMsg(EMvpMessage.NewInOutTimes, MsgPriority.Normal);
             // Filter, pass-around, timing and zoom messages are subscribed at low priority.
             // Session, result, lap and pit-board messages are subscribed at normal priority.
             SubscribeMvpMsg(EMvpMessage.LiveGap_ShowWatchedOnlyChanged, MsgPriority.After);
@@ -300,7 +300,7 @@ namespace LorroRix.Client.Presenter
                 }
                 break;
 
-              case EMvpMessage.PitBoardLinked:
+              case EMvpMessage.NewInOutTimes:
                 // When _pasMode is 1, in/out messages are ignored and highlights stay as they are.
                 if (_pasMode == 1)
                 {

@@ -15,7 +15,7 @@ public static class AppMsg
 {
 	public const string RefreshData = StaticData.LabelMvpMsg.RefreshAfterReconnection;
 }
-public static class C
+public static class CarGraphMessages
 {
 	public const string MsgMVP_CARS_CHANGED = LorroRix.Client.IService.Constants.MessagesCarSelection.CAR_SELECTION_CHANGED,
 		MsgMVP_DATA_SESSION_INITIALIZED = nameof(MsgMVP_DATA_SESSION_INITIALIZED),
@@ -26,7 +26,7 @@ public static class C
 }
 public static class CconstantMsg
 {
-	public const string CalculationResultA = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
+	public const string CalculationResults = ModelMetier.Service.ServiceMsg.MsgCalculationResults,
 		CarDriverTimesUpdated = nameof(CarDriverTimesUpdated), RefLapChanged = nameof(RefLapChanged),
 		RefreshLiveTimingData = nameof(RefreshLiveTimingData), RefreshRefCarList = nameof(RefreshRefCarList),
 		ResultCalcBroadcastEvent = nameof(ResultCalcBroadcastEvent), TimesChanged = ModelMetier.CstRC.MPV_SET_LAP_TIMES;
@@ -61,7 +61,7 @@ public static class EMvpMessage
 		LiveGap_RefCarChanged = nameof(LiveGap_RefCarChanged),
 		LiveGap_RefCarPassAroundChanged = nameof(LiveGap_RefCarPassAroundChanged),
 		LiveGap_ShowWatchedOnlyChanged = nameof(LiveGap_ShowWatchedOnlyChanged),
-		Live_Times_Changed = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, PitBoardLinked = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
+		Live_Times_Changed = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, NewInOutTimes = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
 		Session_Changed = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED;
 }
 public static class LorroRixMessageConstants
@@ -115,7 +115,7 @@ public static class MessageId
 }
 public static class MessageKeys
 {
-	public const string LaptimesSelected = PresenterMsg.MsgObjRaceItemChanged;
+	public const string LaptimesSelected = PresenterMsg.MsgLapHistorySelectionChanged;
 }
 public static class MessageType
 {
@@ -134,7 +134,7 @@ public static class ModuleMessages
 public static class MsgBroker
 {
 	public const string ClientConfigChanged = LorroRix.Client.IService.Constants.MessagesClientConfig.ChangeClientConfiguration,
-		DisconnectClient = "SwmSetSrvResultsPitBoardPresetsReceived", DlgCancel = ModelMetier.MessageDefaultIDs.MVP_MSG_PITBOARDPRESETSDELETED, DlgSave = ModelMetier.SdMessage.SD_ALL_PIT_BOARD_PRESETS_SET,
+		SetPitBoardPresetsResults = "SwmSetSrvResultsPitBoardPresetsReceived", DeletePitBoardPresetsResults = ModelMetier.MessageDefaultIDs.MVP_MSG_PITBOARDPRESETSDELETED, AllPitBoardPresetsSet = ModelMetier.SdMessage.SD_ALL_PIT_BOARD_PRESETS_SET,
 		UpdateData = nameof(UpdateData);
 }
 public static class MsgConsts
@@ -149,16 +149,16 @@ public static class MvpMessages
 		ModelMetier_RaceMessageAdded = ModelMetier.Service.MvpMsgs.LastRaceMessage,
 		MvpMessage_DataUpdateRequest = StaticData.LabelMvpMsg.RefreshAfterReconnection,
 		RaceDataRequested = nameof(RaceDataRequested), SelectedContextChanged = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED,
-		msgMvpReceived = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED;
+		CurrentEventChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED;
 }
 public static class MvpMsgType
 {
 	public const string InstantSpeedChartVisibilityChanged = nameof(InstantSpeedChartVisibilityChanged),
 		InstantSpeedRefresh = nameof(InstantSpeedRefresh),
-		LaptimeCollectionChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, LaptimeSearch = nameof(LaptimeSearch),
+		CurrentEventChanged = ModelMetier.Service.MvpMsg.CURRENT_EVENT_CHANGED, LaptimeSearch = nameof(LaptimeSearch),
 		PerformReset = WcfMessages.WcfMsgUpdateLapTimeInterval, SelectedPointChanged = nameof(SelectedPointChanged),
 		SessionDeleted = ModelMetier.LorroRixClientModel.EndOfDeleteSession, TrackDelete = ModelMetier.LorroRixClientModel.EndOfDeleteTracks,
-		TrackSessionCarLaptimed = ModelMetier.LorroRixClientModel.DataTrack;
+		TracksSet = ModelMetier.LorroRixClientModel.DataTrack;
 }
 public static class ServiceContextMessages
 {
@@ -238,7 +238,7 @@ public static class PresenterMsg
 		MsgObjDataRowNotCancelled = nameof(MsgObjDataRowNotCancelled), MsgObjGridLaps = nameof(MsgObjGridLaps),
 		MsgObjLapEditorViewClosed = nameof(MsgObjLapEditorViewClosed),
 		MsgObjRaceControlChanged = nameof(MsgObjRaceControlChanged),
-		MsgObjRaceItemChanged = "mMsgGuiLapHistorySelectionChanged",
+		MsgLapHistorySelectionChanged = "mMsgGuiLapHistorySelectionChanged",
 		MsgObjRaceItemDataChanged = nameof(MsgObjRaceItemDataChanged),
 		MsgObjRaceItemDataUpdated = nameof(MsgObjRaceItemDataUpdated), MsgObjRefreshRow = nameof(MsgObjRefreshRow),
 		MsgSetCarOnTrack = nameof(MsgSetCarOnTrack), MsgSetExtrapolation = ModelMetier.Service.LaptimeViewModelMessages.LAPTIMES_ADDED,
@@ -317,7 +317,7 @@ public static class MvpViewType
 	public const string InstantSpeedCompare = ViewsNames.SPEEDCOMPARISONVIEW, InstantSpeedCompareOption = ViewsNames.SELECTINSTANTSPEEDCARSVIEW;
 }
 public static class PresenterNames { public const string PresenterTextMessagesEdit = ViewsNames.EDITTEXTMESSAGEVIEW; }
-public static class Presenters { public const string PPrsr_ModalSwissTimingFtpBrowser = ViewsNames.FTPBROWSERVIEW; }
+public static class Presenters { public const string ModalSwissTimingFtpBrowser = ViewsNames.FTPBROWSERVIEW; }
 public static class ViewItems
 {
 	public const string ViewLapEditor = ViewsNames.EDITLAPVIEW, ViewFileStreamingCreationEditor = ViewsNames.SPEEDEXPORTVIEW;
