@@ -429,7 +429,7 @@ public class PresenterLaptimeGraph : PresenterBaseCarGraph<IViewLaptimeGraph, Pr
         // integer value is between 151 and 199 inclusive.
         TimeType timeType = (TimeType)_dataSourceBuilder.SelectedTimeType;
 
-        if ((int)timeType < 151 || (int)timeType > 199 || args.IsNullOrEmpty())
+        if (timeType < TimeType.L1 || timeType > TimeType.L49 || args.IsNullOrEmpty())
         {
             return;
         }

@@ -346,7 +346,7 @@ namespace LorroRix.Client.Presenter
             // Only selected time types whose numeric value lies between 151 and 199 inclusive take
             // intermediate pass times; any other selection, or an empty batch, ends the call at
             // once.
-            if ((int)curtime < 151 || (int)curtime > 199 || dataInterPassTime.IsNullOrEmpty())
+            if (curtime < TimeType.L1 || curtime > TimeType.L49 || dataInterPassTime.IsNullOrEmpty())
             {
                 return;
             }
