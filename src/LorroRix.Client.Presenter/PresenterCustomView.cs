@@ -445,20 +445,20 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             // taken. The loop assumes the laps come in order, so the newest real lap comes last.
             if (!FollowLapHistorySelection)
             {
-                foreach (LaptimeViewModel laptimeViewModel1 in laptimeViewModelsForCar)
+                foreach (LaptimeViewModel lap in laptimeViewModelsForCar)
                 {
-                    if (laptimeViewModel1.IsExtrapolatedLap)
+                    if (lap.IsExtrapolatedLap)
                         break;
-                    laptimeViewModel = laptimeViewModel1;
+                    laptimeViewModel = lap;
                 }
             }
             else
             {
-                foreach (LaptimeViewModel laptimeViewModel2 in laptimeViewModelsForCar)
+                foreach (LaptimeViewModel lap in laptimeViewModelsForCar)
                 {
-                    if (laptimeViewModel2.LapNumber == LapNumber)
+                    if (lap.LapNumber == LapNumber)
                     {
-                        laptimeViewModel = laptimeViewModel2;
+                        laptimeViewModel = lap;
                         break;
                     }
                 }
@@ -468,10 +468,10 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             // in OnDisplayItemPropertyChanged.
             LapNumber = laptimeViewModel != null ? laptimeViewModel.LapNumber : 0;
             Dictionary<long, CustomField>? customFieldDictionary = null;
-            Dictionary<long, CustomValue>? customValueDictionary1 = null;
-            Dictionary<long, CustomValue>? customValueDictionary2 = null;
-            Dictionary<long, CustomValue>? customValueDictionary3 = null;
-            Dictionary<long, CustomValue>? customValueDictionary4 = null;
+            Dictionary<long, CustomValue>? eventValues = null;
+            Dictionary<long, CustomValue>? sessionValues = null;
+            Dictionary<long, CustomValue>? carValues = null;
+            Dictionary<long, CustomValue>? carSessionValues = null;
             // The scoped lookups are only built when the lap has no value map. With such a map,
             // fields that are missing from it fall through to the else branch below and are
             // cleared to null.
@@ -483,16 +483,16 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                     // ToDictionary throws on a duplicate id, and the outer catch then leaves the
                     // items unchanged.
                     customFieldDictionary = customFields.ToDictionary(f => f.Id);
-                    customValueDictionary1 = _srvCustomFieldValue.GetCustomValuesByEvent(_srvContext.CurrentEventId,
+                    eventValues = _srvCustomFieldValue.GetCustomValuesByEvent(_srvContext.CurrentEventId,
                         customFields.Where(f => f.ParentType == CustomFieldParentType.Event).ToList()).ToDictionary(
                         v => v.CustomFieldId);
-                    customValueDictionary2 = _srvCustomFieldValue.GetCustomValuesBySession(_srvContext.CurrentSessionId,
+                    sessionValues = _srvCustomFieldValue.GetCustomValuesBySession(_srvContext.CurrentSessionId,
                         customFields.Where(f => f.ParentType == CustomFieldParentType.Session).ToList()).ToDictionary(
                         v => v.CustomFieldId);
-                    customValueDictionary3 = _srvCustomFieldValue.GetCustomValuesByCar(SelectedCar,
+                    carValues = _srvCustomFieldValue.GetCustomValuesByCar(SelectedCar,
                         customFields.Where(f => f.ParentType == CustomFieldParentType.Car).ToList()).ToDictionary(
                         v => v.CustomFieldId);
-                    customValueDictionary4 = _srvCustomFieldValue.GetCustomValuesByCarSession(_srvContext.CurrentSessionId, SelectedCar,
+                    carSessionValues = _srvCustomFieldValue.GetCustomValuesByCarSession(_srvContext.CurrentSessionId, SelectedCar,
                         customFields.Where(f => f.ParentType == CustomFieldParentType.CarSession).ToList()).ToDictionary(
                         v => v.CustomFieldId);
                 }
@@ -513,24 +513,24 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                              customFieldDictionary.TryGetValue(displayCustomFieldBase.CustomFieldId,
                                  out CustomField? customField))
                     {
-                        CustomValue? customValue1 = null;
+                        CustomValue? storedValue = null;
                         switch (customField.ParentType)
                         {
                             case CustomFieldParentType.Event:
-                                customValueDictionary1?.TryGetValue(displayCustomFieldBase.CustomFieldId,
-                                    out customValue1);
+                                eventValues?.TryGetValue(displayCustomFieldBase.CustomFieldId,
+                                    out storedValue);
                                 break;
                             case CustomFieldParentType.Car:
-                                customValueDictionary3?.TryGetValue(displayCustomFieldBase.CustomFieldId,
-                                    out customValue1);
+                                carValues?.TryGetValue(displayCustomFieldBase.CustomFieldId,
+                                    out storedValue);
                                 break;
                             case CustomFieldParentType.Session:
-                                customValueDictionary2?.TryGetValue(displayCustomFieldBase.CustomFieldId,
-                                    out customValue1);
+                                sessionValues?.TryGetValue(displayCustomFieldBase.CustomFieldId,
+                                    out storedValue);
                                 break;
                             case CustomFieldParentType.CarSession:
-                                customValueDictionary4?.TryGetValue(displayCustomFieldBase.CustomFieldId,
-                                    out customValue1);
+                                carSessionValues?.TryGetValue(displayCustomFieldBase.CustomFieldId,
+                                    out storedValue);
                                 break;
                         }
 
@@ -538,7 +538,7 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                         // value, not null itself. This differs from the null passed in the else
                         // branch.
                         SetDisplayValue(displayCustomFieldBase,
-                            new CustomValueViewModel(customValue1));
+                            new CustomValueViewModel(storedValue));
                     }
                     else
                         SetDisplayValue(displayCustomFieldBase, null);
@@ -614,41 +614,39 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             {
                 case ViewItemType.StringSingle:
                 case ViewItemType.StringMulti:
-                    var withValueBase1 = aItem as DisplayCustomFieldWithValueBase<string>;
+                    var textItem = aItem as DisplayCustomFieldWithValueBase<string>;
                     switch (customField.ValueType)
                     {
                         case CustomFieldValueType.String:
                         case CustomFieldValueType.RGB:
-                            withValueBase1.Value = aValue != null ? aValue.Value?.ToString() :
+                            textItem.Value = aValue != null ? aValue.Value?.ToString() :
                                 customField.DefaultStringValue;
                             break;
                         case CustomFieldValueType.Number:
-                            DisplayCustomFieldWithValueBase<string> customFieldWithValueBase1 = withValueBase1;
                             double? numberValue;
-                            string? aValue1;
+                            string? numberText;
                             if (aValue == null)
                             {
                                 numberValue = customField.DefaultNumberValue;
-                                aValue1 = numberValue.HasValue ? numberValue.GetValueOrDefault().ToString() : null;
+                                numberText = numberValue.HasValue ? numberValue.GetValueOrDefault().ToString() : null;
                             }
                             else
-                                aValue1 = aValue.Value?.ToString();
+                                numberText = aValue.Value?.ToString();
 
-                            customFieldWithValueBase1.Value = aValue1;
+                            textItem.Value = numberText;
                             break;
                         case CustomFieldValueType.Timespan:
-                            DisplayCustomFieldWithValueBase<string> customFieldWithValueBase2 = withValueBase1;
                             double? timespanValue;
-                            string? aValue2;
+                            string? timespanText;
                             if (aValue == null)
                             {
                                 timespanValue = customField.DefaultTimespanValue;
-                                aValue2 = timespanValue.HasValue ? timespanValue.GetValueOrDefault().ToString() : null;
+                                timespanText = timespanValue.HasValue ? timespanValue.GetValueOrDefault().ToString() : null;
                             }
                             else
-                                aValue2 = aValue.Value?.ToString();
+                                timespanText = aValue.Value?.ToString();
 
-                            customFieldWithValueBase2.Value = aValue2;
+                            textItem.Value = timespanText;
                             break;
                     }
 
@@ -657,45 +655,45 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                 case ViewItemType.Timespan:
                     // The stored timespan default is in seconds. For example a default of 75 is
                     // shown as 00:01:15.
-                    TimeSpan? nullable1 = aValue?.Value as TimeSpan?;
-                    if (!nullable1.HasValue)
+                    TimeSpan? timespan = aValue?.Value as TimeSpan?;
+                    if (!timespan.HasValue)
                     {
                         double? timespanValue = customField.DefaultTimespanValue;
                         if (timespanValue.HasValue)
                         {
                             timespanValue = customField.DefaultTimespanValue;
-                            nullable1 = TimeSpan.FromSeconds(timespanValue.Value);
+                            timespan = TimeSpan.FromSeconds(timespanValue.Value);
                         }
                     }
 
-                    ((DisplayCustomFieldWithValueBase<TimeSpan?>)(aItem as DisplayTimespanItem)).Value = nullable1;
-                    ((DisplayCustomFieldBase)(aItem as DisplayTimespanItem)).CustomValueId =
+                    (aItem as DisplayTimespanItem).Value = timespan;
+                    (aItem as DisplayTimespanItem).CustomValueId =
                         aValue != null ? aValue.Id : 0L;
                     break;
                 case ViewItemType.Numeric:
-                    DisplayNumericItem displayNumericItem1 = aItem as DisplayNumericItem;
-                    ((DisplayCustomFieldWithValueBase<double?>)(aItem as DisplayNumericItem)).Value = aValue != null
+                    DisplayNumericItem numericItem = aItem as DisplayNumericItem;
+                    numericItem.Value = aValue != null
                         ? aValue.Value as double?
                         : customField.DefaultNumberValue;
-                    ((DisplayCustomFieldBase)displayNumericItem1).CustomValueId = aValue != null ? aValue.Id : 0L;
+                    numericItem.CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
                 case ViewItemType.LinearModel:
                     DisplayLinearModelItem linearModelItem = aItem as DisplayLinearModelItem;
-                    ((DisplayCustomFieldWithValueBase<double?>)(aItem as DisplayLinearModelItem)).Value =
+                    linearModelItem.Value =
                         aValue != null ? aValue.Value as double? : customField.DefaultNumberValue;
-                    ((DisplayCustomFieldBase)linearModelItem).CustomValueId = aValue != null ? aValue.Id : 0L;
+                    linearModelItem.CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
                 case ViewItemType.CircularModel:
                     DisplayCircularModelItem circularModelItem = aItem as DisplayCircularModelItem;
-                    ((DisplayCustomFieldWithValueBase<double?>)(aItem as DisplayCircularModelItem)).Value =
+                    circularModelItem.Value =
                         aValue != null ? aValue.Value as double? : customField.DefaultNumberValue;
-                    ((DisplayCustomFieldBase)circularModelItem).CustomValueId = aValue != null ? aValue.Id : 0L;
+                    circularModelItem.CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
                 case ViewItemType.Combobox:
                     DisplayComboxItem displayComboxItem = aItem as DisplayComboxItem;
-                    ((DisplayCustomFieldWithValueBase<string>)(aItem as DisplayComboxItem)).Value =
+                    displayComboxItem.Value =
                         aValue != null ? aValue.Value as string : customField.DefaultStringValue;
-                    ((DisplayCustomFieldBase)displayComboxItem).CustomValueId = aValue != null ? aValue.Id : 0L;
+                    displayComboxItem.CustomValueId = aValue != null ? aValue.Id : 0L;
                     break;
             }
         }
@@ -736,8 +734,8 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
     /// </summary>
     private void OnDisplayItemPropertyChanged(object? aSender, PropertyChangedEventArgs aArgs)
     {
-        CustomValue customValue1 = null;
-        DisplayCustomFieldWithValueBase<string> customFieldWithValueBase1;
+        CustomValue editedValue = null;
+        DisplayCustomFieldWithValueBase<string> textItem;
         CustomField customField = null;
         var displayCustomFieldBase = aSender as DisplayCustomFieldBase;
         long currentEventId = _srvContext.CurrentEventId;
@@ -759,12 +757,12 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                 // unchanged until the server accepts the new value.
                 if (displayCustomFieldBase.CustomValueId > 0L)
                 {
-                    CustomValue? customValue2 = _srvCustomFieldValue.ValueMng.GetCustomValue(displayCustomFieldBase.CustomValueId);
-                    if (customValue2 != null)
-                        customValue1 = customValue2.CreateWritableCopy<CustomValue>();
+                    CustomValue? storedValue = _srvCustomFieldValue.ValueMng.GetCustomValue(displayCustomFieldBase.CustomValueId);
+                    if (storedValue != null)
+                        editedValue = storedValue.CreateWritableCopy<CustomValue>();
                 }
 
-                if (customValue1 == null)
+                if (editedValue == null)
                 {
                     // Only the ids the parent type needs are filled in, the rest stay 0. For
                     // example a CarSession field for car 12 in session 5 gives carId 12, sessionId
@@ -803,94 +801,87 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                     }
 
                     // Id 0 marks a value that does not yet exist on the server.
-                    customValue1 = new CustomValue(0L, currentEventId, aSessionId, aCarId, aLapNumber, customField.Id,
+                    editedValue = new CustomValue(0L, currentEventId, aSessionId, aCarId, aLapNumber, customField.Id,
                         null, null, null, DateTime.UtcNow);
                 }
 
                 string? aStringValue = null;
-                double? nullable1 = new double?();
-                double? nullable2 = new double?();
-                if (displayCustomFieldBase is DisplayCustomFieldWithValueBase<string> customFieldWithValueBase3)
-                    customFieldWithValueBase1 =
-                        customFieldWithValueBase3;
+                double? numberValue = new double?();
+                double? timespanSeconds = new double?();
+                if (displayCustomFieldBase is DisplayCustomFieldWithValueBase<string> matchedTextItem)
+                    textItem =
+                        matchedTextItem;
                 else
-                    customFieldWithValueBase1 = null;
+                    textItem = null;
 
-                DisplayCustomFieldWithValueBase<string> customFieldWithValueBase2 = customFieldWithValueBase1;
-                var customFieldWithValueBase4 =
+                var numberItem =
                     displayCustomFieldBase as DisplayCustomFieldWithValueBase<double?>;
-                var customFieldWithValueBase5 =
+                var timespanItem =
                     displayCustomFieldBase as DisplayCustomFieldWithValueBase<TimeSpan?>;
                 switch (customField.ValueType)
                 {
                     case CustomFieldValueType.RGB:
-                        if (customFieldWithValueBase2 == null)
+                        if (textItem == null)
                             throw new Exception(
                                 "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
-                        aStringValue = customFieldWithValueBase2.Value;
+                        aStringValue = textItem.Value;
                         break;
                     case CustomFieldValueType.Enumeration:
                     case CustomFieldValueType.String:
                         // String and Enumeration fields share this path and store the display text
                         // (for a combo, the chosen text) unchanged in StringValue.
-                        if (customFieldWithValueBase2 == null)
+                        if (textItem == null)
                             throw new Exception(
                                 "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
-                        aStringValue = customFieldWithValueBase2.Value;
+                        aStringValue = textItem.Value;
                         break;
                     // A number can come from a numeric item or from a text item. Text that does
                     // not parse as a double throws, and the catch block then shows the stored
                     // value again.
                     case CustomFieldValueType.Number:
-                        if (customFieldWithValueBase4 == null)
+                        if (numberItem == null)
                         {
-                            if (customFieldWithValueBase2?.Value == null)
+                            if (textItem?.Value == null)
                                 throw new Exception(
                                     "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                             double result;
-                            if (double.TryParse(customFieldWithValueBase2.Value, out result))
-                                nullable1 = result;
+                            if (double.TryParse(textItem.Value, out result))
+                                numberValue = result;
                             else
                                 throw new Exception(
                                     "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                         }
                         else
-                            nullable1 = customFieldWithValueBase4.Value;
+                            numberValue = numberItem.Value;
                         break;
                     // Timespans are stored as total seconds. For example text "00:01:30.5" parses
                     // to 90.5. A cleared TimeSpan item is stored as null.
                     case CustomFieldValueType.Timespan:
-                        TimeSpan? nullable3;
-                        if (customFieldWithValueBase5 == null)
+                        TimeSpan? itemValue;
+                        if (timespanItem == null)
                         {
-                            if (customFieldWithValueBase2?.Value == null)
+                            if (textItem?.Value == null)
                                 throw new Exception(
                                     "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                             TimeSpan result;
-                            if (TimeSpan.TryParse(customFieldWithValueBase2.Value, out result))
-                                nullable2 = result.TotalSeconds;
+                            if (TimeSpan.TryParse(textItem.Value, out result))
+                                timespanSeconds = result.TotalSeconds;
                             else
                                 throw new Exception(
                                     "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                         }
                         else
                         {
-                            double? nullable4;
-                            double? nullable5;
-                            if (!customFieldWithValueBase5.Value.HasValue)
+                            if (!timespanItem.Value.HasValue)
                             {
-                                nullable5 = new double?();
-                                nullable4 = nullable5;
+                                timespanSeconds = new double?();
                             }
                             else
                             {
-                                nullable3 = customFieldWithValueBase5.Value;
-                                TimeSpan timeSpan = nullable3.Value;
-                                nullable5 = new double?(timeSpan.TotalSeconds);
-                                nullable4 = nullable5;
+                                itemValue = timespanItem.Value;
+                                TimeSpan timeSpan = itemValue.Value;
+                                timespanSeconds = new double?(timeSpan.TotalSeconds);
                             }
-
-                            nullable2 = nullable4;
                         }
 
                         break;
@@ -900,16 +891,16 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
 
                 // All three value slots are written at once, so the slots that do not match the
                 // value type are cleared to null.
-                customValue1.BeginUpdate();
-                customValue1.NumberValue = nullable1;
-                customValue1.TimespanValue = nullable2;
-                customValue1.StringValue = aStringValue;
-                customValue1.EndUpdate();
+                editedValue.BeginUpdate();
+                editedValue.NumberValue = numberValue;
+                editedValue.TimespanValue = timespanSeconds;
+                editedValue.StringValue = aStringValue;
+                editedValue.EndUpdate();
                 // A non-empty return string is an error text from the server and is shown to the
                 // user.
-                string str = _srvCustomFieldValue.AskSetCustomValues(new List<CustomValue> { customValue1 }, false);
-                if (!string.IsNullOrEmpty(str))
-                    base.View.DisplayMessage("SetSelectedCustomView", str, ViewMessageType.Error);
+                string errorText = _srvCustomFieldValue.AskSetCustomValues(new List<CustomValue> { editedValue }, false);
+                if (!string.IsNullOrEmpty(errorText))
+                    base.View.DisplayMessage("SetSelectedCustomView", errorText, ViewMessageType.Error);
             }
         }
         catch (Exception ex)
@@ -917,17 +908,17 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             base.Logger.Error("PresenterCustomView.SetWriteableCustomValue: " + ex.Message);
             if (displayCustomFieldBase == null)
                 return;
-            CustomValue customValue2 = null;
-            if (customValue1 != null)
-                customValue2 = _srvCustomFieldValue.ValueMng.GetCustomValue(customValue1.Id);
+            CustomValue storedValue = null;
+            if (editedValue != null)
+                storedValue = _srvCustomFieldValue.ValueMng.GetCustomValue(editedValue.Id);
             // If the value was never stored, the item goes back to the field defaults, built with
             // the same scope ids as the failed write.
-            if (customValue2 == null)
-                customValue2 = new CustomValue(0L, currentEventId,
+            if (storedValue == null)
+                storedValue = new CustomValue(0L, currentEventId,
                     aSessionId, aCarId, aLapNumber, customField.Id,
                     customField.DefaultNumberValue, customField.DefaultTimespanValue, customField.DefaultStringValue,
                     DateTime.UtcNow);
-            var aValue = new CustomValueViewModel(customValue2);
+            var aValue = new CustomValueViewModel(storedValue);
             SetDisplayValue(displayCustomFieldBase, aValue);
         }
     }
@@ -946,11 +937,11 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
             IList<IPresenter>? allPresenter = base.ViewManager?.GetAllPresenter();
             if (allPresenter != null)
             {
-                foreach (IPresenter presenter1 in allPresenter)
+                foreach (IPresenter presenter in allPresenter)
                 {
-                    if (presenter1 is IPresenterGridLaps presenter3)
+                    if (presenter is IPresenterGridLaps gridLapsPresenter)
                     {
-                        LaptimeViewModel? laptimeViewModel = presenter3.SelectedRows?.FirstOrDefault();
+                        LaptimeViewModel? laptimeViewModel = gridLapsPresenter.SelectedRows?.FirstOrDefault();
                         if (laptimeViewModel != null)
                         {
                             _lapNumber = laptimeViewModel.LapNumber;
