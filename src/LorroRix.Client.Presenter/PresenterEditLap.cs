@@ -265,26 +265,26 @@ namespace LorroRix.Client.Presenter
 
                     // A reply with no records is ignored and leaves IsWorking set, so the view
                     // stays waiting.
-                    if (args is WcfMsgSetLapTimes.Results wcfRes1)
+                    if (args is WcfMsgSetLapTimes.Results lapTimesResults)
                     {
-                        instanceId = wcfRes1.InstanceId;
-                        if (wcfRes1.LapTimes.IsNullOrEmpty())
+                        instanceId = lapTimesResults.InstanceId;
+                        if (lapTimesResults.LapTimes.IsNullOrEmpty())
                         {
                             return;
                         }
                     }
-                    else if (args is WcfMsgSetInOutTimes.Results wcfRes2)
+                    else if (args is WcfMsgSetInOutTimes.Results setInOutResults)
                     {
-                        instanceId = wcfRes2.InstanceId;
-                        if (wcfRes2.InOutTimes.IsNullOrEmpty())
+                        instanceId = setInOutResults.InstanceId;
+                        if (setInOutResults.InOutTimes.IsNullOrEmpty())
                         {
                             return;
                         }
                     }
-                    else if (args is WcfMsgDeleteInOutTimes.Results wcfRes3)
+                    else if (args is WcfMsgDeleteInOutTimes.Results deleteInOutResults)
                     {
-                        instanceId = wcfRes3.InstanceId;
-                        if (wcfRes3.InOutTimes.IsNullOrEmpty())
+                        instanceId = deleteInOutResults.InstanceId;
+                        if (deleteInOutResults.InOutTimes.IsNullOrEmpty())
                         {
                             return;
                         }
@@ -404,19 +404,19 @@ namespace LorroRix.Client.Presenter
 
                     // Uses the pit laps to find the previous stint's lap and the out-lap, whose
                     // drivers decide the default tyre flag.
-                    var n = ComputePitLaps();
-                    var num = n.Item1 == n.Item2 ? n.Item1 - 1 : n.Item1;
-                    var prevLap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, num);
-                    var lap2 = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, n.Item2);
+                    var pitLaps = ComputePitLaps();
+                    var prevStintLapNumber = pitLaps.Item1 == pitLaps.Item2 ? pitLaps.Item1 - 1 : pitLaps.Item1;
+                    var prevLap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, prevStintLapNumber);
+                    var outLap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, pitLaps.Item2);
 
-                    DriverId = lap2?.DriverId ?? _currentLap.DriverId;
+                    DriverId = outLap?.DriverId ?? _currentLap.DriverId;
 
-                    if (prevLap != null && lap2 != null)
+                    if (prevLap != null && outLap != null)
                     {
                         // A manual flag on the out-lap wins; otherwise a tyre change is implied by
                         // a driver change across the stop.
-                        IsTyreChanged = (lap2.IsManualTyreChange && lap2.IsTyreChanged) ||
-                                        (!lap2.IsManualTyreChange && (prevLap.DriverId != this._driverId));
+                        IsTyreChanged = (outLap.IsManualTyreChange && outLap.IsTyreChanged) ||
+                                        (!outLap.IsManualTyreChange && (prevLap.DriverId != this._driverId));
                     }
 
                     this._initialIsTyreChanged = IsTyreChanged;
@@ -673,13 +673,13 @@ namespace LorroRix.Client.Presenter
                     else
                     {
                         // Removing a pit deletes every record on the in-lap, whatever its type.
-                        var tmp = inOutTimes != null
+                        var inLapRecords = inOutTimes != null
                             ? inOutTimes.Where(c => c.LapNumber == oldLaps.Item1)
                             : null;
 
-                        if (!tmp.IsNullOrEmpty())
+                        if (!inLapRecords.IsNullOrEmpty())
                         {
-                            inOutTimesToDel.AddRange(tmp.Select(c => c.Id));
+                            inOutTimesToDel.AddRange(inLapRecords.Select(c => c.Id));
                         }
                     }
                 }
@@ -871,15 +871,15 @@ namespace LorroRix.Client.Presenter
                 return false;
             }
 
-            var n = ComputePitLaps();
+            var pitLaps = ComputePitLaps();
             // When in and out share one lap, the lap before it holds the previous driver;
             // otherwise the in-lap does.
-            var num = n.Item1 == n.Item2 ? n.Item1 - 1 : n.Item1;
-            var tmpLap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, num);
+            var prevStintLapNumber = pitLaps.Item1 == pitLaps.Item2 ? pitLaps.Item1 - 1 : pitLaps.Item1;
+            var prevStintLap = _srvTimes.GetLapTimeByCarSessionAndLapNumber(_currentLap.CarId, _currentLap.SessionId, prevStintLapNumber);
 
             // Manual means the flag differs from what a driver change alone would imply: true when
             // "driver differs" and the tyre flag disagree.
-            return tmpLap != null && (tmpLap.DriverId != DriverId) != _isTyreChanged;
+            return prevStintLap != null && (prevStintLap.DriverId != DriverId) != _isTyreChanged;
         }
 
         /// <summary>

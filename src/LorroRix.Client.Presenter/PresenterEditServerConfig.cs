@@ -20,7 +20,7 @@ namespace LorroRix.Client.Presenter
     {
         #region ----- Variables -----
 
-        private readonly String _ptSavedUrlDataBase;
+        private readonly String _savedUrlDataBase;
         private readonly IServiceServerConfig mSrvConfig;
         private readonly IServiceRpcClient mSrvWcfClient;
         private readonly IServiceVideoStream mSrvVideoStream;
@@ -46,7 +46,7 @@ namespace LorroRix.Client.Presenter
             {
                 // Kept so a later change of database name can be detected; it stays null if no
                 // config was loaded.
-                _ptSavedUrlDataBase = mOriginalConfig.UrlDataBase;
+                _savedUrlDataBase = mOriginalConfig.UrlDataBase;
             }
 
             // Browsable is set on the LorroRixConfig type itself, so it hides these fields for
@@ -105,7 +105,7 @@ namespace LorroRix.Client.Presenter
             Config.CheckUrlDatabase();
             // A database change shows a message and saves the config, together with other edits
             // made in the same pass.
-            if (!Config.UrlDataBase.Equals(_ptSavedUrlDataBase, StringComparison.InvariantCultureIgnoreCase))
+            if (!Config.UrlDataBase.Equals(_savedUrlDataBase, StringComparison.InvariantCultureIgnoreCase))
             {
                 wSaveConfig = true;
                 View.ShowConfirmationMessage("Vous venez de changer le nom du paramétrage DataBase (Utile si la Database considérée se situe sur un réseau LAN local)." + Environment.NewLine +"Ces changements ne seront effectifs qu'au redémarrage de l'application.",

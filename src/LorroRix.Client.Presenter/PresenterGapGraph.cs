@@ -384,10 +384,10 @@ namespace LorroRix.Client.Presenter
         /// <summary>
         /// Recharge les données si la catégorie de la voiture de référence a changé
         /// </summary>
-        /// <param name="param1">Messages reçus</param>
-        private void PredictGhostsSessionTranslation(List<object> param1)
+        /// <param name="messages">Messages reçus</param>
+        private void PredictGhostsSessionTranslation(List<object> messages)
         {
-            if (param1 is null || !CanDisplayGhost())
+            if (messages is null || !CanDisplayGhost())
             {
                 return;
             }
@@ -395,10 +395,10 @@ namespace LorroRix.Client.Presenter
             // reloaded.
             var car = _srvCar.CarMng.GetCarByEventAndCarNumber(_srvCtxSelector.CurrentEventId, SelectedRefCar);
             if (car is null) return;
-            for (int i = 0; i < param1.Count; i++)
+            for (int i = 0; i < messages.Count; i++)
             {
                 // One class message with the reference car's class is enough for a single reload.
-                if (param1[i] is WcfMsgSetClass msgClass && msgClass.Result.ClassList.Any(c => c.Name == car.Category))
+                if (messages[i] is WcfMsgSetClass msgClass && msgClass.Result.ClassList.Any(c => c.Name == car.Category))
                 {
                     LoadData();
                     return;

@@ -519,7 +519,7 @@ namespace LorroRix.Client.Presenter
                         break;
                     // New lap
                     case MvpMsgType.TracksSet:
-                        if(args is not WcfMsgSetTracks.Results result2 || result2.Tracks.IsNullOrEmpty())
+                        if(args is not WcfMsgSetTracks.Results tracksResult || tracksResult.Tracks.IsNullOrEmpty())
                             return;
 
                         long currentEvId = ctxSelectorSrv.CurrentEventId;
@@ -529,7 +529,7 @@ namespace LorroRix.Client.Presenter
                             CmdRemoveAllLaps_Executed();
                         }
 
-                        foreach (Track track in result2.Tracks)
+                        foreach (Track track in tracksResult.Tracks)
                         {
                             // Refresh runs once per track of the current event, so several
                             // matching tracks queue several recomputations.
