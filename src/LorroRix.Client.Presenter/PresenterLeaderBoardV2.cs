@@ -63,24 +63,16 @@ namespace LorroRix.Client.Presenter
             // The power-mode settings are read once at construction so the columns are right
             // before the first mode-switch message.
             OnLeaderBoardGridModeUpdateReceived();
-            Action<List<object>> lambda0 = OnCarReceived;
             // Each handler key is the message id as a string and must match the key that
             // TryAddToMsQueue queues under in OnMvpMsgreceived. Adding the same key twice throws.
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_CARS_RESULTS.ToString(), lambda0);
-            Action<List<object>> lambda1 = OnDriverReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_DRIVERS_RESULTS.ToString(), lambda1);
-            Action<List<object>> lambda2 = OnInterTimesReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_INTERTIMES_RESULTS.ToString(), lambda2);
-            Action<List<object>> lambda3 = OnLoopTimesReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_LOOPTIMES_RESULTS.ToString(), lambda3);
-            Action<List<object>> lambda4 = OnLapTimesReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_LAPTIMES_RESULTS.ToString(), lambda4);
-            Action<List<object>> lambda5 = OnSpeedAcsReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_SPEEDACS_RESULTS.ToString(), lambda5);
-            Action<List<object>> lambda6 = OnInOutReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_SET_INOUT_RESULTS.ToString(), lambda6);
-            Action<List<object>> lambda7 = OnCalculationResultsReceived;
-            this.ProcessActions.Add(MessageId.WCF_MSG_MODEL_CALCULATION_RESULT.ToString(), lambda7);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_CARS_RESULTS.ToString(), OnCarReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_DRIVERS_RESULTS.ToString(), OnDriverReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_INTERTIMES_RESULTS.ToString(), OnInterTimesReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_LOOPTIMES_RESULTS.ToString(), OnLoopTimesReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_LAPTIMES_RESULTS.ToString(), OnLapTimesReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_SPEEDACS_RESULTS.ToString(), OnSpeedAcsReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_SET_INOUT_RESULTS.ToString(), OnInOutReceived);
+            this.ProcessActions.Add(MessageId.WCF_MSG_MODEL_CALCULATION_RESULT.ToString(), OnCalculationResultsReceived);
 
             // Data messages are only queued here and handled in batches by the handlers registered
             // above. Mode and preference switches are handled straight away in OnMvpMsgreceived.
