@@ -2646,8 +2646,7 @@ namespace LorroRix.Client.Presenter
         return new List<string>();
       }
 
-      var strings = cars.Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
-      return strings;
+      return cars.Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
     }
 
     /// <summary>
@@ -2667,8 +2666,7 @@ namespace LorroRix.Client.Presenter
         return new List<string>();
       }
 
-      var strings = cars.Where(x => this.IsAvailableGhostCar(x, eventId)).Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
-      return strings;
+      return cars.Where(x => this.IsAvailableGhostCar(x, eventId)).Select(x => x.CarNumber).OrderBy(x => x, new AlphanumComparator())?.ToList();
     }
 
     #endregion Method LoadGhostCars

@@ -181,11 +181,9 @@ namespace LorroRix.Client.Presenter
         }
         public Result<ReportViewModel> ViewAskSaveReport(long rpId, string reportName, byte[] reportContent)
         {
-            Result<ReportViewModel> result;
             try
             {
-                result = _srvReport.AskSaveReport(rpId, reportName, reportContent);
-                return result;
+                return _srvReport.AskSaveReport(rpId, reportName, reportContent);
             }
             catch (Exception ex)
             {
