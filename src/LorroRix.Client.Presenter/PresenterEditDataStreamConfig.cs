@@ -29,7 +29,7 @@ namespace LorroRix.Client.Presenter
 		private object currentConfig;
 		private EDataStream currentDataStreamType;
 		private ICommand cmdSave;
-		private ICommand btnBrowseFtp;
+		private ICommand cmdBrowseFtp;
 
 		/// <summary>
 		/// Constructor
@@ -96,7 +96,7 @@ namespace LorroRix.Client.Presenter
 		/// </summary>
 		public ICommand CmdBrowseFtp
 		{
-			get { return btnBrowseFtp ?? (btnBrowseFtp = new RelayCommand(BtnBrowseFtpExecute, BtnBrowseFtpCanExecute)); }
+			get { return cmdBrowseFtp ?? (cmdBrowseFtp = new RelayCommand(BtnBrowseFtpExecute, BtnBrowseFtpCanExecute)); }
 		}
 
 		public override void Refresh()
