@@ -213,7 +213,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
     {
         if (_hasDataChanged && !_ignoreDataChanged)
         {
-            View.ShowConfirmationMessage("Confirm apply selection", ConfirmValidateSelection, 32, "Confirnation", null);
+            View.ShowConfirmationMessage("Confirm apply selection", ConfirmValidateSelection, (int)System.Windows.MessageBoxImage.Question, "Confirnation", null);
         }
     }
 
@@ -275,7 +275,7 @@ public class PresenterSelectInstantSpeedCars : PresenterBaseWpf<IViewSelectInsta
                 {
                     if (CurrentSelectedInstantSpeedCar != null)
                     {
-                        View.ShowConfirmationMessage("Save or abort the current data?", ConfirmReplaceSelected, 32, "Confirnation", null);
+                        View.ShowConfirmationMessage("Save or abort the current data?", ConfirmReplaceSelected, (int)System.Windows.MessageBoxImage.Question, "Confirnation", null);
                     }
                     else
                     {
