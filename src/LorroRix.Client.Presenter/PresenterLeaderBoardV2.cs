@@ -233,10 +233,10 @@ namespace LorroRix.Client.Presenter
                         {
                             currentViewtag = View.TabText?.Split('_');
                             if (currentViewtag.IsNullOrEmpty()) return result;
-                            if (currentViewtag.Length == 2 && int.TryParse(currentViewtag[1], out int int_Result))
+                            if (currentViewtag.Length == 2 && int.TryParse(currentViewtag[1], out int tabNumber))
                             {
-                                int_Result++;
-                                return $"{result}_{int_Result}";
+                                tabNumber++;
+                                return $"{result}_{tabNumber}";
                             }
                             return result;
                         }
