@@ -70,7 +70,7 @@ namespace LorroRix.Client.Presenter
             // Session, result, lap and pit-board messages are subscribed at normal priority.
             SubscribeMvpMsg(EMvpMessage.LiveGap_ShowWatchedOnlyChanged, MsgPriority.After);
             SubscribeMvpMsg(EMvpMessage.LiveGap_RefCarPassAroundChanged, MsgPriority.After);
-            SubscribeMvpMsg(EMvpMessage.Live_Times_Changed, MsgPriority.After);
+            SubscribeMvpMsg(EMvpMessage.DataStreamConfig_Changed, MsgPriority.After);
             SubscribeMvpMsg(EMvpMessage.LiveGap_RangeZoomRequested, MsgPriority.After);
         }
 
@@ -353,7 +353,7 @@ namespace LorroRix.Client.Presenter
                 View.ViewDispatcher.Invoke(RefreshChartInt);
                 break;
 
-              case EMvpMessage.Live_Times_Changed:
+              case EMvpMessage.DataStreamConfig_Changed:
                 LoadPowerModeColors();
                 break;
 

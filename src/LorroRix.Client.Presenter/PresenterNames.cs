@@ -61,7 +61,7 @@ public static class EMvpMessage
 		LiveGap_RefCarChanged = nameof(LiveGap_RefCarChanged),
 		LiveGap_RefCarPassAroundChanged = nameof(LiveGap_RefCarPassAroundChanged),
 		LiveGap_ShowWatchedOnlyChanged = nameof(LiveGap_ShowWatchedOnlyChanged),
-		Live_Times_Changed = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, NewInOutTimes = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
+		DataStreamConfig_Changed = ModelMetier.rPresenter.Msg_M2VRefreshDataStreamConfig, NewInOutTimes = ModelMetier.CstRC.MPV_NEW_IN_OUT_TIMES,
 		Session_Changed = ModelMetier.Service.MvpMsg.CURRENT_SESSION_CHANGED;
 }
 public static class LorroRixMessageConstants
@@ -223,7 +223,7 @@ public static class PresenterMsg
 		MsgBeginSessionMemento = nameof(MsgBeginSessionMemento), MsgCloseView = nameof(MsgCloseView),
 		MsgDataChanged = nameof(MsgDataChanged), MsgEditDateEventHasChanged = nameof(MsgEditDateEventHasChanged),
 		MsgEditEventHasChanged = ModelMetier.LorroRixClientModel.SetEventResult, MsgGpsChanged = ModelMetier.Service.MvpMsgType.GpsLivePositionUpdated,
-		MsgGridLayoutUpdated = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
+		MsgCarsUpdated = ModelMetier.rPresenter.Msg_M2V_UpdateCars,
 		MsgIdAskPlayTextMessage = Messages.MsgIsrPlayTextMessage,
 		MsgIdAskSaveSession = nameof(MsgIdAskSaveSession), MsgIdSaveSession = ModelMetier.LorroRixMsgType.WcfMsgSetSessionResult,
 		MsgInterAdded = nameof(MsgInterAdded), MsgInterPassAdded = nameof(MsgInterPassAdded),

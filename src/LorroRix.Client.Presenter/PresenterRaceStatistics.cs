@@ -79,12 +79,12 @@ namespace LorroRix.Client.Presenter
             // Queued messages are handled through ProcessActions in batches, so each handler
             // receives a list of the args collected since the last run.
             ProcessActions.Add(MsgTaskFetched, Msg_TaskRaceStatisticsTaskFetched);
-            ProcessActions.Add(MsgGridLayoutUpdated, Msg_GridLayoutUpdated);
+            ProcessActions.Add(MsgCarsUpdated, Msg_CarsUpdated);
 
             this.SubscribeMvpMsg(MsgCloseView, MsgPriority.Before);
             this.SubscribeMvpMsg(MsgDataChanged, MsgPriority.Before);
             this.SubscribeMvpMsg(MsgTaskFetched, MsgPriority.Before);
-            this.SubscribeMvpMsg(MsgGridLayoutUpdated, MsgPriority.Normal);
+            this.SubscribeMvpMsg(MsgCarsUpdated, MsgPriority.Normal);
         }
 
         #region public property
@@ -193,7 +193,7 @@ namespace LorroRix.Client.Presenter
                         Refresh();
                         break;
 
-                    case MsgGridLayoutUpdated:
+                    case MsgCarsUpdated:
                     case MsgTaskFetched:
                         // These messages are not handled here; they are queued and later routed to
                         // the handlers registered in the constructor.
@@ -351,7 +351,7 @@ namespace LorroRix.Client.Presenter
             }
         }
 
-        private void Msg_GridLayoutUpdated(List<object> list)
+        private void Msg_CarsUpdated(List<object> list)
         {
             if (list == null)
             {
