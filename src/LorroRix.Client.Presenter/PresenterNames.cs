@@ -325,7 +325,7 @@ public static class ViewItems
 
 // Icon of a confirmation box (the int argument of ShowConfirmationMessage is a MessageBoxImage;
 // the box always offers yes and no).
-public static class DialogButtonType { public const int YesNo = 0x20; }
+public static class DialogButtonType { public const int YesNo = (int)System.Windows.MessageBoxImage.Question; }
 public static class ConfirmationMessageButtons { public const int YesNo = DialogButtonType.YesNo; }
 public static class ViewConfirmationMsgButton { public const int YesNoCancel = DialogButtonType.YesNo; }
 public enum SelectionTypeMvp { Single, Multiple }
