@@ -131,7 +131,7 @@ namespace LorroRix.Client.WebApi.Controllers
         [HttpPost]
         [Route("session/{sessionId}/sendraceitem")]
         [LicenseLevel("STARTER")]
-        [SwaggerResponse(204)]
+        [SwaggerResponse(StatusCodes.Status204NoContent)]
         [ProducesResponseType(StatusCodes.Status404NotFound, Type = typeof(object))]
         public IActionResult SendRaceItem([Required] long sessionId, [Required, FromBody] RaceItem raceItem)
         {
