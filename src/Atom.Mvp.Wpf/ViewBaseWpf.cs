@@ -920,10 +920,10 @@ namespace Atom.Mvp.Wpf
                 {
                     this._viewWindow.Close();
                 }
-                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager(_dockableContent);
+                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager((_dockableContent as BaseLayoutItem));
                 if (dlm != null && dlm.DockController != null)
                 {
-                    dlm.DockController.Close(_dockableContent);
+                    dlm.DockController.Close((_dockableContent as BaseLayoutItem));
                     // Nulling it makes the second dock check below skip.
                     _dockableContent = null;
                 }
@@ -942,10 +942,10 @@ namespace Atom.Mvp.Wpf
             // dock item.
             if (_dockableContent != null && _dockableContent.Content != null)
             {
-                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager(_dockableContent);
+                DockLayoutManager dlm = LayoutItemsHelper.GetDockLayoutManager((_dockableContent as BaseLayoutItem));
                 if (dlm != null && dlm.DockController != null)
                 {
-                    dlm.DockController.Close(_dockableContent);
+                    dlm.DockController.Close((_dockableContent as BaseLayoutItem));
                     _dockableContent = null;
                 }
             }

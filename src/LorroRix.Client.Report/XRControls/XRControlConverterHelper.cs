@@ -93,10 +93,11 @@ namespace LorroRix.Client.Report.XRControls
                         {
                             foreach (XRCheckBox chk in xrCheckBoxes)
                             {
+                                XRControl chkbase = chk as XRControl;
                                 // Checkboxes fill their cell, so the box scales with the fixed
                                 // cell size.
-                                chk.WidthF = cell.WidthF;
-                                chk.HeightF = cell.HeightF;
+                                chkbase.WidthF = cell.WidthF;
+                                chkbase.HeightF = cell.HeightF;
                             }
                         }
                     }
