@@ -31,7 +31,7 @@ public partial class ViewConnection : ViewWpfDevExpress, IViewConnection
         // window edge to edge.
         if (base.ViewWindow is not null)
         {
-            base.ViewWindow.Padding = new Thickness(0);
+            ((Control)base.ViewWindow).Padding = new Thickness(0);
         }
         // Subscribers receive the original sender and routed args, not this view.
         ViewLoaded?.Invoke(sender, e);

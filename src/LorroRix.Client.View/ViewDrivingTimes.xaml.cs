@@ -252,15 +252,15 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
         DXSaveFileDialog saveFileDialog = new DXSaveFileDialog();
         try
         {
-            saveFileDialog.AddExtension = true;
-            saveFileDialog.RestoreDirectory = true;
-            saveFileDialog.CheckFileExists = false;
-            saveFileDialog.Title = "Choose where to save Driving Times";
-            saveFileDialog.FileName = "Driving_Times_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff");
-            saveFileDialog.DefaultExt = ".xlsx";
-            bool? dialogResult = saveFileDialog.ShowDialog(base.ViewWindow);
+            ((DXFileDialog)saveFileDialog).AddExtension = true;
+            ((DXFileDialog)saveFileDialog).RestoreDirectory = true;
+            ((DXFileDialog)saveFileDialog).CheckFileExists = false;
+            ((DXFileDialog)saveFileDialog).Title = "Choose where to save Driving Times";
+            ((DXFileDialog)saveFileDialog).FileName = "Driving_Times_" + DateTime.Now.ToString("yyyyMMdd_HHmmssfff");
+            ((DXFileDialog)saveFileDialog).DefaultExt = ".xlsx";
+            bool? dialogResult = ((CommonDialog)saveFileDialog).ShowDialog(base.ViewWindow);
             // ShowDialog returns null or false when cancelled; both skip the export.
-            if (dialogResult == true && !string.IsNullOrWhiteSpace(saveFileDialog.FileName))
+            if (dialogResult == true && !string.IsNullOrWhiteSpace(((DXFileDialog)saveFileDialog).FileName))
             {
                 // WYSIWYG with raw data writes cell values as typed values rather than display
                 // text, into one file with a single named sheet.
@@ -268,16 +268,16 @@ public partial class ViewDrivingTimes : ViewWpfDevExpress, IViewDrivingTimes, IE
                 {
                     ExportType = ExportType.WYSIWYG
                 };
-                xlsxExportOptions.TextExportMode = TextExportMode.Value;
-                xlsxExportOptions.ExportMode = XlsxExportMode.SingleFile;
-                xlsxExportOptions.SheetName = "Driving Times";
-                xlsxExportOptions.RawDataMode = true;
-                this.DrivingTimesGrid.View.ExportToXlsx(saveFileDialog.FileName, xlsxExportOptions);
+                ((XlExportOptionsBase)xlsxExportOptions).TextExportMode = TextExportMode.Value;
+                ((XlsxExportOptions)xlsxExportOptions).ExportMode = XlsxExportMode.SingleFile;
+                ((XlExportOptionsBase)xlsxExportOptions).SheetName = "Driving Times";
+                ((XlExportOptionsBase)xlsxExportOptions).RawDataMode = true;
+                this.DrivingTimesGrid.View.ExportToXlsx(((DXFileDialog)saveFileDialog).FileName, (XlsxExportOptions)xlsxExportOptions);
             }
         }
         finally
         {
-            saveFileDialog?.Dispose();
+            ((IDisposable)saveFileDialog)?.Dispose();
         }
     }
 }
