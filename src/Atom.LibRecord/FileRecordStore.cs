@@ -97,15 +97,9 @@ internal sealed partial class FileRecordStore : IRecordStore
         {
             try
             {
-                var fileOriginal = new FileInfo(pathName);
-                var fileBackup = new FileInfo(backupPath);
-
-                // The backup is dropped only once the new index is longer than it, e.g. 900 bytes
-                // against 800.
-                if (fileOriginal.Length > fileBackup.Length)
-                {
-                    File.Delete(backupPath);
-                }
+                // The new index is fully written once the flush returns, so the backup is dropped
+                // whatever its length; a shorter new index must not lose to an older backup.
+                File.Delete(backupPath);
             }
             catch { }
         }

@@ -146,6 +146,16 @@ public class LibRecordTests : IDisposable
     }
 
     [Fact]
+    public async Task SavingAShorterIndex_LoadsTheNewIndex()
+    {
+        var store = new FileRecordStoreFactory(_folder).GetStorage(_streamId);
+        await store.SaveStreamConfigurationAsync(new StreamConfigurationEntity { LastFileNumber = 2, Sequences = { new RecordSequenceEntity(), new RecordSequenceEntity() } });
+        await store.SaveStreamConfigurationAsync(new StreamConfigurationEntity { LastFileNumber = 2, Sequences = { new RecordSequenceEntity() } });
+
+        Assert.Single((await store.LoadStreamConfigurationAsync()).Sequences);
+    }
+
+    [Fact]
     public async Task Restart_ClosesOpenSequence_DroppingALastFileWithoutPcr()
     {
         var store = new FileRecordStoreFactory(_folder).GetStorage(_streamId);
