@@ -411,9 +411,9 @@ internal sealed partial class RecordStreamSession : IDisposable
 
     internal async Task AddMetadataSelectorsAsync(Guid requestId, MetadataEntity[] selectors, CancellationToken cancellationToken = default)
     {
+        await _readWriteSemaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
         try
         {
-            await _readWriteSemaphore.WaitAsync(cancellationToken).ConfigureAwait(false);
             if (_storeItem is null)
             {
                 throw new InvalidOperationException("Stream configuration not found.");
