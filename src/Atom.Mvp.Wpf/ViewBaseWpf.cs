@@ -443,11 +443,11 @@ namespace Atom.Mvp.Wpf
                     {
                         case ViewDockState.DockLeft:
                         case ViewDockState.DockedLeftChildRow1:
-                            dt = DockType.Right;
+                            dt = DockType.Left;
                             break;
                         case ViewDockState.DockRight:
                         case ViewDockState.DockedRightChildRow1:
-                            dt = DockType.Left;
+                            dt = DockType.Right;
                             break;
                         case ViewDockState.DockedBottomChildRow1:
                         case ViewDockState.DockBottom:
