@@ -65,6 +65,24 @@ public class AddinTests
         Assert.False(ribbon.GetVisible(new Control("ConfigMenu")));
     }
 
+    [Fact]
+    public void ModelWrapper_KeysNestedMembersByTheirFullPath()
+    {
+        var mapping = new ModelWrapperBase<Entry>().PropertiesMapping;
+        var entry = new Entry { Car = new() { Team = new() { Name = "Alpha" } }, Driver = new() { Team = new() { Name = "Beta" } } };
+
+        Assert.Equal("Alpha", mapping["Car.Team.Name"].getValue(entry));
+        Assert.Equal("Beta", mapping["Driver.Team.Name"].getValue(entry));
+    }
+
+    [System.Runtime.Serialization.DataContract] public class Team { [System.Runtime.Serialization.DataMember] public string Name { get; set; } }
+    [System.Runtime.Serialization.DataContract] public class Member { [System.Runtime.Serialization.DataMember] public Team Team { get; set; } }
+    [System.Runtime.Serialization.DataContract] public class Entry
+    {
+        [System.Runtime.Serialization.DataMember] public Member Car { get; set; }
+        [System.Runtime.Serialization.DataMember] public Member Driver { get; set; }
+    }
+
     private static object[] Cells(Excel.ListObject table) => ((Array)table.Range.Value).Cast<object>().ToArray();
 
     private sealed record Control(string Id) : IRibbonControl;

@@ -86,7 +86,7 @@ namespace Atom.Office.AddIn.Utils
                             {
                                 // Nested members are keyed as "Parent.Child", e.g. a DataMember
                                 // Address holding City gives "Address.City".
-                                AutoBuildPropertyMappingRec(prop, (o) => { return prop.GetValue(o); });
+                                AutoBuildPropertyMappingRec(prop, (o) => { return prop.GetValue(o); }, prop.Name);
                             }
                             //else it is an IEnumerable object move to the next property (not supported for now)
                         }
@@ -107,7 +107,8 @@ namespace Atom.Office.AddIn.Utils
         /// </summary>
         /// <param name="parentProperty">The parent property.</param>
         /// <param name="parentGetValue">The function to get the value of the parent property.</param>
-        private void AutoBuildPropertyMappingRec(PropertyInfo parentProperty, Func<T, object> parentGetValue)
+        /// <param name="parentPath">The full path of the parent property, e.g. "Car.Team".</param>
+        private void AutoBuildPropertyMappingRec(PropertyInfo parentProperty, Func<T, object> parentGetValue, string parentPath)
         {
             if (parentProperty.PropertyType == typeof(T) || !_typesBeingMapped.Add(parentProperty.PropertyType))
                 return;
@@ -128,21 +129,20 @@ namespace Atom.Office.AddIn.Utils
                         {
                             if (prop.PropertyType.GetInterface(nameof(IEnumerable)) == null) //property is an object 
                             {
-                                // Nested paths keep only the immediate parent name, so deeper
-                                // members are keyed by their last two names, and two parents with
-                                // the same name would overwrite each other.
-                                AutoBuildPropertyMappingRec(prop, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
+                                // Nested members are keyed by their full path, e.g. "Car.Team.Name",
+                                // so parents of the same name at different places do not collide.
+                                AutoBuildPropertyMappingRec(prop, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; }, parentPath + "." + prop.Name);
                             }
                             //else it is an IEnumerable object move to the next property (not supported for now)
                         }
                         else // is a string
                         {
-                            PropertiesMapping[parentProperty.Name + "." + prop.Name] = new(true, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
+                            PropertiesMapping[parentPath + "." + prop.Name] = new(true, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
                         }
                     }
                     else //simple property
                     {
-                        PropertiesMapping[parentProperty.Name + "." + prop.Name] = new(true, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
+                        PropertiesMapping[parentPath + "." + prop.Name] = new(true, (o) => { var p = parentGetValue(o); return p != null ? prop.GetValue(p) : null; });
                     }
                 }
 
