@@ -18,8 +18,8 @@ public class PropertyDefinitionEx : PropertyDefinition
 
     protected override void MergeDefaultProperties(RowData data)
     {
-        base.MergeDefaultProperties(data);
-        // Runs after the base merge so the combo box of enum values replaces the default editor.
+        // Set before the base merge, which copies the settings to this row; set after, they would
+        // reach the next row instead.
         if (data.ValueType.IsEnum)
         {
             ComboBoxEditSettings editSettings = new ComboBoxEditSettings
@@ -28,5 +28,6 @@ public class PropertyDefinitionEx : PropertyDefinition
             };
             EditSettings = editSettings;
         }
+        base.MergeDefaultProperties(data);
     }
 }
