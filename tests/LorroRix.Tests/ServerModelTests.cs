@@ -66,7 +66,8 @@ public class ServerModelTests
         using var channels = new GrpcClientChannelManager();
         channels.CreateNewChannelForAddress<IAuthentificationService>(new Uri($"http://127.0.0.1:{port}"), new GrpcChannelOptions());
         var login = new GrpcClientFactory(channels).GetGrpcClientForService<IAuthentificationService>();
-        var user = new ClientCredentials { IdClient = Guid.NewGuid(), UserLogin = "pilot", UserPassword = "pwd", VersionClient = "99.0.0.0" };
+        // The built-in guest account, as the client signs in.
+        var user = new ClientCredentials { IdClient = Guid.NewGuid(), UserLogin = string.Empty, UserPassword = string.Empty, VersionClient = "99.0.0.0" };
         try
         {
             RpcException loginError = null;
@@ -83,6 +84,15 @@ public class ServerModelTests
             host.StopAsync();
             mvp.Container.RemoveChildContainer(serverContainer);
         }
+    }
+
+    [Fact]
+    public void Credentials_OnlyTheBuiltInGuestAccountIsAccepted()
+    {
+        var authent = new AuthentificationService();
+
+        Assert.True(authent.CheckClientCredentials(new ClientCredentials { UserLogin = string.Empty, UserPassword = string.Empty }));
+        Assert.False(authent.CheckClientCredentials(new ClientCredentials { UserLogin = "pilot", UserPassword = "pwd" }));
     }
 
     [Fact]

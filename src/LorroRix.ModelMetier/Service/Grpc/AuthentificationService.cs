@@ -30,7 +30,9 @@ namespace LorroRix.ModelMetier.Service.Grpc
 
         protected override bool ClientIsAllowToConnnect(string login, string password)
         {
-            return true;
+            // The server holds no user accounts: only the built-in guest account (no login, no
+            // password), the one every client signs in with, is accepted.
+            return login == string.Empty && password == string.Empty;
         }
 
         protected override bool ClientIsGoodVersion(string numVersion, out string errMsg)
