@@ -280,6 +280,20 @@ public class DataStreamTests
         }
     }
 
+    /// <summary>
+    /// An AlKamelV2 server that never answers: once its one retry is spent, the stream gives up
+    /// stopped rather than starting on no connection.
+    /// </summary>
+    [Fact]
+    public void AlKamelV2_server_that_never_answers_ends_stopped_not_started()
+    {
+        var config = new AlKamelV2Config { ServerHostName = "127.0.0.1", ServerPortNumber = TestPorts.Free(), DisableSSL = true, TimingRetryGetSession = 1, LogPath = Path.Combine(Path.GetTempPath(), "lorrorix-tests") };
+        var stream = (IDataStream)new DataStreamFactory().CreateDataStream(config, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
+
+        Assert.Null(stream.Connect(Fifos()));
+        Assert.Equal(DataStreamStatus.Stopped, stream.Status);
+    }
+
     private static void Replay(IReplayer replayer)
     {
         foreach (var msg in replayer.RawMessagesToReplay)

@@ -143,7 +143,9 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
                 Thread.Sleep(1000);
             }
 
-            if (Interlocked.Read(ref this._isCancelled) > 0) {
+            // The loop also ends without a connection when the retries run out or Disconnect is
+            // called.
+            if (Interlocked.Read(ref this._isCancelled) > 0 || counter > retryCount || this._stopping) {
                 this.Disconnect();
                 return null;
             }
