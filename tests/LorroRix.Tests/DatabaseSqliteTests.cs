@@ -99,6 +99,18 @@ public class DatabaseSqliteTests : IDisposable
     }
 
     [Fact]
+    public void ABatchOfRaceItemsForANewSessionDropsItsRepeatsAndUnknownItems()
+    {
+        var session = NewSession();
+        RaceItem Item(ItemType type, int t) => new() { SessionId = session.Id, ItemType = type, RaceTime = t, PassingTime = t * 1000 };
+
+        new RaceItemRepo(_db).SetRaceItems(new[] { Item(ItemType.RaceStart, 10), Item(ItemType.RaceStart, 20), Item(ItemType.YellowFlag, 30), Item(ItemType.YellowFlag, 40), Item(ItemType.Not_Defined, 50) });
+
+        Assert.Equal(new[] { (ItemType.RaceStart, 10d), (ItemType.YellowFlag, 30d) },
+            new RaceItemRepo(_db).GetAllRaceItemBySession(session.Id).OrderBy(r => r.RaceTime).Select(r => (r.ItemType, r.RaceTime)));
+    }
+
+    [Fact]
     public void ReportNamesAndTrackCopies()
     {
         IReportRepo reports = new ReportRepo(_db);

@@ -92,12 +92,8 @@ public class RaceItemRepo(SQLiteConnection dbConnection) : BaseRepoSqlite(dbConn
         // later items in the batch are checked against it.
         foreach (var ri in raceItemsToSave.OrderBy(x => x.RaceTime))
         {
-            // With no earlier history nothing is filtered, and accepted items are not added to the
-            // history either.
-            if (previousRaceItems.IsNullOrEmpty())
-                result.Add(ri);
-            else
-                if (FilterRaceItem(previousRaceItems.Where(x => x.RaceTime <= ri.RaceTime).OrderBy(x => x.RaceTime).ToList(), ri) != null)
+            // An empty history is checked too, so the first accepted item starts it.
+            if (FilterRaceItem(previousRaceItems.Where(x => x.RaceTime <= ri.RaceTime).OrderBy(x => x.RaceTime).ToList(), ri) != null)
             {
                 result.Add(ri);
                 previousRaceItems.Add(raceItemDB.ConvertToDb(ri));
