@@ -180,11 +180,11 @@ namespace LorroRix.Client.WebApi.Controllers
 			// 3,510,000 + 90,000 = 3,600,000; a car's first lap uses the lap time alone.
 			var racetime = lastCarLap != null ? lastCarLap.RaceTime + newLap.Laptime : newLap.Laptime;
 
-			// Both pit times set and non-negative: in before out means the car left the pits and
-			// came back in on this lap, otherwise it came in and went out again.
+			// Both pit times set and non-negative: in before out means the car came in and went
+			// out again on this lap, otherwise it left the pits and came back in.
 			if (newLap.InOuts != null && newLap.InOuts.PitInRacetime.HasValue && newLap.InOuts.PitInRacetime.Value >= 0 && newLap.InOuts.PitOutRacetime.HasValue && newLap.InOuts.PitOutRacetime.Value >= 0)
 			{
-				lapType = newLap.InOuts.PitInRacetime.Value < newLap.InOuts.PitOutRacetime.Value ? LorroRix.StaticData.LapType.Out_In : LorroRix.StaticData.LapType.In_Out;
+				lapType = newLap.InOuts.PitInRacetime.Value < newLap.InOuts.PitOutRacetime.Value ? LorroRix.StaticData.LapType.In_Out : LorroRix.StaticData.LapType.Out_In;
 				// A lap with both pit-in and pit-out keeps an unknown time type, so no single pit
 				// event is recorded for it below.
 				timeType = lapType == LorroRix.StaticData.LapType.Out_In ? LorroRix.StaticData.TimeType.Not_Defined : LorroRix.StaticData.TimeType.FLBox;
