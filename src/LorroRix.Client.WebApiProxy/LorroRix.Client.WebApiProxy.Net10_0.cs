@@ -128,10 +128,9 @@ namespace LorroRix.Client.WebApiProxy
 
         protected void AddDisplayFieldInformation(ISeDisplayFieldInformation displayField)
         {
-            if (Items is not null && Items.CustomFields is not null)
-            {
-                Items.CustomFields.Add((DisplayFieldInformation)displayField);
-            }
+            Items ??= new DisplayItemCollection();
+            Items.CustomFields ??= new System.Collections.Generic.List<DisplayFieldInformation>();
+            Items.CustomFields.Add((DisplayFieldInformation)displayField);
         }
 
         void ISeCustomView.AddDisplayImageInformation(ISeDisplayImageInformation displayImage)
@@ -141,10 +140,9 @@ namespace LorroRix.Client.WebApiProxy
 
         protected void AddDisplayImageInformation(ISeDisplayImageInformation displayImage)
         {
-            if (Items is not null && Items.Images is not null)
-            {
-                Items.Images.Add((DisplayImageInformation)displayImage);
-            }
+            Items ??= new DisplayItemCollection();
+            Items.Images ??= new System.Collections.Generic.List<DisplayImageInformation>();
+            Items.Images.Add((DisplayImageInformation)displayImage);
         }
 
         void ISeCustomView.AddDisplayLabelInformation(ISeDisplayLabelInformation displayLabel)
@@ -154,10 +152,9 @@ namespace LorroRix.Client.WebApiProxy
 
         protected void AddDisplayLabelInformation(ISeDisplayLabelInformation displayLabel)
         {
-            if (Items is not null && Items.Labels is not null)
-            {
-                Items.Labels.Add((DisplayLabelInformation)displayLabel);
-            }
+            Items ??= new DisplayItemCollection();
+            Items.Labels ??= new System.Collections.Generic.List<DisplayLabelInformation>();
+            Items.Labels.Add((DisplayLabelInformation)displayLabel);
         }
     }
 

@@ -50,6 +50,16 @@ public class WebApiTests : IClassFixture<WebApiTests.Host>
         Assert.Contains("Unauthorized api method.", refused.Message);
     }
 
+    [Fact]
+    public void ProxyCustomView_WithoutItems_KeepsTheLabelAddedToIt()
+    {
+        LorroRix.StrategyEngine.ISe.Model.ISeCustomView view = new CustomView(1, 3, "Global");
+
+        view.AddDisplayLabelInformation(new DisplayLabelInformation(Guid.NewGuid(), labelText: "Race Time"));
+
+        Assert.Equal("Race Time", Assert.Single(view.Items.Labels).LabelText);
+    }
+
     public sealed class Host : IDisposable
     {
         private readonly LorroRixWebApiHost _api = new();
