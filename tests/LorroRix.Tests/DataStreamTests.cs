@@ -285,13 +285,18 @@ public class DataStreamTests
     /// stopped rather than starting on no connection.
     /// </summary>
     [Fact]
-    public void AlKamelV2_server_that_never_answers_ends_stopped_not_started()
+    public void Server_that_never_answers_ends_stopped_not_started()
     {
         var config = new AlKamelV2Config { ServerHostName = "127.0.0.1", ServerPortNumber = TestPorts.Free(), DisableSSL = true, TimingRetryGetSession = 1, LogPath = Path.Combine(Path.GetTempPath(), "lorrorix-tests") };
         var stream = (IDataStream)new DataStreamFactory().CreateDataStream(config, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
 
         Assert.Null(stream.Connect(Fifos()));
         Assert.Equal(DataStreamStatus.Stopped, stream.Status);
+
+        var tslConfig = new TslTimingOfficialConfig { ServerHostName = "127.0.0.1", ServerPortNumber = TestPorts.Free(), TimingRetryGetSession = 1, LogPath = config.LogPath };
+        var tslStream = (IDataStream)new DataStreamFactory().CreateDataStream(tslConfig, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
+        Assert.Null(tslStream.Connect(Fifos()));
+        Assert.NotEqual(DataStreamStatus.Started, tslStream.Status);
     }
 
     private static void Replay(IReplayer replayer)

@@ -141,9 +141,10 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 					Thread.Sleep(1000); // Wait 1s before retry
 				}
 			}
-			// TryConnect returns true when cancelled so the retry loop exits. The real outcome is
+			// TryConnect returns true when cancelled so the retry loop exits; the loop also ends
+			// unconnected when the attempts run out or Disconnect is called. The real outcome is
 			// decided here.
-			if(Interlocked.Read(ref _isCancelled) > 0)
+			if(Interlocked.Read(ref _isCancelled) > 0 || nbAttempts > attemptsLimit || _stopping)
 			{
 				Disconnect();
 				return default;
