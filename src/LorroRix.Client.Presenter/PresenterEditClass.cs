@@ -264,7 +264,7 @@ namespace LorroRix.Client.Presenter
         }
 
         /// <summary>
-        /// CloseView asks for confirmation only when there are unsaved edits; a true answer from
+        /// CloseView asks for confirmation only when there are unsaved edits; a false answer from
         /// the dialog cancels the close. Handlers are detached before closing so the edited copy
         /// stops raising change notifications into this presenter.
         /// </summary>
@@ -275,7 +275,7 @@ namespace LorroRix.Client.Presenter
             {
                 View.ShowConfirmationMessage(
                     "You have unsaved changes !\nAre you sure you want to leave ?",
-                    (b) => cancelClose = b);
+                    (b) => cancelClose = !b);
             }
 
             if (cancelClose)
