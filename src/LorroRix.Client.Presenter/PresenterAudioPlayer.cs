@@ -648,18 +648,17 @@ namespace LorroRix.Client.Presenter
                                          {
                                              if (confirmation)
                                              {
-                                                 // mVideoStreams is indexed with the graph index, but
-                                                 // graph items are sorted by name. The two orders can
-                                                 // differ.
-                                                 var lErr = mSrvVideoStream.AskStartAudioStreamAnalysis(mVideoStreams[index].VideoStreamId);
+                                                 // index is a graph index (streams sorted by name), so the
+                                                 // stream is taken from the graph item, not mVideoStreams.
+                                                 var lErr = mSrvVideoStream.AskStartAudioStreamAnalysis(mAudioGraphItems[index].Id);
 
                                                  if (lErr == Client.IService.Service.VideoStreamErrors.Error)
                                                  {
-                                                     View.DisplayMessage(Message.AccessRefusedTitle, "Unable to start '" + mVideoStreams[index].VideoStreamName + "' analysis\n" + mSrvVideoStream.AnalyzeCheckStatus());
+                                                     View.DisplayMessage(Message.AccessRefusedTitle, "Unable to start '" + mAudioGraphItems[index].Name + "' analysis\n" + mSrvVideoStream.AnalyzeCheckStatus());
                                                  }
                                                  else if (lErr == Client.IService.Service.VideoStreamErrors.NotAvailable)
                                                  {
-                                                     View.DisplayMessage(Message.AccessRefusedTitle, "Unable to start '" + mVideoStreams[index].VideoStreamName + "' analysis");
+                                                     View.DisplayMessage(Message.AccessRefusedTitle, "Unable to start '" + mAudioGraphItems[index].Name + "' analysis");
                                                  }
                                              }
                                          }, 32, "Refresh analysis");
