@@ -293,7 +293,6 @@ namespace LorroRix.Client.Presenter
             {
                 if (result && !string.IsNullOrEmpty(name))
                 {
-                    Guid previousSelectedGridConfig = SelectedGridConfig;
                     // Saving replaces the selected layout with a new id rather than editing it in
                     // place, which gives an overwritten layout a new Guid. From the default layout
                     // nothing is removed, since the default is not persisted.
@@ -303,13 +302,8 @@ namespace LorroRix.Client.Presenter
                     // Setting SelectedGridConfig applies the new layout, which is the layout just
                     // read from the grid.
                     SelectedGridConfig = newGridConfig.Id;
-                    // Only a save made from the default layout is written here, while overwriting
-                    // an existing layout leaves the change unsaved until SaveConfigurationGrid
-                    // runs again.
-                    if (previousSelectedGridConfig == Guid.Empty)
-                    {
-                        SaveConfigurationGrid();
-                    }
+                    // Written at once, whether the layout is new or replaces the selected one.
+                    SaveConfigurationGrid();
                 }
             });
         }
