@@ -117,7 +117,7 @@ namespace LorroRix.Client.Presenter
       {
         if (message == nameof(MvpMessages.DataRefreshed))
         {
-          LastMessage = null;
+          Refresh();
         }        
         if (message == MvpMessages.ModelMetier_RaceMessageAdded)
         {

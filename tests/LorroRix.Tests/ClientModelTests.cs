@@ -267,6 +267,33 @@ public class ClientModelTests
         Directory.Delete(folder, true);
     }
 
+    [Fact]
+    public void RaceMessages_DataRefreshed_ReloadsTheListAndPointsAtTheNewestMessage()
+    {
+        // The race messages screen (LorroRix.Client.Presenter), built without its constructor and view.
+        var presenter = (LorroRix.Client.Presenter.PresenterRaceMessages)RuntimeHelpers.GetUninitializedObject(typeof(LorroRix.Client.Presenter.PresenterRaceMessages));
+        // The message times go in through their field: the setter's notification loads WPF's dispatcher.
+        var passingTime = typeof(LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel).GetField("_passingTime", Private)!;
+        var older = new LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel();
+        var newest = new LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel();
+        passingTime.SetValue(older, new DateTime(2024, 6, 15, 16, 0, 0));
+        passingTime.SetValue(newest, new DateTime(2024, 6, 15, 16, 5, 0));
+        var messages = new Atom.Mvp.Wpf.CrossThreadBindingList<LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel> { older, newest };
+        typeof(LorroRix.Client.Presenter.PresenterRaceMessages).GetField("mSrvMsg", Private)!.SetValue(presenter, new RaceMessages(messages));
+
+        presenter.OnMvpMsgreceived("DataRefreshed", null);
+
+        Assert.Same(messages, presenter.Data);
+        Assert.Same(newest, presenter.LastMessage);
+    }
+
+    private sealed class RaceMessages(Atom.Mvp.Wpf.CrossThreadBindingList<LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel> messages) : LorroRix.Client.IService.Service.IServiceRaceMessage
+    {
+        public IEnumerable<RaceMessage> GetAllRaceMessages(long sessionId, bool useRaceTimeFilter = true) => [];
+        public LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel GetLastRaceMessage(long sessionId, bool useRaceTimeFilter = true) => null!;
+        public Atom.Mvp.Wpf.CrossThreadBindingList<LorroRix.Client.ObjectData.ViewModel.RaceMessageViewModel> ViewModelMessages => messages;
+    }
+
     private const System.Reflection.BindingFlags Private = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
 
     /// <summary>The model the result tasks take from the kernel: the first test to need it registers it.</summary>
