@@ -708,10 +708,10 @@ namespace LorroRix.Client.View
                             series.Visible = visible && presenter.PowerModesEnabled;
                             break;
                         case InstantSpeedDataType.RawSpeed:
-                            series.Visible = visible && presenter.DisSpeedEnabled;
+                            series.Visible = visible && presenter.RawSpeedEnabled;
                             break;
                         case InstantSpeedDataType.DisSpeed:
-                            series.Visible = visible && presenter.RawSpeedEnabled;
+                            series.Visible = visible && presenter.DisSpeedEnabled;
                             break;
                         case InstantSpeedDataType.AvgSpeedByCar:
                             // The legend check and Visible are both set so the legend box and the
