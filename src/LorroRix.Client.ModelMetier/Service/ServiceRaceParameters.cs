@@ -599,12 +599,13 @@ public class ServiceRaceParameters : Service<LorroRixClientModel>, IServiceRaceP
 
     /// <summary>
     /// Offsets are keyed by ghost id and ids are reused after a clear, so both maps must be emptied
-    /// together or a new ghost would inherit an old offset.
+    /// together or a new ghost would inherit an old offset. The locks are taken in the order
+    /// GetGhostTimeOffset takes them, so the two cannot wait on each other.
     /// </summary>
     private void ClearGhostIdsByCar()
     {
-        lock (_ghostIdsByCar)
-            lock (_ghostTimeOffsets)
+        lock (_ghostTimeOffsets)
+            lock (_ghostIdsByCar)
             {
                 _ghostIdsByCar.Clear();
                 _ghostTimeOffsets.Clear();
