@@ -1,3 +1,4 @@
+using LorroRix.Client.ObjectData.Calculation;
 using LorroRix.ObjectData;
 using LorroRix.StaticData;
 using Xunit;
@@ -16,5 +17,16 @@ public class ObjectDataTests
         Assert.True(T(TimeType.A18_2).IsSpeedAcceleration && T(TimeType.A18_1).IsSpeedAcceleration && T(TimeType.XTRAFEED_I10).IsXtraSectionTime);
         Assert.False(T((TimeType)121).IsSector || T(TimeType.IN).IsLoop || T(TimeType.FL).IsSector || T((TimeType)511).IsXtraSectionTime);
         Assert.False(T(TimeType.L1).IsSector || T(TimeType.I1).IsLoop || T(TimeType.XTRAFEED_I1).IsSpeedAcceleration);
+    }
+
+    // The client results (LorroRix.Client.ObjectData) copy their lap ranks as lap ranks.
+    [Fact]
+    public void LapRanks_CopyAsLapRanks()
+    {
+        var rank = new RankLapResult { CarId = 7, Rank = 2, GapWithFirstCar = 1_000 };
+        var result = new CalculationResult { CarId = 7, RankResults = new() { [1] = [rank] } };
+
+        Assert.Equal(rank, Assert.Single(((CalculationResult)result.Clone()).RankResults[1]));
+        Assert.Equal(rank, rank.CreateWritableCopy<RankLapResult>());
     }
 }

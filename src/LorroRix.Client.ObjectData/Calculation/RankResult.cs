@@ -250,25 +250,23 @@ public class RankResult : ReadOnlyViewModelBase
     /// <summary>
     /// Copies the backing fields directly, which skips the read-only check and change
     /// notifications. The details are deep-copied, so the copy never shares them with this
-    /// instance.
+    /// instance. The copy has the type of this instance, so a lap rank copies as a lap rank.
     /// </summary>
     public override object Clone()
     {
-        var result = new RankResult
-        {
-            _rank = this._rank,
-            _carId = this._carId,
-            _drvId = this._drvId,
-            _gapWithFirstCar = this._gapWithFirstCar,
-            _isValidGapWithFirstCar = this._isValidGapWithFirstCar,
-            _isExtrapolated = this._isExtrapolated,
-            _gapWithFollowingCar = this._gapWithFollowingCar,
-            _gapWithFrontCar = this._gapWithFrontCar,
-            _gapCalculationDetails = this._gapCalculationDetails?.Clone() as GapCalculationDetails,
-            _gapWithFirstCarLaps = this._gapWithFirstCarLaps,
-            _gapWithFollowingCarLaps = this._gapWithFollowingCarLaps,
-            _gapWithFrontCarLaps = this._gapWithFrontCarLaps,
-        };
+        var result = (RankResult)Activator.CreateInstance(GetType())!;
+        result._rank = this._rank;
+        result._carId = this._carId;
+        result._drvId = this._drvId;
+        result._gapWithFirstCar = this._gapWithFirstCar;
+        result._isValidGapWithFirstCar = this._isValidGapWithFirstCar;
+        result._isExtrapolated = this._isExtrapolated;
+        result._gapWithFollowingCar = this._gapWithFollowingCar;
+        result._gapWithFrontCar = this._gapWithFrontCar;
+        result._gapCalculationDetails = this._gapCalculationDetails?.Clone() as GapCalculationDetails;
+        result._gapWithFirstCarLaps = this._gapWithFirstCarLaps;
+        result._gapWithFollowingCarLaps = this._gapWithFollowingCarLaps;
+        result._gapWithFrontCarLaps = this._gapWithFrontCarLaps;
         return result;
 
     }
