@@ -172,14 +172,17 @@ internal sealed class StintCalculation : CalculationBlocBase
                         }
 
                         StintAccumulator stintResult = _stintResultsWorkingList[_currentStint.GetStintNumber()];
-                        // The pit-in race time is added as a whole, not as a difference from the
-                        // stint start.
-                        stintResult.AddDuration(lap.PitInfos.PitInRacetime);
+                        // The stint ends at the pit-in, so the time from its end so far to the
+                        // pit-in is added.
+                        stintResult.AddDuration(lap.PitInfos.PitInRacetime - stintResult.GetExtrapolatedEndtime());
 
+                        // The next stint is a new accumulator, not the current stint, so the
+                        // stint that ends here keeps its own number, start and laps.
+                        _currentStint = new StintAccumulator();
+                        _currentStint.SetIsExtrapolated(true);
+                        _currentStint.SetDrvId(stintResult.GetDrvId());
                         _currentStint.SetStintStartTime(lap.PitInfos.PitInRacetime);
                         _currentStint.SetStintStartPassingTime((Int64)(lap.PassingTime - lap.Laptime));
-                        // The same accumulator object is renumbered and reused, so the entry
-                        // already in the list and the new stint share one instance.
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                     }
                 };
@@ -200,11 +203,15 @@ internal sealed class StintCalculation : CalculationBlocBase
                         StintAccumulator stintResult = _stintResultsWorkingList[_currentStint.GetStintNumber()];
                         stintResult.AddDuration(lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime());
 
+                        // As at the pit-in, the next stint is a new accumulator.
+                        _currentStint = new StintAccumulator();
+                        _currentStint.SetIsExtrapolated(true);
+                        _currentStint.SetDrvId(stintResult.GetDrvId());
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitOutRacetime);
-                        // This runs after the start time has been set to the pit-out time, so the
-                        // added difference is always zero.
-                        _currentStint.SetStintStartPassingTime((Int64)(_currentStint.GetStintStartPassingtime() + (lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime())));
+                        // The passing time moves on from the ended stint's start by the time to the
+                        // pit-out.
+                        _currentStint.SetStintStartPassingTime((Int64)(stintResult.GetStintStartPassingtime() + (lap.PitInfos.PitOutRacetime - stintResult.GetStintStartTime())));
                     }
                 };
 
@@ -234,6 +241,13 @@ internal sealed class StintCalculation : CalculationBlocBase
                     {
                         checkPitOut();
                     }
+                }
+
+                // The stint started by the last pit event of this lap is registered under its
+                // number.
+                if (!_stintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
+                {
+                    _stintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
                 }
 
                 // A value of -1 marks an event that did not happen; in before out gives INOUT, out
