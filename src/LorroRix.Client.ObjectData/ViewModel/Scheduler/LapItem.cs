@@ -172,6 +172,11 @@ namespace LorroRix.Client.ObjectData.ViewModel.Scheduler
         public override void ApplyColors((string Lap, string LapFg, string PitLap, string PitLapFg, string Cell1, string Cell2,
             string PitCell1, string PitCell2) colors)
         {
+            // The base call comes first because it sets Color and ForegroundColor to the lap
+            // colours before cascading to the children; calling it last would wipe out the pit
+            // colours chosen here.
+            base.ApplyColors(colors);
+
             // Reads the absolute number, not the relative one, so the stripes keep their pattern
             // across stints; a negative odd number gives remainder -1 and counts as odd.
             bool isEven = (_absoluteLapNumber % 2 == 0);
@@ -182,11 +187,6 @@ namespace LorroRix.Client.ObjectData.ViewModel.Scheduler
             ForegroundColor = IsExtrapolated ? colors.PitLapFg : colors.LapFg;
 
             AlternateColor = IsExtrapolated ? (isEven ? colors.PitCell1 : colors.PitCell2) : (isEven ? colors.Cell1 : colors.Cell2);
-
-            // The base call comes last because it sets Color and ForegroundColor back to the lap
-            // colours before cascading to the children; calling it first would wipe out the pit
-            // colours chosen here.
-            base.ApplyColors(colors);
         }
 
         public override void CopyValueFrom(SchedulerItemBase itemBase)
