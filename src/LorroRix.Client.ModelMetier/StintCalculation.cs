@@ -177,10 +177,13 @@ internal sealed class StintCalculation : CalculationBlocBase
                         stintResult.AddDuration(lap.PitInfos.PitInRacetime - stintResult.GetExtrapolatedEndtime());
 
                         // The next stint is a new accumulator, not the current stint, so the
-                        // stint that ends here keeps its own number, start and laps.
+                        // stint that ends here keeps its own number, start and laps; the new one
+                        // is the running stint from now on.
                         _currentStint = new StintAccumulator();
                         _currentStint.SetIsExtrapolated(true);
                         _currentStint.SetDrvId(stintResult.GetDrvId());
+                        _currentStint.SetIsCurrentStint(stintResult.IsCurrentStint());
+                        stintResult.SetIsCurrentStint(false);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitInRacetime);
                         _currentStint.SetStintStartPassingTime((Int64)(lap.PassingTime - lap.Laptime));
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
@@ -207,6 +210,8 @@ internal sealed class StintCalculation : CalculationBlocBase
                         _currentStint = new StintAccumulator();
                         _currentStint.SetIsExtrapolated(true);
                         _currentStint.SetDrvId(stintResult.GetDrvId());
+                        _currentStint.SetIsCurrentStint(stintResult.IsCurrentStint());
+                        stintResult.SetIsCurrentStint(false);
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitOutRacetime);
                         // The passing time moves on from the ended stint's start by the time to the
