@@ -158,6 +158,18 @@ internal sealed class StintCalculation : CalculationBlocBase
                 double lapPitOutTime = -1;
                 LapType lapType = LapType.Normal;
 
+                // The stint that follows a pit event is a new accumulator with the ended stint's
+                // driver, and it takes over the running-stint mark.
+                Func<StintAccumulator, StintAccumulator> startNextStint = (ended) =>
+                {
+                    var next = new StintAccumulator();
+                    next.SetIsExtrapolated(true);
+                    next.SetDrvId(ended.GetDrvId());
+                    next.SetIsCurrentStint(ended.IsCurrentStint());
+                    ended.SetIsCurrentStint(false);
+                    return next;
+                };
+
                 Action checkPitIn = () =>
                 {
                     if (lap.PitInfos.PitInRacetime is double pitin)
@@ -179,11 +191,7 @@ internal sealed class StintCalculation : CalculationBlocBase
                         // The next stint is a new accumulator, not the current stint, so the
                         // stint that ends here keeps its own number, start and laps; the new one
                         // is the running stint from now on.
-                        _currentStint = new StintAccumulator();
-                        _currentStint.SetIsExtrapolated(true);
-                        _currentStint.SetDrvId(stintResult.GetDrvId());
-                        _currentStint.SetIsCurrentStint(stintResult.IsCurrentStint());
-                        stintResult.SetIsCurrentStint(false);
+                        _currentStint = startNextStint(stintResult);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitInRacetime);
                         _currentStint.SetStintStartPassingTime((Int64)(lap.PassingTime - lap.Laptime));
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
@@ -207,11 +215,7 @@ internal sealed class StintCalculation : CalculationBlocBase
                         stintResult.AddDuration(lap.PitInfos.PitOutRacetime - _currentStint.GetStintStartTime());
 
                         // As at the pit-in, the next stint is a new accumulator.
-                        _currentStint = new StintAccumulator();
-                        _currentStint.SetIsExtrapolated(true);
-                        _currentStint.SetDrvId(stintResult.GetDrvId());
-                        _currentStint.SetIsCurrentStint(stintResult.IsCurrentStint());
-                        stintResult.SetIsCurrentStint(false);
+                        _currentStint = startNextStint(stintResult);
                         _currentStint.SetStintNumber(_stintResultsWorkingList.Keys.Last() + 1);
                         _currentStint.SetStintStartTime(lap.PitInfos.PitOutRacetime);
                         // The passing time moves on from the ended stint's start by the time to the

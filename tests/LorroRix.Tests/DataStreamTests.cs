@@ -281,7 +281,7 @@ public class DataStreamTests
     }
 
     /// <summary>
-    /// An AlKamelV2 server that never answers: once its one retry is spent, the stream gives up
+    /// An AlKamelV2 or TslTimingOfficial server that never answers: once its one retry is spent, the stream gives up
     /// stopped rather than starting on no connection.
     /// </summary>
     [Fact]
