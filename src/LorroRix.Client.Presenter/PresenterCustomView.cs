@@ -854,8 +854,9 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                         else
                             numberValue = numberItem.Value;
                         break;
-                    // Timespans are stored as total seconds. For example text "00:01:30.5" parses
-                    // to 90.5. A cleared TimeSpan item is stored as null.
+                    // Timespans are stored as total seconds. Text that is a plain number is read as
+                    // seconds, as the default is shown; for example "90.5" and "00:01:30.5" both
+                    // parse to 90.5. A cleared TimeSpan item is stored as null.
                     case CustomFieldValueType.Timespan:
                         TimeSpan? itemValue;
                         if (timespanItem == null)
@@ -864,7 +865,10 @@ public class PresenterCustomView : PresenterBaseWpf<IViewCustomView>, IPresenter
                                 throw new Exception(
                                     "PresenterCustomView.SetWriteableCustomValue(CustomField calc) - unknown conversion to display item");
                             TimeSpan result;
-                            if (TimeSpan.TryParse(textItem.Value, out result))
+                            double seconds;
+                            if (double.TryParse(textItem.Value, out seconds))
+                                timespanSeconds = seconds;
+                            else if (TimeSpan.TryParse(textItem.Value, out result))
                                 timespanSeconds = result.TotalSeconds;
                             else
                                 throw new Exception(

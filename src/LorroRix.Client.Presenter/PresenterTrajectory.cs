@@ -206,10 +206,10 @@ public class PresenterTrajectory : PresenterBaseWpf<IViewTrajectory>, IPresenter
         try
         {
             var visibleCarNames = _srvInstantSpeed.SelectedInstantSpeedCars.Where(x => x.IsVisible).Select(x => x.CarNumber).ToList();
-            // The power lookup list is built only in power mode. Otherwise it stays null, and
-            // every point keeps a power of 0.
+            // The power lookup list holds the power curves and is built only in power mode.
+            // Otherwise it stays null, and every point keeps a power of 0.
             var instantSpeedsPower = isPowerModeVisible
-                ? _srvInstantSpeed.InstantSpeeds.Where(x => x.IsVisible).ToList()
+                ? _srvInstantSpeed.InstantSpeeds.Where(x => x.IsVisible && x.DataType == InstantSpeedDataType.Power).ToList()
                 : null;
 
             var mapTrajectories = new List<MapTrajectoryViewModel>();

@@ -261,14 +261,10 @@ namespace Atom.Mvp.Wpf.Controls.Graph3D
             {
                 for (int j = 0; j < map.SizeY; j++)
                 {
-                    // Limits apply only when ScaleToLimits is set and the limit is not left at
-                    // double.MinValue/MaxValue. Otherwise the data's own Z range is used.
-                    double minZ = MinValue.Equals(double.MinValue) || !ScaleToLimits ? MinZ : MinValue;
-                    double maxZ = MaxValue.Equals(double.MaxValue) || !ScaleToLimits ? MaxZ : MaxValue;
-
-                    // Texture coordinate for the gradient brush. For example, Z = 5 with limits 0
-                    // to 10 gives 0.5.
-                    double val = maxZ - minZ == 0 ? 0 : (Points[i, j].Z - minZ) / (maxZ - minZ);
+                    // Texture coordinate for the gradient brush, over the data's own Z range: with
+                    // ScaleToLimits, CreateBrush already cuts the brush to the data's part of the
+                    // limits. For example, Z = 5 with data 0 to 10 gives 0.5.
+                    double val = map.ScaledPoints[i, j].Z;
                     surfaceBrushTexture[i, j] = new Point(val, val);
                 }
             }
