@@ -377,11 +377,12 @@ namespace LorroRix.Client.WebApi.Controllers
 			{
 				if (clearAllExistingLaps == true)
 				{
-					// Outside live mode the existing laps are deleted right away, before the new
-					// laps are validated, so a rejected request still leaves them cleared.
-					this.Mdl.SrvCalcul.LapExtrapolatedManager.DeleteExtrapolatedLaps(carId);
+					// Outside live mode a clear request with no laps deletes the existing laps right
+					// away; with laps, the set below replaces them once the laps are validated, so a
+					// rejected request leaves them in place.
 					if (extrapolatedLaps.IsNullOrEmpty())
 					{
+						this.Mdl.SrvCalcul.LapExtrapolatedManager.DeleteExtrapolatedLaps(carId);
                         this.Mdl.SendMvpMsg(nameof(LorroRix.StrategyEngine.ISe.Proxy.ISeLapsProxy.SetExtrapolatedLaps), new LorroRix.ObjectData.WcfMessages.WcfMsgSendExtrapolationToAll.Results(carId, null, this.Mdl.InstanceID, clearAllExistingLaps));
                         return;
                     }
