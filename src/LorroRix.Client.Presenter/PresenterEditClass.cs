@@ -485,8 +485,8 @@ namespace LorroRix.Client.Presenter
         private void Cancel(object obj)
         {
             // Cancel clears the dirty flag first. An unsaved new class, which has an id of zero or
-            // below, is simply deselected. Any other class is reloaded from the service and
-            // wrapped in an update, so the reload does not mark the screen dirty again.
+            // below, is removed from the list and deselected. Any other class is reloaded from the
+            // service and wrapped in an update, so the reload does not mark the screen dirty again.
             HasChanges = false;
             if (CurrentClass != null)
             {
@@ -498,6 +498,7 @@ namespace LorroRix.Client.Presenter
                     if (CurrentClass.Id <= 0)
                     {
                         HasChanges = false;
+                        Data = new ObservableCollection<Class>(Data.Where(c => c.Id > 0));
                         CurrentClass = null;
                         return;
                     }

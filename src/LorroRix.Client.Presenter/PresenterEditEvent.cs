@@ -215,6 +215,7 @@ namespace LorroRix.Client.Presenter
 					// the context cleared.
 					if(hasChanges)
 					{
+						HideContextEvent();
 						isNewEvent= true;
 						CurrentEvent= new EventViewModel(null, null)
 						{
@@ -222,6 +223,7 @@ namespace LorroRix.Client.Presenter
 							DateEvent= DateTime.Now.Date,
 							LocalTimeOffset= DateTime.Now- DateTime.UtcNow,
 						};
+						ShowContextEvent();
 
 						HasChanges= false;
 						IsWorking= false;

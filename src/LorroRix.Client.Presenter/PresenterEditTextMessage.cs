@@ -201,9 +201,10 @@ namespace LorroRix.Client.Presenter
         {
             try
             {
-                Save();
-                // The view closes even if Save failed; that failure is only logged.
-                base.CloseView();
+                // The view closes only when Save succeeded; after a failure it stays open with
+                // the edits, so they can be saved again.
+                if (Save())
+                    base.CloseView();
             }
             catch (Exception ex)
             {
