@@ -1237,7 +1237,8 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
     }
 
     /// <summary>
-    /// Returns null when there is no GPS, no lap time, or a zero lap duration.
+    /// Returns null when there is no GPS, no lap time, a zero lap duration, or, for the DisFile
+    /// algorithm, no DIS speeds.
     /// InternalComputeInstantSpeed then leaves Data null, which the caller reports as missing data.
     /// </summary>
     private List<InstantSpeedValue> ComputeRawSpeedGpsBased(SelectedInstantSpeedCarViewModel carSessionLap, double trackLength, int filterLevel, InstantSpeedAlgorithm algo, out List<GpsFix> spdDistLib, out SpeedCurve curve)
@@ -1280,6 +1281,12 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
 
         if (algo == InstantSpeedAlgorithm.DisFile)
         {
+            // No DIS speeds (reference not loaded, or its computation failed): the lap has no result.
+            if (disSpeeds.IsNullOrEmpty())
+            {
+                return null;
+            }
+
             speed = this.ApplyErrorCorrection(rawSpeeds, disSpeeds);
         }
         else
