@@ -118,6 +118,8 @@ namespace Atom.LibRecord
             catch (Exception e)
             {
                 _logger.LogError($"Stream failed to start: {e.Message}");
+                SetIsStarting(false);
+                OnStatusChanged();
                 throw;
             }
 

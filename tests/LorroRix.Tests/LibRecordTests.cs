@@ -95,6 +95,19 @@ public class LibRecordTests : IDisposable
     }
 
     [Fact]
+    public async Task FailedStart_LeavesTheStreamStartable()
+    {
+        var manager = NewManager(new LiveReader(Stream(0, 45000, 90000)));
+        // Not initialised yet: the store has no configuration and the start throws.
+        await Assert.ThrowsAsync<InvalidOperationException>(manager.StartAsync);
+
+        await manager.InitNewAsync(new StreamEntity { Id = _streamId, StreamUrl = "udp://127.0.0.1:1234" });
+        await manager.StartAsync();
+        Assert.True(manager.IsRunning);
+        await manager.StopAsync();
+    }
+
+    [Fact]
     public async Task ShortRecording_EndedBeforeItIsRead_IsStillWritten()
     {
         var manager = NewManager(new ShortReader(Stream(0, 45000)), 15);
