@@ -40,6 +40,9 @@ namespace LorroRix.Tests;
 /// </summary>
 public class ServerModelTests
 {
+    private static T Set<T>(T obj, Type owner, string field, object value) { owner.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(obj, value); return obj; }
+    private static T Blank<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
+
     [Fact]
     public async Task InProcessServer_RegisteredByInitializationIoc_IsRefusedByTheLicenceCheck()
     {
@@ -133,8 +136,6 @@ public class ServerModelTests
     [Fact]
     public async Task DataStreamConfig_SavedByTheClient_IsStoredByTheServer_AndBecomesTheSessionConfig()
     {
-        static T Set<T>(T obj, Type owner, string field, object value) { owner.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(obj, value); return obj; }
-        static T Blank<T>() => (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
         var kernel = MvpKernel.GetInstance().Kernel;
         string dir = Directory.CreateTempSubdirectory("lorrorix-ds").FullName;
         using var db = new SQLiteConnection(Path.Combine(dir, "timing.db"));
@@ -184,4 +185,42 @@ public class ServerModelTests
         Directory.Delete(dir, true);
     }
 
+    /// <summary>
+    /// A replay started (and left paused) on a timing server that keeps running; the service is then
+    /// disposed, as the container disposes it at shutdown. The model and service sit behind the
+    /// licence check: objects whose constructors did not run.
+    /// </summary>
+    [Fact]
+    public void ReplayerWithTimingServer_DisposedWhileReplaying_ReleasesAndTheReplayEnds()
+    {
+        var service = Blank<LorroRix.ModelMetier.Service.ServiceReplayerLogsWithTimingServer>();
+        var replayer = WebApiTests.Fake<LorroRix.IService.DataStream.IReplayerWithTimingServer>((name, _) => name switch
+        {
+            "get_RawMessagesToReplay" => new Dictionary<long, List<LorroRix.IService.DataStream.RawReplayerMessage>>(),
+            "get_Cursor" => 0,
+            "get_IsMovingCursor" => false,
+            "PrepareDataToReplay" => true,
+            _ => null,
+        });
+        var server = WebApiTests.Fake<LorroRix.IService.DataStream.ITimingServer>((name, _) =>
+        {
+            service.TimingServerReady.Set();
+            return new TaskCompletionSource<string>().Task;
+        });
+        var factory = WebApiTests.Fake<LorroRix.IService.DataStream.IReplayerFactory>((name, _) => name == "CreateTimingServer" ? server : replayer);
+        var sessions = WebApiTests.Fake<LorroRix.IService.IServiceEventSession>((name, _) => name == "GetSession" ? new Session() : new Event());
+        var raceItems = WebApiTests.Fake<LorroRix.IDatabase.Repositories.IRaceItemRepo>((_, _) => null);
+        var model = Set(Blank<LorroRixModel>(), typeof(LorroRixModel), "_srvEventSession", sessions);
+        Set(model, typeof(LorroRixModel), "_srvdataStream", WebApiTests.Fake<LorroRix.IService.IServiceDataStream>((_, _) => null));
+        Set(service, typeof(Service<LorroRixModel>), "mdl", model);
+        Set(service, service.GetType(), "_db", WebApiTests.Fake<LorroRix.IDatabase.IDbManager>((_, _) => raceItems));
+        Set(service, service.GetType(), "_replayerFactory", factory);
+        Set(service, service.GetType(), "_syncLock", new object());
+
+        Assert.Equal(ReplayerLogsStatus.Started, service.StartServer([1], (int)EDataStream.SwissTiming, 5, Guid.NewGuid(), out _));
+        var replay = (Task)service.GetType().GetField("_replayLogsTask", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(service)!;
+        service.Dispose();
+
+        Assert.True(replay.Wait(TimeSpan.FromSeconds(5)));
+    }
 }

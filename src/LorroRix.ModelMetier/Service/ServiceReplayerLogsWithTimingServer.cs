@@ -334,9 +334,12 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 			{
 				_logReplayerReady?.Dispose();
 				_logReplayerReady = null;
-				// Disposing a Task that has not completed throws, so this relies on the replay
-				// task having already finished.
-				_replayLogsTask?.Dispose();
+				// Disposing a Task that has not completed throws, so a replay task still running
+				// is not disposed: it ends on the cancellation below.
+				if (_replayLogsTask != null && _replayLogsTask.IsCompleted)
+				{
+					_replayLogsTask.Dispose();
+				}
 				_replayLogsTask = null;
 				if (_replayLogsTaskCancellationSource != null)
 				{
@@ -359,7 +362,10 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 				}
 				_timingServerReady?.Dispose();
 				_timingServerReady = null;
-				_timingServerTask?.Dispose();
+				if (_timingServerTask != null && _timingServerTask.IsCompleted)
+				{
+					_timingServerTask.Dispose();
+				}
 				_timingServerTask = null;
 			}
 			_disposed = true;
@@ -491,7 +497,7 @@ public class ServiceReplayerLogsWithTimingServer : global::Atom.Mvp.Service<Lorr
 		}
 		finally
 		{
-			_logReplayerReady!.Set();
+			_logReplayerReady?.Set();
 		}
 	}
 
