@@ -109,7 +109,6 @@ namespace LorroRix.ObjectData
         [ProtoIgnore, IgnoreDataMember]
         public IReadOnlyCollection<DisplayItemInformation> Items
         {
-            // Throws NullReferenceException if a failed deserialize left the list null.
             get { return _items.AsReadOnly(); }
         }
 
@@ -187,7 +186,7 @@ namespace LorroRix.ObjectData
                     DataContractJsonSerializer ser = new DataContractJsonSerializer(typeof(List<DisplayItemInformation>));
                     // Written under the List contract, so the runtime type of the items argument
                     // does not change the JSON shape.
-                    ser.WriteObject(stream, items);
+                    ser.WriteObject(stream, new List<DisplayItemInformation>(items));
                     var byteData = stream.ToArray();
                     _jsonItems = Encoding.UTF8.GetString(byteData, 0, byteData.Length);
                 }
@@ -199,7 +198,7 @@ namespace LorroRix.ObjectData
         }
         /// <summary>
         /// Replaces the item list from _jsonItems. Null or empty text leaves the current list
-        /// unchanged, and a parse failure sets the list to null.
+        /// unchanged, and a parse failure leaves an empty list.
         /// </summary>
         public void DeserializeItemsFromJSON()
         {
@@ -218,7 +217,7 @@ namespace LorroRix.ObjectData
             }
             catch (Exception)
             {
-                _items = null;
+                _items = new List<DisplayItemInformation>();
             }
         }
         #region System.ICloneable Implementation

@@ -29,4 +29,22 @@ public class ObjectDataTests
         Assert.Equal(rank, Assert.Single(((CalculationResult)result.Clone()).RankResults[1]));
         Assert.Equal(rank, rank.CreateWritableCopy<RankLapResult>());
     }
+
+    // A custom view's items go through JSON: any sequence, here the read-only Items, is written
+    // under the List contract, and text that does not parse leaves an empty list, not a null one.
+    [Fact]
+    public void CustomViewItemsJson_WritesAnySequenceAndSurvivesBadText()
+    {
+        var view = new CustomView();
+        view.SerializeItemsToJSON(new List<DisplayItemInformation> { new DisplayLabelInformation { LabelText = "P1" } });
+        view.DeserializeItemsFromJSON();
+        var copy = new CustomView();
+        copy.SerializeItemsToJSON(view.Items);
+        copy.DeserializeItemsFromJSON();
+        Assert.Equal("P1", Assert.IsType<DisplayLabelInformation>(Assert.Single(copy.Items)).LabelText);
+
+        copy.JsonItems = "[{";
+        copy.DeserializeItemsFromJSON();
+        Assert.Empty(copy.Items);
+    }
 }
