@@ -281,7 +281,7 @@ public class DataStreamTests
     }
 
     /// <summary>
-    /// An AlKamelV2 or TslTimingOfficial server that never answers: once its one retry is spent, the stream gives up
+    /// An AlKamelV2, TslTimingOfficial or SwissTiming server that never answers: once its one retry is spent, the stream gives up
     /// stopped rather than starting on no connection.
     /// </summary>
     [Fact]
@@ -297,6 +297,70 @@ public class DataStreamTests
         var tslStream = (IDataStream)new DataStreamFactory().CreateDataStream(tslConfig, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
         Assert.Null(tslStream.Connect(Fifos()));
         Assert.NotEqual(DataStreamStatus.Started, tslStream.Status);
+
+        var swissConfig = new SwissTimingConfig { FtpServerHostName = "127.0.0.1", FtpServerPortNumber = TestPorts.Free(), FtpUserName = "user", LocalReadFilesDirectory = Path.Combine(config.LogPath, "swiss"), TimingRetryGetSession = 1, LogPath = config.LogPath };
+        var swissStream = (IDataStream)new DataStreamFactory().CreateDataStream(swissConfig, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
+        Assert.Null(swissStream.Connect(Fifos()));
+        Assert.Equal(DataStreamStatus.Stopped, swissStream.Status);
+    }
+
+    /// <summary>
+    /// A server that sends its opening batches and then closes its side of the connection: the
+    /// read loop's zero-byte read is reported as a lost connection, not read again and again.
+    /// </summary>
+    [Fact]
+    public async Task Server_that_closes_the_connection_is_reported_lost()
+    {
+        string logPath = Path.Combine(Path.GetTempPath(), "lorrorix-tests");
+        var alKamel = new AlKamelV2Config { ServerHostName = "127.0.0.1", DisableSSL = true, TimingRetryGetSession = 1, LogPath = logPath };
+        var tsl = new TslTimingOfficialConfig { ServerHostName = "127.0.0.1", ApiKey = "key", SharedSecretKey = "c2VjcmV0", TimingRetryGetSession = 1, LogPath = logPath };
+        foreach (var (config, batches) in new (IDataStreamConfig, string[])[]
+        {
+            (alKamel, ["ACK:::{}\r\n"]),
+            (tsl, ["\u000fDATA Hello {}\r", "\u000fDATA ActiveEvent {\"ID\":1,\"UTCOffset\":0}\r\u000fDATA ActiveSession {\"ID\":42,\"Name\":\"Race\",\"ActualStart\":1714557600000000}\r"]),
+        })
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            alKamel.ServerPortNumber = tsl.ServerPortNumber = port;
+            var server = Task.Run(async () =>
+            {
+                using var socket = await listener.AcceptSocketAsync();
+                foreach (string batch in batches)
+                {
+                    socket.Send(Encoding.UTF8.GetBytes(batch));
+                    await Task.Delay(300);
+                }
+                // Closes only the sending side, so the client reads the end of the stream; what it
+                // still sends is drained.
+                socket.Shutdown(SocketShutdown.Send);
+                while (socket.Receive(new byte[1024]) > 0)
+                {
+                }
+            });
+            var stream = (IDataStream)new DataStreamFactory().CreateDataStream(config, Ev, new Session { Id = 2, Name = "Race" }, null, Guid.NewGuid(), Model());
+            if (config == alKamel)
+            {
+                // An AlKamelV2 session info adds the safety car, a Car (which holds a WPF colour), so
+                // the session is given beforehand and the server only answers the login.
+                var sessionInfo = typeof(AlKamelV2Base).GetField("_sessionInfo", BindingFlags.Instance | BindingFlags.NonPublic)!;
+                sessionInfo.SetValue(stream, Activator.CreateInstance(sessionInfo.FieldType));
+            }
+            var lost = new ManualResetEventSlim();
+            stream.ConnectionStatusChanged += (_, e) => { if (e.ConnectionLost) lost.Set(); };
+            try
+            {
+                Assert.NotNull(stream.Connect(Fifos()));
+                Assert.True(lost.Wait(3000), config.GetType().Name);
+            }
+            finally
+            {
+                stream.Disconnect();
+                listener.Stop();
+            }
+            await server.WaitAsync(TimeSpan.FromSeconds(5));
+        }
     }
 
     private static void Replay(IReplayer replayer)

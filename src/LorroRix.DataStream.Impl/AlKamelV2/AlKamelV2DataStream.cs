@@ -708,7 +708,8 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
         }
 
         /// <summary>
-        /// Same framing as ReadMessage, except an IOException here also reports ConnectionLost.
+        /// Same framing as ReadMessage, except an IOException or a zero-byte read (the server
+        /// closed the connection) here also reports ConnectionLost.
         /// Both methods share _readBuffer, _readDecoder and _readMessageData, so they must never
         /// run at the same time. Connect starts ProcessLoop only after TryConnect has finished its
         /// synchronous reads.
@@ -724,6 +725,8 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
                         bytesRead = await this._tcpStream.ReadAsync(this._readBuffer, 0, this._readBuffer.Length, cancellation);
 
                         if (bytesRead <= 0) {
+                            // The server closed the connection.
+                            this.ConnectionLost();
                             break;
                         }
                     }

@@ -166,7 +166,9 @@ namespace LorroRix.DataStream.Impl.SwissTiming
 
                 Thread.Sleep(1000);
             }
-            if (Interlocked.Read(ref _isCancelled) > 0)
+            // The loop also ends without a connection when the retries run out or Disconnect is
+            // called.
+            if (Interlocked.Read(ref _isCancelled) > 0 || innerTryCount > tryLimit || _stopping)
             {
                 Disconnect();
                 return null;

@@ -671,6 +671,8 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 						nbBytesRead = await _tcpStream.ReadAsync(_readBuffer, 0, _readBuffer.Length, cancellation);
 						if (nbBytesRead <= 0)
 						{
+							// The server closed the connection.
+							ConnectionLost();
 							break;
 						}
 					}
