@@ -176,8 +176,8 @@ internal sealed class StintCalculation : CalculationBlocBase
                     {
                         lapPitInTime = pitin;
 
-                        // The stint may have been renumbered by an earlier pit event on this lap,
-                        // so it is registered again under its current number.
+                        // A stint started by an earlier pit event on this lap is not registered
+                        // yet, so it is registered here under its number.
                         if (!_stintResultsWorkingList.ContainsKey(_currentStint.GetStintNumber()))
                         {
                             _stintResultsWorkingList.Add(_currentStint.GetStintNumber(), _currentStint);
