@@ -306,7 +306,8 @@ public class DataStreamTests
 
     /// <summary>
     /// A server that sends its opening batches and then closes its side of the connection: the
-    /// read loop's zero-byte read is reported as a lost connection, not read again and again.
+    /// read loop's zero-byte read is reported as a lost connection, not read again and again. A
+    /// CancelConnect made before the Connect does not abort it.
     /// </summary>
     [Fact]
     public async Task Server_that_closes_the_connection_is_reported_lost()
@@ -349,6 +350,8 @@ public class DataStreamTests
             }
             var lost = new ManualResetEventSlim();
             stream.ConnectionStatusChanged += (_, e) => { if (e.ConnectionLost) lost.Set(); };
+            // A cancel of an earlier Connect does not abort this one.
+            stream.CancelConnect();
             try
             {
                 Assert.NotNull(stream.Connect(Fifos()));

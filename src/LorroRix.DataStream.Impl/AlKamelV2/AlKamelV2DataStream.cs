@@ -85,8 +85,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
         }
 
         /// <summary>
-        /// _isCancelled is never reset in this class, so after one cancel every later Connect call
-        /// disconnects and returns null.
+        /// Cancels the Connect in progress; the next Connect clears it.
         /// </summary>
         public void CancelConnect() {
             Interlocked.Increment(ref this._isCancelled);
@@ -105,6 +104,7 @@ namespace LorroRix.DataStream.Impl.AlKamelV2 {
             }
 
             this._stopping = false;
+            Interlocked.Exchange(ref this._isCancelled, 0);
 
             this._hasError = false;
             this._errorMsg = null;

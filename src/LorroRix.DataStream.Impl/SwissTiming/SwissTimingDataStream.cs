@@ -32,8 +32,8 @@ namespace LorroRix.DataStream.Impl.SwissTiming
         private const string ProtocolVersion = "1.0.0";
         
         /// <summary>
-        /// Any nonzero value means cancelled. It is only ever incremented, so after one
-        /// CancelConnect every later Connect returns null.
+        /// Any nonzero value means cancelled; Connect clears it, so a CancelConnect stops only
+        /// the Connect in progress.
         /// </summary>
         private long _isCancelled = 0;
 
@@ -108,6 +108,7 @@ namespace LorroRix.DataStream.Impl.SwissTiming
             }
 
             _stopping = false;
+            Interlocked.Exchange(ref _isCancelled, 0);
             _hasError = false;
             _errorMsg = null;
 

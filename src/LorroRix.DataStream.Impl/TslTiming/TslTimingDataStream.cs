@@ -91,6 +91,7 @@ namespace LorroRix.DataStream.Impl.TslTiming
             }
 
             _stopping = false;
+            Interlocked.Exchange(ref _isCancelled, 0);
             InitializeReplay(fifos);
 
             int retryCount = conf.TimingRetryGetSession > 0 ? conf.TimingRetryGetSession : 1800;

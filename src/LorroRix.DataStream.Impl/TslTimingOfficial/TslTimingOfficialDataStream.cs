@@ -102,6 +102,7 @@ namespace LorroRix.DataStream.Impl.TslTimingOfficial
 				return default;
 			}
 			_stopping = false;
+			Interlocked.Exchange(ref _isCancelled, 0);
 			_hasError = false;
 			_errorMsg = null;
 			_fifos = fifos;
