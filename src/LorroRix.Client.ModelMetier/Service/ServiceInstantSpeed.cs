@@ -1551,7 +1551,7 @@ public partial class ServiceInstantSpeed : Service<LorroRixClientModel>, IServic
 
         // Fixes are sorted by distance descending, so the first fix earlier than the event is the
         // last one before it. The next index is the fix just before it in distance.
-        var spdOrdered = spdDist.OrderByDescending(a => a.Altitude).ToList();
+        var spdOrdered = (spdDist ?? new List<GpsFix>()).OrderByDescending(a => a.Altitude).ToList();
 
         TimeType lastInout = TimeType.Not_Defined;
         double lastTimeType = PowerModeStandard;
